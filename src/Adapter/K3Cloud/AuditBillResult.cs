@@ -1,0 +1,38 @@
+using Lanvirex.Application.Adapter.K3Cloud.ApiClient;
+
+namespace Lanvirex.Application.Adapter.K3Cloud;
+
+/// <summary>
+/// Outcome of an audit call. Both factories turn a null commitResults into an empty list, so
+/// CommitResults is never null when built through them.
+/// </summary>
+public class AuditBillResult
+{
+    public bool IsSuccess { get; set; }
+
+    public string Message { get; set; }
+
+    public List<CommitResult> CommitResults { get; set; } = new List<CommitResult>();
+
+    public static AuditBillResult Success(string message = "",
+        List<CommitResult> commitResults = null)
+    {
+        return new AuditBillResult
+        {
+            IsSuccess = true,
+            Message = message,
+            CommitResults = commitResults ?? new List<CommitResult>()
+        };
+    }
+
+    public static AuditBillResult Fail(string message,
+        List<CommitResult> commitResults = null)
+    {
+        return new AuditBillResult
+        {
+            IsSuccess = false,
+            Message = message,
+            CommitResults = commitResults ?? new List<CommitResult>()
+        };
+    }
+}

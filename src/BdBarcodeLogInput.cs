@@ -1,0 +1,60 @@
+using Admin.NET.Core;
+
+namespace Lanvirex.Application
+{
+    /// <summary>
+    /// 条码日志表输入参数
+    /// </summary>
+    public class BdBarcodeLogInput : BasePageInput
+    {
+        /// <summary>
+        /// 原临时单号Id
+        /// </summary>
+        public long? OpTranId { get; set; }
+
+        /// <summary>
+        /// 条码
+        /// </summary>
+        public string Barcode { get; set; }
+
+        /// <summary>
+        /// 物料编号
+        /// </summary>
+        public string MaterialNumber { get; set; }
+
+        /// <summary>
+        /// 物料名称
+        /// </summary>
+        public string MaterialName { get; set; }
+
+        /// <summary>
+        /// 批号
+        /// </summary>
+        public string BatchNo { get; set; }
+
+        /// <summary>
+        /// 相关业务单据编号
+        /// </summary>
+        public string RelBillNo { get; set; }
+
+        /// <summary>
+        /// 创建时间开始
+        /// </summary>
+        public DateTime? CreateTimeBegin { get; set; }
+
+        /// <summary>
+        /// 创建时间截止
+        /// </summary>
+        public DateTime? CreateTimeEnd { get; set; }
+
+        /// <summary>
+        /// 创建人姓名
+        /// </summary>
+        public string CreateUserName { get; set; }
+
+        /// <summary>
+        /// 来源库位
+        /// </summary>
+        public string SrcWhLocNumber { get; set; }
+    }
+}

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+
+using Furion.DependencyInjection;
+
+using Lanvirex.Application.Erp.Barcode.K3Cloud;
+using Lanvirex.Application.Model;
+using Lanvirex.Core.Enum;
+
+namespace Lanvirex.Application.Erp.Model
+{
+    /// <summary>
+    /// Screen settings for printing barcodes from sales orders. It has the same shape as the return
+    /// notice model; only the customer and stock organisation field names and the service type
+    /// differ.
+    /// </summary>
+    public class BarK3CloudSalSaleOrderModel : BaseBarModel, ITransient
+    {
+        /// <summary>
+        /// Search fields for sales orders. Customer and organisation are searched through the
+        /// CustId and StockOrgId names, which match the FCustId and FStockOrgId columns below.
+        /// </summary>
+        public override List<BarSearchColumnSchema> BillSearch { get; set; } = new()
+        {
+            new BarSearchColumnSchema {Prop = "BillNo", Label = "单据编号", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "MaterialIdNumber", Label = "物料编码", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "MaterialIdName", Label = "物料名称", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "Date", Label = "单据日期", Type = SchemaInputType.Date},
+            new BarSearchColumnSchema {Prop = "CustIdNumber", Label = "客户编码", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "CustIdName", Label = "客户名称", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "StockOrgIdNumber", Label = "库存组织编码", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "StockOrgIdName", Label = "库存组织名称", Type = SchemaInputType.Text}
+        };
+
+        /// <summary>
+        /// Bill grid columns. Each Field must be a key in the rows the sales order service returns.
+        /// MadeQty has no F prefix, so it does not come from the same set of document fields as the
+        /// others.
+        /// </summary>
+        public override List<BarBillColumnSchema> BillColumns { get; set; } = new()
+        {
+            new BarBillColumnSchema {Field = "FBillNo", Title = "单据编号", Sortable = true},
+            new BarBillColumnSchema
+                {Field = "FDate", Title = "日期", Sortable = true, Formatter = SchemaFormatter.Date},
+            new BarBillColumnSchema {Field = "FMaterialIdNumber", Title = "物料编码", Sortable = true},
+            new BarBillColumnSchema {Field = "FMaterialIdName", Title = "物料名称", Sortable = true, Width = 200},
+            new BarBillColumnSchema
+                {Field = "FMaterialIdSpecification", Title = "规格型号", Sortable = true, Width = 200},
+            new BarBillColumnSchema {Field = "FQty", Title = "数量", Sortable = true},
+            new BarBillColumnSchema {Field = "FUnitIDNumber", Title = "单位编码", Sortable = false},
+            new BarBillColumnSchema {Field = "FUnitIDName", Title = "单位名称", Sortable = false},
+            new BarBillColumnSchema {Field = "FLot_Text", Title = "批号", Sortable = true},
+            new BarBillColumnSchema
+                {Field = "FMaterialIdIsBatchManage", Title = "启用批号管理", Sortable = true, Formatter = SchemaFormatter.Bool},
+            new BarBillColumnSchema {Field = "FMaterialIdExpPeriod", Title = "保质期", Sortable = false},
+            new BarBillColumnSchema {Field = "FMaterialIdExpUnit", Title = "保质期单位", Sortable = false},
+            new BarBillColumnSchema
+                {Field = "FProduceDate", Title = "生产日期", Sortable = true, Formatter = SchemaFormatter.Date},
+            new BarBillColumnSchema
+                {Field = "FExpiryDate", Title = "有效期至", Sortable = true, Formatter = SchemaFormatter.Date},
+            new BarBillColumnSchema {Field = "FCustIdNumber", Title = "客户编码", Sortable = false},
+            new BarBillColumnSchema {Field = "FCustIdName", Title = "客户名称", Sortable = false},
+            new BarBillColumnSchema {Field = "FStockOrgIdNumber", Title = "库存组织编码", Sortable = false},
+            new BarBillColumnSchema {Field = "FStockOrgIdName", Title = "库存组织名称", Sortable = false},
+            new BarBillColumnSchema {Field = "MadeQty", Title = "已制作数量", Sortable = false}
+        };
+
+        /// <summary>
+        /// Search fields for the barcode grid, using barcode record fields. They are the same as in
+        /// the return notice model, so a change made here is usually needed there too.
+        /// </summary>
+        public override List<BarSearchColumnSchema> BarcodeSearch { get; set; } = new()
+        {
+            new BarSearchColumnSchema {Prop = "Barcode", Label = "条码", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "MaterialNumber", Label = "物料编码", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "MaterialName", Label = "物料名称", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema
+                {Prop = "Status", Label = "状态", Type = SchemaInputType.Select, OptionEnum = typeof(BarcodeStatus)},
+            new BarSearchColumnSchema {Prop = "SourceBillNo", Label = "单据编号", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "CustomerNumber", Label = "客户编码", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "CustomerName", Label = "客户名称", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "BatchNo", Label = "批号", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "CreateUserName", Label = "创建者名称", Type = SchemaInputType.Text},
+            new BarSearchColumnSchema {Prop = "CreateTime", Label = "创建时间", Type = SchemaInputType.Date}
+        };
+
+        /// <summary>
+        /// Barcode grid columns. This list is the same as in the return notice model, and the two
+        /// are kept in step by hand.
+        /// </summary>
+        public override List<BarBillColumnSchema> BarcodeColumns { get; set; } = new()
+        {
+            new BarBillColumnSchema {Field = "Barcode", Title = "条码", Sortable = true},
+            new BarBillColumnSchema {Field = "BarcodeType", Title = "条码类型", Sortable = true, OptionEnum = typeof(BarcodeType)},
+            new BarBillColumnSchema {Field = "Status", Title = "条码状态", Sortable = true, OptionEnum = typeof(BarcodeStatus)},
+            new BarBillColumnSchema {Field = "SourceBillNo", Title = "单据编号", Sortable = true},
+            new BarBillColumnSchema {Field = "MaterialNumber", Title = "物料编码", Sortable = true},
+            new BarBillColumnSchema {Field = "MaterialName", Title = "物料名称", Sortable = true},
+            new BarBillColumnSchema {Field = "MaterialShortNumber", Title = "物料短编码", Sortable = true},
+            new BarBillColumnSchema {Field = "MaterialSpec", Title = "规格型号", Sortable = true},
+            new BarBillColumnSchema {Field = "CustomerNumber", Title = "客户编码", Sortable = true},
+            new BarBillColumnSchema {Field = "CustomerName", Title = "客户名称", Sortable = true},
+            new BarBillColumnSchema {Field = "BatchNo", Title = "批号", Sortable = true},
+            new BarBillColumnSchema {Field = "Qty", Title = "数量", Sortable = true},
+            new BarBillColumnSchema {Field = "UnitNumber", Title = "单位编码", Sortable = true},
+            new BarBillColumnSchema {Field = "UnitName", Title = "单位名称", Sortable = true},
+            new BarBillColumnSchema
+                {Field = "IsBatchManage", Title = "启用批号管理", Sortable = true, Formatter = SchemaFormatter.Bool},
+            new BarBillColumnSchema
+                {Field = "IsSnManage", Title = "启用序列号管理", Sortable = true, Formatter = SchemaFormatter.Bool},
+            new BarBillColumnSchema {Field = "ExpPeriod", Title = "保质期（天）", Sortable = true},
+            new BarBillColumnSchema {Field = "ProduceDate", Title = "生产日期", Sortable = true},
+            new BarBillColumnSchema {Field = "ExpiryDate", Title = "有效期至", Sortable = true},
+            new BarBillColumnSchema {Field = "AuxPropNumber", Title = "辅助属性编码", Sortable = true},
+            new BarBillColumnSchema {Field = "AuxPropName", Title = "辅助属性名称", Sortable = true},
+            new BarBillColumnSchema {Field = "StockNumber", Title = "仓库编码", Sortable = true},
+            new BarBillColumnSchema {Field = "StockName", Title = "仓库名称", Sortable = true},
+            new BarBillColumnSchema {Field = "StockLocNumber", Title = "仓位编码", Sortable = true},
+            new BarBillColumnSchema {Field = "StockLocName", Title = "仓位名称", Sortable = true},
+            new BarBillColumnSchema
+                {Field = "IsOnceInStock", Title = "是否曾经入库", Sortable = true, Formatter = SchemaFormatter.Bool},
+            new BarBillColumnSchema {Field = "IsInStock", Title = "是否在库", Sortable = true, Formatter = SchemaFormatter.Bool},
+            new BarBillColumnSchema {Field = "LastPrintTime", Title = "最后打印时间", Sortable = true},
+            new BarBillColumnSchema {Field = "PrintedQty", Title = "已打印数量", Sortable = true},
+            new BarBillColumnSchema {Field = "LastPrintUserName", Title = "最后打印者名称", Sortable = true},
+            new BarBillColumnSchema {Field = "CreateTime", Title = "创建时间", Sortable = true},
+            new BarBillColumnSchema {Field = "UpdateTime", Title = "更新时间", Sortable = true},
+            new BarBillColumnSchema {Field = "CreateUserName", Title = "创建者名称", Sortable = true},
+            new BarBillColumnSchema {Field = "UpdateUserName", Title = "修改者名称", Sortable = true}
+        };
+
+        /// <summary>
+        /// Columns of the barcode edit grid. Only entries with an EditRender accept input; the rest
+        /// come from the source row and are read-only.
+        /// </summary>
+        public override List<BarEditColumnSchema> BarcodeEditColumns { get; set; } = new()
+        {
+            new BarEditColumnSchema
+            {
+                // Barcode and batch number are free-text inputs, and the quantity uses a number
+                // input.
+                Field = "Barcode", Title = "条码",
+                EditRender = new BarEditRenderSchema {Name = SchemaElType.Input}
+            },
+
+            new BarEditColumnSchema
+            {
+                Field = "BarcodeType", Title = "条码类型",
+                EditRender = new BarEditRenderSchema {Name = SchemaElType.Select}, OptionEnum = typeof(BarcodeType)
+            },
+            new BarEditColumnSchema {Field = "MaterialNumber", Title = "物料编码"},
+            new BarEditColumnSchema {Field = "MaterialName", Title = "物料名称"},
+            new BarEditColumnSchema {Field = "MaterialSpec", Title = "规格型号"},
+            new BarEditColumnSchema
+            {
+                Field = "BatchNo", Title = "批号",
+                EditRender = new BarEditRenderSchema {Name = SchemaElType.Input}
+            },
+            new BarEditColumnSchema
+            {
+                Field = "Qty", Title = "数量",
+                EditRender = new BarEditRenderSchema {Name = SchemaElType.InputNumber}
+            },
+            new BarEditColumnSchema {Field = "UnitNumber", Title = "单位编码"},
+            new BarEditColumnSchema {Field = "UnitName", Title = "单位名称"},
+            new BarEditColumnSchema {Field = "ExpPeriod", Title = "保质期"},
+            new BarEditColumnSchema
+            {
+                Field = "ProduceDate", Title = "生产日期",
+                EditRender = new BarEditRenderSchema {Name = SchemaElType.DatePicker}
+            },
+            new BarEditColumnSchema
+            {
+                Field = "ExpiryDate", Title = "有效期至",
+                EditRender = new BarEditRenderSchema {Name = SchemaElType.DatePicker}
+            },
+            new BarEditColumnSchema {Field = "StockNumber", Title = "仓库编码"},
+            new BarEditColumnSchema {Field = "StockName", Title = "仓库名称"},
+            new BarEditColumnSchema {Field = "StockLocNumber", Title = "仓位编码"},
+            new BarEditColumnSchema {Field = "StockLocName", Title = "仓位名称"}
+        };
+
+        /// <summary>
+        /// The key in each bill row that holds the material number, read from the rows that service
+        /// returns. It must stay the same as the FMaterialIdNumber column.
+        /// </summary>
+        public override String BillDataMaterialNumberFieldName { get; set; } = "FMaterialIdNumber";
+
+        /// <summary>
+        /// The key in each bill row that holds the order quantity. MadeQty is shown next to it. For
+        /// example, FQty 20 with MadeQty 5 leaves 15 still to make.
+        /// </summary>
+        public override String BillDataQtyFieldName { get; set; } = "FQty";
+
+        /// <summary>
+        /// The service type that loads sales order rows. Its rows must supply every field named in
+        /// the bill columns and in the two field names above.
+        /// </summary>
+        public override Type ServiceType { get; set; } = typeof(K3CloudSalSaleOrderService);
+    }
+}

@@ -1,0 +1,155 @@
+using Furion.DependencyInjection;
+using Lanvirex.Application.Erp.Barcode.K3Wise;
+using Lanvirex.Application.Model;
+using Lanvirex.Core.Enum;
+
+namespace Lanvirex.Application.Erp.Model;
+
+/// <summary>
+///     模型 -金蝶K3 生产任务汇报
+/// </summary>
+public class BarK3WiseBill551Model : BaseBarModel, IPrivateDependency, ITransient
+{
+    /// <summary>
+    ///     单据查询条件
+    /// </summary>
+    public override List<BarSearchColumnSchema> BillSearch { get; set; } = new()
+    {
+        new BarSearchColumnSchema { Prop = "BillNo", Label = "单据编号", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "ItemNumber", Label = "物料编码", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "ItemName", Label = "物料名称", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "Date", Label = "单据日期", Type = SchemaInputType.date },
+        new BarSearchColumnSchema { Prop = "WorkShopNumber", Label = "生产车间编码", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "WorkShopName", Label = "生产车间名称", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "SourceBillNo", Label = "源单编号", Type = SchemaInputType.input }
+    };
+
+    /// <summary>
+    ///     单据列
+    /// </summary>
+    public override List<BarBillColumnSchema> BillColumns { get; set; } = new()
+    {
+        new BarBillColumnSchema { Field = "FBillNo", Title = "单据编号", Sortable = true },
+        new BarBillColumnSchema { Field = "FDate", Title = "日期", Sortable = true, Formatter = SchemaFormatter.date },
+        new BarBillColumnSchema { Field = "FWorkshopNumber", Title = "生产车间编码", Sortable = true },
+        new BarBillColumnSchema { Field = "FWorkshopName", Title = "生产车间名称", Sortable = true },
+        new BarBillColumnSchema { Field = "FItemNumber", Title = "物料编码", Sortable = true },
+        new BarBillColumnSchema { Field = "FItemName", Title = "物料名称", Sortable = true, Width = 200 },
+        new BarBillColumnSchema { Field = "FItemModel", Title = "规格型号", Sortable = true, Width = 200 },
+        new BarBillColumnSchema { Field = "FAuxQtyPass", Title = "合格数量", Sortable = true },
+        new BarBillColumnSchema { Field = "FAuxQtyFinish", Title = "完工数量", Sortable = true },
+        new BarBillColumnSchema { Field = "FUnitNumber", Title = "单位编码", Sortable = false },
+        new BarBillColumnSchema { Field = "FUnitName", Title = "单位名称", Sortable = false },
+        new BarBillColumnSchema { Field = "FBatchNo", Title = "批号", Sortable = true },
+        new BarBillColumnSchema { Field = "FBatchManager", Title = "启用批号管理", Sortable = true, Formatter = SchemaFormatter.switchs },
+        new BarBillColumnSchema { Field = "FSourceBillNo", Title = "源单编号", Sortable = true },
+        new BarBillColumnSchema { Field = "MadeQty", Title = "已制作数量", Sortable = false },
+        new BarBillColumnSchema { Field = "FMapNumber", Title = "客户物料编码" },
+        new BarBillColumnSchema { Field = "FMapName", Title = "客户物料名称" },
+        new BarBillColumnSchema { Field = "FHelpCode", Title = "助记码" }
+    };
+
+    /// <summary>
+    ///     条码查询条件
+    /// </summary>
+    public override List<BarSearchColumnSchema> BarcodeSearch { get; set; } = new()
+    {
+        new BarSearchColumnSchema { Prop = "Barcode", Label = "条码", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "MaterialNumber", Label = "物料编码", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "MaterialName", Label = "物料名称", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "Status", Label = "状态", Type = SchemaInputType.select, OptionEnum = typeof(BarcodeStatus) },
+        new BarSearchColumnSchema { Prop = "SourceBillNo", Label = "单据编号", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "WorkShopNumber", Label = "生产车间编码", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "WorkShopName", Label = "生产车间名称", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "BatchNo", Label = "批号", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "CreateUserName", Label = "创建者名称", Type = SchemaInputType.input },
+        new BarSearchColumnSchema { Prop = "CreateTime", Label = "创建时间", Type = SchemaInputType.date }
+    };
+
+    /// <summary>
+    ///     条码列
+    /// </summary>
+    public override List<BarBillColumnSchema> BarcodeColumns { get; set; } = new()
+    {
+        new BarBillColumnSchema { Field = "Barcode", Title = "条码", Sortable = true },
+        new BarBillColumnSchema { Field = "BarcodeType", Title = "条码类型", Sortable = true, OptionEnum = typeof(BarcodeType) },
+        new BarBillColumnSchema { Field = "Status", Title = "条码状态", Sortable = true, OptionEnum = typeof(BarcodeStatus) },
+        new BarBillColumnSchema { Field = "SourceBillDate", Title = "单据日期", Sortable = true, Formatter = SchemaFormatter.date },
+        new BarBillColumnSchema { Field = "SourceBillNo", Title = "单据编号", Sortable = true },
+        new BarBillColumnSchema { Field = "WorkShopNumber", Title = "生产车间编码", Sortable = true },
+        new BarBillColumnSchema { Field = "WorkShopName", Title = "生产车间名称", Sortable = true },
+        new BarBillColumnSchema { Field = "MaterialNumber", Title = "物料编码", Sortable = true },
+        new BarBillColumnSchema { Field = "MaterialName", Title = "物料名称", Sortable = true },
+        new BarBillColumnSchema { Field = "MaterialShortNumber", Title = "物料短编码", Sortable = true },
+        new BarBillColumnSchema { Field = "MaterialSpec", Title = "规格型号", Sortable = true },
+        new BarBillColumnSchema { Field = "BatchNo", Title = "批号", Sortable = true },
+        new BarBillColumnSchema { Field = "Qty", Title = "数量", Sortable = true },
+        new BarBillColumnSchema { Field = "UnitNumber", Title = "单位编码", Sortable = true },
+        new BarBillColumnSchema { Field = "UnitName", Title = "单位名称", Sortable = true },
+        new BarBillColumnSchema { Field = "IsBatchManage", Title = "启用批号管理", Sortable = true, Formatter = SchemaFormatter.switchs },
+        new BarBillColumnSchema { Field = "IsSnManage", Title = "启用序列号管理", Sortable = true, Formatter = SchemaFormatter.switchs },
+        new BarBillColumnSchema { Field = "ExpPeriod", Title = "保质期（天）", Sortable = true },
+        new BarBillColumnSchema { Field = "ProduceDate", Title = "生产日期", Sortable = true },
+        new BarBillColumnSchema { Field = "ExpiryDate", Title = "有效期至", Sortable = true },
+        new BarBillColumnSchema { Field = "AuxPropNumber", Title = "辅助属性编码", Sortable = true },
+        new BarBillColumnSchema { Field = "AuxPropName", Title = "辅助属性名称", Sortable = true },
+        new BarBillColumnSchema { Field = "StockNumber", Title = "仓库编码", Sortable = true },
+        new BarBillColumnSchema { Field = "StockName", Title = "仓库名称", Sortable = true },
+        new BarBillColumnSchema { Field = "StockLocNumber", Title = "仓位编码", Sortable = true },
+        new BarBillColumnSchema { Field = "StockLocName", Title = "仓位名称", Sortable = true },
+        new BarBillColumnSchema { Field = "IsOnceInStock", Title = "是否曾经入库", Sortable = true, Formatter = SchemaFormatter.switchs },
+        new BarBillColumnSchema { Field = "IsInStock", Title = "是否在库", Sortable = true, Formatter = SchemaFormatter.switchs },
+        new BarBillColumnSchema { Field = "CustomerNumber", Title = "客户编码", Sortable = true },
+        new BarBillColumnSchema { Field = "CustomerName", Title = "客户名称", Sortable = true },
+        new BarBillColumnSchema { Field = "SupplierNumber", Title = "供应商编码", Sortable = true },
+        new BarBillColumnSchema { Field = "SupplierName", Title = "供应商名称", Sortable = true },
+        new BarBillColumnSchema { Field = "LastPrintTime", Title = "最后打印时间", Sortable = true },
+        new BarBillColumnSchema { Field = "PrintedQty", Title = "已打印数量", Sortable = true },
+        new BarBillColumnSchema { Field = "LastPrintUserName", Title = "最后打印者名称", Sortable = true },
+        new BarBillColumnSchema { Field = "CreateTime", Title = "创建时间", Sortable = true },
+        new BarBillColumnSchema { Field = "UpdateTime", Title = "更新时间", Sortable = true },
+        new BarBillColumnSchema { Field = "CreateUserName", Title = "创建者名称", Sortable = true },
+        new BarBillColumnSchema { Field = "UpdateUserName", Title = "修改者名称", Sortable = true },
+        new BarBillColumnSchema { Field = "FMapNumber", Title = "客户物料编码" },
+        new BarBillColumnSchema { Field = "FMapName", Title = "客户物料名称" },
+        new BarBillColumnSchema { Field = "FHelpCode", Title = "助记码" }
+    };
+
+    /// <summary>
+    ///     条码编辑列
+    /// </summary>
+    public override List<BarEditColumnSchema> BarcodeEditColumns { get; set; } = new()
+    {
+        new BarEditColumnSchema { Field = "Barcode", Title = "条码", EditRender = new BarEditRenderSchema { Name = SchemaElType.input } },
+        new BarEditColumnSchema { Field = "BarcodeType", Title = "条码类型", EditRender = new BarEditRenderSchema { Name = SchemaElType.select }, OptionEnum = typeof(BarcodeType) },
+        new BarEditColumnSchema { Field = "MaterialNumber", Title = "物料编码" },
+        new BarEditColumnSchema { Field = "MaterialName", Title = "物料名称" },
+        new BarEditColumnSchema { Field = "MaterialSpec", Title = "规格型号" },
+        new BarEditColumnSchema { Field = "BatchNo", Title = "批号", EditRender = new BarEditRenderSchema { Name = SchemaElType.input } },
+        new BarEditColumnSchema { Field = "Qty", Title = "数量", EditRender = new BarEditRenderSchema { Name = SchemaElType.inputNumber } },
+        new BarEditColumnSchema { Field = "UnitNumber", Title = "单位编码" },
+        new BarEditColumnSchema { Field = "UnitName", Title = "单位名称" },
+        new BarEditColumnSchema { Field = "ExpPeriod", Title = "保质期" },
+        new BarEditColumnSchema { Field = "ProduceDate", Title = "生产日期", EditRender = new BarEditRenderSchema { Name = SchemaElType.date } },
+        new BarEditColumnSchema { Field = "ExpiryDate", Title = "有效期至", EditRender = new BarEditRenderSchema { Name = SchemaElType.date } },
+        new BarEditColumnSchema { Field = "StockNumber", Title = "仓库编码" },
+        new BarEditColumnSchema { Field = "StockName", Title = "仓库名称" },
+        new BarEditColumnSchema { Field = "StockLocNumber", Title = "仓位编码" },
+        new BarEditColumnSchema { Field = "StockLocName", Title = "仓位名称" }
+    };
+
+    /// <summary>
+    ///     数据列 物料编码候选字段
+    /// </summary>
+    public override string BillDataMaterialNumberFieldName { get; set; } = "FItemNumber";
+
+    /// <summary>
+    ///     数据列 数量候选字段
+    /// </summary>
+    public override string BillDataQtyFieldName { get; set; } = "FAuxQtyPass";
+
+    /// <summary>
+    ///      Service类型
+    /// </summary>
+    public override Type ServiceType { get; set; } = typeof(K3WiseBill551Service);
+}

@@ -1,0 +1,125 @@
+using Furion.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection;
+using Lanvirex.Application.Adapter.K3Cloud;
+using Lanvirex.Application.ExternalSystem.Dto;
+using Lanvirex.Core.Entity;
+using SqlSugar;
+using System.Linq;
+
+namespace Lanvirex.Application.ExternalSystem.K3Cloud.Push.Bill;
+
+/// <summary>
+/// 金蝶云星空推送-销售出库单
+/// </summary>
+[Injection(Named = "K3Cloud:SalOutStock")]
+public class K3CloudSalOutStockPushService : K3CloudBasePushService<StkOutStockPushData>
+{
+    /// <summary>
+    /// The base class receives both the scope factory and the provider; this class keeps neither
+    /// and only builds the push handle from them.
+    /// </summary>
+    public K3CloudSalOutStockPushService(IServiceScopeFactory scopeFactory, IServiceProvider serviceProvider) : base(scopeFactory, serviceProvider)
+    {
+    }
+
+    protected override BasePushHandle<StkOutStockPushData> GetPushQuery()
+    {
+        // A new handle is built on each call, sharing the repository's context so that the
+        // write-back uses that same connection.
+        return new InnerPushQuery(ServiceProvider, Rep.Context);
+    }
+
+    /// <summary>
+    /// The push converts from the delivery notice in the ERP using this rule, so the rule id and
+    /// the source form id must stay paired.
+    /// </summary>
+    protected override string RuleId => "DeliveryNotice-OutStock";
+
+    protected override string SourceFormId => "SAL_DELIVERYNOTICE";
+
+    /// <inheritdoc/>
+    protected override bool IsSumQtyToBeforePush => false;
+
+    /// <summary>
+    /// 销售出库单推送处理
+    /// 源单：发货通知单
+    /// </summary>
+    private class InnerPushQuery : StkOutStockNSPushHandle
+    {
+        protected K3CloudInterface K3CloudInterface { get; }
+
+        public InnerPushQuery(IServiceProvider serviceProvider, ISqlSugarClient context) : base(serviceProvider, context)
+        {
+            K3CloudInterface = serviceProvider.GetService<K3CloudInterface>();
+        }
+
+        /// <summary>
+        /// Only local outbound records whose bill type is in this list are picked up for this push.
+        /// </summary>
+        protected override List<string> QueryBillTypes => new() { "XSCKD" };
+
+        /// <summary>
+        /// 回填目标单据id和revisionId
+        /// </summary>
+        /// <param name="localObjects"></param>
+        /// <param name="esSyncPushResult"></param>
+        /// <returns></returns>
+        public async override Task UpdateFlag(List<StkOutStockPushData> localObjects, EsSyncPushResult esSyncPushResult, bool isByLastPushTime)
+        {
+            // The base write-back always runs first; the ERP ids are filled in only when the push
+            // succeeded.
+            await base.UpdateFlag(localObjects, esSyncPushResult, isByLastPushTime);
+
+            if (!esSyncPushResult.IsSuccess)
+            {
+                return;
+            }
+            // The batch is treated as a single local bill, taken from the first item; an empty
+            // list throws.
+            var firstLocalObject = localObjects.First();
+
+            //查一下目标单据，获取id 分录id 更新内容
+            var billList = await K3CloudInterface.GetK3CloudClient()
+                .QueryBillData(new QueryBillParam()
+                {
+                    FormId = "SAL_OUTSTOCK",
+                    FieldKeys = new()
+                    {
+                        "FID",
+                        "FBillNo",
+                        "FEntity_FENTRYID AS FEntryID",
+                        "FEntity_FSeq AS FEntrySeq",
+                    },
+                    Filters = new()
+                    {
+                        new("FBillNo", QueryType.Equals, esSyncPushResult.TargetBillNo)
+                    }
+                });
+
+            //回填ES id
+            var stkReceive = await Context.Queryable<StkOutStock>()
+                .Includes(u => u.Entries)
+                .FirstAsync(u => u.Id == firstLocalObject.Bill.Id);
+            // Header id and number come from the push result, so they are stored even if the query
+            // finds no rows.
+            stkReceive.EsId = esSyncPushResult.TargetId;
+            stkReceive.EsBillNo = esSyncPushResult.TargetBillNo;
+            await Context.Updateable(stkReceive).ExecuteCommandAsync();
+            foreach (var entry in stkReceive.Entries)
+            {
+                // Lines are matched by sequence number, so local and ERP line order must agree; an
+                // unmatched local line keeps its previous entry id.
+                var firstItem = billList.FirstOrDefault(u => Convert.ToInt32(u["FEntrySeq"]) == entry.Seq);
+                if (firstItem != null)
+                {
+                    // A missing entry id is stored as an empty string rather than null.
+                    entry.EsEntryId = firstItem["FEntryID"]?.ToString() ?? "";
+                }
+            }
+            // Lines are saved after the header in a separate update, so a failure here leaves the
+            // header already written.
+            await Context.Updateable(stkReceive.Entries).ExecuteCommandAsync();
+        }
+    }
+
+}

@@ -1,0 +1,24 @@
+using Lanvirex.Application.Pda.Contract;
+
+namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise;
+
+/// <summary>
+/// Reuses the Wise 1007105_5 model under its own key and changes only how that model's own lookup
+/// key resolves.
+/// </summary>
+public class PdaKis1007105_5BillModel : PdaWise1007105_5BillModel
+{
+    public PdaKis1007105_5BillModel(IServiceProvider serviceProvider) : base(serviceProvider)
+    {
+    }
+
+    public override string Key => "Kis_1007105_5";
+
+    protected override string HandleLookupKey(string lookupKey)
+    {
+        // Only the model's own key gets the Kis_ prefix, and every other lookup falls through to
+        // the base rules.
+        if (lookupKey == "1007105_5") return "Kis_" + lookupKey;
+        return base.HandleLookupKey(lookupKey);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lanvirex.Application.Pda.Contract;
+
+/// <summary>
+/// 扫描单据的Head
+/// </summary>
+public class PdaScanHead : PdaHeadBase
+{
+}

@@ -1,0 +1,11 @@
+namespace Lanvirex.Application.Pda.Exception;
+
+/// <summary>
+/// Has only a message constructor, so no inner exception can be attached.
+/// </summary>
+public class PdaException : System.Exception
+{
+    public PdaException(string message) : base(message)
+    {
+    }
+}

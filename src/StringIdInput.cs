@@ -1,0 +1,15 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Lanvirex.Application;
+
+/// <summary>
+/// 主键Id输入参数
+/// </summary>
+public class StringIdInput
+{
+    /// <summary>
+    /// Id主键
+    /// </summary>
+    [Required(ErrorMessage = "Id主键不能为空")]
+    public string Id { get; set; }
+}
