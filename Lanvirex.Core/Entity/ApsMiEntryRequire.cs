@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Entity;
+
+public class ApsMiEntryRequire
+{
+    public long ApsMiEntryId { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Entity;
+
+public class ApsVerifiedLimit
+{
+    public static string 不考虑 { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Entity;
+
+public class ApsWorkTime
+{
+    public DateTime CurDate { get; set; }
+    public long Id { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Entity;
+
+public class ApsWorkTimeSetting
+{
+    public long Id { get; set; }
+}

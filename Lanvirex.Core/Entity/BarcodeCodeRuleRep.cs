@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Entity;
+
+public class BarcodeCodeRuleRep
+{
+    public static string Context { get; set; }
+}

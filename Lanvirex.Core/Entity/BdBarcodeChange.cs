@@ -1,0 +1,34 @@
+namespace Lanvirex.Core.Entity;
+
+public class BdBarcodeChange
+{
+    public long OpTranId { get; set; }
+    public long BarcodeId { get; set; }
+    public decimal OpQty { get; set; }
+    public string OpQtyType { get; set; }
+    public string CurStatus { get; set; }
+    public string BatchNo { get; set; }
+    public DateTime? ProduceDate { get; set; }
+    public DateTime? ExpiryDate { get; set; }
+    public string RelBillKey { get; set; }
+    public long RelBillId { get; set; }
+    public long RelBillEntryId { get; set; }
+    public string RelBillNo { get; set; }
+    public string RelBillType { get; set; }
+    public int RelBillEntrySeq { get; set; }
+    public long SrcWhAreaId { get; set; }
+    public long SrcWhLocId { get; set; }
+    public long DestWhAreaId { get; set; }
+    public long DestWhLocId { get; set; }
+    public long SrcOwnerId { get; set; }
+    public long DestOwnerId { get; set; }
+    public bool NotUpdateLastExecBillInfo { get; set; }
+    public string OkNg { get; set; }
+    public bool? IsRepair { get; set; }
+    public string SrcBillKey { get; set; }
+    public string SrcBillType { get; set; }
+    public long SrcBillId { get; set; }
+    public long SrcBillEntryId { get; set; }
+    public string SrcBillNo { get; set; }
+    public int SrcBillEntrySeq { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Entity;
+
+public class BdBarcodeFuncKey
+{
+    public static string stkReceive { get; set; }
+}

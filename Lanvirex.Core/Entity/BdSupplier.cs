@@ -1,0 +1,13 @@
+namespace Lanvirex.Core.Entity;
+
+public class BdSupplier : BdEntityBase
+{
+    public long SupplierId { get; set; }
+    public string Number { get; set; }
+    public string NsNumber { get; set; }
+    public long Id { get; set; }
+    public string Name { get; set; }
+    public string NsId { get; set; }
+    public bool IsForbid { get; set; }
+    public string EsNumber { get; set; }
+}

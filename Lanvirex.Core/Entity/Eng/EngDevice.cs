@@ -1,0 +1,7 @@
+using Lanvirex.Core.Entity;
+
+namespace Lanvirex.Core.Entity.Eng;
+
+public class EngDevice : BdEntityBase
+{
+}

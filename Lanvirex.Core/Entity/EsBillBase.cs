@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Entity;
+
+public class EsBillBase
+{
+    public static string EsNumber { get; set; }
+}

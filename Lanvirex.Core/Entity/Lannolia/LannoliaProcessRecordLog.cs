@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Entity.Lannolia;
+
+public class LannoliaProcessRecordLog
+{
+    public long ProcessRecordId { get; set; }
+    public long Id { get; set; }
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Core.Entity.Pda.Erp;
+
+public class ErpMapping
+{
+}

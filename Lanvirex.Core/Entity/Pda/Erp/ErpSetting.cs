@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Entity.Pda.Erp;
+
+public class ErpSetting
+{
+    public string DefUserName { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Entity.Plc;
+
+public class BdAlcoholConcentration
+{
+    public int? Temperature { get; set; }
+    public int? Concentration { get; set; }
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Core.Entity.Plc.Equipment;
+
+public class BdAirCompressor
+{
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Entity.Prd;
+
+public class PrdOperStartWork
+{
+    public long Id { get; set; }
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Core.Entity.Prd;
+
+public class PrdPartsVerificationRuleEntry
+{
+}

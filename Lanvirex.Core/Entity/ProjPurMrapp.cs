@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Entity;
+
+public class ProjPurMrapp : BillEntityBase
+{
+    public static long Id { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Entity;
+
+public class ProjUserOrg
+{
+    public long UserId { get; set; }
+    public long OrgId { get; set; }
+}

@@ -1,0 +1,40 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+
+namespace Lanvirex.Core.Entity;
+
+public class StkInventoryLog : EntityBase
+{
+    public long MaterialId { get; set; }
+    public long Id { get; set; }
+    public StkInvLogType InvLogType { get; set; }
+    public string BatchNo { get; set; }
+    public DateTime? ProduceDate { get; set; }
+    public DateTime? ExpiryDate { get; set; }
+    public int Qty { get; set; }
+    public decimal UpdatedQty { get; set; }
+    public long OwnerId { get; set; }
+    public long? AuxPropValueId { get; set; }
+    public long WarehouseId { get; set; }
+    public long WhAreaId { get; set; }
+    public long WhLocId { get; set; }
+    public long? ContainerId { get; set; }
+    public long UnitId { get; set; }
+    public long SourceWhAreaId { get; set; }
+    public long? SourceWhLocId { get; set; }
+    public string RelBillKey { get; set; }
+    public string RelBillNo { get; set; }
+    public string RelBillType { get; set; }
+    public int? RelSeq { get; set; }
+    public long? RelBillId { get; set; }
+    public long? RelBillEntryId { get; set; }
+    public string RelSourceBillNo { get; set; }
+    public long? RelTaskId { get; set; }
+    public string GroupName { get; set; }
+    public DateTime CreateTime { get; set; }
+    public long CreateUserId { get; set; }
+    public string CreateUserName { get; set; }
+    public long TenantId { get; set; }
+    public bool IsDelete { get; set; }
+    public string StockCountSatatus { get; set; }
+}

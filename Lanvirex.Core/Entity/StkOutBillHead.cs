@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Entity;
+
+public class StkOutBillHead
+{
+    public static string Note { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Entity;
+
+public class StkRoleWarehouse
+{
+    public long RoleId { get; set; }
+    public long WarehouseId { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace Lanvirex.Core.Entity;
+
+public class StkStockCountWhAreaEntry
+{
+    public long Id { get; set; }
+    public int Seq { get; set; }
+    public long WhAreaId { get; set; }
+}

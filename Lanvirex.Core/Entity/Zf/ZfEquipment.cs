@@ -1,0 +1,5 @@
+namespace Lanvirex.Core.Entity.Zf;
+
+public class ZfEquipment
+{
+}

@@ -1,0 +1,9 @@
+namespace Lanvirex.Core.Enum;
+
+public enum ApsDeliveryStatus
+{
+    SeriouslyDelayed,
+    Delayed,
+    Early,
+    Normal,
+}

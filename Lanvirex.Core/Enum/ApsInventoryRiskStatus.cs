@@ -1,0 +1,8 @@
+namespace Lanvirex.Core.Enum;
+
+public enum ApsInventoryRiskStatus
+{
+    UnPrepared,
+    Prepared,
+    PartiallyPrepared,
+}

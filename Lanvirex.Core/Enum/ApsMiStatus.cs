@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Enum;
+
+public enum ApsMiStatus
+{
+    NotSchedule,
+    预安排,
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Core.Enum;
+
+public enum DatabaseType
+{
+}

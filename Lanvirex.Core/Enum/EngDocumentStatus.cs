@@ -1,0 +1,8 @@
+namespace Lanvirex.Core.Enum;
+
+public enum EngDocumentStatus
+{
+    Auditted,
+    Added,
+    UnAuditted,
+}

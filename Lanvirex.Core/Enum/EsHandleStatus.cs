@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Enum;
+
+public enum EsHandleStatus
+{
+    Success,
+}

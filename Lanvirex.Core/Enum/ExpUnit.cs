@@ -1,0 +1,11 @@
+namespace Lanvirex.Core.Enum;
+
+public enum ExpUnit
+{
+    Day,
+    Month,
+    Year,
+    日,
+    月,
+    年,
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Enum;
+
+public enum PackageLogType
+{
+    Barcode,
+    Create,
+}

@@ -1,0 +1,8 @@
+namespace Lanvirex.Core.Enum.Plc;
+
+public enum BatchOperationType
+{
+    Start,
+    End,
+    Cycle,
+}

@@ -1,0 +1,9 @@
+namespace Lanvirex.Core.Enum.Plc;
+
+public enum OpcBusinessType
+{
+    GouDiaoIn,
+    GouDiaoOut,
+    PackageIn,
+    PackageOut,
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Enum.Plc;
+
+public enum OpcDataPointType
+{
+    报警,
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Enum;
+
+public enum PrdMiType
+{
+    认知单,
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Enum;
+
+public enum PrintStatus
+{
+    未打印,
+}

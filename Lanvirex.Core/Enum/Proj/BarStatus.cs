@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Enum.Proj;
+
+public enum BarStatus
+{
+    在库,
+}

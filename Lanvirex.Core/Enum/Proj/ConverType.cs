@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Enum.Proj;
+
+public enum ConverType
+{
+    Production,
+    Visit,
+}

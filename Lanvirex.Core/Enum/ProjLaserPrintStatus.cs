@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Enum;
+
+public enum ProjLaserPrintStatus
+{
+    PRINT_FINISH,
+    PRINT_NG,
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Enum.Qm;
+
+public enum InspectWay
+{
+    Detailed_Degree,
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Enum.Qm;
+
+public enum JudgeStatus
+{
+    WaitingProcess,
+    Create,
+}

@@ -1,0 +1,8 @@
+namespace Lanvirex.Core.Enum.Qm;
+
+public enum QmInspectionReportBusinessType
+{
+    FREE,
+    IQCTEST,
+    IcIn,
+}

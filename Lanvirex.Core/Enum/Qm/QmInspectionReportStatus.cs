@@ -1,0 +1,8 @@
+namespace Lanvirex.Core.Enum.Qm;
+
+public enum QmInspectionReportStatus
+{
+    InventoryConfirmed,
+    NoInventorConfirmed,
+    Create,
+}

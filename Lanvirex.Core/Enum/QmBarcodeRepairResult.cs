@@ -1,0 +1,10 @@
+namespace Lanvirex.Core.Enum;
+
+public enum QmBarcodeRepairResult
+{
+    Approve,
+    Concession,
+    Rework,
+    Scrap,
+    合格,
+}

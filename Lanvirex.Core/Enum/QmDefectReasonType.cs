@@ -1,0 +1,7 @@
+using Lanvirex.Core.Entity;
+
+namespace Lanvirex.Core.Enum;
+
+public enum QmDefectReasonType
+{
+}

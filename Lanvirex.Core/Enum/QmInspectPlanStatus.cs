@@ -1,0 +1,9 @@
+namespace Lanvirex.Core.Enum;
+
+public enum QmInspectPlanStatus
+{
+    Enable,
+    TEMPORARY,
+    INFORCE,
+    Invalid,
+}

@@ -1,0 +1,8 @@
+namespace Lanvirex.Core.Enum;
+
+public enum QmInspectResult
+{
+    NotFault,
+    OK,
+    InspectFail,
+}

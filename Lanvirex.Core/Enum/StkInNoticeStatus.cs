@@ -1,0 +1,11 @@
+namespace Lanvirex.Core.Enum;
+
+public enum StkInNoticeStatus
+{
+    New,
+    All,
+    Part,
+    PendingReceive,
+    待入库,
+    AuditPass,
+}

@@ -1,0 +1,10 @@
+namespace Lanvirex.Core.Enum;
+
+public enum StkInvLockLogType
+{
+    StkOutStockAudit,
+    Un_InStock,
+    StkOutStockAuditLock,
+    StkOutStockShip,
+    手工解除,
+}

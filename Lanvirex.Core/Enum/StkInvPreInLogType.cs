@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Enum;
+
+public enum StkInvPreInLogType
+{
+    StkOutStockAudit,
+    Un_InStock,
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Core.Enum;
+
+public enum StkOutNoticeAllocateStatus
+{
+    无需分配,
+    未分配,
+}

@@ -1,0 +1,8 @@
+namespace Lanvirex.Core.Enum;
+
+public enum StkOutStockStatus
+{
+    Temporary,
+    PendingShip,
+    Shipped,
+}

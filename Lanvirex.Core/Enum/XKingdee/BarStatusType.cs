@@ -1,0 +1,6 @@
+namespace Lanvirex.Core.Enum.XKingdee;
+
+public enum BarStatusType
+{
+    Create,
+}

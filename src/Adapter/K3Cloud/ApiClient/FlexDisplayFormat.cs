@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Adapter.K3Cloud.ApiClient;
+
+public class FlexDisplayFormat
+{
+}

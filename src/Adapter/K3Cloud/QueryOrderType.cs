@@ -1,0 +1,7 @@
+namespace Lanvirex.Application.Adapter.K3Cloud;
+
+public enum QueryOrderType
+{
+    Desc,
+    Asc,
+}

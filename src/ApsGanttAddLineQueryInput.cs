@@ -1,0 +1,6 @@
+namespace Lanvirex.Application;
+
+public class ApsGanttAddLineQueryInput
+{
+    public long ApsMiEntryId { get; set; }
+}

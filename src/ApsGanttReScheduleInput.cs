@@ -1,0 +1,6 @@
+namespace Lanvirex.Application;
+
+public class ApsGanttReScheduleInput
+{
+    public List<long> LineIds { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Application;
+
+public class ApsIndexPageInput
+{
+    public object PageObject() => throw new NotImplementedException();
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Application;
+
+public class ApsInventoryRiskCompleteInfo
+{
+    public bool IsComplete { get; set; }
+    public string MiBillNo { get; set; }
+}

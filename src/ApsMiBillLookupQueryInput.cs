@@ -1,0 +1,6 @@
+namespace Lanvirex.Application;
+
+public class ApsMiBillLookupQueryInput
+{
+    public object PageObject() => throw new NotImplementedException();
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Application;
+
+public class BarModelBuildInput
+{
+    public string Barcodes { get; set; }
+}

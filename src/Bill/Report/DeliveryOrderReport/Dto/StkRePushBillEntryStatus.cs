@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Bill.Report.DeliveryOrderReport.Dto;
+
+public enum StkRePushBillEntryStatus
+{
+    Unschedule,
+}

@@ -1,0 +1,8 @@
+namespace Lanvirex.Application.DtoValidator;
+
+public enum StkInNoticeEntryReceiveStatus
+{
+    All,
+    Part,
+    New,
+}

@@ -1,0 +1,8 @@
+namespace Lanvirex.Application.DtoValidator;
+
+public enum StkInNoticeReceiveStatus
+{
+    All,
+    Part,
+    New,
+}

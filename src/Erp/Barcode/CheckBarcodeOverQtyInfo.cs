@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Erp.Barcode;
+
+public class CheckBarcodeOverQtyInfo
+{
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Erp.Barcode.K3Wise;
+
+public class K3WiseBill83Service
+{
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Erp.IReports;
+
+public class PackageK3CloudSalDeliveryNoticeIReportData
+{
+}

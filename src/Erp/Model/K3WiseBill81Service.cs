@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Erp.Model;
+
+public class K3WiseBill81Service
+{
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.ErrorCodes.Erp;
+
+public interface IBarBillDataQuery
+{
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Extension;
+
+public enum StkReceiveEntryStatus
+{
+    Finish,
+}

@@ -1,0 +1,9 @@
+namespace Lanvirex.Application.ExternalSystem.Dto;
+
+public enum StkBillEnum
+{
+    PRDPickMtrl,
+    PrdFeedMtrl,
+    PrdReturnMtrl,
+    PrdFeedMtrlAudit,
+}

@@ -1,0 +1,15 @@
+using Lanvirex.Core.Entity;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Lanvirex.Application.ExternalSystem.K3Cloud.Pull;
+
+public class K3CloudStkTransferNoticePullService
+{
+    protected virtual Task<StkTransferNoticeEntry> GetExistLocalDetailObject(IList<StkTransferNoticeEntry> localDetailObjects, Dictionary<string, object> esBillRow) => throw new NotImplementedException();
+    protected virtual string GetEsObjectBillNoField() => throw new NotImplementedException();
+    protected virtual string GetLocalObjectBillNoField() => throw new NotImplementedException();
+    protected virtual string GetQueryBillNoField(EsSyncPullSetting pullSetting) => throw new NotImplementedException();
+    protected virtual List<string> GetQueryTimeFields(EsSyncPullSetting pullSetting) => throw new NotImplementedException();
+    protected virtual string GetBillTypeNumber(Dictionary<string, object> esBillRow) => throw new NotImplementedException();
+    public K3CloudStkTransferNoticePullService(IServiceScopeFactory scopeFactory, IServiceProvider serviceProvider) { }
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.ExternalSystem;
+
+public class MutexKeyExecutingException
+{
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Application;
+
+public class JsonConverterAttribute : Attribute
+{
+    public JsonConverterAttribute(Type arg1) { }
+}

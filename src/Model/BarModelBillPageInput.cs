@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Model;
+
+public class BarModelBillPageInput
+{
+}

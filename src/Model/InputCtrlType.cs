@@ -1,0 +1,8 @@
+namespace Lanvirex.Application.Model;
+
+public enum InputCtrlType
+{
+    Input,
+    Select,
+    DateRange,
+}

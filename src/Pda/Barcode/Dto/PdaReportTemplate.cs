@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Pda.Barcode.Dto;
+
+public class PdaReportTemplate
+{
+}

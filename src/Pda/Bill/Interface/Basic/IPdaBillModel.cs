@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Pda.Bill.Interface.Basic;
+
+public interface IPdaBillModel
+{
+    string Key { get; set; }
+}

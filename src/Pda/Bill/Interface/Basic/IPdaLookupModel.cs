@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Pda.Bill.Interface.Basic;
+
+public interface IPdaLookupModel
+{
+    string LookupKey { get; set; }
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Pda.Bill.Interface.Basic;
+
+public class PdaWiseScanSourceBillOperation
+{
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Pda.Bill.Model.Basic.Cloud.Interface;
+
+public interface IPdaInventoryQueryBasicLookupModel
+{
+}

@@ -1,0 +1,8 @@
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Lanvirex.Application.Pda.Bill.Model.Basic.Cloud.Interface;
+
+public static class PdaCloudInventoryQueryHelper
+{
+    public static object GetScanHeadOrgId(long tranId, string modelKey, ServiceProvider serviceProvider) => throw new NotImplementedException();
+}

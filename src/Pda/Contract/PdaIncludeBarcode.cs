@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Pda.Contract;
+
+public class PdaIncludeBarcode
+{
+    public string PdaBarcode { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Pda.Enum;
+
+public enum LookupType
+{
+    basic,
+}

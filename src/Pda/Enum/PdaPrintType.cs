@@ -1,0 +1,8 @@
+namespace Lanvirex.Application.Pda.Enum;
+
+public enum PdaPrintType
+{
+    Ble,
+    Server,
+    PrintService,
+}

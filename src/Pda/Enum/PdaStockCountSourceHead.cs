@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Pda.Enum;
+
+public class PdaStockCountSourceHead
+{
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Pda.ErpPdaApi.Kingdeeic.Dto;
+
+public interface IBillService
+{
+    Task AddAsync(object submitObj);
+}

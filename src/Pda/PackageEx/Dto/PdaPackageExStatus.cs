@@ -1,0 +1,7 @@
+namespace Lanvirex.Application.Pda.PackageEx.Dto;
+
+public enum PdaPackageExStatus
+{
+    In,
+    Out,
+}

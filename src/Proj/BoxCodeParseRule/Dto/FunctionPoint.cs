@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Proj.BoxCodeParseRule.Dto;
+
+public class FunctionPoint
+{
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Application.Proj.Service.Dto;
+
+public enum ProjStockCycleStatus
+{
+    N,
+    Y,
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Application.Service.Common.Dto;
+
+public enum StkTaskEntryFStatusEnum
+{
+    B,
+    B1,
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Service.Common.Dto;
+
+public enum StkTaskStatusEnum
+{
+    B,
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Application.Service.Contract;
+
+public enum BarBarcodeStatus
+{
+    出库,
+    报废,
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Service.Contract;
+
+public enum EsSyncHandleStatus
+{
+    Success,
+}

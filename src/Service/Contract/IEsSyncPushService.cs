@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Service.Contract;
+
+public interface IEsSyncPushService
+{
+}

@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Service.Contract;
+
+public enum PdaStkStockType
+{
+    统一仓库,
+}

@@ -1,0 +1,7 @@
+namespace Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
+
+public enum BdBillType
+{
+    Number,
+    Name,
+}

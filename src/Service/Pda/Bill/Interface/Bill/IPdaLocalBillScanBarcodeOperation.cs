@@ -1,0 +1,8 @@
+using Lanvirex.Application.Pda.Contract;
+
+namespace Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
+
+public interface IPdaLocalBillScanBarcodeOperation
+{
+    void Operation(PdaLocalBillScanBarcodeArgs args);
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
+
+public interface IPdaSchema
+{
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Application.Service.Pda.Proj.PdaStkStockCycle;
+
+public class PdaStkStockCycleShow
+{
+}

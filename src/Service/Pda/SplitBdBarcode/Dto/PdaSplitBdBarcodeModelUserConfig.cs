@@ -1,0 +1,6 @@
+namespace Lanvirex.Application.Service.Pda.SplitBdBarcode.Dto;
+
+public class PdaSplitBdBarcodeModelUserConfig
+{
+    public string TemplateInfos { get; set; }
+}

@@ -1,0 +1,5 @@
+namespace Lanvirex.Application;
+
+public class StkTransferService
+{
+}

@@ -1,0 +1,57 @@
+// Stand-in for Admin.NET.Core: the framework's startup, run before the program's own Startup; registers the store, cache, user, sign-in and JSON.
+using Admin.NET.Core.Service;
+using Furion.DatabaseAccessor;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace Admin.NET.Core;
+
+[AppStartup(int.MaxValue)]
+public class Startup : AppStartup
+{
+    public void ConfigureServices(IServiceCollection services)
+    {
+        var configuration = App.Configuration;
+        services.Configure<DbConnectionOptions>(configuration.GetSection("DbConnection"));
+        services.Configure<UploadOptions>(configuration.GetSection("Upload"));
+        services.Configure<SignInUserOptions>(configuration.GetSection("SignInUser"));
+
+        services.AddHttpContextAccessor();
+        services.AddMemoryCache();
+        services.TryAddSingleton<SysCacheService>();
+        services.TryAddScoped<UserManager>();
+        services.TryAddTransient<SysConfigService>();
+        services.TryAddTransient<SysDictDataService>();
+        services.TryAddTransient<SysDictTypeService>();
+        services.TryAddTransient<SysFileService>();
+        services.TryAddTransient<SysUserRoleService>();
+
+        services.AddAuthentication(SignInStandInHandler.SchemeName)
+            .AddScheme<AuthenticationSchemeOptions, SignInStandInHandler>(SignInStandInHandler.SchemeName, null);
+        services.AddAuthorization();
+
+        services.AddControllers().AddNewtonsoftJson(options =>
+        {
+            options.SerializerSettings.ContractResolver = new CamelCasePropertyNamesContractResolver();
+            options.SerializerSettings.DateFormatString = "yyyy-MM-dd HH:mm:ss";
+            options.SerializerSettings.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
+        });
+        services.AddUnifyResult<AdminResultProvider>();
+
+        // The store last: it creates the tables and writes the seed rows now, so that the program's
+        // ConfigureServices (its seed code) finds them.
+        services.AddSqlSugar();
+        services.TryAddScoped<IUnitOfWork, SqlSugarUnitOfWork>();
+    }
+
+    public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
+    {
+        // Uploaded files (SysFileService) are served from wwwroot.
+        app.UseStaticFiles();
+    }
+}
