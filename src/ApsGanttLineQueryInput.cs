@@ -1,11 +1,9 @@
 namespace Lanvirex.Application;
 
-public class ApsGanttLineQueryInput
+/// <summary>甘特图-物料可用产线查询</summary>
+public class ApsGanttLineQueryInput : BasePageInput
 {
     public long MaterialId { get; set; }
-    public string? Keyword { get; set; }
     public string? Number { get; set; }
     public string? Name { get; set; }
-    public int Page { get; set; }
-    public int PageSize { get; set; }
 }

@@ -1,7 +1,9 @@
 namespace Lanvirex.Application;
 
+/// <summary>甘特图资源行：一条产线上的一张制令单</summary>
 public class ApsGanttResource
 {
+    /// <summary>"LineId|MiId"</summary>
     public string Id { get; set; }
     public long LineId { get; set; }
     public string LineNumber { get; set; }
@@ -12,7 +14,7 @@ public class ApsGanttResource
     public decimal Qty { get; set; }
     public long MiId { get; set; }
     public string MiBillNo { get; set; }
-    public DateTime? DeliveryTime { get; set; }
+    public string DeliveryTime { get; set; }
     public string FollowLineBillNo { get; set; }
-    public string MaterialGroupPriority { get; set; }
+    public BdMaterialGroupPriority? MaterialGroupPriority { get; set; }
 }

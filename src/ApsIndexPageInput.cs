@@ -1,6 +1,9 @@
 namespace Lanvirex.Application;
 
-public class ApsIndexPageInput
+/// <summary>排程列表查询</summary>
+public class ApsIndexPageInput : BasePageInput
 {
-    public object PageObject() => throw new NotImplementedException();
+    public ApsStatus? ApsStatus { get; set; }
+    public string MiBillNo { get; set; }
+    public BasePageInput PageObject() => this;
 }

@@ -1,16 +1,6 @@
 using Mapster;
-using Lanvirex.Core.DTO.ApsClientPlan;
-using Lanvirex.Core.DTO.ApsIndex;
-using Lanvirex.Core.DTO.ApsMaterialLine;
-using Lanvirex.Core.DTO.ApsMi;
-using Lanvirex.Core.DTO.ApsPool;
-using Lanvirex.Core.DTO.ApsProductionSchedule;
-using Lanvirex.Core.DTO.ApsWorkCenterInoutSchedule;
-using Lanvirex.Core.DTO.ApsWorkcenterLoad;
-using Lanvirex.Core.DTO.CrpPlan;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.Kingdee;
 using SqlSugar;
 
 namespace Lanvirex.Application;

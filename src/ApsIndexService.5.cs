@@ -5,7 +5,6 @@ using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;
 using Newtonsoft.Json.Linq;
-using SKIT.FlurlHttpClient.Wechat.Api.Models;
 using Yitter.IdGenerator;
 
 namespace Lanvirex.Application;
@@ -259,7 +258,7 @@ public partial class ApsIndexService
             // The new row is inserted before the drop, which looks the entry up by its Id.
             await Rep.Change<ApsTempMiEntry>().InsertAsync(newApsMiEntry);
             await Rep.Change<ApsTempMiEntry>().UpdateAsync(oldApsMiEntry);
-            return await TempEventDrop(new ApsGanttEventDropInput
+            return await GanttDrop(new ApsGanttEventDropInput
             {
                 ApsMiEntryId = newApsMiEntry.Id,
                 NewLineId = input.NewLineId,
@@ -271,7 +270,7 @@ public partial class ApsIndexService
 
         // When the whole quantity is split off, the existing entry is moved itself and no new row
         // is created.
-        return await TempEventDrop(new ApsGanttEventDropInput
+        return await GanttDrop(new ApsGanttEventDropInput
         {
             ApsMiEntryId = input.ApsMiEntryId,
             NewLineId = input.NewLineId,

@@ -63,7 +63,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
             var levelMis = await Rep.Change<PrdMi>()
                 .AsQueryable()
                 .Where(t1 => t1.DocumentStatus == DocumentStatus.Approved &&
-                             t1.Status != MiStatus.Finish &&
+                             t1.Status != PrdMiStatus.已完结 &&
                              t1.FollowLineBillNo == order.FollowLineBillNo &&
                              t1.MaterialGroupPriority != null &&
                              t1.MaterialGroupPriority > order.MaterialGroupPriority)

@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Furion;
 
 namespace Lanvirex.Application;

@@ -70,7 +70,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
         );
 
         // Fills risk status and dates on the page rows in place.
-        await HandleRiskStatus(output.Rows);
+        await HandleRiskStatus(output.Items.ToList());
         return output;
     }
 

@@ -1,6 +1,8 @@
 namespace Lanvirex.Application;
 
-public class ApsMiBillLookupQueryInput
+/// <summary>排程-制令单选择查询</summary>
+public class ApsMiBillLookupQueryInput : BasePageInput
 {
-    public object PageObject() => throw new NotImplementedException();
+    public string MiBillNo { get; set; }
+    public BasePageInput PageObject() => this;
 }

@@ -1,11 +1,9 @@
 using Magicodes.ExporterAndImporter.Core.Extension;
 using Magicodes.ExporterAndImporter.Excel;
 using Microsoft.AspNetCore.Mvc;
-using Lanvirex.Core.Constant;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.Interface;
 using SqlSugar;
 namespace Lanvirex.Application;
 
@@ -46,9 +44,9 @@ public class ApsMiEntryReportService : IDynamicApiController, ITransient,IReport
         // order's org id on either side, A or B. TotalFinishQty sums FinishQty over all entries of
         // the same order, whatever the date filters are, and shows 0 where that sum is null. Rows
         // come back in schedule-date order.
-        var records = await Rep.AsQueryable().LeftJoin<ApsMi>((apsMiEntry, apsMi) => apsMiEntry.MiId == apsMi.Id)
+        var records = await Rep.AsQueryable().LeftJoin<ApsMi>((apsMiEntry, apsMi) => apsMiEntry.ApsMiId == apsMi.Id)
             .Where((apsMiEntry, apsMi) => apsMi.IsPause == false)
-            .WhereIF(input.ApsMiStatus != null, (apsMiEntry, apsMi) => apsMi.ApsMiStatus == input.ApsMiStatus)
+            .WhereIF(input.ApsMiStatus != null, (apsMiEntry, apsMi) => apsMi.Status == input.ApsMiStatus)
             .WhereIF(!string.IsNullOrWhiteSpace(input.MiBillNo), (apsMiEntry, apsMi) =>
                 apsMi.MiBillNo.Contains(input.MiBillNo))
             .WhereIF(!string.IsNullOrWhiteSpace(input.EsBillNo), (apsMiEntry, apsMi) =>
@@ -78,7 +76,7 @@ public class ApsMiEntryReportService : IDynamicApiController, ITransient,IReport
                 ProduceTime = apsMi.ProduceTime,
                 JobSwitchTime = SqlFunc.Subqueryable<ApsSlotTimeRecord, ApsSlotTime>((apsSlotTimeRecord, apsSlotTime)=>new JoinQueryInfos(JoinType.Inner,apsSlotTime.Id==apsSlotTimeRecord.ApsSlotTimeId))
                     .Where((apsSlotTimeRecord, apsSlotTime)=>apsSlotTimeRecord.ApsMiOrgIdA==apsMi.ApsMiOrgId||apsSlotTimeRecord.ApsMiOrgIdB==apsMi.ApsMiOrgId)
-                    .Select((apsSlotTimeRecord, apsSlotTime)=>apsSlotTime.Time.Sum()),
+                    .Select((apsSlotTimeRecord, apsSlotTime)=>SqlFunc.AggregateSum(apsSlotTime.Time)),
                 Date = apsMiEntry.Date,
                 Qty = apsMiEntry.Qty,
                 FinishQty = apsMiEntry.FinishQty,
@@ -87,7 +85,7 @@ public class ApsMiEntryReportService : IDynamicApiController, ITransient,IReport
                 ReleaseQty = apsMi.ReleaseQty,
                 TotalFinishQty = SqlFunc.MappingColumn(
                     (n) => SqlFunc.IsNullOrEmpty(n) ? 0 : n, SqlFunc.Subqueryable<ApsMiEntry>()
-                        .Where(e => e.MiId == apsMi.Id)
+                        .Where(e => e.ApsMiId == apsMi.Id)
                         .Select(e => SqlFunc.AggregateSum(e.FinishQty)).ToSqlString()),
                 CreateTime = apsMiEntry.CreateTime,
             }).OrderBy(u => u.Date).ToPagedListAsync(input.Page, input.PageSize);

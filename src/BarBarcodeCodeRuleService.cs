@@ -6,11 +6,23 @@ namespace Lanvirex.Application;
 /// 条码方案服务
 /// </summary>
 [ApiDescriptionSettings("默认业务分组", Name = "BarBarcodeCodeRule", Order = 100)]
-public class BarBarcodeCodeRuleService : LanvirexBaseService<BarBarcodeCodeRule>, IDynamicApiController, ITransient, IPrivateDependency
+public class BarBarcodeCodeRuleService : LanvirexBaseService<BarBarcodeCodeRule, BarBarcodeCodeRuleInput, BarBarcodeCodeRule>, IDynamicApiController, ITransient, IPrivateDependency
 {
     public BarBarcodeCodeRuleService(IServiceProvider serviceProvider, SqlSugarRepository<BarBarcodeCodeRule> rep
         ) : base(serviceProvider, rep)
 	{
+    }
+
+    /// <summary>
+    /// 编码规则绑定分页：按功能点筛选，带出编码规则
+    /// </summary>
+    public override async Task<SqlSugarPagedList<BarBarcodeCodeRule>> PageAsync(BarBarcodeCodeRuleInput input)
+    {
+        return await Rep.AsQueryable()
+            .Includes(u => u.CodeRule)
+            .WhereIF(!string.IsNullOrEmpty(input.FuncKey), u => u.FuncKey == input.FuncKey)
+            .OrderBuilder(input)
+            .ToPagedListAsync(input.Page, input.PageSize);
     }
 
     /// <summary>

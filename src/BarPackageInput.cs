@@ -73,6 +73,7 @@ namespace Lanvirex.Application
     {
         public long PackageId { get; set; }
         public List<long> BarcodeIds { get; set; } = new List<long>();
+        public BarcodeBindMethodType MethodType { get; set; }
     }
 
     public class AddPackageLogInput

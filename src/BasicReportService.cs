@@ -36,8 +36,9 @@ public class BasicReportService : IDynamicApiController
     {
         // 查询出库主表
         var outQuery = _rep.AsQueryable()
-            .WhereIF(input.BillDateBegin.HasValue, s => s.BillDate >= input.BillDateBegin)
-            .WhereIF(input.BillDateEnd.HasValue, s => s.BillDate <= input.BillDateEnd);
+            .WhereIF(input.BillDateBegin.HasValue, s => s.Date >= input.BillDateBegin)
+            .WhereIF(input.BillDateEnd.HasValue, s => s.Date <= input.BillDateEnd)
+            .Includes(s => s.Entries, e => e.Material);
 
         // Loads every matching outbound header with its lines into memory; the date range is the
         // only filter applied in the database, and all grouping and paging below happen in
@@ -46,9 +47,9 @@ public class BasicReportService : IDynamicApiController
             .Select(s => new
             {
                 s.WarehouseId,
-                s.BillDate,
+                BillDate = s.Date,
                 s.CustomerId,
-                scl = s.StkOutStockLine
+                scl = s.Entries
             })
             .ToListAsync();
 
@@ -70,8 +71,8 @@ public class BasicReportService : IDynamicApiController
                     OutboundDate = h.BillDate,
                     CustomerId = h.CustomerId,
                     MaterialId = l.MaterialId,
-                    ActualPieceQuantity = l.StockQty,
-                    ActualBoxQuantity = l.StandardPackingQuantity > 0 ? l.StockQty / l.StandardPackingQuantity : 0,
+                    ActualPieceQuantity = l.Qty,
+                    ActualBoxQuantity = l.Material?.StdPackingQty > 0 ? l.Qty / l.Material.StdPackingQty : 0,
                     SelectedDamagedQuantity = l.Damaged,
                     SampleQuantity = l.Sample,
                     SamplingQuantity = l.Sampling,

@@ -1,4 +1,3 @@
-using Lanvirex.Core.Attributes;
 using Lanvirex.Core.Entity;
 
 namespace Lanvirex.Application;

@@ -3,20 +3,17 @@ using Admin.NET.Core;
 using Lanvirex.Core.Extension;
 using Furion.FriendlyException;
 using Lanvirex.Application.ErrorCodes;
-using Lanvirex.Core.Action.Prog;
 using Lanvirex.Core.Enum;
 using SqlSugar;
-using Lanvirex.Core.Bill.PrintParam;
 using Microsoft.AspNetCore.Mvc;
 using Mapster;
-using Lanvirex.Core.Attributes;
 
 namespace Lanvirex.Application;
 
 /// <summary>
 /// 包装导入模板模型
 /// </summary>
-public class BdContainerImportModel : DefaultImportModel<BdContainer>
+public class BdContainerImportModel : DefaultImportModel
 {
     private static readonly List<string> MustInputFields = new List<string> { nameof(BdContainer.Number) }; // 必填字段
 

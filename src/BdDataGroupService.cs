@@ -1,3 +1,4 @@
+using Lanvirex.Application.ErrorCodes;
 using System.Linq.Expressions;
 
 namespace Lanvirex.Application;

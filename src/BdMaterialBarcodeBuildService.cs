@@ -1,5 +1,4 @@
 using Furion.DependencyInjection;
-using Lanvirex.Core.Action.Prog;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;

@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Furion.DynamicApiController;
 
 namespace Lanvirex.Application;

@@ -1,3 +1,4 @@
+using Yitter.IdGenerator;
 using Admin.NET.Core.Service;
 using Mapster;
 

@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+
 namespace Lanvirex.Application;
 
 // 列信息

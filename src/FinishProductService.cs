@@ -111,12 +111,12 @@ public class FinishProductService : LanvirexBaseService<BarPackage, FinishProduc
         var entryIds = moEntryIds.Select(r => r["FMOEntryID"]?.ToString() ?? "").ToList();
         var totalCount = await Rep.Change<BarBarcode>().AsQueryable().Where(r =>
             r.IsInStock == true &&
-            r.Status != MaterialBarcodeStatus.Finish &&
+            r.Status != BarcodeStatus.出库 &&
             entryIds.Contains(r.SourceBillEntryId)).CountAsync();
         //依据条码统计查询产成品
         var query = await Rep.Change<BarBarcode>().AsQueryable().Where(r =>
                 r.IsInStock == true &&
-                r.Status != MaterialBarcodeStatus.Finish &&
+                r.Status != BarcodeStatus.出库 &&
                 entryIds.Contains(r.SourceBillEntryId))
             .ToPagedListAsync(input.Page, input.PageSize);
 

@@ -28,7 +28,7 @@ public class GetBaseDataService : IDynamicApiController, ITransient
         var warehouseService = App.GetService<BaseBdModelStdService<BdWarehouse>>(ServiceProvider);
         // Adds a filter on Id to the shared context, so the first warehouse returned is one the
         // current user may see.
-        warehouseService.Rep.Context.AddWarehouseFilter(ServiceProvider, u => u.Id);
+        warehouseService.Rep.Context.AddWarehouseFilter<BdWarehouse>(ServiceProvider, u => u.Id);
 
         return await warehouseService.Rep.AsQueryable().FirstAsync();
     }
@@ -44,7 +44,7 @@ public class GetBaseDataService : IDynamicApiController, ITransient
         var whAreaService = App.GetService<BaseBdModelStdService<BdWhArea>>(ServiceProvider);
         // The area filter applies before the warehouse condition, so the result is a permitted
         // area in that warehouse.
-        whAreaService.Rep.Context.AddWhAreaFilter(ServiceProvider, u => u.Id);
+        whAreaService.Rep.Context.AddWhAreaFilter<BdWhArea>(ServiceProvider, u => u.Id);
 
         return await whAreaService.Rep.AsQueryable().Where(t => t.WarehouseId == warehouseId).FirstAsync();
     }
@@ -71,7 +71,7 @@ public class GetBaseDataService : IDynamicApiController, ITransient
     {
         // 构造货主服务
         var ownerService = App.GetService<BaseBdModelStdService<BdOwner>>(ServiceProvider);
-        ownerService.Rep.Context.AddOwnerFilter(ServiceProvider, u => u.Id);
+        ownerService.Rep.Context.AddOwnerFilter<BdOwner>(ServiceProvider, u => u.Id);
 
         return await ownerService.Rep.AsQueryable().FirstAsync();
     }

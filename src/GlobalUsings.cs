@@ -30,3 +30,4 @@ global using Furion.Localization;
 global using Furion.UnifyResult;
 global using Magicodes.ExporterAndImporter.Core;
 global using Magicodes.ExporterAndImporter.Excel;
+global using Yitter.IdGenerator;

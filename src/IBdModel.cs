@@ -1,13 +1,19 @@
+using Newtonsoft.Json.Linq;
 using Admin.NET.Core;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Lanvirex.Application.Model;
 
 namespace Lanvirex.Application;
 
+/// <summary>
+/// 基础资料模型：一个基础资料界面，操作转交 ServiceType 所指的基础资料服务
+/// </summary>
 public interface IBdModel
 {
     IBdModel GetModel(string key);
     Type ServiceType { get; set; }
+    List<BdEditColumn> EditColumns { get; set; }
     Task<SqlSugarPagedList<Dictionary<string, object>>> CustomQueryPage(CustomPageInput input);
     Task<CustomQueryConfig> GetCustomQueryConfig(string tableId);
     Task<object> AddAsync(JObject input);
@@ -24,5 +30,4 @@ public interface IBdModel
     Task Import(IFormFile file);
     Task<FileContentResult> Export(IdsInput input);
     Task<object> CopyForEdit(IdInput input);
-    string EditColumns { get; set; }
 }

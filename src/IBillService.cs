@@ -1,7 +1,9 @@
 namespace Lanvirex.Application;
 
-public interface IBillService<T>
+/// <summary>Audit, un-audit and void of bills (per id, with a result each).</summary>
+public interface IBillService<TEntity>
 {
-    Task UnAuditAsync(IdsInput arg1);
-    Task AuditAsync(IdsInput arg1);
+    Task<List<ExecResult>> AuditAsync(IdsInput input);
+    Task<List<ExecResult>> UnAuditAsync(IdsInput input);
+    Task<List<ExecResult>> CancelAsync(IdsInput input);
 }

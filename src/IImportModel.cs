@@ -1,6 +1,7 @@
 namespace Lanvirex.Application;
 
+/// <summary>Builds the run-time Excel import model of an entity type (and its fields).</summary>
 public interface IImportModel
 {
-    (object Item1, object importModelType) GetImportModelType(object entityMaintenance, Type entityType, bool arg3);
+    (List<ImportField> ImportFields, Type ImportType) GetImportModelType(EntityMaintenance entityMaintenance, Type entityType, bool isUsedForTemplate);
 }

@@ -180,14 +180,14 @@ public class LocalMaterialKitDataProvider : IMaterialKitDataProvider, ITransient
         var entryStatusList = new List<StkInNoticeEntryStatus> { StkInNoticeEntryStatus.InWaiting, StkInNoticeEntryStatus.NoArrive };
         var list = await _stkInNoticeRep.AsQueryable()
             .InnerJoin<StkInNoticeEntry>((t1, t2) => t1.Id == t2.Id)
-            .Where((t1, t2) => statusList.Contains(t1.Status) && entryStatusList.Contains(t2.Status))
+            .Where((t1, t2) => statusList.Contains(t1.Status) && entryStatusList.Contains(t2.EntryStatus))
             .GroupBy((t1, t2) => new { t2.MaterialId, t2.UnitId })
             .Select((t1, t2) => new
             {
                 t2.MaterialId,
                 t2.UnitId,
                 PurchaseInTransitQty = SqlFunc.AggregateSum(t2.Qty),
-                ReceiveUnInQty = SqlFunc.AggregateSum(t2.InWaitingQty),
+                ReceiveUnInQty = SqlFunc.AggregateSum(t2.ReceiveQty - t2.InQty),
             })
             .With("WITH(NOLOCK) ")
             .ToListAsync();

@@ -1,10 +1,8 @@
 using Furion.FriendlyException;
 using Mapster;
 using Microsoft.AspNetCore.Mvc;
-using Lanvirex.Core.Constant;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.Interface;
 using SqlSugar;
 namespace Lanvirex.Application;
 

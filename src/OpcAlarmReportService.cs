@@ -56,7 +56,7 @@ public class OpcAlarmReportService : OpcReportBase<OpcAlarmReportInput, OpcAlarm
             .LeftJoin<EngEquipment>((t1, t2, t3) => t2.EquipmentGroupId == t3.Id)
             .LeftJoin<BdTank>((t1, t2, t3, t4) => t3.Number == t4.Number)
             .LeftJoin<BdWhLoc>((t1, t2, t3, t4, t5) => t4.WhLocId == t5.Id)
-            .Where((t1, t2, t3, t4, t5) => t1.DataPointType == OpcDataPointType.报警)
+            .Where((t1, t2, t3, t4, t5) => t1.DataPointType == DataPointType.报警)
 
             .WhereIF(!string.IsNullOrEmpty(input.Number), (t1, t2, t3, t4, t5) => t1.Number.Contains(input.Number))
             .WhereIF(!string.IsNullOrEmpty(input.TankNumber), (t1, t2, t3, t4, t5) => t4.Number.Contains(input.TankNumber))

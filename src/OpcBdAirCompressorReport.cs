@@ -11,7 +11,6 @@ using NewLife.Caching;
 using Microsoft.Extensions.Primitives;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Enum.Plc;
-using Lanvirex.Core.Entity.Plc.Equipment;
 
 
 namespace Lanvirex.Application

@@ -89,6 +89,29 @@ public class OpcTankInventoryReportOutput
     public DateTime? LastUpdateTime { get; set; }
 
     #endregion
+
+    #region 分类值报表字段
+    [ExporterHeader(DisplayName = "库区编码")]
+    public string WhLocNumber { get; set; }
+
+    [ExporterHeader(DisplayName = "高液位报警值")]
+    public decimal? HighAlert { get; set; }
+
+    [ExporterHeader(DisplayName = "高高液位报警值")]
+    public decimal? HighHighAlert { get; set; }
+
+    [ExporterHeader(DisplayName = "罐外温度")]
+    public decimal? TankOuterTemp { get; set; }
+
+    [ExporterHeader(DisplayName = "罐内温度")]
+    public decimal? TankInnerTemp { get; set; }
+
+    [ExporterHeader(DisplayName = "液位高度")]
+    public decimal? TankLevelHeight { get; set; }
+
+    [ExporterHeader(DisplayName = "酒液温度")]
+    public decimal? TankLiquidTemp { get; set; }
+    #endregion
 }
 
 /// <summary>

@@ -135,6 +135,15 @@ where OutT : class, new()
             PageSize = input.PageSize
         };
     }
+
+    /// <summary>
+    /// 某类罐属性点位的最新历史值（历史数据的点位编码即点位类型名）；没有时为 null
+    /// </summary>
+    protected PlcHistoryData QueryByTypes(DataPointType type)
+    {
+        var pointNumber = type.ToString();
+        return Rep.Change<PlcHistoryData>().AsQueryable().Where(r => r.PointNumber == pointNumber).OrderBy(r => r.UpdationTime, OrderByType.Desc).First();
+    }
 }
 
 

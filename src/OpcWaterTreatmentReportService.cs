@@ -16,7 +16,7 @@ namespace Lanvirex.Application;
 /// OPCUA设备运行状态报表服务
 /// </summary>
 [ApiDescriptionSettings("OPCUA报表", Name = "OpcWaterTreatmentReport", Order = 100)]
-public class OpcWaterTreatmentReportService : OpcReportBase<OpcWaterTreatmentReportInput, OpcWaterTreatmentReportOutput>
+public partial class OpcWaterTreatmentReportService : OpcReportBase<OpcWaterTreatmentReportInput, OpcWaterTreatmentReportOutput>
 {
     public OpcWaterTreatmentReportService(IServiceProvider serviceProvider, SqlSugarRepository<OpcChangeEvent> rep)
         : base(serviceProvider, rep)
@@ -29,22 +29,16 @@ public class OpcWaterTreatmentReportService : OpcReportBase<OpcWaterTreatmentRep
     public override async Task<SqlSugarPagedList<OpcWaterTreatmentReportOutput>> PageAsync(OpcWaterTreatmentReportInput input)
     {
         // 1. 获取当前页的水处理编号列表
-        var pagedResult = await _tablePageEXport(new OpcBasePageInput
-        {
-            PageNo = input.PageNo,
-            PageSize = input.PageSize,
-            SelectorValue = input.SelectorValue,
-            WhLocId = input.WhLocId,
-            Queries = input.Queries,
-            ExportType = input.ExportType
-        });
+        var pagedResult = await _tablePageEXport(input);
 
         // 转换为输出类型
         var result = pagedResult.Adapt<SqlSugarPagedList<OpcWaterTreatmentReportOutput>>();
+        // The rows are filled in place below: keep one list of them.
+        result.Items = result.Items.ToList();
 
         // Row order here fixes the output order; each row's readings are filled in place below, so
         // the paged list returned is the same object the rows came from.
-        var waterTreatmentNumbers = result.Rows.Select(r => r.WaterTreatmentNumber).ToList();
+        var waterTreatmentNumbers = result.Items.Select(r => r.WaterTreatmentNumber).ToList();
 
         // 3. 定义需要批量查询的数据点类型
         var dataPointTypes = new[]
@@ -66,7 +60,7 @@ public class OpcWaterTreatmentReportService : OpcReportBase<OpcWaterTreatmentRep
         };
 
         // 4. 批量查询所有设备的最新数据
-        var allOpcData = await _opcDataRepository.AsQueryable()
+        var allOpcData = await Rep.Change<OpcData>().AsQueryable()
             .SplitTable(tabs => tabs.Take(1))
             .Where(r => waterTreatmentNumbers.Contains(r.Number) && dataPointTypes.Contains(r.DataPointType))
             .ToListAsync();
@@ -77,7 +71,7 @@ public class OpcWaterTreatmentReportService : OpcReportBase<OpcWaterTreatmentRep
             .ToDictionary(g => g.Key, g => g.OrderByDescending(r => r.Timestamp).First());
 
         // 5. 在内存中映射数据点到设备（无需额外查询）
-        foreach (var device in result.Rows)
+        foreach (var device in result.Items)
         {
             // A data point with no stored record is skipped, so that field keeps its default (0 or
             // false) rather than being reset.

@@ -59,7 +59,7 @@ public class OpcWeightReportOutput
     /// OPCUA罐重量报表服务
     /// </summary>
     [ApiDescriptionSettings("OPCUA报表", Name = "OpcWeightReport", Order = 100)]
-    public class OpcWeightReportService : OpcReportBase<OpcWeightReportInput, OpcWeightReportOutput>
+    public partial class OpcWeightReportService : OpcReportBase<OpcWeightReportInput, OpcWeightReportOutput>
     {
         public OpcWeightReportService(IServiceProvider serviceProvider, SqlSugarRepository<OpcChangeEvent> rep)
             : base(serviceProvider, rep)
@@ -72,18 +72,12 @@ public class OpcWeightReportOutput
         public override async Task<SqlSugarPagedList<OpcWeightReportOutput>> PageAsync(OpcWeightReportInput input)
         {
             // 1. 获取当前页的罐列表
-            var pagedTanks = await _tablePageEXport(new OpcBasePageInput
-            {
-                PageNo = input.PageNo,
-                PageSize = input.PageSize,
-                SelectorValue = input.SelectorValue,
-                WhLocId = input.WhLocId,
-                Queries = input.Queries,
-                ExportType = input.ExportType
-            });
+            var pagedTanks = await _tablePageEXport(input);
 
             // 转换为报表输出类型
             var result = pagedTanks.Adapt<SqlSugarPagedList<OpcWeightReportOutput>>();
+            // The rows are filled in place below: keep one list of them.
+            result.Items = result.Items.ToList();
 
             // With no tanks on the page there is nothing to look up, so the event and data queries
             // are skipped entirely.
@@ -91,7 +85,7 @@ public class OpcWeightReportOutput
                 return result;
 
             // 2. 批量查询所有罐的重量PV值（实时数据）
-            var tankNumbers = result.Rows.Select(r => r.TankNumber).ToList();
+            var tankNumbers = result.Items.Select(r => r.TankNumber).ToList();
 
             // 批量查询所有罐的PV值变化事件
             const string dataPointNumber = "VAL002";
@@ -113,7 +107,7 @@ public class OpcWeightReportOutput
 
             // Reads only the first split table; records held in other split tables are not seen
             // here.
-            var opcDatas = await _opcDataRepository.AsQueryable()
+            var opcDatas = await Rep.Change<OpcData>().AsQueryable()
                 .SplitTable(tabs => tabs.Take(1))
                 .Where(r => pointNumbers.Contains(r.Number))
                 .ToListAsync();
@@ -124,7 +118,7 @@ public class OpcWeightReportOutput
                 .ToDictionary(g => g.Key, g => g.OrderByDescending(r => r.Timestamp).First());
 
             // 4. 在内存中映射数据点到罐
-            foreach (var row in result.Rows)
+            foreach (var row in result.Items)
             {
                 // When a tank has several point numbers, the one with the newest event wins; a
                 // tank with no events gets null and keeps Weight at 0.

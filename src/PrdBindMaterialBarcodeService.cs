@@ -20,7 +20,7 @@ using SqlSugar;
 namespace Lanvirex.Application;
 
 [ApiDescriptionSettings("默认业务分组", Name = "PrdBindMaterialBarcode", Order = 100)]
-public class PrdBindMaterialBarcodeService : IDynamicApiController
+public partial class PrdBindMaterialBarcodeService : IDynamicApiController
 {
     private readonly IServiceProvider _serviceProvider;
     private readonly SqlSugarRepository<PrdMi> _miRep;

@@ -1,3 +1,6 @@
+using Yitter.IdGenerator;
+using Lanvirex.Application.ErrorCodes;
+using Lanvirex.Core.Extension;
 using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Core.Enum;
 using Lanvirex.Application.Service.BaseData;

@@ -11,10 +11,8 @@ using Lanvirex.Application.Bd.Model;
 using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Prd;
-using Lanvirex.Core.Entity.Ssl;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.Model;
 using Newtonsoft.Json.Linq;
 using SqlSugar;
 using System.ComponentModel.DataAnnotations;
@@ -113,7 +111,7 @@ public class PrdInspectPassService : IDynamicApiController
 
         // The dispatch's MI takes precedence. Otherwise the bill number may match either BillNo or
         // EsBillNo.
-        PrdMi mi = await _miRep.AsQueryable().IncludeNavCol(false)
+        PrdMi mi = await _miRep.AsQueryable().IncludeNavCol()
             .WhereIF(dispatch != null, u => u.Id == dispatch.MiId)
             .WhereIF(dispatch == null, u => u.BillNo == billNo || u.EsBillNo == billNo)
             .FirstAsync();
@@ -461,7 +459,7 @@ public class PrdInspectPassService : IDynamicApiController
             .OrderBy(u => u.MiId)
             .ToPagedListAsync(input.Page, input.PageSize);
 
-        foreach (var item in queryDispatchData.Rows)
+        foreach (var item in queryDispatchData.Items)
         {
             // Placeholders with Id 0 and empty strings keep these fields non-null in the response.
             if (item.OperEmp == null)
@@ -471,7 +469,7 @@ public class PrdInspectPassService : IDynamicApiController
                 item.Equipment = new EngEquipment { Id = 0, Number = string.Empty, Name = string.Empty };
         }
 
-        await FillDispatchOtherInfoWithStartWork(queryDispatchData.Rows);
+        await FillDispatchOtherInfoWithStartWork(queryDispatchData.Items.ToList());
         return queryDispatchData;
     }
 

@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Lanvirex.Application.Model;
 
 namespace Lanvirex.Application;

@@ -161,7 +161,7 @@ public class PrdMaterialKitService : LanvirexBaseService<Lanvirex.Core.Entity.Pr
     {
         var result = await Rep.Change<Core.Entity.PrdMi>().AsQueryable()
             .Includes(u => u.Material)
-            .Where(u => u.Status != (int)BillStatus.Cancel) // 非取消的
+            .Where(u => u.IsCancel == false) // 非取消的
         .WhereIF(!string.IsNullOrWhiteSpace(input.MiBillNo), u => u.BillNo.Contains(input.MiBillNo!))
         .WhereIF(!string.IsNullOrWhiteSpace(input.EsBillNo), u => u.EsBillNo.Contains(input.EsBillNo!))
         .WhereIF(!string.IsNullOrWhiteSpace(input.MaterialNumber), u => u.Material!.Number.Contains(input.MaterialNumber!))
@@ -198,7 +198,7 @@ public class PrdMaterialKitService : LanvirexBaseService<Lanvirex.Core.Entity.Pr
         //---1、数据初始化---
         //---获取制令单
         var mis = await Rep.Change<Core.Entity.PrdMi>().AsQueryable()
-            .Where(u => u.Status != (int)BillStatus.Cancel)
+            .Where(u => u.IsCancel == false)
             .WhereIF(input.Ids?.Count > 0, u => input.Ids.Contains(u.Id))
             .OrderBy(u => u.PlanFinishDate)
             .With(SqlWith.NoLock)

@@ -143,7 +143,7 @@ namespace Lanvirex.Application
         /// <param name="modelKey"></param>
         /// <param name="comboIds"></param>
         /// <returns></returns>
-        public override List<(ComboId comboId, decimal canMadeQty)> GetCanMakeQty(string modelKey, List<ComboId> comboIds)
+        public override List<(ComboId ComboId, decimal CanMakeQty)> GetCanMakeQty(string modelKey, List<ComboId> comboIds)
         {
             var prdMis = BarcodeCodeRuleRep.Context.Queryable<PrdMi>()
                .Where(u => comboIds.Select(p => p.Id).Contains(u.Id)).ToList();

@@ -2,7 +2,6 @@ using Admin.NET.Core;
 using Mapster;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Model;
-using Lanvirex.Core.DBModel;
 using Lanvirex.Core.Entity;
 using Newtonsoft.Json;
 using System;

@@ -122,6 +122,16 @@ public class PrdMiSplitInput
     /// 工艺路线主表Id
     /// </summary>
     public long? RouteId { get; set; }
+
+    /// <summary>
+    /// 按行拆分时的制令单号
+    /// </summary>
+    public string BillNo { get; set; }
+
+    /// <summary>
+    /// 按行拆分时移到新单的行数
+    /// </summary>
+    public int SplitQty { get; set; }
 }
 
 /// <summary>

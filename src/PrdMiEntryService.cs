@@ -1,5 +1,4 @@
 using Furion.DependencyInjection;
-using Furion.DistributedIDGenerator;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;

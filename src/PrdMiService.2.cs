@@ -1,9 +1,9 @@
+using Yitter.IdGenerator;
 using Lanvirex.Core.Enum;
 using System.Runtime.CompilerServices;
 using Admin.NET.Core.Service;
 using Admin.NET.Core;
 using Magicodes.IE.Core;
-using Magicodes.IE.Excel;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Core;

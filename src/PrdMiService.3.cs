@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Admin.NET.Core;
 using Furion.DependencyInjection;
 using Furion.DynamicApiController;
@@ -14,14 +15,14 @@ namespace Lanvirex.Application
     /// Exposed as the PrdMi dynamic API controller within the default business group.
     /// </summary>
     [ApiDescriptionSettings("默认业务分组", Name = "PrdMi", Order = 100)]
-    public class PrdMiService : PrdBaseBillService<PrdMi>, IDynamicApiController, ITransient
+    public partial class PrdMiService : PrdBaseBillService<PrdMi>, IDynamicApiController, ITransient
     {
         /// <summary>
         /// Returns audited work-order operations that still have quantity to report, as untyped
         /// rows, filtered, sorted and paged from the input. NotDispatchQty is OperQty minus
         /// DispatchQty, for example 100 minus 30 gives 70.
         /// </summary>
-        public async Task<SqlSugarPagedList<Dictionary<string, object>>> GetActivityList([FromQuery] PrdMiBaseInput input)
+        public async Task<SqlSugarPagedList<Dictionary<string, object>>> GetActivityList([FromQuery] PrdMiDetailInput input)
         {
             // Only audited bills whose operation still has quantity left to report are listed:
             // OperQty must exceed QualifiedQty plus UnqualifiedQty, so 100 planned with 60

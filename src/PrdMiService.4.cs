@@ -133,7 +133,7 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
             .Where(x => x.Id == input.Id).ExecuteCommandAsync();
 
         // 绑定到工序一且未完工的条码，状态改为报废
-        await Rep.Change<BdBarcode>().AsUpdateable().SetColumns(x => x.Status == BarcodeStatus.报废)
+        await Rep.Change<BdBarcode>().AsUpdateable().SetColumns(x => x.Status == BdBarcodeStatus.Scrapped)
             .Where(f => (f.SrcBillId == input.Id) && f.IsFinished == false && f.OperReportMiEntryId == firstEntry.EntryId).ExecuteCommandAsync();
 
         // 生产写日志

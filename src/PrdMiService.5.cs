@@ -5,7 +5,6 @@ using Lanvirex.Application.ExternalSystem.Dto;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Prd;
 using Lanvirex.Core.Enum;
-using Lanvirex.Core.Enumerate;
 using SqlSugar;
 
 namespace Lanvirex.Application;

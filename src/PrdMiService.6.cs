@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Furion;
 using Furion.DependencyInjection;
 using Furion.DynamicApiController;
@@ -24,7 +25,7 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>, IDynamicApiContro
     /// <summary>
     /// 校验BOM
     /// </summary>
-    public async Task VerifyBom(PrdMiInput input)
+    public async Task VerifyBom(PrdUpdateBomInput input)
     {
         var client = K3CloudInterface.GetK3CloudClient();
 

@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Furion.Localization;
 using Mapster;
 using Microsoft.AspNetCore.Mvc;

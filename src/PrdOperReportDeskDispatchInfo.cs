@@ -210,4 +210,14 @@ public class PrdOperReportDeskDispatchInfo
     /// 合格
     /// </summary>
     public string OkNg { get; set; }
+
+    /// <summary>
+    /// 销售单号
+    /// </summary>
+    public string SalBillNo { get; set; }
+
+    /// <summary>
+    /// 已用人工时
+    /// </summary>
+    public decimal UsedHumanTime { get; set; }
 }

@@ -86,4 +86,19 @@ public class PrdOperReportDeskQueryDispatchListInput : BasePageInput
     /// </summary>
 
     public long? BarcodeId { get; set; }
+
+    /// <summary>
+    /// 查询内容（取第一个匹配单号、物料与派工单号）
+    /// </summary>
+    public List<string> QueryFields { get; set; }
+
+    /// <summary>
+    /// 工序类别
+    /// </summary>
+    public long? OperCategoryId { get; set; }
+
+    /// <summary>
+    /// 0 已完工（含强制关闭）的制令单，1 未完工的制令单
+    /// </summary>
+    public int? EndOperType { get; set; }
 }

@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Admin.NET.Core;
 using Lanvirex.Application.Model;
 using Lanvirex.Core.Entity;
@@ -56,7 +57,7 @@ public class PrdPartsVerificationRecordInput : BasePageInput
 /// <summary>
 /// 按线配件核对记录服务
 /// </summary>
-[ApiDescriptionSettings(Name = nameof(PrdPartsVerificationRecordService), Tag = new[] { "配件核对记录服务" }, Order = 100)]
+[ApiDescriptionSettings(Name = nameof(PrdPartsVerificationRecordService), Tags = new[] { "配件核对记录服务" }, Order = 100)]
 public class PrdPartsVerificationRecordService : PrdBaseBillService<PrdPartsVerificationRecord>
 {
     protected readonly UserManager _userManager;
@@ -96,7 +97,7 @@ public class PrdPartsVerificationRecordService : PrdBaseBillService<PrdPartsVeri
             .WhereIF(!string.IsNullOrEmpty(input.MaterialNumber), (a, b, c, d, e, f, g) => g.Number.Contains(input.MaterialNumber))
             .WhereIF(!string.IsNullOrEmpty(input.MaterialBarcode), (a, b, c, d, e, f, g) => f.Barcode.Contains(input.MaterialBarcode))
             .WhereIF(!string.IsNullOrEmpty(input.BillNo), (a, b, c, d, e, f, g) => c.BillNo.Contains(input.BillNo))
-            .Select((a, b, c, d, e, f, g) => new
+            .Select<dynamic>((a, b, c, d, e, f, g) => new
             {
                 a.Id,
                 ProductNumber = b.Number,

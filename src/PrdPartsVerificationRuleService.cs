@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Admin.NET.Core;
 using Admin.NET.Core.Service;
 using Furion.DependencyInjection;

@@ -5,7 +5,6 @@ using Magicodes.IE.Core;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using Lanvirex.Core.Services;
 using SqlSugar;
 using System;
 using System.Collections.Generic;
@@ -125,7 +124,7 @@ namespace Lanvirex.Application
         /// 单据日期
         /// </summary>
         [ExporterHeader(DisplayName = "单据日期")]
-        public DateTime Date { get; set; }
+        public DateTime? Date { get; set; }
 
         /// <summary>
         /// 序号

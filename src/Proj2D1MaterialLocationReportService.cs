@@ -5,7 +5,6 @@ using Admin.NET.Core;
 using Admin.NET.Core.Service;
 using SqlSugar;
 using Lanvirex.Core.Entity;
-using Lanvirex.Application.System.Service;
 using Magicodes.ExporterAndImporter.Excel;
 
 namespace Lanvirex.Application;

@@ -33,7 +33,7 @@ public class Proj2D1ProductInventoryReportService : IDynamicApiController, ITran
         // Number is a substring match and is skipped when null or empty.
         var rr = await Rep.AsQueryable().IncludeNavCol()
             .WhereIF(!string.IsNullOrEmpty(input.Number),
-                u => u.Number.Contains(input.Number))
+                u => u.Barcode.Contains(input.Number))
             .Select<Proj2D1ProductInventoryReportOutput>()
             .ToPagedListAsync(input.Page, input.PageSize);
 

@@ -4,7 +4,6 @@ using Admin.NET.Core;
 using Admin.NET.Core.Service;
 using SqlSugar;
 using Lanvirex.Core.Entity;
-using Lanvirex.Application.System.Service;
 using Magicodes.ExporterAndImporter.Core;
 using Magicodes.ExporterAndImporter.Excel;
 
@@ -16,6 +15,11 @@ namespace Lanvirex.Application;
 /// </summary>
 public class Proj2D1ProductInventoryReportInput : BasePageInput
 {
+    /// <summary>
+    /// 条码号
+    /// </summary>
+    public string Number { get; set; }
+
     /// <summary>
     /// 工单号
     /// </summary>

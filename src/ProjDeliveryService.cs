@@ -9,7 +9,6 @@ using Mapster;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
-using Lanvirex.Application.Biz.Proj.Delivery.Dto;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using SqlSugar;

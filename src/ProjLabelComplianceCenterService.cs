@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Helper;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

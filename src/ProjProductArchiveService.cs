@@ -2,7 +2,6 @@ using Admin.NET.Core;
 using Furion.DependencyInjection;
 using Furion.DynamicApiController;
 using Microsoft.AspNetCore.Mvc;
-using Lanvirex.Application.Service.Entity;
 using Lanvirex.Core.Entity;
 using SqlSugar;
 using System;

@@ -1,4 +1,6 @@
 using Admin.NET.Core;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.Extensions.Options;
 using Lanvirex.Application.Service.Proj.ProjShelfLifeMaterialsReport.Dto;
 using Lanvirex.Application.Service.Proj.ProjSysEmail;
 using Lanvirex.Application.Service.Proj.ProjSysEmail.Dto;
@@ -72,16 +74,16 @@ public class ProjShelfLifeMaterialsReportService : LanvirexBaseService<BdBarcode
         var emailTitle = await sysDictReq.AsQueryable()
                                                     .LeftJoin<SysDictData>((t, d) => t.Id == d.DictTypeId)
                                                     .Where((t, d) => t.Code == "ShelfLifeMaterialsEmailTitle")
-                                                    .Where((t, d) => d.Status == CommonStatus.ENABLE)
-                                                    .Where((t, d) => t.Status == CommonStatus.ENABLE)
+                                                    .Where((t, d) => d.Status == StatusEnum.Enable)
+                                                    .Where((t, d) => t.Status == StatusEnum.Enable)
                                                     .OrderBy((t, d) => d.OrderNo, SqlSugar.OrderByType.Asc)
                                                     .Select((t, d) => new { d.Value, d.Code, d.ExtData }).ToDataTableAsync();
 
         var emailContent = await sysDictReq.AsQueryable()
                                                     .LeftJoin<SysDictData>((t, d) => t.Id == d.DictTypeId)
                                                     .Where((t, d) => t.Code == "ShelfLifeMaterialsEmailContent")
-                                                    .Where((t, d) => d.Status == CommonStatus.ENABLE)
-                                                    .Where((t, d) => t.Status == CommonStatus.ENABLE)
+                                                    .Where((t, d) => d.Status == StatusEnum.Enable)
+                                                    .Where((t, d) => t.Status == StatusEnum.Enable)
                                                     .OrderBy((t, d) => d.OrderNo, SqlSugar.OrderByType.Asc)
                                                     .Select((t, d) => new { d.Value, d.Code, d.ExtData }).ToDataTableAsync();
 
@@ -152,7 +154,7 @@ public class ProjShelfLifeMaterialsReportService : LanvirexBaseService<BdBarcode
             .Where((t, m, a) => m.IsBarcodeKfPeriod == true)
             .Where((t, m, a) => a.EsNumber == "1D1")
             .Where((t, m, a, l) => l.IsAllowAllocate == true)
-            .Where((t, m, a) => t.Status == BarcodeStatusEnum.Moved);
+            .Where((t, m, a) => t.Status == BdBarcodeStatus.Stock);
 
 
         var exportExcel = await _rep.Context.Queryable(req

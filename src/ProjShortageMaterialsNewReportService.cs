@@ -7,9 +7,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using Mapster;
 using NewLife.Configuration;
-using Lanvirex.Application.Const;
 using Furion;
-using Furion.LinqBuilder;
 using Furion.Localization;
 using Lanvirex.Application.Service.Common.Dto;
 using Lanvirex.Core;
@@ -241,7 +239,7 @@ namespace Lanvirex.Application
                         .LeftJoin<BdUnit>((t1, t2, t3, t4, t5) => t2.UnitId == t5.Id)
                         .LeftJoin<BdWhLoc>((t1, t2, t3, t4, t5, t6) => t2.SrcWhLocId == t6.Id && t4.Id == t6.WhAreaId)
                         .LeftJoin<BdMaterial>((t1, t2, t3, t4, t5, t6, t7) => t1.ProductMaterialId == t7.Id)
-                        .Where((t1, t2, t3, t4, t5, t6, t7) => t1.Status != StkTaskStatusEnum.B && t2.EntryStatus != StkTaskEntryFStatusEnum.B && t2.EntryStatus != StkTaskEntryFStatusEnum.B1 &&t1.TaskType == StkTaskTypeEnum.ds)
+                        .Where((t1, t2, t3, t4, t5, t6, t7) => t1.Status != StkTaskStatus.Finished && t2.EntryStatus != StkTaskEntryStatus.Finished && t2.EntryStatus != StkTaskEntryStatus.ManualClosed &&t1.TaskType == StkTaskType.Out)
                         .WhereIF(!string.IsNullOrEmpty(input.MaterialNumber) && !input.MaterialNumber.IsNeedSplit(), (t1, t2, t3, t4, t5, t6, t7) => t3.Number.Contains(input.MaterialNumber))
                         .WhereIF(!string.IsNullOrEmpty(input.MaterialNumber) && input.MaterialNumber.IsNeedSplit(), (t1, t2, t3, t4, t5, t6, t7) => input.MaterialNumber.SplitStr().Contains(t3.Number))
                         .WhereIF(!string.IsNullOrEmpty(input.MaterialName), (t1, t2, t3, t4, t5, t6) => t3.Name.Contains(input.MaterialName));
@@ -341,7 +339,7 @@ namespace Lanvirex.Application
                         .LeftJoin<BdUnit>((t1, t2, t3, t4, t5) => t2.UnitId == t5.Id)
                         .LeftJoin<BdWhLoc>((t1, t2, t3, t4, t5, t6) => t2.SrcWhLocId == t6.Id && t4.Id == t6.WhAreaId)
                         .LeftJoin<BdMaterial>((t1, t2, t3, t4, t5, t6, t7) => t1.ProductMaterialId == t7.Id)
-                        .Where((t1, t2, t3, t4, t5, t6, t7) => t1.Status != StkTaskStatusEnum.B && t2.EntryStatus != StkTaskEntryFStatusEnum.B && t2.EntryStatus != StkTaskEntryFStatusEnum.B1)
+                        .Where((t1, t2, t3, t4, t5, t6, t7) => t1.Status != StkTaskStatus.Finished && t2.EntryStatus != StkTaskEntryStatus.Finished && t2.EntryStatus != StkTaskEntryStatus.ManualClosed)
                         .Where((t1, t2, t3, t4, t5, t6, t7) => ids.Contains(t2.EntryId))
                 .Select((t1, t2, t3, t4, t5, t6, t7) => new ProjShortageMaterialsNewReportOutput
                 {

@@ -5,7 +5,6 @@ using Mapster;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.MasterData;
 using NewLife.Caching;
 
 namespace Lanvirex.Application;
@@ -43,7 +42,7 @@ public class ProjShortageMaterialsReportService : LanvirexBaseService<StkOutNoti
             .LeftJoin<BdMaterial>((t1, t2, t3) => t2.MaterialId == t3.Id)
             .LeftJoin<BdMaterial>((t1, t2, t3, t4) => t1.ProductMaterialId == t4.Id)
             .LeftJoin<BdUnit>((t1, t2, t3, t4, t5) => t2.UnitId == t5.Id)
-            .Where((t1, t2, t3, t4, t5) => (t2.EntryStatus != 9999 && t2.EntryStatus != 9998 && t2.RemainOutQty > 0 && t2.Qty - t2.RemainOutQty >= 0 && t2.Qty - t2.RealAllocateQty >= 0
+            .Where((t1, t2, t3, t4, t5) => ((int)t2.EntryStatus != 9999 && (int)t2.EntryStatus != 9998 && t2.RemainOutQty > 0 && t2.Qty - t2.RemainOutQty >= 0 && t2.Qty - t2.RealAllocateQty >= 0
                        && t1.BillType!="TLSQ")
                        && (t2.Qty > t2.RealAllocateQty && t1.RealAllocateStatus != 0) //实际分配数量小于数量，而且实际分配状态非完全分配
                        )
@@ -127,7 +126,7 @@ public class ProjShortageMaterialsReportService : LanvirexBaseService<StkOutNoti
             .LeftJoin<BdMaterial>((t1, t2, t3) => t2.MaterialId == t3.Id)
             .LeftJoin<BdMaterial>((t1, t2, t3, t4) => t1.ProductMaterialId == t4.Id)
             .LeftJoin<BdUnit>((t1, t2, t3, t4, t5) => t2.UnitId == t5.Id)
-            .Where((t1, t2, t3, t4, t5) => (t2.EntryStatus != 9999 && t2.RemainOutQty > 0 && t2.Qty - t2.RemainOutQty >= 0 && t2.Qty - t2.RealAllocateQty >= 0
+            .Where((t1, t2, t3, t4, t5) => ((int)t2.EntryStatus != 9999 && t2.RemainOutQty > 0 && t2.Qty - t2.RemainOutQty >= 0 && t2.Qty - t2.RealAllocateQty >= 0
                        && t1.BillType != "TLSQ")
                        && (t2.Qty > t2.RealAllocateQty && t1.RealAllocateStatus != 0) //实际分配数量小于数量，而且实际分配状态非完全分配
                        && idsLong.Contains(t2.EntryId)

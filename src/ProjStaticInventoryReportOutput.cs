@@ -226,25 +226,25 @@ namespace Lanvirex.Application
         /// 标准单价
         /// </summary>
         [ExporterHeader(DisplayName = "标准单价")]
-        public decimal StdPrice { get; set; }
+        public decimal? StdPrice { get; set; }
 
         /// <summary>
         /// 账存金额
         /// </summary>
         [ExporterHeader(DisplayName = "账存金额")]
-        public decimal AcctTotalPrice { get; set; }
+        public decimal? AcctTotalPrice { get; set; }
 
         /// <summary>
         /// 实盘金额
         /// </summary>
         [ExporterHeader(DisplayName = "实盘金额")]
-        public decimal CountTotalPrice { get; set; }
+        public decimal? CountTotalPrice { get; set; }
 
         /// <summary>
         /// 差异金额
         /// </summary>
         [ExporterHeader(DisplayName = "差异金额")]
-        public decimal DiffTotalPrice { get; set; }
+        public decimal? DiffTotalPrice { get; set; }
         /// <summary>
         /// 班组
         /// </summary>

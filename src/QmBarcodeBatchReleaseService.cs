@@ -3,7 +3,6 @@ using Furion.DependencyInjection;
 using Furion.DynamicApiController;
 using Magicodes.IE.Core;
 using Microsoft.AspNetCore.Http;
-using Magicodes.IE.Excel;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;

@@ -7,12 +7,9 @@ using Furion.Localization;
 using Furion.UnifyResult;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Model;
-using Lanvirex.Application.Service.DataQuery.Model;
 using Lanvirex.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
-using Lanvirex.Core.Enumerator;
-using Lanvirex.Core.Util;
 using SqlSugar;
 
 namespace Lanvirex.Application;
@@ -294,7 +291,7 @@ public class QmBarcodeRepairService : QmBaseBillService<QmBarcodeRepair>, IDynam
         {
             return;
         }
-        BarcodeService.ReCalcMadeQty([entity.Barcode!]);
+        BarcodeService.ReCalcMadeQty([entity.Barcode!.Barcode]);
     }
 }
 

@@ -1,4 +1,4 @@
-using Lanvirex.Core.Const;
+using Yitter.IdGenerator;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;

@@ -1,3 +1,5 @@
+using Lanvirex.Application.ErrorCodes;
+using Lanvirex.Core.Extension;
 using Admin.NET.Core;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Admin.NET.Core;
 using Furion;
 using Furion.DynamicApiController;
@@ -517,7 +518,7 @@ public class QmInspectPlanService : StkBaseBillService<QmInspectPlan, QmInspectP
               InspectMaterialCategoryId = t4.Id,
               InspectMaterialCategoryNumber = t4.Number,
               InspectMaterialCategoryName = t4.Name,
-              Date = t1.Date,
+              Date = (DateTime)t1.Date,
               Status = t1.Status,
               Standard = t1.Standard,
               DataSource = t1.DataSource,
@@ -532,7 +533,7 @@ public class QmInspectPlanService : StkBaseBillService<QmInspectPlan, QmInspectP
               BillNo = t1.BillNo,
               DocumentStatus = t1.DocumentStatus,
               Memo = t1.Memo,
-              InspectItem = t2.InspectItem,
+              InspectItem = (InspectItem)t2.InspectItem,
               InspectItemSeq = t2.InspectItemSeq,
               InspectMaterialCategoryEntryId = t7.Id,
               InspectMaterialCategoryEntryNumber = t7.Number,

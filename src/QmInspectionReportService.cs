@@ -1,7 +1,6 @@
+using Lanvirex.Core.Extension;
 using Admin.NET.Core;
 using Admin.NET.Core.Service;
-using DocumentFormat.OpenXml.Spreadsheet;
-using Magicodes.IE.Core.XForm.Models;
 using Mapster;
 using Microsoft.AspNetCore.Http.Features;
 using Microsoft.Extensions.Localization;
@@ -9,7 +8,6 @@ using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Qm;
 using Lanvirex.Core.Enum;
-using Lanvirex.Core.Enum.Qm;
 using System.Security.Cryptography;
 using Yitter.IdGenerator;
 

@@ -1,5 +1,4 @@
 using Admin.NET.Core;
-using Lanvirex.Core.Enum.Qm;
 using Lanvirex.Core.Enum;
 
 namespace Lanvirex.Application;
@@ -59,4 +58,19 @@ public class QmMbrWorkFlowInput : BasePageInput
     /// 是否内部单
     /// </summary>
     public bool? IsInner { get; set; }
+
+    /// <summary>
+    /// 搜索关键字
+    /// </summary>
+    public string SearchKey { get; set; }
+
+    /// <summary>
+    /// 搜索字段
+    /// </summary>
+    public List<string> SelectKeyList { get; set; }
+
+    /// <summary>
+    /// 0 质量部门看全部，1 只看与自己相关的
+    /// </summary>
+    public int QueryType { get; set; }
 }

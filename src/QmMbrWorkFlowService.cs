@@ -1,3 +1,6 @@
+using Yitter.IdGenerator;
+using OnceMi.AspNetCore.OSS;
+using Lanvirex.Core.Extension;
 namespace Lanvirex.Application;
 
 /// <summary>
@@ -84,7 +87,7 @@ public class QmMbrWorkFlowService : StkBaseBillService<QmMrbWorkFlow, QmMbrWorkF
         foreach (var deps in DepartmentList)
         {
             var depIdList = Rep.Change<BdDepartment>().AsQueryable().Where(f => deps.Contains(f.Number))
-                .Select(f => f.Id).ToList();
+                .Select(f => (long?)f.Id).ToList();
             if (!judgeDepIds.Any(id => depIdList.Contains(id)))
             {
                 var e = new QmMrbWorkFlowReportEntry()

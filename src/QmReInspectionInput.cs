@@ -43,4 +43,14 @@ public class QmReInspectionInput : BasePageInput
     /// 下次质检日期
     /// </summary>
     public DateTime? NextInspectionDate { get; set; }
+
+    /// <summary>
+    /// 库位Id集合
+    /// </summary>
+    public List<long> MaterialsId { get; set; } = new();
+
+    /// <summary>
+    /// 有值时只列出今天及以前到期的
+    /// </summary>
+    public DateTime? InspectionDate { get; set; }
 }

@@ -16,7 +16,6 @@ using Lanvirex.Application.Service.Proj.ProjSysEmail.Dto;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.Mapping;
 using System;
 using System.Collections.Generic;
 using System.Data;

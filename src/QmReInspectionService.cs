@@ -1,9 +1,8 @@
+using Yitter.IdGenerator;
 using Admin.NET.Application;
 using Admin.NET.Core;
 using Admin.NET.Core.Service;
-using Admin.NET.Core.Service.Tenant;
 using Furion.DynamicApiController;
-using Furion.EventBus;
 using Furion.FriendlyException;
 using Furion.Localization;
 using Magicodes.ExporterAndImporter.Core;
@@ -16,11 +15,6 @@ using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using Lanvirex.Application.Entity.Basic;
-using Lanvirex.Application.Entity.InvReport;
-using Lanvirex.Application.Entity.LanvirexEnum;
-using Lanvirex.Application.Service.Basic.BdMaterial.Input;
-using Lanvirex.Application.Service.Production.ProdPlan.Output;
 using Lanvirex.Application.Service.Proj;
 using Lanvirex.Application.Service.Proj.ProjSysEmail;
 using Lanvirex.Core.Entity;
@@ -39,7 +33,7 @@ namespace Lanvirex.Application;
 /// 重检报告
 /// </summary>
 [ApiDescriptionSettings(ApplicationConst.GroupName, Name = "QmReInspection", Order = 100)]
-public class QmReInspectionService : LanvirexBaseService<StkInventory, QmReInspectionInput, QmReInspectionOutput>, IDynamicApiController, ITransient, IReportData
+public partial class QmReInspectionService : LanvirexBaseService<StkInventory, QmReInspectionInput, QmReInspectionOutput>, IDynamicApiController, ITransient, IReportData
 {
     private readonly ProjSendEmailService _emailService;
     private readonly IServiceProvider _serviceProvider;
@@ -61,7 +55,7 @@ public class QmReInspectionService : LanvirexBaseService<StkInventory, QmReInspe
         .Where((i, m, w, a, l, g) =>
             i.Qty > 0 &&
             g.GroupKey == "BdMaterial" &&
-            m.Number == "1D1-100" &&
+            a.Number == "1D1-100" &&
              !( (m.MaterialCycle ?? 0) <= 0 && (g.InspectionCycle ?? 0) <= 0) &&
             input.MaterialsId.Contains(l.Id)
         )
@@ -440,7 +434,7 @@ public class QmReInspectionService : LanvirexBaseService<StkInventory, QmReInspe
     [HttpGet("getInspectionLog")]
     public async Task<List<QmReInspectionLog>> GetInspectionLogAsync([FromQuery] long materialId, string batchNo, string whLocNumber)
     {
-        var query = Rep.Change<QmReInspectionLog>().AsQueryable().IncludeNavCol().LeftJoin<BdMaterial>((i, m) => i.MaterialId == m.Id)
+        var query = await Rep.Change<QmReInspectionLog>().AsQueryable().IncludeNavCol().LeftJoin<BdMaterial>((i, m) => i.MaterialId == m.Id)
         .LeftJoin<BdWarehouse>((i, m, w) => i.WarehouseId == w.Id)
         .LeftJoin<BdWhArea>((i, m, w, a) => i.WhAreaId == a.Id)
         .LeftJoin<BdWhLoc>((i, m, w, a, l) => i.WhLocId == l.Id)

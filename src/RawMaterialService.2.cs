@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Admin.NET.Core;
 using Furion.DynamicApiController;
 using Microsoft.AspNetCore.Mvc;

@@ -7,7 +7,6 @@ using Magicodes.ExporterAndImporter.Excel;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.EntityExport;
 using SqlSugar;
 
 namespace Lanvirex.Application;
@@ -149,7 +148,7 @@ public class RawMaterialService : LanvirexBaseService<BarPackage, RawMaterialInp
 		// one of the matched receipt lines.
 		var barsCondition = await Rep.Change<BarBarcode>().AsQueryable()
 			.LeftJoin<BarBarcodeLog>((t1, t2) => t2.BarcodeId == t1.Id)
-			.Where((t1, t2) => t2.OpType == BarcodeLogOpType.In && inStockEntryIds.Contains(t2.TargetBillEntryId))
+			.Where((t1, t2) => t2.OpType == BarOpType.In && inStockEntryIds.Contains(t2.TargetBillEntryId))
 			.Select((t1, t2) => new
 			{
 				t1.PackageNumber,
@@ -167,7 +166,7 @@ public class RawMaterialService : LanvirexBaseService<BarPackage, RawMaterialInp
 		var outBars = barsCondition.Items.Select(r => r.Barcode)
 			.ToList();
 		var logs = await Rep.Change<BarBarcodeLog>().AsQueryable()
-			.Where(r => r.OpType == BarcodeLogOpType.Out &&
+			.Where(r => r.OpType == BarOpType.Out &&
 			            outBars.Contains(r.Barcode)).ToListAsync();
 		var resultItems = new List<RawMaterialOutput>();
 		// 合并两个请求结果集,返回请求条件的数据,没出库的OutDate为NULL,出库的OutDate为实际日期

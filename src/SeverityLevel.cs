@@ -1,5 +1,9 @@
 namespace Lanvirex.Application;
 
-public class SeverityLevel
+/// <summary>不合格的严重程度</summary>
+public enum SeverityLevel
 {
+    Minor,
+    Major,
+    Critical,
 }

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Lanvirex.Application.Pda.Proxy;
 using Lanvirex.Application.SeedData;
+using Lanvirex.Application.Service.Plc;
 
 namespace Lanvirex.Application;
 
@@ -28,6 +29,8 @@ public class Startup : AppStartup
         
         services.AddApsCustomSeedData();
 
+        services.AddSingleton<OPCUAClient>();
+
         services.Configure<Microsoft.AspNetCore.Http.Features.FormOptions>(options => {
             options.ValueLengthLimit = 10 * 1024 * 1024 * 5;
             options.ValueCountLimit = 10000; 
@@ -43,6 +46,8 @@ public class Startup : AppStartup
         app.UseHarmony();
 
         app.UsePdaProxy();
+
+        app.UseOpcProxy();
 
         SqlSugarExtension.InitEntityTypeNames();
     }

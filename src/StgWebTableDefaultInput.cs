@@ -1,3 +1,4 @@
+using Lanvirex.Core.Converter;
 using Admin.NET.Core;
 using Lanvirex.Application.Model;
 using Newtonsoft.Json;

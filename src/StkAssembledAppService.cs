@@ -456,12 +456,12 @@ public class StkAssembledAppService : StkBaseBillService<StkAssembledApp>, IDyna
             var result = ServiceProvider.GetService<ExternalSyncService>().Push(
                 new EsSyncPushInput2 { BillNo = entity.BillNo, SettingNumber = number, EsType = esType })
                 .GetAwaiter().GetResult().First();
-            if (result.Status != ESHandleStatus.Success)
+            if (result.Status != EsSyncHandleStatus.Success)
             {
                 throw Oops.Bah(result.Message);
             }
 
-            if (result.Status != ESHandleStatus.Success)
+            if (result.Status != EsSyncHandleStatus.Success)
             {
                 throw Oops.Bah(result.Message);
             }

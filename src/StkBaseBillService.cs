@@ -253,7 +253,7 @@ public abstract class StkBaseBillService<TEntity, TPageInputDto, TPageOutputDto>
             EsType = "K3Cloud"
         }).GetAwaiter().GetResult().First();
 
-        if (push.Status != EsHandleStatus.Success)
+        if (push.Status != EsSyncHandleStatus.Success)
         {
             // A failed push throws before the commit, so the transaction is not committed.
             throw Oops.Bah(push.Message!);

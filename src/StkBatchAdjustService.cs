@@ -1,4 +1,3 @@
-using Magicodes.IE.Excel;
 using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Model;
 using Lanvirex.Core.Entity;
@@ -86,28 +85,28 @@ namespace Lanvirex.Application
                 nameof(StkBatchAdjust.WarehouseName),
                 nameof(StkBatchAdjust.PushFlag),
                 nameof(StkBatchAdjust.EsBillNo),
-                nameof(StkBatchAdjust.Entries_Seq),
-                nameof(StkBatchAdjust.Entries_MaterialNumber),
-                nameof(StkBatchAdjust.Entries_MaterialName),
-                nameof(StkBatchAdjust.Entries_SrcBatchNo),
-                nameof(StkBatchAdjust.Entries_SrcProduceDate),
-                nameof(StkBatchAdjust.Entries_SrcExpiryDate),
-                nameof(StkBatchAdjust.Entries_DestBatchNo),
-                nameof(StkBatchAdjust.Entries_DestProduceDate),
-                nameof(StkBatchAdjust.Entries_DestExpiryDate),
-                nameof(StkBatchAdjust.Entries_WhAreaNumber),
-                nameof(StkBatchAdjust.Entries_WhAreaName),
-                nameof(StkBatchAdjust.Entries_WhLocNumber),
-                nameof(StkBatchAdjust.Entries_WhLocName),
-                nameof(StkBatchAdjust.Entries_Qty),
-                nameof(StkBatchAdjust.Entries_UnitNumber),
-                nameof(StkBatchAdjust.Entries_UnitName),
-                nameof(StkBatchAdjust.Entries_ContainerNumber),
-                nameof(StkBatchAdjust.Entries_OwnerNumber),
-                nameof(StkBatchAdjust.Entries_OwnerName),
-                nameof(StkBatchAdjust.Entries_AuxPropValueNumber),
-                nameof(StkBatchAdjust.Entries_AuxPropValueName),
-                nameof(StkBatchAdjust.Entries_EntryMemo),
+                "Entries_Seq",
+                "Entries_MaterialNumber",
+                "Entries_MaterialName",
+                "Entries_SrcBatchNo",
+                "Entries_SrcProduceDate",
+                "Entries_SrcExpiryDate",
+                "Entries_DestBatchNo",
+                "Entries_DestProduceDate",
+                "Entries_DestExpiryDate",
+                "Entries_WhAreaNumber",
+                "Entries_WhAreaName",
+                "Entries_WhLocNumber",
+                "Entries_WhLocName",
+                "Entries_Qty",
+                "Entries_UnitNumber",
+                "Entries_UnitName",
+                "Entries_ContainerNumber",
+                "Entries_OwnerNumber",
+                "Entries_OwnerName",
+                "Entries_AuxPropValueNumber",
+                "Entries_AuxPropValueName",
+                "Entries_EntryMemo",
                 nameof(StkBatchAdjust.CreateTime),
                 nameof(StkBatchAdjust.CreateUserName),
                 nameof(StkBatchAdjust.UpdateTime),
@@ -131,9 +130,9 @@ namespace Lanvirex.Application
             //添加仓库过滤
             query.AddWarehouseFilter(columnInfos, ServiceProvider, nameof(StkBatchAdjust.WarehouseId));
             //添加库区过滤
-            query.AddWhAreaFilter(columnInfos, ServiceProvider, nameof(StkBatchAdjust.Entries_WhAreaId));
+            query.AddWhAreaFilter(columnInfos, ServiceProvider, "Entries_WhAreaId");
             //添加货主过滤
-            query.AddOwnerFilter(columnInfos, ServiceProvider, nameof(StkBatchAdjust.Entries_OwnerId));
+            query.AddOwnerFilter(columnInfos, ServiceProvider, "Entries_OwnerId");
 #nullable restore
             base.BeforeCustomQueryPage(columnInfos, input, query);
         }

@@ -1,6 +1,5 @@
 using Mapster;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Service;
 using SqlSugar;
 
 namespace Lanvirex.Application;

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Model;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Service;
 using System.Linq.Expressions;
 
 namespace Lanvirex.Application;
@@ -79,11 +78,11 @@ public class StkBillTypeService : BaseBdService<StkBillType, StkBillTypeLookupIn
             nameof(StkBillType.Name),
             nameof(StkBillType.EntityName),
             nameof(StkBillType.Description),
-            nameof(StkBaseEntity.IsForbid),
-            nameof(StkBaseEntity.CreateTime),
-            nameof(StkBaseEntity.CreateUserName),
-            nameof(StkBaseEntity.UpdateTime),
-            nameof(StkBaseEntity.UpdateUserName),
+            nameof(StkBillType.IsForbid),
+            nameof(StkBillType.CreateTime),
+            nameof(StkBillType.CreateUserName),
+            nameof(StkBillType.UpdateTime),
+            nameof(StkBillType.UpdateUserName),
         };
     }
 

@@ -6,7 +6,6 @@ using Furion.FriendlyException;
 using Kingdee.CDP.WebApi.SDK;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
-using Lanvirex.Application.Dtos;
 using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Model;
 using Lanvirex.Core;
@@ -108,67 +107,67 @@ public class StkFreezeService : StkBaseBillService<StkFreeze>, IDynamicApiContro
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_MaterialNumber),
+                FieldName = "Entries_MaterialNumber",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_MaterialName),
+                FieldName = "Entries_MaterialName",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_BatchNo),
+                FieldName = "Entries_BatchNo",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_WhAreaNumber),
+                FieldName = "Entries_WhAreaNumber",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_WhAreaName),
+                FieldName = "Entries_WhAreaName",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_WhLocNumber),
+                FieldName = "Entries_WhLocNumber",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_WhLocName),
+                FieldName = "Entries_WhLocName",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_ContainerNumber),
+                FieldName = "Entries_ContainerNumber",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_OwnerNumber),
+                FieldName = "Entries_OwnerNumber",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_OwnerName),
+                FieldName = "Entries_OwnerName",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
             new()
             {
-                FieldName = nameof(StkFreeze.Entries_SrcBillNo),
+                FieldName = "Entries_SrcBillNo",
                 Op = DataQueryOp.Like,
                 InputCtrl = InputCtrlType.Input
             },
@@ -196,30 +195,30 @@ public class StkFreezeService : StkBaseBillService<StkFreeze>, IDynamicApiContro
             nameof(StkFreeze.DepartmentName),
             nameof(StkFreeze.PushFlag),
             nameof(StkFreeze.EsBillNo),
-            nameof(StkFreeze.Entries_Seq),
-            nameof(StkFreeze.Entries_EntryStatus),
-            nameof(StkFreeze.Entries_MaterialNumber),
-            nameof(StkFreeze.Entries_MaterialName),
-            nameof(StkFreeze.Entries_BatchNo),
-            nameof(StkFreeze.Entries_ProduceDate),
-            nameof(StkFreeze.Entries_ExpiryDate),
-            nameof(StkFreeze.Entries_WhAreaNumber),
-            nameof(StkFreeze.Entries_WhAreaName),
-            nameof(StkFreeze.Entries_WhLocNumber),
-            nameof(StkFreeze.Entries_WhLocName),
-            nameof(StkFreeze.Entries_Qty),
-            nameof(StkFreeze.Entries_UnFreezeQty),
-            nameof(StkFreeze.Entries_RemainUnFreezeQty),
-            nameof(StkFreeze.Entries_UnitNumber),
-            nameof(StkFreeze.Entries_UnitName),
-            nameof(StkFreeze.Entries_ContainerNumber),
-            nameof(StkFreeze.Entries_OwnerNumber),
-            nameof(StkFreeze.Entries_OwnerName),
-            nameof(StkFreeze.Entries_AuxPropValueNumber),
-            nameof(StkFreeze.Entries_AuxPropValueName),
-            nameof(StkFreeze.Entries_SrcBillNo),
-            nameof(StkFreeze.Entries_SrcBillEntrySeq),
-            nameof(StkFreeze.Entries_EntryMemo),
+            "Entries_Seq",
+            "Entries_EntryStatus",
+            "Entries_MaterialNumber",
+            "Entries_MaterialName",
+            "Entries_BatchNo",
+            "Entries_ProduceDate",
+            "Entries_ExpiryDate",
+            "Entries_WhAreaNumber",
+            "Entries_WhAreaName",
+            "Entries_WhLocNumber",
+            "Entries_WhLocName",
+            "Entries_Qty",
+            "Entries_UnFreezeQty",
+            "Entries_RemainUnFreezeQty",
+            "Entries_UnitNumber",
+            "Entries_UnitName",
+            "Entries_ContainerNumber",
+            "Entries_OwnerNumber",
+            "Entries_OwnerName",
+            "Entries_AuxPropValueNumber",
+            "Entries_AuxPropValueName",
+            "Entries_SrcBillNo",
+            "Entries_SrcBillEntrySeq",
+            "Entries_EntryMemo",
             nameof(StkFreeze.CreateTime),
             nameof(StkFreeze.CreateUserName),
             nameof(StkFreeze.UpdateTime),
@@ -275,6 +274,7 @@ public class StkFreezeService : StkBaseBillService<StkFreeze>, IDynamicApiContro
 
         foreach (var entry in entity.Entries)
         {
+            entry.RemainUnFreezeQty = entry.Qty - entry.UnFreezeQty;
             // Each entry needs a material, unit, owner, non-zero quantity, area and location. A
             // negative Qty passes this check.
             if (entry.MaterialId == 0)

@@ -1,3 +1,5 @@
+using Lanvirex.Core.Extension;
+
 namespace Lanvirex.Application;
 
 /// <summary>
@@ -90,7 +92,7 @@ public class StkInNoticeBarcodeBuildService : BdBaseBarcodeBuildService, ITransi
         BarcodeCodeRuleRep.Context.Updateable(entries).UpdateColumns(u => new { u.MadeQty, }).ExecuteCommand();
     }
 
-    public override List<(ComboId comboId, decimal canMakeQty)> GetCanMakeQty(string modelKey, List<ComboId> comboIds)
+    public override List<(ComboId ComboId, decimal CanMakeQty)> GetCanMakeQty(string modelKey, List<ComboId> comboIds)
     {
         var entries = BarcodeCodeRuleRep.Context.Queryable<StkInNoticeEntry>()
             .Where(u => comboIds.Select(p => p.EntryId).Contains(u.EntryId)).ToList();

@@ -6,8 +6,6 @@ using Furion.FriendlyException;
 using Mapster;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
-using Lanvirex.Application.DtoValidator;
-using Lanvirex.Application.Enums;
 using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Model;
 using Lanvirex.Core.Entity;
@@ -642,7 +640,7 @@ namespace Lanvirex.Application
             {
                 Date = DateTime.Now,
                 PurchaseBillNo = data.NsBillNo,
-                SupplierId = data.SupplierId,
+                SupplierId = data.SupplierId ?? 0,
                 Supplier = data.Supplier,
                 Owner = data.Entries.First().Owner,
                 OwnerId = data.Entries.First().OwnerId,

@@ -4,8 +4,6 @@ using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Model;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.Service;
-using static Admin.NET.Core.Service.SysTenantService;
 
 namespace Lanvirex.Application
 {
@@ -223,6 +221,69 @@ namespace Lanvirex.Application
             // Wraps one change in a list and returns the value of the first entry the list form
             // returns. Passing isNormal as false skips the task quantity checks.
             return UpdateInventory([stkInvChange], groupName, isNormal).First().Value;
+        }
+
+        /// <summary>
+        /// 库存账批量增减: applies quantity, lock, pre-in and freeze changes together, writes one log
+        /// row per touched inventory row, and returns for each change the first inventory row it
+        /// touched. Increases run before decreases and lock/freeze releases before quantity
+        /// decreases, so a change that both ships and unlocks the same stock passes.
+        /// </summary>
+        [NonAction]
+        public Dictionary<StkInvChange, long> UpdateInventory(List<StkInvChange> stkInvChanges, string groupName, bool isNormal = true)
+        {
+            var mapping = new Dictionary<StkInvChange, long>();
+            if (stkInvChanges.Count == 0)
+            {
+                return mapping;
+            }
+            var invRelInfo = ValidationParameterAndReturnEntity(stkInvChanges);
+            var materialIds = stkInvChanges.Select(u => u.MaterialId).Distinct().ToList();
+            var whLocIds = stkInvChanges.Select(u => u.WhLocId).Distinct().ToList();
+            var invIds = stkInvChanges.Where(u => u.InventoryId.HasValue).Select(u => u.InventoryId!.Value).Distinct().ToList();
+            var invList = Rep.Context.Queryable<StkInventory>()
+                .Where(u => (materialIds.Contains(u.MaterialId) && whLocIds.Contains(u.WhLocId)) || invIds.Contains(u.Id))
+                .OrderBy(u => u.Id).ToList();
+
+            var results = new List<InvChangeExecResult>
+            {
+                QtyPlus(stkInvChanges, invList, groupName, invRelInfo),
+                PreInQtyPlus(stkInvChanges, invList, groupName, invRelInfo),
+                LockQtyMinus(stkInvChanges, invList, groupName, invRelInfo),
+                FreezeQtyMinus(stkInvChanges, invList, groupName, invRelInfo),
+                PreInQtyMinus(stkInvChanges, invList, groupName, invRelInfo),
+                QtyMinus(stkInvChanges, invList, groupName, invRelInfo),
+                LockQtyPlus(stkInvChanges, invList, groupName, invRelInfo),
+                FreezeQtyPlus(stkInvChanges, invList, groupName, invRelInfo),
+            };
+            var addInvList = results.SelectMany(u => u.AddInvList).Distinct().ToList();
+            var updateInvList = results.SelectMany(u => u.UpdateInvList).Distinct().Except(addInvList).ToList();
+            CheckLockQtyOverQty(addInvList.Concat(updateInvList).ToList(), invRelInfo);
+
+            using var tran = Rep.RootContext.CreateContext(Rep.Context.Ado.IsNoTran());
+            var now = DateTime.Now;
+            addInvList.ForEach(u => { u.CreateTime = now; u.CreateUserId = CurUserId; u.CreateUserName = CurUserName; u.TenantId ??= ServiceProvider.GetService<UserManager>().TenantId; });
+            updateInvList.ForEach(u => { u.UpdateTime = now; u.UpdateUserId = CurUserId; u.UpdateUserName = CurUserName; });
+            if (addInvList.Count > 0) Rep.Context.Insertable(addInvList).ExecuteCommand();
+            if (updateInvList.Count > 0) Rep.Context.Updateable(updateInvList).ExecuteCommand();
+            var invLogs = results.SelectMany(u => u.AddInvLogList).ToList();
+            var invLockLogs = results.SelectMany(u => u.AddInvLockLogList).ToList();
+            var invPreInLogs = results.SelectMany(u => u.AddInvPreInLogList).ToList();
+            var invFreezeLogs = results.SelectMany(u => u.AddInvFreezeLogList).ToList();
+            if (invLogs.Count > 0) Rep.Context.Insertable(invLogs).ExecuteCommand();
+            if (invLockLogs.Count > 0) Rep.Context.Insertable(invLockLogs).ExecuteCommand();
+            if (invPreInLogs.Count > 0) Rep.Context.Insertable(invPreInLogs).ExecuteCommand();
+            if (invFreezeLogs.Count > 0) Rep.Context.Insertable(invFreezeLogs).ExecuteCommand();
+            tran.Commit();
+
+            foreach (var result in results)
+            {
+                foreach (var item in result.InvChangeAndInvIdMapping)
+                {
+                    mapping.TryAdd(item.Key, item.Value);
+                }
+            }
+            return mapping;
         }
 
         /// <summary>
@@ -1248,7 +1309,7 @@ namespace Lanvirex.Application
             // 基于内部关系表查询涉及的单据信息
             var taskLockInv = await Rep.Context.Queryable<StkTaskEntry>()
                 .LeftJoin<StkTask>((te, t) => te.Id == t.Id)
-                .Where((te, t) => te.RelLockInvId == input.Id && (te.EntryStatus == DocumentStatus.Audited || te.EntryStatus == DocumentStatus.PartialExecuted))
+                .Where((te, t) => te.RelLockInvId == input.Id && (te.EntryStatus == StkTaskEntryStatus.Unexec || te.EntryStatus == StkTaskEntryStatus.Executing))
                 .Select((te, t) => new
                 {
                     te.Id,

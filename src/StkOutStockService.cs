@@ -885,7 +885,7 @@ public class StkOutStockService : StkBaseBillService<StkOutStock>, IDynamicApiCo
             var result = syncService.Push(new Application.ExternalSystem.Dto.EsSyncPushInput2 { BillNo = entity.BillNo, SettingNumber = settingNumber, EsType = esType }).GetAwaiter().GetResult().First();
             // Any outcome other than Success is reported as a failure for this id. Other ids in
             // the same call still run.
-            if (result.Status != Application.EsSyncHandleStatus.Success) throw Oops.Bah(result.Message);
+            if (result.Status != ExternalSystem.Dto.EsSyncHandleStatus.Success) throw Oops.Bah(result.Message);
             return result.Message;
         }));
     }

@@ -1,3 +1,6 @@
+using Yitter.IdGenerator;
+using Lanvirex.Application.ErrorCodes;
+using Lanvirex.Core.Extension;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Lanvirex.Application;

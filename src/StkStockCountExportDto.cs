@@ -34,7 +34,7 @@ namespace Lanvirex.Application
         /// 盘点状态
         /// </summary>
         [ExporterHeader(DisplayName = "盘点状态")]
-        public StkStockCountStatus StockCountStatus { get; set; }
+        public StockCountStatus StockCountStatus { get; set; }
 
         /// <summary>
         /// 仓库编码

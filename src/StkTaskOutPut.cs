@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Admin.NET.Core;
 using Magicodes.ExporterAndImporter.Core;
 using Mapster;
-using Lanvirex.Core.Const;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 

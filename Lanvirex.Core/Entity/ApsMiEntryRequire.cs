@@ -1,6 +1,13 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class ApsMiEntryRequire
+/// <summary>排程明细的日需求数量</summary>
+[SugarTable(null, "排程明细需求")]
+public class ApsMiEntryRequire : EntityTenant
 {
     public long ApsMiEntryId { get; set; }
+    public int Qty { get; set; }
 }

@@ -1,13 +1,15 @@
 using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class ApsMiVersion : EntityBase
+/// <summary>排程版本：保存某时刻的排程数据（JSON）</summary>
+[SugarTable(null, "排程版本")]
+public class ApsMiVersion : EntityTenant
 {
-    public static string Version { get; set; }
-    public static DateTime? CreateTime { get; set; }
-    public static bool IsTemp { get; set; }
-    public static string CreateUserName { get; set; }
-    public long Id { get; set; }
+    public string Version { get; set; }
+    public bool IsTemp { get; set; }
+    [SugarColumn(ColumnDataType = "text")]
     public string Data { get; set; }
 }

@@ -1,7 +1,12 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class ApsSlotTime
+/// <summary>作业切换时间</summary>
+[SugarTable(null, "作业切换时间")]
+public class ApsSlotTime : EntityTenant
 {
-    public long Id { get; set; }
-    public DateTime? Time { get; set; }
+    public decimal? Time { get; set; }
 }

@@ -1,6 +1,11 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class ApsWorkTimeSetting
+/// <summary>工作时间设置</summary>
+[SugarTable(null, "工作时间设置")]
+public class ApsWorkTimeSetting : EntityTenant
 {
-    public long Id { get; set; }
 }

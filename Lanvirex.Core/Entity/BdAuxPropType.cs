@@ -1,13 +1,14 @@
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class BdAuxPropType : BdEntityBase
+/// <summary>
+/// 辅助属性类型：文本输入，或从其辅助属性中选择
+/// </summary>
+[SugarTable("Bd_AuxPropType", "辅助属性类型")]
+public class BdAuxPropType : EsBdEntityBase
 {
-    public bool IsForbid { get; set; }
-    public string Number { get; set; }
-    public string Name { get; set; }
+    [SugarColumn(ColumnDescription = "录入方式")]
     public BdAuxPropTypeInputType InputType { get; set; }
-    public string Description { get; set; }
-    public long Id { get; set; }
 }

@@ -1,6 +1,10 @@
 namespace Lanvirex.Core.Entity;
 
-public class BdBarcodeFuncKey
+/// <summary>
+/// 条码功能点Key（条码生成服务以 "BdBarcodeFuncKey:{Key}" 注册）
+/// </summary>
+public static class BdBarcodeFuncKey
 {
-    public static string stkReceive { get; set; }
+    /// <summary>收货单</summary>
+    public const string stkReceive = nameof(stkReceive);
 }

@@ -1,21 +1,51 @@
 using Admin.NET.Core;
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class BdBatchFile : EntityBase
+/// <summary>
+/// 批号档案：物料+批号一条，追踪分录记录经过它的单据
+/// </summary>
+[SugarTable("Bd_BatchFile", "批号档案")]
+public class BdBatchFile : EntityTenant
 {
-    public static string BatchNo { get; set; }
-    public static BdBatchStatus BatchStatus { get; set; }
-    public static DateTime? ProduceDate { get; set; }
-    public static DateTime? ExpiryDate { get; set; }
-    public static DateTime? CreateTime { get; set; }
-    public static string CreateUserName { get; set; }
-    public static string Memo { get; set; }
-    public long Id { get; set; }
+    [SugarColumn(ColumnDescription = "批号", Length = 64)]
+    public string BatchNo { get; set; }
+
+    [SugarColumn(ColumnDescription = "物料Id")]
     public long MaterialId { get; set; }
-    public long SupplierId { get; set; }
-    public long CustomerId { get; set; }
+
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
+
+    [SugarColumn(ColumnDescription = "生产日期", IsNullable = true)]
+    public DateTime? ProduceDate { get; set; }
+
+    [SugarColumn(ColumnDescription = "有效期至", IsNullable = true)]
+    public DateTime? ExpiryDate { get; set; }
+
+    [SugarColumn(ColumnDescription = "供应商Id", IsNullable = true)]
+    public long? SupplierId { get; set; }
+
+    [Navigate(NavigateType.OneToOne, nameof(SupplierId))]
+    public BdSupplier Supplier { get; set; }
+
+    [SugarColumn(ColumnDescription = "客户Id", IsNullable = true)]
+    public long? CustomerId { get; set; }
+
+    [Navigate(NavigateType.OneToOne, nameof(CustomerId))]
+    public BdCustomer Customer { get; set; }
+
+    [SugarColumn(ColumnDescription = "入库日期", IsNullable = true)]
     public DateTime? InStockDate { get; set; }
+
+    [SugarColumn(ColumnDescription = "批号状态")]
+    public BdBatchStatus BatchStatus { get; set; }
+
+    [SugarColumn(ColumnDescription = "备注", Length = 512, IsNullable = true)]
+    public string Memo { get; set; }
+
+    [Navigate(NavigateType.OneToMany, nameof(BdBatchFileTraceEntry.Id))]
     public List<BdBatchFileTraceEntry> TraceEntries { get; set; }
 }

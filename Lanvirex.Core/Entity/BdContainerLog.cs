@@ -1,14 +1,42 @@
 using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class BdContainerLog : EntityBase
+/// <summary>
+/// 容器日志：条码绑定到容器或从容器解绑
+/// </summary>
+[SugarTable("Bd_ContainerLog", "容器日志")]
+public class BdContainerLog : EntityTenant
 {
-    public static string ContainerNumber { get; set; }
-    public static string Barcode { get; set; }
-    public static string LogType { get; set; }
-    public static string BatchNo { get; set; }
-    public static string CreateUserName { get; set; }
-    public static DateTime? CreateTime { get; set; }
-    public static long OpTranId { get; set; }
+    [SugarColumn(ColumnDescription = "操作交易号")]
+    public long OpTranId { get; set; }
+
+    [SugarColumn(ColumnDescription = "日志类型")]
+    public BdContainerLogType LogType { get; set; }
+
+    [SugarColumn(ColumnDescription = "容器Id")]
+    public long ContainerId { get; set; }
+
+    [SugarColumn(ColumnDescription = "容器编码", Length = 64, IsNullable = true)]
+    public string ContainerNumber { get; set; }
+
+    [SugarColumn(ColumnDescription = "条码Id")]
+    public long BarcodeId { get; set; }
+
+    [SugarColumn(ColumnDescription = "条码", Length = 128, IsNullable = true)]
+    public string Barcode { get; set; }
+
+    [SugarColumn(ColumnDescription = "物料Id", IsNullable = true)]
+    public long? MaterialId { get; set; }
+
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
+
+    [SugarColumn(ColumnDescription = "批号", Length = 64, IsNullable = true)]
+    public string BatchNo { get; set; }
+
+    [SugarColumn(ColumnDescription = "数量")]
+    public decimal Qty { get; set; }
 }

@@ -1,16 +1,16 @@
-using Admin.NET.Core;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class BdCustomer : EntityBase
+/// <summary>
+/// 客户
+/// </summary>
+[SugarTable("Bd_Customer", "客户")]
+public class BdCustomer : EsBdEntityBase
 {
-    public string Number { get; set; }
-    public string Name { get; set; }
-    public bool IsForbid { get; set; }
-    public string EsNumber { get; set; }
-    public string EsId { get; set; }
-    public static string Description { get; set; }
-    public string NsNumber { get; set; }
-    public long Id { get; set; }
+    [SugarColumn(ColumnDescription = "NS主键Id", Length = 64, IsNullable = true)]
     public string NsId { get; set; }
+
+    [SugarColumn(ColumnDescription = "NS编码", Length = 64, IsNullable = true)]
+    public string NsNumber { get; set; }
 }

@@ -1,11 +1,25 @@
-using Admin.NET.Core;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class BdDataGroup : EntityBase
+/// <summary>
+/// 数据分组（树形，按 GroupKey 区分用途，Pid 为 0 表示顶层）
+/// </summary>
+[SugarTable("Bd_DataGroup", "数据分组")]
+public class BdDataGroup : BdEntityBase
 {
-    public object[] Number { get; set; }
-    public int Pid { get; set; }
-    public long Id { get; set; }
+    [SugarColumn(ColumnDescription = "上级分组Id")]
+    public long Pid { get; set; }
+
+    [SugarColumn(ColumnDescription = "分组标识", Length = 128, IsNullable = true)]
     public string GroupKey { get; set; }
+
+    [SugarColumn(IsIgnore = true)]
+    public List<BdDataGroup> Children { get; set; }
+
+    [SugarColumn(ColumnDescription = "复检周期(天)", IsNullable = true)]
+    public int? InspectionCycle { get; set; }
+
+    [SugarColumn(ColumnDescription = "分组值", Length = 128, IsNullable = true)]
+    public string GroupValue { get; set; }
 }

@@ -1,16 +1,22 @@
-using Admin.NET.Core;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class BdDepartment : EntityBase
+/// <summary>
+/// 部门
+/// </summary>
+[SugarTable("Bd_Department", "部门")]
+public class BdDepartment : EsBdEntityBase
 {
-    public string Number { get; set; }
-    public string Name { get; set; }
-    public bool IsForbid { get; set; }
-    public string EsNumber { get; set; }
-    public string EsId { get; set; }
-    public static long Id { get; set; }
-    public static string FullName { get; set; }
-    public static string Parent { get; set; }
-    public static string Description { get; set; }
+    [SugarColumn(ColumnDescription = "全称", Length = 256, IsNullable = true)]
+    public string FullName { get; set; }
+
+    [SugarColumn(ColumnDescription = "上级部门Id", IsNullable = true)]
+    public long? ParentId { get; set; }
+
+    [Navigate(NavigateType.OneToOne, nameof(ParentId))]
+    public BdDepartment Parent { get; set; }
+
+    [SugarColumn(ColumnDescription = "是否质量部门")]
+    public bool IsQcDepartment { get; set; }
 }

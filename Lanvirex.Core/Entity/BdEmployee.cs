@@ -1,17 +1,25 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class BdEmployee : BdEntityBase
+/// <summary>
+/// 员工，可绑定一个系统用户
+/// </summary>
+[SugarTable("Bd_Employee", "员工")]
+public class BdEmployee : EsBdEntityBase
 {
-    public long BindUserId { get; set; }
-    public bool IsForbid { get; set; }
-    public string Number { get; set; }
-    public int Id { get; set; }
-    public string Name { get; set; }
-    public static string Department { get; set; }
-    public static string BindUserName { get; set; }
-    public static long EsId { get; set; }
-    public static string EsNumber { get; set; }
-    public static string Description { get; set; }
-    public static string? JobNumber { get; set; }
-    public long OperEmpId { get; set; }
+    [SugarColumn(ColumnDescription = "部门Id", IsNullable = true)]
+    public long? DepartmentId { get; set; }
+
+    [Navigate(NavigateType.OneToOne, nameof(DepartmentId))]
+    public BdDepartment Department { get; set; }
+
+    [SugarColumn(ColumnDescription = "绑定用户Id", IsNullable = true)]
+    public long? BindUserId { get; set; }
+
+    [SugarColumn(ColumnDescription = "绑定用户姓名", Length = 64, IsNullable = true)]
+    public string BindUserName { get; set; }
+
+    [SugarColumn(ColumnDescription = "员工任岗编码", Length = 64, IsNullable = true)]
+    public string? JobNumber { get; set; }
 }

@@ -1,7 +1,16 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class BdMaterialEntry
+/// <summary>
+/// 物料的客户分录（Id 为所属物料）
+/// </summary>
+[SugarTable("Bd_MaterialEntry", "物料客户分录")]
+public class BdMaterialEntry : EntryEntityBase
 {
-    public long Id { get; set; }
+    [SugarColumn(ColumnDescription = "客户Id")]
     public long CustomerId { get; set; }
+
+    [Navigate(NavigateType.OneToOne, nameof(CustomerId))]
+    public BdCustomer Customer { get; set; }
 }

@@ -1,13 +1,16 @@
-using Admin.NET.Core;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class BdMaterialGroup : EntityBase
+/// <summary>
+/// 物料分组（树形，Pid 为 0 表示顶层）
+/// </summary>
+[SugarTable("Bd_MaterialGroup", "物料分组")]
+public class BdMaterialGroup : EsBdEntityBase
 {
-    public object[] Number { get; set; }
-    public int Pid { get; set; }
-    public long Id { get; set; }
-    public static string Name { get; set; }
-    public static string Description { get; set; }
-    public bool IsForbid { get; set; }
+    [SugarColumn(ColumnDescription = "上级分组Id")]
+    public long Pid { get; set; }
+
+    [SugarColumn(IsIgnore = true)]
+    public List<BdMaterialGroup> Children { get; set; }
 }

@@ -1,11 +1,11 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class BdOrganization : BdEntityBase
+/// <summary>
+/// 组织
+/// </summary>
+[SugarTable("Bd_Organization", "组织")]
+public class BdOrganization : EsBdEntityBase
 {
-    public int Id { get; set; }
-    public string Number { get; set; }
-    public string Name { get; set; }
-    public string EsNumber { get; set; }
-    public bool IsForbid { get; set; }
-    public string EsId { get; set; }
 }

@@ -1,12 +1,16 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class BdOwner : BdEntityBase
+/// <summary>
+/// 货主
+/// </summary>
+[SugarTable("Bd_Owner", "货主")]
+public class BdOwner : EsBdEntityBase
 {
-    public bool IsForbid { get; set; }
-    public long Id { get; set; }
-    public string Number { get; set; }
-    public string NsNumber { get; set; }
-    public string Name { get; set; }
+    [SugarColumn(ColumnDescription = "NS主键Id", Length = 64, IsNullable = true)]
     public string NsId { get; set; }
-    public string EsNumber { get; set; }
+
+    [SugarColumn(ColumnDescription = "NS编码", Length = 64, IsNullable = true)]
+    public string NsNumber { get; set; }
 }

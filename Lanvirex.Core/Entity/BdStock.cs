@@ -1,10 +1,11 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class BdStock : BdEntityBase
+/// <summary>
+/// 外部系统仓库（演示模型用）
+/// </summary>
+[SugarTable("Bd_Stock", "外部系统仓库")]
+public class BdStock : EsBdEntityBase
 {
-    public string Number { get; set; }
-    public string Name { get; set; }
-    public bool IsForbid { get; set; }
-    public string EsNumber { get; set; }
-    public string EsId { get; set; }
 }

@@ -1,5 +1,16 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class BdStockLoc : BdEntityBase
+/// <summary>
+/// 外部系统仓位
+/// </summary>
+[SugarTable("Bd_StockLoc", "外部系统仓位")]
+public class BdStockLoc : EsBdEntityBase
 {
+    [SugarColumn(ColumnDescription = "仓库Id", IsNullable = true)]
+    public long? StockId { get; set; }
+
+    [Navigate(NavigateType.OneToOne, nameof(StockId))]
+    public BdStock Stock { get; set; }
 }

@@ -1,13 +1,16 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class BdSupplier : BdEntityBase
+/// <summary>
+/// 供应商
+/// </summary>
+[SugarTable("Bd_Supplier", "供应商")]
+public class BdSupplier : EsBdEntityBase
 {
-    public long SupplierId { get; set; }
-    public string Number { get; set; }
-    public string NsNumber { get; set; }
-    public long Id { get; set; }
-    public string Name { get; set; }
+    [SugarColumn(ColumnDescription = "NS主键Id", Length = 64, IsNullable = true)]
     public string NsId { get; set; }
-    public bool IsForbid { get; set; }
-    public string EsNumber { get; set; }
+
+    [SugarColumn(ColumnDescription = "NS编码", Length = 64, IsNullable = true)]
+    public string NsNumber { get; set; }
 }

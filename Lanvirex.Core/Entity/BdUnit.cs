@@ -1,14 +1,20 @@
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class BdUnit : BdEntityBase
+/// <summary>
+/// 单位：基本单位，或以一个基本单位为基准的单位
+/// </summary>
+[SugarTable("Bd_Unit", "单位")]
+public class BdUnit : EsBdEntityBase
 {
-    public string Number { get; set; }
+    [SugarColumn(ColumnDescription = "单位类型")]
     public UnitType UnitType { get; set; }
-    public long BaseUnitId { get; set; }
-    public string EsNumber { get; set; }
-    public bool IsForbid { get; set; }
-    public long Id { get; set; }
-    public bool EsId { get; set; }
+
+    [SugarColumn(ColumnDescription = "基准单位Id", IsNullable = true)]
+    public long? BaseUnitId { get; set; }
+
+    [Navigate(NavigateType.OneToOne, nameof(BaseUnitId))]
+    public BdUnit BaseUnit { get; set; }
 }

@@ -1,10 +1,16 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class BdWarehouse : BdEntityBase
+/// <summary>
+/// 仓库
+/// </summary>
+[SugarTable("Bd_Warehouse", "仓库")]
+public class BdWarehouse : EsBdEntityBase
 {
-    public long Id { get; set; }
-    public string EsNumber { get; set; }
-    public string Number { get; set; }
-    public long EsId { get; set; }
-    public bool IsForbid { get; set; }
+    [SugarColumn(ColumnDescription = "NS主键Id", Length = 64, IsNullable = true)]
+    public string NsId { get; set; }
+
+    [SugarColumn(ColumnDescription = "NS编码", Length = 64, IsNullable = true)]
+    public string NsNumber { get; set; }
 }

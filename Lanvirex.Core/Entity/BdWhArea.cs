@@ -1,17 +1,29 @@
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class BdWhArea : BdEntityBase
+/// <summary>
+/// 库区，属于一个仓库
+/// </summary>
+[SugarTable("Bd_WhArea", "库区")]
+public class BdWhArea : EsBdEntityBase
 {
-    public long Id { get; set; }
-    public string Number { get; set; }
-    public string Name { get; set; }
+    [SugarColumn(ColumnDescription = "仓库Id")]
     public long WarehouseId { get; set; }
-    public string EsNumber { get; set; }
-    public bool IsForbid { get; set; }
-    public string NsNumber { get; set; }
-    public string NsId { get; set; }
-    public long EsId { get; set; }
+
+    [Navigate(NavigateType.OneToOne, nameof(WarehouseId))]
+    public BdWarehouse Warehouse { get; set; }
+
+    [SugarColumn(ColumnDescription = "库区类型", IsNullable = true)]
     public BdWhAreaType WhAreaType { get; set; }
+
+    [SugarColumn(ColumnDescription = "负责人", Length = 64, IsNullable = true)]
+    public string Director { get; set; }
+
+    [SugarColumn(ColumnDescription = "NS主键Id", Length = 64, IsNullable = true)]
+    public string NsId { get; set; }
+
+    [SugarColumn(ColumnDescription = "NS编码", Length = 64, IsNullable = true)]
+    public string NsNumber { get; set; }
 }

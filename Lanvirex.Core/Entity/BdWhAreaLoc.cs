@@ -1,12 +1,15 @@
 namespace Lanvirex.Core.Entity;
 
+/// <summary>
+/// 库区与库位的组合（查询视图行，非表）
+/// </summary>
 public class BdWhAreaLoc
 {
-    public static long WhAreaId { get; set; }
-    public static string WhAreaNumber { get; set; }
-    public static string WhAreaName { get; set; }
-    public static long WhLocId { get; set; }
-    public static string WhLocNumber { get; set; }
-    public static string WhLocName { get; set; }
-    public static string WhAreaLoc { get; set; }
+    public long WhAreaId { get; set; }
+    public string WhAreaNumber { get; set; }
+    public string WhAreaName { get; set; }
+    public long? WhLocId { get; set; }
+    public string WhLocNumber { get; set; }
+    public string WhLocName { get; set; }
+    public string WhAreaLoc { get; set; }
 }

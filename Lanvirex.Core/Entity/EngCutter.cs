@@ -1,25 +1,34 @@
+using Admin.NET.Core;
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
+/// <summary>模具/刀具</summary>
+[SugarTable(null, "模具刀具")]
 public class EngCutter : BdEntityBase
 {
-    public static string Number { get; set; }
-    public static string Name { get; set; }
-    public static string Description { get; set; }
-    public static string Specification { get; set; }
-    public static EngCutterStatus CutterStatus { get; set; }
-    public static string Department { get; set; }
-    public static string Lifespan { get; set; }
-    public static string LifespanUnit { get; set; }
-    public static string LifespanUse { get; set; }
-    public static decimal PurchaseValue { get; set; }
-    public static DateTime? PurchaseDate { get; set; }
-    public static string WhArea { get; set; }
-    public static string WhLoc { get; set; }
-    public static string OrderBillNo { get; set; }
-    public static string Oper { get; set; }
-    public static DateTime? OutboundDate { get; set; }
-    public long Id { get; set; }
-    public long OperId { get; set; }
+    public string Specification { get; set; }
+    public EngCutterStatus CutterStatus { get; set; }
+    public long? DepartmentId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(DepartmentId))]
+    public BdDepartment Department { get; set; }
+    /// <summary>寿命</summary>
+    public decimal Lifespan { get; set; }
+    public string LifespanUnit { get; set; }
+    /// <summary>已使用寿命</summary>
+    public decimal LifespanUse { get; set; }
+    public decimal PurchaseValue { get; set; }
+    public DateTime? PurchaseDate { get; set; }
+    public long? WhAreaId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
+    public BdWhArea WhArea { get; set; }
+    public long? WhLocId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
+    public BdWhLoc WhLoc { get; set; }
+    public string OrderBillNo { get; set; }
+    public long? OperId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OperId))]
+    public EngOper Oper { get; set; }
+    public DateTime? OutboundDate { get; set; }
 }

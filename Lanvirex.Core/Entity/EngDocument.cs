@@ -1,25 +1,37 @@
 using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class EngDocument : EntityBase
+/// <summary>工程资料：上传的文件，按资料组的命名规则从文件名解析出物料、工序和版本</summary>
+[SugarTable(null, "工程资料")]
+public class EngDocument : EntityTenant
 {
-    public static object[] FileName { get; set; }
-    public static string MaterialNumber { get; set; }
-    public static string MaterialName { get; set; }
-    public static string OperNumber { get; set; }
-    public static string OperName { get; set; }
-    public static string FileSuffix { get; set; }
-    public static string Status { get; set; }
-    public static decimal? Version { get; set; }
-    public static DateTime? CreateTime { get; set; }
-    public static string CreateUserName { get; set; }
+    public string FileName { get; set; }
+    [SugarColumn(IsIgnore = true)]
+    public string FileSuffix => File?.Suffix;
     public long FileId { get; set; }
-    public long Id { get; set; }
-    public long ApproveUserId { get; set; }
-    public string ApproveUserName { get; set; }
-    public DateTime ApproveTime { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(FileId))]
+    public SysFile File { get; set; }
     public long DocumentGroupId { get; set; }
-    public long MaterialId { get; set; }
-    public long OperId { get; set; }
+    public long? MaterialId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
+    [SugarColumn(IsIgnore = true)]
+    public string MaterialNumber => Material?.Number;
+    [SugarColumn(IsIgnore = true)]
+    public string MaterialName => Material?.Name;
+    public long? OperId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OperId))]
+    public EngOper Oper { get; set; }
+    [SugarColumn(IsIgnore = true)]
+    public string OperNumber => Oper?.Number;
+    [SugarColumn(IsIgnore = true)]
+    public string OperName => Oper?.Name;
+    public decimal? Version { get; set; }
+    public EngDocumentStatus Status { get; set; }
+    public long? ApproveUserId { get; set; }
+    public string ApproveUserName { get; set; }
+    public DateTime? ApproveTime { get; set; }
 }

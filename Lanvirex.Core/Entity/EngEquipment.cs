@@ -1,20 +1,26 @@
+using Admin.NET.Core;
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
+/// <summary>设备</summary>
+[SugarTable(null, "设备")]
 public class EngEquipment : BdEntityBase
 {
-    public string Number { get; set; }
-    public string Name { get; set; }
-    public static long DispatchId { get; set; }
-    public static EngEquipmentType Type { get; set; }
-    public static EngEquipmentStatus Status { get; set; }
-    public long EquipmentId { get; set; }
-    public int Id { get; set; }
-    public long EquipmentGroupId { get; set; }
-    public static string Specification { get; set; }
-    public static string Brand { get; set; }
-    public static string Manufacturer { get; set; }
-    public static DateTime? BeginUseDate { get; set; }
-    public static bool IsForbid { get; set; }
+    public EngEquipmentType Type { get; set; }
+    public EngEquipmentStatus Status { get; set; }
+    public string Specification { get; set; }
+    public string Brand { get; set; }
+    public string Manufacturer { get; set; }
+    public DateTime? BeginUseDate { get; set; }
+    public long? DepartmentId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(DepartmentId))]
+    public BdDepartment Department { get; set; }
+    public long? EquipmentGroupId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(EquipmentGroupId))]
+    public EngEquipment EquipmentGroup { get; set; }
+    public long? DispatchId { get; set; }
+    /// <summary>生产机台接口的访问令牌</summary>
+    public string AccessToken { get; set; }
 }

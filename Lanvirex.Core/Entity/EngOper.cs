@@ -1,24 +1,33 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
+/// <summary>工序</summary>
+[SugarTable(null, "工序")]
 public class EngOper : BdEntityBase
 {
-    public long Id { get; set; }
-    public static string Number { get; set; }
-    public static string Name { get; set; }
-    public static string WorkshopNumber { get; set; }
-    public static string WorkshopName { get; set; }
-    public static string Description { get; set; }
-    public static bool IsForbid { get; set; }
-    public static DateTime? WorkTime { get; set; }
-    public static bool NeedEquipment { get; set; }
-    public static bool NeedCutter { get; set; }
-    public static bool IsLastInspect { get; set; }
-    public static bool IsFirstInspect { get; set; }
-    public static bool IsOutSrc { get; set; }
-    public static bool IsPreOperStartCheck { get; set; }
-    public static bool IsCollectEquipmentImage { get; set; }
-    public static bool IsCheckPassStation { get; set; }
-    public static bool IsBindRawMaterialBarcode { get; set; }
-    public static bool IsEquipmentApiReceive { get; set; }
-    public IEnumerable<object> EquipmentEntries { get; set; }
+    public long? OperCategoryId { get; set; }
+    public long? WorkshopId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WorkshopId))]
+    public BdDepartment Workshop { get; set; }
+    [SugarColumn(IsIgnore = true)]
+    public string WorkshopNumber => Workshop?.Number;
+    [SugarColumn(IsIgnore = true)]
+    public string WorkshopName => Workshop?.Name;
+    /// <summary>标准工时（分钟）</summary>
+    public decimal WorkTime { get; set; }
+    public bool NeedEquipment { get; set; }
+    public bool NeedCutter { get; set; }
+    public bool IsLastInspect { get; set; }
+    public bool IsFirstInspect { get; set; }
+    public bool IsOutSrc { get; set; }
+    public bool IsPreOperStartCheck { get; set; }
+    public bool IsCollectEquipmentImage { get; set; }
+    public bool IsCheckPassStation { get; set; }
+    public bool IsBindRawMaterialBarcode { get; set; }
+    public bool IsEquipmentApiReceive { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(EngOperEquipmentEntry.Id))]
+    public List<EngOperEquipmentEntry> EquipmentEntries { get; set; }
 }

@@ -1,7 +1,13 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class EsBdEntityBase
+/// <summary>外部系统基础资料的基类：外部系统主键 Id 与编码（拉取服务按其名称匹配本地对象）</summary>
+public abstract class EsBdEntityBase : BdEntityBase
 {
-    public static long EsId { get; set; }
-    public static string EsNumber { get; set; }
+    [SugarColumn(ColumnDescription = "外部系统主键Id", Length = 64, IsNullable = true)]
+    public virtual string EsId { get; set; }
+
+    [SugarColumn(ColumnDescription = "外部系统编码", Length = 64, IsNullable = true)]
+    public virtual string EsNumber { get; set; }
 }

@@ -1,6 +1,7 @@
 namespace Lanvirex.Core.Entity;
 
-public class EsBillBase
+/// <summary>外部系统单据的编码字段（拉取服务按其名称匹配本地对象）</summary>
+public abstract class EsBillBase
 {
-    public static string EsNumber { get; set; }
+    public virtual string EsNumber { get; set; }
 }

@@ -1,7 +1,8 @@
 namespace Lanvirex.Core.Entity;
 
-public class EsBillEntityBase
+/// <summary>外部系统单据的单号字段（拉取服务按其名称匹配本地对象）</summary>
+public abstract class EsBillEntityBase
 {
-    public static string EsBillNo { get; set; }
-    public static string BillNo { get; set; }
+    public virtual string BillNo { get; set; }
+    public virtual string EsBillNo { get; set; }
 }

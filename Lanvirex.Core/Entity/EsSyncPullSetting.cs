@@ -1,16 +1,33 @@
 using Admin.NET.Core;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class EsSyncPullSetting : EntityBase
+/// <summary>外部系统拉取设置：编码对应拉取服务的命名 "EsType:Number"，明细为字段映射</summary>
+[SugarTable(null, "外部系统拉取设置")]
+public class EsSyncPullSetting : EntityTenant
 {
-    public static string Number { get; set; }
-    public static string Name { get; set; }
-    public static string EsType { get; set; }
-    public static DateTime LastPullTime { get; set; }
-    public static string EsBizFilter { get; set; }
-    public static string Memo { get; set; }
-    public static DateTime? CreateTime { get; set; }
+    [SugarColumn(ColumnDescription = "编码", Length = 64)]
+    public string Number { get; set; }
+
+    [SugarColumn(ColumnDescription = "名称", Length = 256, IsNullable = true)]
+    public string Name { get; set; }
+
+    [SugarColumn(ColumnDescription = "外部系统类型", Length = 64, IsNullable = true)]
+    public string EsType { get; set; }
+
+    [SugarColumn(ColumnDescription = "外部业务对象标识", Length = 256, IsNullable = true)]
     public string EsBizKey { get; set; }
-    public long Id { get; set; }
+
+    [SugarColumn(ColumnDescription = "外部业务过滤条件", Length = 2000, IsNullable = true)]
+    public string EsBizFilter { get; set; }
+
+    [SugarColumn(ColumnDescription = "最后拉取时间")]
+    public DateTime LastPullTime { get; set; }
+
+    [SugarColumn(ColumnDescription = "备注", Length = 512, IsNullable = true)]
+    public string Memo { get; set; }
+
+    [Navigate(NavigateType.OneToMany, nameof(EsSyncPullSettingEntry.Id))]
+    public List<EsSyncPullSettingEntry> Entries { get; set; }
 }

@@ -1,11 +1,14 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class PrdCellBindRecord
+/// <summary>电芯绑定记录：电芯条码与其分容/测试数据</summary>
+[SugarTable(null, "电芯绑定记录")]
+public class PrdCellBindRecord : EntityTenant
 {
     public string Sn { get; set; }
-    public bool IsDelete { get; set; }
-    public DateTime? CreateTime { get; set; }
-    public long Id { get; set; }
     public string BatchCode { get; set; }
     public string Result { get; set; }
     public string Grade { get; set; }

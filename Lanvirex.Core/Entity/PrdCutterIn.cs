@@ -1,10 +1,15 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class PrdCutterIn
+/// <summary>模具刀具入库单</summary>
+[SugarTable(null, "模具刀具入库单")]
+public class PrdCutterIn : BillEntityBase
 {
-    public DateTime Date { get; set; }
-    public long EmployeeId { get; set; }
-    public long DepartmentId { get; set; }
-    public string Memo { get; set; }
+    public long? EmployeeId { get; set; }
+    public long? DepartmentId { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(PrdCutterInEntry.Id))]
     public List<PrdCutterInEntry> Entries { get; set; }
 }

@@ -1,14 +1,20 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class PrdCutterOutEntry
+/// <summary>模具刀具出库单明细</summary>
+[SugarTable(null, "模具刀具出库单明细")]
+public class PrdCutterOutEntry : EntryEntityBase
 {
-    public int EntryId { get; set; }
-    public int Id { get; set; }
-    public int Seq { get; set; }
     public long CutterId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(CutterId))]
     public EngCutter Cutter { get; set; }
     public long WhAreaId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
     public BdWhArea WhArea { get; set; }
     public long WhLocId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
     public BdWhLoc WhLoc { get; set; }
 }

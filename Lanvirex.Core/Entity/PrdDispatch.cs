@@ -1,39 +1,64 @@
+using Admin.NET.Core;
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
+/// <summary>派工单：把制令单的一道工序按数量派给人员/设备</summary>
+[SugarTable(null, "派工单")]
 public class PrdDispatch : BillEntityBase
 {
-    public static object[] BillNo { get; set; }
-    public static string MiBillNo { get; set; }
-    public static DateTime BeginDate { get; set; }
-    public static DateTime EndDate { get; set; }
-    public static bool IsOutSrc { get; set; }
-    public static bool IsRework { get; set; }
-    public static string OperNumber { get; set; }
-    public static string OperName { get; set; }
-    public static bool IsCancel { get; set; }
-    public static string DispatchStatus { get; set; }
-    public static decimal DispatchQty { get; set; }
-    public static decimal FinishQty { get; set; }
-    public static int OutSrcQty { get; set; }
-    public static string Memo { get; set; }
-    public static decimal OperQty { get; set; }
-    public static string EquipmentName { get; set; }
-    public long Id { get; set; }
-    public DocumentStatus DocumentStatus { get; set; }
+    public PrdDispatchStatus DispatchStatus { get; set; }
     public long MiId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MiId))]
+    public PrdMi Mi { get; set; }
+    [SugarColumn(IsIgnore = true)]
+    public string MiBillNo => Mi?.BillNo;
     public long MiEntryId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MiEntryId))]
+    public PrdMiEntry MiEntry { get; set; }
     public long MaterialId { get; set; }
-    public long DepartmentId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
+    public long? DepartmentId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(DepartmentId))]
+    public BdDepartment Department { get; set; }
+    public long UnitId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(UnitId))]
+    public BdUnit Unit { get; set; }
     public int OperNo { get; set; }
     public long OperId { get; set; }
-    public long UnitId { get; set; }
-    public DateTime CreateTime { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OperId))]
+    public EngOper Oper { get; set; }
+    [SugarColumn(IsIgnore = true)]
+    public string OperNumber => Oper?.Number;
+    [SugarColumn(IsIgnore = true)]
+    public string OperName => Oper?.Name;
+    /// <summary>工序应做数量</summary>
+    public decimal OperQty { get; set; }
+    public decimal DispatchQty { get; set; }
+    public decimal FinishQty { get; set; }
+    public decimal DoneQty { get; set; }
+    public decimal OutSrcQty { get; set; }
+    public DateTime BeginDate { get; set; }
+    public DateTime EndDate { get; set; }
+    public bool IsOutSrc { get; set; }
+    public bool IsRework { get; set; }
+    /// <summary>操作员</summary>
     public long? OpEmpId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OpEmpId))]
+    public BdEmployee OpEmp { get; set; }
+    /// <summary>派工员</summary>
     public long? DpEmpId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(DpEmpId))]
+    public BdEmployee DpEmp { get; set; }
+    /// <summary>开工人员</summary>
+    public long? OperEmpId { get; set; }
     public long? EquipmentId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(EquipmentId))]
+    public EngEquipment Equipment { get; set; }
+    [SugarColumn(IsIgnore = true)]
+    public string EquipmentName => Equipment?.Name;
+    /// <summary>同一次生成的派工单共用的批次码</summary>
     public string BuildTranCode { get; set; }
-    public long DispatchId { get; set; }
-    public long EntryId { get; set; }
 }

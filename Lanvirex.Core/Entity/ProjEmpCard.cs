@@ -1,30 +1,49 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class ProjEmpCard
+/// <summary>
+/// 员工上岗证: 员工工号、岗位、有效期与可操作的料号
+/// </summary>
+[SugarTable("Proj_EmpCard", "员工上岗证")]
+public class ProjEmpCard : BdEntityBase
 {
-    public long Id { get; set; }
+    [SugarColumn(ColumnDescription = "员工工号", Length = 64, IsNullable = true)]
     public string EmployeeNo { get; set; }
-    public string Name { get; set; }
-    public static long TenantId { get; set; }
-    public static bool IsDelete { get; set; }
-    public static DateTime? CreateTime { get; set; }
-    public static long CreateUserId { get; set; }
-    public static string CreateUserName { get; set; }
-    public static DateTime? UpdateTime { get; set; }
-    public static long UpdateUserId { get; set; }
-    public static string UpdateUserName { get; set; }
-    public static DateTime? ForbiddenTime { get; set; }
-    public static long ForbiddenUserId { get; set; }
-    public static string ForbiddenUserName { get; set; }
-    public static bool IsForbid { get; set; }
-    public static DateTime? ApproveTime { get; set; }
-    public static long ApproveUserId { get; set; }
-    public static string ApproveUserName { get; set; }
-    public static DateTime? CancelTime { get; set; }
-    public static long CancelUserId { get; set; }
-    public static string CancelUserName { get; set; }
-    public static bool IsCancel { get; set; }
-    public static long EmpCardId { get; set; }
-    public static long MaterialId { get; set; }
-    public static string BindJson { get; set; }
+
+    [SugarColumn(ColumnDescription = "部门", Length = 128, IsNullable = true)]
+    public string Department { get; set; }
+
+    [SugarColumn(ColumnDescription = "从业岗位", Length = 128, IsNullable = true)]
+    public string Position { get; set; }
+
+    [SugarColumn(ColumnDescription = "发证单位", Length = 128, IsNullable = true)]
+    public string IssuedBy { get; set; }
+
+    [SugarColumn(ColumnDescription = "有效期限开始", IsNullable = true)]
+    public DateTime? ExpiryDateBegin { get; set; }
+
+    [SugarColumn(ColumnDescription = "有效期限结束", IsNullable = true)]
+    public DateTime? ExpiryDateEnd { get; set; }
+
+    [SugarColumn(ColumnDescription = "显示料号", Length = 512, IsNullable = true)]
+    public string DisplayPartNumber { get; set; }
+
+    [SugarColumn(ColumnDescription = "不合格料号", Length = 512, IsNullable = true)]
+    public string NoPassPartNumber { get; set; }
+
+    [SugarColumn(ColumnDescription = "物料编码", ColumnDataType = "text", IsNullable = true)]
+    public string MaterialNumbers { get; set; }
+
+    [SugarColumn(ColumnDescription = "物料名称", ColumnDataType = "text", IsNullable = true)]
+    public string MaterialNames { get; set; }
+
+    [SugarColumn(ColumnDescription = "绑定物料(JSON)", ColumnDataType = "text", IsNullable = true)]
+    public string BindJson { get; set; }
+
+    [SugarColumn(ColumnDescription = "上岗证Id", IsNullable = true)]
+    public long? EmpCardId { get; set; }
+
+    [SugarColumn(ColumnDescription = "物料Id", IsNullable = true)]
+    public long? MaterialId { get; set; }
 }

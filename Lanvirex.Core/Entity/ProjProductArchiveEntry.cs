@@ -6,7 +6,7 @@ public class ProjProductArchiveEntry
     public string SerialNumber { get; set; }
     public decimal Qty { get; set; }
     public long EntryId { get; set; }
-    public long EntryMaterialId { get; set; }
+    public string EntryMaterialId { get; set; }
     public string EntryMaterialNumber { get; set; }
     public string EntryMaterialName { get; set; }
     public long EntryUnitId { get; set; }

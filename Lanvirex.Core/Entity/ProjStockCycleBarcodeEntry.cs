@@ -1,12 +1,25 @@
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class ProjStockCycleBarcodeEntry
+/// <summary>
+/// 循环盘点条码明细
+/// </summary>
+[SugarTable("Proj_StockCycleBarcodeEntry", "循环盘点条码明细")]
+public class ProjStockCycleBarcodeEntry : EntryEntityBase
 {
-    public int Seq { get; set; }
+    [SugarColumn(ColumnDescription = "条码Id")]
     public long BarcodeId { get; set; }
-    public long ContainerId { get; set; }
+
+    [SugarColumn(ColumnDescription = "容器Id", IsNullable = true)]
+    public long? ContainerId { get; set; }
+
+    [SugarColumn(ColumnDescription = "物料Id")]
     public long MaterialId { get; set; }
+
+    [SugarColumn(ColumnDescription = "批号", Length = 128, IsNullable = true)]
     public string BatchNo { get; set; }
+
+    [SugarColumn(ColumnDescription = "数量")]
     public decimal Qty { get; set; }
-    public long Id { get; set; }
 }

@@ -1,7 +1,17 @@
+using Admin.NET.Core;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class ProjUserOrg
+/// <summary>
+/// 用户可访问的组织（BdOrganization）
+/// </summary>
+[SugarTable("Proj_UserOrg", "用户组织")]
+public class ProjUserOrg : EntityTenant
 {
+    [SugarColumn(ColumnDescription = "用户Id")]
     public long UserId { get; set; }
+
+    [SugarColumn(ColumnDescription = "组织Id")]
     public long OrgId { get; set; }
 }

@@ -1,11 +1,14 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
+/// <summary>不良原因</summary>
+[SugarTable(null, "不良原因")]
 public class QmDefectReason : BdEntityBase
 {
-    public string Name { get; set; }
-    public bool IsForbid { get; set; }
     public long DefectTypeId { get; set; }
-    public bool IsDelete { get; set; }
-    public string Number { get; set; }
-    public long? Id { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(DefectTypeId))]
+    public QmDefectReasonType DefectType { get; set; }
 }

@@ -1,23 +1,26 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
+/// <summary>来料检验单：按采购入库通知单检验，审核时累加通知单的已检数量</summary>
+[SugarTable(null, "来料检验单")]
 public class QmInspectBill : BillEntityBase
 {
-    public static string BillNo { get; set; }
-    public static DateTime Date { get; set; }
-    public static string DocumentStatus { get; set; }
-    public static string SupplierName { get; set; }
-    public static int PurchaseBillNo { get; set; }
-    public static string InStockBillNo { get; set; }
-    public static string SupplierNumber { get; set; }
-    public static string Memo { get; set; }
-    public static DateTime? CreateTime { get; set; }
-    public static string CreateUserName { get; set; }
-    public static DateTime? UpdateTime { get; set; }
-    public static string UpdateUserName { get; set; }
-    public IEnumerable<object> Entries { get; set; }
-    public long Id { get; set; }
-    public long SupplierId { get; set; }
-    public string Supplier { get; set; }
-    public string Owner { get; set; }
-    public long OwnerId { get; set; }
+    /// <summary>采购单号（通知单的 NS 单号）</summary>
+    public string PurchaseBillNo { get; set; }
+    public string InStockBillNo { get; set; }
+    public long? SupplierId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(SupplierId))]
+    public BdSupplier Supplier { get; set; }
+    [SugarColumn(IsIgnore = true)]
+    public string SupplierNumber => Supplier?.Number;
+    [SugarColumn(IsIgnore = true)]
+    public string SupplierName => Supplier?.Name;
+    public long? OwnerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OwnerId))]
+    public BdOwner Owner { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(QmInspectBillEntry.Id))]
+    public List<QmInspectBillEntry> Entries { get; set; }
 }

@@ -1,11 +1,23 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class QmInspectBillEntry
+/// <summary>来料检验单明细</summary>
+[SugarTable(null, "来料检验单明细")]
+public class QmInspectBillEntry : EntryEntityBase
 {
-    public int Seq { get; set; }
     public long MaterialId { get; set; }
-    public string Material { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
     public decimal Qty { get; set; }
     public long NsWarehouseId { get; set; }
-    public string NsWarehouse { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(NsWarehouseId))]
+    public BdNSWarehouse NsWarehouse { get; set; }
+    public string SrcBillKey { get; set; }
+    public string SrcBillNo { get; set; }
+    public int SrcBillEntrySeq { get; set; }
+    public long SrcBillId { get; set; }
+    public long SrcBillEntryId { get; set; }
 }

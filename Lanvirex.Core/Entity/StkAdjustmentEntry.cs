@@ -1,34 +1,90 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
+/// <summary>库存调整单分录</summary>
+[SugarTable(null, "库存调整单分录")]
 public class StkAdjustmentEntry : EntryEntityBase
 {
-    public int? MaterialId { get; set; }
+    public long MaterialId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
+    public string MaterialNumber => Material?.Number;
+    public string MaterialName => Material?.Name;
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string BatchNo { get; set; }
-    public long WhAreaId { get; set; }
-    public decimal Qty { get; set; }
-    public int? UnitId { get; set; }
-    public int? OwnerId { get; set; }
-    public long WhLocId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(BatchNo), nameof(BdBatchFile.BatchNo))]
+    public BdBatchFile BatchFile { get; set; }
+    [SugarColumn(IsNullable = true)]
     public DateTime? ProduceDate { get; set; }
+    [SugarColumn(IsNullable = true)]
     public DateTime? ExpiryDate { get; set; }
-    public string EsEntryId { get; set; }
-    public int Seq { get; set; }
-    public static decimal ExecQty { get; set; }
-    public static decimal ScanQty { get; set; }
-    public static string SrcBillKey { get; set; }
-    public static string SrcBillNo { get; set; }
-    public static int SrcBillEntrySeq { get; set; }
-    public static long SrcBillId { get; set; }
-    public static long SrcBillEntryId { get; set; }
-    public static long SrcTaskId { get; set; }
-    public static long SrcTaskEntryId { get; set; }
-    public static long AuxUnitId { get; set; }
-    public static long AuxPropValueId { get; set; }
-    public long EntryId { get; set; }
-    public long ContainerId { get; set; }
-    public decimal GrossWeight { get; set; }
-    public decimal PackingVolume { get; set; }
-    public decimal PackingQty { get; set; }
+    public long WhAreaId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
+    public BdWhArea WhArea { get; set; }
+    public string WhAreaNumber => WhArea?.Number;
+    public string WhAreaName => WhArea?.Name;
+    public long WhLocId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
+    public BdWhLoc WhLoc { get; set; }
+    public string WhLocNumber => WhLoc?.Number;
+    public string WhLocName => WhLoc?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? ContainerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(ContainerId))]
+    public BdContainer Container { get; set; }
+    public string ContainerNumber => Container?.Number;
+    public decimal Qty { get; set; }
+    public long UnitId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(UnitId))]
+    public BdUnit Unit { get; set; }
+    public string UnitNumber => Unit?.Number;
+    public string UnitName => Unit?.Name;
+    public long OwnerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OwnerId))]
+    public BdOwner Owner { get; set; }
+    public string OwnerNumber => Owner?.Number;
+    public string OwnerName => Owner?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? AuxPropValueId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(AuxPropValueId))]
+    public BdAuxPropValue AuxPropValue { get; set; }
+    public string AuxPropValueNumber => AuxPropValue?.Number;
+    public string AuxPropValueName => AuxPropValue?.Name;
+    [SugarColumn(IsNullable = true)]
+    public decimal? GrossWeight { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? PackingVolume { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? PackingQty { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? Price { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? TotalPrice { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string SrcBillKey { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string SrcBillNo { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public int? SrcBillEntrySeq { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? SrcBillId { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? SrcBillEntryId { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? SrcTaskId { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? SrcTaskEntryId { get; set; }
+    [SugarColumn(Length = 500, IsNullable = true)]
     public string EntryMemo { get; set; }
-    public List<object> BarcodeEntries { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsEntryId { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? AuxUnitId { get; set; }
+    public decimal ExecQty { get; set; }
+    public decimal ScanQty { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(StkAdjustmentEntryBarcode.RelEntryId), nameof(EntryId))]
+    public List<StkAdjustmentEntryBarcode> BarcodeEntries { get; set; }
 }

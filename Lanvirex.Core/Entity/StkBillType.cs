@@ -1,11 +1,15 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
+/// <summary>单据类型</summary>
+[SugarTable(null, "单据类型")]
 public class StkBillType : BdEntityBase
 {
-    public static string Number { get; set; }
-    public static string Name { get; set; }
-    public static object[] EntityName { get; set; }
-    public static string Description { get; set; }
-    public long Id { get; set; }
-    public long TenantId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EntityName { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(StkBillTypeNextEntry.Id))]
+    public List<StkBillTypeNextEntry> NextEntries { get; set; }
 }

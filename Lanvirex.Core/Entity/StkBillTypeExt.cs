@@ -1,8 +1,13 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class StkBillTypeExt
+/// <summary>单据类型扩展</summary>
+[SugarTable(null, "单据类型扩展")]
+public class StkBillTypeExt : EntityTenant
 {
-    public object[] Id { get; set; }
-    public long TenantId { get; set; }
+    [SugarColumn(Length = 4000, IsNullable = true)]
     public string SettingJson { get; set; }
 }

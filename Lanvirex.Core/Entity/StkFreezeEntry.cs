@@ -1,30 +1,75 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class StkFreezeEntry
+/// <summary>库存冻结单分录</summary>
+[SugarTable(null, "库存冻结单分录")]
+public class StkFreezeEntry : EntryEntityBase
 {
-    public int Seq { get; set; }
-    public long EsEntryId { get; set; }
+    public StkFreezeEntryStatus EntryStatus { get; set; }
     public long MaterialId { get; set; }
-    public string Material { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
+    public string MaterialNumber => Material?.Number;
+    public string MaterialName => Material?.Name;
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string BatchNo { get; set; }
-    public string BatchFile { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(BatchNo), nameof(BdBatchFile.BatchNo))]
+    public BdBatchFile BatchFile { get; set; }
+    [SugarColumn(IsNullable = true)]
     public DateTime? ProduceDate { get; set; }
+    [SugarColumn(IsNullable = true)]
     public DateTime? ExpiryDate { get; set; }
     public long WhAreaId { get; set; }
-    public string WhArea { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
+    public BdWhArea WhArea { get; set; }
+    public string WhAreaNumber => WhArea?.Number;
+    public string WhAreaName => WhArea?.Name;
     public long WhLocId { get; set; }
-    public string WhLoc { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
+    public BdWhLoc WhLoc { get; set; }
+    public string WhLocNumber => WhLoc?.Number;
+    public string WhLocName => WhLoc?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? ContainerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(ContainerId))]
+    public BdContainer Container { get; set; }
+    public string ContainerNumber => Container?.Number;
     public decimal Qty { get; set; }
+    public decimal UnFreezeQty { get; set; }
+    public decimal RemainUnFreezeQty { get; set; }
     public long UnitId { get; set; }
-    public string Unit { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(UnitId))]
+    public BdUnit Unit { get; set; }
+    public string UnitNumber => Unit?.Number;
+    public string UnitName => Unit?.Name;
     public long OwnerId { get; set; }
-    public string Owner { get; set; }
-    public long AuxPropValueId { get; set; }
-    public decimal AuxPropValue { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OwnerId))]
+    public BdOwner Owner { get; set; }
+    public string OwnerNumber => Owner?.Number;
+    public string OwnerName => Owner?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? AuxPropValueId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(AuxPropValueId))]
+    public BdAuxPropValue AuxPropValue { get; set; }
+    public string AuxPropValueNumber => AuxPropValue?.Number;
+    public string AuxPropValueName => AuxPropValue?.Name;
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string SrcBillKey { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string SrcBillNo { get; set; }
-    public int SrcBillEntrySeq { get; set; }
-    public long SrcBillId { get; set; }
-    public long SrcBillEntryId { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public int? SrcBillEntrySeq { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? SrcBillId { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? SrcBillEntryId { get; set; }
+    [SugarColumn(Length = 500, IsNullable = true)]
     public string EntryMemo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsEntryId { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(StkFreezeBarcodeEntry.RelEntryId), nameof(EntryId))]
+    public List<StkFreezeBarcodeEntry> BarcodeEntries { get; set; }
 }

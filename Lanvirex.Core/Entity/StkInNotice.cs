@@ -1,46 +1,61 @@
 using Admin.NET.Core;
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class StkInNotice : EntityBase
+/// <summary>入库通知单</summary>
+[SugarTable(null, "入库通知单")]
+public class StkInNotice : BillEntityBase
 {
-    public static object[] BillType { get; set; }
-    public static object[] BillNo { get; set; }
-    public static string EsBillNo { get; set; }
-    public static string DocumentStatus { get; set; }
-    public static StkInNoticeStatus Status { get; set; }
-    public static DateTime Date { get; set; }
-    public static string WarehouseNumber { get; set; }
-    public static string WarehouseName { get; set; }
-    public static string DepartmentNumber { get; set; }
-    public static string DepartmentName { get; set; }
-    public static string SupplierNumber { get; set; }
-    public static string SupplierName { get; set; }
-    public static string CustomerNumber { get; set; }
-    public static string CustomerName { get; set; }
-    public static IEnumerable<object> Entries { get; set; }
-    public static string OrderBillNo { get; set; }
-    public static string PushFlag { get; set; }
-    public static DateTime? CreateTime { get; set; }
-    public static string CreateUserName { get; set; }
-    public static DateTime? UpdateTime { get; set; }
-    public static string UpdateUserName { get; set; }
-    public static bool IsCancel { get; set; }
-    public static DateTime? CancelTime { get; set; }
-    public static string CancelUserName { get; set; }
-    public int? WarehouseId { get; set; }
-    public string Memo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string BillType { get; set; }
+    public StkInNoticeStatus Status { get; set; }
+    public StkInNoticeReceiveStatus ReceiveStatus { get; set; }
+    public long WarehouseId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WarehouseId))]
+    public BdWarehouse Warehouse { get; set; }
+    public string WarehouseNumber => Warehouse?.Number;
+    public string WarehouseName => Warehouse?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? DepartmentId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(DepartmentId))]
+    public BdDepartment Department { get; set; }
+    public string DepartmentNumber => Department?.Number;
+    public string DepartmentName => Department?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? SupplierId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(SupplierId))]
+    public BdSupplier Supplier { get; set; }
+    public string SupplierNumber => Supplier?.Number;
+    public string SupplierName => Supplier?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? CustomerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(CustomerId))]
+    public BdCustomer Customer { get; set; }
+    public string CustomerNumber => Customer?.Number;
+    public string CustomerName => Customer?.Name;
+    public PushFlag PushFlag { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string EsId { get; set; }
-    public string Warehouse { get; set; }
-    public int? DepartmentId { get; set; }
-    public string Department { get; set; }
-    public int? SupplierId { get; set; }
-    public string Supplier { get; set; }
-    public int? CustomerId { get; set; }
-    public string Customer { get; set; }
-    public long Id { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsBillNo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string OrderBillNo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string SalOrderNo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string NsBillNo { get; set; }
+    [SugarColumn(IsNullable = true)]
     public DateTime? RequestDate { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string InStockType { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public bool? IsNeedQuality { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string ProjectNumber { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string BaseProperty { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(StkInNoticeEntry.Id))]
+    public List<StkInNoticeEntry> Entries { get; set; }
 }

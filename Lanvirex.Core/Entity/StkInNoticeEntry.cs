@@ -1,53 +1,92 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
+/// <summary>入库通知单分录</summary>
+[SugarTable(null, "入库通知单分录")]
 public class StkInNoticeEntry : EntryEntityBase
 {
-    public static string MaterialNumber { get; set; }
-    public static string MaterialName { get; set; }
-    public static string BatchNo { get; set; }
-    public static string WhAreaNumber { get; set; }
-    public static string WhAreaName { get; set; }
-    public static string OwnerNumber { get; set; }
-    public static string OwnerName { get; set; }
-    public static string SrcBillNo { get; set; }
-    public static int Seq { get; set; }
-    public static string EntryStatus { get; set; }
-    public static DateTime? ProduceDate { get; set; }
-    public static DateTime? ExpiryDate { get; set; }
-    public static decimal Qty { get; set; }
-    public static int ReceiveQty { get; set; }
-    public static decimal RemainReceiveQty { get; set; }
-    public static int InQty { get; set; }
-    public static decimal RemainInQty { get; set; }
-    public static int ReturnQty { get; set; }
-    public static string UnitNumber { get; set; }
-    public static string UnitName { get; set; }
-    public static string AuxPropValueNumber { get; set; }
-    public static string AuxPropValueName { get; set; }
-    public static int GrossWeight { get; set; }
-    public static int PackingVolume { get; set; }
-    public static int PackingQty { get; set; }
-    public static decimal Price { get; set; }
-    public static int TotalPrice { get; set; }
-    public static int SrcBillEntrySeq { get; set; }
-    public static string EntryMemo { get; set; }
-    public static int MadeQty { get; set; }
-    public static int? MaterialId { get; set; }
-    public static long AuxPropValueId { get; set; }
-    public static decimal AuxPropValue { get; set; }
-    public string EsEntryId { get; set; }
-    public string Material { get; set; }
-    public string BatchFile { get; set; }
-    public long WhAreaId { get; set; }
-    public string WhArea { get; set; }
-    public int? UnitId { get; set; }
-    public string Unit { get; set; }
-    public int? OwnerId { get; set; }
-    public string Owner { get; set; }
+    public StkInNoticeEntryStatus EntryStatus { get; set; }
+    public StkInNoticeEntryReceiveStatus EntryReceiveStatus { get; set; }
+    public long MaterialId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
+    public string MaterialNumber => Material?.Number;
+    public string MaterialName => Material?.Name;
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string BatchNo { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(BatchNo), nameof(BdBatchFile.BatchNo))]
+    public BdBatchFile BatchFile { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public DateTime? ProduceDate { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public DateTime? ExpiryDate { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? WhAreaId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
+    public BdWhArea WhArea { get; set; }
+    public string WhAreaNumber => WhArea?.Number;
+    public string WhAreaName => WhArea?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? WhLocId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
+    public BdWhLoc WhLoc { get; set; }
+    public decimal Qty { get; set; }
+    public decimal ReceiveQty { get; set; }
+    public decimal RemainReceiveQty { get; set; }
+    public decimal InQty { get; set; }
+    public decimal RemainInQty { get; set; }
+    public decimal ReturnQty { get; set; }
+    public decimal QtyInspected { get; set; }
+    public decimal QtyQualified { get; set; }
+    public decimal QtyUnqualified { get; set; }
+    public decimal MadeQty { get; set; }
+    public long UnitId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(UnitId))]
+    public BdUnit Unit { get; set; }
+    public string UnitNumber => Unit?.Number;
+    public string UnitName => Unit?.Name;
+    public long OwnerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OwnerId))]
+    public BdOwner Owner { get; set; }
+    public string OwnerNumber => Owner?.Number;
+    public string OwnerName => Owner?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? AuxPropValueId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(AuxPropValueId))]
+    public BdAuxPropValue AuxPropValue { get; set; }
+    public string AuxPropValueNumber => AuxPropValue?.Number;
+    public string AuxPropValueName => AuxPropValue?.Name;
+    [SugarColumn(IsNullable = true)]
+    public decimal? GrossWeight { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? PackingVolume { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? PackingQty { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? Price { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? TotalPrice { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string SrcBillKey { get; set; }
-    public long SrcBillId { get; set; }
-    public long SrcBillEntryId { get; set; }
-    public static string NsBillNo { get; set; }
-    public long Id { get; set; }
-    public long EntryId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string SrcBillNo { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public int? SrcBillEntrySeq { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? SrcBillId { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? SrcBillEntryId { get; set; }
+    [SugarColumn(Length = 500, IsNullable = true)]
+    public string EntryMemo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsEntryId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string NsBillNo { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? NsWarehouseId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(NsWarehouseId))]
+    public BdNSWarehouse NsWarehouse { get; set; }
 }

@@ -1,39 +1,51 @@
+using Admin.NET.Core;
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
+/// <summary>其他入库单</summary>
+[SugarTable(null, "其他入库单")]
 public class StkInStock : BillEntityBase
 {
-    public long? Id { get; set; }
-    public DateTime Date { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string BillType { get; set; }
-    public int WarehouseId { get; set; }
-    public long DepartmentId { get; set; }
+    public long WarehouseId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WarehouseId))]
+    public BdWarehouse Warehouse { get; set; }
+    public string WarehouseNumber => Warehouse?.Number;
+    public string WarehouseName => Warehouse?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? DepartmentId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(DepartmentId))]
+    public BdDepartment Department { get; set; }
+    public string DepartmentNumber => Department?.Number;
+    public string DepartmentName => Department?.Name;
+    [SugarColumn(IsNullable = true)]
     public long? SupplierId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(SupplierId))]
+    public BdSupplier Supplier { get; set; }
+    public string SupplierNumber => Supplier?.Number;
+    public string SupplierName => Supplier?.Name;
+    [SugarColumn(IsNullable = true)]
     public long? CustomerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(CustomerId))]
+    public BdCustomer Customer { get; set; }
+    public string CustomerNumber => Customer?.Number;
+    public string CustomerName => Customer?.Name;
     public PushFlag PushFlag { get; set; }
-    public IEnumerable<object> Entries { get; set; }
-    public string BillNo { get; set; }
-    public static string EsBillNo { get; set; }
-    public static string DocumentStatus { get; set; }
-    public static string WarehouseNumber { get; set; }
-    public static string WarehouseName { get; set; }
-    public static string DepartmentNumber { get; set; }
-    public static string DepartmentName { get; set; }
-    public static string SupplierNumber { get; set; }
-    public static string SupplierName { get; set; }
-    public static string CustomerNumber { get; set; }
-    public static string CustomerName { get; set; }
-    public static DateTime? CreateTime { get; set; }
-    public static string CreateUserName { get; set; }
-    public static DateTime? UpdateTime { get; set; }
-    public static string UpdateUserName { get; set; }
-    public static bool IsCancel { get; set; }
-    public static DateTime? CancelTime { get; set; }
-    public static string CancelUserName { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string EsId { get; set; }
-    public string Memo { get; set; }
-    public string Department { get; set; }
-    public string Supplier { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsBillNo { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public DateTime? InNoticeFinishDate { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? StockDepartmentId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(StockDepartmentId))]
+    public BdDepartment StockDepartment { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string BaseProperty { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(StkInStockEntry.Id))]
+    public List<StkInStockEntry> Entries { get; set; }
 }

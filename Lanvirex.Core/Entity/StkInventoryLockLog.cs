@@ -1,37 +1,17 @@
-using Admin.NET.Core;
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class StkInventoryLockLog : EntityBase
+/// <summary>库存锁定日志</summary>
+[SugarTable(null, "库存锁定日志")]
+public class StkInventoryLockLog : StkInventoryLogBase
 {
-    public long Id { get; set; }
     public StkInvLockLogType InvLockLogType { get; set; }
-    public long MaterialId { get; set; }
-    public string BatchNo { get; set; }
-    public DateTime? ProduceDate { get; set; }
-    public DateTime? ExpiryDate { get; set; }
-    public decimal Qty { get; set; }
-    public decimal UpdatedQty { get; set; }
-    public long OwnerId { get; set; }
-    public long? AuxPropValueId { get; set; }
-    public long WarehouseId { get; set; }
-    public long WhAreaId { get; set; }
-    public long WhLocId { get; set; }
-    public long? ContainerId { get; set; }
-    public long UnitId { get; set; }
-    public string RelBillKey { get; set; }
-    public string RelBillNo { get; set; }
-    public string RelBillType { get; set; }
-    public int? RelSeq { get; set; }
-    public long? RelBillId { get; set; }
-    public long? RelBillEntryId { get; set; }
-    public string RelSourceBillNo { get; set; }
-    public long? RelTaskId { get; set; }
-    public string GroupName { get; set; }
-    public DateTime CreateTime { get; set; }
-    public long CreateUserId { get; set; }
-    public string CreateUserName { get; set; }
-    public long TenantId { get; set; }
-    public bool IsDelete { get; set; }
+}
+
+/// <summary>已回滚的库存锁定日志</summary>
+[SugarTable(null, "库存锁定日志（已回滚）")]
+public class StkInventoryLockLogRollback : StkInventoryLockLog
+{
 }

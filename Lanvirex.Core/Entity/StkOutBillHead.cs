@@ -2,5 +2,5 @@ namespace Lanvirex.Core.Entity;
 
 public class StkOutBillHead
 {
-    public static string Note { get; set; }
+    public string Note { get; set; }
 }

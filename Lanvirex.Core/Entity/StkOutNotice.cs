@@ -1,38 +1,67 @@
 using Admin.NET.Core;
 using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Core.Entity;
 
-public class StkOutNotice : EntityBase
+/// <summary>出库通知单</summary>
+[SugarTable(null, "出库通知单")]
+public class StkOutNotice : BillEntityBase
 {
-    public long Id { get; set; }
-    public List<object> Entries { get; set; }
-    public string OrderBillNo { get; set; }
-    public DocumentStatus DocumentStatus { get; set; }
-    public int? WarehouseId { get; set; }
-    public int? CustomerId { get; set; }
-    public int? DepartmentId { get; set; }
-    public DateTime Date { get; set; }
-    public string EsBillNo { get; set; }
-    public string EsId { get; set; }
-    public string Memo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string BillType { get; set; }
+    public StkOutNoticeStatus Status { get; set; }
+    public StkOutNoticeAllocateStatus AllocateStatus { get; set; }
+    public StkOutNoticeRealAllocateStatus RealAllocateStatus { get; set; }
+    public long WarehouseId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WarehouseId))]
+    public BdWarehouse Warehouse { get; set; }
+    public string WarehouseNumber => Warehouse?.Number;
+    public string WarehouseName => Warehouse?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? DepartmentId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(DepartmentId))]
+    public BdDepartment Department { get; set; }
+    public string DepartmentNumber => Department?.Number;
+    public string DepartmentName => Department?.Name;
+    [SugarColumn(IsNullable = true)]
     public long? SupplierId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(SupplierId))]
+    public BdSupplier Supplier { get; set; }
+    public string SupplierNumber => Supplier?.Number;
+    public string SupplierName => Supplier?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? CustomerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(CustomerId))]
+    public BdCustomer Customer { get; set; }
+    public string CustomerNumber => Customer?.Number;
+    public string CustomerName => Customer?.Name;
+    public PushFlag PushFlag { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsBillNo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string OrderBillNo { get; set; }
+    [SugarColumn(Length = 500, IsNullable = true)]
+    public string ReceiveAddress { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string WorkBillNo { get; set; }
+    [SugarColumn(IsNullable = true)]
     public long? ProductMaterialId { get; set; }
     public decimal OrderQty { get; set; }
-    public int BillNo { get; set; }
-    public string Status { get; set; }
-    public string AllocateStatus { get; set; }
-    public string BillType { get; set; }
-    public string ReceiveAddress { get; set; }
-    public string Warehouse { get; set; }
-    public string Department { get; set; }
-    public string Supplier { get; set; }
-    public string Customer { get; set; }
-    public string PushFlag { get; set; }
-    public string? PBgkCombo { get; set; }
-    public dynamic PBgkBase1Name { get; set; }
-    public dynamic PBgkBase1StaffNumber { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string PurOrderBillId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string PurOrderBillNo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string WorkGroup { get; set; }
+    [SugarColumn(Length = 200, IsNullable = true)]
+    public string PBgkCombo { get; set; }
+    [SugarColumn(Length = 200, IsNullable = true)]
+    public string PBgkBase1Name { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string PBgkBase1StaffNumber { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(StkOutNoticeEntry.Id))]
+    public List<StkOutNoticeEntry> Entries { get; set; }
 }

@@ -1,47 +1,104 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
+/// <summary>出库通知单分录</summary>
+[SugarTable(null, "出库通知单分录")]
 public class StkOutNoticeEntry : EntryEntityBase
 {
-    public string EsEntryId { get; set; }
-    public static string NsBillNo { get; set; }
-    public int Seq { get; set; }
-    public int? MaterialId { get; set; }
+    public StkOutNoticeEntryStatus EntryStatus { get; set; }
+    public long MaterialId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
+    public string MaterialNumber => Material?.Number;
+    public string MaterialName => Material?.Name;
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string BatchNo { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(BatchNo), nameof(BdBatchFile.BatchNo))]
+    public BdBatchFile BatchFile { get; set; }
+    [SugarColumn(IsNullable = true)]
     public DateTime? ProduceDate { get; set; }
+    [SugarColumn(IsNullable = true)]
     public DateTime? ExpiryDate { get; set; }
-    public long WhAreaId { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? WhAreaId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
+    public BdWhArea WhArea { get; set; }
+    public string WhAreaNumber => WhArea?.Number;
+    public string WhAreaName => WhArea?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? WhLocId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
+    public BdWhLoc WhLoc { get; set; }
+    public string WhLocNumber => WhLoc?.Number;
+    public string WhLocName => WhLoc?.Name;
     public decimal Qty { get; set; }
-    public int? UnitId { get; set; }
-    public int? OwnerId { get; set; }
-    public string EntryStatus { get; set; }
-    public int OutQty { get; set; }
+    public decimal OutQty { get; set; }
     public decimal RemainOutQty { get; set; }
-    public int AllocateQty { get; set; }
-    public int GrossWeight { get; set; }
-    public int PackingVolume { get; set; }
-    public int PackingQty { get; set; }
-    public decimal Price { get; set; }
-    public int TotalPrice { get; set; }
-    public long SoId { get; set; }
-    public long SoTranId { get; set; }
-    public long PoId { get; set; }
-    public long PoTranId { get; set; }
-    public string Material { get; set; }
-    public string BatchFile { get; set; }
-    public string WhArea { get; set; }
-    public long WhLocId { get; set; }
-    public string WhLoc { get; set; }
-    public string Unit { get; set; }
-    public string Owner { get; set; }
-    public long AuxPropValueId { get; set; }
-    public decimal AuxPropValue { get; set; }
+    public decimal AllocateQty { get; set; }
+    public decimal RealAllocateQty { get; set; }
+    public decimal HandoverQty { get; set; }
+    public decimal AheadOutQty { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string AheadWorkBillNo { get; set; }
+    public decimal MadeQty { get; set; }
+    public long UnitId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(UnitId))]
+    public BdUnit Unit { get; set; }
+    public string UnitNumber => Unit?.Number;
+    public string UnitName => Unit?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? ContainerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(ContainerId))]
+    public BdContainer Container { get; set; }
+    public string ContainerNumber => Container?.Number;
+    public long OwnerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OwnerId))]
+    public BdOwner Owner { get; set; }
+    public string OwnerNumber => Owner?.Number;
+    public string OwnerName => Owner?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? AuxPropValueId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(AuxPropValueId))]
+    public BdAuxPropValue AuxPropValue { get; set; }
+    public string AuxPropValueNumber => AuxPropValue?.Number;
+    public string AuxPropValueName => AuxPropValue?.Name;
+    [SugarColumn(IsNullable = true)]
+    public decimal? GrossWeight { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? PackingVolume { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? PackingQty { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? Price { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? TotalPrice { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string SrcBillKey { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string SrcBillNo { get; set; }
-    public int SrcBillEntrySeq { get; set; }
-    public long SrcBillId { get; set; }
-    public long SrcBillEntryId { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public int? SrcBillEntrySeq { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? SrcBillId { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? SrcBillEntryId { get; set; }
+    [SugarColumn(Length = 500, IsNullable = true)]
     public string EntryMemo { get; set; }
-    public int MadeQty { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsEntryId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string NsBillNo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string SoId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string SoTranId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string PoId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string PoTranId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string PurOrderBillEntryId { get; set; }
-    public long Id { get; set; }
 }

@@ -1,16 +1,46 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
+/// <summary>收货单</summary>
+[SugarTable(null, "收货单")]
 public class StkReceive : BillEntityBase
 {
-    public long Id { get; set; }
-    public dynamic EsId { get; set; }
-    public string DocumentStatus { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
     public string BillType { get; set; }
-    public int? WarehouseId { get; set; }
-    public long CustomerId { get; set; }
-    public long DepartmentId { get; set; }
-    public long SupplierId { get; set; }
-    public dynamic Date { get; set; }
-    public dynamic EsBillNo { get; set; }
-    public int SalOrderNo { get; set; }
+    public StkReceiveStatus Status { get; set; }
+    public long WarehouseId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WarehouseId))]
+    public BdWarehouse Warehouse { get; set; }
+    public string WarehouseNumber => Warehouse?.Number;
+    public string WarehouseName => Warehouse?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? DepartmentId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(DepartmentId))]
+    public BdDepartment Department { get; set; }
+    public string DepartmentNumber => Department?.Number;
+    public string DepartmentName => Department?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? SupplierId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(SupplierId))]
+    public BdSupplier Supplier { get; set; }
+    public string SupplierNumber => Supplier?.Number;
+    public string SupplierName => Supplier?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? CustomerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(CustomerId))]
+    public BdCustomer Customer { get; set; }
+    public string CustomerNumber => Customer?.Number;
+    public string CustomerName => Customer?.Name;
+    public PushFlag PushFlag { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsBillNo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string SalOrderNo { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(StkReceiveEntry.Id))]
+    public List<StkReceiveEntry> Entries { get; set; }
 }

@@ -1,28 +1,80 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class StkStockCountEntry
+/// <summary>盘点单分录</summary>
+[SugarTable(null, "盘点单分录")]
+public class StkStockCountEntry : EntryEntityBase
 {
-    public long WhAreaId { get; set; }
-    public int? CountQty { get; set; }
-    public string BatchNo { get; set; }
-    public DateTime? ProduceDate { get; set; }
-    public DateTime? ExpiryDate { get; set; }
-    public int? AcctQty { get; set; }
-    public string EsEntryId { get; set; }
-    public int EntryId { get; set; }
-    public long Id { get; set; }
-    public int Seq { get; set; }
     public long MaterialId { get; set; }
-    public string Material { get; set; }
-    public string WhArea { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
+    public string MaterialNumber => Material?.Number;
+    public string MaterialName => Material?.Name;
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string BatchNo { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(BatchNo), nameof(BdBatchFile.BatchNo))]
+    public BdBatchFile BatchFile { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public DateTime? ProduceDate { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public DateTime? ExpiryDate { get; set; }
+    public long WhAreaId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
+    public BdWhArea WhArea { get; set; }
+    public string WhAreaNumber => WhArea?.Number;
+    public string WhAreaName => WhArea?.Name;
     public long WhLocId { get; set; }
-    public string WhLoc { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
+    public BdWhLoc WhLoc { get; set; }
+    public string WhLocNumber => WhLoc?.Number;
+    public string WhLocName => WhLoc?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? ContainerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(ContainerId))]
+    public BdContainer Container { get; set; }
+    public string ContainerNumber => Container?.Number;
+    public decimal AcctQty { get; set; }
+    public decimal CountQty { get; set; }
+    public decimal GainQty { get; set; }
+    public decimal LossQty { get; set; }
     public long UnitId { get; set; }
-    public string Unit { get; set; }
-    public int GainQty { get; set; }
-    public int LossQty { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(UnitId))]
+    public BdUnit Unit { get; set; }
+    public string UnitNumber => Unit?.Number;
+    public string UnitName => Unit?.Name;
+    public long OwnerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OwnerId))]
+    public BdOwner Owner { get; set; }
+    public string OwnerNumber => Owner?.Number;
+    public string OwnerName => Owner?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? AuxPropValueId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(AuxPropValueId))]
+    public BdAuxPropValue AuxPropValue { get; set; }
+    public string AuxPropValueNumber => AuxPropValue?.Number;
+    public string AuxPropValueName => AuxPropValue?.Name;
     public bool IsSystem { get; set; }
-    public long CountUserId { get; set; }
-    public string? CountUserName { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? CountUserId { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string CountUserName { get; set; }
+    [SugarColumn(IsNullable = true)]
     public DateTime? CountTime { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string WorkGroup { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? StdPrice { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? AcctTotalPrice { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? CountTotalPrice { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public decimal? DiffTotalPrice { get; set; }
+    [SugarColumn(Length = 500, IsNullable = true)]
+    public string EntryMemo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsEntryId { get; set; }
 }

@@ -1,8 +1,16 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity;
 
-public class StkStockCountWhAreaEntry
+/// <summary>盘点单库区范围</summary>
+[SugarTable(null, "盘点单库区范围")]
+public class StkStockCountWhAreaEntry : EntryEntityBase
 {
-    public long Id { get; set; }
-    public int Seq { get; set; }
     public long WhAreaId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
+    public BdWhArea WhArea { get; set; }
+    public string WhAreaNumber => WhArea?.Number;
+    public string WhAreaName => WhArea?.Name;
 }

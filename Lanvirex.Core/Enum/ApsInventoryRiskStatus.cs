@@ -1,8 +1,11 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>齐套风险</summary>
 public enum ApsInventoryRiskStatus
 {
-    UnPrepared,
-    Prepared,
-    PartiallyPrepared,
+    [Description("未齐套")] UnPrepared,
+    [Description("部分齐套")] PartiallyPrepared,
+    [Description("已齐套")] Prepared,
 }

@@ -1,17 +1,27 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>
+/// 条码状态（BarBarcode）
+/// </summary>
 public enum BarcodeStatus
 {
-    Submit,
-    作废,
-    已报废,
-    Enabled,
+    [Description("正常")]
+    Normal = 0,
+    [Description("作废")]
+    Disused = 1,
+    作废 = Disused,
+    [Description("报废")]
+    已报废 = 2,
+    报废 = 已报废,
     Init,
-    Disused,
-    Normal,
+    Submit,
+    发起,
+    Enabled,
     Hide,
     NG,
     Boxing,
     Removed,
-    发起,
+    出库,
 }

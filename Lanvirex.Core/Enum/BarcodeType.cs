@@ -1,11 +1,14 @@
 namespace Lanvirex.Core.Enum;
 
+/// <summary>
+/// 条码类型（BarBarcode）
+/// </summary>
 public enum BarcodeType
 {
+    None = 0,
     BusinessOrder,
     发货码,
     Fg,
-    None,
     K3CloudSalDeliveryNotice,
     工单条码,
     Inventory,
@@ -15,6 +18,7 @@ public enum BarcodeType
     分盘,
     分箱,
     单码,
+    单据号,
     InStock,
     Qty,
     Value,

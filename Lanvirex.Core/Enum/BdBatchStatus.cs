@@ -1,9 +1,17 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>
+/// 批号状态
+/// </summary>
 public enum BdBatchStatus
 {
-    Normal,
-    正常,
-    Use,
-    Enable,
+    [Description("正常")]
+    Normal = 0,
+    正常 = Normal,
+    [Description("启用")]
+    Enable = 1,
+    [Description("使用")]
+    Use = 2,
 }

@@ -1,29 +1,48 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>
+/// 单据状态. The program names the same two states in several ways (from its ERP adapters and
+/// older versions); those names are aliases of Draft and Approved.
+/// </summary>
 public enum DocumentStatus
 {
-    Approved,
-    Audited,
-    Draft,
-    Normal,
-    Audit,
-    Auditted,
-    PartialExecuted,
-    Incomplete,
-    已审核,
-    Approve,
-    Create,
-    草稿,
-    Execute,
-    Available,
-    已确认,
-    New,
-    初始化,
-    创建,
-    弃审,
-    审核,
-    C,
-    批准,
-    Created,
-    complete,
+    [Description("创建")]
+    Draft = 0,
+    Create = Draft,
+    Created = Draft,
+    New = Draft,
+    Unavailable = Draft,
+    草稿 = Draft,
+    创建 = Draft,
+
+    [Description("已审核")]
+    Approved = 1,
+    Approve = Approved,
+    Audit = Approved,
+    Audited = Approved,
+    Auditted = Approved,
+    Available = Approved,
+    C = Approved,
+    已审核 = Approved,
+    审核 = Approved,
+    批准 = Approved,
+
+    [Description("正常")]
+    Normal = 2,
+    [Description("部分执行")]
+    PartialExecuted = 3,
+    [Description("未完成")]
+    Incomplete = 4,
+    [Description("执行中")]
+    Execute = 5,
+    [Description("已完成")]
+    complete = 6,
+    [Description("已确认")]
+    已确认 = 7,
+    [Description("初始化")]
+    初始化 = 8,
+    [Description("弃审")]
+    弃审 = 9,
 }

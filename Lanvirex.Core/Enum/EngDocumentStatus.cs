@@ -1,8 +1,9 @@
 namespace Lanvirex.Core.Enum;
 
+/// <summary>工程资料状态</summary>
 public enum EngDocumentStatus
 {
-    Auditted,
     Added,
+    Auditted,
     UnAuditted,
 }

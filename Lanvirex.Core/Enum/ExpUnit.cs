@@ -1,11 +1,19 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>
+/// 保质期单位
+/// </summary>
 public enum ExpUnit
 {
-    Day,
-    Month,
-    Year,
-    日,
-    月,
-    年,
+    [Description("日")]
+    Day = 0,
+    日 = Day,
+    [Description("月")]
+    Month = 1,
+    月 = Month,
+    [Description("年")]
+    Year = 2,
+    年 = Year,
 }

@@ -1,6 +1,10 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>制令单类型</summary>
 public enum PrdMiType
 {
-    认知单,
+    [Description("标准")] 标准,
+    [Description("认知单")] 认知单,
 }

@@ -1,9 +1,12 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>检验方案状态</summary>
 public enum QmInspectPlanStatus
 {
-    Enable,
-    TEMPORARY,
-    INFORCE,
-    Invalid,
+    [Description("启用")] Enable,
+    [Description("临时")] TEMPORARY,
+    [Description("生效")] INFORCE,
+    [Description("失效")] Invalid,
 }

@@ -1,27 +1,50 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>
+/// 编辑表单字段的输入控件（Description 为前端控件名）
+/// </summary>
 public enum SchemaEditInputType
 {
-    Date,
+    [Description("input")]
     Input,
-    Double,
-    Text,
-    Options,
+    [Description("lookup")]
     Lookup,
+    [Description("select")]
     Select,
+    [Description("number")]
     Number,
-    DatePicker,
+    [Description("textarea")]
+    Text,
+    [Description("date")]
+    Date,
+    [Description("switch")]
     Switch,
-    Enum,
+    [Description("number")]
+    BigDecimal,
+    [Description("checkbox")]
     Checkbox,
-    Radio,
-    input,
-    输入框,
-    select,
+    [Description("date")]
+    DatePicker,
+    [Description("datetime")]
     DateTimePicker,
-    dropdown,
-    Integer,
-    OptionEnum,
+    [Description("number")]
+    Double,
+    [Description("select")]
+    Enum,
+    [Description("lookup")]
     ForeignKeyLookup,
-    lookup,
+    [Description("integer")]
+    Integer,
+    [Description("select")]
+    OptionEnum,
+    [Description("select")]
+    Options,
+    [Description("radio")]
+    Radio,
+    [Description("select")]
+    dropdown,
+    [Description("input")]
+    输入框,
 }

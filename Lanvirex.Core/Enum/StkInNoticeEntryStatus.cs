@@ -1,13 +1,19 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>入库通知单分录状态</summary>
 public enum StkInNoticeEntryStatus
 {
-    All,
-    Part,
+    [Description("新建")]
     New,
-    Finish,
-    PendingReceive,
-    待入库,
-    InWaiting,
-    NoArrive,
+    [Description("部分入库")]
+    Part,
+    [Description("全部入库")]
+    All,
+    InWaiting = New,
+    NoArrive = New,
+    Finish = All,
+    PendingReceive = New,
+    待入库 = New,
 }

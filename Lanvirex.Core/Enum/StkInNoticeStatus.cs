@@ -1,11 +1,17 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>入库通知单状态</summary>
 public enum StkInNoticeStatus
 {
+    [Description("新建")]
     New,
-    All,
+    [Description("部分入库")]
     Part,
-    PendingReceive,
-    待入库,
-    AuditPass,
+    [Description("全部入库")]
+    All,
+    AuditPass = New,
+    PendingReceive = New,
+    待入库 = New,
 }

@@ -1,8 +1,16 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum;
 
+/// <summary>盘点状态</summary>
 public enum StockCountStatus
 {
-    已终止,
-    盘点结束,
+    [Description("新建")]
     New,
+    [Description("盘点中")]
+    盘点中,
+    [Description("盘点结束")]
+    盘点结束,
+    [Description("已终止")]
+    已终止,
 }

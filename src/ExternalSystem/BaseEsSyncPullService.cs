@@ -1,12 +1,12 @@
 using Admin.NET.Core;
 using Furion.DependencyInjection;
 using Furion.FriendlyException;
-using Furion.Reflection;
 using Magicodes.IE.Core;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Lanvirex.Application.ErrorCodes;
+using Lanvirex.Application.ExternalSystem.Dto;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Extension;
 using Newtonsoft.Json.Linq;
@@ -111,7 +111,7 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
     /// 基于最后一次拉取时间拉取数据
     /// </summary>
     /// <returns></returns>
-    public async Task<string> PullByLastPullTime()
+    public async Task<List<EsSyncHandleResult>> PullByLastPullTime()
     {
         // The time is captured before pulling, so documents changed while the pull runs fall
         // inside the next window.
@@ -134,7 +134,7 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
 
         WriteLog(string.Join("\r\n", msgs));
         WriteLog($"结束拉取，更新拉取时间：{nowDate}");
-        return string.Join("\r\n", msgs);
+        return ToHandleResults(pullSituation);
     }
 
     /// <summary>
@@ -144,13 +144,18 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
     /// <param name="queryEndTime">时间结束</param>
     /// <param name="queryBillNos">查询的编码集合</param>
     /// <returns></returns>
-    public async Task<string> Pull(DateTime? queryBeginTime = null, DateTime? queryEndTime = null
+    public async Task<List<EsSyncHandleResult>> Pull(DateTime? queryBeginTime = null, DateTime? queryEndTime = null
         , IList<string>? queryBillNos = null)
     {
-        var msgs = new List<string>();
-        msgs.AddRange((await PullInner(queryBeginTime, queryEndTime, queryBillNos))
-            .Select(u => u.message).Where(u => !string.IsNullOrEmpty(u)));
-        return string.Join("\r\n", msgs);
+        return ToHandleResults(await PullInner(queryBeginTime, queryEndTime, queryBillNos));
+    }
+
+    /// <summary>
+    /// 拉取结果转为同步结果（每张单据一项）
+    /// </summary>
+    protected virtual List<EsSyncHandleResult> ToHandleResults(List<(string message, object? ret)> pullSituation)
+    {
+        return pullSituation.Select(u => new EsSyncHandleResult(SettingNumber, EsType, "", "", EsSyncHandleStatus.Success, u.message)).ToList();
     }
 
     /// <summary>
@@ -277,6 +282,7 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
 
                     // 提交事务完成保存
                     db.Commit();
+                    await OnLocalObjectSaved(localObject, esBillRows);
 
                     isSuccess = true;
                     message = $"单据：{esBillNo} 拉取完成[{(isAdd ? "新增" : "更新")}]";
@@ -288,6 +294,7 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
                 // The exception is rethrown, so remaining bill numbers are not processed. Bills
                 // handled earlier in the loop stay committed.
                 WriteLog($"处理异常：{ex.Message}，{ex.StackTrace},deleteDetails:{JObject.FromObject(new { deleteDetailObjects, count = deleteDetailObjects.Count }).ToString(Newtonsoft.Json.Formatting.None)}");
+                await OnPullFailed(esBillNo, ex);
                 throw;
             }
         }
@@ -362,7 +369,7 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
         // The bill number is passed as a parameter. The property name is inserted into the SQL
         // text as given by GetLocalObjectBillNoField.
         query = query.Where($"{localBillNoPropName} = @esBillNo", new { esBillNo });
-        query = await BeforeLocalObjectQuery(query);
+        query = await BeforeLocalObjectQuery(query, localBillNoPropName, esBillNo);
 
         var localObject = await query.FirstAsync();
 
@@ -374,7 +381,7 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
     /// </summary>
     /// <param name="query"></param>
     /// <returns></returns>
-    protected virtual Task<ISugarQueryable<TLocalObject>> BeforeLocalObjectQuery(ISugarQueryable<TLocalObject> query)
+    protected virtual Task<ISugarQueryable<TLocalObject>> BeforeLocalObjectQuery(ISugarQueryable<TLocalObject> query, string localBillNoPropName, string esBillNo)
     {
         return Task.FromResult(query);
     }
@@ -395,7 +402,7 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
     ///  获取拉取设置项
     /// </summary>
     /// <returns></returns>
-    private async Task<EsSyncPullSetting> GetPullSetting()
+    protected async Task<EsSyncPullSetting> GetPullSetting()
     {
         var setting = await Rep.GetFirstAsync(u => u.Number == SettingNumber);
         if (setting == null)
@@ -471,6 +478,22 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
     /// <param name="esBillRows"></param>
     /// <returns></returns>
     protected virtual Task OnLocalObjectMapped(TLocalObject localObject, List<TEsObject> esBillRows)
+    {
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// 单据保存（事务提交）后的处理
+    /// </summary>
+    protected virtual Task OnLocalObjectSaved(TLocalObject localObject, List<TEsObject> esBillRows)
+    {
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// 单据拉取失败时的处理（之后异常继续抛出）
+    /// </summary>
+    protected virtual Task OnPullFailed(string esBillNo, Exception ex)
     {
         return Task.CompletedTask;
     }

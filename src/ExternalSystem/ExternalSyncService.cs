@@ -2,7 +2,6 @@ using Furion.DataValidation;
 using Furion.FriendlyException;
 using Magicodes.IE.Core;
 using Mapster;
-using SKIT.FlurlHttpClient.Wechat.Api.Models;
 using System.Linq;
 using Admin.NET.Core;
 using Furion.DependencyInjection;
@@ -11,11 +10,9 @@ using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Authorization;
-using Lanvirex.Application.Event;
 using Lanvirex.Application.ExternalSystem.Dto;
 using Microsoft.Extensions.Configuration;
 using Lanvirex.Application.ErrorCodes;
-using Lanvirex.Application.OrderManage;
 
 namespace Lanvirex.Application.ExternalSystem;
 

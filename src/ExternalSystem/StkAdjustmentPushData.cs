@@ -23,6 +23,11 @@ public class StkAdjustmentPushData : EsBasePush
 	public StkStockCountEntry StockCountEntry { get; set; }
 
 	/// <summary>
+	///     循环盘点记录（调整单的源单为循环盘点时）
+	/// </summary>
+	public ProjStockCycle StockCycle { get; set; }
+
+	/// <summary>
 	///     调整单实体
 	/// </summary>
 	public StkAdjustment Bill { get; set; }

@@ -26,7 +26,7 @@ public abstract class StkInNoticePushHandle : BasePushHandle<StkInNoticePushData
         var query = Context.Queryable<StkInNotice>()
             .IncludeNavCol()
             .Where(u => u.DocumentStatus == DocumentStatus.Audit)
-            .Where(u => u.Status == GeneralBillStatus.Completed)
+            .Where(u => u.Status == StkInNoticeStatus.All)
             .Where(u => QueryBillTypes.Contains(u.BillType))
             .Where(u => u.PushFlag == PushFlag.Default || u.PushFlag == PushFlag.Failed)
             .WhereIF(queryBillNos is { Count: > 0 }, u => queryBillNos!.Contains(u.BillNo))

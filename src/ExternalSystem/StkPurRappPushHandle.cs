@@ -34,7 +34,7 @@ namespace Lanvirex.Application.ExternalSystem
         {
             var query = Context.Queryable<ProjPurMrapp>()
                 .IncludeNavCol()
-                .Where(u => u.DocumentStatus == DocumentStatusEnum.Approved)
+                .Where(u => u.DocumentStatus == DocumentStatus.Approved)
                 .Where(u => u.PushFlag == PushFlag.WaitPush || u.PushFlag == PushFlag.PushFail)
                 .WhereIF(queryBillNos !=null && queryBillNos.Count > 0, u => queryBillNos.Contains(u.BillNo))
                 .WhereIF(queryBeginTime.HasValue, u => u.ApproveTime >= queryBeginTime)

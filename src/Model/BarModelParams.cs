@@ -1,3 +1,6 @@
+using Lanvirex.Core.Converter;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 using Lanvirex.Core.Enum;
 
 namespace Lanvirex.Application.Model;

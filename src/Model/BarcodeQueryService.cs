@@ -1,3 +1,4 @@
+using Lanvirex.Application.ErrorCodes.Erp;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Furion.DependencyInjection;

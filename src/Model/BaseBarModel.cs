@@ -39,6 +39,12 @@ public abstract class BaseBarModel : IBarModel
     /// On by default; a model can override it to turn off the strict made-quantity control.
     /// </summary>
     public virtual bool IsStrictControlMadeQty { get; set; } = true;
+
+    public virtual string ModelServiceName { get => ServiceType.Name; set { } }
+
+    public virtual BarModelSchema ModelSchema { get; set; }
+
+    public virtual BarModelParams ModelParams { get; set; }
 }
 
 /// <summary>

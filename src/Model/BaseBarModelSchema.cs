@@ -1,6 +1,5 @@
 using Lanvirex.Application.Bd.Model;
 using Lanvirex.Application.Contract;
-using Lanvirex.Core.Collections;
 using Lanvirex.Core.Converter;
 using Newtonsoft.Json;
 using System;

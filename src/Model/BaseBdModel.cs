@@ -1,9 +1,12 @@
+using Lanvirex.Core.Converter;
+using Newtonsoft.Json.Linq;
 using System.ComponentModel;
 using Admin.NET.Core;
 using Furion;
 using Furion.FriendlyException;
 using Mapster;
 using Lanvirex.Application.Contract;
+using Lanvirex.Core.Extension;
 using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;

@@ -1,6 +1,5 @@
 using Lanvirex.Application.Contract;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Permission;
 using System;
 using System.Collections.Generic;
 using Furion;

@@ -34,23 +34,8 @@ public class BdColumnSchema
 }
 
 /// <summary>
-/// Edit-form field; Col sets the layout columns, and the Lookup members set up picking a value from
-/// another screen.
+/// Edit-form field of the older model layout; it is an edit column with the same members.
 /// </summary>
-public class BdEditColumnSchema
+public class BdEditColumnSchema : BdEditColumn
 {
-    public SchemaEditInputType Type { get; set; }
-    public string Label { get; set; }
-    [JsonConverter(typeof(CamelCaseValueConverter))]
-    public string Prop { get; set; }
-    public int Col { get; set; }
-    public string LookupKey { get; set; }
-    public string LookupArgs { get; set; }
-    public Type OptionEnum { get; set; }
-    public bool IsReadOnly { get; set; }
-    public bool IsRequired { get; set; }
-    /// <summary>
-    /// Getter only, so mappings are added to the list, never swapped for a new list.
-    /// </summary>
-    public List<SchemaLookupMapping> LookupMapping { get; } = new List<SchemaLookupMapping>();
 }

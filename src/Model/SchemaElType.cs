@@ -1,22 +1,44 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Application.Model;
 
+/// <summary>
+/// 条码编辑列的控件类型
+/// </summary>
 public enum SchemaElType
 {
+    [Description("ElInput")]
     ElInput,
+    [Description("ElSelect")]
     ElSelect,
+    [Description("ElInputNumber")]
     ElInputNumber,
+    [Description("ElDate")]
     ElDate,
-    Input,
-    Select,
-    InputNumber,
+    [Description("Date")]
     Date,
-    input,
-    select,
-    number,
-    date,
+    [Description("DatePicker")]
     DatePicker,
-    ElDatePicker,
-    inputNumber,
+    [Description("DateTime")]
     DateTime,
+    [Description("Datepicker")]
     Datepicker,
+    [Description("ElDatePicker")]
+    ElDatePicker,
+    [Description("Input")]
+    Input,
+    [Description("InputNumber")]
+    InputNumber,
+    [Description("Select")]
+    Select,
+    [Description("date")]
+    date,
+    [Description("input")]
+    input,
+    [Description("inputNumber")]
+    inputNumber,
+    [Description("number")]
+    number,
+    [Description("select")]
+    select,
 }

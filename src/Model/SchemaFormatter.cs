@@ -1,36 +1,74 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Application.Model;
 
-public class SchemaFormatter
+/// <summary>
+/// 列表列的显示格式
+/// </summary>
+public enum SchemaFormatter
 {
-    public static SchemaFormatter 传统布尔显示是否 { get; set; }
-    public static SchemaFormatter 传统日期 { get; set; }
-    public static SchemaFormatter 传统日期时间 { get; set; }
-    public static SchemaFormatter formatDate { get; set; }
-    public static SchemaFormatter formatBoolean { get; set; }
-    public static SchemaFormatter BoolToCheckIcon { get; set; }
-    public static SchemaFormatter Date { get; set; }
-    public static SchemaFormatter DateTime { get; set; }
-    public static SchemaFormatter Yn { get; set; }
-    public static SchemaFormatter date { get; set; }
-    public static SchemaFormatter yesno { get; set; }
-    public static SchemaFormatter Bool { get; set; }
-    public static SchemaFormatter YesNoTag { get; set; }
-    public static SchemaFormatter DateOnly { get; set; }
-    public static SchemaFormatter BoolTag { get; set; }
-    public static SchemaFormatter AsBoolean { get; set; }
-    public static SchemaFormatter AsDate { get; set; }
-    public static SchemaFormatter AsDateTime { get; set; }
-    public static SchemaFormatter Boolean { get; set; }
-    public static SchemaFormatter YesNo { get; set; }
-    public static SchemaFormatter switchs { get; set; }
-    public static SchemaFormatter DateTimeFormatter { get; set; }
-    public static SchemaFormatter BoolFormatter { get; set; }
-    public static SchemaFormatter DateFormatter { get; set; }
-    public static SchemaFormatter TrimTime { get; set; }
-    public static SchemaFormatter Forbid { get; set; }
-    public static SchemaFormatter integer { get; set; }
-    public static SchemaFormatter Switch { get; set; }
-    public static SchemaFormatter IsOrNo { get; set; }
-    public static SchemaFormatter time { get; set; }
-    public static SchemaFormatter Int { get; set; }
+    [Description("Date")]
+    Date,
+    [Description("DateTime")]
+    DateTime,
+    [Description("Bool")]
+    Bool,
+    [Description("Forbid")]
+    Forbid,
+    [Description("AsBoolean")]
+    AsBoolean,
+    [Description("AsDate")]
+    AsDate,
+    [Description("AsDateTime")]
+    AsDateTime,
+    [Description("BoolFormatter")]
+    BoolFormatter,
+    [Description("BoolTag")]
+    BoolTag,
+    [Description("BoolToCheckIcon")]
+    BoolToCheckIcon,
+    [Description("Boolean")]
+    Boolean,
+    [Description("DateFormatter")]
+    DateFormatter,
+    [Description("DateOnly")]
+    DateOnly,
+    [Description("DateTimeFormatter")]
+    DateTimeFormatter,
+    [Description("Int")]
+    Int,
+    [Description("IsOrNo")]
+    IsOrNo,
+    [Description("Switch")]
+    Switch,
+    [Description("TrimTime")]
+    TrimTime,
+    [Description("YesNo")]
+    YesNo,
+    [Description("YesNoTag")]
+    YesNoTag,
+    [Description("Yn")]
+    Yn,
+    [Description("date")]
+    date,
+    [Description("formatBoolean")]
+    formatBoolean,
+    [Description("formatDate")]
+    formatDate,
+    [Description("integer")]
+    integer,
+    [Description("switchs")]
+    switchs,
+    [Description("time")]
+    time,
+    [Description("yesOrNo")]
+    yesOrNo,
+    [Description("yesno")]
+    yesno,
+    [Description("传统布尔显示是否")]
+    传统布尔显示是否,
+    [Description("传统日期")]
+    传统日期,
+    [Description("传统日期时间")]
+    传统日期时间,
 }

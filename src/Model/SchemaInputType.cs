@@ -1,26 +1,52 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Application.Model;
 
+/// <summary>
+/// 搜索栏字段的输入控件
+/// </summary>
 public enum SchemaInputType
 {
+    [Description("input")]
     Input,
-    DateTime,
+    [Description("select")]
     Select,
-    input,
-    date,
-    checkbox,
-    Selector,
-    DateRange,
-    INPUT,
-    DATERANGE,
-    SELECT,
-    text,
-    select,
-    Text,
+    [Description("date")]
     Date,
-    DateTimeRange,
+    [Description("datetime")]
+    DateTime,
+    [Description("daterange")]
+    DateRange,
+    [Description("text")]
+    Text,
+    [Description("daterange")]
+    DATERANGE,
+    [Description("dateinput")]
     DateInput,
-    SelectRadio,
-    Options,
-    daterange,
+    [Description("datetimerange")]
+    DateTimeRange,
+    [Description("datetimerange")]
     Datetimerange,
+    [Description("input")]
+    INPUT,
+    [Description("options")]
+    Options,
+    [Description("select")]
+    SELECT,
+    [Description("selectradio")]
+    SelectRadio,
+    [Description("selector")]
+    Selector,
+    [Description("checkbox")]
+    checkbox,
+    [Description("date")]
+    date,
+    [Description("daterange")]
+    daterange,
+    [Description("input")]
+    input,
+    [Description("select")]
+    select,
+    [Description("text")]
+    text,
 }

@@ -1,17 +1,26 @@
+using Lanvirex.Application.Pda.LocalBill.Link;
+
 namespace Lanvirex.Application.Pda;
 
+/// <summary>
+/// 本地单据的源单与目标单链接参数(字段映射, 数量计算, 源单筛选, 提交)
+/// </summary>
 public interface ILocalBillLinkParam
 {
     string Key { get; set; }
+    List<LocalBillLinkMapping> Mappings { get; set; }
+    List<LocalBillQtyCalcMapping> CalcMappings { get; set; }
+    List<LocalBillContentInfo> DetailContents { get; set; }
+    List<LocalBillLinkBarcodeMapping> BarcodeMappings { get; set; }
+    List<string> SourceBillTypes { get; set; }
+    List<string> SourceBillKeys { get; set; }
+    List<LocalBillFilter> Filters { get; set; }
     Type SubmitBillType { get; set; }
-    string SourceBillTypes { get; set; }
+    List<LocalBillLinkMapping> SubmitMappings { get; set; }
     string SourceEntryName { get; set; }
-    IEnumerable<object> SubmitMappings { get; set; }
     string TargetEntryName { get; set; }
-    string? BarcodeEntryName { get; set; }
-    IEnumerable<object> BarcodeMappings { get; set; }
-    string BillSaveMode { get; set; }
-    IEnumerable<object> Mappings { get; set; }
-    IEnumerable<object> CalcMappings { get; set; }
-    IEnumerable<object> Filters { get; set; }
+    string BarcodeEntryName { get; set; }
+
+    /// <summary>保存方式: 默认经目标单的服务(SubmitBillType)保存</summary>
+    BillSaveMode BillSaveMode => BillSaveMode.Api;
 }

@@ -229,10 +229,10 @@ public partial class ProjBarBarcodeService : IDynamicApiController, ITransient
 
         var worksheet1Row1 = sheetOne.Row(1);
         worksheet1Row1.Style.Fill.PatternType = ExcelFillStyle.Solid;
-        worksheet1Row1.Style.Fill.BackgroundColor.SetColor(SixLabors.ImageSharp.Color.Gray);
+        worksheet1Row1.Style.Fill.BackgroundColor.SetColor(System.Drawing.Color.Gray);
         var worksheet1Row2 = sheetOne.Row(2);
         worksheet1Row2.Style.Fill.PatternType = ExcelFillStyle.Solid;
-        worksheet1Row2.Style.Fill.BackgroundColor.SetColor(SixLabors.ImageSharp.Color.Gray);
+        worksheet1Row2.Style.Fill.BackgroundColor.SetColor(System.Drawing.Color.Gray);
 
         SheetCalculate(sheetOne);
 
@@ -255,7 +255,7 @@ public partial class ProjBarBarcodeService : IDynamicApiController, ITransient
         
         var worksheet1Row3 = sheetTwo.Row(1);
         worksheet1Row3.Style.Fill.PatternType = ExcelFillStyle.Solid;
-        worksheet1Row3.Style.Fill.BackgroundColor.SetColor(SixLabors.ImageSharp.Color.Gray);
+        worksheet1Row3.Style.Fill.BackgroundColor.SetColor(System.Drawing.Color.Gray);
         SheetCalculate(sheetTwo);
 
         using var newMemoryStream = new MemoryStream();

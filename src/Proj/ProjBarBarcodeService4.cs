@@ -365,7 +365,7 @@ public partial class ProjBarBarcodeService : IDynamicApiController, ITransient
         }
         
         SysUser? user = UserRep.AsQueryable().Filter(null, true)
-            .First(o => o.AccountType == Admin.NET.Core.Enum.AccountType.SuperAdmin && o.TenantId == tenant.Id);
+            .First(o => o.AccountType == AccountTypeEnum.SuperAdmin && o.TenantId == tenant.Id);
             
         HttpContextAccessor.HttpContext = user.ToHttpContext();
     }

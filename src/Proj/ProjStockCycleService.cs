@@ -22,9 +22,6 @@ using SqlSugar;
 using Furion.DataEncryption;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Service;
-using Lanvirex.Application.Proj.Service.Dto;
-using Lanvirex.Application.Util;
 using Lanvirex.Application.ErrorCodes;
 
 namespace Lanvirex.Application.Proj;

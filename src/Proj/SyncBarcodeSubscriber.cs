@@ -124,7 +124,7 @@ namespace Lanvirex.Application.Proj
                 bar.ProduceDate = b.ProduceDate;
                 bar.ExpiryDate = b.ExpiryDate;
                 bar.ExpPeriod = mat.ExpPeriod;
-                bar.ExpUnit = mat.ExpUnit;
+                bar.ExpUnit = mat.ExpUnit ?? bar.ExpUnit;
                 bdRep.Change<BarBarcode>().Update(bar);
             }
             else

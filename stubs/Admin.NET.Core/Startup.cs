@@ -1,6 +1,7 @@
 // Stand-in for Admin.NET.Core: the framework's startup, run before the program's own Startup; registers the store, cache, user, sign-in and JSON.
 using Admin.NET.Core.Service;
 using Furion.DatabaseAccessor;
+using Mapster;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -16,6 +17,8 @@ public class Startup : AppStartup
 {
     public void ConfigureServices(IServiceCollection services)
     {
+        // Mapping by name ignores the naming convention, so camelCase request keys (JObject.Adapt<T>()) fill PascalCase members.
+        TypeAdapterConfig.GlobalSettings.Default.NameMatchingStrategy(NameMatchingStrategy.Flexible);
         var configuration = App.Configuration;
         services.Configure<DbConnectionOptions>(configuration.GetSection("DbConnection"));
         services.Configure<UploadOptions>(configuration.GetSection("Upload"));

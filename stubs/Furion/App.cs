@@ -37,8 +37,14 @@ public static class App
         return section == null ? default : section.Get<T>();
     }
 
-    public static TOptions GetOptions<TOptions>(IServiceProvider serviceProvider = null) where TOptions : class, new() =>
-        GetService<IOptions<TOptions>>(serviceProvider)?.Value;
+    /// <summary>The options from the container; before it is built (during ConfigureServices), bound from the section named after the class without "Options".</summary>
+    public static TOptions GetOptions<TOptions>(IServiceProvider serviceProvider = null) where TOptions : class, new()
+    {
+        if (Current(serviceProvider) != null) return GetService<IOptions<TOptions>>(serviceProvider)?.Value;
+        var name = typeof(TOptions).Name;
+        if (name.EndsWith("Options", StringComparison.Ordinal) && name.Length > 7) name = name[..^7];
+        return Configuration?.GetSection(name).Get<TOptions>() ?? new TOptions();
+    }
 
     /// <summary>Finds the program's assemblies: the project libraries of the entry's dependency context and what they reference.</summary>
     internal static void Scan(Assembly entry)

@@ -91,6 +91,8 @@ namespace Microsoft.AspNetCore.Builder
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static WebApplicationBuilder Inject(this WebApplicationBuilder builder)
         {
+            // A host built before in this process (e.g. an earlier test host) hands over nothing.
+            App.RootServices = null;
             App.Scan(Assembly.GetCallingAssembly());
             App.Configuration = builder.Configuration;
             App.WebHostEnvironment = builder.Environment;

@@ -38,18 +38,23 @@ namespace Furion.DependencyInjection
 
     internal sealed class NamedServiceProvider<TService>(IServiceProvider services, NamedServices named) : INamedServiceProvider<TService> where TService : class
     {
-        public TService GetService(string serviceName) => named.Resolve(services, serviceName) as TService;
+        public TService GetService(string serviceName) => named.Resolve(services, serviceName, typeof(TService)) as TService;
         public TService GetService<ILifetime>(string serviceName) where ILifetime : IPrivateDependency => GetService(serviceName);
         public TService GetRequiredService<ILifetime>(string serviceName) where ILifetime : IPrivateDependency =>
             GetService(serviceName) ?? throw new InvalidOperationException($"No service of type {typeof(TService).Name} is named '{serviceName}'.");
     }
 
-    /// <summary>Name to class of every marked class.</summary>
+    /// <summary>Name to classes of every marked class (one name may stand for classes of different services).</summary>
     internal sealed class NamedServices
     {
-        public Dictionary<string, Type> Types { get; } = new(StringComparer.Ordinal);
-        public object Resolve(IServiceProvider services, string name) =>
-            name != null && Types.TryGetValue(name, out var type) ? services.GetService(type) : null;
+        public Dictionary<string, List<Type>> Types { get; } = new(StringComparer.Ordinal);
+        public void Add(string name, Type type) { if (!Types.TryGetValue(name, out var l)) Types[name] = l = []; l.Remove(type); l.Add(type); }
+        /// <summary>The class last registered under the name that is a <paramref name="service"/> (any when null).</summary>
+        public object Resolve(IServiceProvider services, string name, Type service = null)
+        {
+            var type = name != null && Types.TryGetValue(name, out var l) ? l.LastOrDefault(t => service == null || service.IsAssignableFrom(t)) : null;
+            return type == null ? null : services.GetService(type);
+        }
     }
 
     public static class DependencyInjectionServiceCollectionExtensions
@@ -93,7 +98,7 @@ namespace Furion.DependencyInjection
                         : new ServiceDescriptor(serviceType, sp => sp.GetRequiredService(type), lifetime);
                     if (injection.Action == InjectionActions.TryAdd) services.TryAdd(descriptor); else services.Add(descriptor);
                 }
-                if (!type.IsGenericTypeDefinition) named.Types[injection.Named ?? type.Name] = type;
+                if (!type.IsGenericTypeDefinition) named.Add(injection.Named ?? type.Name, type);
             }
             return services;
         }

@@ -38,6 +38,9 @@ namespace Furion.RemoteRequest.Extensions
     public static class HttpRequestStringExtensions
     {
         public static HttpRequestPart SetBody(this string url, object body) => new HttpRequestPart(url).SetBody(body);
+        /// <summary>GET of the URL; the response is handed back as it came.</summary>
+        public static Task<HttpResponseMessage> GetAsync(this string url, CancellationToken cancellationToken = default) =>
+            HttpRequestPart.Client.GetAsync(url, cancellationToken);
     }
 }
 

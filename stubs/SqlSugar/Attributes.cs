@@ -175,4 +175,5 @@ public class JoinQueryInfos
     public JoinQueryInfos(JoinType t, bool j, JoinType t2, bool j2, JoinType t3, bool j3, JoinType t4, bool j4) { }
     public JoinQueryInfos(JoinType t, bool j, JoinType t2, bool j2, JoinType t3, bool j3, JoinType t4, bool j4, JoinType t5, bool j5) { }
     public JoinQueryInfos(JoinType t, bool j, JoinType t2, bool j2, JoinType t3, bool j3, JoinType t4, bool j4, JoinType t5, bool j5, JoinType t6, bool j6) { }
+    public JoinQueryInfos(JoinType t, bool j, JoinType t2, bool j2, JoinType t3, bool j3, JoinType t4, bool j4, JoinType t5, bool j5, JoinType t6, bool j6, JoinType t7, bool j7) { }
 }

@@ -136,6 +136,7 @@ public class QueryFilterProvider
     public void Clear<T>() { lock (Items) { Items.RemoveAll(u => u.Type == typeof(T)); compiled.Clear(); } }
     public void ClearAndBackup() => Clear();
     public void Restore() { }
+    internal List<LambdaExpression> Lambdas(Type t) { lock (Items) return Items.Where(i => i.Type.IsAssignableFrom(t)).Select(i => i.Filter).ToList(); }
     internal Func<object, bool>[] For(Type t) => compiled.GetOrAdd(t, x =>
     {
         lock (Items) return Items.Where(i => i.Type.IsAssignableFrom(x)).Select(i => Compiler.Predicate(i.Filter)).ToArray();

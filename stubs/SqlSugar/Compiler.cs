@@ -86,15 +86,27 @@ internal static class Compiler
             return Guard(inst, i => Expression.MakeMemberAccess(i, node.Member), node.Type);
         }
 
+        int depth; // > 0 inside a nested lambda (e.g. a sub-query's Select): its aggregates are the sub-query's own
+        protected override Expression VisitLambda<T>(Expression<T> node) { depth++; try { return base.VisitLambda(node); } finally { depth--; } }
+
         protected override Expression VisitMethodCall(MethodCallExpression node)
         {
-            if (IsAggregate(node.Method))
+            if (depth == 0 && IsAggregate(node.Method))
             {
                 // the argument is compiled on its own and evaluated over the rows of the group
                 var arg = node.Arguments.Count > 0 ? Visit(node.Arguments[0]) : Expression.Constant(1);
                 var f = Expression.Lambda<Func<object[], object>>(Expression.Convert(arg, typeof(object)), Row).Compile();
                 return Expression.Convert(Expression.Call(AggCall, Expression.Constant(node.Method.Name), Grp, Expression.Constant(f),
                     Expression.Constant(node.Type)), node.Type);
+            }
+            if (node.Object == null && node.Method.DeclaringType == typeof(Enumerable) && node.Arguments.Count > 0
+                && node.Method.GetParameters()[0].ParameterType is { IsGenericType: true } p0 && p0.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+            {
+                // a list read from a missing row (a navigation of a left-joined NULL) reads as empty, as in SQL
+                var a = node.Arguments.Select(Visit).ToList();
+                if (!(a[0] is ConstantExpression || a[0] is MemberExpression { Expression: ConstantExpression }) && !a[0].Type.IsValueType)
+                    a[0] = Expression.Coalesce(Expression.Convert(a[0], p0), Expression.Call(typeof(Enumerable), nameof(Enumerable.Empty), p0.GetGenericArguments()));
+                return node.Update(null, a);
             }
             if (node.Object == null || node.Method.ReturnType == typeof(void)) return base.VisitMethodCall(node);
             var inst = Visit(node.Object);

@@ -47,11 +47,18 @@ internal sealed class ExecCtx : IDisposable
         if ((where == null || where.Count == 0) && tables.TryGetValue(key, out var hit)) return hit;
         var e = EntityMaintenance.Get(t);
         if (e.Create == null) throw new SqlSugarException($"{t.Name} is not an entity class");
-        var sql = where == null || where.Count == 0 ? null : string.Join(" AND ", where.Select(w => "(" + w.Sql + ")"));
-        var items = Db.LoadRows(e, table, sql, where?.SelectMany(w => w.Pars).ToList(), alias).Select(x => x.Item);
+        var conds = where?.ToList() ?? new();
+        if (!noFilter)
+            foreach (var f in Db.Shared.Filter.Lambdas(t))
+            {
+                var fp = new List<SugarParameter>();
+                if (Pushdown.Sql(f, f.Parameters[0], e, fp) is { } s) conds.Add((s.Replace("@__w", "@__f" + conds.Count + "_"), fp.Select(p => new SugarParameter(p.ParameterName.Replace("@__w", "@__f" + conds.Count + "_"), p.Value)).ToList()));
+            }
+        var sql = conds.Count == 0 ? null : string.Join(" AND ", conds.Select(w => "(" + w.Sql + ")"));
+        var items = Db.LoadRows(e, table, sql, conds.SelectMany(w => w.Pars).ToList(), alias).Select(x => x.Item);
         if (!noFilter) foreach (var f in Db.Shared.Filter.For(t)) items = items.Where(f);
         var list = items.ToList();
-        if (sql == null) tables[key] = list;
+        if (where == null || where.Count == 0) tables[key] = list;
         return list;
     }
 }
@@ -100,7 +107,7 @@ internal sealed class QState
         else
         {
             int n = Types.Count;
-            var items = Source != null ? Source(cx) : cx.Table(Types[0], Table, NoFilter, RootSql, Alias);
+            var items = Source != null ? Source(cx) : cx.Table(Types[0], Table, NoFilter, Pushed(0, RootSql), Alias);
             var rows = new List<object[]>(items.Count);
             foreach (var o in items) { var r = new object[n]; r[0] = o; rows.Add(r); }
             for (int k = 0; k < Joins.Count; k++) rows = Join(cx, rows, Joins[k], k + 1, n);
@@ -151,9 +158,22 @@ internal sealed class QState
         return results;
     }
 
+    /// <summary>The SQL conditions for loading the table of a slot, with the pushable parts of the Where clauses.</summary>
+    List<(string Sql, List<SugarParameter> Pars)> Pushed(int slot, List<(string Sql, List<SugarParameter> Pars)> given)
+    {
+        if (Source != null && slot == 0 || Sql != null || Joins.Any(j => j.Kind is JoinType.Right or JoinType.Full)) return given;
+        var e = EntityMaintenance.Get(Types[slot]);
+        var pars = new List<SugarParameter>(); var parts = new List<string>();
+        foreach (var w in Wheres.Where(w => w.Expr != null))
+            for (int i = 0; i < w.Expr.Parameters.Count; i++)
+                if ((w.Slots?[i] ?? i) == slot && Pushdown.Sql(w.Expr, w.Expr.Parameters[i], e, pars) is { } s) parts.Add(s);
+        if (parts.Count == 0) return given;
+        return (given ?? new()).Append((string.Join(" AND ", parts), pars)).ToList();
+    }
+
     List<object[]> Join(ExecCtx cx, List<object[]> rows, JoinDef j, int k, int n)
     {
-        var right = j.Source != null ? j.Source(cx) : cx.Table(j.Type, j.Table, NoFilter);
+        var right = j.Source != null ? j.Source(cx) : cx.Table(j.Type, j.Table, NoFilter, j.Kind == JoinType.Inner ? Pushed(k, null) : null);
         if (!j.KeysDone) { j.Keys = EquiKeys(j.On, k); j.KeysDone = true; }
         Dictionary<object, List<object>> index = null;
         if (j.Keys is { } keys)
@@ -374,29 +394,41 @@ internal static class Nav
 
     sealed class NavFinder : ExpressionVisitor
     {
-        readonly Dictionary<ParameterExpression, int> slots = new();
+        // a lambda parameter stands for a row slot, or (x => ..) for the items of a navigation path of one
+        readonly Dictionary<ParameterExpression, (int Slot, List<NavStep> Prefix)> slots = new();
         readonly List<(int, List<NavStep>)> found = new();
         internal static List<(int, List<NavStep>)> Find(Fn f)
         {
             var v = new NavFinder();
-            for (int i = 0; i < f.Expr.Parameters.Count; i++) v.slots[f.Expr.Parameters[i]] = f.Slots?[i] ?? i;
+            for (int i = 0; i < f.Expr.Parameters.Count; i++) v.slots[f.Expr.Parameters[i]] = (f.Slots?[i] ?? i, new());
             v.Visit(f.Expr.Body);
             return v.found;
         }
-        protected override Expression VisitMember(MemberExpression node)
+        /// <summary>The slot and navigation steps of a member chain on a known parameter (null when it is not one).</summary>
+        (int Slot, List<NavStep> Steps, bool AllNav)? Chain(Expression node)
         {
             var chain = new List<MemberExpression>();
             Expression x = node;
             while (x is MemberExpression m) { chain.Insert(0, m); x = m.Expression; }
             while (x is UnaryExpression { NodeType: ExpressionType.Convert } u) x = u.Operand;
-            if (x is ParameterExpression p && slots.TryGetValue(p, out var slot))
-            {
-                var steps = chain.TakeWhile(m => m.Member is PropertyInfo pi && pi.IsDefined(typeof(Navigate), true))
-                    .Select(m => new NavStep { Prop = (PropertyInfo)m.Member }).ToList();
-                if (steps.Count > 0) found.Add((slot, steps));
-                return node;
-            }
-            return base.VisitMember(node);
+            if (x is not ParameterExpression p || !slots.TryGetValue(p, out var s)) return null;
+            var steps = chain.TakeWhile(m => m.Member is PropertyInfo pi && pi.IsDefined(typeof(Navigate), true))
+                .Select(m => new NavStep { Prop = (PropertyInfo)m.Member }).ToList();
+            return (s.Slot, s.Prefix.Concat(steps).ToList(), steps.Count == chain.Count);
+        }
+        protected override Expression VisitMember(MemberExpression node)
+        {
+            if (Chain(node) is not { } c) return base.VisitMember(node);
+            if (c.Steps.Count > 0) found.Add((c.Slot, c.Steps));
+            return node;
+        }
+        protected override Expression VisitMethodCall(MethodCallExpression node)
+        {
+            // nav.List.Select(d => d.Nav2): the lambda's navigations continue the list's path
+            if (node.Method.DeclaringType == typeof(Enumerable) && node.Arguments.Count > 0 && Chain(node.Arguments[0]) is { AllNav: true } c && c.Steps.Count > 0)
+                foreach (var l in node.Arguments.Skip(1).OfType<LambdaExpression>().Where(l => l.Parameters.Count == 1))
+                    slots[l.Parameters[0]] = (c.Slot, c.Steps);
+            return base.VisitMethodCall(node);
         }
     }
 }
@@ -408,7 +440,9 @@ internal static class Members
     internal static PropertyInfo Prop(Type t, string name) => props.GetOrAdd((t, name), k =>
         k.Item1.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0)
             .FirstOrDefault(p => p.Name.Equals(k.Item2, StringComparison.OrdinalIgnoreCase))
-        ?? (EntityMaintenance.Get(k.Item1).ByDbName.TryGetValue(k.Item2, out var c) ? c.PropertyInfo : null));
+        ?? (EntityMaintenance.Get(k.Item1).ByDbName.TryGetValue(k.Item2, out var c) ? c.PropertyInfo : null)
+        ?? k.Item1.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0)
+            .FirstOrDefault(p => p.Name.Equals(k.Item2.Replace("_", ""), StringComparison.OrdinalIgnoreCase)));
     internal static bool Has(Type t, string name) => typeof(IDictionary<string, object>).IsAssignableFrom(t) || Prop(t, name) != null;
     internal static object Get(object o, string name)
     {
@@ -454,6 +488,14 @@ internal static class Members
             for (int i = 0; i < types.Count; i++)
                 if (row[i] != null && Prop(types[i], c.PropertyName) != null) { var v = Get(row[i], c.PropertyName); if (v != null) c.Set(target, v); break; }
     }
+    /// <summary>An anonymous object as a dictionary row (ExpandoObject) keyed by member name; other values as they are.</summary>
+    internal static object ToRow(object o)
+    {
+        if (o == null || !o.GetType().Name.Contains("AnonymousType")) return o;
+        IDictionary<string, object> d = new System.Dynamic.ExpandoObject();
+        foreach (var p in o.GetType().GetProperties()) d[p.Name] = p.GetValue(o);
+        return d;
+    }
     /// <summary>A row function reading a member named in a SQL-like fragment ("t.Name").</summary>
     internal static RowFn ByName(List<Type> types, string name)
     {
@@ -478,5 +520,45 @@ internal static class Rows
         foreach (var p in props) dt.Columns.Add(p.Name, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType);
         foreach (var i in items) dt.Rows.Add(props.Select(p => p.GetValue(i) ?? DBNull.Value).ToArray());
         return dt;
+    }
+}
+
+/// <summary>A SQL condition on the aliases of a joined query ("m.Number like @No"): SQLite evaluates it for each joined row,
+/// with each alias.column read from the row's object of that slot.</summary>
+internal static class SqlRowFilter
+{
+    [ThreadStatic] static Microsoft.Data.Sqlite.SqliteConnection conn;
+    [ThreadStatic] static Dictionary<string, Microsoft.Data.Sqlite.SqliteCommand> commands;
+    static readonly System.Text.RegularExpressions.Regex Ref =
+        new(@"'(?:[^']|'')*'|(?<![\w.@$:])(\w+)\.(""[^""]+""|\[[^\]]+\]|`[^`]+`|\w+)", System.Text.RegularExpressions.RegexOptions.Compiled);
+
+    internal static Fn Make(string where, List<SugarParameter> pars, string[] aliases)
+    {
+        var refs = new List<(int Slot, string Col)>();
+        var body = Ref.Replace(where, m =>
+        {
+            if (!m.Groups[1].Success) return m.Value;
+            var slot = Array.FindIndex(aliases, a => a.Equals(m.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
+            if (slot < 0) return m.Value;
+            refs.Add((slot, Members.Strip(m.Groups[2].Value)));
+            return "@__r" + (refs.Count - 1);
+        });
+        var sql = "SELECT CASE WHEN (" + body + ") THEN 1 ELSE 0 END";
+        var given = pars.Select(p => (Name: p.ParameterName.StartsWith('@') || p.ParameterName.StartsWith(':') || p.ParameterName.StartsWith('$') ? p.ParameterName : "@" + p.ParameterName,
+            Value: DbValue.ToDb(p.Value))).ToList();
+        return new Fn((r, g) =>
+        {
+            if (conn == null) { conn = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=:memory:"); conn.Open(); commands = new(); }
+            if (!commands.TryGetValue(sql, out var cmd))
+            {
+                commands[sql] = cmd = conn.CreateCommand();
+                cmd.CommandText = sql;
+                foreach (var (name, value) in given) if (!cmd.Parameters.Contains(name)) cmd.Parameters.AddWithValue(name, value);
+                for (int i = 0; i < refs.Count; i++) cmd.Parameters.AddWithValue("@__r" + i, DBNull.Value);
+            }
+            else foreach (var (name, value) in given) cmd.Parameters[name].Value = value;
+            for (int i = 0; i < refs.Count; i++) cmd.Parameters["@__r" + i].Value = DbValue.ToDb(Members.Get(r[refs[i].Slot], refs[i].Col));
+            return Convert.ToInt64(cmd.ExecuteScalar()) == 1;
+        });
     }
 }

@@ -98,6 +98,15 @@ internal static class Write
         return n;
     }
 
+    /// <summary>The SQL conditions of a write and the pushable parts of its expression conditions.</summary>
+    internal static (string Sql, List<SugarParameter> Pars) Conditions(EntityInfo e, List<(string Sql, List<SugarParameter> Pars)> sql, List<LambdaExpression> exprs)
+    {
+        var pars = sql.SelectMany(w => w.Pars).ToList();
+        var parts = sql.Select(w => "(" + w.Sql + ")").ToList();
+        foreach (var x in exprs) if (Pushdown.Sql(x, x.Parameters[0], e, pars) is { } s) parts.Add("(" + s + ")");
+        return (parts.Count == 0 ? null : string.Join(" AND ", parts), pars);
+    }
+
     /// <summary>Rows (with rowids) of the table for which every condition holds.</summary>
     internal static List<(long RowId, object Item)> Match(SqlSugarProvider p, EntityInfo e, string table, List<Func<object, bool>> wheres) =>
         p.LoadRows(e, table).Where(r => wheres.All(w => w(r.Item))).ToList();
@@ -240,6 +249,7 @@ public class Updateable<T> : IUpdateable<T> where T : class, new()
     readonly SqlSugarProvider p; readonly List<T> items; string table; HashSet<string> only, ignore; bool ignoreNull;
     readonly List<string> whereCols = new();
     readonly List<Func<object, bool>> wheres = new();
+    readonly List<LambdaExpression> whereExprs = new();
     readonly List<(string Sql, List<SugarParameter> Pars)> whereSql = new();
     readonly List<(EntityColumnInfo Col, Func<object, object> Value)> sets = new();
     readonly List<Action<T>> calls = new();
@@ -257,7 +267,7 @@ public class Updateable<T> : IUpdateable<T> where T : class, new()
     public IUpdateable<T> IgnoreColumnsIF(bool isIgnore, Expression<Func<T, object>> columns) => isIgnore ? IgnoreColumns(columns) : this;
     public IUpdateable<T> WhereColumns(Expression<Func<T, object>> columns) { whereCols.AddRange(Write.Names(columns)); return this; }
     public IUpdateable<T> WhereColumns(params string[] columns) { whereCols.AddRange(columns); return this; }
-    public IUpdateable<T> Where(Expression<Func<T, bool>> expression) { wheres.Add(Compiler.Predicate(expression)); return this; }
+    public IUpdateable<T> Where(Expression<Func<T, bool>> expression) { wheres.Add(Compiler.Predicate(expression)); whereExprs.Add(expression); return this; }
     public IUpdateable<T> Where(string whereSql, object parameters = null) { this.whereSql.Add((whereSql, SqlSugarProvider.Params(parameters))); return this; }
     EntityColumnInfo Col(string name) => E.Column(name) ?? throw new SqlSugarException($"{typeof(T).Name}: no column {name}");
     public IUpdateable<T> SetColumns(Expression<Func<T, T>> columns)
@@ -303,8 +313,8 @@ public class Updateable<T> : IUpdateable<T> where T : class, new()
         }
         // expression update: the matching rows get the computed values
         var name = p.Table(e, table);
-        var where = string.Join(" AND ", whereSql.Select(w => "(" + w.Sql + ")"));
-        var rows = p.LoadRows(e, name, where == "" ? null : where, whereSql.SelectMany(w => w.Pars).ToList()).Where(r => wheres.All(w => w(r.Item)));
+        var (where, wpars) = Write.Conditions(e, whereSql, whereExprs);
+        var rows = p.LoadRows(e, name, where, wpars).Where(r => wheres.All(w => w(r.Item)));
         if (items != null)
         {
             var keys = whereCols.Count > 0 ? whereCols.Select(Col).ToList() : e.Keys;
@@ -351,11 +361,12 @@ public class Deleteable<T> : IDeleteable<T> where T : class, new()
 {
     readonly SqlSugarProvider p; List<T> items; string table;
     readonly List<Func<object, bool>> wheres = new();
+    readonly List<LambdaExpression> whereExprs = new();
     readonly List<(string Sql, List<SugarParameter> Pars)> whereSql = new();
     internal Deleteable(SqlSugarProvider p, List<T> items) { this.p = p; this.items = items; }
     public IDeleteable<T> AS(string tableName) { table = tableName; return this; }
     public IDeleteable<T> SplitTable() => this;
-    public IDeleteable<T> Where(Expression<Func<T, bool>> expression) { wheres.Add(Compiler.Predicate(expression)); return this; }
+    public IDeleteable<T> Where(Expression<Func<T, bool>> expression) { wheres.Add(Compiler.Predicate(expression)); whereExprs.Add(expression); return this; }
     public IDeleteable<T> Where(string whereString, object parameters = null) { whereSql.Add((whereString, SqlSugarProvider.Params(parameters))); return this; }
     public IDeleteable<T> Where(T deleteObj) { (items ??= new()).Add(deleteObj); return this; }
     public IDeleteable<T> Where(List<T> deleteObjs) { (items ??= new()).AddRange(deleteObjs); return this; }
@@ -388,7 +399,8 @@ public class Deleteable<T> : IDeleteable<T> where T : class, new()
             if (where == "") throw new SqlSugarException("Delete without a condition");
             return p.Exec($"DELETE FROM {SqlSugarProvider.Q(name)} WHERE {where}", whereSql.SelectMany(w => w.Pars).ToList());
         }
-        var rows = p.LoadRows(e, name, where == "" ? null : where, whereSql.SelectMany(w => w.Pars).ToList()).Where(r => wheres.All(w => w(r.Item))).ToList();
+        var (pw, wpars) = Write.Conditions(e, whereSql, whereExprs);
+        var rows = p.LoadRows(e, name, pw, wpars).Where(r => wheres.All(w => w(r.Item))).ToList();
         if (items != null)
         {
             var keys = items.Select(i => string.Join("|", e.Keys.Select(k => k.GetValue(i)))).ToHashSet();

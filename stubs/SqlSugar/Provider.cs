@@ -228,7 +228,8 @@ public partial class SqlSugarProvider : SugarContext
             return rows.Select(r =>
             {
                 IDictionary<string, object> d = t == typeof(Dictionary<string, object>) ? new Dictionary<string, object>() : new ExpandoObject();
-                for (int i = 0; i < names.Length; i++) d[names[i]] = r[i];
+                // the program's numbers are decimal: a REAL comes back as decimal, as a decimal column does elsewhere
+                for (int i = 0; i < names.Length; i++) d[names[i]] = r[i] is double dbl ? (decimal)dbl : r[i];
                 return (object)d;
             }).ToList();
         if (DbValue.IsSimple(t)) return rows.Select(r => DbValue.To(r.Length > 0 ? r[0] : null, t)).ToList();

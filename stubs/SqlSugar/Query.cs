@@ -24,6 +24,13 @@ public partial class Query<T> : ISugarQueryable<T>
     {
         var pars = SqlSugarProvider.Params(parameters);
         if (S.Sql != null) { S.Sql.Wheres.Add(whereString); S.Sql.Pars.AddRange(pars); }
+        else if (S.Source == null && S.Joins.Count > 0)
+        {
+            // the aliases of a joined query are the names of its join lambdas' parameters
+            var names = S.Joins.LastOrDefault(j => j.On?.Expr != null)?.On.Expr.Parameters.Select(p => p.Name).ToArray() ?? Array.Empty<string>();
+            if (S.Alias != null && names.Length > 0) names[0] = S.Alias;
+            S.Wheres.Add(SqlRowFilter.Make(whereString, pars, names));
+        }
         else if (S.Source != null) throw new NotSupportedException("A SQL condition needs a table query");
         else S.RootSql.Add((whereString, pars));
         return this;
@@ -98,7 +105,22 @@ public partial class Query<T> : ISugarQueryable<T>
     public ISugarQueryable<T> GroupBy(string groupFields)
     {
         if (S.Sql != null) { S.Sql.Groups.Add(groupFields); return this; }
-        foreach (var part in groupFields.Split(',', StringSplitOptions.RemoveEmptyEntries)) S.Groups.Add(new Fn(Members.ByName(S.Types, part)));
+        // split at top-level commas only; DATE_FORMAT(col, 'fmt') groups by the formatted date
+        var parts = new List<string>(); int depth = 0, start = 0;
+        for (int i = 0; i < groupFields.Length; i++)
+        {
+            if (groupFields[i] == '(') depth++; else if (groupFields[i] == ')') depth--;
+            else if (groupFields[i] == ',' && depth == 0) { parts.Add(groupFields[start..i]); start = i + 1; }
+        }
+        parts.Add(groupFields[start..]);
+        foreach (var part in parts.Where(p => p.Trim() != ""))
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(part.Trim(), @"^DATE_FORMAT\s*\(\s*([\w.\[\]`]+)\s*,\s*'([^']*)'\s*\)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            if (!m.Success) { S.Groups.Add(new Fn(Members.ByName(S.Types, part))); continue; }
+            var col = Members.ByName(S.Types, m.Groups[1].Value);
+            var fmt = m.Groups[2].Value.Replace("%Y", "yyyy").Replace("%m", "MM").Replace("%d", "dd").Replace("%H", "HH").Replace("%i", "mm").Replace("%s", "ss");
+            S.Groups.Add(new Fn((r, g) => col(r, g) is DateTime d ? d.ToString(fmt) : col(r, g)));
+        }
         return this;
     }
     public ISugarQueryable<T> GroupByIF(bool isGroupBy, Expression<Func<T, object>> expression) => isGroupBy ? Group(expression) : this;
@@ -221,11 +243,19 @@ public partial class Query<T> : ISugarQueryable<T>
     internal ISugarQueryable<TResult> SelectAny<TResult>(LambdaExpression e, bool autoFill = false)
     {
         var fn = F(e);
-        if (autoFill && e.Body is MemberInitExpression mi)
+        // a MemberInit body (new T { A = .. }) or a bare new T(): the unset members are filled by name
+        var set = !autoFill ? null : e.Body is MemberInitExpression mi ? mi.Bindings.Select(b => b.Member.Name).ToHashSet()
+            : e.Body is NewExpression ne && ne.Members == null ? new HashSet<string>() : null;
+        if (set != null)
         {
-            var set = mi.Bindings.Select(b => b.Member.Name).ToHashSet();
             var inner = fn.F; var types = S.Types;
             fn = new Fn((r, g) => { var o = inner(r, g); Members.Fill(o, r, types, set); return o; }) { Expr = e };
+        }
+        if (typeof(TResult) == typeof(object))
+        {
+            // rows of a query on object/dynamic come out as dictionaries keyed by member name
+            var f0 = fn.F;
+            fn = new Fn((r, g) => Members.ToRow(f0(r, g))) { Expr = e, Slots = fn.Slots };
         }
         return new Query<TResult>(Stage(fn, typeof(TResult), Compiler.HasAggregate(e)));
     }

@@ -8,6 +8,7 @@ public interface ISugarQueryable<T, T2> : ISugarQueryable<T>
     new ISugarQueryable<T, T2> Where(Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2> WhereIF(bool isWhere, Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2> Where(string whereString, object parameters = null);
+    new ISugarQueryable<T, T2> WhereIF(bool isWhere, string whereString, object parameters = null);
     new ISugarQueryable<T, T2> Where(List<IConditionalModel> conditionalModels);
     new ISugarQueryable<T, T2> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     new ISugarQueryable<T, T2> OrderBy(string orderByFields);
@@ -60,6 +61,7 @@ public class Query<T, T2> : Query<T>, ISugarQueryable<T, T2>
     public new ISugarQueryable<T, T2> Where(Expression<Func<T, bool>> expression) { base.Where(expression); return this; }
     public new ISugarQueryable<T, T2> WhereIF(bool isWhere, Expression<Func<T, bool>> expression) { base.WhereIF(isWhere, expression); return this; }
     public new ISugarQueryable<T, T2> Where(string whereString, object parameters = null) { base.Where(whereString, parameters); return this; }
+    public new ISugarQueryable<T, T2> WhereIF(bool isWhere, string whereString, object parameters = null) { base.WhereIF(isWhere, whereString, parameters); return this; }
     public new ISugarQueryable<T, T2> Where(List<IConditionalModel> conditionalModels) { base.Where(conditionalModels); return this; }
     public new ISugarQueryable<T, T2> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { base.OrderBy(expression, type); return this; }
     public new ISugarQueryable<T, T2> OrderBy(string orderByFields) { base.OrderBy(orderByFields); return this; }
@@ -110,6 +112,7 @@ public interface ISugarQueryable<T, T2, T3> : ISugarQueryable<T>
     new ISugarQueryable<T, T2, T3> Where(Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3> WhereIF(bool isWhere, Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3> Where(string whereString, object parameters = null);
+    new ISugarQueryable<T, T2, T3> WhereIF(bool isWhere, string whereString, object parameters = null);
     new ISugarQueryable<T, T2, T3> Where(List<IConditionalModel> conditionalModels);
     new ISugarQueryable<T, T2, T3> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     new ISugarQueryable<T, T2, T3> OrderBy(string orderByFields);
@@ -167,6 +170,7 @@ public class Query<T, T2, T3> : Query<T>, ISugarQueryable<T, T2, T3>
     public new ISugarQueryable<T, T2, T3> Where(Expression<Func<T, bool>> expression) { base.Where(expression); return this; }
     public new ISugarQueryable<T, T2, T3> WhereIF(bool isWhere, Expression<Func<T, bool>> expression) { base.WhereIF(isWhere, expression); return this; }
     public new ISugarQueryable<T, T2, T3> Where(string whereString, object parameters = null) { base.Where(whereString, parameters); return this; }
+    public new ISugarQueryable<T, T2, T3> WhereIF(bool isWhere, string whereString, object parameters = null) { base.WhereIF(isWhere, whereString, parameters); return this; }
     public new ISugarQueryable<T, T2, T3> Where(List<IConditionalModel> conditionalModels) { base.Where(conditionalModels); return this; }
     public new ISugarQueryable<T, T2, T3> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { base.OrderBy(expression, type); return this; }
     public new ISugarQueryable<T, T2, T3> OrderBy(string orderByFields) { base.OrderBy(orderByFields); return this; }
@@ -222,6 +226,7 @@ public interface ISugarQueryable<T, T2, T3, T4> : ISugarQueryable<T>
     new ISugarQueryable<T, T2, T3, T4> Where(Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4> WhereIF(bool isWhere, Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4> Where(string whereString, object parameters = null);
+    new ISugarQueryable<T, T2, T3, T4> WhereIF(bool isWhere, string whereString, object parameters = null);
     new ISugarQueryable<T, T2, T3, T4> Where(List<IConditionalModel> conditionalModels);
     new ISugarQueryable<T, T2, T3, T4> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     new ISugarQueryable<T, T2, T3, T4> OrderBy(string orderByFields);
@@ -284,6 +289,7 @@ public class Query<T, T2, T3, T4> : Query<T>, ISugarQueryable<T, T2, T3, T4>
     public new ISugarQueryable<T, T2, T3, T4> Where(Expression<Func<T, bool>> expression) { base.Where(expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4> WhereIF(bool isWhere, Expression<Func<T, bool>> expression) { base.WhereIF(isWhere, expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4> Where(string whereString, object parameters = null) { base.Where(whereString, parameters); return this; }
+    public new ISugarQueryable<T, T2, T3, T4> WhereIF(bool isWhere, string whereString, object parameters = null) { base.WhereIF(isWhere, whereString, parameters); return this; }
     public new ISugarQueryable<T, T2, T3, T4> Where(List<IConditionalModel> conditionalModels) { base.Where(conditionalModels); return this; }
     public new ISugarQueryable<T, T2, T3, T4> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { base.OrderBy(expression, type); return this; }
     public new ISugarQueryable<T, T2, T3, T4> OrderBy(string orderByFields) { base.OrderBy(orderByFields); return this; }
@@ -344,6 +350,7 @@ public interface ISugarQueryable<T, T2, T3, T4, T5> : ISugarQueryable<T>
     new ISugarQueryable<T, T2, T3, T4, T5> Where(Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5> WhereIF(bool isWhere, Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5> Where(string whereString, object parameters = null);
+    new ISugarQueryable<T, T2, T3, T4, T5> WhereIF(bool isWhere, string whereString, object parameters = null);
     new ISugarQueryable<T, T2, T3, T4, T5> Where(List<IConditionalModel> conditionalModels);
     new ISugarQueryable<T, T2, T3, T4, T5> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     new ISugarQueryable<T, T2, T3, T4, T5> OrderBy(string orderByFields);
@@ -411,6 +418,7 @@ public class Query<T, T2, T3, T4, T5> : Query<T>, ISugarQueryable<T, T2, T3, T4,
     public new ISugarQueryable<T, T2, T3, T4, T5> Where(Expression<Func<T, bool>> expression) { base.Where(expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5> WhereIF(bool isWhere, Expression<Func<T, bool>> expression) { base.WhereIF(isWhere, expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5> Where(string whereString, object parameters = null) { base.Where(whereString, parameters); return this; }
+    public new ISugarQueryable<T, T2, T3, T4, T5> WhereIF(bool isWhere, string whereString, object parameters = null) { base.WhereIF(isWhere, whereString, parameters); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5> Where(List<IConditionalModel> conditionalModels) { base.Where(conditionalModels); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { base.OrderBy(expression, type); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5> OrderBy(string orderByFields) { base.OrderBy(orderByFields); return this; }
@@ -476,6 +484,7 @@ public interface ISugarQueryable<T, T2, T3, T4, T5, T6> : ISugarQueryable<T>
     new ISugarQueryable<T, T2, T3, T4, T5, T6> Where(Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6> WhereIF(bool isWhere, Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6> Where(string whereString, object parameters = null);
+    new ISugarQueryable<T, T2, T3, T4, T5, T6> WhereIF(bool isWhere, string whereString, object parameters = null);
     new ISugarQueryable<T, T2, T3, T4, T5, T6> Where(List<IConditionalModel> conditionalModels);
     new ISugarQueryable<T, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     new ISugarQueryable<T, T2, T3, T4, T5, T6> OrderBy(string orderByFields);
@@ -548,6 +557,7 @@ public class Query<T, T2, T3, T4, T5, T6> : Query<T>, ISugarQueryable<T, T2, T3,
     public new ISugarQueryable<T, T2, T3, T4, T5, T6> Where(Expression<Func<T, bool>> expression) { base.Where(expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6> WhereIF(bool isWhere, Expression<Func<T, bool>> expression) { base.WhereIF(isWhere, expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6> Where(string whereString, object parameters = null) { base.Where(whereString, parameters); return this; }
+    public new ISugarQueryable<T, T2, T3, T4, T5, T6> WhereIF(bool isWhere, string whereString, object parameters = null) { base.WhereIF(isWhere, whereString, parameters); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6> Where(List<IConditionalModel> conditionalModels) { base.Where(conditionalModels); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { base.OrderBy(expression, type); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6> OrderBy(string orderByFields) { base.OrderBy(orderByFields); return this; }
@@ -618,6 +628,7 @@ public interface ISugarQueryable<T, T2, T3, T4, T5, T6, T7> : ISugarQueryable<T>
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> Where(Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> WhereIF(bool isWhere, Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> Where(string whereString, object parameters = null);
+    new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> WhereIF(bool isWhere, string whereString, object parameters = null);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> Where(List<IConditionalModel> conditionalModels);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> OrderBy(string orderByFields);
@@ -695,6 +706,7 @@ public class Query<T, T2, T3, T4, T5, T6, T7> : Query<T>, ISugarQueryable<T, T2,
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> Where(Expression<Func<T, bool>> expression) { base.Where(expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> WhereIF(bool isWhere, Expression<Func<T, bool>> expression) { base.WhereIF(isWhere, expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> Where(string whereString, object parameters = null) { base.Where(whereString, parameters); return this; }
+    public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> WhereIF(bool isWhere, string whereString, object parameters = null) { base.WhereIF(isWhere, whereString, parameters); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> Where(List<IConditionalModel> conditionalModels) { base.Where(conditionalModels); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { base.OrderBy(expression, type); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7> OrderBy(string orderByFields) { base.OrderBy(orderByFields); return this; }
@@ -770,6 +782,7 @@ public interface ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> : ISugarQueryabl
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> Where(Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> WhereIF(bool isWhere, Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> Where(string whereString, object parameters = null);
+    new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> WhereIF(bool isWhere, string whereString, object parameters = null);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> Where(List<IConditionalModel> conditionalModels);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> OrderBy(string orderByFields);
@@ -852,6 +865,7 @@ public class Query<T, T2, T3, T4, T5, T6, T7, T8> : Query<T>, ISugarQueryable<T,
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> Where(Expression<Func<T, bool>> expression) { base.Where(expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> WhereIF(bool isWhere, Expression<Func<T, bool>> expression) { base.WhereIF(isWhere, expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> Where(string whereString, object parameters = null) { base.Where(whereString, parameters); return this; }
+    public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> WhereIF(bool isWhere, string whereString, object parameters = null) { base.WhereIF(isWhere, whereString, parameters); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> Where(List<IConditionalModel> conditionalModels) { base.Where(conditionalModels); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { base.OrderBy(expression, type); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> OrderBy(string orderByFields) { base.OrderBy(orderByFields); return this; }
@@ -932,6 +946,7 @@ public interface ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> : ISugarQuer
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> Where(Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> WhereIF(bool isWhere, Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> Where(string whereString, object parameters = null);
+    new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> WhereIF(bool isWhere, string whereString, object parameters = null);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> Where(List<IConditionalModel> conditionalModels);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> OrderBy(string orderByFields);
@@ -1019,6 +1034,7 @@ public class Query<T, T2, T3, T4, T5, T6, T7, T8, T9> : Query<T>, ISugarQueryabl
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> Where(Expression<Func<T, bool>> expression) { base.Where(expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> WhereIF(bool isWhere, Expression<Func<T, bool>> expression) { base.WhereIF(isWhere, expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> Where(string whereString, object parameters = null) { base.Where(whereString, parameters); return this; }
+    public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> WhereIF(bool isWhere, string whereString, object parameters = null) { base.WhereIF(isWhere, whereString, parameters); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> Where(List<IConditionalModel> conditionalModels) { base.Where(conditionalModels); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { base.OrderBy(expression, type); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> OrderBy(string orderByFields) { base.OrderBy(orderByFields); return this; }
@@ -1104,6 +1120,7 @@ public interface ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> : ISuga
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> Where(Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> WhereIF(bool isWhere, Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> Where(string whereString, object parameters = null);
+    new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> WhereIF(bool isWhere, string whereString, object parameters = null);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> Where(List<IConditionalModel> conditionalModels);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> OrderBy(string orderByFields);
@@ -1196,6 +1213,7 @@ public class Query<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> : Query<T>, ISugarQue
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> Where(Expression<Func<T, bool>> expression) { base.Where(expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> WhereIF(bool isWhere, Expression<Func<T, bool>> expression) { base.WhereIF(isWhere, expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> Where(string whereString, object parameters = null) { base.Where(whereString, parameters); return this; }
+    public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> WhereIF(bool isWhere, string whereString, object parameters = null) { base.WhereIF(isWhere, whereString, parameters); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> Where(List<IConditionalModel> conditionalModels) { base.Where(conditionalModels); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { base.OrderBy(expression, type); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> OrderBy(string orderByFields) { base.OrderBy(orderByFields); return this; }
@@ -1286,6 +1304,7 @@ public interface ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> : 
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> Where(Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> WhereIF(bool isWhere, Expression<Func<T, bool>> expression);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> Where(string whereString, object parameters = null);
+    new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> WhereIF(bool isWhere, string whereString, object parameters = null);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> Where(List<IConditionalModel> conditionalModels);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
     new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> OrderBy(string orderByFields);
@@ -1377,6 +1396,7 @@ public class Query<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> : Query<T>, ISug
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> Where(Expression<Func<T, bool>> expression) { base.Where(expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> WhereIF(bool isWhere, Expression<Func<T, bool>> expression) { base.WhereIF(isWhere, expression); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> Where(string whereString, object parameters = null) { base.Where(whereString, parameters); return this; }
+    public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> WhereIF(bool isWhere, string whereString, object parameters = null) { base.WhereIF(isWhere, whereString, parameters); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> Where(List<IConditionalModel> conditionalModels) { base.Where(conditionalModels); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc) { base.OrderBy(expression, type); return this; }
     public new ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> OrderBy(string orderByFields) { base.OrderBy(orderByFields); return this; }

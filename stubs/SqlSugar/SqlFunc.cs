@@ -18,9 +18,9 @@ public static class SqlFunc
     public static List<TResult> AggregateList<TResult>(TResult thisValue) => throw Outside();
     /// <summary>Row number of the row in the order the rows are selected.</summary>
     public static int RowNumber(object orderByField, object partitionBy = null) => ExecCtx.Current?.NextRowNumber() ?? 1;
-    /// <summary>Applies the mapping to the value of a sub-query passed by its ToSqlString().</summary>
-    public static TResult MappingColumn<TResult>(Func<TResult, TResult> mapping, string subquerySql) =>
-        mapping((TResult)DbValue.To(SqlSugar.Subqueryable.Resolve(subquerySql), typeof(TResult)));
+    /// <summary>Applies the mapping to the value of a sub-query passed by its ToSqlString() (no row reads as 0).</summary>
+    public static decimal MappingColumn(Func<decimal, decimal> mapping, string subquerySql) =>
+        mapping((decimal)DbValue.To(SqlSugar.Subqueryable.Resolve(subquerySql), typeof(decimal)));
     public static Subqueryable<T> Subqueryable<T>() where T : class, new() => new(null);
     public static Subqueryable<T, T2> Subqueryable<T, T2>(Expression<Func<T, T2, JoinQueryInfos>> joinExpression) where T : class, new() => new(joinExpression);
     static Exception Outside() => new NotSupportedException("SqlFunc aggregates only work inside a query expression");
@@ -45,7 +45,7 @@ public class Subqueryable<T> : Subqueryable where T : class, new()
     public Subqueryable<T> OrderBy(Expression<Func<T, object>> expression) { Q.OrderBy(expression); return this; }
     public Subqueryable<T> OrderByDesc(Expression<Func<T, object>> expression) { Q.OrderBy(expression, OrderByType.Desc); return this; }
     public Subqueryable<T> GroupBy(Expression<Func<T, object>> expression) { Q.GroupBy(expression); return this; }
-    public TResult Select<TResult>(Expression<Func<T, TResult>> expression) => Q.Select(expression).First();
+    public SubqueryValue<TResult> Select<TResult>(Expression<Func<T, TResult>> expression) { var q = Q.Select(expression); return new(() => q.First()); }
     public TResult Sum<TResult>(Expression<Func<T, TResult>> expression) => Q.Sum(expression);
     public TResult Max<TResult>(Expression<Func<T, TResult>> expression) => Q.Max(expression);
     public TResult Min<TResult>(Expression<Func<T, TResult>> expression) => Q.Min(expression);
@@ -66,4 +66,13 @@ public class Subqueryable<T, T2> : Subqueryable where T : class, new()
     public TResult Select<TResult>(Expression<Func<T, T2, TResult>> expression) => Q.Select(expression).First();
     public int Count() => Q.Count();
     public bool Any() => Q.Any();
+}
+
+/// <summary>The value of a sub-query's Select: read as the value itself, or handed to MappingColumn by ToSqlString().</summary>
+public sealed class SubqueryValue<TResult> : Subqueryable
+{
+    readonly Func<TResult> get;
+    internal SubqueryValue(Func<TResult> get) { this.get = get; }
+    public static implicit operator TResult(SubqueryValue<TResult> v) => v.get();
+    public string ToSqlString() { var f = get; return Register(() => f()); }
 }

@@ -1,6 +1,8 @@
 namespace Lanvirex.Core.Entity.Prd;
 
-public class PrdBillState
+/// <summary>制令单业务状态</summary>
+public enum PrdBillState
 {
-    public static string 已关闭 { get; set; }
+    正常,
+    已关闭,
 }

@@ -1,17 +1,18 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity.Prd;
 
-public class PrdBomVerificationBarcodeRecord
+/// <summary>物料核对扫描的条码</summary>
+[SugarTable(null, "物料核对条码记录")]
+public class PrdBomVerificationBarcodeRecord : EntityTenant
 {
-    public long PrdMiId { get; set; }
-    public long BarcodeId { get; set; }
-    public long Id { get; set; }
     public long BomVerificationId { get; set; }
     public long PrdBomVerificationEntryId { get; set; }
-    public DateTime CreateTime { get; set; }
+    public long PrdMiId { get; set; }
+    public long BarcodeId { get; set; }
     public decimal Qty { get; set; }
     public long OpUserId { get; set; }
     public DateTime VerificationTime { get; set; }
-    public long CreateUserId { get; set; }
-    public string CreateUserName { get; set; }
-    public long TenantId { get; set; }
 }

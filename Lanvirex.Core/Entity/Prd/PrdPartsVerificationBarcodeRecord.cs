@@ -1,8 +1,13 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity.Prd;
 
-public class PrdPartsVerificationBarcodeRecord
+/// <summary>配件核对记录的配件条码</summary>
+[SugarTable(null, "配件核对条码")]
+public class PrdPartsVerificationBarcodeRecord : EntryEntityBase
 {
-    public long Id { get; set; }
     public long BarcodeId { get; set; }
     public long OpUserId { get; set; }
     public DateTime VerificationTime { get; set; }

@@ -1,16 +1,22 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity.Prd;
 
+/// <summary>按线配件核对记录：一个产品条码按规则核对过的配件条码</summary>
+[SugarTable(null, "配件核对记录")]
 public class PrdPartsVerificationRecord : BillEntityBase
 {
-    public static DateTime? Date { get; set; }
-    public static string MaterialNumber { get; set; }
-    public static string MaterialName { get; set; }
-    public long BarcodeId { get; set; }
-    public long Id { get; set; }
-    public DateTime CreateTime { get; set; }
-    public long CreateUserId { get; set; }
-    public string CreateUserName { get; set; }
     public long ProductId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(ProductId))]
+    public BdMaterial Product { get; set; }
+    [SugarColumn(IsIgnore = true)]
+    public string MaterialNumber => Product?.Number;
+    [SugarColumn(IsIgnore = true)]
+    public string MaterialName => Product?.Name;
     public long RuleId { get; set; }
+    public long BarcodeId { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(PrdPartsVerificationBarcodeRecord.Id))]
     public List<PrdPartsVerificationBarcodeRecord> Entries { get; set; }
 }

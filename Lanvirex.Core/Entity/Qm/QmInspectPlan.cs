@@ -1,27 +1,32 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity.Qm;
 
+/// <summary>IQC 检验方案：某仓库、检验物料类别（及物料、供应商）的检验项目</summary>
+[SugarTable(null, "检验方案")]
 public class QmInspectPlan : BillEntityBase
 {
-    public long? Id { get; set; }
-    public long? MaterialId { get; set; }
-    public List<object> Entries { get; set; }
-    public string BillNo { get; set; }
     public long WarehouseId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WarehouseId))]
+    public BdWarehouse Warehouse { get; set; }
     public long InspectMaterialCategoryId { get; set; }
-    public DateTime Date { get; set; }
-    public string Status { get; set; }
-    public string DocumentStatus { get; set; }
-    public string Standard { get; set; }
-    public string DataSource { get; set; }
-    public string InspectionBasis { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(InspectMaterialCategoryId))]
+    public BdInspectMaterialCategory InspectMaterialCategory { get; set; }
+    public long? MaterialId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
     public long? SupplierId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(SupplierId))]
+    public BdSupplier Supplier { get; set; }
+    public QmInspectPlanStatus Status { get; set; }
+    /// <summary>检验标准</summary>
+    public string Standard { get; set; }
+    public QmInspectPlanDataSource? DataSource { get; set; }
+    /// <summary>检验依据</summary>
+    public string InspectionBasis { get; set; }
     public string VersionNumber { get; set; }
-    public DateTime CreateTime { get; set; }
-    public long CreateUserId { get; set; }
-    public string CreateUserName { get; set; }
-    public string Memo { get; set; }
-    public string InspectMaterialCategory { get; set; }
-    public DateTime? UpdateTime { get; set; }
-    public long UpdateUserId { get; set; }
-    public string UpdateUserName { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(QmInspectPlanEntry.Id))]
+    public List<QmInspectPlanEntry> Entries { get; set; }
 }

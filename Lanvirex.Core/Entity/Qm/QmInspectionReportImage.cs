@@ -1,8 +1,13 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity.Qm;
 
-public class QmInspectionReportImage
+/// <summary>检验报告图片（来料图片与不良图片）</summary>
+[SugarTable(null, "检验报告图片")]
+public class QmInspectionReportImage : EntityTenant
 {
-    public long Id { get; set; }
     public string ImageName { get; set; }
     public string ImagePath { get; set; }
     public string Suffix { get; set; }
@@ -13,7 +18,7 @@ public class QmInspectionReportImage
     public string StkReceiveBillNo { get; set; }
     public long ReceiveEntryId { get; set; }
     public bool IsDefective { get; set; }
-    public DateTime CreateTime { get; set; }
-    public long CreateUserId { get; set; }
-    public string CreateUserName { get; set; }
+    /// <summary>作为不良图片挂到的检验报告</summary>
+    public long? ReportId { get; set; }
+    public string ReportBillNo { get; set; }
 }

@@ -1,6 +1,65 @@
+using Admin.NET.Core;
+using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity.Stk;
 
-public class StkAssembledAppEntry
+/// <summary>组装拆卸单成品分录</summary>
+[SugarTable(null, "组装拆卸单成品分录")]
+public class StkAssembledAppEntry : EntryEntityBase
 {
-    public IEnumerable<object> SubEntries { get; set; }
+    public long MaterialId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
+    public BdMaterial Material { get; set; }
+    public string MaterialNumber => Material?.Number;
+    public string MaterialName => Material?.Name;
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string BatchNo { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(BatchNo), nameof(BdBatchFile.BatchNo))]
+    public BdBatchFile BatchFile { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public DateTime? ProduceDate { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public DateTime? ExpiryDate { get; set; }
+    [SugarColumn(IsNullable = true)]
+    public long? WhAreaId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
+    public BdWhArea WhArea { get; set; }
+    public string WhAreaNumber => WhArea?.Number;
+    public string WhAreaName => WhArea?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? WhLocId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
+    public BdWhLoc WhLoc { get; set; }
+    public string WhLocNumber => WhLoc?.Number;
+    public string WhLocName => WhLoc?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? ContainerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(ContainerId))]
+    public BdContainer Container { get; set; }
+    public string ContainerNumber => Container?.Number;
+    public decimal Qty { get; set; }
+    public long UnitId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(UnitId))]
+    public BdUnit Unit { get; set; }
+    public string UnitNumber => Unit?.Number;
+    public string UnitName => Unit?.Name;
+    public long OwnerId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(OwnerId))]
+    public BdOwner Owner { get; set; }
+    public string OwnerNumber => Owner?.Number;
+    public string OwnerName => Owner?.Name;
+    [SugarColumn(IsNullable = true)]
+    public long? AuxPropValueId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(AuxPropValueId))]
+    public BdAuxPropValue AuxPropValue { get; set; }
+    public string AuxPropValueNumber => AuxPropValue?.Number;
+    public string AuxPropValueName => AuxPropValue?.Name;
+    [SugarColumn(Length = 500, IsNullable = true)]
+    public string EntryMemo { get; set; }
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string EsEntryId { get; set; }
+    [Navigate(NavigateType.OneToMany, nameof(StkAssembledAppSubEntry.RelEntryId), nameof(EntryId))]
+    public List<StkAssembledAppSubEntry> SubEntries { get; set; }
 }

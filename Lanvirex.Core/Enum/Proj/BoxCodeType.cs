@@ -1,10 +1,18 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum.Proj;
 
+/// <summary>
+/// 箱码类型
+/// </summary>
 public enum BoxCodeType
 {
-    OuterBox,
-    InnerBox,
-    外箱,
-    OutBox,
-    内箱,
+    [Description("外箱")]
+    OuterBox = 0,
+    外箱 = OuterBox,
+    OutBox = OuterBox,
+
+    [Description("内箱")]
+    InnerBox = 1,
+    内箱 = InnerBox,
 }

@@ -1,7 +1,14 @@
+using System.ComponentModel;
+
 namespace Lanvirex.Core.Enum.Proj;
 
+/// <summary>
+/// 日期转换规则
+/// </summary>
 public enum ConverType
 {
-    Production,
-    Visit,
+    [Description("生产")]
+    Production = 0,
+    [Description("到访")]
+    Visit = 1,
 }

@@ -1,3 +1,4 @@
+using Yitter.IdGenerator;
 using Lanvirex.Application.Adapter.K3Cloud.ApiClient;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Cloud;

@@ -1,3 +1,4 @@
+using SqlSugar.Extensions;
 using Furion.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Lanvirex.Core;

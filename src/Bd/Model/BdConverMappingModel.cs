@@ -82,14 +82,14 @@ namespace Lanvirex.Application.Bd.Model
                 },
         };
 
-         public override List<BdEditColumnSchema> EditColumns { get; set; } = new List<BdEditColumnSchema>() 
+         public override List<BdEditColumn> EditColumns { get; set; } = new List<BdEditColumn>() 
         {
             new BdEditColumnSchema() 
             { 
                 Prop = "Number", 
                 Label = "原日月", 
                 Col = 2, 
-                Type = SchemaEditInputType.input,
+                Type = SchemaEditInputType.Input,
                 IsRequired = true
             },
              new BdEditColumnSchema()
@@ -97,7 +97,7 @@ namespace Lanvirex.Application.Bd.Model
                 Prop = "Name",
                 Label = "转换后",
                 Col = 2,
-                Type = SchemaEditInputType.input,
+                Type = SchemaEditInputType.Input,
                 IsRequired = true
             },
               new BdEditColumnSchema() 
@@ -105,7 +105,7 @@ namespace Lanvirex.Application.Bd.Model
                 Prop = "MonthDay", 
                 Label = "日月", 
                 Col = 2, 
-                Type = SchemaEditInputType.select, 
+                Type = SchemaEditInputType.Select, 
                 OptionEnum = typeof(MonthDay),
                 IsRequired = true
             },
@@ -114,7 +114,7 @@ namespace Lanvirex.Application.Bd.Model
                 Prop = "ConverType", 
                 Label = "转换规则", 
                 Col = 2, 
-                Type = SchemaEditInputType.select, 
+                Type = SchemaEditInputType.Select, 
                 OptionEnum = typeof(ConverType),
                 IsRequired = true
             },

@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Admin.NET.Core;
 using Furion;
 using Furion.Localization;
@@ -27,8 +29,8 @@ public class BdDeliveryModel : BaseBdModel, ITransient
     };
     public override List<BdEditColumn> EditColumns { get; set; } = new List<BdEditColumn>()
     {
-        new BdEditColumn { Prop = "Number", Label = L.Text["编码"], Col = 4, Type = SchemaEditInputType.input },
-        new BdEditColumn { Prop = "Name", Label = L.Text["名称"], Col = 4, Type = SchemaEditInputType.input, IsRequired = true },
+        new BdEditColumn { Prop = "Number", Label = L.Text["编码"], Col = 4, Type = SchemaEditInputType.Input },
+        new BdEditColumn { Prop = "Name", Label = L.Text["名称"], Col = 4, Type = SchemaEditInputType.Input, IsRequired = true },
     };
     public BdDeliveryModel(IServiceProvider serviceProvider) : base(serviceProvider)
     {

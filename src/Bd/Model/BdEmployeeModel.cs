@@ -5,6 +5,7 @@ using Newtonsoft.Json.Linq;
 using Lanvirex.Application.Model;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
+using Lanvirex.Application.Sys.Model;
 
 namespace Lanvirex.Application.Bd.Model;
 
@@ -39,7 +40,7 @@ public class BdEmployeeModel : BaseBdModel, ITransient
         {
             Prop = nameof(BdEmployee.BindUserName), Label = L.Text["绑定用户姓名"], Col = 4,
             Type = SchemaEditInputType.Lookup, LookupKey = nameof(SysUserModel),
-            LookupMapping = new List<SchemaLookupMapping>()
+            LookupMapping =
             {
                 new SchemaLookupMapping { SourceFieldName = "Id", TargetFieldName = nameof(BdEmployee.BindUserId) },
                 new SchemaLookupMapping { SourceFieldName = "Name", TargetFieldName = nameof(BdEmployee.BindUserName) },

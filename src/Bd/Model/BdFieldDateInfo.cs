@@ -1,8 +1,11 @@
 namespace Lanvirex.Application.Bd.Model;
 
-public class BdFieldDateInfo
+/// <summary>
+/// 日期查询字段是区间的开始还是结束
+/// </summary>
+public enum BdFieldDateInfo
 {
-    public static BdFieldDateInfo none { get; set; }
-    public static BdFieldDateInfo begin { get; set; }
-    public static BdFieldDateInfo end { get; set; }
+    none,
+    begin,
+    end,
 }

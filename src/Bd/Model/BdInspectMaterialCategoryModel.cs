@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using Furion.Localization;
 using Lanvirex.Application.Model;
 using Lanvirex.Core.Entity;
@@ -41,11 +42,11 @@ public class BdInspectMaterialCategoryModel(IServiceProvider serviceProvider) : 
     /// </summary>
     public override List<BdEditColumn> EditColumns { get; set; } = new List<BdEditColumn>
     {
-        new() { Prop = "Number", Label = L.Text["编码"], Col = 4, Type = SchemaEditInputType.input },
-        new() { Prop = "Name", Label = L.Text["名称"], Col = 4, Type = SchemaEditInputType.input, IsRequired = true },
-        new() { Prop = "EsId", Label = L.Text["外部系统主键Id"], Col = 4, Type = SchemaEditInputType.input },
-        new() { Prop = "EsNumber", Label = L.Text["外部系统编码"], Col = 4, Type = SchemaEditInputType.input },
-        new() { Prop = "Description", Label = L.Text["描述"], Col = 4, Type = SchemaEditInputType.input },
+        new() { Prop = "Number", Label = L.Text["编码"], Col = 4, Type = SchemaEditInputType.Input },
+        new() { Prop = "Name", Label = L.Text["名称"], Col = 4, Type = SchemaEditInputType.Input, IsRequired = true },
+        new() { Prop = "EsId", Label = L.Text["外部系统主键Id"], Col = 4, Type = SchemaEditInputType.Input },
+        new() { Prop = "EsNumber", Label = L.Text["外部系统编码"], Col = 4, Type = SchemaEditInputType.Input },
+        new() { Prop = "Description", Label = L.Text["描述"], Col = 4, Type = SchemaEditInputType.Input },
     };
 
     /// <summary>

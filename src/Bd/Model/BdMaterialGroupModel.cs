@@ -96,7 +96,7 @@ public class BdMaterialGroupModel : BaseBdModel, ITransient
              .OrderBuilder(inputObj)
              .Select(u => new LookupOutput
              {
-                 Id = $"{u.Id}",
+                 Id = u.Id,
                  Number = $"{u.Number}",
                  Name = $"{u.Name}",
              }, true)

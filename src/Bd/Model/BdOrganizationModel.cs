@@ -82,14 +82,14 @@ namespace Lanvirex.Application.Bd.Model
                 },
         };
 
-        public override List<BdEditColumnSchema> EditColumns { get; set; } = new List<BdEditColumnSchema>() 
+        public override List<BdEditColumn> EditColumns { get; set; } = new List<BdEditColumn>() 
         {
             new BdEditColumnSchema() 
             { 
                 Prop = "Number", 
                 Label = "编码", 
                 Col = 2, 
-                Type = SchemaEditInputType.input,
+                Type = SchemaEditInputType.Input,
                 IsRequired = true
             },
              new BdEditColumnSchema()
@@ -97,7 +97,7 @@ namespace Lanvirex.Application.Bd.Model
                 Prop = "Name",
                 Label = "名称",
                 Col = 2,
-                Type = SchemaEditInputType.input,
+                Type = SchemaEditInputType.Input,
                 IsRequired = true
             },
               new BdEditColumnSchema() 
@@ -105,21 +105,21 @@ namespace Lanvirex.Application.Bd.Model
                 Prop = "EsId", 
                 Label = "外部系统主键Id", 
                 Col = 2, 
-                Type = SchemaEditInputType.input
+                Type = SchemaEditInputType.Input
             },
                new BdEditColumnSchema() 
             { 
                 Prop = "EsNumber", 
                 Label = "外部系统编码", 
                 Col = 2, 
-                Type = SchemaEditInputType.input
+                Type = SchemaEditInputType.Input
             },
                  new BdEditColumnSchema()
             {
                 Prop = "Description",
                 Label = "描述",
                 Col = 1,
-                Type = SchemaEditInputType.input,
+                Type = SchemaEditInputType.Input,
             },
         };
 

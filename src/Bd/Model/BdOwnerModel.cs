@@ -41,7 +41,7 @@ public class BdOwnerModel : BaseBdModel, ITransient
     public override Task<object> LookupQueryAsync(JObject input)
     {
         var repo = App.GetService<BaseBdModelStdService<BdOwner>>(ServiceProvider);
-        repo.Rep.Context.AddOwnerFilter(ServiceProvider, (u) => u.Id);
+        repo.Rep.Context.AddOwnerFilter<BdOwner>(ServiceProvider, (u) => u.Id);
         return base.LookupQueryAsync(input);
     }
 

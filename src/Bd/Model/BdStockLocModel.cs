@@ -8,7 +8,6 @@ using Furion;
 using Furion.DependencyInjection;
 using Furion.DynamicApiController;
 using Mapster;
-using Magicodes.IE.Core.Result;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Model;
@@ -61,14 +60,14 @@ namespace Lanvirex.Application.Bd.Model
             new() { Field = "CreateTime", Title = "创建时间", Sortable = true },
         };
 
-        public override List<BdEditColumnSchema> EditColumns { get; set; } = new()
+        public override List<BdEditColumn> EditColumns { get; set; } = new()
         {
-            new() { Prop = "Number", Label = "编码", Col = 2, Type = SchemaEditInputType.input },
-            new() { Prop = "Name", Label = "名称", Col = 2, Type = SchemaEditInputType.input, IsRequired = true },
-            new() { Prop = "EsId", Label = "外部系统主键Id", Col = 2, Type = SchemaEditInputType.input },
-            new() { Prop = "EsNumber", Label = "外部系统编码", Col = 2, Type = SchemaEditInputType.input },
+            new() { Prop = "Number", Label = "编码", Col = 2, Type = SchemaEditInputType.Input },
+            new() { Prop = "Name", Label = "名称", Col = 2, Type = SchemaEditInputType.Input, IsRequired = true },
+            new() { Prop = "EsId", Label = "外部系统主键Id", Col = 2, Type = SchemaEditInputType.Input },
+            new() { Prop = "EsNumber", Label = "外部系统编码", Col = 2, Type = SchemaEditInputType.Input },
             new() { Prop = "Stock", Label = "仓库", Col = 1, Type = SchemaEditInputType.dropdown, LookupKey = "BdStockModel"},
-            new() { Prop = "Description", Label = "描述", Col = 1, Type = SchemaEditInputType.input },
+            new() { Prop = "Description", Label = "描述", Col = 1, Type = SchemaEditInputType.Input },
         };
 
         public BdStockLocModel(IServiceProvider serviceProvider) : base(serviceProvider)
@@ -91,7 +90,7 @@ namespace Lanvirex.Application.Bd.Model
             var BasePageInput = JsonConvert.DeserializeObject<BasePageInput>(input.ToString());
             // Keys are compared ignoring case, so "stockNumber" from the client and "StockNumber"
             // in Search both match.
-            var inputArgs = new Dictionary<string, dynamic>(input.ToObject<Dictionary<string, dynamic>>(), StringComparer.OrdinalIgnoreCase);
+            var inputArgs = new Dictionary<string, object>(input.ToObject<Dictionary<string, object>>(), StringComparer.OrdinalIgnoreCase);
             // IncludesAllFirstLayer loads Stock and other direct navigations; the nested copy step
             // below depends on them being filled.
             var result = await service.Rep.AsQueryable().IncludesAllFirstLayer()
@@ -132,7 +131,7 @@ namespace Lanvirex.Application.Bd.Model
         /// </summary>
         public async override Task<dynamic> LookupQueryAsync(JObject input)
         {
-            var inputArgs = new Dictionary<string, dynamic>(input.ToObject<Dictionary<string, dynamic>>(), StringComparer.OrdinalIgnoreCase);
+            var inputArgs = new Dictionary<string, object>(input.ToObject<Dictionary<string, object>>(), StringComparer.OrdinalIgnoreCase);
             var service = App.GetService<BaseBdModelStdService<BdStockLoc>>(ServiceProvider);
             var inputObj = JsonConvert.DeserializeObject<LookupInput>(input.ToString());
             return await service.Rep.AsQueryable().Where(u => u.IsForbid == false)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Admin.NET.Core;
 using Furion.DependencyInjection;
 using Furion.DynamicApiController;
-using Magicodes.IE.Core.Result;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Model;
@@ -55,13 +54,13 @@ namespace Lanvirex.Application.Bd.Model
         /// Only Name is required; Col 2 puts two fields on a row and Col 1 gives a field the full
         /// row.
         /// </summary>
-        public override List<BdEditColumnSchema> EditColumns { get; set; } = new()
+        public override List<BdEditColumn> EditColumns { get; set; } = new()
         {
-            new() { Prop = "Number", Label = "编码", Col = 2, Type = SchemaEditInputType.input },
-            new() { Prop = "Name", Label = "名称", Col = 2, Type = SchemaEditInputType.input, IsRequired = true },
-            new() { Prop = "EsId", Label = "外部系统主键Id", Col = 2, Type = SchemaEditInputType.input },
-            new() { Prop = "EsNumber", Label = "外部系统编码", Col = 2, Type = SchemaEditInputType.input },
-            new() { Prop = "Description", Label = "描述", Col = 1, Type = SchemaEditInputType.input },
+            new() { Prop = "Number", Label = "编码", Col = 2, Type = SchemaEditInputType.Input },
+            new() { Prop = "Name", Label = "名称", Col = 2, Type = SchemaEditInputType.Input, IsRequired = true },
+            new() { Prop = "EsId", Label = "外部系统主键Id", Col = 2, Type = SchemaEditInputType.Input },
+            new() { Prop = "EsNumber", Label = "外部系统编码", Col = 2, Type = SchemaEditInputType.Input },
+            new() { Prop = "Description", Label = "描述", Col = 1, Type = SchemaEditInputType.Input },
         };
 
         public BdStockModel(IServiceProvider serviceProvider) : base(serviceProvider)

@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Admin.NET.Core;
 using Furion.Localization;
 using Mapster;

@@ -42,7 +42,7 @@ public class BdWarehouseModel : BaseBdModel, ITransient
     public override Task<object> LookupQueryAsync(JObject input)
     {
         var repo = App.GetService<BaseBdModelStdService<BdWarehouse>>(ServiceProvider);
-        repo.Rep.Context.AddWarehouseFilter(ServiceProvider, (u) => u.Id);
+        repo.Rep.Context.AddWarehouseFilter<BdWarehouse>(ServiceProvider, (u) => u.Id);
         return base.LookupQueryAsync(input);
     }
 }

@@ -34,8 +34,8 @@ public class BdWhAreaLocModel(IServiceProvider serviceProvider) : BaseBdModel(se
         var service = App.GetService<BaseBdModelStdService<BdWhArea>>(ServiceProvider);
         // Both access filters are registered on the shared context before the query is built, so
         // they restrict the area table of the join as well.
-        service.Rep.Context.AddWarehouseFilter(ServiceProvider, u => u.WarehouseId);
-        service.Rep.Context.AddWhAreaFilter(ServiceProvider, u => u.Id);
+        service.Rep.Context.AddWarehouseFilter<BdWhArea>(ServiceProvider, u => u.WarehouseId);
+        service.Rep.Context.AddWhAreaFilter<BdWhArea>(ServiceProvider, u => u.Id);
 
         var input = inputObject.Adapt<LookupInput>();
         var inputArgs = new Dictionary<string, object>((inputObject.ToObject<Dictionary<string, object>>()!), StringComparer.OrdinalIgnoreCase);

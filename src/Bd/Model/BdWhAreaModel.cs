@@ -108,8 +108,8 @@ public class BdWhAreaModel : BaseBdModel, ITransient, IPrivateDependency
         var service = App.GetService<BaseBdModelStdService<BdWhArea>>(ServiceProvider);
         // Rows are limited to the user's permitted warehouses and areas; these filters are added
         // to the context before the query so they apply to it.
-        service.Rep.Context.AddWarehouseFilter(ServiceProvider, u => u.WarehouseId);
-        service.Rep.Context.AddWhAreaFilter(ServiceProvider, u => u.Id);
+        service.Rep.Context.AddWarehouseFilter<BdWhArea>(ServiceProvider, u => u.WarehouseId);
+        service.Rep.Context.AddWhAreaFilter<BdWhArea>(ServiceProvider, u => u.Id);
 
         var input = inputObject.Adapt<LookupInput>();
         // Copies the raw request into a case-insensitive map so extra keys like warehouseId or

@@ -169,10 +169,10 @@ public class BdWhLocModel : BaseBdModel, ITransient, IPrivateDependency
         var inputArgs = new Dictionary<string, object>((input.ToObject<Dictionary<string, object>>()!), StringComparer.OrdinalIgnoreCase);
 
         var service = App.GetService<BaseBdModelStdService<BdWhLoc>>(ServiceProvider);
-        service.Rep.Context.AddWarehouseFilter(ServiceProvider, u => u.WarehouseId);
+        service.Rep.Context.AddWarehouseFilter<BdWhLoc>(ServiceProvider, u => u.WarehouseId);
         // Area access is checked on the location's WhAreaId, so a location is hidden when its area
         // is outside the user's rights.
-        service.Rep.Context.AddWhAreaFilter(ServiceProvider, u => u.WhAreaId);
+        service.Rep.Context.AddWhAreaFilter<BdWhLoc>(ServiceProvider, u => u.WhAreaId);
 
         // Deserialization throws if the request is not valid for LookupInput, and a null result
         // would fail on the first property access below.

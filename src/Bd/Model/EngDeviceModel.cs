@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Admin.NET.Core;
 using Furion.DependencyInjection;
 using Furion.DynamicApiController;
-using Magicodes.IE.Core.Result;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Model;
@@ -48,12 +47,12 @@ namespace Lanvirex.Application.Bd.Model
             new() { Field = "CreateTime", Title = "创建时间", Sortable = true },
         };
 
-        public override List<BdEditColumnSchema> EditColumns { get; set; } = new()
+        public override List<BdEditColumn> EditColumns { get; set; } = new()
         {
-            new() { Prop = "Number", Label = "编码", Col = 2, Type = SchemaEditInputType.input, IsRequired = true },
-            new() { Prop = "Name", Label = "名称", Col = 2, Type = SchemaEditInputType.input, IsRequired = true },
+            new() { Prop = "Number", Label = "编码", Col = 2, Type = SchemaEditInputType.Input, IsRequired = true },
+            new() { Prop = "Name", Label = "名称", Col = 2, Type = SchemaEditInputType.Input, IsRequired = true },
             new() { Prop = "EngOper", Label = "工序", Col = 2, Type = SchemaEditInputType.dropdown, LookupKey = "EngOperModel", IsRequired = true },
-            new() { Prop = "Description", Label = "描述", Col = 1, Type = SchemaEditInputType.input },
+            new() { Prop = "Description", Label = "描述", Col = 1, Type = SchemaEditInputType.Input },
            
         };
 

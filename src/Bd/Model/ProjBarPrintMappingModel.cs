@@ -1,6 +1,5 @@
 using Admin.NET.Core;
 using Furion.DependencyInjection;
-using Magicodes.IE.Core.Result;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Model;
@@ -42,10 +41,10 @@ namespace Lanvirex.Application.Bd.Model
         /// <summary>
         /// Neither field is marked as required.
         /// </summary>
-        public override List<BdEditColumnSchema> EditColumns { get; set; } = new()
+        public override List<BdEditColumn> EditColumns { get; set; } = new()
         {
-            new() { Prop = "Number", Label = "设备编码", Col = 2, Type = SchemaEditInputType.input },
-            new() { Prop = "PrintName", Label = "打印机名称", Col = 2, Type = SchemaEditInputType.input },
+            new() { Prop = "Number", Label = "设备编码", Col = 2, Type = SchemaEditInputType.Input },
+            new() { Prop = "PrintName", Label = "打印机名称", Col = 2, Type = SchemaEditInputType.Input },
         };
 
         public ProjBarPrintMappingModel(IServiceProvider serviceProvider) : base(serviceProvider)

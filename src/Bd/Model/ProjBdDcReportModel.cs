@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Admin.NET.Core;
 using Furion.DependencyInjection;
 using Furion.DynamicApiController;
-using Magicodes.IE.Core.Result;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Model;
@@ -60,7 +59,7 @@ namespace Lanvirex.Application.Bd.Model
         /// <summary>
         /// No edit fields are defined, so the edit form has nothing to enter.
         /// </summary>
-        public override List<BdEditColumnSchema> EditColumns { get; set; } = new()
+        public override List<BdEditColumn> EditColumns { get; set; } = new()
         {
         
         };

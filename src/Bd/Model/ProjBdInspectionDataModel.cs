@@ -67,7 +67,7 @@ public class ProjBdInspectionDataModel : BaseBdModel, ITransient
     /// <summary>
     /// 编辑
     /// </summary>
-    public override List<BdEditColumnSchema> EditColumns { get; set; } = new();
+    public override List<BdEditColumn> EditColumns { get; set; } = new();
 
     public ProjBdInspectionDataModel(IServiceProvider serviceProvider) : base(serviceProvider)
     {

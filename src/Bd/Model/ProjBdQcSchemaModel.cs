@@ -58,7 +58,7 @@ public class ProjBdQcSchemaModel : BaseBdModel, ITransient
     /// <summary>
     /// 编辑
     /// </summary>
-    public override List<BdEditColumnSchema> EditColumns { get; set; } = new();
+    public override List<BdEditColumn> EditColumns { get; set; } = new();
 
     /// <summary>
     /// The constructor only passes the service provider to the base model.

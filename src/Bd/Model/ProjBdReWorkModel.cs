@@ -60,7 +60,7 @@ namespace Lanvirex.Application.Bd.Model
         /// <summary>
         /// 编辑
         /// </summary>
-        public override List<BdEditColumnSchema> EditColumns { get; set; } = new();
+        public override List<BdEditColumn> EditColumns { get; set; } = new();
 
         /// <summary>
         /// The return-to-work (rework) report list defines no PageAsync override, so paging,

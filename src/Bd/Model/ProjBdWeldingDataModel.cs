@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using Admin.NET.Core;
 using Furion;
 using Furion.DependencyInjection;
@@ -49,7 +50,7 @@ namespace Lanvirex.Application.Bd.Model
         /// <summary>
         /// 编辑
         /// </summary>
-        public override List<BdEditColumnSchema> EditColumns { get; set; } = new();
+        public override List<BdEditColumn> EditColumns { get; set; } = new();
 
         /// <summary>
         /// The welding data list pages through the shared join helper instead of the base query, so

@@ -1,6 +1,5 @@
 using Furion.DependencyInjection;
 using Lanvirex.Application.Model;
-using Lanvirex.Core.Contract;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Newtonsoft.Json.Linq;
@@ -135,7 +134,7 @@ public class ProjPressLineDataModel : BaseBdModel, ITransient
     /// Every edit field is read-only, so the form only displays a record; changes come from the
     /// line, not from this screen.
     /// </summary>
-    public override List<BdEditColumnSchema> EditColumns { get; set; } = new List<BdEditColumnSchema>()
+    public override List<BdEditColumn> EditColumns { get; set; } = new List<BdEditColumn>()
     {
          new BdEditColumnSchema()
          {

@@ -1,6 +1,7 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Admin.NET.Core;
 using Furion.Localization;
-using Magicodes.IE.Excel;
 using Mapster;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -43,15 +44,15 @@ public class ProjSampleLocationModel : BaseBdModel, ITransient
 
     public override List<BdEditColumn> EditColumns { get; set; } = new List<BdEditColumn>()
     {
-        new BdEditColumn { Prop = "Number", Label = L.Text["编码"], Col = 4, Type = SchemaEditInputType.input },
-        new BdEditColumn { Prop = "Name", Label = L.Text["名称"], Col = 4, Type = SchemaEditInputType.input, IsRequired = true },
-        new BdEditColumn { Prop = "Material", Label = L.Text["物料"], Col = 4, Type = SchemaEditInputType.lookup, LookupKey="BdMaterialModel" },
-        new BdEditColumn { Prop = "Supplier", Label = L.Text["供应商"], Col = 4, Type = SchemaEditInputType.lookup, LookupKey="BdSupplierModel" },
-        new BdEditColumn { Prop = "DrawingUrl", Label = L.Text["图纸位置"], Col = 4, Type = SchemaEditInputType.input },
-        new BdEditColumn { Prop = "SampleUrl", Label = L.Text["样品位置"], Col = 4, Type = SchemaEditInputType.input },
-        new BdEditColumn { Prop = "EsId", Label = L.Text["外部系统主键Id"], Col = 4, Type = SchemaEditInputType.input },
-        new BdEditColumn { Prop = "EsNumber", Label = L.Text["外部系统编码"], Col = 4, Type = SchemaEditInputType.input },
-        new BdEditColumn { Prop = "Description", Label = L.Text["描述"], Col = 4, Type = SchemaEditInputType.input },
+        new BdEditColumn { Prop = "Number", Label = L.Text["编码"], Col = 4, Type = SchemaEditInputType.Input },
+        new BdEditColumn { Prop = "Name", Label = L.Text["名称"], Col = 4, Type = SchemaEditInputType.Input, IsRequired = true },
+        new BdEditColumn { Prop = "Material", Label = L.Text["物料"], Col = 4, Type = SchemaEditInputType.Lookup, LookupKey="BdMaterialModel" },
+        new BdEditColumn { Prop = "Supplier", Label = L.Text["供应商"], Col = 4, Type = SchemaEditInputType.Lookup, LookupKey="BdSupplierModel" },
+        new BdEditColumn { Prop = "DrawingUrl", Label = L.Text["图纸位置"], Col = 4, Type = SchemaEditInputType.Input },
+        new BdEditColumn { Prop = "SampleUrl", Label = L.Text["样品位置"], Col = 4, Type = SchemaEditInputType.Input },
+        new BdEditColumn { Prop = "EsId", Label = L.Text["外部系统主键Id"], Col = 4, Type = SchemaEditInputType.Input },
+        new BdEditColumn { Prop = "EsNumber", Label = L.Text["外部系统编码"], Col = 4, Type = SchemaEditInputType.Input },
+        new BdEditColumn { Prop = "Description", Label = L.Text["描述"], Col = 4, Type = SchemaEditInputType.Input },
     };
     #region OverrideMethod 重写方法
 

@@ -73,7 +73,7 @@ public class ZfSpotCheckSampleModel : BaseBdModel, ITransient
     /// Number and Name have no edit field because the service copies them from Barcode on every
     /// save.
     /// </summary>
-    public override List<BdEditColumnSchema> EditColumns { get; set; } = new List<BdEditColumnSchema>()
+    public override List<BdEditColumn> EditColumns { get; set; } = new List<BdEditColumn>()
     {
         new BdEditColumnSchema()
         {
@@ -252,7 +252,7 @@ public class ZfImportModel : DefaultImportModel
             // grouped block of columns.
             if(new[] { "Barcode", "PartNumber", "Equipment", "Status" }.Contains(item.FieldName))
             {
-                item.GroupFieldLevels.Add(0);
+                item.GroupFieldLevel = 0;
             }
         }
     }

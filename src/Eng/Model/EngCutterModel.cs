@@ -1,3 +1,5 @@
+using Lanvirex.Application.Bd.Model;
+using Lanvirex.Core.Extension;
 using Furion;
 using Furion.DependencyInjection;
 using Newtonsoft.Json;

@@ -1,3 +1,4 @@
+using Lanvirex.Core.Extension;
 using Furion;
 using Furion.DependencyInjection;
 using Newtonsoft.Json;

@@ -10,7 +10,6 @@ using OfficeOpenXml;
 using Opc.Ua;
 using Opc.Ua.Client;
 using OpcDemo.Dto;
-using Stimulsoft.Base.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -225,7 +224,7 @@ namespace OpcDemo.Report
                     row.Style.Font.Bold = true;
                     row.Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Center;
                     row.Style.Fill.PatternType = OfficeOpenXml.Style.ExcelFillStyle.Solid;
-                    row.Style.Fill.BackgroundColor.SetColor(SixLabors.ImageSharp.Color.LightGray);
+                    row.Style.Fill.BackgroundColor.SetColor(System.Drawing.Color.LightGray);
                 }
 
                 // 写入数据

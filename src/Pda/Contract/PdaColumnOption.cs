@@ -1,10 +1,19 @@
-using Microsoft.Extensions.Localization;
-
 namespace Lanvirex.Application.Pda.Contract;
 
+/// <summary>
+/// 下拉列的选项
+/// </summary>
 public class PdaColumnOption
 {
-    public PdaColumnOption(string arg1, string arg2) { }
-    public PdaColumnOption(object value, object label) { }
-    public PdaColumnOption(string arg1, LocalizedString arg2) { }
+    public PdaColumnOption(string value, string label)
+    {
+        Value = value;
+        Label = label;
+    }
+
+    public string Value { get; set; }
+    public string Label { get; set; }
+
+    /// <summary>作为下拉选项字典的一项(值 -> 显示文本)</summary>
+    public static implicit operator KeyValuePair<string, string>(PdaColumnOption option) => new(option.Value, option.Label);
 }

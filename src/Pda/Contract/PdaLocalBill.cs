@@ -286,6 +286,11 @@ public class PdaLocalBillIncludeBarcode
 public class PdaLocalBillCalcBarcode : ExtensionObject
 {
     /// <summary>
+    /// 条码Id(链接参数的条码映射按 Id 写入 BarcodeId)
+    /// </summary>
+    public long Id { get; set; }
+
+    /// <summary>
     /// 条码号
     /// </summary>
     public string Barcode { get; set; }
@@ -543,7 +548,7 @@ public class PdaLocalBillLookup
     /// <summary>
     /// 当前查询绑定额外属性
     /// </summary>
-    public ExtensionObject Properties { get; set; } = new();
+    public Dictionary<string, object> Properties { get; set; } = new();
 
     /// <summary>
     /// 字段自定义表头列

@@ -1,10 +1,11 @@
 namespace Lanvirex.Application.Pda.Contract;
 
-public class PdaLocalBillScanBarcodeOperationBase
+/// <summary>
+/// 本地单据的扫码业务基类
+/// </summary>
+public abstract class PdaLocalBillScanBarcodeOperationBase : PdaScanBarcodeOperationBase
 {
-    public virtual void Operation(PdaLocalBillScanBarcodeArgs args) => throw new NotImplementedException();
-    public PdaLocalBillScanBarcodeOperationBase(IServiceProvider serviceProvider) { }
-    protected IServiceProvider _serviceProvider { get; set; }
-    public PdaLocalBillScanBarcodeOperationBase() { }
-    protected string PdaStkStockType { get; set; }
+    protected PdaLocalBillScanBarcodeOperationBase(IServiceProvider serviceProvider) : base(serviceProvider)
+    {
+    }
 }

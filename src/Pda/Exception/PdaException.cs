@@ -1,4 +1,4 @@
-namespace Lanvirex.Application.Pda.Exception;
+namespace Lanvirex.Application.Pda.ExceptionType;
 
 /// <summary>
 /// Has only a message constructor, so no inner exception can be attached.

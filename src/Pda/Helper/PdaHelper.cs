@@ -7,7 +7,6 @@ using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Dto;
-using Lanvirex.Application.Pda.Infrastructure;
 using Lanvirex.Application.Pda.Proxy.Dto;
 using Lanvirex.Application.Service.Pda.Bill.Interface;
 

@@ -1,6 +1,10 @@
 namespace Lanvirex.Application.Pda.Interface;
 
-public class LocalBillFilterCondition
+/// <summary>
+/// 源单明细筛选条件
+/// </summary>
+public enum LocalBillFilterCondition
 {
-    public static string NotEquals { get; set; }
+    Equals,
+    NotEquals
 }

@@ -65,6 +65,11 @@ public class PdaLocalBillData : IPdaData
 
     public string BillModelKey { get; set; }
 
+    /// <summary>
+    /// 可打印的条码
+    /// </summary>
+    public List<PdaLocalBillPrintBarcode> PrintsBarcodes { get; set; } = new();
+
     public DateTime CreateDateTime { get; set; }
 
     /// <summary>

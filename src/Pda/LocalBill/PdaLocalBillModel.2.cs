@@ -8,7 +8,6 @@ using Lanvirex.Application.Pda.Helper;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
-using Lanvirex.Core.Query;
 using Newtonsoft.Json;
 using System.Reflection;
 using Yitter.IdGenerator;
@@ -51,7 +50,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
     /// <summary>
     /// 扫描条码
     /// </summary>
-    public virtual void MatchingBarcode(long tranId, PdaLocalBillBarcode inPutPdaBarcode,decimal? modifyQty = null)
+    public virtual void MatchingBarcode(long tranId, PdaLocalBillBarcode inPutPdaBarcode,decimal? modifyQty = null, List<PdaLocalBillScanDetail> scanDetails = null)
     {
         var billData = GetPdaData(tranId);
         var pdaBarcode = inPutPdaBarcode;
@@ -105,7 +104,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
         // A scan detail matches when every summary field equals the barcode's value; fields
         // flagged IsEmptyNoMatch are skipped only when both sides are empty, so an empty detail
         // field still refuses a barcode that carries a value.
-        var matchingDetails = billData.ScanDetails.Where(r =>
+        var matchingDetails = (scanDetails ?? billData.ScanDetails).Where(r =>
         {
             var orgValue = new List<string>();
             var values = new List<string>();

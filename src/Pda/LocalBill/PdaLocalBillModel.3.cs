@@ -2,7 +2,6 @@ using Admin.NET.Core;
 using Admin.NET.Core.Service;
 using Mapster;
 using Lanvirex.Application.ErrorCodes;
-using Lanvirex.Application.Pda.Config;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Pda.Helper;
@@ -23,7 +22,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
     /// <param name="inPutPdaBarcode">出去条码</param>
     /// <param name="modifyQty">修改数量</param>
     ///<remarks> 将匹配的明细以及数量分摊并返回 </remarks>>
-    public virtual PdaLocalBillMatchingInfo CheckMatchingQty(long tranId, PdaLocalBillBarcode inPutPdaBarcode, decimal? modifyQty = null)
+    public virtual PdaLocalBillMatchingInfo CheckMatchingQty(long tranId, PdaLocalBillBarcode inPutPdaBarcode, decimal? modifyQty = null, List<PdaLocalBillScanDetail> matchDetails = null)
     {
         var billData = GetPdaData(tranId);
         var pdaBarcode = inPutPdaBarcode;
@@ -92,7 +91,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
         if (pdaBarcode.Barcode.SrcBillId is not null && pdaBarcode.Barcode.SrcBillId != 0 && ((pdaBarcode.Barcode.SrcBillKey ?? "").Equals(Config.BillSchema.BillLink.SourceKey) && Config.BillParams.IsScanBarcodeFindSource) ||
             pdaBarcode.Barcode.LastExecBillId is not null && pdaBarcode.Barcode.LastExecBillId != 0 && ((pdaBarcode.Barcode.LastExecBillKey ?? "").Equals(Config.BillSchema.BillLink.SourceKey) && Config.BillParams.IsScanBarcodeFindSource))
         {
-            var (sourceHead, sourceDetails) = GetBillInfo(new PdaLocalBillLookSelectInput()
+            var (sourceHead, sourceDetails) = CreateDetail(new PdaLocalBillLookSelectInput()
             {
                 Key = Key,
                 TranId = tranId,
@@ -108,14 +107,14 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                 // Source lines are added to the scan details before matching, so this barcode can
                 // match them.
                 var scanInfo = SetSourceInfo(tranId, new() { sourceHead }, sourceDetails, pdaBarcode.Barcode, true);
-                if (scanInfo.Details != null)
-                    scanDetails.AddRange(scanInfo.Details);
+                if (scanInfo.Item4 != null)
+                    scanDetails.AddRange(scanInfo.Item4);
             }
             #endregion 匹配源单
 
         }
         //单据上匹配的行
-        var matchingDetails = billData.ScanDetails.Where(r =>
+        var matchingDetails = (matchDetails ?? billData.ScanDetails).Where(r =>
         {
             List<string> matchingSummary = new();
             List<string> detailSummary = new();
@@ -203,11 +202,11 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                 // barcodes with the same number, or zero. The barcode is then spread over all
                 // candidate lines.
                 var detailModel = matchingDetails.FirstOrDefault(r =>
-                    r.CalcQty == r.ScanQty && r.ScanQty > decimal.Zero);
-                if (detailModel is { CalcQty: > decimal.Zero } && !billData.BarcodeCalcQty.Any(r => r.BarcodeId == inPutPdaBarcode.Barcode.Id))
+                    r.Qty == r.ScanQty && r.ScanQty > decimal.Zero);
+                if (detailModel is { Qty: > decimal.Zero } && !billData.BarcodeList.Any(r => r.Barcode.Id == inPutPdaBarcode.Barcode.Id))
                 {
                     detailModel.ScanQty = Config.BillParams.IsInventoryHaveMatchingSumStock
-                        ? billData.BarcodeCalcQty.Where(r => r.Barcode.Number == inPutPdaBarcode.Barcode.Number).Sum(r => r.IncludeQty)
+                        ? billData.BarcodeList.Where(r => r.Barcode.Barcode == inPutPdaBarcode.Barcode.Barcode).Sum(r => r.CalcBarcode.ScanQty)
                         : decimal.Zero;
                     detailModel = null;
                 }
@@ -256,7 +255,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                 }
 
                 billData.DetailIncludeBarcodes[detail.DetailId]
-                    .Add(new PdaLocalBillIncludeBarcode(inPutPdaBarcode.Barcode, minQty));
+                    .Add(new PdaLocalBillIncludeBarcode(inPutPdaBarcode, minQty));
 
                 info.Infos.Add(new PdaLocalBillMatchingDetailInfo(detail, minQty));
                 leftCalcQty -= minQty;
@@ -275,7 +274,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                     if (!billData.DetailIncludeBarcodes.ContainsKey(lastMatching.DetailId))
                         billData.DetailIncludeBarcodes.Add(lastMatching.DetailId, new List<PdaLocalBillIncludeBarcode>());
                     billData.DetailIncludeBarcodes[lastMatching.DetailId]
-                        .Add(new PdaLocalBillIncludeBarcode(inPutPdaBarcode.Barcode, leftCalcQty));
+                        .Add(new PdaLocalBillIncludeBarcode(inPutPdaBarcode, leftCalcQty));
                 }
                 else
                 {
@@ -284,7 +283,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                     var lastMatching = info.Infos[^1];
                     lastMatching.Qty += leftCalcQty;
                     billData.DetailIncludeBarcodes[lastMatching.Detail.DetailId]
-                        .Add(new PdaLocalBillIncludeBarcode(inPutPdaBarcode.Barcode, leftCalcQty));
+                        .Add(new PdaLocalBillIncludeBarcode(inPutPdaBarcode, leftCalcQty));
                 }
 
                 leftCalcQty = decimal.Zero;

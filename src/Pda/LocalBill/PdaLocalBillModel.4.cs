@@ -6,12 +6,10 @@ using Newtonsoft.Json.Linq;
 using NewLife.Caching;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Dto;
-using Lanvirex.Application.Pda.Entity;
-using Lanvirex.Application.Pda.Helper;
 using Lanvirex.Application.Pda.Interface;
+using Lanvirex.Application.Pda.Helper;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
 using Lanvirex.Application.Pda.LocalBill.Link;
-using Lanvirex.Application.Pda.Service;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Extension;
 using Newtonsoft.Json;
@@ -59,7 +57,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
         var billData = GetPdaData(input.TranId);
 
         //判断是否来过
-        if (billData.SourceHeads.Select(r => r.Id).Contains(input.Id))
+        if (billData.SourceHeads.Select(r => r.SrcBillId).Contains(input.Id))
         {
             return (null, null);
         }
@@ -80,7 +78,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
         // The source must be in UnCreated status and pass the warehouse, area and owner filters
         // for the current user. A bill outside those rights looks the same as a missing one.
         var bill = await SourceRep.Context.AddPdaFilter<TS,TSE>(ServiceProvider, "WarehouseId", "WhAreaId", "OwnerId").Queryable<TS>(SourceRep.AsQueryable().Where(r =>
-                r.Id == id && r.DocumentStatus == BillStatusEnum.UnCreated))
+                r.Id == id && r.DocumentStatus == DocumentStatus.Approved))
             .IncludeNavCol(false).FirstAsync();
         if (bill == null)
         {

@@ -9,23 +9,14 @@ using Mapster;
 using MapsterMapper;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Extension;
-using Lanvirex.Application.Pda.Aim;
 using Lanvirex.Application.Pda.Bill;
 using Lanvirex.Application.Pda.Bill.Model.Bill;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.ErpPdaApi;
-using Lanvirex.Application.Pda.ErpPdaApi.Kingdeeic.Dto;
 using Lanvirex.Application.Pda.LocalBill;
-using Lanvirex.Application.Pda.LocalBill.Config;
-using Lanvirex.Application.Pda.LocalBill.Dto;
 using Lanvirex.Application.Pda.LocalBill.Link;
-using Lanvirex.Application.Pda.Models;
-using Lanvirex.Application.Pda.Service;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Pda;
 using Lanvirex.Core.Entity.Pda.Erp;
-using Lanvirex.Core.Entity.Report;
-using Lanvirex.Core.Enumerate;
 using SqlSugar;
 using System.Linq.Expressions;
 
@@ -84,7 +75,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
     protected async Task<PdaSubmitMessage> InLocalCommit(string no, long tranId, string tableName, ILocalBillLinkParam linkParam, TT submitObj)
     {
         var linkBillType = linkParam.SubmitBillType;
-        IBillService billService = (IBillService)App.GetService(linkBillType, this.ServiceProvider);
+        ILanvirexService billService = (ILanvirexService)App.GetService(linkBillType, this.ServiceProvider);
         var submitMessage = new PdaSubmitMessage();
         try
         {

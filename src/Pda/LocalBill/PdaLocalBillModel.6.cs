@@ -3,9 +3,7 @@ using Furion.Localization;
 using Furion.UnifyResult;
 using Mapster;
 using Lanvirex.Application.Pda.Bill.Model.Bill;
-using Lanvirex.Application.Pda.Bill.Model.Request;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Contract.Enum;
 using Lanvirex.Application.Pda.Model;
 using Lanvirex.Application.Pda.Proxy;
 using Lanvirex.Core.Entity;
@@ -298,6 +296,12 @@ public class PdaLocalBillMatchingDetailInfo
 /// </summary>
 public class PdaLocalBillMatchingInfo
 {
+    /// <summary>匹配是否完成(分摊时出错为 false)</summary>
+    public bool Usable { get; set; }
+
+    /// <summary>匹配出错的信息</summary>
+    public string Msg { get; set; }
+
     public PdaLocalBillStockInfo StockInfo { get; set; }
     public List<PdaLocalBillMatchingDetailInfo> Infos { get; set; } = new List<PdaLocalBillMatchingDetailInfo>();
 }

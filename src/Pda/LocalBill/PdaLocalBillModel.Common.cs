@@ -1,7 +1,6 @@
 using Admin.NET.Core;
 using Magicodes.IE.Core;
 using Microsoft.AspNetCore.Http;
-using Lanvirex.Application.Pda.Common;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Dto;
 using Lanvirex.Application.Pda.Helper;
@@ -9,11 +8,8 @@ using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
 using Lanvirex.Application.Pda.LocalBill.Link;
 using Lanvirex.Application.Pda.Model.BillParam;
 using Lanvirex.Application.Service;
-using Lanvirex.Core.DynamicJSEngine.Util;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Pda.Erp;
-using Lanvirex.Core.Enums;
-using Lanvirex.Core.Helper;
 using SqlSugar;
 using System;
 using System.Linq;
@@ -24,15 +20,12 @@ using Microsoft.AspNetCore.Http.Abstractions;
 using Furion;
 using Furion.FriendlyException;
 using Furion.Localization;
-using Furion.ClayObject;
 using NewLife.Model;
-using Lanvirex.Application.Pda.Erp.Resbillre;
 using Lanvirex.Application.ErrorCodes;
 using Mapster;
 using Newtonsoft.Json;
 using Yitter.IdGenerator;
 using NewLife;
-using Lanvirex.Core.Helper.Extension;
 
 namespace Lanvirex.Application.Pda.LocalBill
 {
@@ -176,10 +169,10 @@ namespace Lanvirex.Application.Pda.LocalBill
             #endregion
             #region 分组后的数据生成单据
             var pdaData = GetPdaData(tranId);
-            var linkParam = Config.BillSchema.BillLink;
-            var summaryDetails = GetSummaryDetails(tranId, linkParam.SubmitBillType);
+            var linkParam = GetLinkParam(tranId);
+            var summaryDetails = GetSummaryDetails(tranId, await GetBillType(tranId));
             var submitObj = SetSubmitObj(tranId, linkParam, summaryDetails);
-            var saveResult = await OnHandleSave(tranId, linkParam, submitObj, summaryDetails);
+            var saveResult = await HandleSubmit(tranId, linkParam, submitObj, summaryDetails);
             // On a failed save, the repeat-commit flag is cleared before the error is thrown, so
             // the bill can be submitted again.
             if (saveResult.ErrCode != 0)
@@ -195,13 +188,13 @@ namespace Lanvirex.Application.Pda.LocalBill
                 userTranId = Convert.ToInt64(pdaData.ScanHead["UserTranId"]);
                 // The ERP mapping is marked used with the new id and number as soon as the save
                 // succeeds. A later audit failure does not undo this.
-                await Db.Updateable<ErpMapping>().EnableDiffLogEvent().Where(r => r.UserTranId == userTranId).SetColumns(r => new ErpMapping { TargetBillId = (decimal)saveResult.InterId, TargetBillEntryId = (decimal)saveResult.InterId, IsUsed = true, TargetBillNo = saveResult.BillNo }).ExecuteCommandAsync();
+                await Db.Updateable<ErpMapping>().EnableDiffLogEvent().Where(r => r.UserTranId == userTranId).SetColumns(r => new ErpMapping { TargetBillId = Convert.ToDecimal(saveResult.InterId), TargetBillEntryId = Convert.ToDecimal(saveResult.InterId), IsUsed = true, TargetBillNo = saveResult.BillNo }).ExecuteCommandAsync();
             }
             #endregion
             #region 审核单据
             // The save has already happened here. An audit failure throws, but the saved document
             // stays.
-            if (linkParam.IsAutoExecuteAudit)
+            if (Config.BillParams.IsAutoAudit)
             {
                 var checkResult = await HandleAudit(tranId, linkParam, saveResult);
                 if (checkResult.ErrCode != 0)
@@ -266,16 +259,8 @@ namespace Lanvirex.Application.Pda.LocalBill
         /// </summary>
         protected virtual async Task<string> GetBillType(long tranId)
         {
-            var billType = Config.BillSchema.BillLink.SubmitBillType;
-            // The bill type comes from the source bill only when Extra1 is set and the split rule
-            // takes its source from the source bill. Otherwise the configured submit type is used.
-            if (!string.IsNullOrEmpty(Config.BillSchema.Extra1))
-            {
-                if (Config.BillSchema.AutoSplitQueryMetadata.AutoSplitRuleSource == SplitRuleEnums.SourceBill)
-                {
-                    billType = await GetSrcBillType(tranId);
-                }
-            }
+            // The target bill type follows the source bill type (StkBillType next entries).
+            var billType = await GetTargetBillTypeNumber(tranId);
             return billType;
         }
         /// <summary>
@@ -383,7 +368,7 @@ namespace Lanvirex.Application.Pda.LocalBill
                 #region 接口模式
                 if (linkParam.BillSaveMode == BillSaveMode.Api)
                 {
-                    var billService = (IBillService)App.GetService(linkParam.SubmitBillType, ServiceProvider);
+                    var billService = (ILanvirexService)App.GetService(linkParam.SubmitBillType, ServiceProvider);
                     var baseResult = await billService.SaveBillAsync(submitObj);
                     if (!baseResult.IsSuccess)
                     {
@@ -395,7 +380,7 @@ namespace Lanvirex.Application.Pda.LocalBill
                     }
                     // The returned id has to parse as an int. If it does not, the save counts as
                     // failed even though the service reported success.
-                    if (!int.TryParse(baseResult.Id.ToString(), out var interId))
+                    if (!long.TryParse(baseResult.Id.ToString(), out var interId))
                     {
                         return new PdaSubmitMessage
                         {
@@ -407,7 +392,7 @@ namespace Lanvirex.Application.Pda.LocalBill
                     {
                         ErrCode = 0,
                         Message = L.Text["单据提交成功"],
-                        InterId = interId,
+                        InterId = $"{interId}",
                         BillNo = baseResult.BillNo
                     };
                 }
@@ -418,9 +403,9 @@ namespace Lanvirex.Application.Pda.LocalBill
 
                     // Webservice mode uses the first stored service config. Without one it fails
                     // before anything is sent.
-                    var savebillService = Db.Queryable<K3SaveBillServiceConfig>().First() ?? throw Oops.Oh(ErpErrorCode.Erp1001);
-                    var baseResultString = await App.GetService<ICentralService>().StartAsync(savebillService.SubmitUrl, JSON.Stringify(submitObj));
-                    var baseResult = JSON.Parse(baseResultString);
+                    var savebillService = Db.Queryable<K3SaveBillServiceConfig>().First() ?? throw Oops.Oh(ErrorCodes.Erp.ErpErrorCode.Erp1001);
+                    var baseResultString = await App.GetService<ICentralService>().StartAsync(savebillService.SubmitUrl, JsonConvert.SerializeObject(submitObj));
+                    var baseResult = Newtonsoft.Json.Linq.JToken.Parse(baseResultString);
                     // The ERP reports IsSuccess as something that must parse to an int, and only 1
                     // means success. A missing or non-numeric flag is a failure, and the first
                     // error message is shown.
@@ -454,7 +439,7 @@ namespace Lanvirex.Application.Pda.LocalBill
                             Message = error,
                         };
                     }
-                    if (!int.TryParse($"{baseResult.Get("Result.Id", "")}", out var interId))
+                    if (!long.TryParse($"{baseResult.Get("Result.Id", "")}", out var interId))
                     {
                         return new PdaSubmitMessage
                         {
@@ -466,7 +451,7 @@ namespace Lanvirex.Application.Pda.LocalBill
                     {
                         ErrCode = 0,
                         Message = L.Text["单据提交成功"],
-                        InterId = interId,
+                        InterId = $"{interId}",
                         BillNo = baseResult.Get("Result.Number", "")
                     };
                 }
@@ -498,7 +483,7 @@ namespace Lanvirex.Application.Pda.LocalBill
             try
             {
                 var baseService = App.GetService(linkParam.SubmitBillType, ServiceProvider);
-                var billService = (IBillService)baseService;
+                var billService = (IBillService<TT>)baseService;
                 var execResults = await billService.AuditAsync(new IdsInput { Ids = new List<long> { Convert.ToInt64(saveResult.InterId) } });
                 // The audit fails if any id fails. All messages are still returned, one per line.
                 checkResult.ErrCode = execResults.Any(r => !r.IsSuccess) ? -1 : 0;

@@ -4,13 +4,11 @@ using Furion.FriendlyException;
 using Furion.Localization;
 using Magicodes.IE.Core;
 using Mapster;
-using Lanvirex.Application.Enum.ExcelExports;
-using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Enum;
+using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Pda.Helper;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
-using Lanvirex.Application.Pda.Services;
 using Lanvirex.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
@@ -256,7 +254,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
     /// 扫描条码，并进行匹配处理
     /// </summary>
     /// <param name="barcode"></param>
-    public void ScanBarcode(long tranId, BdBarcode barcode, decimal? modifyQty = null,Dictionary<string,object>? properties=null)
+    public virtual void ScanBarcode(long tranId, BdBarcode barcode, decimal? modifyQty = null,Dictionary<string,object>? properties=null, List<PdaLocalBillScanDetail> scanDetails = null)
     {
         var billData = GetPdaData(tranId);
         //获取条码的仓库信息
@@ -298,7 +296,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
         //进行匹配处理
         var pdaBarcode = new PdaLocalBillBarcode(barcode, modifyQty??barcode.Qty,properties);
 
-        MatchingBarcode(tranId, pdaBarcode, modifyQty);
+        MatchingBarcode(tranId, pdaBarcode, modifyQty, scanDetails);
 
         AfterMatchingBarcode(tranId,pdaBarcode);
 
@@ -488,7 +486,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                     // A non-empty source id is preferred; the last executed bill id is used only
                     // when the source id is null or 0.
                     var lookUpId = (pdaBarcode.Barcode.SrcBillId == null || pdaBarcode.Barcode.SrcBillId == 0) ? pdaBarcode.Barcode.LastExecBillId : pdaBarcode.Barcode.SrcBillId;
-                    var billInfo = GetBillInfo(new PdaLocalBillLookSelectInput()
+                    var billInfo = CreateDetail(new PdaLocalBillLookSelectInput()
                     {
                         Key = Key,
                         Id = $"{lookUpId}",

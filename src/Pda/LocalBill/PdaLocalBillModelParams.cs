@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Dto;
+using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Service.Pda.Enum;
 
 namespace Lanvirex.Application.Pda.LocalBill;
@@ -115,4 +116,9 @@ public class PdaLocalBillModelParams
     /// 是否启用超发
     /// </summary>
     public bool IsOverCharge { get; set; }
+
+    /// <summary>
+    /// 盘点时已盘满的行按同号条码的已扫数量合计重算(否则清零)
+    /// </summary>
+    public bool IsInventoryHaveMatchingSumStock { get; set; }
 }

@@ -36,6 +36,11 @@ public class PdaLocalBillShow: PdaShow
     public List<PdaBarcodeShowInfo> Barcodes { get; set; } = new List<PdaBarcodeShowInfo>();
 
     /// <summary>
+    /// 可打印的条码(未扫描的)
+    /// </summary>
+    public List<PdaLocalBillPrintBarcode> PrintsBarcodes { get; set; } = new List<PdaLocalBillPrintBarcode>();
+
+    /// <summary>
     /// 扩展单元格属性数据（只读、可选数据、文本、数字）
     /// </summary>
     public List<PdaCellAttributes> CellAttributes = new List<PdaCellAttributes>();

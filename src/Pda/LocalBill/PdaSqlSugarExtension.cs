@@ -12,7 +12,7 @@ public static class PdaSqlSugarExtension
     /// </summary>
     public static ISqlSugarClient AddPdaFilter<TS, TSE>(this ISqlSugarClient client, IServiceProvider serviceProvider, string warehouseId, string whAreaId, string ownerId)
     {
-        if (IsExistProperty<TSE>(warehouseId))
+        if (IsExistProperty<TS>(warehouseId))
         {
             client.AddWarehouseFilter<TS>(serviceProvider, DynamicExpressionParser.ParseLambda<TS, object>(new ParsingConfig(), true, warehouseId));
         }
@@ -29,7 +29,7 @@ public static class PdaSqlSugarExtension
 
     private static bool IsExistProperty<T>(string propertyName)
     {
-        var propertyInfo = typeof(T).GetProperty(@"WhAreaId");
+        var propertyInfo = typeof(T).GetProperty(propertyName);
         return propertyInfo != null;
     }
 }

@@ -25,7 +25,6 @@ using Lanvirex.Application.Service.Proj;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Newtonsoft.Json;
-using Stimulsoft.Base.Serializing;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Export;
 using System;

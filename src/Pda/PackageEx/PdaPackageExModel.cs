@@ -8,7 +8,6 @@ using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.PackageEx.Dto;
-using Lanvirex.Application.Pda.Service;
 using Lanvirex.Application.Service.Pda.SplitBarcode.Dto;
 using Lanvirex.Application.Service.Contract;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;

@@ -4,7 +4,6 @@ using Furion;
 using Furion.FriendlyException;
 using Furion.Localization;
 using Magicodes.ExporterAndImporter.Core.Extension;
-using Lanvirex.Application.Enum.Bar;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Helper;
 using Lanvirex.Application.Pda.PackageEx;
@@ -19,7 +18,6 @@ using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Service.Contract;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Service.System.MethodBind;
 using Lanvirex.Core.Entity;
 using Newtonsoft.Json;
 using System;
@@ -33,10 +31,10 @@ namespace Lanvirex.Application.Pda.PalletEx
 {
     public class PdaPalleteExModel : PdaModelBillBase<PdaPalleteExShow, PdaPalleteExData>
     {
-        private BarPalletService PalletService => App.GetService<BarPalletService>(ServiceProvider);
+        private BarPackageService PalletService => App.GetService<BarPackageService>(ServiceProvider);
 
         private SqlSugarRepository<BarPackage> PackageRep => App.GetService<SqlSugarRepository<BarPackage>>(ServiceProvider);
-        private BarPackagePalleService PackageService => App.GetService<BarPackagePalleService>(ServiceProvider);
+        private BarPackageService PackageService => App.GetService<BarPackageService>(ServiceProvider);
 
         private BarBarcodeService BarcodeService => App.GetService<BarBarcodeService>(ServiceProvider);
         private SqlSugarRepository<BarBarcode> BarcodeRep => App.GetService<SqlSugarRepository<BarBarcode>>(ServiceProvider);
@@ -470,7 +468,7 @@ namespace Lanvirex.Application.Pda.PalletEx
                     // The report is rendered for the current pallet's id only, so a pallet must
                     // already be selected.
                     var report = await sysReportTemplateService.GetReport(Convert.ToInt64(templateId),
-                        typeof(BarPalletService).AssemblyQualifiedName,
+                        typeof(BarPackageService).AssemblyQualifiedName,
                         new List<string>() { $"{pdaData.Package.Id}"});
 
                     switch (printInfo.PrintType)

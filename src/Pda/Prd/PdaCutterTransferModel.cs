@@ -6,7 +6,6 @@ using Lanvirex.Application.ErrorCodes;
 using Admin.NET.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core;
-using Furion.LinqBuilder;
 using System.Text.RegularExpressions;
 using Microsoft.Extensions.Logging;
 

@@ -1,9 +1,6 @@
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Prd;
-using Lanvirex.Application.Pda.Wh;
-using Lanvirex.Core.Attributes;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Util;
 using SqlSugar;
 using static Lanvirex.Application.Pda.Prd.PdaPrdOutSrcDisModel;
 namespace Lanvirex.Application.Pda.Prd

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Furion.DynamicApiController;
-using Lanvirex.Core.Common;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SqlSugar;

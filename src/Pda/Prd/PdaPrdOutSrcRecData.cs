@@ -1,5 +1,4 @@
 using Furion.JsonSerialization;
-using Furion.LinqBuilder;
 using Lanvirex.Application.Pda.Base;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

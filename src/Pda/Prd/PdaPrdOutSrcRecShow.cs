@@ -1,8 +1,5 @@
 using Lanvirex.Application.Pda.Base;
-using Lanvirex.Core.Base;
-using Lanvirex.Core.Dtos;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Enums;
 using Yitter.IdGenerator;
 
 namespace Lanvirex.Application.Pda.Prd;

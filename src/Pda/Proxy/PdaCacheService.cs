@@ -6,7 +6,7 @@ using Furion.FriendlyException;
 using Furion.Localization;
 using Microsoft.Extensions.Logging;
 using Lanvirex.Application.ErrorCodes;
-using Lanvirex.Application.Pda.Bill.Dto;
+using Lanvirex.Application.Pda.Bill.Interface.Basic;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Model.Bill;
 using Newtonsoft.Json;

@@ -312,6 +312,12 @@ public class PdaDataCacheService : PdaCacheBaseService
 
     }
 
+    /// <summary>单据数据转为具体类型</summary>
+    public static T FormatData<T>(IPdaData pdaData) where T : IPdaData => (T)pdaData;
+
+    /// <summary>模型转为具体类型(或接口)</summary>
+    public static T FormatModel<T>(IPdaModel pdaModel) => (T)pdaModel;
+
     public void SaveRedis(string key, long tranId)
     {
         var sysCacheService = App.GetService<SysCacheService>();

@@ -78,7 +78,7 @@ public class SseController : IDynamicApiController
         {
             _logger.LogInformation("Client {Id} disconnected normally", id);
         }
-        catch (Exception ex)
+        catch (System.Exception ex)
         {
             _logger.LogError(ex, "Error in SSE connection for client {Id}", id);
         }
@@ -153,7 +153,7 @@ public class SseController : IDynamicApiController
                     .GetAwaiter()
                     .GetResult();
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // 发送错误信息
                 SendEventAsync(response, "end", ex.Message, token)

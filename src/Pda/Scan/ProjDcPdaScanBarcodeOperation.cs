@@ -14,6 +14,7 @@ using System.Data;
 using System;
 using SqlSugar;
 using Admin.NET.Core;
+using Lanvirex.Application.Pda.Bill.Interface.Basic;
 
 namespace Lanvirex.Application.Pda.Scan;
 

@@ -8,6 +8,11 @@ namespace Lanvirex.Application.Proj.Dto;
 public class ProjBarPackageInput : BarPackageInput
 {
     /// <summary>
+    /// 客户简称
+    /// </summary>
+    public string CustShortName { get; set; }
+
+    /// <summary>
     /// ASN number the package barcodes are tied to.
     /// </summary>
     public string Asn { get; set; }

@@ -10,6 +10,16 @@ namespace Lanvirex.Application.Proj.Dto;
 /// </summary>
 public class ProjThreeInOneBarPackageInput: BarPackageInput
 {
+    /// <summary>
+    /// 客户简称
+    /// </summary>
+    public string CustShortName { get; set; }
+
+    /// <summary>
+    /// 选中的托Id
+    /// </summary>
+    public List<long> Ids { get; set; } = new();
+
     public string MaterialNumber { get; set; }
     public string MaterialName { get; set; }
     public string InnerPackageBarcode { get; set; }

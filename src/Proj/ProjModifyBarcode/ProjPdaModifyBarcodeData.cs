@@ -32,7 +32,7 @@ namespace Lanvirex.Application.Proj.ProjModifyBarcode
         /// </summary>
         public List<PdaColumn> TemplateCells { get; } = new List<PdaColumn>()
         {
-            new() {Fieldname = "template", Caption = L.Text["选择模板"], FieldDataKey = "template.template", Type = "select", Readonly = false,IsShow = true, Options = new List<PdaColumnOption>()},
+            new() {Fieldname = "template", Caption = L.Text["选择模板"], FieldDataKey = "template.template", Type = "select", Readonly = false,IsShow = true, Options = new()},
         };
 
         /// <summary>

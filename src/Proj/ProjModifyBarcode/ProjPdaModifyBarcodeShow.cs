@@ -13,5 +13,9 @@ namespace Lanvirex.Application.Proj.ProjModifyBarcode
     {
         public Dictionary<String, String> BarcodeCells = new Dictionary<String, String>();
         public List<PdaColumn>? TemplateCells = new List<PdaColumn>();
+
+        public Dictionary<string, string> TemplateValues = new Dictionary<string, string>();
+
+        public bool IsSubmit { get; set; }
     }
 }

@@ -1,5 +1,4 @@
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Entity.Enumeration;
 using SqlSugar;
 using System.Linq;
 using System;
@@ -81,7 +80,7 @@ namespace Lanvirex.Application.Proj.ProjQueryBarcode
                 .LeftJoin<BdWhArea>((t1, t2, t3) => t1.WhAreaId == t3.Id)
                 .LeftJoin<BdWhLoc>((t1, t2, t3, t4) => t1.WhLocId == t4.Id)
                 .Where( ( t1, t2, t3, t4 ) =>
-                    t1.Barcode.Contains(barStr) && t1.Status != BarcodeStatusEnum.已作废 )
+                    t1.Barcode.Contains(barStr) && t1.Status != BdBarcodeStatus.Void )
                 .Select<ProjPdaQueryBarcodeData.QueryBarCode>(( t1, t2, t3, t4 ) => new
                     ProjPdaQueryBarcodeData.QueryBarCode
                 {
@@ -114,7 +113,7 @@ namespace Lanvirex.Application.Proj.ProjQueryBarcode
             {
                 // The sync receives the whole scanned string, including any part after ';'.
                 var syncBarcode = App.GetService<ProjLocalBillBarcodeOperationService>(ServiceProvider)
-                    .SyncBarcode(new PdaLocalBillScanBarcodeArgs() {BarcodeString = barcode});
+                    .SyncBarcode(new PdaLocalBillScanBarcodeArgs() {BarcodeString = barcode}, null);
                 if (syncBarcode==null)
                 {
                     // This message shows the full scanned string, while the one below shows only
@@ -128,7 +127,7 @@ namespace Lanvirex.Application.Proj.ProjQueryBarcode
                         .LeftJoin<BdWhArea>((t1, t2, t3) => t1.WhAreaId == t3.Id)
                         .LeftJoin<BdWhLoc>((t1, t2, t3, t4) => t1.WhLocId == t4.Id)
                         .Where( ( t1, t2, t3, t4 ) =>
-                            t1.Id == syncBarcode.Id && t1.Status != BarcodeStatusEnum.已作废 )
+                            t1.Id == syncBarcode.Id && t1.Status != BdBarcodeStatus.Void )
                         .Select<ProjPdaQueryBarcodeData.QueryBarCode>(( t1, t2, t3, t4 ) => new
                             ProjPdaQueryBarcodeData.QueryBarCode
                             {

@@ -1,5 +1,4 @@
 using Lanvirex.Core.Entity.Lannolia;
-using Lanvirex.Core.Entity.Tain;
 
 namespace Lanvirex.Application.Proj.ZfReport;
 

@@ -12,9 +12,6 @@ using Microsoft.AspNetCore.Mvc;
 
 using Lanvirex.Application.Proj.ZfReport;
 using Lanvirex.Application.Proj.ZfReport.Dto;
-using Lanvirex.Core.Common.RabbitMq;
-using Lanvirex.Core.Constants;
-using Lanvirex.Core.Dto;
 using Lanvirex.Core.Entity.Lannolia;
 using System.IO.Compression;
 #endregion
@@ -78,7 +75,7 @@ public class ProjZfSpotCheckReportService : IDynamicApiController
        // Wrapping the projection as a subquery lets OrderBuilder sort on the projected field names
        // before paging by Page and PageSize.
        return await db.Queryable(queryable).OrderBuilder(input)
-            .ToPagedListAsync(input.Page, input.PageSize);
+            .ToPagedListAsync<dynamic>(input.Page, input.PageSize);
     }
 
     /// <summary>
@@ -116,7 +113,7 @@ public class ProjZfSpotCheckReportService : IDynamicApiController
         
         // Sorting and paging follow the same subquery pattern as the daily report.
         return await db.Queryable(queryable).OrderBuilder(input)
-            .ToPagedListAsync(input.Page, input.PageSize);
+            .ToPagedListAsync<dynamic>(input.Page, input.PageSize);
     }
 
 }

@@ -12,7 +12,6 @@ using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.Adapter.K3Cloud.ApiClient;
 using Lanvirex.Application.Proj.ZfReport.Dto;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Entity.Mfg;
 using Lanvirex.Core.Entity.Lannolia;
 using Lanvirex.Core.Entity.Pda.Erp;
 using Lanvirex.Core.Entity.Zf;
@@ -114,7 +113,7 @@ public class ProjZfReportService : IDynamicApiController
             });
         var wqp =
             db.Queryable<object>((db.UnionAll(wqp1, wqp2)));
-        return await wqp.OrderBuilder(input).ToPagedListAsync(input.Page, input.PageSize);
+        return await wqp.OrderBuilder(input).ToPagedListAsync<object>(input.Page, input.PageSize);
     }
 
     [HttpPost("zfGetDetail")]

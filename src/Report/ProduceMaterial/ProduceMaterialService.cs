@@ -131,7 +131,7 @@ public class ProduceMaterialService : LanvirexBaseService<BarPackage, ProduceMat
 
         // Receiving times come only from logs of this op type. Barcodes without such a log get an
         // empty InDate and InUser.
-        var inBarcodeLogs = await logQueryable_2.Where(r => r.OpType == ScanOpType.退料单领料
+        var inBarcodeLogs = await logQueryable_2.Where(r => r.OpType == BarOpType.退料单领料
             && inBs.Contains(r.BarcodeId)).ToListAsync();
 
         var list = new List<ProduceMaterialOutput>();

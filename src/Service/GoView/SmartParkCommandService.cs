@@ -45,7 +45,7 @@ namespace Lanvirex.Application.Service.GoView
             // 获取所有件侧设备
             var pieceSideEquipments = await _db.Queryable<OpcDataSetting>()
                 .LeftJoin<EngEquipment>((t1, t2) => t1.EquipmentId == t2.Id)
-                .Where((t1, t2) => t1.DataPointType == DataPointTypeEnum.Piece)
+                .Where((t1, t2) => t1.DataPointType == DataPointType.Piece)
                 .Select((t1, t2) => new { t1.Number, EquipmentName = t2.Name })
                 .ToListAsync();
 
@@ -176,7 +176,7 @@ namespace Lanvirex.Application.Service.GoView
                 .LeftJoin<OpcDataSetting>((bstm, ods) => bstm.Number == ods.Number)
                 .LeftJoin<BdWhLoc>((bstm, ods, bwl) => bstm.WhLocId == bwl.Id)
                 .Where((bstm, ods, bwl) => bwl.Number == "KQ002")
-                .Where((bstm, ods, bwl) => bstm.BusinessType == ManualInOutStockType.包装入库出库 || bstm.BusinessType == ManualInOutStockType.包装入库出库反馈)
+                .Where((bstm, ods, bwl) => bstm.BusinessType == OpcBusinessType.包装入库出库 || bstm.BusinessType == OpcBusinessType.包装入库出库反馈)
                 .Select((bstm, ods, bwl) => new StockTypeData
                 {
                     Number = ods.Number,
@@ -254,7 +254,7 @@ namespace Lanvirex.Application.Service.GoView
                 .LeftJoin<OpcDataSetting>((bstm, ods) => bstm.Number == ods.Number)
                 .LeftJoin<BdWhLoc>((bstm, ods, bwl) => bstm.WhLocId == bwl.Id)
                 .Where((bstm, ods, bwl) => bwl.Number == "KQ001")
-                .Where((bstm, ods, bwl) => bstm.BusinessType == ManualInOutStockType.混合入库 || bstm.BusinessType == ManualInOutStockType.混合入库反馈)
+                .Where((bstm, ods, bwl) => bstm.BusinessType == OpcBusinessType.混合入库 || bstm.BusinessType == OpcBusinessType.混合入库反馈)
                 .Select((bstm, ods, bwl) => new StockTypeData
                 {
                     Number = ods.Number,
@@ -329,7 +329,7 @@ namespace Lanvirex.Application.Service.GoView
                 .LeftJoin<OpcDataSetting>((bstm, ods) => bstm.Number == ods.Number)
                 .LeftJoin<BdWhLoc>((bstm, ods, bwl) => bstm.WhLocId == bwl.Id)
                 .Where((bstm, ods, bwl) => bwl.Number == "KQ001" || bwl.Number == "KQ002")
-                .Where((bstm, ods, bwl) => bstm.BusinessType == ManualInOutStockType.混合入库 || bstm.BusinessType == ManualInOutStockType.混合入库反馈 || bstm.BusinessType == ManualInOutStockType.包装入库出库 || bstm.BusinessType == ManualInOutStockType.包装入库出库反馈)
+                .Where((bstm, ods, bwl) => bstm.BusinessType == OpcBusinessType.混合入库 || bstm.BusinessType == OpcBusinessType.混合入库反馈 || bstm.BusinessType == OpcBusinessType.包装入库出库 || bstm.BusinessType == OpcBusinessType.包装入库出库反馈)
                 .Select((bstm, ods, bwl) => new StockTypeData
                 {
                     Number = ods.Number,

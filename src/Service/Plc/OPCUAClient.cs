@@ -2,6 +2,7 @@ using Furion.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Opc.Ua;
 using Opc.Ua.Client;
+using ISession = Opc.Ua.Client.ISession;
 using OpcDemo.Dto;
 using System;
 using System.Collections.Generic;

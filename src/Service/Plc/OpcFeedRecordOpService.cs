@@ -1,6 +1,7 @@
 using Lanvirex.Core.Entity.Plc;
 using Lanvirex.Core.Enum.Plc;
 using OpcDemo.Dto;
+using Lanvirex.Core.Extension;
 using SqlSugar;
 using Yitter.IdGenerator;
 

@@ -1,5 +1,5 @@
 using System.Collections.Concurrent;
-using Furion.Logging;
+using Microsoft.AspNetCore.Authorization;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Plc;
 using Lanvirex.Core.Enum.Plc;

@@ -1,6 +1,7 @@
 using Admin.NET.Core;
 using OpcDemo.Dto;
 using Lanvirex.Core.Entity;
+using Lanvirex.Core.Entity.Plc;
 using Furion.DependencyInjection;
 using Furion.DynamicApiController;
 using Newtonsoft.Json;

@@ -14,7 +14,6 @@ using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Proj.Dto;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SKIT.FlurlHttpClient.Wechat.Api;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

@@ -1,4 +1,4 @@
-// Stand-in for Admin.NET's application constants: the API group name of business services.
+// Stand-in for Admin.NET.Core (namespace Admin.NET.Application): the API group name of the business services.
 namespace Admin.NET.Application;
 
 public class ApplicationConst

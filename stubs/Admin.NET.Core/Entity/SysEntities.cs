@@ -34,6 +34,12 @@ public class SysUser : EntityTenant
     [SugarColumn(ColumnDescription = "备注", Length = 256, IsNullable = true)]
     public string Remark { get; set; }
 
+    [SugarColumn(ColumnDescription = "电子签名", ColumnDataType = "text", IsNullable = true)]
+    public string Signature { get; set; }
+
+    [SugarColumn(ColumnDescription = "地址", Length = 256, IsNullable = true)]
+    public string Address { get; set; }
+
     [SugarColumn(ColumnDescription = "账号类型")]
     public AccountTypeEnum AccountType { get; set; } = AccountTypeEnum.NormalUser;
 

@@ -35,6 +35,12 @@ public static class SqlSugarPagedExtensions
         return CreatePage(items, total, pageIndex, pageSize);
     }
 
+    public static SqlSugarPagedList<T> ToPagedList<T>(this IEnumerable<T> list, int pageIndex, int pageSize)
+    {
+        var all = list as IList<T> ?? list.ToList();
+        return CreatePage(all.Skip((pageIndex - 1) * pageSize).Take(pageSize).ToList(), all.Count, pageIndex, pageSize);
+    }
+
     private static SqlSugarPagedList<T> CreatePage<T>(IEnumerable<T> items, int total, int pageIndex, int pageSize)
     {
         var totalPages = pageSize > 0 ? (int)Math.Ceiling(total / (double)pageSize) : 0;

@@ -12,9 +12,6 @@ public static class SqlSugarSetup
     /// <summary>The store's switch between connection configs.</summary>
     public static ITenant ITenant => Scope;
 
-    /// <summary>Assemblies whose [SugarTable] entities and seed classes are taken at start.</summary>
-    private static readonly string[] EntityAssemblyNames = { "Admin.NET.Core", "Lanvirex.Core", "Lanvirex.Application" };
-
     /// <summary>
     /// Registers the store from the "DbConnection" settings and, for each config with
     /// DbSettings.EnableInitDb, creates the tables and writes the seed rows right away, so that
@@ -41,9 +38,13 @@ public static class SqlSugarSetup
             InitDatabase(config);
     }
 
-    /// <summary>The context a repository of the entity type works on.</summary>
+    /// <summary>
+    /// The context a repository of the entity type works on: the tenant's own database when the
+    /// signed-in user's tenant id names a connection config; the framework's Sys* tables stay in the main one.
+    /// </summary>
     internal static ISqlSugarClient ContextFor(Type entityType)
     {
+        if (entityType.Assembly == typeof(SqlSugarSetup).Assembly) return Scope;
         var tenantId = App.User?.FindFirst(ClaimConst.TenantId)?.Value;
         if (!string.IsNullOrEmpty(tenantId) && tenantId != SqlSugarConst.MainConfigId && Scope.IsAnyConnection(tenantId))
             return Scope.GetConnectionScope(tenantId);
@@ -102,6 +103,8 @@ public static class SqlSugarSetup
             }
         };
 
+        // Called again on a context that has it (per tenant, by background work): keep one.
+        db.QueryFilter.Clear<IDeletedFilter>();
         db.QueryFilter.AddTableFilter<IDeletedFilter>(u => u.IsDelete == false);
     }
 
@@ -111,12 +114,12 @@ public static class SqlSugarSetup
             entityInfo.SetValue(value);
     }
 
-    /// <summary>Creates the tables of every [SugarTable] entity and writes the seed rows.</summary>
+    /// <summary>Creates the tables of every [SugarTable] entity of the program and writes the seed rows.</summary>
     private static void InitDatabase(DbConnectionConfig config)
     {
         var db = Scope.GetConnectionScope(config.ConfigId);
-        var types = EntityAssemblyNames.Select(LoadAssembly).Where(u => u != null).SelectMany(LoadableTypes)
-            .Where(u => u.IsClass && !u.IsAbstract && !u.IsGenericTypeDefinition).ToList();
+        // The program's types (Admin.NET.Core, Lanvirex.Core, Lanvirex.Application, ...), as Furion found them.
+        var types = App.EffectiveTypes.Where(u => u.IsClass && !u.IsAbstract && !u.IsGenericTypeDefinition).ToList();
 
         if (config.TableSettings.EnableInitTable)
             db.CodeFirst.InitTables(types.Where(u => u.IsDefined(typeof(SugarTable), false)).ToArray());
@@ -143,17 +146,5 @@ public static class SqlSugarSetup
         var list = rows?.Cast<T>().ToList() ?? new List<T>();
         if (list.Count == 0) return;
         db.Storageable(list).ToStorage().AsInsertable.ExecuteCommand();
-    }
-
-    private static Assembly LoadAssembly(string name)
-    {
-        try { return Assembly.Load(new AssemblyName(name)); }
-        catch (FileNotFoundException) { return null; }
-    }
-
-    private static IEnumerable<Type> LoadableTypes(Assembly assembly)
-    {
-        try { return assembly.GetTypes(); }
-        catch (ReflectionTypeLoadException ex) { return ex.Types.Where(u => u != null); }
     }
 }

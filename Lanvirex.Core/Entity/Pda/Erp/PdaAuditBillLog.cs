@@ -1,19 +1,31 @@
+using Admin.NET.Core;
+using SqlSugar;
+
 namespace Lanvirex.Core.Entity.Pda.Erp;
 
-public class PdaAuditBillLog
+/// <summary>
+/// 手持端提交的单据的审核日志
+/// </summary>
+[SugarTable(null, "Pda单据审核日志")]
+public class PdaAuditBillLog : EntityBase
 {
-    public DateTime CreateTime { get; set; }
-    public DateTime? UpdateTime { get; set; }
-    public long CreateUserId { get; set; }
-    public string CreateUserName { get; set; }
-    public long UpdateUserId { get; set; }
-    public string UpdateUserName { get; set; }
-    public bool IsDelete { get; set; }
     public long TranId { get; set; }
+
+    [SugarColumn(IsNullable = true)]
     public string TargetKey { get; set; }
+
+    [SugarColumn(IsNullable = true)]
     public string AuditBillId { get; set; }
+
+    [SugarColumn(IsNullable = true, ColumnDataType = "text")]
     public string Result { get; set; }
+
+    [SugarColumn(IsNullable = true)]
     public string Extra1 { get; set; }
+
+    [SugarColumn(IsNullable = true)]
     public string Extra2 { get; set; }
+
+    [SugarColumn(IsNullable = true)]
     public string Extra3 { get; set; }
 }

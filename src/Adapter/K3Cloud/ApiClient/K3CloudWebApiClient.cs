@@ -975,7 +975,7 @@ namespace Lanvirex.Application.Adapter.K3Cloud.ApiClient
             }
             // Two shapes are accepted: the standard one with Result.ResponseStatus, and a flat one
             // where the root object itself holds the status.
-            var res = jobject.Value<JObject>("Result") == null ? jobject.Value<JObject>() : jobject.Value<JObject>("Result")!.Value<JObject>("ResponseStatus");
+            var res = jobject.Value<JObject>("Result") == null ? jobject : jobject.Value<JObject>("Result")!.Value<JObject>("ResponseStatus");
             if (res == null)
             {
                 return;

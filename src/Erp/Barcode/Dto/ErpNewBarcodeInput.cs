@@ -21,4 +21,9 @@ public class ErpNewBarcodeInput
     /// 组合ID集
     /// </summary>
     public List<ErpComboId> ComboIds { get; set; } = [];
+
+    /// <summary>
+    /// 批次号补位长度
+    /// </summary>
+    public int? BatchNoPadding { get; set; }
 }

@@ -3,9 +3,7 @@ using Admin.NET.Core;
 using Furion.DependencyInjection;
 using Furion.FriendlyException;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Common;
 using Lanvirex.Application.Erp.Barcode.K3Cloud.Dto;
-using Lanvirex.Core.Common;
 using Lanvirex.Core.Entity;
 using Microsoft.AspNetCore.Mvc;
 

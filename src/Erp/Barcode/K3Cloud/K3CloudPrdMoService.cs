@@ -1,9 +1,7 @@
 using Admin.NET.Core;
 using Furion.DependencyInjection;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Common;
 using Lanvirex.Application.Erp.Barcode.K3Cloud.Dto;
-using Lanvirex.Core.Common;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Microsoft.AspNetCore.Mvc;

@@ -5,12 +5,9 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Lanvirex.Core.Entity;
 using System;
-using Lanvirex.Core.CustomScriptEngine;
 using Admin.NET.Core;
 using Admin.NET.Core.Service;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Erp.Barcode.Core;
-using Lanvirex.Application.Erp.Barcode.Service;
 using Furion.FriendlyException;
 using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Erp.Barcode.K3Cloud.Dto;
@@ -28,6 +25,15 @@ namespace Lanvirex.Application.Erp.Barcode.K3Cloud
         /// </summary>
         /// <param name="serviceProvider"></param>
         protected PackageK3CloudSalDeliveryNoticeBase(IServiceProvider serviceProvider) : base(serviceProvider) { }
+
+        /// <summary>
+        /// 打印数据：装箱生成的包装
+        /// </summary>
+        [NonAction]
+        public override List<object> GetReportData(StringIdsInput input) => App.GetService<Erp.IReports.PackageK3CloudSalDeliveryNoticeIReportData>(ServiceProvider).GetReportData(input);
+
+        [NonAction]
+        public override IDictionary<string, object> GetReportDataColAlias() => App.GetService<Erp.IReports.PackageK3CloudSalDeliveryNoticeIReportData>(ServiceProvider).GetReportDataColAlias();
         /// <summary>
         /// 构建条码(实现符合本单据包装业务的条码生成逻辑)
         /// </summary>

@@ -1,5 +1,5 @@
+using Yitter.IdGenerator;
 using Admin.NET.Core;
-using Magicodes.IE.Core.Extension;
 using Mapster;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Adapter.K3Cloud;
@@ -267,7 +267,7 @@ public class PackageK3CloudSalDeliveryNoticeService: K3CloudBaseService<K3CloudS
             // cancelled status, so earlier builds and this one together can never exceed the
             // source quantity.
             var oldQty = (await Rep.Change<BarPackage>().AsQueryable().Where(r =>
-                r.Status != (int)PackageStatus.已取消 && r.SourceBillId == item.SourceBillId &&
+                r.Status != (int)BarPackageStatus.已作废 && r.SourceBillId == item.SourceBillId &&
                 r.SourceBillEntryId == item.SourceBillEntryId).ToListAsync()).Sum(r => r.Qty);
 
             // For example, with SourceQty 100, 60 already packed and 50 requested, the sum is 110

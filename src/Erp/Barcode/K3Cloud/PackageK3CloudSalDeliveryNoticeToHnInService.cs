@@ -51,35 +51,35 @@ public class PackageK3CloudSalDeliveryNoticeToHnInService : PackageK3CloudSalDel
         // FEntity_FEntryID=7))". An empty list leaves the custom filter blank, so the other
         // filters decide the rows.
         query.CustomFilter = input.ComboIds.Count == 0 ? "" : $"({string.Join(" OR ", input.ComboIds.Select(o => $"(FID={o.Id} AND FEntity_FEntryID={o.EntryId})"))})";
-        if (!string.IsNullOrWhiteSpace(input.BillNo)) query.Filters.Add(new QueryFilter { FieldName = "FBillNo", QueryType = QueryType.Contains, FieldValue = input.BillNo });
-        if (!string.IsNullOrWhiteSpace(input.MaterialIdNumber)) query.Filters.Add(new QueryFilter { FieldName = "FMaterialID.FNumber", QueryType = QueryType.Contains, FieldValue = input.MaterialIdNumber });
-        if (!string.IsNullOrWhiteSpace(input.MaterialIdName)) query.Filters.Add(new QueryFilter { FieldName = "FMaterialID.FName", QueryType = QueryType.Contains, FieldValue = input.MaterialIdName });
+        if (!string.IsNullOrWhiteSpace(input.BillNo)) query.Filters.Add(new QueryFilter { FieldKey = "FBillNo", Op = QueryType.Contains, Value = input.BillNo });
+        if (!string.IsNullOrWhiteSpace(input.MaterialIdNumber)) query.Filters.Add(new QueryFilter { FieldKey = "FMaterialID.FNumber", Op = QueryType.Contains, Value = input.MaterialIdNumber });
+        if (!string.IsNullOrWhiteSpace(input.MaterialIdName)) query.Filters.Add(new QueryFilter { FieldKey = "FMaterialID.FName", Op = QueryType.Contains, Value = input.MaterialIdName });
 
         // The begin and end dates are separate inclusive bounds, so either one can be given alone.
-        if (input.DateBegin != null) query.Filters.Add(new QueryFilter { FieldName = "FDate", QueryType = QueryType.GreaterThanOrEquals, FieldValue = input.DateBegin });
-        if (input.DateEnd != null) query.Filters.Add(new QueryFilter { FieldName = "FDate", QueryType = QueryType.LessThanOrEquals, FieldValue = input.DateEnd });
+        if (input.DateBegin != null) query.Filters.Add(new QueryFilter { FieldKey = "FDate", Op = QueryType.GreaterThanOrEquals, Value = input.DateBegin });
+        if (input.DateEnd != null) query.Filters.Add(new QueryFilter { FieldKey = "FDate", Op = QueryType.LessThanOrEquals, Value = input.DateEnd });
 
-        if (!string.IsNullOrWhiteSpace(input.CustIdNumber)) query.Filters.Add(new QueryFilter { FieldName = "FCustomerID.FNumber", QueryType = QueryType.Contains, FieldValue = input.CustIdNumber });
-        if (!string.IsNullOrWhiteSpace(input.CustIdName)) query.Filters.Add(new QueryFilter { FieldName = "FCustomerID.FName", QueryType = QueryType.Contains, FieldValue = input.CustIdName });
+        if (!string.IsNullOrWhiteSpace(input.CustIdNumber)) query.Filters.Add(new QueryFilter { FieldKey = "FCustomerID.FNumber", Op = QueryType.Contains, Value = input.CustIdNumber });
+        if (!string.IsNullOrWhiteSpace(input.CustIdName)) query.Filters.Add(new QueryFilter { FieldKey = "FCustomerID.FName", Op = QueryType.Contains, Value = input.CustIdName });
 
-        if (!string.IsNullOrWhiteSpace(input.DeliveryOrgIdNumber)) query.Filters.Add(new QueryFilter { FieldName = "FDeliveryOrgID.FNumber", QueryType = QueryType.Contains, FieldValue = input.DeliveryOrgIdNumber });
-        if (!string.IsNullOrWhiteSpace(input.DeliveryOrgIdName)) query.Filters.Add(new QueryFilter { FieldName = "FDeliveryOrgID.FName", QueryType = QueryType.Contains, FieldValue = input.DeliveryOrgIdName });
+        if (!string.IsNullOrWhiteSpace(input.DeliveryOrgIdNumber)) query.Filters.Add(new QueryFilter { FieldKey = "FDeliveryOrgID.FNumber", Op = QueryType.Contains, Value = input.DeliveryOrgIdNumber });
+        if (!string.IsNullOrWhiteSpace(input.DeliveryOrgIdName)) query.Filters.Add(new QueryFilter { FieldKey = "FDeliveryOrgID.FName", Op = QueryType.Contains, Value = input.DeliveryOrgIdName });
 
-        if (!string.IsNullOrWhiteSpace(input.FMapNumber)) query.Filters.Add(new QueryFilter { FieldName = "FCustMatID.FNumber", QueryType = QueryType.Contains, FieldValue = input.FMapNumber });
-        if (!string.IsNullOrWhiteSpace(input.CustomerBillNo)) query.Filters.Add(new QueryFilter { FieldName = "F_asdf_Text", QueryType = QueryType.Contains, FieldValue = input.CustomerBillNo });
+        if (!string.IsNullOrWhiteSpace(input.FMapNumber)) query.Filters.Add(new QueryFilter { FieldKey = "FCustMatID.FNumber", Op = QueryType.Contains, Value = input.FMapNumber });
+        if (!string.IsNullOrWhiteSpace(input.CustomerBillNo)) query.Filters.Add(new QueryFilter { FieldKey = "F_asdf_Text", Op = QueryType.Contains, Value = input.CustomerBillNo });
 
         // Limits rows to the delivery organisations the current user may see. The filter is keyed
         // on the organisation number field.
         AddOrgFilterByUser(query, "FDeliveryOrgID.FNumber");
         // Only approved notices whose lines are still open are offered for labelling, whatever the
         // user filters on.
-        query.Filters.Add(new QueryFilter { FieldName = "FDocumentStatus", QueryType = QueryType.Equals, FieldValue = "C" });
-        query.Filters.Add(new QueryFilter { FieldName = "FCLOSESTATUS", QueryType = QueryType.Equals, FieldValue = "A" });
+        query.Filters.Add(new QueryFilter { FieldKey = "FDocumentStatus", Op = QueryType.Equals, Value = "C" });
+        query.Filters.Add(new QueryFilter { FieldKey = "FCLOSESTATUS", Op = QueryType.Equals, Value = "A" });
 
         // A sort chosen by the user takes precedence. Without one, the newest notices come first
         // by header id.
         var order = GetOrderBy(input, query.FieldKeys);
-        query.Orders.Add(order ?? new QueryOrder { FieldName = "FID", OrderType = QueryOrderType.Desc });
+        query.Orders.Add(order ?? new QueryOrder { FieldKey = "FID", QueryOrderType = QueryOrderType.Desc });
         var list = await PageQuery(query);
         // The made-label count is keyed by header id plus entry id, since one notice has many
         // lines.

@@ -1,9 +1,11 @@
+using Yitter.IdGenerator;
 using Admin.NET.Core;
 using Furion.DynamicApiController;
 using Mapster;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.Erp.Barcode.Dto;
+using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Erp.Barcode.K3Cloud.Dto;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;

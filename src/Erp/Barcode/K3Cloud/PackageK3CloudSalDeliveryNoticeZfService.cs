@@ -1,6 +1,5 @@
 using Admin.NET.Core;
 using Admin.NET.Core.Service;
-using COSXML.Model.Bucket;
 using Furion;
 using Furion.DatabaseAccessor;
 using Furion.DependencyInjection;

@@ -1,6 +1,4 @@
 using Admin.NET.Core;
-using Furion.EventBus;
-using Furion.SpecificationDocument;
 
 namespace Lanvirex.Application.Erp.Barcode.K3Cloud
 {

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.Erp.Barcode.K3Wise.Dto;
 using Lanvirex.Application.Service;
-using Lanvirex.Core.Db;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using SqlSugar;

@@ -97,7 +97,7 @@ public class K3CloudBdAuxPropTypePullService : K3CloudBasePullService<BdAuxPropT
         {
             // For type "0" the source is a whole form. Its primary key field name is looked up so
             // it can be aliased as FID, which gives both branches the same row keys.
-            var businessInfo = client.WebApiClient.QueryBusinessInfo(new()
+            var businessInfo = client.WebApiClient.QueryBusinessInfo(new Adapter.K3Cloud.ApiClient.Param.QueryBusinessInfoParam()
             {
                 FormId = valueSourceNumber
             });

@@ -1,12 +1,10 @@
 using Admin.NET.Core.Service;
 using Furion.DependencyInjection;
-using Furion.TaskScheduler.Extensions;
 using MapsterMapper;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.ExternalSystem.Dto;
-using Lanvirex.Application.System;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;

@@ -1,7 +1,6 @@
 using Furion.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.ExternalSystem.K3Cloud.Carried;
 using Lanvirex.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;

@@ -1,10 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
-using Lanvirex.Application.Adapter.Kingdee.WebApi.ServicesStub;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Adapter.Kingdee.WebApi.WebApi.WorkFlow;
-using Lanvirex.Application.EventBus;
-using Lanvirex.Application.Service.Unqualified;
-using Lanvirex.Core.Common;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using System;

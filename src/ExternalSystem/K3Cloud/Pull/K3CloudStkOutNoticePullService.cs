@@ -1,33 +1,102 @@
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Core.Entity;
-using Microsoft.Extensions.DependencyInjection;
+using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Application.ExternalSystem.K3Cloud.Pull;
 
-public class K3CloudStkOutNoticePullService
+/// <summary>
+/// 拉取金蝶云单据为出库通知单，子类实现单据类型 GetBillTypeNumber 与字段映射
+/// </summary>
+public abstract class K3CloudStkOutNoticePullService : K3CloudBasePullService<StkOutNotice, StkOutNoticeEntry>
 {
-    protected virtual Task<StkOutNoticeEntry> GetExistLocalDetailObject(IList<StkOutNoticeEntry> localDetailObjects, Dictionary<string, object> esBillRow) => throw new NotImplementedException();
-    protected virtual string GetEsObjectBillNoField() => throw new NotImplementedException();
-    protected virtual string GetLocalObjectBillNoField() => throw new NotImplementedException();
-    protected virtual string GetQueryBillNoField(EsSyncPullSetting pullSetting) => throw new NotImplementedException();
-    protected virtual List<string> GetQueryTimeFields(EsSyncPullSetting pullSetting) => throw new NotImplementedException();
-    protected virtual string GetBillTypeNumber(Dictionary<string, object> esBillRow) => throw new NotImplementedException();
-    protected virtual List<string> GetQueryFieldKeys(EsSyncPullSetting pullSetting) => throw new NotImplementedException();
-    protected virtual void BeforeEsQuery(EsSyncPullSetting pullSetting, QueryBillParam queryBillParam) => throw new NotImplementedException();
-    protected virtual void AfterEsQuery(EsSyncPullSetting pullSetting, QueryBillParam queryBillParam, List<Dictionary<string, object>> result) => throw new NotImplementedException();
-    protected virtual Task OnLocalObjectMapped(StkOutNotice localObject, List<Dictionary<string, object>> esBillRows, bool isAdd) => throw new NotImplementedException();
-    protected virtual Task OnLocalDetailObjectMapped(StkOutNoticeEntry localDetailObject, Dictionary<string, object> esBillRow) => throw new NotImplementedException();
-    public K3CloudStkOutNoticePullService(IServiceScopeFactory scopeFactory, IServiceProvider serviceProvider) { }
-    protected void AddOrgQueryBillParam(EsSyncPullSetting pullSetting, QueryBillParam queryBillParam, string arg3) => throw new NotImplementedException();
-    protected string BdWarehouse { get; set; }
-    protected string EsType { get; set; }
-    protected string BdSupplier { get; set; }
-    protected string BdMaterial { get; set; }
-    protected string BdWhArea { get; set; }
-    protected string BdUnit { get; set; }
-    protected string BdOwner { get; set; }
-    protected string BdCustomer { get; set; }
-    protected string BdDepartment { get; set; }
-    protected string CommonStatus { get; set; }
-    protected object GetOrCreateWhLoc(string fStockLocIdStr, object whArea) => throw new NotImplementedException();
+    protected K3CloudStkOutNoticePullService(IServiceScopeFactory scopeFactory, IServiceProvider serviceProvider) : base(scopeFactory, serviceProvider)
+    {
+    }
+
+    /// <summary>
+    /// 获取单据类型编号
+    /// </summary>
+    protected abstract string GetBillTypeNumber(Dictionary<string, object> esBillRow);
+
+    /// <summary>
+    /// 是否自动审核
+    /// </summary>
+    protected virtual bool IsAutoAudit { get; set; } = true;
+
+    protected override ILanvirexService<StkOutNotice> GetEntityService()
+    {
+        return ServiceProvider.GetService<StkOutNoticeService>();
+    }
+
+    /// <summary>
+    /// 已审核、待出库且未分配的本地单据先反审核，以便重新拉取时更新
+    /// </summary>
+    protected override async Task<ISugarQueryable<StkOutNotice>> BeforeLocalObjectQuery(ISugarQueryable<StkOutNotice> query, string localBillNoPropName, string esBillNo)
+    {
+        var bizData = await Rep.Context.Queryable<StkOutNotice>().Where(localBillNoPropName + " = @esBillNo", new { esBillNo }).FirstAsync();
+        if (bizData != null && bizData.DocumentStatus == DocumentStatus.已审核 && bizData.Status == StkOutNoticeStatus.待出库
+            && (bizData.AllocateStatus == StkOutNoticeAllocateStatus.无需分配 || bizData.AllocateStatus == StkOutNoticeAllocateStatus.未分配))
+        {
+            var unAuditResult = await ((IBillService<StkOutNotice>)GetEntityService()).UnAuditAsync(new IdsInput { Ids = [bizData.Id] });
+            if (!unAuditResult.First().IsSuccess) throw Oops.Bah(unAuditResult.First().Message);
+        }
+        return await base.BeforeLocalObjectQuery(query, localBillNoPropName, esBillNo);
+    }
+
+    protected override async Task AfterLocalObjectQuery(ISugarQueryable<StkOutNotice> query, StkOutNotice localObject)
+    {
+        await base.AfterLocalObjectQuery(query, localObject);
+        // 非创建状态禁止更新
+        if (localObject != null && localObject.DocumentStatus != DocumentStatus.创建)
+            throw Oops.Bah(L.Text["单号：{0} 非创建状态，跳过处理", localObject.BillNo].Value);
+    }
+
+    protected override async Task OnLocalObjectDefaultValue(StkOutNotice localObject, Dictionary<string, object> esBillFirstRow)
+    {
+        await base.OnLocalObjectDefaultValue(localObject, esBillFirstRow);
+        localObject.DocumentStatus = DocumentStatus.创建;
+        localObject.Status = StkOutNoticeStatus.待出库;
+        localObject.AllocateStatus = StkOutNoticeAllocateStatus.未分配;
+    }
+
+    protected override async Task OnLocalObjectMapped(StkOutNotice localObject, List<Dictionary<string, object>> esBillRows, bool isAdd)
+    {
+        await base.OnLocalObjectMapped(localObject, esBillRows, isAdd);
+        localObject.BillType = GetBillTypeNumber(esBillRows[0]);
+    }
+
+    protected override async Task OnLocalDetailObjectDefaultValue(StkOutNoticeEntry localDetailObject, StkOutNotice localObject)
+    {
+        await base.OnLocalDetailObjectDefaultValue(localDetailObject, localObject);
+        localDetailObject.EntryStatus = StkOutNoticeEntryStatus.待出库;
+    }
+
+    protected override async Task OnLocalDetailObjectMapped(StkOutNoticeEntry localDetailObject, Dictionary<string, object> esBillRow)
+    {
+        await base.OnLocalDetailObjectMapped(localDetailObject, esBillRow);
+        // 尚未出库，全部数量待出
+        localDetailObject.OutQty = 0;
+        localDetailObject.RemainOutQty = localDetailObject.Qty;
+        localDetailObject.AllocateQty = 0;
+        var material = await Rep.Context.Queryable<BdMaterial>().FirstAsync(u => u.Id == localDetailObject.MaterialId);
+        if (material != null)
+        {
+            localDetailObject.GrossWeight = localDetailObject.Qty * material.GrossWeight;
+            localDetailObject.PackingVolume = localDetailObject.Qty * material.PackingVolume;
+            localDetailObject.PackingQty = (int)Math.Ceiling(localDetailObject.Qty * (material.StdPackingQty ?? 0));
+            localDetailObject.Price = material.Price;
+            localDetailObject.TotalPrice = localDetailObject.Qty * material.Price;
+        }
+    }
+
+    protected override async Task OnLocalObjectSaved(StkOutNotice localObject, List<Dictionary<string, object>> esBillRows)
+    {
+        await base.OnLocalObjectSaved(localObject, esBillRows);
+        if (IsAutoAudit)
+        {
+            var result = await ((IBillService<StkOutNotice>)GetEntityService()).AuditAsync(new IdsInput { Ids = [localObject.Id] });
+            if (!result.First().IsSuccess) throw Oops.Bah(result.First().Message);
+        }
+    }
 }

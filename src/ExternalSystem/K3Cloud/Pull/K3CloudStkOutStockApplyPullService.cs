@@ -89,9 +89,9 @@ public class K3CloudStkOutStockApplyPullService : K3CloudStkOutNoticePullService
         var dictData = await _sysDictReq.Context.Queryable(_sysDictReq.AsQueryable()
             .LeftJoin<SysDictData>((t, d) => t.Id == d.DictTypeId)
             .Where((t, d) => t.Code == "OutboundType")
-            .Where((t, d) => d.Status == CommonStatus.ENABLE)
-            .Where((t, d) => t.Status == CommonStatus.ENABLE)
-            .Where((t, d) => d.Code == esBillRow["F_PBGK_Combo"].ToString())
+            .Where((t, d) => d.Status == StatusEnum.Enable)
+            .Where((t, d) => t.Status == StatusEnum.Enable)
+            .Where((t, d) => d.Code == ((object)esBillRow["F_PBGK_Combo"]).ToString())
             .Select((t, d) => (object)new { d.Value, d.Code, d.Name })).FirstAsync();
         // With no matching entry, PBgkCombo keeps whatever value it had before, so an unknown code
         // does not clear it.

@@ -1,29 +1,68 @@
-using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Core.Entity;
-using Microsoft.Extensions.DependencyInjection;
+using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Application.ExternalSystem.K3Cloud.Pull;
 
-public class K3CloudStkOutStockPullService
+/// <summary>
+/// 拉取金蝶云单据为出库单，子类实现单据类型 GetBillTypeNumber 与字段映射
+/// </summary>
+public abstract class K3CloudStkOutStockPullService : K3CloudBasePullService<StkOutStock, StkOutStockEntry>
 {
-    protected virtual Task<StkOutStockEntry> GetExistLocalDetailObject(IList<StkOutStockEntry> localDetailObjects, Dictionary<string, object> esBillRow) => throw new NotImplementedException();
-    protected virtual string GetEsObjectBillNoField() => throw new NotImplementedException();
-    protected virtual string GetLocalObjectBillNoField() => throw new NotImplementedException();
-    protected virtual string GetQueryBillNoField(EsSyncPullSetting pullSetting) => throw new NotImplementedException();
-    protected virtual List<string> GetQueryTimeFields(EsSyncPullSetting pullSetting) => throw new NotImplementedException();
-    protected virtual string GetBillTypeNumber(Dictionary<string, object> esBillRow) => throw new NotImplementedException();
-    protected virtual List<string> GetQueryFieldKeys(EsSyncPullSetting pullSetting) => throw new NotImplementedException();
-    protected virtual void BeforeEsQuery(EsSyncPullSetting pullSetting, QueryBillParam queryBillParam) => throw new NotImplementedException();
-    protected virtual Task OnLocalObjectMapped(StkOutStock localObject, List<Dictionary<string, object>> esBillRows, bool isAdd) => throw new NotImplementedException();
-    protected virtual Task OnLocalDetailObjectMapped(StkOutStockEntry localDetailObject, Dictionary<string, object> esBillRow) => throw new NotImplementedException();
-    public K3CloudStkOutStockPullService(IServiceScopeFactory scopeFactory, IServiceProvider serviceProvider) { }
-    protected void AddOrgQueryBillParam(EsSyncPullSetting pullSetting, QueryBillParam queryBillParam, string arg3) => throw new NotImplementedException();
-    protected string BdWarehouse { get; set; }
-    protected string EsType { get; set; }
-    protected void OnLocalObjectHandleData(StkOutStock localObject) => throw new NotImplementedException();
-    protected string BdMaterial { get; set; }
-    protected string BdWhArea { get; set; }
-    protected string BdUnit { get; set; }
-    protected string BdOwner { get; set; }
-    protected object GetOrCreateWhLoc(string arg1, object arg2) => throw new NotImplementedException();
+    protected K3CloudStkOutStockPullService(IServiceScopeFactory scopeFactory, IServiceProvider serviceProvider) : base(scopeFactory, serviceProvider)
+    {
+    }
+
+    /// <summary>
+    /// 获取单据类型编号
+    /// </summary>
+    protected abstract string GetBillTypeNumber(Dictionary<string, object> esBillRow);
+
+    /// <summary>
+    /// 是否自动审核
+    /// </summary>
+    protected virtual bool IsAutoAudit { get; set; } = true;
+
+    protected override ILanvirexService<StkOutStock> GetEntityService()
+    {
+        return ServiceProvider.GetService<StkOutStockService>();
+    }
+
+    protected override async Task AfterLocalObjectQuery(ISugarQueryable<StkOutStock> query, StkOutStock localObject)
+    {
+        await base.AfterLocalObjectQuery(query, localObject);
+        // 本地单据只在创建状态时被覆盖
+        if (localObject != null && localObject.DocumentStatus != DocumentStatus.Created)
+            throw Oops.Bah($"单号：{localObject.BillNo} 非创建状态，跳过处理");
+    }
+
+    protected override async Task OnLocalObjectDefaultValue(StkOutStock localObject, Dictionary<string, object> esBillFirstRow)
+    {
+        await base.OnLocalObjectDefaultValue(localObject, esBillFirstRow);
+        localObject.DocumentStatus = DocumentStatus.Created;
+    }
+
+    protected override async Task OnLocalObjectMapped(StkOutStock localObject, List<Dictionary<string, object>> esBillRows, bool isAdd)
+    {
+        await base.OnLocalObjectMapped(localObject, esBillRows, isAdd);
+        localObject.BillType = GetBillTypeNumber(esBillRows[0]);
+    }
+
+    /// <summary>
+    /// 处理表头数据：拉取的单据来自外部系统，标记为外部系统写入（不再推送）
+    /// </summary>
+    protected void OnLocalObjectHandleData(StkOutStock localObject)
+    {
+        localObject.PushFlag = PushFlag.EsInsert;
+    }
+
+    protected override async Task OnLocalObjectSaved(StkOutStock localObject, List<Dictionary<string, object>> esBillRows)
+    {
+        await base.OnLocalObjectSaved(localObject, esBillRows);
+        if (IsAutoAudit)
+        {
+            var result = await ((IBillService<StkOutStock>)GetEntityService()).AuditAsync(new IdsInput { Ids = [localObject.Id] });
+            if (!result.First().IsSuccess) throw Oops.Bah(result.First().Message);
+        }
+    }
 }

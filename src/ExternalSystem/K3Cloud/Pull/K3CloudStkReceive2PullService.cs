@@ -70,7 +70,7 @@ public class K3CloudStkReceive2PullService : K3CloudStkReceivePullService
         // The base mapping runs before the notice lookup, so SalOrderNo set below is not
         // overwritten by it.
         await base.OnLocalObjectMapped(localObject, esBillRows, isAdd);
-        var fBillNo = esBillRow["FBillNo"]?.ToString() ?? "";
+        string fBillNo = esBillRow["FBillNo"]?.ToString() ?? "";
         // The notice is found by this receipt's own bill number, not by the source bill number
         // used for the lines.
         var stkInNotice = Rep.Change<StkInNotice>().GetFirst(f => f.EsBillNo == fBillNo);
@@ -99,9 +99,9 @@ public class K3CloudStkReceive2PullService : K3CloudStkReceivePullService
         // The default location is the first location row in the table. This throws if the table
         // has no rows.
         localDetailObject.WhLocId = Rep.Change<BdWhLoc>().GetFirst(f => true).Id;
-        var srcBillNo = esBillRow["FSrcBillNo"]?.ToString() ?? "";
-        var batchNo = esBillRow["FLot_TEXT"]?.ToString();
-        var materialNumber = esBillRow["FMaterialIdNumber"]?.ToString() ?? "";
+        string srcBillNo = esBillRow["FSrcBillNo"]?.ToString() ?? "";
+        string batchNo = esBillRow["FLot_TEXT"]?.ToString();
+        string materialNumber = esBillRow["FMaterialIdNumber"]?.ToString() ?? "";
         // Finds a notice entry by source bill number and material number. When several entries
         // share that material, only the first one is used.
         var entry = Rep.Change<StkInNoticeEntry>().AsQueryable().LeftJoin<StkInNotice>((a, b) => a.Id == b.Id)

@@ -17,7 +17,6 @@ using Newtonsoft.Json;
 
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
-using Lanvirex.Core.Util;
 
 namespace Lanvirex.Application.ExternalSystem.K3Cloud.Pull {
     public abstract class K3CloudStkTransferDirectPullService : K3CloudBasePullService<StkTransfer, StkTransferEntry> {

@@ -1,15 +1,60 @@
 using Lanvirex.Core.Entity;
-using Microsoft.Extensions.DependencyInjection;
+using Lanvirex.Core.Enum;
+using SqlSugar;
 
 namespace Lanvirex.Application.ExternalSystem.K3Cloud.Pull;
 
-public class K3CloudStkTransferNoticePullService
+/// <summary>
+/// 拉取金蝶云单据为调拨通知单，子类实现单据类型 GetBillTypeNumber 与字段映射
+/// </summary>
+public abstract class K3CloudStkTransferNoticePullService : K3CloudBasePullService<StkTransferNotice, StkTransferNoticeEntry>
 {
-    protected virtual Task<StkTransferNoticeEntry> GetExistLocalDetailObject(IList<StkTransferNoticeEntry> localDetailObjects, Dictionary<string, object> esBillRow) => throw new NotImplementedException();
-    protected virtual string GetEsObjectBillNoField() => throw new NotImplementedException();
-    protected virtual string GetLocalObjectBillNoField() => throw new NotImplementedException();
-    protected virtual string GetQueryBillNoField(EsSyncPullSetting pullSetting) => throw new NotImplementedException();
-    protected virtual List<string> GetQueryTimeFields(EsSyncPullSetting pullSetting) => throw new NotImplementedException();
-    protected virtual string GetBillTypeNumber(Dictionary<string, object> esBillRow) => throw new NotImplementedException();
-    public K3CloudStkTransferNoticePullService(IServiceScopeFactory scopeFactory, IServiceProvider serviceProvider) { }
+    protected K3CloudStkTransferNoticePullService(IServiceScopeFactory scopeFactory, IServiceProvider serviceProvider) : base(scopeFactory, serviceProvider)
+    {
+    }
+
+    /// <summary>
+    /// 获取单据类型编号
+    /// </summary>
+    protected abstract string GetBillTypeNumber(Dictionary<string, object> esBillRow);
+
+    /// <summary>
+    /// 是否自动审核
+    /// </summary>
+    protected virtual bool IsAutoAudit { get; set; } = true;
+
+    protected override ILanvirexService<StkTransferNotice> GetEntityService()
+    {
+        return ServiceProvider.GetService<StkTransferNoticeService>();
+    }
+
+    protected override async Task AfterLocalObjectQuery(ISugarQueryable<StkTransferNotice> query, StkTransferNotice localObject)
+    {
+        await base.AfterLocalObjectQuery(query, localObject);
+        // 本地单据只在创建状态时被覆盖
+        if (localObject != null && localObject.DocumentStatus != DocumentStatus.Created)
+            throw Oops.Bah($"单号：{localObject.BillNo} 非创建状态，跳过处理");
+    }
+
+    protected override async Task OnLocalObjectDefaultValue(StkTransferNotice localObject, Dictionary<string, object> esBillFirstRow)
+    {
+        await base.OnLocalObjectDefaultValue(localObject, esBillFirstRow);
+        localObject.DocumentStatus = DocumentStatus.Created;
+    }
+
+    protected override async Task OnLocalObjectMapped(StkTransferNotice localObject, List<Dictionary<string, object>> esBillRows, bool isAdd)
+    {
+        await base.OnLocalObjectMapped(localObject, esBillRows, isAdd);
+        localObject.BillType = GetBillTypeNumber(esBillRows[0]);
+    }
+
+    protected override async Task OnLocalObjectSaved(StkTransferNotice localObject, List<Dictionary<string, object>> esBillRows)
+    {
+        await base.OnLocalObjectSaved(localObject, esBillRows);
+        if (IsAutoAudit)
+        {
+            var result = await ((IBillService<StkTransferNotice>)GetEntityService()).AuditAsync(new IdsInput { Ids = [localObject.Id] });
+            if (!result.First().IsSuccess) throw Oops.Bah(result.First().Message);
+        }
+    }
 }

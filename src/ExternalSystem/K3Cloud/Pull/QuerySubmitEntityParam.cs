@@ -1,6 +1,9 @@
 namespace Lanvirex.Application.ExternalSystem.K3Cloud.Pull;
 
-public static class QuerySubmitEntityParam
+/// <summary>
+/// 查询结果中分录的字段名（拉取服务按其名称取值）
+/// </summary>
+public class QuerySubmitEntityParam
 {
-    public static string FEntryID { get; set; }
+    public string FEntryID { get; set; }
 }

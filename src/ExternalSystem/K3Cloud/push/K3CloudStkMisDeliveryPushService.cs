@@ -1,12 +1,7 @@
 using Furion.RemoteRequest;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.ExternalSystem.Core.Attribute;
 using Lanvirex.Application.ExternalSystem.Dto;
-using Lanvirex.Application.ExternalSystem.K3Cloud.Core.Attribute;
-using Lanvirex.Application.ExternalSystem.K3Cloud.PullReceiveDto.ORM;
-using Lanvirex.Application.ExternalSystem.K3Cloud.PushResponse;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Enums;
 using SqlSugar;
 
 namespace Lanvirex.Application.ExternalSystem.K3Cloud.Push;

@@ -4,8 +4,6 @@ using Lanvirex.Application.Adapter.NS;
 using Lanvirex.Application.ExternalSystem.Dto;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Stk;
-using Lanvirex.Core.Entity.Stk.Bo;
-using Lanvirex.Core.Service.BD;
 using SqlSugar;
 using System.Net.Http.Headers;
 using System.Text.Json;

@@ -182,7 +182,7 @@ namespace Lanvirex.Application.Pda.Barcode.LocalBill
         /// <summary>
         /// 查找条码规则
         /// </summary>
-        public List<BdBarcodeCodeRule> BarcodeRules = new();
+        public List<BarBarcodeCodeRule> BarcodeRules = new();
 
         /// <summary>
         /// 可切换的模板

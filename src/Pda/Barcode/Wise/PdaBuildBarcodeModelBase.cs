@@ -100,7 +100,7 @@ namespace Lanvirex.Application.Pda.Barcode.Wise
 
             //获取条码成品模板
 
-            var barcodeTemps = Furion.App.GetService<SysReportTemplateService>(ServiceProvider).PageAsync(new SysReportTemplateInput()
+            var barcodeTemps = Furion.App.GetService<SysReportTemplateService>(ServiceProvider).PageByKeywordAsync(new SysReportTemplateInput2()
             {
                 FuncKey = ServiceType.Name + "~barcode",
                 Page = 1,
@@ -239,7 +239,7 @@ namespace Lanvirex.Application.Pda.Barcode.Wise
 
             //获取所有模板
 
-            var barcodeTemps = Furion.App.GetService<SysReportTemplateService>(ServiceProvider).PageAsync(new SysReportTemplateInput()
+            var barcodeTemps = Furion.App.GetService<SysReportTemplateService>(ServiceProvider).PageByKeywordAsync(new SysReportTemplateInput2()
             {
                 FuncKey = ServiceType.Name + "~barcode",
                 Page = 1,
@@ -303,7 +303,7 @@ namespace Lanvirex.Application.Pda.Barcode.Wise
                 Page = data.BarcodePage.Page,
                 PageSize = data.BarcodePage.PageSize
             }).Result;
-            data.Barcodes = new (page.Items);
+            data.Barcodes = new(page.Items);
             data.BarcodePage.Total = page.Total;
             data.SearchBarcodeValue = barcode;
             this.RefreshShow(tranId);
@@ -470,7 +470,7 @@ namespace Lanvirex.Application.Pda.Barcode.Wise
                             // Enum values arrive as the option keys written in Initialization,
                             // which are numbers. Enum.Parse accepts both numeric strings and
                             // member names.
-                            propertyInfo.SetValue(data.BuildCells, Enum.Parse(propertyInfo.PropertyType, fieldValue));
+                            propertyInfo.SetValue(data.BuildCells, System.Enum.Parse(propertyInfo.PropertyType, fieldValue));
                         }
                         else
                         {

@@ -22,17 +22,12 @@ using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Dto;
 using Lanvirex.Application.Pda.Helper;
-using Lanvirex.Application.Pda.Infrastructure;
-using Lanvirex.Application.Pda.InventoryQuery.Contract;
 using Lanvirex.Application.Pda.Proxy.Dto;
 using Lanvirex.Application.Service.Pda.Bill.Interface;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 
 using static NewLife.Caching.Cache;
 using Admin.NET.Core.Service;
-using Lanvirex.Application.Erp.Barcode.Entity;
-using Lanvirex.Application.Pda.Contract.Entity;
-using Lanvirex.Application.Pda.InventoryQuery.Cloud.Contract;
 
 namespace Lanvirex.Application.Pda.InventoryQuery.Cloud
 {

@@ -1,3 +1,4 @@
+using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 namespace Lanvirex.Application.Pda.InventoryQuery.K3Wise
 {
     /// <summary>

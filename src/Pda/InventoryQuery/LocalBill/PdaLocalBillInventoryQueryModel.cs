@@ -1,3 +1,4 @@
+using Lanvirex.Application.Pda.Bill.Model.Basic.Local;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Helper;

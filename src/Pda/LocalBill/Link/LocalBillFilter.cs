@@ -1,4 +1,5 @@
 using Lanvirex.Application.Pda.Enum;
+using Lanvirex.Application.Pda.Interface;
 
 namespace Lanvirex.Application.Pda.LocalBill.Link;
 

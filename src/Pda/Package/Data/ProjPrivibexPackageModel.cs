@@ -1,3 +1,4 @@
+using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Core.Enum;
 

@@ -1,5 +1,5 @@
+using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Const;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System;

@@ -494,7 +494,7 @@ namespace Lanvirex.Application.Pda.Proj.PdaStkBatchAdjust
                 SettingNumber = "StkLotAdjust",
                 EsType = "K3Cloud",
             })).First();
-            if (pushResult.Status != EsSyncHandleResult.EsSyncStatusEnum.SUCCESS)
+            if (pushResult.Status != EsSyncHandleStatus.Success)
                 throw Oops.Bah(L.Text["单据保存成功: [{0}]\r\n推送失败: {1}", billMaster.BillNo, pushResult.Message]);
             uow.Commit();
             return L.Text["保存成功, [{0}]\r\n推送成功: [{1}]", billMaster.BillNo, pushResult.Message];

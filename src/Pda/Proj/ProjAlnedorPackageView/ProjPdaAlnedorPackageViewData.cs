@@ -16,23 +16,16 @@ using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.CoreAdapter.EasClient.Dto.inv.datamanage.LotMaster;
 using Lanvirex.Application.Erp.Barcode.K3Cloud;
 using Lanvirex.Application.Erp.Barcode.K3Cloud.Dto;
-using Lanvirex.Application.Erp.BaseParameter.K3Cloud;
-using Lanvirex.Application.Erp.Down.K3Cloud.Dto;
 using Lanvirex.Application.Pda.Base;
-using Lanvirex.Application.Pda.Base.Interface;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Proj.K3Cloud.PropConstants;
 using Lanvirex.Application.Pda.Proxy.Dto;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
-using Lanvirex.Core.Stub;
-using Lanvirex.Core.Stub.Sdks;
 using SqlSugar;
 using System.ComponentModel.DataAnnotations;
 using Furion.DataEncryption;
@@ -42,11 +35,9 @@ using Yitter.IdGenerator;
 using Microsoft.AspNetCore.Http.Features;
 using Mapster;
 using Furion.JsonSerialization;
-using Lanvirex.Application.Erp.Down.K3Cloud;
 using Lanvirex.Application.Pda.ProjThreeinone.ProjPackage;
 using Newtonsoft.Json.Linq;
 using Lanvirex.Application.Pda.Proxy;
-using Admin.NET.Plugin.ProjAlnedor.Service;
 
 namespace Lanvirex.Application.Pda.Proj.ProjAlnedorPackageView
 {

@@ -17,7 +17,6 @@ using Lanvirex.Application.Proj.ProjEmpCard;
 using Lanvirex.Application.Service.Contract;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Entity.XKingdee;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Enum.Proj;
 using Lanvirex.Core.Enum.XKingdee;

@@ -16,7 +16,6 @@ using Lanvirex.Application.Proj.BoxCodeParseRule.Dto;
 using Lanvirex.Application.Service;
 using Lanvirex.Application.Service.Contract;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Service.Proj.Packing;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Enum.Proj;

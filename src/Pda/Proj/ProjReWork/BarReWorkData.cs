@@ -1,6 +1,5 @@
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Core.Core;
 using Lanvirex.Core.Entity;
 using System;
 using System.Collections.Generic;

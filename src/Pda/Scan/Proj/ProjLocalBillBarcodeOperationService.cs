@@ -299,7 +299,8 @@ WHERE t1.BarCode = @BarcodeString;
         _ = barModelService.Build("K3CloudStkInventory", new BarModelBuildInput
         {
             Barcodes =
-            [
+            Newtonsoft.Json.JsonConvert.SerializeObject(new List<BarBarcode>
+            {
                 new BarBarcode()
                 {
                     Id = id,
@@ -418,13 +419,13 @@ WHERE t1.BarCode = @BarcodeString;
                     ExtBool10 = null,
                     ExtText = null,
                 }
-            ]
+            })
         }).Result;
         
         // Reading back confirms the builder saved the label and gives a tracked entity for the
         // follow-up update.
         var barResult = bdWhAreaRepository.Change<BdBarcode>().AsQueryable()
-                                          .IncludeNavCol().First(r => r.Id == id && r.Status != BarcodeStatus.Disused);
+                                          .IncludeNavCol().First(r => r.Id == id && r.Status != BdBarcodeStatus.作废);
         if (barResult == null)
         {
             throw Oops.Bah("内部错误, 保存Bd条码失败!");            

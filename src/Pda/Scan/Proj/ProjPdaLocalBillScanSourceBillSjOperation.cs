@@ -39,7 +39,7 @@ public class ProjPdaLocalBillScanSourceBillSjOperation : PdaScanBarcodeOperation
         var barStr = (args.BarcodeString ?? "").Split(';')[0];
         var repository = App.GetService<SqlSugarRepository<StkReceiveBarcodeEntry>>(ServiceProvider);
         var barResult = repository.Change<BdBarcode>().AsQueryable()
-                                  .IncludeNavCol().First(r => r.Barcode == barStr && r.Status != BarcodeStatus.Disused);
+                                  .IncludeNavCol().First(r => r.Barcode == barStr && r.Status != BdBarcodeStatus.作废);
         // 查询KC7数据, 生成条码
         var projLocalBillBarService = App.GetService<ProjLocalBillBarcodeOperationService>(ServiceProvider);
         // An unknown label is looked up in the legacy data and registered; a null result ends the

@@ -31,7 +31,7 @@ namespace Lanvirex.Application.Pda.Scan.Proj
         {
             var cacheService = App.GetService<PdaDataCacheService>(ServiceProvider);
             var billData = (PdaLocalBillData)cacheService.GetBillData(args.Key, args.TranId);
-            IPdaLocalBillModel billModel = cacheService.GetPdaModel(billData.ModelKey);
+            IPdaLocalBillModel billModel = (IPdaLocalBillModel)cacheService.GetPdaModel(billData.ModelKey);
             // Only the part before the first ';' is looked up, so an empty or null scan string
             // searches for an empty barcode.
             var barStr = (args.BarcodeString ?? "").Split(';')[0];
@@ -73,7 +73,7 @@ namespace Lanvirex.Application.Pda.Scan.Proj
         /// </summary>
         private void ScanBarcode(long tranId, BdBarcode bdBarcode, PdaLocalBillScanBarcodeArgs args, IPdaLocalBillModel billModel)
         {
-            var info = billModel.CheckMatchingQty(tranId, new PdaLocalBillBarcode(bdBarcode, bdBarcode.Qty), null, null);
+            var info = billModel.CheckMatchingQty(tranId, new PdaLocalBillBarcode(bdBarcode, bdBarcode.Qty), null);
 
             var barcodeRep = App.GetService<SqlSugarRepository<BdWhLoc>>(ServiceProvider);
 
@@ -102,7 +102,7 @@ namespace Lanvirex.Application.Pda.Scan.Proj
                 }
             }
 
-            billModel.ScanBarcode(args.TranId, bdBarcode, null, null, null);
+            billModel.ScanBarcode(args.TranId, bdBarcode, null, null);
             args.Barcodes.Add(bdBarcode);
             args.IsResult = true;
         }

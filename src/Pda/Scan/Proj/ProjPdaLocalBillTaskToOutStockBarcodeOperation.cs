@@ -88,7 +88,7 @@ namespace Lanvirex.Application.Pda.Scan.Proj
                 };
             try
             {
-                var info = billModel.CheckMatchingQty(args.TranId, new PdaLocalBillBarcode(barcode, barcode.Qty), null, null);
+                var info = billModel.CheckMatchingQty(args.TranId, new PdaLocalBillBarcode(barcode, barcode.Qty), null);
                 details = billData.ScanDetails.Where(r => info.Infos.Select(m => m.Detail.DetailId).ToList().Contains(r.DetailId)).ToList();
 
                 // An exact match requires the matched quantities to sum to the barcode quantity,

@@ -9,14 +9,12 @@ using Lanvirex.Application.Pda.Dto;
 using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Pda.Proxy;
 using Lanvirex.Application.Pda.Scan;
-using Lanvirex.Application.Service.Pda.Scan.Proj;
 
 
 using Admin.NET.Core;
 using Furion;
 using Furion.FriendlyException;
 using Furion.Localization;
-using Furion.LinqBuilder;
 using Magicodes.ExporterAndImporter.Core.Extension;
 using Mapster;
 using Newtonsoft.Json;

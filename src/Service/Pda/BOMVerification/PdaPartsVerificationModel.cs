@@ -12,7 +12,6 @@ using Lanvirex.Application.Pda.Dto;
 using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Pda.Proxy;
 using Lanvirex.Application.Pda.Scan;
-using Lanvirex.Application.Service.Pda.Scan.Proj;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Pda.Erp;
 using Lanvirex.Core.Entity.Prd;

@@ -1,3 +1,4 @@
+using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Service.Pda.BdContainerEx.Dto;
 using Lanvirex.Core.Entity;

@@ -56,8 +56,8 @@ public class ProjLackMaterialReportService : IDynamicApiController
             .LeftJoin<BdSupplier>((t, te, w, d, m, a, u, c, o, su) => t.SupplierId == su.Id)
             .LeftJoin<BdCustomer>((t, te, w, d, m, a, u, c, o, su, cu) => t.CustomerId == cu.Id)
             .Where((t, te, w, d, m, a, u, c, o, su, cu) => (t.BillType == "SCYLQD" || t.BillType == "WWYLQD") &&
-                                                           (t.AllocateStatus == AllocateStatus.PartAllocated ||
-                                                            t.AllocateStatus == AllocateStatus.FullAllocated) &&
+                                                           (t.AllocateStatus == StkOutNoticeAllocateStatus.部分分配 ||
+                                                            t.AllocateStatus == StkOutNoticeAllocateStatus.全部分配) &&
                                                            m.IsAllowAllocate)
             .Where((t, te, w, d, m, a, u, c, o, su, cu) => te.Qty - te.AllocateQty > 0)
             .WhereIF(!string.IsNullOrEmpty(input.BillNo), (t, te, w, d, m, a, u, c, o, su, cu) => t.BillNo.Contains(input.BillNo))
@@ -169,16 +169,16 @@ public class ProjLackMaterialReportService : IDynamicApiController
         var sysDict = sysDictReq.AsQueryable()
             .LeftJoin<SysDictData>((t, d) => t.Id == d.DictTypeId)
             .Where((t, d) => t.Code == "LackMaterialReportEmailTitle")
-            .Where((t, d) => d.Status == CommonStatus.ENABLE)
-            .Where((t, d) => t.Status == CommonStatus.ENABLE)
+            .Where((t, d) => d.Status == StatusEnum.Enable)
+            .Where((t, d) => t.Status == StatusEnum.Enable)
             .OrderBy((t, d) => d.OrderNo)
             .Select<object>((t, d) => new { d.Value, d.Code, d.ExtData })
             .ToDataTable();
         var sysDict2 = sysDictReq.AsQueryable()
             .LeftJoin<SysDictData>((t, d) => t.Id == d.DictTypeId)
             .Where((t, d) => t.Code == "LackMaterialReportEmailContent")
-            .Where((t, d) => d.Status == CommonStatus.ENABLE)
-            .Where((t, d) => t.Status == CommonStatus.ENABLE)
+            .Where((t, d) => d.Status == StatusEnum.Enable)
+            .Where((t, d) => t.Status == StatusEnum.Enable)
             .OrderBy((t, d) => d.OrderNo)
             .Select<object>((t, d) => new { d.Value, d.Code, d.ExtData })
             .ToDataTable();
@@ -230,8 +230,8 @@ public class ProjLackMaterialReportService : IDynamicApiController
                 .LeftJoin<BdCustomer>((t, te, w, d, m, a, u, c, o, su, cu) => t.CustomerId == cu.Id)
                 .Where((t, te, w, d, m, a, u, c, o, su, cu) =>
                     (t.BillType == "SCYLQD" || t.BillType == "WWYLQD") &&
-                    (t.AllocateStatus == AllocateStatus.PartAllocated ||
-                     t.AllocateStatus == AllocateStatus.FullAllocated) &&
+                    (t.AllocateStatus == StkOutNoticeAllocateStatus.部分分配 ||
+                     t.AllocateStatus == StkOutNoticeAllocateStatus.全部分配) &&
                     m.IsAllowAllocate)
                 .Where((t, te, w, d, m, a, u, c, o, su, cu) => te.Qty - te.AllocateQty > 0)
                 .Select<object>((t, te, w, d, m, a, u, c, o, su, cu) => new

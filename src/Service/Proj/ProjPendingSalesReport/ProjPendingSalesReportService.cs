@@ -51,10 +51,10 @@ public class ProjPendingSalesReportService : IDynamicApiController
       return new SqlSugarPagedList<Dictionary<string, object>>()
       {
           TotalPages = sqlret.Count,
-          TotalNum = sqlret.Count,
+          Total = sqlret.Count,
           PageSize = sqlret.Count,
-          PageIndex = 1,
-          Result = sqlret
+          Page = 1,
+          Items = sqlret
       };
   }
 }

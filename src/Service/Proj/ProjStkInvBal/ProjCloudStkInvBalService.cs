@@ -3,7 +3,6 @@ using Admin.NET.Core.Service;
 using Furion.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Core.Entity.StkInv;
 using System;
 using System.Linq;
 

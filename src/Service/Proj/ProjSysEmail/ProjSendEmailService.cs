@@ -14,7 +14,6 @@ using Microsoft.Extensions.Options;
 using MimeKit;
 using Lanvirex.Application.Service.Proj.ProjSysEmail.Dto;
 using Lanvirex.Core.Entity.Email;
-using Lanvirex.Core.Entity.Pro;
 using System;
 using System.Data;
 using System.IO;
@@ -38,11 +37,11 @@ namespace Lanvirex.Application.Service.Proj.ProjSysEmail
 
         public async Task<string> SendEmail(ProjSendEmailInput input)
         {
-            var outSendto = sysDictReq.Context.Queryable<object>(sysDictReq.AsQueryable()
+            var outSendto = sysDictReq.Context.Queryable(sysDictReq.AsQueryable()
     .LeftJoin<SysDictData>((t, d) => t.Id == d.DictTypeId)
     .Where((t, d) => t.Code == input.ToEmailDicCode)
-    .Where((t, d) => d.Status == (int)StatusEnum.Enable)
-    .Where((t, d) => t.Status == (int)StatusEnum.Enable)
+    .Where((t, d) => d.Status == StatusEnum.Enable)
+    .Where((t, d) => t.Status == StatusEnum.Enable)
     .Select((t, d) => new
     {
         Value = d.Value,
@@ -50,11 +49,11 @@ namespace Lanvirex.Application.Service.Proj.ProjSysEmail
     })).ToDataTable();
 
             // 查询邮箱服务器配置信息
-            var emailSenderList = sysDictReq.Context.Queryable<object>(sysDictReq.AsQueryable()
+            var emailSenderList = sysDictReq.Context.Queryable(sysDictReq.AsQueryable()
     .LeftJoin<SysDictData>((t, d) => t.Id == d.DictTypeId)
     .Where((t, d) => t.Code == "EmailSender")
-    .Where((t, d) => d.Status == (int)StatusEnum.Enable)
-    .Where((t, d) => t.Status == (int)StatusEnum.Enable)
+    .Where((t, d) => d.Status == StatusEnum.Enable)
+    .Where((t, d) => t.Status == StatusEnum.Enable)
     .Select((t, d) => new
     {
         Value = d.Value,
@@ -191,5 +190,71 @@ namespace Lanvirex.Application.Service.Proj.ProjSysEmail
             return res;
         }
 
+            /// <summary>
+        /// 发送带表格的邮件: 表格转成 HTML 表附在正文后；recipients 为逗号分隔的收件邮箱，sender 为发件人显示名
+        /// </summary>
+        public async Task SenEmailMessage(string emailSubject, DataTable table, string emailBody, string sendAccount, string sendPassword, string recipients, string sender, EmailOptions options)
+        {
+            var html = new System.Text.StringBuilder(emailBody ?? "");
+            if (table != null && table.Columns.Count > 0)
+            {
+                html.Append("<table border=\"1\" cellspacing=\"0\" cellpadding=\"4\"><tr>");
+                foreach (DataColumn column in table.Columns)
+                    html.Append("<th>").Append(System.Net.WebUtility.HtmlEncode(column.ColumnName)).Append("</th>");
+                html.Append("</tr>");
+                foreach (DataRow row in table.Rows)
+                {
+                    html.Append("<tr>");
+                    foreach (DataColumn column in table.Columns)
+                        html.Append("<td>").Append(System.Net.WebUtility.HtmlEncode(row[column]?.ToString() ?? "")).Append("</td>");
+                    html.Append("</tr>");
+                }
+                html.Append("</table>");
+            }
+            var message = new MimeMessage();
+            message.From.Add(new MailboxAddress(sender ?? sendAccount, sendAccount));
+            foreach (var to in (recipients ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+                message.To.Add(new MailboxAddress(to, to));
+            message.Subject = emailSubject;
+            message.Body = new TextPart("html") { Text = html.ToString() };
+
+            var beginTime = DateTime.Now;
+            string res;
+            using var client = new SmtpClient();
+            try
+            {
+                await client.ConnectAsync(options.Host, options.Port, options.Port switch
+                {
+                    465 => SecureSocketOptions.SslOnConnect,
+                    587 => SecureSocketOptions.StartTls,
+                    _ => SecureSocketOptions.Auto,
+                });
+                if (!string.IsNullOrEmpty(sendPassword) && client.Capabilities.HasFlag(SmtpCapabilities.Authentication))
+                    await client.AuthenticateAsync(sendAccount, sendPassword);
+                res = await client.SendAsync(message);
+                await client.DisconnectAsync(true);
+            }
+            catch (Exception ex)
+            {
+                res = ex.Message;
+            }
+            var endTime = DateTime.Now;
+            await App.GetService<SqlSugarRepository<EmailSendLog>>().InsertAsync(new EmailSendLog
+            {
+                Id = YitIdHelper.NextId(),
+                BeginTime = beginTime,
+                EndTime = endTime,
+                UseTime = Convert.ToInt32((endTime - beginTime).TotalMilliseconds),
+                ActionName = nameof(SenEmailMessage),
+                Content = html.ToString(),
+                Title = emailSubject,
+                Result = res,
+                Host = options.Host,
+                Port = options.Port,
+                FromEmail = sendAccount,
+                ToEmail = recipients,
+                UserName = sendAccount,
+            });
+        }
     }
 }

@@ -5,7 +5,6 @@ using Mapster;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Options;
-using Lanvirex.Application.Service.Base.Service.Dto;
 using Lanvirex.Application.Service.Proj.ProjWorkloadAnalysis.Dto;
 using Lanvirex.Core.Entity;
 using Newtonsoft.Json;
@@ -15,7 +14,6 @@ using SqlSugar;
 using Magicodes.ExporterAndImporter.Core;
 using Magicodes.ExporterAndImporter.Excel;
 using Microsoft.Extensions.DependencyInjection;
-using Lanvirex.Application.Service.Proj.ProjImportTemplate.Dto;
 using OnceMi.AspNetCore.OSS;
 
 namespace Lanvirex.Application.Service.Proj.ProjWorkloadAnalysis;

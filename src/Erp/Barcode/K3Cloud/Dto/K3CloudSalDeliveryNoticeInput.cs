@@ -52,4 +52,14 @@ public class K3CloudSalDeliveryNoticeInput : ErpPageInput
     /// 发货组织名称
     /// </summary>
     public string DeliveryOrgIdName { get; set; }
+
+    /// <summary>
+    /// 客户物料编码
+    /// </summary>
+    public string FMapNumber { get; set; }
+
+    /// <summary>
+    /// 客户单号
+    /// </summary>
+    public string CustomerBillNo { get; set; }
 }

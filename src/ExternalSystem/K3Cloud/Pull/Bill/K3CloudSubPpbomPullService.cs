@@ -1,5 +1,4 @@
 using Microsoft.Extensions.DependencyInjection;
-using Lanvirex.Core.Common;
 using Lanvirex.Core.Entity;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using System.Linq.Expressions;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Utils;
 
 namespace Lanvirex.Application.ExternalSystem.K3Cloud.push.Bill
 {

@@ -5,7 +5,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.ExternalSystem.Dto;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Enumerate;
 using SqlSugar;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Core.Entity.Stk;
-using Lanvirex.Core.Enums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -1,5 +1,4 @@
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Common;
 using Lanvirex.Application.ExternalSystem.Dto;
 using Lanvirex.Core.Entity;
 

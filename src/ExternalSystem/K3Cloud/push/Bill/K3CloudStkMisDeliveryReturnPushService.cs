@@ -3,7 +3,6 @@ using Furion.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.ExternalSystem.Dto;
-using Lanvirex.Application.ExternalSystem.K3Cloud.push.Bill.services;
 using Lanvirex.Core.Entity;
 using SqlSugar;
 

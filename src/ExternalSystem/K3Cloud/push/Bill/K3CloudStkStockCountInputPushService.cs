@@ -6,7 +6,6 @@ using Furion.Localization;
 using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.ExternalSystem.Dto;
-using Lanvirex.Application.ExternalSystem.Push.Bill;
 using Lanvirex.Core.Entity;
 using System.Linq.Expressions;
 

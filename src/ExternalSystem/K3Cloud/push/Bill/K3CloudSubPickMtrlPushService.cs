@@ -2,7 +2,6 @@ using Furion.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.ExternalSystem.Dto;
-using Lanvirex.Application.ExternalSystem.Push.Bill;
 using Lanvirex.Core.Entity;
 using System.Linq.Expressions;
 

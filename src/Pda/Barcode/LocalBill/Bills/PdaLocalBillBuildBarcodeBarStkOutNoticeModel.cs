@@ -1,9 +1,6 @@
 using System;
-using Lanvirex.Application.Contract.Services.Base;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Proxy.Dto;
-using Lanvirex.Application.Service.Pda.Bill.Base;
-using Lanvirex.Application.Service.Pda.Bill.Contract;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Core;
 using Lanvirex.Core.Entity;

@@ -1,6 +1,10 @@
+using Lanvirex.Application.Pda.Bill.Interface.Bill;
+
 namespace Lanvirex.Application.Pda.Bill.Interface.Basic;
 
-public interface IPdaModelBill
+/// <summary>
+/// 能提交单据的 Pda 模型
+/// </summary>
+public interface IPdaModelBill : IPdaModel
 {
-    void Initialization();
 }

@@ -1,9 +1,13 @@
 namespace Lanvirex.Application.Pda.Bill.Interface.Basic;
 
+/// <summary>
+/// 先进先出检查的条码信息
+/// </summary>
 public class PdaFifoBarInfo
 {
-    public long MaterialId { get; set; }
+    public string MaterialId { get; set; }
     public string BatchNo { get; set; }
-    public long StockId { get; set; }
-    public long StockLocId { get; set; }
+    public string StockId { get; set; }
+    public string StockLocId { get; set; }
+    public DateTime? ProduceDate { get; set; }
 }

@@ -1,5 +1,16 @@
+using Lanvirex.Application.Pda.Proxy;
+
 namespace Lanvirex.Application.Pda.Bill.Interface.Basic;
 
-public class PdaWiseScanStockOperation
+/// <summary>
+/// 扫描 K3Wise 仓库(仓库编码或 仓库编码_仓位编码): 设为当前仓库
+/// </summary>
+public class PdaWiseScanStockOperation(IServiceProvider serviceProvider) : PdaScanBarcodeOperationBase(serviceProvider)
 {
+    public override void Operation(PdaScanBarcodeArgs args)
+    {
+        var cacheService = App.GetService<PdaCacheService>(_serviceProvider);
+        var model = (PdaBillModelBase)cacheService.GetPdaBillModel(cacheService.GetBillData(args.TranId).BillModelKey);
+        args.IsResult = model.ScanStock(args.TranId, args.BarcodeString, "t_stock");
+    }
 }

@@ -1,9 +1,10 @@
-using Lanvirex.Application.Pda.Bill.Model.Bill.Wise;
-
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill;
 
+/// <summary>
+/// 单据模型配置
+/// </summary>
 public class PdaBillModelConfig
 {
-    public PdaWise0_2BillModel.BillSchema BillSchema { get; set; }
-    public string BillParams { get; set; }
+    public IPdaBillSchema BillSchema { get; set; }
+    public PdaBillModelParams BillParams { get; set; }
 }

@@ -1,3 +1,4 @@
+using Lanvirex.Application.Bd.Model;
 using Admin.NET.Core;
 using Furion.FriendlyException;
 using Lanvirex.Application.Pda.Base;
@@ -66,9 +67,9 @@ public class PdaLocalBillStkInNotice_StkInStockModel
         {
             Page = source.Page,
             PageSize = source.PageSize,
-            TotalRows = source.TotalRows,
+            Total = source.Total,
             TotalPages = source.TotalPages,
-            Rows = source.Rows.Select(r => new PdaLookupOutput
+            Items = source.Items.Select(r => new PdaLookupOutput
             {
                 Key = $"{r.Id}",
                 Title = $"{r.BillNo}[{r.EsBillNo}]",
@@ -131,7 +132,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
         var billKey = sourceDetails[0].SrcBillKey;
         if (string.IsNullOrEmpty(billKey))
         {
-            throw Oops.Bah("单据类型为空".Localize());
+            throw Oops.Bah("单据类型为空".L());
         }
 
         // Bill types are matched by the notice entity name and the bill type number.
@@ -155,7 +156,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
             new PdaLocalBillColumn()
             {
                 Fieldname = "date",
-                Caption = "日期".Localize().Text,
+                Caption = "日期".L(),
                 Type = "date",
                 Readonly = false,
                 IsShow = true,
@@ -165,7 +166,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
             new PdaLocalBillColumn()
             {
                 Fieldname = "supplierName",
-                Caption = "供应商".Localize().Text,
+                Caption = "供应商".L(),
                 Type = "lookup",
                 Readonly = false,
                 IsShow = true,
@@ -192,7 +193,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
             new PdaLocalBillColumn()
             {
                 Fieldname = "id",
-                Caption = "条形码内码".Localize().Text,
+                Caption = "条形码内码".L(),
                 Type = "string",
                 Readonly = true,
                 IsShow = false,
@@ -201,7 +202,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
             new PdaLocalBillColumn()
             {
                 Fieldname = "barcode",
-                Caption = "条形码".Localize().Text,
+                Caption = "条形码".L(),
                 Type = "string",
                 Readonly = true,
                 IsShow = true,
@@ -210,7 +211,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
             new PdaLocalBillColumn()
             {
                 Fieldname = "material.Number",
-                Caption = "物料代码".Localize().Text,
+                Caption = "物料代码".L(),
                 Type = "string",
                 Readonly = true,
                 IsShow = true,
@@ -219,7 +220,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
             new PdaLocalBillColumn()
             {
                 Fieldname = "material.Name",
-                Caption = "物料名称".Localize().Text,
+                Caption = "物料名称".L(),
                 Type = "string",
                 Readonly = true,
                 IsShow = true,
@@ -228,7 +229,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
             new PdaLocalBillColumn()
             {
                 Fieldname = "whAreaName",
-                Caption = "库区名称".Localize().Text,
+                Caption = "库区名称".L(),
                 Type = "string",
                 Readonly = true,
                 IsShow = true,
@@ -237,7 +238,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
             new PdaLocalBillColumn()
             {
                 Fieldname = "whLocName",
-                Caption = "仓位名称".Localize().Text,
+                Caption = "仓位名称".L(),
                 Type = "string",
                 Readonly = true,
                 IsShow = true,
@@ -246,7 +247,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
             new PdaLocalBillColumn()
             {
                 Fieldname = "scanQty",
-                Caption = "数量".Localize().Text,
+                Caption = "数量".L(),
                 Type = "number",
                 Readonly = false,
                 IsShow = true,
@@ -256,7 +257,7 @@ public class PdaLocalBillStkInNotice_StkInStockModel
             new PdaLocalBillColumn()
             {
                 Fieldname = "qty",
-                Caption = "条码数量".Localize().Text,
+                Caption = "条码数量".L(),
                 Type = "number",
                 Readonly = true,
                 IsShow = true,
@@ -267,9 +268,9 @@ public class PdaLocalBillStkInNotice_StkInStockModel
         public PdaBillLink BillLink { get; set; } = new PdaBillLink
         {
             SourceKey = nameof(StkInNotice),
-            SourceTitle = "收料通知单".Localize().Text,
+            SourceTitle = "收料通知单".L(),
             DestKey = nameof(StkInStock),
-            DestTitle = "入库单".Localize().Text,
+            DestTitle = "入库单".L(),
             Rob = 1
         };
     }

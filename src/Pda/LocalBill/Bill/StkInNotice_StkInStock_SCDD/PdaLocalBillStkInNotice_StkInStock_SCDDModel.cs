@@ -4,7 +4,6 @@ using Furion.FriendlyException;
 using Furion.Localization;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.ErrorCodes;
-using Lanvirex.Application.Proj.Odyssey.LocalBill.SelleNia.LocalBill.Model;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Dto;

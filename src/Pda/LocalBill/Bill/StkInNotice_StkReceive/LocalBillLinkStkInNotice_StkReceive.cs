@@ -1,5 +1,4 @@
 using Furion.Localization;
-using Lanvirex.Application.Common;
 using Lanvirex.Application.Pda.LocalBill.Link;
 using System;
 using System.Collections.Generic;

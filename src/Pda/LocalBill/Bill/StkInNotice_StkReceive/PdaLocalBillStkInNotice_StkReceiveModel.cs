@@ -1,3 +1,4 @@
+using Lanvirex.Application.Bd.Model;
 using Furion.FriendlyException;
 using Furion.Localization;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using Lanvirex.Application.Bd.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

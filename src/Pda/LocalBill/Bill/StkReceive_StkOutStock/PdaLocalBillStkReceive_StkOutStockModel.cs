@@ -7,8 +7,6 @@ using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
 using Lanvirex.Application.Pda.Model;
-using Lanvirex.Application.Service.BdBase.Dto;
-using Lanvirex.Application.Service.BdSupplier.Dto;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Extension;

@@ -1,3 +1,4 @@
+using Lanvirex.Application.Service.Common.Dto;
 using System.Linq.Expressions;
 using Admin.NET.Core;
 using Furion;
@@ -9,9 +10,7 @@ using Lanvirex.Application.Pda.Scan.LocalBill;
 using Lanvirex.Application.Pda.Scan.Proj;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Proj;
-using Lanvirex.Core.Entity.Proj.Dto;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.Extension.Enums;
 using SqlSugar;
 
 namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkOutStock_QTCKSQ

@@ -5,16 +5,10 @@ using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Dto;
 using Lanvirex.Application.Pda.ExceptionType;
-using Lanvirex.Application.Pda.LocalBill.Bill.Common;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
-using Lanvirex.Application.Pda.LocalBill.Properties;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Service.STK;
-using Lanvirex.Application.Utilitys;
-using Lanvirex.Core.Common.Utilitys;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.Utilitys;
 using SqlSugar;
 using Yitter.IdGenerator;
 

@@ -1,3 +1,4 @@
+using Lanvirex.Application.Bd.Model;
 using Admin.NET.Core;
 using Admin.NET.Core.Service;
 using Furion.DatabaseAccessor;
@@ -7,19 +8,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Bill;
-using Lanvirex.Application.Pda.Constants;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Dto;
 using Lanvirex.Application.Pda.LocalBill;
-using Lanvirex.Application.Pda.LocalBill.Base;
-using Lanvirex.Application.Pda.LocalBill.Base.Function;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
-using Lanvirex.Application.Service.Bill.Service;
-using Lanvirex.Application.Service.Bill.Service.BillOperate;
-using Lanvirex.Application.Service.Bill.Service.Common.Condition;
 using Lanvirex.Application.Service.Pda.Bill.Interface;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Service.Pda.Bill.Service;
 using Lanvirex.Core.Entity;
 
 namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer

@@ -2,7 +2,6 @@ using Admin.NET.Core;
 using Furion;
 using Furion.FriendlyException;
 using Furion.Localization;
-using Furion.SpecificationDocument;
 using Magicodes.ExporterAndImporter.Core.Extension;
 using Microsoft.AspNetCore.Mvc;
 using Lanvirex.Application.ErrorCodes;

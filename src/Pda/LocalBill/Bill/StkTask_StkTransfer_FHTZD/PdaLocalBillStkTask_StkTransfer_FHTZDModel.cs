@@ -13,8 +13,6 @@ using Lanvirex.Application.Pda.Scan.LocalBill;
 using Lanvirex.Application.Pda.Scan.Proj;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Proj;
-using Lanvirex.Utils;
-using Lanvirex.Utils.Dto.Pda;
 using SqlSugar;
 using System;
 using System.Collections.Generic;

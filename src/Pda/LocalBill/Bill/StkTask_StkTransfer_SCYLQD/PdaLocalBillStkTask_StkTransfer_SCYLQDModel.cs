@@ -1,19 +1,16 @@
+using Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer;
 using Admin.NET.Core;
 using Furion;
 using Furion.FriendlyException;
 using Furion.Localization;
 using Mapster;
 using Lanvirex.Application.ErrorCodes;
-using Lanvirex.Application.ErrorCodes.Pda;
-using Lanvirex.Application.FriendlyException;
-using Lanvirex.Application.Pda.Base.Log.NorDomain;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Dto;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
 using Lanvirex.Application.Pda.Scan.Proj;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Enumerate;
 using Lanvirex.Core.Extension;
 
 namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer_SCYLQD

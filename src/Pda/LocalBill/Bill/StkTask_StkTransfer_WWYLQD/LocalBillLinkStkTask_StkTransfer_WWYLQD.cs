@@ -2,9 +2,7 @@
 
 using System.Collections.Generic;
 using Furion.Localization;
-using Lanvirex.Application.Pda.LocalBill.BillModel._StkQueryModel;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
-using Lanvirex.Application.Pda.LocalBill.ProjPdaLocalBillDto;
 using Lanvirex.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;

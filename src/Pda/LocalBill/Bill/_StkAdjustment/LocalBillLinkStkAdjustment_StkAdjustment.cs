@@ -352,17 +352,17 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustment
                 // breaks the tie between the new document and the bill it was pushed from. Line
                 // Qty is taken from the scanned ScanQty, not from the source Qty.
                 LocalBillFiledName = nameof(StkAdjustment.Date),
-                ScanFiledName = nameof(InventoryScan.Date),
+                ScanFiledName = nameof(PdaLocalBillScanHead.Date),
                 ScanType = LocalBillLinkMappingScanType.Head
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName =$"{nameof(StkAdjustment.CustomerId)}",
-                ScanFiledName = nameof(InventoryScan.CustomerId),
+                ScanFiledName = nameof(PdaLocalBillScanHead.CustomerId),
                 ScanType = LocalBillLinkMappingScanType.Head
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName = $"{nameof(StkAdjustment.DepartmentId)}",
-                ScanFiledName = nameof(InventoryScan.DepartmentId),
+                ScanFiledName = nameof(PdaLocalBillScanHead.DepartmentId),
                 ScanType = LocalBillLinkMappingScanType.Head
             }
 
@@ -370,52 +370,52 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustment
             ,new LocalBillLinkMapping()
             {
                 LocalBillFiledName = $"{nameof(StkAdjustment.BillType)}",
-                ScanFiledName = nameof(InventoryScan.DestBillType),
+                ScanFiledName = nameof(PdaLocalBillScanHead.DestBillType),
                 ScanType = LocalBillLinkMappingScanType.Head
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName = $"{nameof(StkAdjustment.WarehouseId)}",
-                ScanFiledName = nameof(InventoryScan.WareHouseId),
+                ScanFiledName = nameof(PdaLocalBillScanHead.WareHouseId),
                 ScanType = LocalBillLinkMappingScanType.Head
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName =$"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.MaterialId)}",
-                ScanFiledName = nameof(InventoryDetail.MaterialId),
+                ScanFiledName = nameof(StkAdjustmentEntry.MaterialId),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName =$"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.WhAreaId)}",
-                ScanFiledName = nameof(InventoryDetail.WhAreaId),
+                ScanFiledName = nameof(StkAdjustmentEntry.WhAreaId),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName =$"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.WhLocId)}",
-                ScanFiledName = nameof(InventoryDetail.WhLocId),
+                ScanFiledName = nameof(StkAdjustmentEntry.WhLocId),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName =$"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.BatchNo)}",
-                ScanFiledName = nameof(InventoryDetail.BatchNo),
+                ScanFiledName = nameof(StkAdjustmentEntry.BatchNo),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName =$"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.ProduceDate)}",
-                ScanFiledName = nameof(InventoryDetail.ProduceDate),
+                ScanFiledName = nameof(StkAdjustmentEntry.ProduceDate),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName =$"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.ExpiryDate)}",
-                ScanFiledName = nameof(InventoryDetail.ExpiryDate),
+                ScanFiledName = nameof(StkAdjustmentEntry.ExpiryDate),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName =$"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.Qty)}",
-                ScanFiledName = nameof(InventoryDetail.ScanQty),
+                ScanFiledName = nameof(StkAdjustmentEntry.ScanQty),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName =$"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.UnitId)}",
-                ScanFiledName = nameof(InventoryDetail.UnitId),
+                ScanFiledName = nameof(StkAdjustmentEntry.UnitId),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
@@ -428,22 +428,22 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustment
             new LocalBillLinkMapping()
             {
                 LocalBillFiledName = $"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.SrcBillNo)}",
-                ScanFiledName =nameof(InventoryDetail.SrcBillNo),
+                ScanFiledName =nameof(StkAdjustmentEntry.SrcBillNo),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName = $"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.SrcBillEntrySeq)}",
-                ScanFiledName =nameof(InventoryDetail.SrcBillEntrySeq),
+                ScanFiledName =nameof(StkAdjustmentEntry.SrcBillEntrySeq),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName = $"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.SrcBillId)}",
-                ScanFiledName =nameof(InventoryDetail.SrcBillId),
+                ScanFiledName =nameof(StkAdjustmentEntry.SrcBillId),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName = $"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.SrcBillEntryId)}",
-                ScanFiledName =nameof(InventoryDetail.SrcBillEntryId),
+                ScanFiledName =nameof(StkAdjustmentEntry.SrcBillEntryId),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
@@ -453,12 +453,12 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustment
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName = $"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.SrcTaskEntryId)}",
-                ScanFiledName =nameof(InventoryDetail.SrcTaskEntryId),
+                ScanFiledName =nameof(StkAdjustmentEntry.SrcTaskEntryId),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {
                 LocalBillFiledName =$"{nameof(StkAdjustment.Entries)}.{nameof(StkAdjustmentEntry.OwnerId)}",
-                ScanFiledName = nameof(InventoryDetail.OwnerId),
+                ScanFiledName = nameof(StkAdjustmentEntry.OwnerId),
                 ScanType = LocalBillLinkMappingScanType.Detail
             },new LocalBillLinkMapping()
             {

@@ -1,3 +1,4 @@
+using Lanvirex.Application.Bd.Model;
 namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustment;
 
 /// <summary>

@@ -4,7 +4,6 @@ using Furion.FriendlyException;
 using Furion.Localization;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.LinkBill;
 using Lanvirex.Application.Pda.LocalBill;
 using Lanvirex.Application.Pda.LocalBill.Link;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;

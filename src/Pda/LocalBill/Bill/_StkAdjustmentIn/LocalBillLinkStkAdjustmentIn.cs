@@ -1,13 +1,9 @@
 using Admin.NET.Core;
-using Furion.Logging;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.LocalBill.Link;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Enumerate;
-using Lanvirex.Core.Extension.Common;
-using Lanvirex.Core.Models;
 
 /// 此方法对应入库单的判断，库存调整单不是入库单，因此要重新一条入库扫描逻辑
 namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustmentIn;

@@ -1,14 +1,11 @@
+using Lanvirex.Application.Bd.Model;
 using Lanvirex.Application.Pda.Base;
-using Lanvirex.Application.Pda.Consts;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Dto;
-using Lanvirex.Application.Pda.Attributes;
 using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Admin.NET.Core;
 using Lanvirex.Core.Entity;
-using Lanvirex.Application.Service.Input.Dto;
-using Lanvirex.Core.Consts;
 using Furion.Localization;
 
 namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustmentIn

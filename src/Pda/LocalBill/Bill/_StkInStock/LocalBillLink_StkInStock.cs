@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Furion.Localization;
 using Lanvirex.Application.Pda.LocalBill.Link;
-using Lanvirex.Application.Service.Es;
-using Lanvirex.Application.Service.Organization;
 
 namespace Lanvirex.Application.Pda.LocalBill.Bill._StkInStock;
 

@@ -1,9 +1,7 @@
 using Furion.Localization;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Data;
 using Lanvirex.Application.Pda.Enum;
-using Lanvirex.Application.Pda.Extensions;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Core.Entity;

@@ -1,17 +1,13 @@
 using Admin.NET.Core;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Contract.Enum;
-using Lanvirex.Application.Pda.Exception;
+using Lanvirex.Application.Pda.ExceptionType;
 using Lanvirex.Application.Pda.LocalBill.Link;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
-using Lanvirex.Application.Pda.Service;
 using Lanvirex.Application.Service;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
-using Lanvirex.Core.DbEnum;
 using Lanvirex.Core.Entity;
 using Newtonsoft.Json;
-using NewLife.Json;
 using NewLife.Log;
 
 namespace Lanvirex.Application.Pda.LocalBill.Bill._StkOutStock;

@@ -3,7 +3,6 @@ using Furion.FriendlyException;
 using Furion.Localization;
 using Mapster;
 using MapsterMapper;
-using Lanvirex.Application.Const;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
@@ -11,7 +10,6 @@ using Lanvirex.Application.Service.Pda.Bill;
 using Lanvirex.Application.Service.Pda.Bill.Interface;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Core.Entity;
-using Lanvirex.Core.Enum.StkScanCodeEnum;
 using SqlSugar;
 
 namespace Lanvirex.Application.Pda.LocalBill.Bill._StkTransfer

@@ -1,3 +1,4 @@
+using Lanvirex.Application.Bd.Model;
 using Admin.NET.Core;
 using Furion;
 using Furion.DependencyInjection;
@@ -14,7 +15,6 @@ using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Pda.LocalBill;
 using Lanvirex.Application.Pda.LocalBill.Link;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto; 
-using Lanvirex.Application.Pda.Param; 
 using Lanvirex.Application.Pda.Scan.LocalBill;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using Lanvirex.Core.Entity;

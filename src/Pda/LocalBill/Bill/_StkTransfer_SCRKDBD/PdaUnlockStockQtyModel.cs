@@ -1,3 +1,4 @@
+using Lanvirex.Application.Bd.Model;
 /* *****************在此下面写逻辑***************** */
 
 using Furion.Localization;
@@ -11,9 +12,7 @@ using Furion.FriendlyException;
 using Furion.UnifyResult;
 using Mapster;
 using Magicodes.ExporterAndImporter.Core.Models;
-using Lanvirex.Application.Bill.Bill._StkTransfer_ZJDBD.Model;
 using Lanvirex.Application.Bill.Report.DeliveryOrderReport.Dto;
-using Lanvirex.Application.BillFlow;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Bill.Model.Bill;
 using Lanvirex.Application.Pda.Contract;
@@ -21,19 +20,12 @@ using Lanvirex.Application.Pda.Dto;
 using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Pda.LocalBill.Link;
 using Lanvirex.Application.Pda.LocalBill.LocalBillDto;
-using Lanvirex.Application.Pda.LocalBill.ProjPdaLocalBillDto;
 using Lanvirex.Application.Pda.Scan.LocalBill;
 using Lanvirex.Application.Pda.Scan.Proj;
 using Lanvirex.Application.Service;
-using Lanvirex.Application.Service.BillFlow.Base;
-using Lanvirex.Application.Service.BillFlow.Contract;
-using Lanvirex.Application.Service.BillFlow.Dto;
 using Lanvirex.Application.Service.Contract;
-using Lanvirex.Application.Service.Dto;
 using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Service.StkTransfer.DktStkTransfer;
 using Lanvirex.Core;
-using Lanvirex.Core.Base.Dto;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;

@@ -1,3 +1,4 @@
+using Lanvirex.Application.Service.Contract;
 using Microsoft.Extensions.DependencyInjection;
 using Admin.NET.Core;
 using Furion.FriendlyException;

@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.Http;
 using Furion.FriendlyException;
 using Admin.NET.Core;
 using SqlSugar;
-using Lanvirex.Core.Stub.Webs;
 using Mapster;
 using Lanvirex.Core.Enum;
 using Yitter.IdGenerator;

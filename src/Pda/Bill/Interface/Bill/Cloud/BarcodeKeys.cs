@@ -1,23 +1,26 @@
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
+/// <summary>
+/// 条码列的字段名
+/// </summary>
 public static class BarcodeKeys
 {
-    public static string Id { get; set; }
-    public static string Barcode { get; set; }
-    public static string MaterialNumber { get; set; }
-    public static string MaterialName { get; set; }
-    public static string StockName { get; set; }
-    public static string ScanQty { get; set; }
-    public static string Qty { get; set; }
-    public static long StockId { get; set; }
-    public static string StockNumber { get; set; }
-    public static long StockLocId { get; set; }
-    public static string StockLocNumber { get; set; }
-    public static string StockLocName { get; set; }
-    public static string DcStockName { get; set; }
-    public static long DcStockId { get; set; }
-    public static string DcStockNumber { get; set; }
-    public static long DcStockLocId { get; set; }
-    public static string DcStockLocNumber { get; set; }
-    public static string DcStockLocName { get; set; }
+    public const string Id = "id";
+    public const string Barcode = "barcode";
+    public const string MaterialNumber = "materialNumber";
+    public const string MaterialName = "materialName";
+    public const string ScanQty = "scanQty";
+    public const string Qty = "qty";
+    public const string StockId = "stockId";
+    public const string StockNumber = "stockNumber";
+    public const string StockName = "stockName";
+    public const string StockLocId = "stockLocId";
+    public const string StockLocNumber = "stockLocNumber";
+    public const string StockLocName = "stockLocName";
+    public const string DcStockId = "dcStockId";
+    public const string DcStockNumber = "dcStockNumber";
+    public const string DcStockName = "dcStockName";
+    public const string DcStockLocId = "dcStockLocId";
+    public const string DcStockLocNumber = "dcStockLocNumber";
+    public const string DcStockLocName = "dcStockLocName";
 }

@@ -1,18 +1,21 @@
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
+/// <summary>
+/// 单据头列的字段名
+/// </summary>
 public static class DestHeadKeys
 {
-    public static string OutOrgName { get; set; }
-    public static long OutOrgId { get; set; }
-    public static string OutOrgNumber { get; set; }
-    public static string OrgName { get; set; }
-    public static long OrgId { get; set; }
-    public static string OrgNumber { get; set; }
-    public static string Date { get; set; }
-    public static string CustomerName { get; set; }
-    public static long CustomerId { get; set; }
-    public static string CustomerNumber { get; set; }
-    public static string DeliveryDeptName { get; set; }
-    public static long DeliveryDeptId { get; set; }
-    public static string DeliveryDeptNumber { get; set; }
+    public const string Date = "date";
+    public const string OrgId = "orgId";
+    public const string OrgNumber = "orgNumber";
+    public const string OrgName = "orgName";
+    public const string OutOrgId = "outOrgId";
+    public const string OutOrgNumber = "outOrgNumber";
+    public const string OutOrgName = "outOrgName";
+    public const string CustomerId = "customerId";
+    public const string CustomerNumber = "customerNumber";
+    public const string CustomerName = "customerName";
+    public const string DeliveryDeptId = "deliveryDeptId";
+    public const string DeliveryDeptNumber = "deliveryDeptNumber";
+    public const string DeliveryDeptName = "deliveryDeptName";
 }

@@ -1,14 +1,17 @@
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
+/// <summary>
+/// K3Cloud 选择结果的字段名
+/// </summary>
 public static class K3Constant
 {
-    public static string FID { get; set; }
-    public static string FNumber { get; set; }
-    public static string FName { get; set; }
-    public static string StockId { get; set; }
-    public static string StockNumber { get; set; }
-    public static string StockName { get; set; }
-    public static string StockLocId { get; set; }
-    public static string StockLocNumber { get; set; }
-    public static string StockLocName { get; set; }
+    public const string FID = "FID";
+    public const string FNumber = "FNumber";
+    public const string FName = "FName";
+    public const string StockId = "StockId";
+    public const string StockNumber = "StockNumber";
+    public const string StockName = "StockName";
+    public const string StockLocId = "StockLocId";
+    public const string StockLocNumber = "StockLocNumber";
+    public const string StockLocName = "StockLocName";
 }

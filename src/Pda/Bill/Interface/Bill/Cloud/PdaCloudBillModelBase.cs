@@ -1,72 +1,128 @@
-using Lanvirex.Application;
-using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Dto;
-using Lanvirex.Application.Pda.Enum;
-using Lanvirex.Application.Service.Pda.Enum;
-using Lanvirex.Core.Entity;
-using Lanvirex.Core.Entity.Pda.Erp;
 using System.Data;
+using Lanvirex.Application.Pda.Bill.Interface.Basic;
+using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
+using Newtonsoft.Json;
 
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
-public class PdaCloudBillModelBase
+/// <summary>
+/// K3Cloud 单据模型基类: 源单按转换规则(RuleId)下推生成目标单, 提交表的行为下推后的目标单明细
+/// </summary>
+public abstract class PdaCloudBillModelBase : PdaBillModelBase
 {
-    public virtual PdaBillModelConfig Config { get; set; }
-    public virtual string Key { get; set; }
-    public virtual void SetSubmitRowValue(PdaBillData billData, DataRow newRow, PdaScanHead scanHead, PdaSummaryInfo summaryInfo) => throw new NotImplementedException();
-    public virtual DataTable CreateSubmitTable() => throw new NotImplementedException();
-    public virtual void BillDataInitialization(PdaBillData billData) => throw new NotImplementedException();
-    public virtual void BeforeScanBarcode(long tranId, BarBarcode barcode, PdaScanHead scanHead, List<PdaScanDetail> scanDetails, PdaBillStockInfo stockInfo, List<PdaBarcode> barcodeList) => throw new NotImplementedException();
-    public virtual IPdaBillSchema BillSchema { get; set; }
-    public virtual string RuleId { get; set; }
-    public virtual BarOpType OpType { get; set; }
-    protected virtual void WriteBarcodeLog(long tranId, Dictionary<string, List<PdaIncludeBarcode>> detailIncludeBarcodes, PdaSubmitMessage saveResult, Dictionary<string, PdaSummaryInfo> summaryDetails) => throw new NotImplementedException();
-    public virtual void Initialization() => throw new NotImplementedException();
-    protected virtual void BeforeSaveBill(long tranId, string sourceKey, string destKey, int rob, DataTable submitTable, Dictionary<string, PdaSummaryInfo> summaryDetails, SaveBillParam saveBillParam) => throw new NotImplementedException();
-    public virtual void AfterSetSourceInfo(PdaBillData billData, DataTable headTable, DataTable detailTable) => throw new NotImplementedException();
-    public virtual string Submit(long tranId, PdaBillData billData, bool isRepeat, ExtensionObject properties) => throw new NotImplementedException();
-    public virtual void BeforeSetSourceInfo(PdaBillData billData, List<PdaSourceHead> headDics, List<PdaSourceDetail> detailDics) => throw new NotImplementedException();
-    public virtual bool GetSourceMatching(List<PdaSourceHead> newHeads, List<PdaSourceHead> sourceHeads, BarBarcode barcode) => throw new NotImplementedException();
-    public virtual List<PdaScanDetail> GetTotalShowDetails(List<PdaScanDetail> scanDetails) => throw new NotImplementedException();
-    public virtual List<PdaSummaryOperationField> SummaryOperationFields { get; set; }
-    public virtual bool IsFifo { get; set; }
-    public virtual PdaFifoHintType FifoHintType { get; set; }
-    protected virtual string HandleLookupKey(string lookupKey) => throw new NotImplementedException();
-    public virtual void SetFieldModifyAction(long tranId, string fieldDataKey, string value) => throw new NotImplementedException();
-    public virtual List<BarBarcode> ScanBarcodeString(long tranId, string barcodeStr, bool isRepeat) => throw new NotImplementedException();
-    public virtual void RefreshShow(long tranId) => throw new NotImplementedException();
-    protected virtual PdaSubmitMessage SaveBill(long tranId, string sourceKey, string destKey, int rob, DataTable submitTable, Dictionary<string, PdaSummaryInfo> summaryDetails) => throw new NotImplementedException();
-    public virtual FirstStockType FirstStockType { get; set; }
-    protected virtual void SetMakeSubmitRowValue(PdaBillData billData, DataRow newRow, PdaScanHead scanHead, PdaScanDetail detail) => throw new NotImplementedException();
-    public virtual void SetScanHeadValue(long tranId, string fieldName, object value) => throw new NotImplementedException();
-    public virtual object CustomSubmit(long tranId, string key, object? json) => throw new NotImplementedException();
-    public virtual List<PdaLookupOutput> QueryLookupData(long tranId, string lookupKey, string lookupValue) => throw new NotImplementedException();
-    public virtual bool SelectLookupData(long tranId, string lookupKey, string key, string lookupDataKey, QueryType queryType) => throw new NotImplementedException();
-    public virtual PdaDetailShowInfo SetDetailValueShow(long tranId, Dictionary<string, List<PdaIncludeBarcode>> detailIncludeBarcodes, PdaScanDetail pdaScandDetail) => throw new NotImplementedException();
-    protected virtual Dictionary<long, PdaBarcodeInfo> GetSubmitWriteBackBillInfo(long tranId, PdaSubmitMessage pdaSubmitMessage, Dictionary<string, PdaSummaryInfo> summaryDetails) => throw new NotImplementedException();
-    public virtual List<PdaScanDetail> GetTotalShowDetails(long tranId, List<PdaScanDetail> scanDetails) => throw new NotImplementedException();
-    public virtual PdaSubmitMessage CheckBill(long tranId, string destKey, string saveInterId) => throw new NotImplementedException();
-    protected virtual PdaFindSourceInfo GetBarcodeFindSourceInfo(long tranId, BarBarcode barcode) => throw new NotImplementedException();
-    protected virtual void HandleSaveBillParamLogExtra(long tranId, PdaSaveBillParamLog paramLog, DataTable submitTable) => throw new NotImplementedException();
-    public virtual bool SetLookupValueAction(long tranId, DataTable table, string lookupKey, string lookupDataKey) => throw new NotImplementedException();
-    public virtual void MatchingBarcode(long tranId, PdaBarcode inPutPdaBarcode, decimal? modifyQty) => throw new NotImplementedException();
-    public PdaCloudBillModelBase(IServiceProvider serviceProvider, K3CloudInterface k3CloudInterface) { }
-    protected IServiceProvider _serviceProvider { get; set; }
-    protected string _userManager { get; set; }
-    public PdaCloudBillModelBase() { }
-    protected object GetToCloudSerialNo(PdaSummaryInfo summaryInfo) => throw new NotImplementedException();
-    protected object GetRelateBarcodeIds(PdaSummaryInfo summaryInfo) => throw new NotImplementedException();
-    protected List<CloudOrg> GetUserCloudOrgs(object tranId) => throw new NotImplementedException();
-    protected static string FormIdConst { get; set; }
-    protected string PdaCacheService { get; set; }
-    protected string ScanBarcodeOperations { get; set; }
-    protected string PdaCloudPrdMo_PrdMORPTBillModelUserConfig { get; set; }
-    protected string BarcodeStatusEnum { get; set; }
-    protected bool ValidateSubmitRowBeforeAdd(DataRow newRow) => throw new NotImplementedException();
-    protected object OnHandleSave(long tranId, DataTable submitDataTable, object arg3) => throw new NotImplementedException();
-    protected bool IsAutoAudit { get; set; }
-    protected object HandleAudit(long tranId, object operater) => throw new NotImplementedException();
-    protected object SetUserConfig(PdaCloudPrdMo_PrdMORPTBillModelUserConfig arg1) => throw new NotImplementedException();
+    protected PdaCloudBillModelBase(IServiceProvider serviceProvider, K3CloudInterface k3CloudInterface) : base(serviceProvider)
+    {
+        K3CloudInterface = k3CloudInterface;
+    }
+
+    public override PdaBillModelConfig Config { get; set; } = new() { BillParams = new PdaCloudBillModelParams() };
+
+    /// <summary>K3Cloud 接口</summary>
+    protected K3CloudInterface K3CloudInterface { get; }
+
+    /// <summary>日志</summary>
+    protected ILogger Logger => App.GetService<ILogger<PdaCloudBillModelBase>>(_serviceProvider);
+
+    /// <summary>源单下推目标单的转换规则</summary>
+    public virtual string RuleId => (Config?.BillParams as PdaCloudBillModelParams)?.RuleId;
+
+    /// <summary>保存后自动提交审核</summary>
+    protected virtual bool IsAutoAudit => Config?.BillParams?.IsAutoAudit ?? true;
+
+    /// <summary>源单选择模型的 Key: 源单_目标单(转换规则)</summary>
+    protected override string SourceLookupKey => $"{BillSchema.BillLink.SourceKey}_{BillSchema.BillLink.DestKey}({RuleId})";
+
+    /// <summary>先扫仓库, 再扫条码, 最后扫源单号</summary>
+    public override void Initialization()
+    {
+        base.Initialization();
+        Config.BillParams.ScanBarcodeOperations.Insert(0, App.GetService<PdaCloudScanStockOperation>(_serviceProvider));
+        Config.BillParams.ScanBarcodeOperations.Add(App.GetService<PdaCloudScanSourceBillOperation>(_serviceProvider));
+    }
+
+    /// <summary>用户可用的 K3Cloud 组织</summary>
+    protected List<CloudOrg> GetUserCloudOrgs(long tranId)
+    {
+        var userId = PdaCacheService.GetBillData(tranId).UserId;
+        return App.GetService<BarBarcodeService>(_serviceProvider).GetUserCloudOrgByUserId(userId) ?? new List<CloudOrg>();
+    }
+
+    /// <summary>汇总行的序列号(单码条码和录入的序列号), 逗号分隔</summary>
+    protected string GetToCloudSerialNo(PdaSummaryInfo summaryInfo)
+    {
+        var serials = summaryInfo.PdaBarcodes.Where(r => r.Barcode?.IsSnManage == true).Select(r => r.Barcode.Barcode).ToList();
+        return string.Join(",", serials.Distinct());
+    }
+
+    /// <summary>汇总行包含的条码内码, 逗号分隔</summary>
+    protected string GetRelateBarcodeIds(PdaSummaryInfo summaryInfo)
+    {
+        return string.Join(",", summaryInfo.PdaBarcodes.Select(r => r.Barcode?.Id).Distinct());
+    }
+
+    /// <summary>保存前调整保存参数</summary>
+    protected virtual void BeforeSaveBill(long tranId, string sourceKey, string destKey, int rob, DataTable submitTable,
+        Dictionary<string, PdaSummaryInfo> summaryDetails, SaveBillParam saveBillParam)
+    {
+    }
+
+    /// <summary>按转换规则下推保存, 自动审核时一并提交审核</summary>
+    protected override PdaSubmitMessage SaveBill(long tranId, string sourceKey, string destKey, int rob, DataTable submitTable,
+        Dictionary<string, PdaSummaryInfo> summaryDetails)
+    {
+        var saveBillParam = new SaveBillParam
+        {
+            SourceFormId = sourceKey,
+            TargetFormId = destKey,
+            RuleId = RuleId,
+            Data = ToData(submitTable)
+        };
+        BeforeSaveBill(tranId, sourceKey, destKey, rob, submitTable, summaryDetails, saveBillParam);
+        return Save(tranId, saveBillParam);
+    }
+
+    /// <summary>保存提交表(不按源单的单据)</summary>
+    protected PdaSubmitMessage OnHandleSave(long tranId, DataTable submitDataTable, SaveBillParam saveBillParam)
+    {
+        saveBillParam ??= new SaveBillParam
+        {
+            SourceFormId = BillSchema.BillLink.SourceKey,
+            TargetFormId = BillSchema.BillLink.DestKey,
+            RuleId = RuleId
+        };
+        saveBillParam.Data = ToData(submitDataTable);
+        return Save(tranId, saveBillParam, false);
+    }
+
+    /// <summary>提交审核已保存的单据</summary>
+    protected PdaSubmitMessage HandleAudit(long tranId, PdaSubmitMessage saveResult)
+    {
+        var ids = (saveResult.InterId ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(long.Parse).ToList();
+        var result = K3CloudInterface.GetK3CloudClient().SubmitAndAudit(BillSchema.BillLink.DestKey, ids, tranId).GetAwaiter().GetResult();
+        return new PdaSubmitMessage { ErrCode = result.IsSuccess ? 0 : -1, Message = result.Message, InterId = saveResult.InterId, BillNo = saveResult.BillNo };
+    }
+
+    private PdaSubmitMessage Save(long tranId, SaveBillParam saveBillParam, bool? isAutoAudit = null)
+    {
+        Logger.LogInformation("{Key} 保存 {Param}", Key, JsonConvert.SerializeObject(saveBillParam));
+        var saveResult = K3CloudInterface.GetK3CloudClient().SaveBill(saveBillParam, isAutoAudit ?? IsAutoAudit, tranId).GetAwaiter().GetResult();
+        var results = saveResult.CommitResults ?? new();
+        var message = string.Join(",", results.Where(r => !r.IsSuccess).Select(r => r.Message).Where(r => !string.IsNullOrEmpty(r)));
+        return new PdaSubmitMessage
+        {
+            ErrCode = saveResult.IsSuccess ? 0 : -1,
+            BillNo = string.Join(",", results.Select(r => r.TargetBillNo).Where(r => !string.IsNullOrEmpty(r)).Distinct()),
+            InterId = string.Join(",", results.Select(r => r.TargetFId).Where(r => r != 0).Distinct()),
+            Message = string.IsNullOrEmpty(message) ? saveResult.Message : message,
+            ["CommitResults"] = results
+        };
+    }
+
+    /// <summary>提交表的行转为保存数据(列名为字段键)</summary>
+    protected static List<Dictionary<string, dynamic>> ToData(DataTable table)
+    {
+        return table.Rows.Cast<DataRow>()
+            .Select(row => table.Columns.Cast<DataColumn>().ToDictionary(c => c.ColumnName, c => row[c] is DBNull ? null : (dynamic)row[c]))
+            .ToList();
+    }
 }

@@ -1,15 +1,15 @@
-using Lanvirex.Application.Pda.Dto;
-
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
-public class PdaCloudBillModelParams
+/// <summary>
+/// K3Cloud 单据模型的业务参数
+/// </summary>
+public class PdaCloudBillModelParams : PdaBillModelParams
 {
-    protected string OpType { get; set; }
-    protected string RuleId { get; set; }
-    protected bool IsOverSourceQty { get; set; }
-    protected bool IsOverSourceItem { get; set; }
-    protected string BarOpType { get; set; }
-    protected string FirstStockType { get; set; }
-    protected List<PdaSummaryBillField> SummaryBillQtyFields { get; set; }
-    protected string SummaryBillFields { get; set; }
+    public PdaCloudBillModelParams()
+    {
+        ErpKey = "K3Cloud";
+    }
+
+    /// <summary>源单下推目标单的转换规则</summary>
+    public string RuleId { get; set; }
 }

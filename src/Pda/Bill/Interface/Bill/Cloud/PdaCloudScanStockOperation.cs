@@ -1,5 +1,17 @@
+using Lanvirex.Application.Pda.Bill.Interface.Basic;
+using Lanvirex.Application.Pda.Proxy;
+
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
-public class PdaCloudScanStockOperation
+/// <summary>
+/// 扫描 K3Cloud 仓库(仓库编码或 仓库编码_仓位编码): 设为当前仓库
+/// </summary>
+public class PdaCloudScanStockOperation(IServiceProvider serviceProvider) : PdaScanBarcodeOperationBase(serviceProvider)
 {
+    public override void Operation(PdaScanBarcodeArgs args)
+    {
+        var cacheService = App.GetService<PdaCacheService>(_serviceProvider);
+        var model = (PdaBillModelBase)cacheService.GetPdaBillModel(cacheService.GetBillData(args.TranId).BillModelKey);
+        args.IsResult = model.ScanStock(args.TranId, args.BarcodeString, "BD_StockStockLoc", "BD_STOCK");
+    }
 }

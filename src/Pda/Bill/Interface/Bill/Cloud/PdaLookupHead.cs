@@ -1,8 +1,11 @@
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
-public static class PdaLookupHead
+/// <summary>
+/// 选择结果的通用字段
+/// </summary>
+public enum PdaLookupHead
 {
-    public static string FID { get; set; }
-    public static string FNumber { get; set; }
-    public static string FName { get; set; }
+    FID,
+    FNumber,
+    FName,
 }

@@ -1,6 +1,9 @@
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
-public static class PdaLookupKey
+/// <summary>
+/// 选择模型的 Key
+/// </summary>
+public enum PdaLookupKey
 {
-    public static string ORG_Organizations { get; set; }
+    ORG_Organizations,
 }

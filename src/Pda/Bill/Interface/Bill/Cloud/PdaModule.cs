@@ -1,8 +1,11 @@
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
-public static class PdaModule
+/// <summary>
+/// 框架自带的单据模块
+/// </summary>
+public enum PdaModule
 {
-    public static string CloudSalDeliveryNoticeSalOutStock { get; set; }
-    public static string CloudPurReceiveBillStkInStock { get; set; }
-    public static string CloudSalConsignmentSettleSalReturnStock { get; set; }
+    CloudPurReceiveBillStkInStock,
+    CloudSalDeliveryNoticeSalOutStock,
+    CloudSalConsignmentSettleSalReturnStock,
 }

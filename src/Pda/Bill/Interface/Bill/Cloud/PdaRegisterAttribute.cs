@@ -1,6 +1,12 @@
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
-public class PdaRegisterAttribute : Attribute
+/// <summary>
+/// 框架自带单据模型的登记信息
+/// </summary>
+[AttributeUsage(AttributeTargets.Class)]
+public class PdaRegisterAttribute(string key, PdaModule module, string code) : Attribute
 {
-    public PdaRegisterAttribute(string arg1, object arg2, string arg3) { }
+    public string Key { get; } = key;
+    public PdaModule Module { get; } = module;
+    public string Code { get; } = code;
 }

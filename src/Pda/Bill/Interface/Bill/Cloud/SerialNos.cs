@@ -6,7 +6,7 @@ public class SerialNos
     public string MoBillNo { get; set; }
     public long SerialNumberId { get; set; }
     public string SerialNumber { get; set; }
-    public long MaterialId { get; set; }
+    public string MaterialId { get; set; }
     public string MaterialNumber { get; set; }
     public string MaterialName { get; set; }
     public decimal SQty { get; set; }

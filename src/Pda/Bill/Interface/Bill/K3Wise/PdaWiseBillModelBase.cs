@@ -6,7 +6,6 @@ using Admin.NET.Core;
 using Mapster;
 using Lanvirex.Application.Adapter.K3Wise;
 using Lanvirex.Application.ErrorCodes;
-using Lanvirex.Application.ErrorCodes.Basic;
 using Lanvirex.Application.ErrorCodes.Erp;
 using Lanvirex.Application.Pda.Bill.Interface.Basic;
 using Lanvirex.Application.Pda.Contract;
@@ -17,7 +16,6 @@ using Furion;
 using Furion.Localization;
 using Furion.FriendlyException;
 using Microsoft.Extensions.DependencyInjection;
-using Lanvirex.Application.Pda.Scan.Wise;
 using Newtonsoft.Json;
 using Yitter.IdGenerator;
 
@@ -330,7 +328,7 @@ public abstract class PdaWiseBillModelBase : PdaBillModelBase
         return writeBackBills;
     }
 
-    protected override PdaFindSourceInfo GetBarcodeFindSourceInfo(long tranId, BarBarcode barcode)
+    public override PdaFindSourceInfo GetBarcodeFindSourceInfo(long tranId, BarBarcode barcode)
     {
         string handlerKey = HandleLookupKey($"{Config.BillSchema.BillLink.SourceKey}_{Config.BillSchema.BillLink.DestKey}");
         var pdaBillLookupModel = PdaCacheService.GetPdaBasicModel(handlerKey) as IPdaBillLookupModel;

@@ -1,7 +1,6 @@
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Core;
-using Lanvirex.Core.Framework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,8 +37,8 @@ namespace Lanvirex.Application.Pda.Bill.Model.Basic.Cloud
                 {
                     new QueryFilter("FUseOrgId", QueryType.Equals, orgId),
                     new QueryFilter("FForbidStatus", QueryType.Equals, "A"),
-                    new QueryFilter("FNumber", QueryType.Contains, keyword, groupKey: "group1"),
-                    new QueryFilter("FName", QueryType.Contains, keyword, groupKey: "group1")
+                    new QueryFilter("FNumber", QueryType.Contains, keyword, orGroup: "group1"),
+                    new QueryFilter("FName", QueryType.Contains, keyword, orGroup: "group1")
                 },
                 Orders = new List<QueryOrder>()
                 {

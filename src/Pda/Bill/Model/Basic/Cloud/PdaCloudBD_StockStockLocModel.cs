@@ -1,7 +1,6 @@
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Core;
-using Lanvirex.Core.Framework;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -56,10 +55,10 @@ namespace Lanvirex.Application.Pda.Bill.Model.Basic.Cloud
                 Filters = new List<QueryFilter>()
                 {
                     new QueryFilter("FUseOrgId", QueryType.Equals, orgId),
-                    new QueryFilter("FStockIdNumber", QueryType.Contains, keyword, groupKey: "group1"),
-                    new QueryFilter("FStockIdName", QueryType.Contains, keyword, groupKey: "group1"),
-                    new QueryFilter("FStockLocIdNumber", QueryType.Contains, keyword, groupKey: "group1"),
-                    new QueryFilter("FStockLocIdName", QueryType.Contains, keyword, groupKey: "group1"),
+                    new QueryFilter("FStockIdNumber", QueryType.Contains, keyword, orGroup: "group1"),
+                    new QueryFilter("FStockIdName", QueryType.Contains, keyword, orGroup: "group1"),
+                    new QueryFilter("FStockLocIdNumber", QueryType.Contains, keyword, orGroup: "group1"),
+                    new QueryFilter("FStockLocIdName", QueryType.Contains, keyword, orGroup: "group1"),
                 },
                 Orders = new List<QueryOrder>()
                 {

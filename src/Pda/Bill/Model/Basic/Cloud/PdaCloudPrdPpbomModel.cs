@@ -1,12 +1,7 @@
 using Mapster;
 using Microsoft.Extensions.DependencyInjection;
-using Lanvirex.Adapter.Model;
-using Lanvirex.Adapter.Model.K3Cloud;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Entity;
-using Lanvirex.Core.Authorization;
-using Lanvirex.Core.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data;

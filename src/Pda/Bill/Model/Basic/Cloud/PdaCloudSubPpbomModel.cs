@@ -1,6 +1,5 @@
 using System.Data;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Adapter.K3Cloud.Model;
 using Lanvirex.Application.Pda.Bill.Model;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Basic.Cloud

@@ -1,3 +1,4 @@
+using Magicodes.ExporterAndImporter.Core.Extension;
 namespace Lanvirex.Application.Pda.Bill.Model.Basic.Local
 {
     /// <summary>

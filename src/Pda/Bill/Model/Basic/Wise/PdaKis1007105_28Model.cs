@@ -1,10 +1,6 @@
 using Furion.ConfigurableOptions;
 using Magicodes.IE.Core;
-using Lanvirex.Application.Adapter.KIS;
-using Lanvirex.Application.Adapter.KIS.Contract.GetData;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Pda.Bill.Interface.Bill.Wise;
-using Lanvirex.Application.Pda.Bill.Interface.Source;
 using Lanvirex.Application.Pda.Contract;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
 {

@@ -1,7 +1,6 @@
 using Furion;
 using Furion.Localization;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Enum;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 using Lanvirex.Application.Pda.Contract;
@@ -141,7 +140,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             {
                 // SumData makes scans of the same line be summed before submission, unlike the
                 // report-to-receipt template which submits each scanned row.
-                OpType = BarOpType.SumData;
+                OpType = BarOpType.出库;
                 RuleId = "InStock2ReStockConvert";
             }
         }

@@ -1,7 +1,6 @@
 using Furion;
 using Furion.Localization;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Enum;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 using Lanvirex.Application.Pda.Contract;
@@ -124,7 +123,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             {
                 // RowData submits each scanned row as its own entry instead of summing rows,
                 // unlike the receipt-to-return template.
-                OpType = BarOpType.RowData;
+                OpType = BarOpType.入库;
                 // RuleId must match the bracketed rule name in Key.
                 RuleId = "PRD_MORPT2INSTOCK";
             }

@@ -11,7 +11,6 @@ using Lanvirex.Application.Pda.Dto;
 using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Pda.Proxy;
 using Lanvirex.Application.Pda.Scan;
-using Lanvirex.Application.Pda.Scan.Cloud;
 using Lanvirex.Core.Enum;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
@@ -77,8 +76,8 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             newRow["[FENTITY].FQualifiedQty"] = defective[0];
             newRow["[FENTITY].FUnqualifiedQty"] = defective[1];
             newRow["[FENTITY].FLot.FNumber"] = summaryInfo.Values.BatchNo;
-            newRow["[FENTITY].FProduceDate"] = summaryInfo.Values.ProduceDate ?? DBNull.Value;
-            newRow["[FENTITY].FExpiryDate"] = summaryInfo.Values.ExpiryDate ?? DBNull.Value;
+            newRow["[FENTITY].FProduceDate"] = (object)summaryInfo.Values.ProduceDate ?? DBNull.Value;
+            newRow["[FENTITY].FExpiryDate"] = (object)summaryInfo.Values.ExpiryDate ?? DBNull.Value;
             newRow["[FENTITY].FAuxPropId.{auxProp}.FNumber"] = summaryInfo.Values.AuxPropId;
             newRow["[FENTITY].<FSerialSubEntity>.FSerialNo"] = GetToCloudSerialNo(summaryInfo);
             newRow["[FENTITY]._SourceBillId_"] = summaryInfo.Values.SourceBillId;

@@ -19,7 +19,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
         /// </summary>
         public override PdaBillModelConfig Config { get; set; } = new PdaBillModelConfig
         {
-            BillSchema = new BillSchema(),
+            BillSchema = new Schema(),
             BillParams = new BillParams(),
         };
 
@@ -48,8 +48,8 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             newRow["[FENTITY].FLot.FNumber"] = summaryInfo.Values.BatchNo;
             // A missing produce date or expiry date becomes DBNull, because these columns are
             // typed DateTime.
-            newRow["[FENTITY].FProduceDate"] = summaryInfo.Values.ProduceDate ?? DBNull.Value;
-            newRow["[FENTITY].FExpiryDate"] = summaryInfo.Values.ExpiryDate ?? DBNull.Value;
+            newRow["[FENTITY].FProduceDate"] = (object)summaryInfo.Values.ProduceDate ?? DBNull.Value;
+            newRow["[FENTITY].FExpiryDate"] = (object)summaryInfo.Values.ExpiryDate ?? DBNull.Value;
             newRow["[FENTITY].FAuxPropId.{auxProp}.FNumber"] = summaryInfo.Values.AuxPropId;
             newRow["[FENTITY].<FSerialSubEntity>.FSerialNo"] = GetToCloudSerialNo(summaryInfo);
             newRow["[FENTITY]._SourceBillId_"] = summaryInfo.Values.SourceBillId;
@@ -107,12 +107,12 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             {
                 // Works in barcode mode with no first-stock setting, unlike the inspection model,
                 // which uses frame mode with NoStock.
-                OpType = BarOpType.Barcode;
+                OpType = BarOpType.入库;
                 RuleId = "PRD_MO2INSTOCK";
             }
         }
 
-        private class BillSchema : IPdaBillSchema
+        public class Schema : IPdaBillSchema
         {
             public List<PdaColumn> DestHead => new()
             {
@@ -205,7 +205,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             /// <summary>
             /// Links production order PRD_MO to production receipt PRD_INSTOCK.
             /// </summary>
-            public PdaBillLink BillLink => new()
+            public virtual PdaBillLink BillLink => new()
             {
                 SourceKey = "PRD_MO",
                 SourceTitle = L.Text["生产订单"],

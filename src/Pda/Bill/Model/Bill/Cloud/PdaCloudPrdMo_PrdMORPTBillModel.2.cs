@@ -20,7 +20,6 @@ using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Pda.Helper;
 using Lanvirex.Application.Pda.Interface;
 using Lanvirex.Application.Pda.Proxy;
-using Lanvirex.Application.Pda.Service;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using SqlSugar;
@@ -106,7 +105,7 @@ public class PdaCloudPrdMo_PrdMORPTBillModel : PdaCloudBillModelBase
         var beforeData = billData.GetTempData();
         if (beforeData != null)
         {
-            SelectLookupData(billData.TranId, "PRD_MO_PRD_MORPT", beforeData.ScanHead.SourceBillId, "SourceInfo", Lanvirex.Application.Pda.Enum.QueryType.Id);
+            SelectLookupData(billData.TranId, "PRD_MO_PRD_MORPT", beforeData.ScanHead.SourceBillId, "SourceInfo", QueryType.Id);
             
             //重置模板
             SetScanHeadValue(billData.TranId, "ReportTemplateId", beforeData.ScanHead["ReportTemplateId"]);

@@ -127,7 +127,7 @@ public class PdaCloudPrdPickMtrl_PrdReturnMtrlBillModel : PdaCloudBillModelBase
     {
         public BillParams()
         {
-            OpType = BarOpType.Add;
+            OpType = BarOpType.入库;
             IsOverSourceQty = false; // 数量是否可以超来源单据剩余数量，不建议超额，不支持随便超额，目前是搞不了，超额没意义，这种要求保存报错（现实不支持这样做，单据报错）
             // Must match the text inside the parentheses of Key.
             RuleId = "PRD_PICKMTRL2RETURNMTRL";

@@ -124,7 +124,7 @@ public class PdaCloudPrdPpbom_PrdFeedMtrlBillModel : PdaCloudBillModelBase
     {
         public BillParams()
         {
-            OpType = BarOpType.Edit;
+            OpType = BarOpType.出库;
             IsOverSourceQty = true; // 数量是否可以超来源单据剩余数量，不建议
             // Must match the text inside the parentheses of Key.
             RuleId = "PRD_PPBOM2FEEDMTRL";

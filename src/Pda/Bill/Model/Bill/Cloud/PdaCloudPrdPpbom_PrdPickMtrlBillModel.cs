@@ -1,5 +1,4 @@
 using Furion.Localization;
-using Furion.ObjectMapper;
 using Mapster;
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
@@ -146,7 +145,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
         {
             public BillParams()
             {
-                this.OpType = BarOpType.领料;
+                this.OpType = BarOpType.出库;
                 // This rule id must stay the same as the one inside the parentheses of Key.
                 this.RuleId = "PRD_PPBOM2PICKMTRL_NORMAL";
             }

@@ -147,7 +147,7 @@ public class PdaCloudPrdPpbom_PrdReturnMtrlBillModel : PdaCloudBillModelBase
     {
         public BillParams()
         {
-            OpType = BarOpType.Add;
+            OpType = BarOpType.入库;
             // Return quantities are allowed to go above the quantity on the source material list.
             IsOverSourceQty = true;
             // This rule id must match the one named in Key and the source-to-destination pair in

@@ -327,15 +327,15 @@ public class PdaCloudPrdPpbom_StkTransferDirectBillModel : PdaCloudBillModelBase
                         Lookup = new()
                         {
                             LookupKey = "BD_StockStockLoc",
-                            LookupDataKey = $"{nameof(PdaScanDetail.BarcodeList)}.{nameof(PdaScanDetail.BarcodeList.StockName)}",
+                            LookupDataKey = $"BarcodeList.{nameof(PdaScanDetail.StockName)}",
                             LookupMappings = new List<PdaLookupMapping>()
                             {
-                                new (nameof(PdaScanDetail.BarcodeList.StockId),$"{nameof(PdaScanDetail.BarcodeList.StockId)}"),
-                                new (nameof(PdaScanDetail.BarcodeList.StockNumber),$"{nameof(PdaScanDetail.BarcodeList.StockNumber)}"),
-                                new (nameof(PdaScanDetail.BarcodeList.StockName),$"{nameof(PdaScanDetail.BarcodeList.StockName)}"),
-                                new (nameof(PdaScanDetail.BarcodeList.StockLocId),$"{nameof(PdaScanDetail.BarcodeList.StockLocId)}"),
-                                new (nameof(PdaScanDetail.BarcodeList.StockLocNumber),$"{nameof(PdaScanDetail.BarcodeList.StockLocNumber)}"),
-                                new (nameof(PdaScanDetail.BarcodeList.StockLocName),$"{nameof(PdaScanDetail.BarcodeList.StockLocName)}"),
+                                new (nameof(PdaScanDetail.StockId),$"{nameof(PdaScanDetail.StockId)}"),
+                                new (nameof(PdaScanDetail.StockNumber),$"{nameof(PdaScanDetail.StockNumber)}"),
+                                new (nameof(PdaScanDetail.StockName),$"{nameof(PdaScanDetail.StockName)}"),
+                                new (nameof(PdaScanDetail.StockLocId),$"{nameof(PdaScanDetail.StockLocId)}"),
+                                new (nameof(PdaScanDetail.StockLocNumber),$"{nameof(PdaScanDetail.StockLocNumber)}"),
+                                new (nameof(PdaScanDetail.StockLocName),$"{nameof(PdaScanDetail.StockLocName)}"),
                             }
                         },
                     },
@@ -359,15 +359,15 @@ public class PdaCloudPrdPpbom_StkTransferDirectBillModel : PdaCloudBillModelBase
                         Lookup = new()
                         {
                             LookupKey = "BD_StockStockLoc",
-                            LookupDataKey = $"{nameof(PdaScanDetail.BarcodeList)}.{nameof(PdaScanDetail.BarcodeList.DcStockName)}",
+                            LookupDataKey = $"BarcodeList.{nameof(PdaScanDetail.DcStockName)}",
                             LookupMappings = new List<PdaLookupMapping>()
                             {
-                                new (nameof(PdaScanDetail.BarcodeList.DcStockId),$"{nameof(PdaScanDetail.BarcodeList.StockId)}"),
-                                new (nameof(PdaScanDetail.BarcodeList.DcStockNumber),$"{nameof(PdaScanDetail.BarcodeList.StockNumber)}"),
-                                new (nameof(PdaScanDetail.BarcodeList.DcStockName),$"{nameof(PdaScanDetail.BarcodeList.StockName)}"),
-                                new (nameof(PdaScanDetail.BarcodeList.DcStockLocId),$"{nameof(PdaScanDetail.BarcodeList.StockLocId)}"),
-                                new (nameof(PdaScanDetail.BarcodeList.DcStockLocNumber),$"{nameof(PdaScanDetail.BarcodeList.StockLocNumber)}"),
-                                new (nameof(PdaScanDetail.BarcodeList.DcStockLocName),$"{nameof(PdaScanDetail.BarcodeList.StockLocName)}"),
+                                new (nameof(PdaScanDetail.DcStockId),$"{nameof(PdaScanDetail.StockId)}"),
+                                new (nameof(PdaScanDetail.DcStockNumber),$"{nameof(PdaScanDetail.StockNumber)}"),
+                                new (nameof(PdaScanDetail.DcStockName),$"{nameof(PdaScanDetail.StockName)}"),
+                                new (nameof(PdaScanDetail.DcStockLocId),$"{nameof(PdaScanDetail.StockLocId)}"),
+                                new (nameof(PdaScanDetail.DcStockLocNumber),$"{nameof(PdaScanDetail.StockLocNumber)}"),
+                                new (nameof(PdaScanDetail.DcStockLocName),$"{nameof(PdaScanDetail.StockLocName)}"),
                             }
                         },
                     },
@@ -389,7 +389,7 @@ public class PdaCloudPrdPpbom_StkTransferDirectBillModel : PdaCloudBillModelBase
                         Readonly = false,
                         IsShow = true,
                         Lookup = null,
-                        FieldDataKey = $"{nameof(PdaScanDetail.BarcodeList)}.{nameof(PdaScanDetail.BarcodeList.ScanQty)}"
+                        FieldDataKey = $"BarcodeList.{nameof(PdaScanDetail.ScanQty)}"
                     },
                     new()
                     {

@@ -137,7 +137,7 @@ public class PdaCloudPurMrApp_PurMrbBillModel : PdaCloudBillModelBase
         {
             // The bill works as a normal document, and with NoStock no stock is chosen before
             // scanning; the stock comes from each barcode.
-            OpType = BarOpType.NormalDocument;
+            OpType = BarOpType.出库;
             FirstStockType = FirstStockType.NoStock;
             RuleId = "PUR_MRAPP-PUR_MRB";
         }
@@ -280,7 +280,7 @@ public class PdaCloudPurMrApp_PurMrbBillModel : PdaCloudBillModelBase
                         Readonly = false,
                         IsShow = true,
                         Lookup = null,
-                        FieldDataKey = $"{nameof(PdaScanDetail.BarcodeList)}.{nameof(PdaScanDetail.BarcodeList.ScanQty)}"
+                        FieldDataKey = $"BarcodeList.{nameof(PdaScanDetail.ScanQty)}"
                     },
                     new()
                     {

@@ -124,7 +124,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             {
                 // This is the red operation type for a return. The other two push models use
                 // Ladder and Green.
-                OpType = BarOpType.ctn_Red; // 操作类型
+                OpType = BarOpType.出库; // 操作类型
                 // The rule id must name the same source and destination pair as BillLink, and the
                 // same pair shown inside Key.
                 RuleId = "PUR_PurchaseOrder-PUR_MRB"; // 转换规则ID

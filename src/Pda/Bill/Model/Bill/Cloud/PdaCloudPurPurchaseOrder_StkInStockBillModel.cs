@@ -104,7 +104,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             public BillParams()
             {
                 // This is the green operation type for a receipt into stock.
-                OpType = BarOpType.ctn_Green; // 操作类型
+                OpType = BarOpType.入库; // 操作类型
                 // This must match the source and destination pair in BillLink and in Key.
                 RuleId = "PUR_PurchaseOrder-STK_InStock"; // 转换规则ID
             }

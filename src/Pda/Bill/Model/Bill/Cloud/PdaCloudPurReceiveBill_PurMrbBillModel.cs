@@ -6,38 +6,21 @@ using System.Data;
 using SqlSugar;
 using Lanvirex.Core;
 using Lanvirex.Core.Enum;
-using Lanvirex.Core.Util;
-using Lanvirex.Core.NUnitOfWork;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.SqlBuilder;
-using Lanvirex.Core.Interface.DependencyInjection;
-using Furion.Logging;
 
 using Yitter.IdGenerator;
 using Furion.FriendlyException;
-using Furion.Linq.Extensions;
-using Furion.ObjectMapper;
 using Furion.DependencyInjection;
 using Furion;
 using Furion.Localization;
 
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.Pda.Dto;
-using Lanvirex.Application.Pda.Utils;
-using Lanvirex.Application.Contract.Base;
 using Lanvirex.Application.Pda.Proxy;
-using Lanvirex.Application.Pda.Collect;
-using Lanvirex.Application.Pda.Order;
 using Lanvirex.Application.Pda.Bill;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Fetch.Dto;
-using Lanvirex.Application.Pda.Common.Dto;
-using Lanvirex.Application.Pda.Dto.Pda;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Pda.Bill.Model.Bill.Base;
-using Lanvirex.Application.Pda.Bill.Dto;
-using Lanvirex.Application.Base.Extension;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
 {
@@ -160,7 +143,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
 			public BillParams()
 			{
 				// Each scan adds a barcode to the document rather than removing one.
-				OpType = BarOpType.Add;
+				OpType = BarOpType.出库;
 				FirstStockType = Enum.FirstStockType.NoStock;
 				// RuleId must match the conversion rule name inside the Key; the schema's BillLink
 				// is ignored when they are the same.

@@ -7,17 +7,10 @@ using Microsoft.Extensions.DependencyInjection;
 using SqlSugar;
 using Lanvirex.Core;
 using Lanvirex.Core.Enum;
-using Lanvirex.Core.Util;
-using Lanvirex.Core.NUnitOfWork;
 using Lanvirex.Core.Extension;
-using Lanvirex.Core.SqlBuilder;
-using Lanvirex.Core.Interface.DependencyInjection;
-using Furion.Logging;
 
 using Yitter.IdGenerator;
 using Furion.FriendlyException;
-using Furion.Linq.Extensions;
-using Furion.ObjectMapper;
 using Furion.DependencyInjection;
 using Furion;
 using Furion.Localization;
@@ -25,24 +18,12 @@ using Furion.JsonSerialization;
 
 using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.Pda.Dto;
-using Lanvirex.Application.Pda.Utils;
-using Lanvirex.Application.Contract.Base;
 using Lanvirex.Application.Pda.Proxy;
-using Lanvirex.Application.Pda.Collect;
-using Lanvirex.Application.Pda.Order;
 using Lanvirex.Application.Pda.Bill;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Fetch.Dto;
-using Lanvirex.Application.Pda.Common.Dto;
-using Lanvirex.Application.Pda.Dto.Pda;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Pda.Bill.Model.Bill.Base;
-using Lanvirex.Application.Pda.Bill.Dto;
 using Lanvirex.Application.Pda.Scan;
-using Lanvirex.Application.Pda.Scan.Cloud;
-using Lanvirex.Application.Base.Extension;
-using Lanvirex.Core.Cloud.Kis.Model;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
 {

@@ -12,7 +12,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud;
 /// </summary>
 [PdaRegister("PUR_ReceiveBill_STK_InStock(PUR_ReceiveBill-STK_InStock)",
     PdaModule.CloudPurReceiveBillStkInStock, "pur_receivebill_stk_instock(pur_receivebill-stk_instock)")]
-public class PdaCloudPurReceiveBill_StkInStockBillModel(IServiceProvider serviceProvider, K3Cloud.K3CloudInterface k3CloudInterface)
+public class PdaCloudPurReceiveBill_StkInStockBillModel(IServiceProvider serviceProvider, K3CloudInterface k3CloudInterface)
     : PdaCloudBillModelBase(serviceProvider, k3CloudInterface)
 {
     /// <summary>
@@ -34,7 +34,7 @@ public class PdaCloudPurReceiveBill_StkInStockBillModel(IServiceProvider service
         {
             // Save only stores the purchase stock-in document; the delivery-notice flow uses
             // Submit instead.
-            OpType = Enum.BarOpType.Save;
+            OpType = BarOpType.入库;
             // Conversion rule id passed to the ERP; it must name a rule that converts receiving
             // notices into stock-in documents.
             RuleId = "PUR_ReceiveBill-STK_InStock";

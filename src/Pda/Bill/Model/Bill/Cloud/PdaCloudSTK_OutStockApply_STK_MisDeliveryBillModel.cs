@@ -11,14 +11,10 @@ using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Enum;
-using Lanvirex.Application.Pda.HandlingUnit.Contract;
 using Lanvirex.Application.Pda.Scan;
-using Lanvirex.Application.Pda.Scan.Cloud;
-using Lanvirex.Application.Pda.Service;
 using Lanvirex.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
-using Lanvirex.Core.Util;
 using Newtonsoft.Json;
 using SqlSugar;
 

@@ -12,7 +12,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud;
 /// </summary>
 [PdaRegister("SAL_ConsignmentSettle_SAL_RETURNSTOCK(ConsignmentSettle-ReturnStock)",
     PdaModule.CloudSalConsignmentSettleSalReturnStock, "sal_consignmentsettle_sal_returnstock(consignmentsettle-returnstock)")]
-public class PdaCloudSalConsignmentSettle_SalReturnStockBillModel(IServiceProvider serviceProvider, K3Cloud.K3CloudInterface k3CloudInterface)
+public class PdaCloudSalConsignmentSettle_SalReturnStockBillModel(IServiceProvider serviceProvider, K3CloudInterface k3CloudInterface)
     : PdaCloudBillModelBase(serviceProvider, k3CloudInterface)
 {
     /// <summary>
@@ -32,7 +32,7 @@ public class PdaCloudSalConsignmentSettle_SalReturnStockBillModel(IServiceProvid
         public BillParams()
         {
             // Save only stores the return document without submitting it.
-            OpType = Enum.BarOpType.Save;
+            OpType = BarOpType.入库;
             // Conversion rule id passed to the ERP for consignment settlement to sales return.
             RuleId = "ConsignmentSettle-ReturnStock";
         }

@@ -12,7 +12,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud;
 /// </summary>
 [PdaRegister("SAL_DELIVERYNOTICE_SAL_OUTSTOCK(DeliveryNotice-OutStock)",
     PdaModule.CloudSalDeliveryNoticeSalOutStock, "sal_deliverynotice_sal_outstock(deliverynotice-outstock)")]
-public class PdaCloudSalDeliveryNotice_SalOutStockBillModel(IServiceProvider serviceProvider, K3Cloud.K3CloudInterface k3CloudInterface)
+public class PdaCloudSalDeliveryNotice_SalOutStockBillModel(IServiceProvider serviceProvider, K3CloudInterface k3CloudInterface)
     : PdaCloudBillModelBase(serviceProvider, k3CloudInterface)
 {
     /// <summary>
@@ -33,7 +33,7 @@ public class PdaCloudSalDeliveryNotice_SalOutStockBillModel(IServiceProvider ser
         {
             // Submit is used here, unlike the two Save flows, so the outbound document is
             // submitted as well as saved.
-            OpType = Enum.BarOpType.Submit;
+            OpType = BarOpType.出库;
             // Conversion rule id passed to the ERP for delivery notice to sales outbound.
             RuleId = "DeliveryNotice-OutStock";
         }

@@ -113,7 +113,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             {
                 // Unlike the transfer model, this model sets no RuleId and no extra summary
                 // fields.
-                OpType = BarOpType.OUT;
+                OpType = BarOpType.出库;
                 //是否允许超内码
                 IsOverSourceQty = true;
                 //是否允许超单据

@@ -3,7 +3,6 @@ using Lanvirex.Application.Adapter.K3Cloud;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Core.Attribute;
 using Lanvirex.Core.Enum;
 using System;
 using System.Collections.Generic;
@@ -43,7 +42,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
         {
             public BillParams()
             {
-                OpType = BarOpType.BarOp_Delivery;
+                OpType = BarOpType.入库;
                 // Must match the push-down rule name for this source and target pair; the same
                 // text appears in brackets inside Key, so change both together.
                 RuleId = "OutStock-SalReturnStock";

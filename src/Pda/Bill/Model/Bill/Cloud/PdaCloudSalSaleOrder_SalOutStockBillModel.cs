@@ -128,7 +128,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
     {
         public BillParams()
         {
-            this.OpType = Core.Enum.BarOpType.S;
+            this.OpType = BarOpType.出库;
             this.RuleId = "SaleOrder-OutStock";
         }
     }
@@ -144,7 +144,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                 Fieldname="orgName",
-                Caption=Localization.L.Text["组织"],
+                Caption=L.Text["组织"],
                 Type="lookup",
                 Readonly=false,
                 IsShow=true,
@@ -163,7 +163,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                  Fieldname="date",
-                 Caption=Localization.L.Text["日期"],
+                 Caption=L.Text["日期"],
                  Type ="date",
                  Readonly=false,
                  IsShow=true,
@@ -173,7 +173,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                  Fieldname="customerName",
-                 Caption=Localization.L.Text["客户"],
+                 Caption=L.Text["客户"],
                  Type ="string",
                  Readonly=true,
                  IsShow=true
@@ -181,7 +181,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                 Fieldname="departmentName",
-                Caption=Localization.L.Text["发货部门"],
+                Caption=L.Text["发货部门"],
                 Type="lookup",
                 Readonly=false,
                 IsShow=true,
@@ -208,7 +208,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                  Fieldname="id",
-                 Caption=Localization.L.Text["条形码内码"],
+                 Caption=L.Text["条形码内码"],
                  Type = "string",
                  Readonly=true,
                  IsShow=false,
@@ -217,7 +217,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                  Fieldname="barcode",
-                 Caption=Localization.L.Text["条形码"],
+                 Caption=L.Text["条形码"],
                  Type = "string",
                  Readonly=true,
                  IsShow=true,
@@ -226,7 +226,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                  Fieldname="materialNumber",
-                 Caption=Localization.L.Text["物料代码"],
+                 Caption=L.Text["物料代码"],
                  Type = "string",
                  Readonly=true,
                  IsShow=true,
@@ -235,7 +235,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                  Fieldname="materialName",
-                 Caption=Localization.L.Text["物料名称"],
+                 Caption=L.Text["物料名称"],
                  Type = "string",
                  Readonly=true,
                  IsShow=true,
@@ -244,7 +244,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                  Fieldname="stockName",
-                 Caption=Localization.L.Text["仓库名称"],
+                 Caption=L.Text["仓库名称"],
                  Type = "string",
                  Readonly=true,
                  IsShow=true,
@@ -253,7 +253,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                  Fieldname="scanQty",
-                 Caption=Localization.L.Text["数量"],
+                 Caption=L.Text["数量"],
                  Type = "number",
                  Readonly=false,
                  IsShow=true,
@@ -263,7 +263,7 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
             new PdaColumn
             {
                  Fieldname="qty",
-                 Caption=Localization.L.Text["条码数量"],
+                 Caption=L.Text["条码数量"],
                  Type = "number",
                  Readonly=true,
                  IsShow=true,
@@ -277,9 +277,9 @@ public class PdaCloudSalSaleOrder_SalOutStockBillModel : PdaCloudBillModelBase
         public PdaBillLink BillLink => new PdaBillLink
         {
             SourceKey = "SAL_SaleOrder",
-            SourceTitle = Localization.L.Text["销售订单"],
+            SourceTitle = L.Text["销售订单"],
             DestKey = "SAL_OUTSTOCK",
-            DestTitle = Localization.L.Text["销售出库单"],
+            DestTitle = L.Text["销售出库单"],
             Rob = 1
         };
 

@@ -125,20 +125,20 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
         // moved.
         if (string.IsNullOrEmpty(barcode.StockId) || barcode.StockId == "0")
         {
-            throw Oops.Bah(Localization.L.Text["[{0}]条码没有仓库信息!", barcode.Barcode]);
+            throw Oops.Bah(L.Text["[{0}]条码没有仓库信息!", barcode.Barcode]);
         }
         // The destination stock must be chosen before any scan, since the next check compares
         // against it.
         if (string.IsNullOrEmpty(stockInfo.StockId))
         {
-            throw Oops.Bah(Localization.L.Text["请先选择调入仓库!"]);
+            throw Oops.Bah(L.Text["请先选择调入仓库!"]);
         }
         // The transfer is rejected only when both stock and location match. The same stock with a
         // different location is allowed, so moving between locations inside one warehouse still
         // works.
         if (barcode.StockId == stockInfo.StockId && barcode.StockLocId == stockInfo.StockLocId)
         {
-            throw Oops.Bah(Localization.L.Text["[{0}]条码仓库不能和调入仓库一致!", barcode.Barcode]);
+            throw Oops.Bah(L.Text["[{0}]条码仓库不能和调入仓库一致!", barcode.Barcode]);
         }
     }
     /// <summary>
@@ -176,7 +176,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                 Fieldname="outOrgName",
-                Caption=Localization.L.Text["调出组织"],
+                Caption=L.Text["调出组织"],
                 Type="lookup",
                 Readonly=true,
                 IsShow=true,
@@ -195,7 +195,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                 Fieldname="orgName",
-                Caption=Localization.L.Text["调入组织"],
+                Caption=L.Text["调入组织"],
                 Type="lookup",
                 Readonly=true,
                 IsShow=true,
@@ -214,7 +214,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                  Fieldname="date",
-                 Caption=Localization.L.Text["日期"],
+                 Caption=L.Text["日期"],
                  Type ="date",
                  Readonly=false,
                  IsShow=true,
@@ -228,7 +228,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                  Fieldname="id",
-                 Caption=Localization.L.Text["条形码内码"],
+                 Caption=L.Text["条形码内码"],
                  Type = "string",
                  Readonly=true,
                  IsShow=false,
@@ -237,7 +237,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                  Fieldname="barcode",
-                 Caption=Localization.L.Text["条形码"],
+                 Caption=L.Text["条形码"],
                  Type = "string",
                  Readonly=true,
                  IsShow=true,
@@ -246,7 +246,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                  Fieldname="materialNumber",
-                 Caption=Localization.L.Text["物料代码"],
+                 Caption=L.Text["物料代码"],
                  Type = "string",
                  Readonly=true,
                  IsShow=true,
@@ -255,7 +255,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                  Fieldname="materialName",
-                 Caption=Localization.L.Text["物料名称"],
+                 Caption=L.Text["物料名称"],
                  Type = "string",
                  Readonly=true,
                  IsShow=true,
@@ -264,7 +264,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                 Fieldname="stockName",
-                Caption=Localization.L.Text["调出仓库名称"],
+                Caption=L.Text["调出仓库名称"],
                 Type = "lookup",
                 Readonly=false,
                 IsShow=true,
@@ -286,7 +286,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                 Fieldname="stockLocName",
-                Caption=Localization.L.Text["调出仓位名称"],
+                Caption=L.Text["调出仓位名称"],
                 Type = "string",
                 Readonly=true,
                 IsShow=true,
@@ -295,7 +295,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                 Fieldname="dcStockName",
-                Caption=Localization.L.Text["调入仓库名称"],
+                Caption=L.Text["调入仓库名称"],
                 Type = "lookup",
                 Readonly=false,
                 IsShow=true,
@@ -317,7 +317,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                 Fieldname="dcStockLocName",
-                Caption=Localization.L.Text["调入仓位名称"],
+                Caption=L.Text["调入仓位名称"],
                 Type = "string",
                 Readonly=true,
                 IsShow=true,
@@ -326,7 +326,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                  Fieldname="scanQty",
-                 Caption=Localization.L.Text["数量"],
+                 Caption=L.Text["数量"],
                  Type = "number",
                  Readonly=false,
                  IsShow=true,
@@ -336,7 +336,7 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
             new PdaColumn
             {
                  Fieldname="qty",
-                 Caption=Localization.L.Text["条码数量"],
+                 Caption=L.Text["条码数量"],
                  Type = "number",
                  Readonly=true,
                  IsShow=true,
@@ -350,9 +350,9 @@ public class PdaCloudSalSaleOrder_StkTransferDirectBillModel : PdaCloudBillModel
         public PdaBillLink BillLink => new PdaBillLink
         {
             SourceKey = "SAL_SaleOrder",
-            SourceTitle = Localization.L.Text["销售订单"],
+            SourceTitle = L.Text["销售订单"],
             DestKey = "STK_TransferDirect",
-            DestTitle = Localization.L.Text["直接调拨单"],
+            DestTitle = L.Text["直接调拨单"],
             Rob = 1
         };
 

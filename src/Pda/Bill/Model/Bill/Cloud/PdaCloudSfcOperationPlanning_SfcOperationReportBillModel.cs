@@ -1,3 +1,6 @@
+using Lanvirex.Application.Pda.Bill.Interface.Bill;
+using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
+using Lanvirex.Application.Pda.Enum;
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud;
 
 /// <summary>

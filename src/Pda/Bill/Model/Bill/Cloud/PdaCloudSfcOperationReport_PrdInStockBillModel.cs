@@ -1,3 +1,5 @@
+using Lanvirex.Application.Pda.Bill.Interface.Bill;
+using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud;
 
 /// <summary>
@@ -98,7 +100,7 @@ public class PdaCloudSfcOperationReport_PrdInStockBillModel : PdaCloudBillModelB
         {
             // Stock in: warehouse, lot and dates stay in the summary key, so each distinct
             // combination becomes its own receipt line.
-            OpType = BarOpType.StockIn;
+            OpType = BarOpType.入库;
             // RuleId must agree with the BillLink source and destination keys below.
             RuleId = "SFC_OPTRPT2INSTOCK";
         }

@@ -126,7 +126,7 @@ public class PdaCloudStkInStockBillModel(
     {
         public BillParams()
         {
-            OpType = BarOpType.分组相同;
+            OpType = BarOpType.入库;
             IsOverSourceQty = true;
             IsOverSourceItem = true;
         }

@@ -125,7 +125,7 @@ public class PdaCloudStkInStock_PurMrbBillModel(
     {
         public BillParams()
         {
-            OpType = BarOpType.分组不同;
+            OpType = BarOpType.出库;
 
             // Must match the pairing in Key and in BillLink's source and destination forms.
             RuleId = "STK_InStock-PUR_MRB";

@@ -2,18 +2,11 @@ using System.Data;
 using Furion.Localization;
 using Magicodes.ExporterAndImporter.Core.Extension;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Configuration.K3Cloud;
-using Lanvirex.Application.Pda.Bill.Dtos.Pda;
-using Lanvirex.Application.Pda.Bill.Dtos.Rationed;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 using Lanvirex.Application.Pda.Bill.Model.Bill.Cloud;
-using Lanvirex.Application.Pda.Constants;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Enumerate;
 using Lanvirex.Application.Service.Pda;
-using Lanvirex.Application.Service.PostOperationProcessor;
-using Lanvirex.Application.Util;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;
 
@@ -133,7 +126,7 @@ public class PdaCloudStkMisDeliveryBillModel : PdaCloudBillModelBase
         {
             // An issue writes barcode stock off, which is the opposite of the receipt bill's
             // WriteOn.
-            OpType = BarOpType.WriteOff;
+            OpType = BarOpType.出库;
             // Quantity and items may exceed the source, since this bill is keyed in by hand and
             // has no source document (SourceKey is empty).
             IsOverSourceQty = true;

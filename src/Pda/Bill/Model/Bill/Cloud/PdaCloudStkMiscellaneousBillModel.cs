@@ -124,7 +124,7 @@ public class PdaCloudStkMiscellaneousBillModel(
     {
         public BillParams()
         {
-            OpType = BarOpType.分组相同;
+            OpType = BarOpType.入库;
             IsOverSourceQty = true;
             IsOverSourceItem = true;
         }

@@ -2,18 +2,11 @@ using System.Data;
 using Furion.Localization;
 using Magicodes.ExporterAndImporter.Core.Extension;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Configuration.K3Cloud;
-using Lanvirex.Application.Pda.Bill.Dtos.Pda;
-using Lanvirex.Application.Pda.Bill.Dtos.Rationed;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 using Lanvirex.Application.Pda.Bill.Model.Bill.Cloud;
-using Lanvirex.Application.Pda.Constants;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Enumerate;
 using Lanvirex.Application.Service.Pda;
-using Lanvirex.Application.Service.PostOperationProcessor;
-using Lanvirex.Application.Util;
 using Lanvirex.Core.Enum;
 using Lanvirex.Core.Extension;
 
@@ -120,7 +113,7 @@ public class PdaCloudStkOemInStockBillModel : PdaCloudBillModelBase
         public BillParams()
         {
             // A receipt writes stock on to the barcodes, the reverse of the miscellaneous issue.
-            OpType = BarOpType.WriteOn;
+            OpType = BarOpType.入库;
             // With no source bill (empty SourceKey), scanned quantity and items are not capped by
             // a source document.
             IsOverSourceQty = true;

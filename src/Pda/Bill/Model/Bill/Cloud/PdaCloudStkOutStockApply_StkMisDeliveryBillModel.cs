@@ -120,7 +120,7 @@ public class PdaCloudStkOutStockApply_StkMisDeliveryBillModel : PdaCloudBillMode
             // Out marks this as an issue that takes stock out; RuleId names the ERP conversion
             // rule from outbound request to miscellaneous issue and must match the one configured
             // there.
-            OpType = BarOpType.Out;
+            OpType = BarOpType.出库;
             RuleId = "STK_OutStockApplyToSTK_MisDelivery";
         }
     }
@@ -143,7 +143,7 @@ public class PdaCloudStkOutStockApply_StkMisDeliveryBillModel : PdaCloudBillMode
                 // The lookup mappings copy FID, FNumber and FName from the chosen organisation
                 // into OrgId, OrgNumber and OrgName, the same keys BillDataInitialization fills by
                 // default.
-                Fieldname = "orgName", Caption = Furion.Localization.L.Text["组织"], Type = "lookup", Readonly = false, IsShow = true,
+                Fieldname = "orgName", Caption = L.Text["组织"], Type = "lookup", Readonly = false, IsShow = true,
                 Lookup = new PdaLookup
                 {
                     LookupKey = "ORG_Organizations",
@@ -156,10 +156,10 @@ public class PdaCloudStkOutStockApply_StkMisDeliveryBillModel : PdaCloudBillMode
                     }
                 }
             },
-            new PdaColumn { Fieldname = "date", Caption = Furion.Localization.L.Text["日期"], Type = "date", Readonly = false, IsShow = true, FieldDataKey = "ScanHead.Date" },
+            new PdaColumn { Fieldname = "date", Caption = L.Text["日期"], Type = "date", Readonly = false, IsShow = true, FieldDataKey = "ScanHead.Date" },
             new PdaColumn
             {
-                Fieldname = "pickerName", Caption = Furion.Localization.L.Text["领料人"], Type = "lookup", Readonly = false, IsShow = true,
+                Fieldname = "pickerName", Caption = L.Text["领料人"], Type = "lookup", Readonly = false, IsShow = true,
                 Lookup = new PdaLookup
                 {
                     LookupKey = "BD_NEWSTAFF",
@@ -173,7 +173,7 @@ public class PdaCloudStkOutStockApply_StkMisDeliveryBillModel : PdaCloudBillMode
                     }
                 }
             },
-            new PdaColumn { Fieldname = "note", Caption = Furion.Localization.L.Text["备注"], Type = "string", Readonly = false, IsShow = true, FieldDataKey = "ScanHead.Note" }
+            new PdaColumn { Fieldname = "note", Caption = L.Text["备注"], Type = "string", Readonly = false, IsShow = true, FieldDataKey = "ScanHead.Note" }
         };
 
         /// <summary>
@@ -182,13 +182,13 @@ public class PdaCloudStkOutStockApply_StkMisDeliveryBillModel : PdaCloudBillMode
         /// </summary>
         public List<PdaColumn> Barcode => new()
         {
-            new PdaColumn { Fieldname = "id", Caption = Furion.Localization.L.Text["条形码内码"], Type = "string", Readonly = true, IsShow = false },
-            new PdaColumn { Fieldname = "barcode", Caption = Furion.Localization.L.Text["条形码"], Type = "string", Readonly = true, IsShow = true },
-            new PdaColumn { Fieldname = "materialNumber", Caption = Furion.Localization.L.Text["物料代码"], Type = "string", Readonly = true, IsShow = true },
-            new PdaColumn { Fieldname = "materialName", Caption = Furion.Localization.L.Text["物料名称"], Type = "string", Readonly = true, IsShow = true },
-            new PdaColumn { Fieldname = "stockName", Caption = Furion.Localization.L.Text["仓库名称"], Type = "string", Readonly = true, IsShow = true },
-            new PdaColumn { Fieldname = "scanQty", Caption = Furion.Localization.L.Text["数量"], Type = "number", Readonly = false, IsShow = true, FieldDataKey = "BarcodeList.ScanQty" },
-            new PdaColumn { Fieldname = "qty", Caption = Furion.Localization.L.Text["条码数量"], Type = "number", Readonly = true, IsShow = true }
+            new PdaColumn { Fieldname = "id", Caption = L.Text["条形码内码"], Type = "string", Readonly = true, IsShow = false },
+            new PdaColumn { Fieldname = "barcode", Caption = L.Text["条形码"], Type = "string", Readonly = true, IsShow = true },
+            new PdaColumn { Fieldname = "materialNumber", Caption = L.Text["物料代码"], Type = "string", Readonly = true, IsShow = true },
+            new PdaColumn { Fieldname = "materialName", Caption = L.Text["物料名称"], Type = "string", Readonly = true, IsShow = true },
+            new PdaColumn { Fieldname = "stockName", Caption = L.Text["仓库名称"], Type = "string", Readonly = true, IsShow = true },
+            new PdaColumn { Fieldname = "scanQty", Caption = L.Text["数量"], Type = "number", Readonly = false, IsShow = true, FieldDataKey = "BarcodeList.ScanQty" },
+            new PdaColumn { Fieldname = "qty", Caption = L.Text["条码数量"], Type = "number", Readonly = true, IsShow = true }
         };
 
         /// <summary>
@@ -197,9 +197,9 @@ public class PdaCloudStkOutStockApply_StkMisDeliveryBillModel : PdaCloudBillMode
         public PdaBillLink BillLink => new()
         {
             SourceKey = "STK_OutStockApply",
-            SourceTitle = Furion.Localization.L.Text["出库申请单"],
+            SourceTitle = L.Text["出库申请单"],
             DestKey = "STK_MisDelivery",
-            DestTitle = Furion.Localization.L.Text["其他出库单"],
+            DestTitle = L.Text["其他出库单"],
             Rob = 1
         };
 

@@ -176,7 +176,7 @@ public class PdaCloudStkTransferApply_StkTransferDirectBillModel : PdaCloudBillM
             {
                 // Both organisations are read-only here, so the transfer-out organisation has no
                 // default in BillDataInitialization and is not set from this screen.
-                Fieldname = "outOrgName", Caption = Furion.Localization.L.Text["调出组织"], Type = "lookup", Readonly = true, IsShow = true,
+                Fieldname = "outOrgName", Caption = L.Text["调出组织"], Type = "lookup", Readonly = true, IsShow = true,
                 Lookup = new PdaLookup
                 {
                     LookupKey = "ORG_Organizations",
@@ -191,7 +191,7 @@ public class PdaCloudStkTransferApply_StkTransferDirectBillModel : PdaCloudBillM
             },
             new PdaColumn
             {
-                Fieldname = "orgName", Caption = Furion.Localization.L.Text["调入组织"], Type = "lookup", Readonly = true, IsShow = true,
+                Fieldname = "orgName", Caption = L.Text["调入组织"], Type = "lookup", Readonly = true, IsShow = true,
                 Lookup = new PdaLookup
                 {
                     LookupKey = "ORG_Organizations",
@@ -204,7 +204,7 @@ public class PdaCloudStkTransferApply_StkTransferDirectBillModel : PdaCloudBillM
                     }
                 }
             },
-            new PdaColumn { Fieldname = "date", Caption = Furion.Localization.L.Text["日期"], Type = "date", Readonly = false, IsShow = true, FieldDataKey = "ScanHead.Date" }
+            new PdaColumn { Fieldname = "date", Caption = L.Text["日期"], Type = "date", Readonly = false, IsShow = true, FieldDataKey = "ScanHead.Date" }
         };
 
         /// <summary>
@@ -213,13 +213,13 @@ public class PdaCloudStkTransferApply_StkTransferDirectBillModel : PdaCloudBillM
         /// </summary>
         public List<PdaColumn> Barcode => new()
         {
-            new PdaColumn { Fieldname = "id", Caption = Furion.Localization.L.Text["条形码内码"], Type = "string", Readonly = true, IsShow = false },
-            new PdaColumn { Fieldname = "barcode", Caption = Furion.Localization.L.Text["条形码"], Type = "string", Readonly = true, IsShow = true },
-            new PdaColumn { Fieldname = "materialNumber", Caption = Furion.Localization.L.Text["物料代码"], Type = "string", Readonly = true, IsShow = true },
-            new PdaColumn { Fieldname = "materialName", Caption = Furion.Localization.L.Text["物料名称"], Type = "string", Readonly = true, IsShow = true },
+            new PdaColumn { Fieldname = "id", Caption = L.Text["条形码内码"], Type = "string", Readonly = true, IsShow = false },
+            new PdaColumn { Fieldname = "barcode", Caption = L.Text["条形码"], Type = "string", Readonly = true, IsShow = true },
+            new PdaColumn { Fieldname = "materialNumber", Caption = L.Text["物料代码"], Type = "string", Readonly = true, IsShow = true },
+            new PdaColumn { Fieldname = "materialName", Caption = L.Text["物料名称"], Type = "string", Readonly = true, IsShow = true },
             new PdaColumn
             {
-                Fieldname = "stockName", Caption = Furion.Localization.L.Text["调出仓库名称"], Type = "lookup", Readonly = false, IsShow = true,
+                Fieldname = "stockName", Caption = L.Text["调出仓库名称"], Type = "lookup", Readonly = false, IsShow = true,
                 Lookup = new PdaLookup
                 {
                     LookupKey = "BD_StockStockLoc",
@@ -235,10 +235,10 @@ public class PdaCloudStkTransferApply_StkTransferDirectBillModel : PdaCloudBillM
                     }
                 }
             },
-            new PdaColumn { Fieldname = "stockLocName", Caption = Furion.Localization.L.Text["调出仓位名称"], Type = "string", Readonly = true, IsShow = true },
+            new PdaColumn { Fieldname = "stockLocName", Caption = L.Text["调出仓位名称"], Type = "string", Readonly = true, IsShow = true },
             new PdaColumn
             {
-                Fieldname = "dcStockName", Caption = Furion.Localization.L.Text["调入仓库名称"], Type = "lookup", Readonly = false, IsShow = true,
+                Fieldname = "dcStockName", Caption = L.Text["调入仓库名称"], Type = "lookup", Readonly = false, IsShow = true,
                 Lookup = new PdaLookup
                 {
                     LookupKey = "BD_StockStockLoc",
@@ -254,17 +254,17 @@ public class PdaCloudStkTransferApply_StkTransferDirectBillModel : PdaCloudBillM
                     }
                 }
             },
-            new PdaColumn { Fieldname = "dcStockLocName", Caption = Furion.Localization.L.Text["调入仓位名称"], Type = "string", Readonly = true, IsShow = true },
-            new PdaColumn { Fieldname = "scanQty", Caption = Furion.Localization.L.Text["数量"], Type = "number", Readonly = false, IsShow = true, FieldDataKey = "BarcodeList.ScanQty" },
-            new PdaColumn { Fieldname = "qty", Caption = Furion.Localization.L.Text["条码数量"], Type = "number", Readonly = true, IsShow = true }
+            new PdaColumn { Fieldname = "dcStockLocName", Caption = L.Text["调入仓位名称"], Type = "string", Readonly = true, IsShow = true },
+            new PdaColumn { Fieldname = "scanQty", Caption = L.Text["数量"], Type = "number", Readonly = false, IsShow = true, FieldDataKey = "BarcodeList.ScanQty" },
+            new PdaColumn { Fieldname = "qty", Caption = L.Text["条码数量"], Type = "number", Readonly = true, IsShow = true }
         };
 
         public PdaBillLink BillLink => new()
         {
             SourceKey = "STK_TRANSFERAPPLY",
-            SourceTitle = Furion.Localization.L.Text["调拨申请单"],
+            SourceTitle = L.Text["调拨申请单"],
             DestKey = "STK_TransferDirect",
-            DestTitle = Furion.Localization.L.Text["直接调拨单"],
+            DestTitle = L.Text["直接调拨单"],
             Rob = 1
         };
 

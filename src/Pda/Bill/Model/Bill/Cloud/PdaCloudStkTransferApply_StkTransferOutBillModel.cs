@@ -121,7 +121,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             {
                 // Scanned rows are submitted as a bill, pushed from the source request by this
                 // rule.
-                OpType = BarOpType.Submit;
+                OpType = BarOpType.出库;
                 RuleId = "STK_TRANSFERAPPLY-STK_TRANSFEROUT";
             }
         }

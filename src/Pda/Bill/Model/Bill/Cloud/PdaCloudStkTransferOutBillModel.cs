@@ -7,7 +7,6 @@ using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Core.Enum;
-using Lanvirex.Public.Model;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud;
 
@@ -158,7 +157,7 @@ public class PdaCloudStkTransferOutBillModel(IServiceProvider serviceProvider, K
     {
         public BillParams()
         {
-            OpType = BarOpType.赋值模式;
+            OpType = BarOpType.出库;
             IsOverSourceQty = true;
             IsOverSourceItem = true;
         }

@@ -6,7 +6,6 @@ using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Core.Enum;
-using Lanvirex.Public.Model;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud;
 
@@ -110,7 +109,7 @@ public class
     {
         public BillParams()
         {
-            OpType = BarOpType.引用模式;
+            OpType = BarOpType.入库;
             RuleId = "STK_TRANSFEROUT-STK_TRANSFERIN";
         }
     }

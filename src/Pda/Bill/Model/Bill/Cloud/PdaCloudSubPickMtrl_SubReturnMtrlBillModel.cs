@@ -139,7 +139,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             {
                 // Returns are marked as a Move operation, unlike the two bill types built from the
                 // material list, which use InStock.
-                OpType = Core.Enum.BarOpType.Move;
+                OpType = BarOpType.入库;
                 RuleId = "SUB_Pick_Return";
             }
 

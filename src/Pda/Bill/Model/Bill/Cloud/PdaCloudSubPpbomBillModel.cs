@@ -5,22 +5,14 @@ using Furion.FriendlyException;
 using Furion.Localization;
 using Kingdee.CDP.WebApi.SDK;
 using Magicodes.IE.Core;
-using Magicodes.IE.Excel;
 using Mapster;
 using Microsoft.AspNetCore.Http;
 using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Option;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
-using Lanvirex.Application.Pda.Bill.Model.Bill.Storage;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.EntityBase.Bill;
-using Lanvirex.Application.Pda.Task;
 using Lanvirex.Application.Service;
-using Lanvirex.Core.Attributes;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
-using Lanvirex.Core.Helper;
-using Lanvirex.Core.NEvent.Model.Output;
 using Newtonsoft.Json;
 using NewLife;
 using NewLife.Log;
@@ -32,6 +24,7 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
+using Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 using static Yitter.IdGenerator.YitIdHelper;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud;
@@ -90,9 +83,9 @@ public class PdaCloudSubPpbomBillModel : PdaCloudBillModelBase
 
         // The assembly operator defaults to the logged-in user. The operator lookup in the head
         // can replace it through the OperatorId, OperatorNumber and OperatorName mappings.
-        SetScanHeadValue(billData.TranId, "OperatorId", cud.UserId);
-        SetScanHeadValue(billData.TranId, "OperatorNumber", cud.Account);
-        SetScanHeadValue(billData.TranId, "OperatorName", cud.RealName);
+        SetScanHeadValue(billData.TranId, "OperatorId", _userManager.UserId);
+        SetScanHeadValue(billData.TranId, "OperatorNumber", _userManager.Account);
+        SetScanHeadValue(billData.TranId, "OperatorName", _userManager.RealName);
     }
 
 
@@ -120,13 +113,13 @@ public class PdaCloudSubPpbomBillModel : PdaCloudBillModelBase
                 // A scanned value is tried as a box barcode first and only then as a single
                 // product barcode, so one field accepts both. Deleted and scrapped (报废) codes are
                 // ignored in both lookups.
-                var package = dbTrans.Change<BarPackage>().AsQueryable().Where(b => b.PackageBarcode == value && b.IsDelete == false && b.Status != BarcodeStatusEnum.报废).First();
+                var package = dbTrans.Change<BarPackage>().AsQueryable().Where(b => b.PackageBarcode == value && b.IsDelete == false && b.Status != (int)BarPackageStatus.已作废).First();
                 if (package != null)
                 {
                     // Every live barcode in the box must share one material, and that material
                     // must be the order's product material. A box holding two materials is
                     // rejected outright.
-                    var packageMaterials = dbTrans.AsQueryable().Where(b => b.ParentPackageId == package.Id && b.IsDelete == false && b.Status != BarcodeStatusEnum.报废).Select(s => s.MaterialId).Distinct().ToList();
+                    var packageMaterials = dbTrans.AsQueryable().Where(b => b.ParentPackageId == package.Id && b.IsDelete == false && b.Status != BarcodeStatus.报废).Select(s => s.MaterialId).Distinct().ToList();
 
                     if (packageMaterials.Count > 1)
                     {
@@ -142,7 +135,7 @@ public class PdaCloudSubPpbomBillModel : PdaCloudBillModelBase
                 {
                     // A single barcode must match both the material id and the material number
                     // stored on the scan head. If either one differs, the scan is rejected.
-                    var exists = dbTrans.AsQueryable().Any(b => b.Barcode == value && b.IsDelete == false && b.Status != BarcodeStatusEnum.报废 && b.MaterialId == productMaterialId && b.MaterialNumber == productMaterialNumber);
+                    var exists = dbTrans.AsQueryable().Any(b => b.Barcode == value && b.IsDelete == false && b.Status != BarcodeStatus.报废 && b.MaterialId == productMaterialId && b.MaterialNumber == productMaterialNumber);
                     if (!exists)
                     {
                         throw Oops.Bah("扫描的SN号[" + value + "]与生产订单信息不匹配，请重新扫描");
@@ -491,8 +484,8 @@ public class PdaCloudSubPpbomBillModel : PdaCloudBillModelBase
                             IsDelete = false,
                             IsForbid = false,
                             CreateTime = DateTime.Now,
-                            CreateUserId = cud.UserId,
-                            CreateUserName = cud.RealName,
+                            CreateUserId = _userManager.UserId,
+                            CreateUserName = _userManager.RealName,
                             OperatorId = billData.ScanHead.Properties["operatorId"]?.ToString() ?? "",
                             OperatorNumber = billData.ScanHead.Properties["OperatorNumber"]?.ToString() ?? "",
                             OperatorName = billData.ScanHead.Properties["OperatorName"]?.ToString() ?? "",

@@ -123,7 +123,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
         {
             public BillParams()
             {
-                OpType = Core.Enum.BarOpType.InStock;
+                OpType = BarOpType.出库;
                 // This is the only one of the three bill types that sets IsOverSourceQty, so extra
                 // issues may exceed the source quantity.
                 IsOverSourceQty = true;

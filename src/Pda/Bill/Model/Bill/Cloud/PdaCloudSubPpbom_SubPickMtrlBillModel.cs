@@ -126,7 +126,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             public BillParams()
             {
                 // Unlike the extra issue bill, IsOverSourceQty is not set here.
-                OpType = Core.Enum.BarOpType.InStock;
+                OpType = BarOpType.出库;
                 RuleId = "SUB_PPBOM_Pick";
             }
 

@@ -88,7 +88,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
         {
             public BillParams()
             {
-                OpType = BarOpType.入库上架;
+                OpType = BarOpType.入库;
                 IsOverSourceQty = true;
                 RuleId = "SUB_PPBOM2RETURNMTRL";
             }

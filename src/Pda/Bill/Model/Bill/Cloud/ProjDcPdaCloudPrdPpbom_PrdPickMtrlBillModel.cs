@@ -230,7 +230,7 @@ public class ProjDcPdaCloudPrdPpbom_PrdPickMtrlBillModel : PdaCloudPrdPpbom_PrdP
             // The source bill is reloaded by id first, which runs AfterSetSourceInfo and rebuilds
             // the ERP mould and operator lists; the saved head, extend args and stock info then
             // overwrite that state, restoring the earlier match ticks and PDA scans.
-            SelectLookupData(billData.TranId, "ProjDcPRD_PPBOM_PRD_PickMtrl(PRD_PPBOM2PICKMTRL_NORMAL)", temData.ScanHead.SourceBillId, "SourceInfo", Lanvirex.Application.Pda.Enum.QueryType.Id);
+            SelectLookupData(billData.TranId, "ProjDcPRD_PPBOM_PRD_PickMtrl(PRD_PPBOM2PICKMTRL_NORMAL)", temData.ScanHead.SourceBillId, "SourceInfo", QueryType.Id);
             billData.ScanHead = temData.ScanHead;
             billData.ExtendArgs = temData.ExtendArgs;
             billData.StockInfo = temData.StockInfo;

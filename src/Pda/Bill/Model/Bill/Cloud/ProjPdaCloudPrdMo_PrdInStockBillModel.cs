@@ -29,7 +29,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
         /// <summary>
         /// 单据类型
         /// </summary>
-        public override BarOpType OpType => BarOpType.OP_INSTOCK;
+        public override BarOpType OpType => BarOpType.入库;
         /// <summary>
         /// The schema instance is created once per model and reused, while each of its list
         /// properties builds a fresh list on every read.

@@ -25,7 +25,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
         /// <summary>
         /// 单据类型
         /// </summary>
-        public override BarOpType OpType => BarOpType.OP_PICKMTRL;
+        public override BarOpType OpType => BarOpType.出库;
 
         /// <summary>
         /// Only this schema instance is exposed through BillSchema. The nested class is private,
@@ -173,7 +173,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             }
             // The source order is reloaded by the id saved earlier, so the scanning can carry on
             // against the same usage list.
-            SelectLookupData(billData.TranId, "PRD_PPBOM_PRD_PickMtrl(PRD_PPBOM2PICKMTRL_NORMAL)", tempData!.ScanHead.SourceBillId, "SourceInfo", Lanvirex.Application.Pda.Enum.QueryType.Id);
+            SelectLookupData(billData.TranId, "PRD_PPBOM_PRD_PickMtrl(PRD_PPBOM2PICKMTRL_NORMAL)", tempData!.ScanHead.SourceBillId, "SourceInfo", QueryType.Id);
             //防止提交前数据没有保存
             SetScanHeadValue(billData.TranId, "CheckMoNo", tempData.ScanHead["CheckMoNo"]!);
             // The stock info is restored from the saved bill rather than kept from the base

@@ -37,7 +37,7 @@ public class PdaWise0_10BillModel : PdaWiseBillModelBase
         {
             // Differs from the red receipt and sales shipment models, which use Type2, and also
             // asks the user to pick the first stock.
-            OpType = BarOpType.Type1;
+            OpType = BarOpType.入库;
             FirstStockType = FirstStockType.Select;
             // Scanned quantities and items may exceed the source document.
             IsOverSourceQty = true;

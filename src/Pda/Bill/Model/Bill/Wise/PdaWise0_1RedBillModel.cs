@@ -37,7 +37,7 @@ public class PdaWise0_1RedBillModel : PdaWiseBillModelBase
         {
             // Unlike the other receipt, no FirstStockType is set here, so the base default
             // applies.
-            OpType = BarOpType.Type2;
+            OpType = BarOpType.出库;
             IsOverSourceQty = true;
             IsOverSourceItem = true;
         }

@@ -34,7 +34,7 @@ public class PdaWise0_21BillModel : PdaWiseBillModelBase
     {
         public BillParams()
         {
-            OpType = BarOpType.Type2;
+            OpType = BarOpType.出库;
             IsOverSourceQty = true;
             IsOverSourceItem = true;
         }

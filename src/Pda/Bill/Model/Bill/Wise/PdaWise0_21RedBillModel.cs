@@ -1,7 +1,6 @@
 using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Application.Pda.Bill.Service;
 using NewLife.Log;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise;
@@ -288,7 +287,7 @@ public class PdaWise0_21RedBillModel : PdaWiseBillModelBase
         {
             // A red delivery brings goods back, so the scan is an inbound operation and the first
             // warehouse is chosen by the user.
-            OpType = Lanvirex.Core.Enum.BarOpType.inPut;
+            OpType = BarOpType.入库;
             FirstStockType = Enum.FirstStockType.Select;
             // Scans may exceed the source quantity and may include items not on the source.
             IsOverSourceQty = true;

@@ -1,6 +1,5 @@
 using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Pda.Bill.Service;
 using Lanvirex.Application.Pda.Contract;
 using NewLife.Log;
 
@@ -240,7 +239,7 @@ public class PdaWise0_24BillModel : PdaWiseBillModelBase
         public BillParams()
         {
             // Issuing sends stock out, so the scan is an outbound operation.
-            OpType = Lanvirex.Core.Enum.BarOpType.outPut;
+            OpType = BarOpType.出库;
             IsOverSourceQty = true;
             IsOverSourceItem = true;
         }

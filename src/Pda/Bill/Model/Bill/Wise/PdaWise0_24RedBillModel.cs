@@ -1,6 +1,5 @@
 using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
-using Lanvirex.Application.Pda.Bill.Service;
 using Lanvirex.Application.Pda.Contract;
 using NewLife.Log;
 
@@ -234,7 +233,7 @@ public class PdaWise0_24RedBillModel : PdaWiseBillModelBase
         {
             // Returned material comes back into stock, so the scan is inbound and the user picks
             // the first warehouse.
-            OpType = Lanvirex.Core.Enum.BarOpType.inPut;
+            OpType = BarOpType.入库;
             FirstStockType = Enum.FirstStockType.Select;
             IsOverSourceQty = true;
             IsOverSourceItem = true;

@@ -3,7 +3,6 @@ using Admin.NET.Core.Service;
 using Furion.FriendlyException;
 using Furion.JsonSerialization;
 using Furion.Localization;
-using Furion.TaskScheduler;
 using Mapster;
 using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Extension;
@@ -11,8 +10,6 @@ using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Enum;
-using Lanvirex.Application.Pda.Response.Bill;
-using Lanvirex.Core.Common;
 using Lanvirex.Core.Enum;
 using Newtonsoft.Json;
 using System.Collections.Generic;
@@ -105,7 +102,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
 		{
 			public BillParams()
 			{
-				this.OpType = BarOpType.Custom;
+				this.OpType = BarOpType.出库;
 				// Over-quantity and over-item are allowed because SourceKey "0" means there is no
 				// source bill to limit them.
 				IsOverSourceQty = true;

@@ -3,7 +3,6 @@ using Admin.NET.Core.Service;
 using Furion.FriendlyException;
 using Furion.JsonSerialization;
 using Furion.Localization;
-using Furion.TaskScheduler;
 using Mapster;
 using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Extension;
@@ -11,8 +10,6 @@ using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Enum;
-using Lanvirex.Application.Pda.Response.Bill;
-using Lanvirex.Core.Common;
 using Lanvirex.Core.Enum;
 using Newtonsoft.Json;
 using System.Collections.Generic;
@@ -96,7 +93,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
 			{
 				// Quantities are typed in by the user, and a stock must be selected before
 				// scanning.
-				OpType = BarOpType.Input;
+				OpType = BarOpType.入库;
 				FirstStockType= FirstStockType.Select;
 				IsOverSourceQty = true;
 				IsOverSourceItem = true;

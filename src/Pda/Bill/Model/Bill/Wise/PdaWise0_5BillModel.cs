@@ -135,7 +135,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
             public BillParams()
             {
                 // In: barcodes are counted into stock.
-                OpType = BarOpType.In; //单据操作方式
+                OpType = BarOpType.入库; //单据操作方式
                 FirstStockType = FirstStockType.Select;//入入类型单据，默认条码库存位置选择第一个，数量全部汇总到第一个条码库存。盘点时可以选择条码库存。
                 IsOverSourceQty = true;  //是否允许超过来源单的数量。
                 IsOverSourceItem = true; //是否允许超过来源单的物料输入。

@@ -165,7 +165,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
             {
                 // Out: barcodes are issued from stock. FirstStockType is left at the base default
                 // here.
-                OpType = BarOpType.Out; //单据操作方式
+                OpType = BarOpType.出库; //单据操作方式
                 // Quantity and materials may exceed what the source order lists.
                 IsOverSourceQty = true;  //是否允许超过来源单的数量。
                 IsOverSourceItem = true; //是否允许超过来源单的物料输入。

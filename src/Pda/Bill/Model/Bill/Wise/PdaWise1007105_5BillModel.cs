@@ -1,3 +1,6 @@
+using Lanvirex.Application.Pda.Bill.Interface.Bill;
+using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
+using Lanvirex.Application.Pda.Enum;
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
 {
     /// <summary>
@@ -126,7 +129,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
             {
                 // Ties this model to the finished-goods receipt operation for outsourced
                 // processing; 1007105_72 uses WxProductionCheck instead.
-                OpType = Core.Enum.BarOpType.WxProductionStockInOrder;
+                OpType = BarOpType.入库;
                 FirstStockType = Enum.FirstStockType.Select;
             }
         }

@@ -1,4 +1,7 @@
 using Lanvirex.Application.Adapter.K3Wise;
+using Lanvirex.Application.Pda.Bill.Interface.Bill;
+using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
+using Lanvirex.Application.Pda.Enum;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
 {

@@ -49,7 +49,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
             {
                 // This is Plus, while the sales red job uses Subtra. Changing it changes how scans
                 // are counted against the stock the source bill recorded.
-                OpType = BarOpType.Plus;
+                OpType = BarOpType.出库;
             }
         }
         /// <summary>

@@ -45,7 +45,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
             {
                 // Subtra, unlike the purchase red job's Plus. This sets how scans are counted
                 // against the shipped quantity.
-                OpType = BarOpType.Subtra;
+                OpType = BarOpType.入库;
 
                 // The user picks the first stock instead of having it filled in.
                 FirstStockType = Pda.Enum.FirstStockType.Select;

@@ -22,7 +22,7 @@ public class PdaWise551_2BillModel : PdaWiseBillModelBase
         public BillParams()
         {
             // 远程操作类型
-            OpType = BarOpType.CallRemote;
+            OpType = BarOpType.入库;
             // 首笔分录默认仓库   对货主生效  可不配置
             FirstStockType = FirstStockType.Select;
         }

@@ -1,4 +1,7 @@
 using Newtonsoft.Json;
+using Lanvirex.Application.Pda.Bill.Interface.Bill;
+using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
+using Lanvirex.Application.Pda.Enum;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
 {
@@ -403,7 +406,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
             public BillParams()
             {
                 // This form uses The_increase, while the receiving-notice model uses The_none.
-                OpType = BarOpType.The_increase;
+                OpType = BarOpType.入库;
                 // The first warehouse is chosen with the Select mode.
                 FirstStockType = FirstStockType.Select;
             }

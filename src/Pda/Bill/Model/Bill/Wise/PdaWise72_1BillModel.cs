@@ -115,7 +115,7 @@ public class PdaWise72_1BillModel : PdaWiseBillModelBase
         {
             // SubSourceQty consumes the notice's remaining quantity as barcodes are scanned into
             // the receipt.
-            OpType = BarOpType.SubSourceQty;
+            OpType = BarOpType.入库;
             FirstStockType = FirstStockType.Select;
         }
     }

@@ -123,7 +123,7 @@ public class PdaWise72_5BillModel : PdaWiseBillModelBase
     {
         public BillParams()
         {
-            OpType = BarOpType.SubSourceQty;
+            OpType = BarOpType.入库;
             FirstStockType = FirstStockType.Select;
         }
     }

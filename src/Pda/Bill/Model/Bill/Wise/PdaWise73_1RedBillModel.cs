@@ -63,7 +63,7 @@ public class PdaWise73_1RedBillModel : PdaWiseBillModelBase
         newRow["FBatchNo__1"] = summaryInfo.Values.BatchNo;
         // A missing produce date is written as DBNull rather than null, because a DataRow column
         // rejects a plain null.
-        newRow["FKFDate__1"] = summaryInfo.Values.ProduceDate ?? DBNull.Value;
+        newRow["FKFDate__1"] = (object)summaryInfo.Values.ProduceDate ?? DBNull.Value;
         newRow["FKFPeriod__1"] = summaryInfo.Values.ExpPeriod;
         // Red-letter bills carry negative quantities: a scan of 5 is submitted as -5, matching Rob
         // = -1 in the bill link.
@@ -138,7 +138,7 @@ public class PdaWise73_1RedBillModel : PdaWiseBillModelBase
         {
             // Returned material is booked as inbound here even though quantities are negated on
             // submit.
-            OpType = Core.Enum.BarOpType.Inbound;
+            OpType = BarOpType.出库;
         }
     }
 

@@ -54,7 +54,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
             newRow["FSourceBillNo__1"] = summaryInfo.Values.SourceBillNo;
             newRow["FBatchNo__1"] = summaryInfo.Values.BatchNo;
             // A missing produce date becomes DBNull, since a DataRow column rejects a plain null.
-            newRow["FKFDate__1"] = summaryInfo.Values.ProduceDate ?? DBNull.Value;
+            newRow["FKFDate__1"] = (object)summaryInfo.Values.ProduceDate ?? DBNull.Value;
             newRow["FKFPeriod__1"] = summaryInfo.Values.ExpPeriod;
 
             // Interpolation turns a null value into an empty string, so a missing or empty style
@@ -144,7 +144,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
             public BillParams()
             {
                 // The op type is set to inbound for this shipment bill.
-                OpType = BarOpType.Inbound;
+                OpType = BarOpType.出库;
             }
         }
 

@@ -51,7 +51,7 @@ public class PdaWise82_21RedBillModel : PdaWiseBillModelBase
         newRow["FSourceBillNo__1"] = summaryInfo.Values.SourceBillNo;
         newRow["FBatchNo__1"] = summaryInfo.Values.BatchNo;
         // A missing produce date becomes DBNull, since a DataRow column rejects a plain null.
-        newRow["FKFDate__1"] = summaryInfo.Values.ProduceDate ?? DBNull.Value;
+        newRow["FKFDate__1"] = (object)summaryInfo.Values.ProduceDate ?? DBNull.Value;
         newRow["FKFPeriod__1"] = summaryInfo.Values.ExpPeriod;
 
         // A null or empty style both interpolate to "" and stop the submit.
@@ -132,7 +132,7 @@ public class PdaWise82_21RedBillModel : PdaWiseBillModelBase
         public BillParams()
         {
             // Booked as outbound with negative quantities.
-            OpType = BarOpType.Outbound;
+            OpType = BarOpType.入库;
             // The stock is chosen by the operator rather than taken from elsewhere.
             FirstStockType = FirstStockType.Select;
         }

@@ -23,7 +23,7 @@ public class PdaWise83_21BillModel : PdaWiseBillModelBase
         /// </summary>
         public BillParams()
         {
-            OpType = BarOpType.Download;
+            OpType = BarOpType.出库;
         }
     }
 

@@ -24,7 +24,7 @@ public class PdaWise85_24BillModel : PdaWiseBillModelBase
         /// </summary>
         public BillParams()
         {
-            OpType = BarOpType.Download;
+            OpType = BarOpType.出库;
         }
     }
 

@@ -3,7 +3,6 @@ using Furion.Localization;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Core.Db.Wise;
 using Lanvirex.Core.Enum;
 using System;
 using System.Collections.Generic;
@@ -112,7 +111,7 @@ public class PdaWise85_2BillModel : PdaWiseBillModelBase
         {
             // Add mode with the first warehouse chosen by selection; the warehouse column below is
             // read-only on the barcode list.
-            OpType = BarOpType.Add;
+            OpType = BarOpType.入库;
             FirstStockType = Enum.FirstStockType.Select;
         }
     }

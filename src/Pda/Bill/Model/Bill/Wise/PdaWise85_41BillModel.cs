@@ -3,7 +3,6 @@ using Furion.Localization;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Core.Db.Wise;
 using Lanvirex.Core.Enum;
 using System;
 using System.Collections.Generic;
@@ -243,12 +242,12 @@ public class PdaWise85_41BillModel : PdaWiseBillModelBase
                     LookupDataKey = "BarcodeList.StockName",
                     LookupMappings = new List<PdaLookupMapping>
                     {
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockId),nameof(t_stock.StockId)),
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockNumber),nameof(t_stock.StockNumber)),
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockName),nameof(t_stock.StockName)),
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockLocId),nameof(t_stock.StockLocId)),
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockLocNumber),nameof(t_stock.StockLocNumber)),
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockLocName),nameof(t_stock.StockLocName))
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockId),nameof(PdaBarcodeInfo.StockId)),
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockNumber),nameof(PdaBarcodeInfo.StockNumber)),
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockName),nameof(PdaBarcodeInfo.StockName)),
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockLocId),nameof(PdaBarcodeInfo.StockLocId)),
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockLocNumber),nameof(PdaBarcodeInfo.StockLocNumber)),
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.StockLocName),nameof(PdaBarcodeInfo.StockLocName))
                     }
                 }
             },
@@ -274,12 +273,12 @@ public class PdaWise85_41BillModel : PdaWiseBillModelBase
                     LookupDataKey = "BarcodeList.DcStockName",
                     LookupMappings = new List<PdaLookupMapping>
                     {
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockId),nameof(t_stock.StockId)),
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockNumber),nameof(t_stock.StockNumber)),
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockName),nameof(t_stock.StockName)),
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockLocId),nameof(t_stock.StockLocId)),
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockLocNumber),nameof(t_stock.StockLocNumber)),
-                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockLocName),nameof(t_stock.StockLocName))
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockId),nameof(PdaBarcodeInfo.StockId)),
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockNumber),nameof(PdaBarcodeInfo.StockNumber)),
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockName),nameof(PdaBarcodeInfo.StockName)),
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockLocId),nameof(PdaBarcodeInfo.StockLocId)),
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockLocNumber),nameof(PdaBarcodeInfo.StockLocNumber)),
+                        new PdaLookupMapping(nameof(PdaBarcodeInfo.DcStockLocName),nameof(PdaBarcodeInfo.StockLocName))
                     }
                 }
             },

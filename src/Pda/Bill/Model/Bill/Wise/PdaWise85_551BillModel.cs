@@ -3,7 +3,6 @@ using Furion.Localization;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Bill.Interface.Bill.K3Wise;
 using Lanvirex.Application.Pda.Contract;
-using Lanvirex.Core.Db.Wise;
 using Lanvirex.Core.Enum;
 using System;
 using System.Collections.Generic;

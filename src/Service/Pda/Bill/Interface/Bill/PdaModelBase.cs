@@ -1,19 +1,18 @@
-using Lanvirex.Application.Pda.Base;
+using Lanvirex.Application.Pda.Contract;
 
 namespace Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 
-public class PdaModelBase<T1, T2>
+/// <summary>
+/// 以字段修改(FieldModify)为主的 Pda 模型基类
+/// </summary>
+public abstract class PdaModelBase<TShow, TData> : PdaModelBillBase<TShow, TData> where TShow : PdaShow where TData : IPdaData
 {
-    public virtual string Key { get; set; }
-    public virtual Type DataType { get; set; }
-    public virtual IPdaSchema BillSchema { get; set; }
-    public virtual void Initialization() => throw new NotImplementedException();
-    public virtual void RefreshShow(long tranId) => throw new NotImplementedException();
-    public virtual void BillDataInitialization(IPdaData pdaData) => throw new NotImplementedException();
-    public virtual Task FieldModify(long tranId, string fieldKey, string fieldValue) => throw new NotImplementedException();
-    protected T2 GetPdaData(long tranId) => throw new NotImplementedException();
-    protected object GetPdaShow(long tranId) => throw new NotImplementedException();
-    protected string PackageStatus { get; set; }
-    protected string DataCacheService { get; set; }
-    public PdaModelBase(IServiceProvider serviceProvider) { }
+    protected PdaModelBase(IServiceProvider serviceProvider) : base(serviceProvider)
+    {
+    }
+
+    /// <summary>修改字段</summary>
+    public virtual Task FieldModify(long tranId, string fieldKey, string fieldValue) => Task.CompletedTask;
+
+    public override Task SelectFieldData(long tranId, string fieldKey, string fieldValue) => FieldModify(tranId, fieldKey, fieldValue);
 }

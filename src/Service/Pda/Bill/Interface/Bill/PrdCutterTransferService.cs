@@ -1,10 +1,23 @@
-using Lanvirex.Application;
-using Lanvirex.Core.Entity;
-
 namespace Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 
-public class PrdCutterTransferService
+/// <summary>
+/// 模具刀具调拨单：审核后刀具移到目标库区、库位。
+/// </summary>
+public class PrdCutterTransferService : PrdBaseBillService<PrdCutterTransfer>, ITransient
 {
-    public Task<long> AddAsync(PrdCutterTransfer arg1) => throw new NotImplementedException();
-    public Task AuditAsync(IdsInput arg1) => throw new NotImplementedException();
+    public PrdCutterTransferService(IServiceProvider serviceProvider, SqlSugarRepository<PrdCutterTransfer> rep) : base(serviceProvider, rep)
+    {
+    }
+
+    protected override void OnAfterAudit(PrdCutterTransfer entity)
+    {
+        base.OnAfterAudit(entity);
+        foreach (var entry in entity.Entries ?? Rep.Change<PrdCutterTransferEntry>().GetList(u => u.Id == entity.Id))
+        {
+            var cutter = Rep.Change<EngCutter>().GetFirst(u => u.Id == entry.CutterId) ?? throw Oops.Bah($"模具刀具Id[{entry.CutterId}]不存在");
+            cutter.WhAreaId = entry.DestWhAreaId;
+            cutter.WhLocId = entry.DestWhLocId;
+            Rep.Change<EngCutter>().Update(cutter);
+        }
+    }
 }

@@ -3,7 +3,6 @@ using Admin.NET.Core;
 using Furion;
 using Furion.Localization;
 
-using Magicodes.IE.Excel;
 
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Bill.Model.Bill;

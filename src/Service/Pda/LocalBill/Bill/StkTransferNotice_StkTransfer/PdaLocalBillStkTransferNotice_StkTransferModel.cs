@@ -1,3 +1,4 @@
+using Lanvirex.Application.Bd.Model;
 using Admin.NET.Core;
 using Furion.DatabaseAccessor;
 using Furion.FriendlyException;

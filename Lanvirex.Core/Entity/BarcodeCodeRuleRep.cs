@@ -1,6 +1,0 @@
-namespace Lanvirex.Core.Entity;
-
-public class BarcodeCodeRuleRep
-{
-    public static string Context { get; set; }
-}

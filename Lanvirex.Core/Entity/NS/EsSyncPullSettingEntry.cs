@@ -1,6 +1,0 @@
-namespace Lanvirex.Core.Entity.NS;
-
-public class EsSyncPullSettingEntry
-{
-    public string? RefPullSettingNumber { get; set; }
-}

@@ -1,5 +1,0 @@
-namespace Lanvirex.Core.Entity;
-
-public class OpcInOutBiz
-{
-}

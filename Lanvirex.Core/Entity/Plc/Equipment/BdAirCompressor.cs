@@ -1,5 +1,0 @@
-namespace Lanvirex.Core.Entity.Plc.Equipment;
-
-public class BdAirCompressor
-{
-}

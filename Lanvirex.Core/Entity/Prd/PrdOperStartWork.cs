@@ -1,6 +1,0 @@
-namespace Lanvirex.Core.Entity.Prd;
-
-public class PrdOperStartWork
-{
-    public long Id { get; set; }
-}

@@ -1,5 +1,0 @@
-namespace Lanvirex.Core.Entity.Qm;
-
-public class BdInspectMaterialCategory
-{
-}

@@ -1,6 +1,0 @@
-namespace Lanvirex.Core.Entity;
-
-public class QmInspectPlanDataSource
-{
-    public static string Customer { get; set; }
-}

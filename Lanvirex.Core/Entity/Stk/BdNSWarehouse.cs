@@ -1,5 +1,0 @@
-namespace Lanvirex.Core.Entity.Stk;
-
-public class BdNSWarehouse
-{
-}

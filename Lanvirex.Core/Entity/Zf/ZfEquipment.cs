@@ -1,5 +1,0 @@
-namespace Lanvirex.Core.Entity.Zf;
-
-public class ZfEquipment
-{
-}

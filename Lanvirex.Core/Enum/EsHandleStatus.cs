@@ -1,6 +1,0 @@
-namespace Lanvirex.Core.Enum;
-
-public enum EsHandleStatus
-{
-    Success,
-}

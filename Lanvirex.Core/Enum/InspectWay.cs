@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace Lanvirex.Core.Enum;
+
+/// <summary>检验方式</summary>
+public enum InspectWay
+{
+    [Description("全检")] Full,
+    [Description("抽检")] Sampling,
+    [Description("程度明细")] Detailed_Degree,
+}

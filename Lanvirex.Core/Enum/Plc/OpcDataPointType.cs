@@ -1,6 +1,0 @@
-namespace Lanvirex.Core.Enum.Plc;
-
-public enum OpcDataPointType
-{
-    报警,
-}

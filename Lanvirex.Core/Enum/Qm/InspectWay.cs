@@ -1,6 +1,0 @@
-namespace Lanvirex.Core.Enum.Qm;
-
-public enum InspectWay
-{
-    Detailed_Degree,
-}

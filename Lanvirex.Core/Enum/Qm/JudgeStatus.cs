@@ -1,7 +1,0 @@
-namespace Lanvirex.Core.Enum.Qm;
-
-public enum JudgeStatus
-{
-    WaitingProcess,
-    Create,
-}

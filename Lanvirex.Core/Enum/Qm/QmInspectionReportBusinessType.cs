@@ -1,8 +1,0 @@
-namespace Lanvirex.Core.Enum.Qm;
-
-public enum QmInspectionReportBusinessType
-{
-    FREE,
-    IQCTEST,
-    IcIn,
-}

@@ -1,7 +1,0 @@
-using Lanvirex.Core.Entity;
-
-namespace Lanvirex.Core.Enum;
-
-public enum QmDefectReasonType
-{
-}

@@ -1,0 +1,14 @@
+using System.ComponentModel;
+
+namespace Lanvirex.Core.Enum;
+
+/// <summary>入库通知单收货状态</summary>
+public enum StkInNoticeReceiveStatus
+{
+    [Description("未收货")]
+    New,
+    [Description("部分收货")]
+    Part,
+    [Description("全部收货")]
+    All,
+}

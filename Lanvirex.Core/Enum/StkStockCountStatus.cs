@@ -1,5 +1,0 @@
-namespace Lanvirex.Core.Enum;
-
-public enum StkStockCountStatus
-{
-}

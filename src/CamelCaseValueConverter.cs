@@ -1,5 +1,0 @@
-namespace Lanvirex.Application;
-
-public class CamelCaseValueConverter
-{
-}

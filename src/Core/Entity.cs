@@ -1,6 +1,0 @@
-namespace Lanvirex.Application.Core;
-
-public class Entity
-{
-    public static string BdMaterial { get; set; }
-}

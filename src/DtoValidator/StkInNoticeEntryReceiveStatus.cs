@@ -1,8 +1,0 @@
-namespace Lanvirex.Application.DtoValidator;
-
-public enum StkInNoticeEntryReceiveStatus
-{
-    All,
-    Part,
-    New,
-}

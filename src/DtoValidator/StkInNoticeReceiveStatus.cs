@@ -1,8 +1,0 @@
-namespace Lanvirex.Application.DtoValidator;
-
-public enum StkInNoticeReceiveStatus
-{
-    All,
-    Part,
-    New,
-}

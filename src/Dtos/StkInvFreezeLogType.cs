@@ -1,7 +1,0 @@
-namespace Lanvirex.Application.Dtos;
-
-public enum StkInvFreezeLogType
-{
-    冻结,
-    解冻,
-}

@@ -1,0 +1,96 @@
+using System.Text.RegularExpressions;
+using Admin.NET.Core;
+using Lanvirex.Application.Erp.Barcode.Dto;
+using Lanvirex.Core.Entity;
+
+namespace Lanvirex.Application.Erp.Barcode.K3Wise;
+
+/// <summary>
+/// 金蝶K3 WISE单据条码服务基类：按 SQL 分页查询K3 WISE单据(带已制作数量)，单据行映射到条码
+/// </summary>
+public abstract class K3WiseBaseService<T> : ITransient where T : ErpPageInput, new()
+{
+    protected K3WiseBaseService(IServiceProvider serviceProvider)
+    {
+        ServiceProvider = serviceProvider;
+        Rep = serviceProvider.GetService<SqlSugarRepository<BarBarcode>>();
+        ErpInterface = serviceProvider.GetService<ErpInterface>();
+    }
+
+    protected IServiceProvider ServiceProvider { get; }
+
+    /// <summary>
+    /// 条码仓储
+    /// </summary>
+    protected SqlSugarRepository<BarBarcode> Rep { get; }
+
+    protected ErpInterface ErpInterface { get; }
+
+    /// <summary>
+    /// 分页查询K3 WISE单据
+    /// </summary>
+    [HttpPost("page")]
+    public abstract Task<SqlSugarPagedList<Dictionary<string, object>>> PageAsync(T input);
+
+    /// <summary>
+    /// 单据行映射到条码；子类按单据字段赋值
+    /// </summary>
+    protected virtual void NewBarcodeMapping(Dictionary<string, object> billRow, BarBarcode barcode)
+    {
+        barcode.FuncKey = GetType().Name;
+        barcode.Status = BarcodeStatus.Normal;
+    }
+
+    /// <summary>
+    /// 前端排序，如 "FBillNo DESC"；没有排序字段(或不是字段名)时返回 null
+    /// </summary>
+    protected string GetOrderBy(T input) =>
+        string.IsNullOrWhiteSpace(input.Field) || !Regex.IsMatch(input.Field, @"^\w+$")
+            ? null
+            : $"{input.Field} {(input.Order == input.DescStr ? "DESC" : "ASC")}";
+
+    /// <summary>
+    /// 分页查询 SQL 的结果：按 orderBy 排序后取第 page 页
+    /// </summary>
+    protected SqlSugarPagedList<Dictionary<string, object>> PageQuery(string sql, string orderBy, int pageSize, int page)
+    {
+        pageSize = pageSize > 0 ? pageSize : 20;
+        page = Math.Max(page, 1);
+        var total = Convert.ToInt32(ErpInterface.QueryData($"SELECT COUNT(1) AS _Count FROM ({sql}) AS table1").Rows[0]["_Count"]);
+        var rows = ErpInterface.QueryData($@"SELECT * FROM (
+    SELECT ROW_NUMBER() OVER(ORDER BY {orderBy}) AS _RowNumber, * FROM ({sql}) AS table1
+) AS table2
+WHERE _RowNumber > {pageSize * (page - 1)} AND _RowNumber <= {pageSize * page}
+ORDER BY _RowNumber").ToDictionary();
+        rows.ForEach(u => u.Remove("_RowNumber"));
+        return new SqlSugarPagedList<Dictionary<string, object>>
+        {
+            Page = page,
+            PageSize = pageSize,
+            Total = total,
+            TotalPages = (total + pageSize - 1) / pageSize,
+            Items = rows,
+            HasPrevPage = page > 1,
+            HasNextPage = page * pageSize < total,
+        };
+    }
+
+    /// <summary>
+    /// 填写每行的已制作数量(MadeQty)：该单据分录未作废条码的数量合计
+    /// </summary>
+    protected async Task FillMadeCountAsync(IEnumerable<Dictionary<string, object>> items, string sourceBillKey, Func<Dictionary<string, object>, string> getId, Func<Dictionary<string, object>, string> getEntryId)
+    {
+        var rows = items.ToList();
+        var ids = rows.Select(getId).Distinct().ToList();
+        var madeQtys = (await Rep.AsQueryable()
+                .Where(u => u.SourceBillKey == sourceBillKey && ids.Contains(u.SourceBillId) && u.Status != BarcodeStatus.作废)
+                .Select(u => new { u.SourceBillId, u.SourceBillEntryId, u.Qty })
+                .ToListAsync())
+            .GroupBy(u => (u.SourceBillId, u.SourceBillEntryId ?? ""))
+            .ToDictionary(u => u.Key, u => u.Sum(v => v.Qty));
+        foreach (var row in rows)
+        {
+            row["MadeQty"] = madeQtys.GetValueOrDefault((getId(row), getEntryId(row) ?? ""));
+        }
+    }
+}

@@ -1,6 +1,0 @@
-namespace Lanvirex.Application.Extension;
-
-public enum StkReceiveEntryStatus
-{
-    Finish,
-}

@@ -1,0 +1,54 @@
+using Lanvirex.Application.ExternalSystem.Dto;
+using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
+using Lanvirex.Core.Extension;
+using SqlSugar;
+
+namespace Lanvirex.Application.ExternalSystem;
+
+/// <summary>
+/// 推送已审核的库存调整单：子类以 QueryBillTypes 选择单据类型，每条分录一条推送数据；推送后按结果更新单据的推送标志
+/// </summary>
+public abstract class StkAdjustmentPushHandle : BasePushHandle<StkAdjustmentPushData>
+{
+    protected StkAdjustmentPushHandle(IServiceProvider serviceProvider, ISqlSugarClient context) : base(serviceProvider, context)
+    {
+    }
+
+    /// <summary>
+    /// 查询的单据类型
+    /// </summary>
+    protected abstract List<string> QueryBillTypes { get; }
+
+    public override async Task<List<StkAdjustmentPushData>> QueryLocalObject(DateTime? queryBeginTime = null, DateTime? queryEndTime = null, IList<string> queryBillNos = null)
+    {
+        // 未推送与推送失败的单据
+        var bills = await Context.Queryable<StkAdjustment>().IncludeNavCol()
+            .Where(u => u.DocumentStatus == DocumentStatus.Audit)
+            .Where(u => QueryBillTypes.Contains(u.BillType))
+            .Where(u => u.PushFlag == PushFlag.No || u.PushFlag == PushFlag.Failed)
+            .WhereIF(queryBillNos is { Count: > 0 }, u => queryBillNos.Contains(u.BillNo))
+            .WhereIF(queryBeginTime != null, u => u.ApproveTime >= queryBeginTime)
+            .WhereIF(queryEndTime != null, u => u.ApproveTime <= queryEndTime)
+            .ToListAsync();
+        var users = await QueryUserList(bills.Where(u => u.CreateUserId.HasValue).Select(u => u.CreateUserId.Value).Distinct().ToList());
+        var datas = bills.SelectMany(u => u.Entries, (u, p) => ToPushData(u, p, users)).ToList();
+        await FillSourceBill<StkStockCount, StkStockCountEntry>(datas, (d, s, e) => { d.StockCount = s; d.StockCountEntry = e; });
+        // 源单为循环盘点记录时
+        var cycleIds = datas.Where(d => d.Entry.SrcBillKey == nameof(ProjStockCycle) && d.Entry.SrcBillId.HasValue).Select(d => d.Entry.SrcBillId.Value).Distinct().ToList();
+        var cycles = cycleIds.Count == 0 ? new List<ProjStockCycle>() : await Context.Queryable<ProjStockCycle>().Where(u => cycleIds.Contains(u.Id)).ToListAsync();
+        datas.ForEach(d => d.StockCycle = cycles.FirstOrDefault(u => u.Id == d.Entry.SrcBillId));
+        return datas;
+    }
+
+    public override async Task UpdateFlag(List<StkAdjustmentPushData> localObjects, EsSyncPushResult esSyncPushResult, bool isByLastPushTime)
+    {
+        await base.UpdateFlag(localObjects, esSyncPushResult, isByLastPushTime);
+        // 同一次推送的数据属于同一张单据
+        var billNo = localObjects[0].BillNo;
+        await Context.Updateable<StkAdjustment>()
+            .SetColumns(u => new StkAdjustment { PushFlag = esSyncPushResult.IsSuccess ? PushFlag.Full : PushFlag.Failed })
+            .Where(u => u.BillNo == billNo)
+            .ExecuteCommandAsync();
+    }
+}

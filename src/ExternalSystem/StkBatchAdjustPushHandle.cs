@@ -1,0 +1,49 @@
+using Lanvirex.Application.ExternalSystem.Dto;
+using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
+using Lanvirex.Core.Extension;
+using SqlSugar;
+
+namespace Lanvirex.Application.ExternalSystem;
+
+/// <summary>
+/// 推送已审核的批号调整单：子类以 QueryBillTypes 选择单据类型，每条分录一条推送数据；推送后按结果更新单据的推送标志
+/// </summary>
+public abstract class StkBatchAdjustPushHandle : BasePushHandle<StkBatchAdjustPushData>
+{
+    protected StkBatchAdjustPushHandle(IServiceProvider serviceProvider, ISqlSugarClient context) : base(serviceProvider, context)
+    {
+    }
+
+    /// <summary>
+    /// 查询的单据类型
+    /// </summary>
+    protected abstract List<string> QueryBillTypes { get; }
+
+    public override async Task<List<StkBatchAdjustPushData>> QueryLocalObject(DateTime? queryBeginTime = null, DateTime? queryEndTime = null, IList<string> queryBillNos = null)
+    {
+        // 未推送与推送失败的单据
+        var bills = await Context.Queryable<StkBatchAdjust>().IncludeNavCol()
+            .Where(u => u.DocumentStatus == DocumentStatus.Audit)
+            .Where(u => QueryBillTypes.Contains(u.BillType))
+            .Where(u => u.PushFlag == PushFlag.No || u.PushFlag == PushFlag.Failed)
+            .WhereIF(queryBillNos is { Count: > 0 }, u => queryBillNos.Contains(u.BillNo))
+            .WhereIF(queryBeginTime != null, u => u.ApproveTime >= queryBeginTime)
+            .WhereIF(queryEndTime != null, u => u.ApproveTime <= queryEndTime)
+            .ToListAsync();
+        var users = await QueryUserList(bills.Where(u => u.CreateUserId.HasValue).Select(u => u.CreateUserId.Value).Distinct().ToList());
+        var datas = bills.SelectMany(u => u.Entries, (u, p) => ToPushData(u, p, users)).ToList();
+        return datas;
+    }
+
+    public override async Task UpdateFlag(List<StkBatchAdjustPushData> localObjects, EsSyncPushResult esSyncPushResult, bool isByLastPushTime)
+    {
+        await base.UpdateFlag(localObjects, esSyncPushResult, isByLastPushTime);
+        // 同一次推送的数据属于同一张单据
+        var billNo = localObjects[0].BillNo;
+        await Context.Updateable<StkBatchAdjust>()
+            .SetColumns(u => new StkBatchAdjust { PushFlag = esSyncPushResult.IsSuccess ? PushFlag.Full : PushFlag.Failed })
+            .Where(u => u.BillNo == billNo)
+            .ExecuteCommandAsync();
+    }
+}

@@ -1,6 +1,0 @@
-namespace Lanvirex.Application;
-
-public class JsonConverterAttribute : Attribute
-{
-    public JsonConverterAttribute(Type arg1) { }
-}

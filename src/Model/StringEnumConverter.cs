@@ -1,5 +1,0 @@
-namespace Lanvirex.Application.Model;
-
-public class StringEnumConverter
-{
-}

@@ -1,5 +1,0 @@
-namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
-
-public class PdaBarcode
-{
-}

@@ -1,6 +1,0 @@
-namespace Lanvirex.Application.Pda.ErpPdaApi.Kingdeeic.Dto;
-
-public interface IBillService
-{
-    Task AddAsync(object submitObj);
-}

@@ -1,0 +1,34 @@
+using System.Reflection;
+
+namespace Lanvirex.Application.Pda.Contract;
+
+/// <summary>
+/// 扩展对象的字段集合操作: 遍历(可写属性和扩展字段), 是否有字段, 添加字段
+/// </summary>
+public static class ExtensionObjectExtensions
+{
+    public static IEnumerator<KeyValuePair<string, object>> GetEnumerator(this ExtensionObject obj)
+    {
+        foreach (var prop in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                     .Where(p => p.GetIndexParameters().Length == 0 && p.CanRead && p.CanWrite && p.Name != nameof(ExtensionObject.Properties)))
+        {
+            yield return new KeyValuePair<string, object>(prop.Name, prop.GetValue(obj));
+        }
+
+        foreach (var pair in obj.Properties?.ToList() ?? new List<KeyValuePair<string, object>>())
+        {
+            yield return pair;
+        }
+    }
+
+    /// <summary>是否有该字段(属性或扩展字段)</summary>
+    public static bool Contains(this ExtensionObject obj, string key, bool ignoreCase = false)
+    {
+        var comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+        return obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Any(p => p.GetIndexParameters().Length == 0 && p.Name.Equals(key, comparison))
+               || obj.Properties?.Keys.Any(k => k.Equals(key, comparison)) == true;
+    }
+
+    /// <summary>添加(或覆盖)字段</summary>
+    public static void Add(this ExtensionObject obj, string key, object value) => obj[key] = value;
+}

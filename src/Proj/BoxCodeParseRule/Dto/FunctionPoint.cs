@@ -1,5 +1,0 @@
-namespace Lanvirex.Application.Proj.BoxCodeParseRule.Dto;
-
-public class FunctionPoint
-{
-}

@@ -1,7 +1,0 @@
-namespace Lanvirex.Application.Proj.Service.Dto;
-
-public enum ProjStockCycleStatus
-{
-    N,
-    Y,
-}

@@ -1,6 +1,0 @@
-namespace Lanvirex.Application.Service.Contract;
-
-public enum EsSyncHandleStatus
-{
-    Success,
-}

@@ -1,5 +1,0 @@
-namespace Lanvirex.Application.Service.Contract;
-
-public interface IEsSyncPushService
-{
-}

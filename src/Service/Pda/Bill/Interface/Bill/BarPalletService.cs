@@ -1,5 +1,0 @@
-namespace Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
-
-public class BarPalletService
-{
-}

@@ -1,7 +1,0 @@
-namespace Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
-
-public enum BarcodeBindMethodType
-{
-    Out,
-    In,
-}

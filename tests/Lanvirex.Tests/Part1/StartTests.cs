@@ -1,0 +1,60 @@
+using Lanvirex.Application.Pda.Proxy;
+using Xunit;
+
+namespace Lanvirex.Tests.Part1;
+
+/// <summary>The start: seed data, PDA registries, and the system services of part 1.</summary>
+public class StartTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    [Fact]
+    public async Task StartSeedsTheStoreFillsThePdaRegistriesAndAnswers()
+    {
+        var r = await app.GetAsync("sysInfo/getPdaUrl");
+        Assert.True(r.Ok, r.ToString());
+        Assert.True(File.Exists(app.DbFile));
+        // Every preset barcode model is written at start (CustomSeedDataSetup.AddPresetsModelBar).
+        var presets = (await app.GetAsync("sysModelBar/getPresetsList")).Result.AsArray().Count;
+        Assert.Equal(presets, (int)(await app.PostAsync("sysModelBar/page", new { page = 1, pageSize = 1 })).Result["total"]);
+        Assert.Contains("SysModelBar1001", (await app.PostAsync("sysModelBar/addByPresets", new { modelKey = "BarBarcodeQuery" })).Message);
+        Assert.NotEmpty(PdaProxy.BillModels);
+        Assert.NotEmpty(PdaProxy.BasicModels);
+    }
+
+    [Fact]
+    public async Task ReportTemplatePrintsTheRecordsOfADataClass()
+    {
+        var id = (long)(await app.PostAsync("sysReportTemplate/add", new { number = "T1", name = "模板", funcKey = "sysReportTemplate" })).Result;
+        var pdf = await app.Client.PostAsync("/api/sysReportTemplate/exportToPdf", System.Net.Http.Json.JsonContent.Create(new
+        {
+            templateId = id, typeofIReportData = "Lanvirex.Application.SysReportTemplateService, Lanvirex.Application", ids = new[] { id.ToString() },
+        }));
+        Assert.StartsWith("%PDF", await pdf.Content.ReadAsStringAsync());
+        Assert.Contains("SysReportTemplate1003", (await app.PostAsync("sysReportTemplate/exportToPdf", new { templateId = id, typeofIReportData = "No.Such", ids = new[] { "1" } })).Message);
+        Assert.Contains("SysReportTemplate1001", (await app.PostAsync("sysReportTemplate/exportToPdf", new { templateId = 5, typeofIReportData = "x", ids = new[] { "1" } })).Message);
+
+        var cacheId = (string)(await app.PostAsync("sysReportTemplate/exchangeToCacheId", new { ids = new[] { "7", "8" } })).Result;
+        Assert.Equal(["7", "8"], (await app.PostAsync($"sysReportTemplate/exchangeFromCacheId?cacheId={cacheId}")).Result.AsArray().Select(u => (string)u));
+    }
+
+    [Fact]
+    public async Task ModelBarsRefuseBadContentAndUnknownPresets()
+    {
+        Assert.Contains("SysModelBar1002", (await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{oops" })).Message);
+        Assert.Contains("SysModelBar1003", (await app.PostAsync("sysModelBar/addByPresets", new { modelKey = "NoSuchPreset" })).Message);
+        Assert.True((await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{\"ModelParams\":{}}" })).Ok);
+        Assert.Contains("SysModelBar1001", (await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{}" })).Message);
+    }
+
+    [Fact]
+    public async Task ThirdAccessRefusesRepeatedAccountsAndSignsLoginData()
+    {
+        var entries = new[] { new { thirdUserAccount = "u1", bindUserId = 1 }, new { thirdUserAccount = "u1", bindUserId = 2 } };
+        Assert.Contains("SysThirdAccess1001", (await app.PostAsync("sysThirdAccess/add", new { appKey = "k1", appSecret = "s", entries })).Message);
+        var id = (long)(await app.PostAsync("sysThirdAccess/add", new { appKey = "k1", appSecret = "s", entries = entries.Take(1) })).Result;
+        Assert.Contains("SysThirdAccess1000", (await app.PostAsync("sysThirdAccess/add", new { appKey = "k1", appSecret = "t" })).Message);
+        var hex = (string)(await app.GetAsync("sysThirdAccess/getThirdLoginData", new { id, thirdUserAccount = "u1" })).Result;
+        var data = System.Text.Json.Nodes.JsonNode.Parse(Convert.FromHexString(hex));
+        Assert.Equal("k1", (string)data["AppKey"] ?? (string)data["appKey"]);
+        Assert.False(string.IsNullOrEmpty((string)data["Sign"] ?? (string)data["sign"]));
+    }
+}

@@ -1,0 +1,117 @@
+using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
+using Xunit;
+
+namespace Lanvirex.Tests.Part4;
+
+/// <summary>Notices, receipts, tasks and stock counts: the bills whose status follows the bills made from them.</summary>
+public class NoticeTaskTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    [Fact]
+    public async Task InNoticeFollowsItsReceiptsAndInStocks()
+    {
+        var d = new StockData(app);
+        var noticeId = await StockData.AddBill(app, "stkInNotice", new
+        {
+            billType = "RKTZ", date = DateTime.Today, warehouseId = d.Warehouse,
+            entries = new[] { new { seq = 1, materialId = d.Material, qty = 10, unitId = d.Unit, ownerId = d.Owner }, new { seq = 2, materialId = d.Material2, qty = 5, unitId = d.Unit, ownerId = d.Owner } },
+        });
+        await StockData.Audit(app, "stkInNotice", noticeId);
+        var noticeEntries = d.Db.Queryable<StkInNoticeEntry>().Where(u => u.Id == noticeId).OrderBy(u => u.Seq).ToList();
+
+        object ReceiveLine(StkInNoticeEntry e, decimal qty) => new { seq = e.Seq, materialId = e.MaterialId, qty, unitId = d.Unit, ownerId = d.Owner, whAreaId = d.Area, whLocId = d.Loc,
+            srcBillKey = "StkInNotice", srcBillId = noticeId, srcBillEntryId = e.EntryId, srcBillEntrySeq = e.Seq };
+        var over = await app.PostAsync("stkReceive/add", new { billType = "SHD", date = DateTime.Today, warehouseId = d.Warehouse, entries = new[] { ReceiveLine(noticeEntries[0], 11) } });
+        Assert.Contains("超出剩余收货数量", over.Message);
+        var receiveId = await StockData.AddBill(app, "stkReceive", new { billType = "SHD", date = DateTime.Today, warehouseId = d.Warehouse,
+            entries = new[] { ReceiveLine(noticeEntries[0], 10), ReceiveLine(noticeEntries[1], 5) } });
+        await StockData.Audit(app, "stkReceive", receiveId);
+        Assert.Equal(10, d.Stock(d.Material, d.Loc).Qty);
+        Assert.Equal(StkInNoticeReceiveStatus.All, d.Db.Queryable<StkInNotice>().First(u => u.Id == noticeId).ReceiveStatus);
+
+        // putting away 6 of the 10 received moves them on and leaves the notice part done
+        var receiveEntry = d.Db.Queryable<StkReceiveEntry>().First(u => u.Id == receiveId && u.Seq == 1);
+        var inId = await StockData.AddBill(app, "stkInStock", new { billType = "QTRK", date = DateTime.Today, warehouseId = d.Warehouse,
+            entries = new[] { new { seq = 1, materialId = d.Material, qty = 6, unitId = d.Unit, ownerId = d.Owner, srcWhAreaId = d.Area, srcWhLocId = d.Loc,
+                destWhAreaId = d.Area2, destWhLocId = d.Loc2, srcBillKey = "StkReceive", srcBillId = receiveId, srcBillEntryId = receiveEntry.EntryId } } });
+        await StockData.Audit(app, "stkInStock", inId);
+        Assert.Equal((4m, 6m), (d.Stock(d.Material, d.Loc).Qty, d.Stock(d.Material, d.Loc2).Qty));
+        Assert.Equal(6, d.Db.Queryable<StkReceiveEntry>().First(u => u.EntryId == receiveEntry.EntryId).InQty);
+        var notice = d.Db.Queryable<StkInNoticeEntry>().First(u => u.EntryId == noticeEntries[0].EntryId);
+        Assert.Equal((6m, 4m, StkInNoticeEntryStatus.Part), (notice.InQty, notice.RemainInQty, notice.EntryStatus));
+        Assert.False((await StockData.Exec(app, "stkReceive/unAudit", receiveId)).IsSuccess);
+    }
+
+    [Fact]
+    public async Task OutNoticeCountsTheOutStocksMadeFromIt()
+    {
+        var d = new StockData(app);
+        await d.StockIn(app, (d.Material, 10, d.Loc));
+        var noticeId = await StockData.AddBill(app, "stkOutNotice", new { billType = "CKTZ", date = DateTime.Today, warehouseId = d.Warehouse,
+            entries = new[] { new { seq = 1, materialId = d.Material, qty = 8, unitId = d.Unit, ownerId = d.Owner } } });
+        await StockData.Audit(app, "stkOutNotice", noticeId);
+        var noticeEntry = d.Db.Queryable<StkOutNoticeEntry>().First(u => u.Id == noticeId);
+        object Bill(decimal qty) => new { billType = "QTCK", date = DateTime.Today, warehouseId = d.Warehouse, entries = new[] { new { seq = 1, materialId = d.Material, qty, unitId = d.Unit,
+            ownerId = d.Owner, srcWhAreaId = d.Area, srcWhLocId = d.Loc, destWhAreaId = d.Area2, destWhLocId = d.Loc2, srcBillKey = "StkOutNotice", srcBillId = noticeId, srcBillEntryId = noticeEntry.EntryId } } };
+        Assert.Contains("超出剩余出库数量", (await app.PostAsync("stkOutStock/add", Bill(9))).Message);
+        var outId = await StockData.AddBill(app, "stkOutStock", Bill(3));
+        await StockData.Audit(app, "stkOutStock", outId);
+        noticeEntry = d.Db.Queryable<StkOutNoticeEntry>().First(u => u.EntryId == noticeEntry.EntryId);
+        Assert.Equal((3m, 5m, StkOutNoticeEntryStatus.Part), (noticeEntry.OutQty, noticeEntry.RemainOutQty, noticeEntry.EntryStatus));
+        Assert.False((await StockData.Exec(app, "stkOutNotice/unAudit", noticeId)).IsSuccess);
+    }
+
+    [Fact]
+    public async Task TaskManualCloseReleasesItsLockAndHandlingMakesTheOutStock()
+    {
+        var d = new StockData(app);
+        await d.StockIn(app, (d.Material, 10, d.Loc));
+        var inv = d.Db.Queryable<StkInventory>().First(u => u.MaterialId == d.Material && u.WhLocId == d.Loc);
+        inv.LockQty = 7; inv.AvailableQty = 3;
+        d.Db.Updateable(inv).ExecuteCommand();
+        // a task of an out notice (bill type CKTZ, whose next out-stock type is QTCK) that locked 7 of the 10
+        var noticeType = d.Db.Queryable<StkBillType>().First(u => u.EntityName == "StkOutNotice" && u.Number == "CKTZ");
+        d.Db.Insertable(new StkBillTypeNextEntry { Id = noticeType.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), NextEntityName = "StkOutStock", NextBillTypeNumber = "QTCK" }).ExecuteCommand();
+        var noticeId = await StockData.AddBill(app, "stkOutNotice", new { billType = "CKTZ", date = DateTime.Today, warehouseId = d.Warehouse, entries = new[] { d.Line(1, d.Material, 7, d.Loc) } });
+        await StockData.Audit(app, "stkOutNotice", noticeId);
+        var noticeEntry = d.Db.Queryable<StkOutNoticeEntry>().First(u => u.Id == noticeId);
+        var taskId = d.Add(new StkTask { BillNo = "RW" + inv.Id, DocumentStatus = DocumentStatus.Approved, Status = StkTaskStatus.Unexec,
+            WarehouseId = d.Warehouse, SrcBillKey = "StkOutNotice", SrcBillId = noticeId, SrcBillNo = "CK1", SrcBillType = "CKTZ" });
+        StkTaskEntry Entry(int seq, decimal qty) => new() { Id = taskId, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = seq, EntryStatus = StkTaskEntryStatus.Unexec,
+            MaterialId = d.Material, UnitId = d.Unit, OwnerId = d.Owner, SrcWhAreaId = d.Area, SrcWhLocId = d.Loc, DestWhAreaId = d.Area2, DestWhLocId = d.Loc2,
+            Qty = qty, RemainExecQty = qty, RelLockInvId = inv.Id, SrcBillEntryId = noticeEntry.EntryId, SrcBillEntrySeq = 1 };
+        var (e1, e2) = (Entry(1, 3), Entry(2, 4));
+        d.Db.Insertable(new List<StkTaskEntry> { e1, e2 }).ExecuteCommand();
+
+        var r = await app.PostAsync("stkTask/manualClose", new { entryIds = new[] { e2.EntryId } });
+        Assert.True(r.Ok && r.Result![0]!["isSuccess"]!.GetValue<bool>(), r.ToString());
+        Assert.Equal(3, d.Stock(d.Material, d.Loc).Lock);
+        Assert.False((await app.PostAsync("stkTask/manualClose", new { entryIds = new[] { e2.EntryId } })).Result![0]!["isSuccess"]!.GetValue<bool>());
+
+        var handle = await app.PostAsync("stkTask/taskHandle", new { id = taskId, entries = new[] { new { entryId = e1.EntryId, handleQty = 3, srcWhAreaId = d.Area, srcWhLocId = d.Loc,
+            destWhAreaId = d.Area2, destWhLocId = d.Loc2 } } });
+        Assert.True(handle.Ok, handle.ToString());
+        Assert.Equal((7m, 0m), (d.Stock(d.Material, d.Loc).Qty, d.Stock(d.Material, d.Loc).Lock));
+        Assert.Equal(StkTaskStatus.Finished, d.Db.Queryable<StkTask>().First(u => u.Id == taskId).Status);
+        Assert.Equal((3m, 3m), (d.Db.Queryable<StkOutNoticeEntry>().First(u => u.Id == noticeId).OutQty, d.Db.Queryable<StkOutNoticeEntry>().First(u => u.Id == noticeId).AllocateQty));
+    }
+
+    [Fact]
+    public async Task StockCountBooksGainsAndLossesWhenFinished()
+    {
+        var d = new StockData(app);
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 5, d.Loc));
+        var id = await StockData.AddBill(app, "stkStockCount", new { billType = "PD", name = "月末盘点", date = DateTime.Today, warehouseId = d.Warehouse,
+            whAreaEntries = new[] { new { seq = 1, whAreaId = d.Area } } });
+        await StockData.Audit(app, "stkStockCount", id);
+        var lines = d.Db.Queryable<StkStockCountEntry>().Where(u => u.Id == id).OrderBy(u => u.Seq).ToList();
+        Assert.Equal(new[] { 10m, 5m }, lines.Select(u => u.AcctQty));
+        var r = await app.PostAsync("stkStockCount/countInput", new { id, details = new[] { new { entryId = lines[0].EntryId, countQty = 12 }, new { entryId = lines[1].EntryId, countQty = 1 } } });
+        Assert.True(r.Ok, r.ToString());
+        Assert.True((await StockData.Exec(app, "stkStockCount/finish", id)).IsSuccess);
+        Assert.Equal((12m, 1m), (d.Stock(d.Material, d.Loc).Qty, d.Stock(d.Material2, d.Loc).Qty));
+        Assert.False((await StockData.Exec(app, "stkStockCount/finish", id)).IsSuccess);
+        Assert.True((await StockData.Exec(app, "stkStockCount/unFinish", id)).IsSuccess);
+        Assert.Equal((10m, 5m), (d.Stock(d.Material, d.Loc).Qty, d.Stock(d.Material2, d.Loc).Qty));
+    }
+}

@@ -1,0 +1,79 @@
+using Kingdee.CDP.WebApi.SDK.Core;
+using Xunit;
+using Lanvirex.Core.Entity;
+using Microsoft.Extensions.DependencyInjection;
+using SqlSugar;
+
+namespace Lanvirex.Tests.Part8;
+
+/// <summary>K3Cloud rows (an organisation, two stocks, a purchase order, a material list) and barcodes for the handheld bills.</summary>
+public class PdaData
+{
+    public const string PoInStock = "PUR_PurchaseOrder_STK_InStock(PUR_PurchaseOrder-STK_InStock)";
+    public const string PpbomPick = "PRD_PPBOM_PRD_PickMtrl(PRD_PPBOM2PICKMTRL_NORMAL)";
+
+    private static readonly Dictionary<string, string> Forms = new()
+    {
+        ["ORG_Organizations"] = """{"PkFieldName":"FOrgID","Rows":[{"FOrgID":1,"FNumber":"100","FName":"总公司"}]}""",
+        ["BD_STOCK"] = """{"PkFieldName":"FStockId","Rows":[{"FStockId":11,"FNumber":"CK01","FName":"原料仓"},{"FStockId":12,"FNumber":"CK02","FName":"成品仓"}]}""",
+        ["PUR_PurchaseOrder"] = """
+            {"Rows":[{"FID":1001,"FBillNo":"CGDD001","FDate":"2024-05-01","FSupplierId":{"FID":31,"FNumber":"GYS01","FName":"供应商甲"},
+             "FReceiveOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FPOOrderEntry":[
+             {"FEntryID":2001,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FStockUnitID":{"FID":7},"FBaseUnitId":{"FID":7},"FStockBaseQty":100,"FSTOCKJOINBASEQTY":0},
+             {"FEntryID":2002,"FMaterialId":{"FID":5002,"FMasterId":5002,"FNumber":"WL002","FName":"螺母"},"FStockUnitID":{"FID":7},"FBaseUnitId":{"FID":7},"FStockBaseQty":50,"FSTOCKJOINBASEQTY":10}]},
+             {"FID":1002,"FBillNo":"CGDD002","FReceiveOrgId":{"FID":1},"FPOOrderEntry":[
+             {"FEntryID":2003,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001"},"FStockUnitID":{"FID":7},"FBaseUnitId":{"FID":7},"FStockBaseQty":20,"FSTOCKJOINBASEQTY":0}]}]}
+            """,
+        ["PRD_PPBOM"] = """
+            {"Rows":[{"FID":3001,"FBillNo":"PPBOM001","FSupplyOrg":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
+             {"FEntryID":3101,"FMaterialID2":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID2":{"FID":7},"FBaseUnitID1":{"FID":7},"FBaseMustQty":15,
+              "FBaseSelPickedQty":0,"FBaseGoodReturnQty":0,"FBaseIncDefectReturnQty":0,"FBaseReturnQty":0}]}]}
+            """,
+    };
+
+    public PdaData(AppFactory app)
+    {
+        var folder = Path.Combine(Path.GetTempPath(), $"lanvirex-k3-{Guid.NewGuid():N}");
+        Directory.CreateDirectory(folder);
+        foreach (var (form, json) in Forms) File.WriteAllText(Path.Combine(folder, form + ".json"), json);
+        K3CloudStore.DataFolder = folder;
+        Db = app.Services.GetRequiredService<ISqlSugarClient>();
+    }
+
+    public ISqlSugarClient Db { get; }
+
+    /// <summary>A barcode with a unique text; the material and source bill as the K3Cloud rows above.</summary>
+    public string Barcode(string material, decimal qty, string sourceBillId = null, string stockId = null, string stockNumber = null)
+    {
+        var code = "P8" + Guid.NewGuid().ToString("N")[..10];
+        Db.Insertable(new BarBarcode
+        {
+            Barcode = code, MaterialId = material, MaterialNumber = material == "5001" ? "WL001" : "WL002", Qty = qty,
+            SourceBillKey = sourceBillId == null ? null : sourceBillId.StartsWith("30") ? "PRD_PPBOM" : "PUR_PurchaseOrder", SourceBillId = sourceBillId,
+            StockId = stockId, StockNumber = stockNumber, IsInStock = stockId != null
+        }).ExecuteCommand();
+        return code;
+    }
+
+    public BarBarcode Find(string code) => Db.Queryable<BarBarcode>().First(r => r.Barcode == code);
+
+    /// <summary>Opens a bill of the model and picks organisation 1; returns the transaction id.</summary>
+    public static async Task<long> Open(AppFactory app, string key)
+    {
+        var created = await app.PostAsync("pda/create?key=" + Uri.EscapeDataString(key));
+        Assert.True(created.Ok, created.ToString());
+        var tranId = (long)created.Result["tranId"];
+        var org = await Select(app, key, tranId, "ORG_Organizations", "1", "ScanHead.OrgName");
+        Assert.True(org.Ok, org.ToString());
+        return tranId;
+    }
+
+    public static Task<Envelope> Select(AppFactory app, string key, long tranId, string lookupKey, string valueKey, string lookupDataKey) =>
+        app.PostAsync("pda/selectLookupData", new { tranId, key, lookupKey, valueKey, lookupDataKey });
+
+    public static Task<Envelope> Scan(AppFactory app, long tranId, string barcode) => app.PostAsync("pda/scanBarcode", new { tranId, barcode });
+
+    /// <summary>Scan quantity per detail title, e.g. "[WL001]螺丝" -> 30.</summary>
+    public static Dictionary<string, decimal> Details(Envelope show) =>
+        show.Result["destData"]["details"].AsArray().ToDictionary(r => (string)r["title"], r => (decimal)r["scanQty"]);
+}
