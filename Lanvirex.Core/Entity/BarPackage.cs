@@ -57,6 +57,7 @@ public class BarPackage : EntityTenant
     public int PrintedQty { get; set; }
     public DateTime? LastPrintTime { get; set; }
     public string LastPrintUserName { get; set; }
+    public long? LastPrintUserId { get; set; }
     public string Asn { get; set; }
     public DateTime? ProduceDate { get; set; }
 }

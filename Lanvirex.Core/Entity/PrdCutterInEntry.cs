@@ -18,7 +18,7 @@ public class PrdCutterInEntry : EntryEntityBase
     [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
     public BdWhLoc WhLoc { get; set; }
     public string OrderBillNo { get; set; }
-    public long OperId { get; set; }
+    public long? OperId { get; set; }
     [Navigate(NavigateType.OneToOne, nameof(OperId))]
     public EngOper Oper { get; set; }
     public decimal FinishQty { get; set; }

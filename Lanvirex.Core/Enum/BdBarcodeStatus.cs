@@ -52,4 +52,5 @@ public enum BdBarcodeStatus
     待检,
     未使用,
     非条码,
+    [Description("未完成")] Incomplete,
 }

@@ -16,7 +16,7 @@ public class PrdBomVerificationEntry : EntryEntityBase
     public decimal Qty { get; set; }
     public decimal PerQty { get; set; }
     /// <summary>已核对数量</summary>
-    public decimal ValidateQty { get; set; }
+    public decimal? ValidateQty { get; set; }
     public bool IsVerified { get; set; }
     public BOMVerificationStatus Status { get; set; }
     public long? OpUserId { get; set; }

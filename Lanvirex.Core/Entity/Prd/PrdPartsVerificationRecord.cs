@@ -16,7 +16,7 @@ public class PrdPartsVerificationRecord : BillEntityBase
     [SugarColumn(IsIgnore = true)]
     public string MaterialName => Product?.Name;
     public long RuleId { get; set; }
-    public long BarcodeId { get; set; }
+    public long? BarcodeId { get; set; }
     [Navigate(NavigateType.OneToMany, nameof(PrdPartsVerificationBarcodeRecord.Id))]
     public List<PrdPartsVerificationBarcodeRecord> Entries { get; set; }
 }

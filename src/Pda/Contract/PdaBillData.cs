@@ -43,6 +43,9 @@ public class PdaBillData
     /// <summary>业务扩展数据</summary>
     public Dictionary<string, object> ExtendArgs { get; set; } = new();
 
+    /// <summary>隐藏已扫完的明细</summary>
+    public bool IsHideFinishScanQty { get; set; }
+
     /// <summary>显示数据</summary>
     public PdaBillDataShow DataShow { get; set; } = new();
 

@@ -24,8 +24,8 @@ public class PdaColumn
     /// <summary>取值范围</summary>
     public string Range { get; set; }
 
-    /// <summary>下拉选项: 值 -> 显示文本</summary>
-    public Dictionary<string, string> Options { get; set; } = new();
+    /// <summary>下拉选项(值和显示文本)</summary>
+    public PdaColumnOptions Options { get; set; } = new();
 
     /// <summary>基础资料选择</summary>
     public PdaLookup Lookup { get; set; }

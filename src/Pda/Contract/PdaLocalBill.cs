@@ -286,6 +286,11 @@ public class PdaLocalBillIncludeBarcode
 public class PdaLocalBillCalcBarcode : ExtensionObject
 {
     /// <summary>
+    /// 辅助属性Id
+    /// </summary>
+    public long? AuxPropValueId { get; set; }
+
+    /// <summary>
     /// 条码Id(链接参数的条码映射按 Id 写入 BarcodeId)
     /// </summary>
     public long Id { get; set; }

@@ -211,7 +211,7 @@ namespace Lanvirex.Application.Pda.PackageAlnedor
                     throw Oops.Bah("未找到箱码");
                 }
                 pdaData.Package = package;
-                var barcodes = await BarcodeRep.GetListAsync(r => r.ParentPackageId == package.Id && r.Status != BarBarcodeStatus.出库 && !r.IsDelete);
+                var barcodes = await BarcodeRep.GetListAsync(r => r.ParentPackageId == package.Id && r.Status != BarcodeStatus.出库 && !r.IsDelete);
                 if (barcodes.Count > 0)
                 {
                     foreach (var item in barcodes)

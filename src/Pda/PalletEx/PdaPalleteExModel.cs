@@ -224,7 +224,7 @@ namespace Lanvirex.Application.Pda.PalletEx
                 }
 
                 // The raw Qty is kept here. RefreshShow divides it by 1000 for display.
-                pdaData.PalleteSumCount = package.Qty??0;
+                pdaData.PalleteSumCount = package.Qty;
             }
             else
             {

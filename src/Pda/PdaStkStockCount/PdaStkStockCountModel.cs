@@ -242,7 +242,7 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
     {
         //加载盘点单
         var list = await Rep.AsQueryable()
-            .Where(r => r.StockCountStatus == BillBaseStatusEnum.Approval && r.BillType == "JTPD")
+            .Where(r => r.StockCountStatus == StockCountStatus.盘点中 && r.BillType == "JTPD")
             .WhereIF(!string.IsNullOrEmpty(lookupValue),
                 r => r.Name.Contains(lookupValue) || r.BillNo.Contains(lookupValue))
             .OrderByDescending(x => x.CreateTime).Take(Take).ToListAsync();
@@ -351,7 +351,7 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
         // Entries access below throws.
         long id = Convert.ToInt64(valueKey);
         var stkStockCount = await Rep.AsQueryable()
-            .Where(r => r.StockCountStatus == BillBaseStatusEnum.Approval && r.BillType == "JTPD").Where(r => r.Id == id)
+            .Where(r => r.StockCountStatus == StockCountStatus.盘点中 && r.BillType == "JTPD").Where(r => r.Id == id)
             .IncludeNavCol()
             .Take(Take).FirstAsync();
 
@@ -472,7 +472,7 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
                 continue;
             }
 
-            var value = pdaBarcode.CalcBarcode.GetValue(field);
+            var value = pdaBarcode.CalcBarcode.GetPropertyValue(field);
             matchingValues.Add($"{value}");
         }
 
@@ -486,7 +486,7 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
             List<string> values = new();
             foreach (var field in SummaryBillFields)
             {
-                var value = r.Entry.GetValue(field);
+                var value = r.Entry.GetPropertyValue(field);
                 values.Add($"{value}");
             }
 

@@ -32,7 +32,7 @@ public class PdaCutterTransferModel : PdaCutterModel
     /// </summary>
     /// <param name="tranId"></param>
     /// <param name="barcode"></param>
-    [Admin.NET.Core.ApiDescriptionSettings("tran/v1", Name = "CutterTransfer_102")]
+    [ApiDescriptionSettings("tran/v1", Name = "CutterTransfer_102")]
     public override async Task ScanBarcode(long tranId, string barcode, bool isRepeat, ExtensionObject ext)
     {
         var pdaData = GetPdaData(tranId);
@@ -44,8 +44,8 @@ public class PdaCutterTransferModel : PdaCutterModel
             var ckNumber = match.Groups["CK"].Value;
             var cwNumber = match.Groups["CW"].Value;
             var sqlSugarClient = Furion.App.GetService<Admin.NET.Core.SqlSugarRepository<BdWhArea>>();
-            var areaLocs = await sqlSugarClient.Context.AddWarehouseFilter(ServiceProvider, u => u.WarehouseId)
-                .AddWhAreaFilter(ServiceProvider, g => g.Id)
+            var areaLocs = await sqlSugarClient.Context.AddWarehouseFilter<BdWhArea>(ServiceProvider, u => u.WarehouseId)
+                .AddWhAreaFilter<BdWhArea>(ServiceProvider, g => g.Id)
                 .Queryable<PdaLocalBillStockInfo>(sqlSugarClient.AsQueryable().InnerJoin<BdWhLoc>((t1, t2) => t1.Id == t2.WhAreaId)
                     .Where((t1, t2) => t1.Number == ckNumber && t2.Number == cwNumber)
                     .Select((t1, t2) => new PdaLocalBillStockInfo() { WhAreaId = t1.Id + "", WhAreaNumber = t1.Number, WhAreaName = t1.Name, WhLocId = t2.Id + "", WhLocNumber = t2.Number, WhLocName = t2.Name })).ToListAsync();
@@ -101,7 +101,7 @@ public class PdaCutterTransferModel : PdaCutterModel
     /// 提交
     /// </summary>
     /// <param name="tranId"></param>
-    [Admin.NET.Core.ApiDescriptionSettings("tran/v1", Name = "CutterTransfer_103")]
+    [ApiDescriptionSettings("tran/v1", Name = "CutterTransfer_103")]
     public override async Task Submit(long tranId, string submitKey, Object? submitData, bool isRepeat)
     {
         var pdaData = GetPdaData(tranId);

@@ -164,7 +164,7 @@ namespace Lanvirex.Application.Pda.Prd
                                                     // 连接派工
                                                     .LeftJoin<PrdDispatch>((t1, t2, t3) => t2.EntryId == t3.MiEntryId);
             // 可以派工
-            miQueryable = miQueryable.Where((t1, t2, t3) => t1.DocumentStatus == BillDocumentStatusEnum.Approving && !SqlFunc.IsNullOrEmpty(t3.Id) && t3.IsCancel == false && t3.DispatchQty > t3.OutSrcQty);
+            miQueryable = miQueryable.Where((t1, t2, t3) => t1.DocumentStatus == DocumentStatus.Approved && !SqlFunc.IsNullOrEmpty(t3.Id) && t3.IsCancel == false && t3.DispatchQty > t3.OutSrcQty);
             // 使用查询值过滤制令单编号
             miQueryable = miQueryable.Where((t1, t2, t3) => t1.BillNo.Contains(lookupValue));
             // 只查询前50
@@ -179,7 +179,7 @@ namespace Lanvirex.Application.Pda.Prd
             {
                 Key = item.Id.ToString() ?? "",
                 Title = item.BillNo,
-                SubTitle = item.CreateTime.ToString("yyyy-MM-dd")
+                SubTitle = item.CreateTime?.ToString("yyyy-MM-dd")
             }));
             return lookupOutputs.Take(20).ToList();
         }
@@ -384,7 +384,7 @@ namespace Lanvirex.Application.Pda.Prd
                                                                     DispatchBillNo = t1.BillNo
                                                                 }).FirstAsync();
 
-            decimal totalWeight = dis.Weight * (dis.DispatchQty - dis.OutSrcQty);
+            decimal totalWeight = (dis.Weight ?? 0) * (dis.DispatchQty - dis.OutSrcQty);
             PrdOperProcess process = PrdOperProcess.GetOperProcess(ServiceProvider, dispatchId);
             // 记录数据
             pdaData.Details.Add(new PrdDispatchSaveOutSrcDetailExInput
@@ -394,7 +394,7 @@ namespace Lanvirex.Application.Pda.Prd
                 MiEntryId = dis.EntryId,
                 DispatchId = dispatchId,
                 ExecQty = process.CanExecQty(),
-                Weight = dis.Weight,
+                Weight = dis.Weight ?? 0,
                 TotalWeight = totalWeight,
                 TotalRealWeight = totalWeight,
                 BillNo = dis.DispatchBillNo,

@@ -156,7 +156,7 @@ namespace Lanvirex.Application.Pda.Prd
                 {
                     OutSrcEntryId = row.EntryId,
                     ExecQty = row.Qty - row.RecQty,
-                    Weight = row.Weight,
+                    Weight = row.Weight ?? 0,
                     TotalWeight = row.TotalWeight,
                     TotalRealWeight = row.TotalRealWeight,
                     BillNo = row.DispatchBillNo,

@@ -1,4 +1,5 @@
 using Lanvirex.Application.Pda.Bill.Model.Basic.Local;
+using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Helper;

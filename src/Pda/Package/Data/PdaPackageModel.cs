@@ -55,7 +55,7 @@ namespace Lanvirex.Application.Pda.Package.Data
             DataCacheService.SaveRedis(Key, tranId);
         }
 
-        public async Task ScanBarcode(long tranId, string barcode)
+        public override async Task ScanBarcode(long tranId, string barcode)
         {
             var pdaData = GetPdaData(tranId);
             var packageService = App.GetService<BarPackageService>(ServiceProvider);
@@ -76,7 +76,7 @@ namespace Lanvirex.Application.Pda.Package.Data
                 pdaData.Package = package;
                 // Preloads items already in the package, skipping deleted ones and those with
                 // status 已出库, so Submit sends the full list rather than only the new scans.
-                var barcodes = await barcodeRep.GetListAsync(r => r.ParentPackageId == package.Id && r.Status != BarBarcodeStatusEnum.已出库 && !r.IsDelete);
+                var barcodes = await barcodeRep.GetListAsync(r => r.ParentPackageId == package.Id && r.Status != BarcodeStatus.出库 && !r.IsDelete);
                 foreach (var r in barcodes)
                 {
                     pdaData.Barcodes.Add(r);
@@ -111,7 +111,7 @@ namespace Lanvirex.Application.Pda.Package.Data
             RefreshShow(tranId);
         }
 
-        public void DeleteBarcode(long tranId, long barcodeId)
+        public override void DeleteBarcode(long tranId, long barcodeId)
         {
             var pdaData = GetPdaData(tranId);
             var barcodeEntity = pdaData.Barcodes.FirstOrDefault(r => r.Id == barcodeId);
@@ -123,7 +123,7 @@ namespace Lanvirex.Application.Pda.Package.Data
             RefreshShow(tranId);
         }
 
-        public async Task Submit(long tranId)
+        public override async Task Submit(long tranId)
         {
             var pdaData = GetPdaData(tranId);
             var packageService = App.GetService<BarPackageService>(ServiceProvider);

@@ -22,7 +22,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Yitter.IdGenerator;
-using static Lanvirex.Application.Pda.Demo.PdaPackageData;
+using static Lanvirex.Application.Pda.Package.Data.PdaPackageData;
 
 namespace Lanvirex.Application.Pda.Package.Data
 {

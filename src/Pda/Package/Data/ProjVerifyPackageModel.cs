@@ -93,7 +93,7 @@ public class ProjVerifyPackageModel : PdaPackageModel
             var barcodeRep = App.GetService<SqlSugarRepository<BarBarcode>>(ServiceProvider);
             pdaData.Package = package;
             // Items already in the box are loaded, so the quantity checks below count them too.
-            var barcodes = await barcodeRep.GetListAsync(r => r.ParentPackageId == package.Id && r.Status != PackageStatus.Behavior && r.IsDelete == false);
+            var barcodes = await barcodeRep.GetListAsync(r => r.ParentPackageId == package.Id && r.Status != BarcodeStatus.Submit && r.IsDelete == false);
             foreach (var item in barcodes)
             {
                 pdaData.Barcodes.Add(item);

@@ -29,7 +29,7 @@ public class PdaStkStockCountBarcodeOperation(IServiceProvider serviceProvider) 
         // matches nothing.
         var barStr = (args.BarcodeString ?? "").Split(';')[0];
         // Barcodes in Incomplete status are never counted.
-        var barcode = Rep.AsQueryable().IncludeNavCol().First(r => r.Barcode == barStr && r.Status != StatusEnum.Incomplete);
+        var barcode = Rep.AsQueryable().IncludeNavCol().First(r => r.Barcode == barStr && r.Status != BdBarcodeStatus.Incomplete);
 
         if (barcode == null)
         {

@@ -5,6 +5,7 @@ using Furion.UnifyResult;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.Enum;
 using Lanvirex.Application.Pda.PdaStkStockCount.Dto;
+using Lanvirex.Application.Service.Pda.Proj.PdaStkStockCycle;
 using Lanvirex.Application.Pda.Proxy;
 using Lanvirex.Core.Entity;
 

@@ -594,7 +594,7 @@ namespace Lanvirex.Application.Pda.Proj.InventoryQuery
             // string.
             var barStr = (barcode ?? "").Split(";")[0];
             //扫描条码
-            BdBarcode? bdBarcode = bdBarcodeRep.AsQueryable().IncludeNavCol().First(r => r.Barcode == barStr && r.Status != BarcodeStatusEnum.Closed);
+            BdBarcode? bdBarcode = bdBarcodeRep.AsQueryable().IncludeNavCol().First(r => r.Barcode == barStr && r.Status != BdBarcodeStatus.Void);
             if (bdBarcode == null)
             {
                 var projLocalBillBarcodeManageService = App.GetService<ProjLocalBillBarcodeOperationService>(ServiceProvider);
@@ -602,7 +602,7 @@ namespace Lanvirex.Application.Pda.Proj.InventoryQuery
                 // When no open barcode exists locally, the barcode is synced using the full
                 // scanned string. If the sync returns null, this throws, so the check below is
                 // only reached with a value.
-                bdBarcode = projLocalBillBarcodeManageService.SyncBarcode(input) ?? throw Oops.Bah(L.Text["没有找到条码[{0}]"],barcode)!;
+                bdBarcode = projLocalBillBarcodeManageService.SyncBarcode(input, bdBarcode) ?? throw Oops.Bah(L.Text["没有找到条码[{0}]"],barcode)!;
             }
             //判断条码状态
             if (bdBarcode == null)

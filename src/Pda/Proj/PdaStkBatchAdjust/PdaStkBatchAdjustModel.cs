@@ -339,7 +339,7 @@ namespace Lanvirex.Application.Pda.Proj.PdaStkBatchAdjust
             var pdaData = GetPdaData(tranId);
             var barUc = App.GetService<SqlSugarRepository<BdBarcode>>(ServiceProvider);
             var barStr = (barcode ?? "").Split(';')[0];
-            var barMaster = await barUc.AsQueryable().IncludeNavCol().FirstAsync(r => r.Barcode == barStr && r.Status != BdBarcodeStatusEnum.Disable);
+            var barMaster = await barUc.AsQueryable().IncludeNavCol().FirstAsync(r => r.Barcode == barStr && r.Status != BdBarcodeStatus.Disable);
             if (barMaster == null)
             {
                 var syncService = App.GetService<ProjLocalBillBarcodeOperationService>(ServiceProvider);

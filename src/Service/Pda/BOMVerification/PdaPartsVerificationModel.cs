@@ -23,7 +23,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Yitter.IdGenerator;
-using static Lanvirex.Application.Pda.Bill.Interface.Bill.PdaBillModelBase;
+using static Lanvirex.Application.Pda.Bill.Interface.Basic.PdaBillModelBase;
 
 namespace Lanvirex.Application.Service.Pda.BOMVerification;
 
@@ -439,7 +439,7 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
         throw new NotSupportedException();
     }
 
-    protected override PdaFindSourceInfo GetBarcodeFindSourceInfo(long tranId, BarBarcode barcode)
+    public override PdaFindSourceInfo GetBarcodeFindSourceInfo(long tranId, BarBarcode barcode)
     {
         // Accessory barcodes are matched by the scan operations added in Initialization, not
         // through a source bill.

@@ -5,7 +5,6 @@ using Furion.DependencyInjection;
 using Furion.DynamicApiController;
 using Furion.FriendlyException;
 using Furion.Localization;
-using JiebaNet.Segmenter;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Http.HttpResults;
 using Microsoft.AspNetCore.Mvc;
@@ -22,7 +21,6 @@ using SqlSugar;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using static IdentityModel.OidcConstants;
 
 namespace Lanvirex.Application.Service.Pda.SplitBdBarcode;
 

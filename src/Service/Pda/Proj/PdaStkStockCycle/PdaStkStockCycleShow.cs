@@ -1,5 +1,8 @@
+using Lanvirex.Application.Pda.Base;
+
 namespace Lanvirex.Application.Service.Pda.Proj.PdaStkStockCycle;
 
-public class PdaStkStockCycleShow
+/// <summary>循环盘点的显示数据</summary>
+public class PdaStkStockCycleShow : PdaShow
 {
 }

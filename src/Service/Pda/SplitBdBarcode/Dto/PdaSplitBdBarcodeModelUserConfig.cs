@@ -1,6 +1,12 @@
+using Lanvirex.Application.Service.Contract;
+using Lanvirex.Application.Service.Pda.SplitBarcode;
+
 namespace Lanvirex.Application.Service.Pda.SplitBdBarcode.Dto;
 
-public class PdaSplitBdBarcodeModelUserConfig
+/// <summary>
+/// 拆分条码的用户配置: 每种条码(FuncKey)选用的模板
+/// </summary>
+public class PdaSplitBdBarcodeModelUserConfig : IModelUserConfig
 {
-    public string TemplateInfos { get; set; }
+    public List<PdaSplitTemplateInfo> TemplateInfos { get; set; } = new();
 }

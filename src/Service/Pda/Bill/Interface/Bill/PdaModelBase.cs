@@ -15,4 +15,20 @@ public abstract class PdaModelBase<TShow, TData> : PdaModelBillBase<TShow, TData
     public virtual Task FieldModify(long tranId, string fieldKey, string fieldValue) => Task.CompletedTask;
 
     public override Task SelectFieldData(long tranId, string fieldKey, string fieldValue) => FieldModify(tranId, fieldKey, fieldValue);
+
+    /// <summary>删除扫描的条码(DeleteData 的 valueKey 为条码 Id)</summary>
+    public virtual void DeleteBarcode(long tranId, long barcodeId)
+    {
+    }
+
+    public override Task DeleteData(long tranId, string dataKey, string valueKey)
+    {
+        DeleteBarcode(tranId, Convert.ToInt64(valueKey));
+        return Task.CompletedTask;
+    }
+
+    /// <summary>提交本单</summary>
+    public virtual Task Submit(long tranId) => Task.CompletedTask;
+
+    public override Task Submit(long tranId, string submitKey, object submitData, bool isRepeat) => Submit(tranId);
 }

@@ -101,5 +101,8 @@ namespace Lanvirex.Application.Service.Pda.Bill.Model.Basic
             table.AcceptChanges();
             return table;
         }
+
+        /// <summary>按编码(账号, 姓名或 Id)查询, 同 GetBasicData</summary>
+        public DataTable QueryCustomData(long tranId, string filter) => GetBasicData(tranId, filter);
     }
 }
