@@ -57,9 +57,14 @@ public class PdaModelService(IServiceProvider serviceProvider, UserManager userM
         return Show(input.Key, input.TranId);
     }
 
-    /// <summary>提交, 返回模型给的结果</summary>
+    /// <summary>提交(SubmitKey 为提交的动作)</summary>
     [HttpPost("submit")]
-    public Task<object> Submit(PdaApiSubmitInput input) =>
+    public Task Submit(PdaApiSubmitInput input) =>
+        Cache.GetPdaModel(input.Key).Submit(input.TranId, input.SubmitKey, input.SubmitData, input.IsRepeat);
+
+    /// <summary>提交并返回模型给的结果(如打印预览的图片)</summary>
+    [HttpPost("submitReturnData")]
+    public Task<object> SubmitReturnData(PdaApiSubmitInput input) =>
         Cache.GetPdaModel(input.Key).SubmitReturnData(input.TranId, input.SubmitKey, input.SubmitData, input.IsRepeat);
 
     [HttpPost("close")]
