@@ -28,7 +28,7 @@ namespace Lanvirex.Application.Pda.PackageEx
         /// <summary>
         /// 返回前端对象
         /// </summary>
-        public PdaShow DataShow { get; set; }
+        public PdaShow DataShow { get; set; } = new PdaPackageExShow();
         /// <summary>
         /// Always returns true, whatever barcodes or package are held.
         /// </summary>
@@ -42,7 +42,7 @@ namespace Lanvirex.Application.Pda.PackageEx
         /// <summary>
         /// 条码list
         /// </summary>
-        public List<BdBarcode> Barcodes { get; set; }
+        public List<BdBarcode> Barcodes { get; set; } = new();
 
         /// <summary>
         /// 状态

@@ -18,7 +18,7 @@ public class PdaPalletData : IPdaData
 
     public long UserId { get; set; }
 
-    public PdaShow DataShow { get; set; }
+    public PdaShow DataShow { get; set; } = new PdaPalletShow();
 
     public bool IsEmptyData()
     {
@@ -36,5 +36,5 @@ public class PdaPalletData : IPdaData
     public BarPackage Pallet { get; set; }
 
     public bool IsSubmit { get; set; }
-    public Dictionary<string, string> BillCells { get; }
+    public Dictionary<string, string> BillCells { get; } = new();
 }
