@@ -11,14 +11,13 @@ public class PdaModelService(IServiceProvider serviceProvider, UserManager userM
 
     private PdaShow Show(string key, long tranId) => Cache.GetBillData(key, tranId).DataShow;
 
-    /// <summary>新建单据数据, 返回事务号, 模型结构和显示数据</summary>
+    /// <summary>新建单据数据, 返回事务号, 模型结构和显示数据(模型在初始化时按需刷新显示)</summary>
     [HttpPost("create")]
     public object Create([FromQuery] string key)
     {
         var pdaData = Cache.CreateBillData(key, userManager.UserId);
         var model = Cache.GetPdaModel(key);
         model.BillDataInitialization(pdaData);
-        model.RefreshShow(pdaData.TranId);
         return new { pdaData.TranId, Key = key, Schema = model.BillSchema, Show = pdaData.DataShow };
     }
 

@@ -28,4 +28,5 @@ public class Pda9(AppFactory app, string key)
     public Task<Envelope> Field(string fieldKey, string fieldValue) => app.PostAsync("pdaModel/selectFieldData", new { key, tranId = TranId, fieldKey, fieldValue });
     public Task<Envelope> Delete(string dataKey, string valueKey) => app.PostAsync("pdaModel/deleteData", new { key, tranId = TranId, dataKey, valueKey });
     public Task<Envelope> Submit(string submitKey = null, object submitData = null) => app.PostAsync("pdaModel/submit", new { key, tranId = TranId, submitKey, submitData });
+    public Task<Envelope> SubmitReturnData(string submitKey, object submitData = null) => app.PostAsync("pdaModel/submitReturnData", new { key, tranId = TranId, submitKey, submitData });
 }
