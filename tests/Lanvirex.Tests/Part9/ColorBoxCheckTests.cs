@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Lanvirex.Tests.Part9;
 
-/// <summary>Colour-box check on the handheld: scan, print the label, scan it again as check and as box label, record the check.</summary>
+/// <summary>Colour-box check on the handheld: scan, print the label on the server's printer, scan it again as check and as box label, record the check.</summary>
 public class ColorBoxCheckTests(AppFactory app) : IClassFixture<AppFactory>
 {
     [Fact]
@@ -19,8 +19,10 @@ public class ColorBoxCheckTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(803, (int)(await pda.Scan(x.Barcode)).Extras["code"]);
         Assert.Contains("请先选择模板", (await pda.SubmitReturnData("print", """{"printType":"PrintService"}""")).Message);
         await pda.Field("template.template", $"{template.Id}");
-        var printed = await pda.SubmitReturnData("print", """{"printType":"PrintService"}""");
+        var printer = Pda9.Code("P");
+        var printed = await pda.SubmitReturnData("print", $$"""{"printType":"Server","printName":"{{printer}}"}""");
         Assert.True(printed.Ok, printed.ToString());
+        Assert.Single(Directory.GetFiles(Path.Combine("print", printer), "*.pdf"));
         Assert.Contains("校验条码不一致", (await pda.Scan(y.Barcode)).Message);
         await pda.Scan(x.Barcode);
         var cells = (await pda.Scan(x.Barcode)).Result["barcodeCells"];
