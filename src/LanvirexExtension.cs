@@ -25,7 +25,10 @@ public static class LanvirexExtension
     public static Task<StkInStock> GetAsync(this StkInStockService source, IdInput arg1) => throw new NotImplementedException();
     public static IDisposable UseStoredProcedure(this SqlSugarClient source) => throw new NotImplementedException();
     public static Task UnAuditAsync(this StkInNoticeService source, IdsInput arg1) => throw new NotImplementedException();
-    public static object Localize(this string source) => throw new NotImplementedException();
+    /// <summary>The text in the current language (Text), as L.Text gives it</summary>
+    public static LocalizedText Localize(this string source) => new(L.Text[source]);
+
+    public sealed record LocalizedText(string Text);
     public static Task<long> AddAsync(this StkBatchAdjustService source, StkBatchAdjust bill) => throw new NotImplementedException();
     public static Task<object> AuditAsync(this StkBatchAdjustService source, IdsInput arg1) => throw new NotImplementedException();
     public static IEnumerable<object> LeftJoin(this IQueryable<char> source, Func<object, object, bool> arg1) => throw new NotImplementedException();

@@ -52,4 +52,6 @@ public enum BdBarcodeStatus
     待检,
     未使用,
     非条码,
+    [Description("隐藏")]
+    Hide,
 }

@@ -13,8 +13,9 @@ public interface ILocalBillLinkParam
     List<LocalBillContentInfo> DetailContents { get; set; }
     List<LocalBillLinkBarcodeMapping> BarcodeMappings { get; set; }
     List<string> SourceBillTypes { get; set; }
-    List<string> SourceBillKeys { get; set; }
-    List<LocalBillFilter> Filters { get; set; }
+
+    /// <summary>源单过滤条件(链接不设时为空)</summary>
+    List<LocalBillFilter> Filters { get => new(); set { } }
     Type SubmitBillType { get; set; }
     List<LocalBillLinkMapping> SubmitMappings { get; set; }
     string SourceEntryName { get; set; }

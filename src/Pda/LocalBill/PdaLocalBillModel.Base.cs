@@ -227,7 +227,11 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE>
     #region 源单
 
     /// <summary>源单列表: 已审核的源单(链接参数的源单类型), 按单号查找</summary>
-    public override async Task<SqlSugarPagedList<PdaLookupOutput>> QueryBillList(PdaLocalBillPageInput input)
+    public override Task<SqlSugarPagedList<PdaLookupOutput>> QueryBillList(PdaLocalBillPageInput input) =>
+        QueryBillList(input, r => new PdaLookupOutput { Key = $"{r.Id}", Title = r.BillNo, SubTitle = $"{r.Date:yyyy-MM-dd}" });
+
+    /// <summary>源单列表, 每张源单按 selector 显示</summary>
+    protected async Task<SqlSugarPagedList<PdaLookupOutput>> QueryBillList(PdaLocalBillPageInput input, Func<TS, PdaLookupOutput> selector)
     {
         var billTypes = GetLinkParam(input.TranId).SourceBillTypes ?? new List<string>();
         var typeProp = typeof(TS).GetProperty("BillType");
@@ -244,7 +248,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE>
             Total = list.Count,
             TotalPages = (list.Count + input.PageSize - 1) / input.PageSize,
             Items = list.Skip((input.Page - 1) * input.PageSize).Take(input.PageSize)
-                .Select(r => new PdaLookupOutput { Key = $"{r.Id}", Title = r.BillNo, SubTitle = $"{r.Date:yyyy-MM-dd}" }).ToList()
+                .Select(selector).ToList()
         };
     }
 

@@ -72,11 +72,11 @@ public class PdaLocalBillStkInNotice_StkInNoticeModel : PdaLocalBillModel<StkInN
             // notices. Each title becomes "BillNo[EsBillNo]" and the subtitle becomes the date as
             // yyyy-MM-dd. The items follow the order this query returns, which is not necessarily
             // the base order. Total is left as the base reported it.
-            list.Items = (await base.Repository.QueryDatasAsync<StkInNotice>(q => list.Items.Select(p => p.Key).Contains(((StkInNotice)q).Id.ToString()))).Select(p => new PdaLookupOutput()
+            list.Items = (await base.Repository.GetListAsync(q => list.Items.Select(p => p.Key).Contains(q.Id.ToString()))).Select(p => new PdaLookupOutput()
             {
                 Key = p.Id.ToString() ?? "",
                 Title = $"{p.BillNo}[{p.EsBillNo}]",
-                SubTitle = p.Date.ToString("yyyy-MM-dd"),
+                SubTitle = p.Date?.ToString("yyyy-MM-dd"),
             }).ToList();
         }
 

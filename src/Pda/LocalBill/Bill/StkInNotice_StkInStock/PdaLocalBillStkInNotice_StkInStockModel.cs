@@ -57,9 +57,9 @@ public class PdaLocalBillStkInNotice_StkInStockModel
     /// <returns></returns>
     public override async Task<SqlSugarPagedList<PdaLookupOutput>> QueryBillList(PdaLocalBillPageInput input)
     {
-        // Only notices whose status is BillStatusEnum.CGSH are offered; newest first by Id.
+        // Only approved notices are offered; newest first by Id.
         var source = await SourceRep.AsQueryable()
-            .Where(r => r.BillStatus == BillStatusEnum.CGSH)
+            .Where(r => r.DocumentStatus == DocumentStatus.Approved)
             .OrderByDescending(r => r.Id)
             .ToPagedListAsync(input.Page, input.PageSize);
         // Key carries the notice Id as a string, which GetBill later receives as Id.

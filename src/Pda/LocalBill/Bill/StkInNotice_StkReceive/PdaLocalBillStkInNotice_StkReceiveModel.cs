@@ -61,11 +61,11 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkInNotice_StkReceive
         {
             // List entries show the bill number with its EsBillNo in brackets and the date as
             // yyyy-MM-dd.
-            return await base.QueryBillList(input).AsPdaLookUpAync(t => new PdaLookupOutput
+            return await base.QueryBillList(input, t => new PdaLookupOutput
             {
                 Key = t.Id + "",
                 Title = t.BillNo + "[" + t.EsBillNo + "]",
-                SubTitle = t.Date.ToString("yyyy-MM-dd")
+                SubTitle = t.Date?.ToString("yyyy-MM-dd")
             });
         }
 

@@ -93,15 +93,14 @@ public class PdaLocalBillStkOutNotice_StkOutStockModel(IServiceProvider serviceP
     {
         // This lists every notice one page at a time, with no filter and no explicit ordering, so
         // the order depends on the database. Page and PageSize pass straight to SqlSugar.
-        var list = await SourceRep.AsQueryable().ToPageListAsync(input.Page, input.PageSize);
+        var list = await SourceRep.AsQueryable().ToPagedListAsync(input.Page, input.PageSize);
         return new SqlSugarPagedList<PdaLookupOutput>
         {
-            Items = list.Items.Select(r => new PdaLookupOutput { Key = r.Id.ToString() ?? "", Title = $"{r.BillNo}[{r.EsBillNo}]", SubTitle = r.Date.ToString("yyyy-MM-dd") }).ToList(),
+            Items = list.Items.Select(r => new PdaLookupOutput { Key = r.Id.ToString() ?? "", Title = $"{r.BillNo}[{r.EsBillNo}]", SubTitle = r.Date?.ToString("yyyy-MM-dd") }).ToList(),
             Total = list.Total,
             Page = list.Page,
             PageSize = list.PageSize,
-            TotalPages = list.TotalPages,
-            Extra = list.Extra
+            TotalPages = list.TotalPages
         };
     }
 

@@ -71,7 +71,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkOutNotice_StkOutStock
             // The paged query result is reshaped into lookup rows. The key is the Id as text, the
             // title is "BillNo[EsBillNo]", for example "FH001[E77]", and the subtitle puts the
             // date and the order number on two lines.
-            return (await base.QueryBillList(input)).Adapt<SqlSugarPagedList<PdaLookupOutput>>(null, r => new PdaLookupOutput
+            return await base.QueryBillList(input, r => new PdaLookupOutput
             {
                 Key = r.Id + "",
                 Title = r.BillNo + "[" + r.EsBillNo + "]",

@@ -55,7 +55,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkOutNotice_StkOutStock_JJ
             // the schema for initialization to succeed. Options are rebuilt from scratch each
             // time, so repeated calls do not duplicate entries.
             var floorCol = Config.BillSchema.DestHead.First(r => r.Fieldname == "floor");
-            floorCol.Options = new List<PdaColumnOption>();
+            floorCol.Options = new();
             foreach (var floor in floors)
             {
                 // The dictionary Value becomes the option value stored in ScanHead.floor, and
@@ -84,9 +84,9 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkOutNotice_StkOutStock_JJ
             // An empty keyword lists all notices. A non-empty keyword matches only BillNo as a
             // substring, unlike GetBillForBillNo, which also accepts EsBillNo.
             var records = await SourceRep.AsQueryable()
-                .WhereIF(!string.IsNullOrEmpty(input.KeyWord), t => t.BillNo.Contains(input.KeyWord))
-                .OrderByDescending(input.SortField, input.SortOrder == SortOrder.Desc)
-                .ToPagedListAsync(input.CurrentPage, input.PageSize);
+                .WhereIF(!string.IsNullOrEmpty(input.Keyword), t => t.BillNo.Contains(input.Keyword))
+                .OrderByPropertyName(input.Field ?? nameof(StkOutNotice.Id), input.Order == input.DescStr ? OrderByType.Desc : OrderByType.Asc)
+                .ToPagedListAsync(input.Page, input.PageSize);
             return new SqlSugarPagedList<PdaLookupOutput>
             {
                 Page = records.Page,
@@ -99,7 +99,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkOutNotice_StkOutStock_JJ
                 {
                     Key = r.Id + "",
                     Title = r.BillNo + "[" + r.EsBillNo + "]",
-                    SubTitle = r.Date.ToString("yyyy-MM-dd"),
+                    SubTitle = r.Date?.ToString("yyyy-MM-dd"),
                 }).ToList(),
             };
         }

@@ -127,11 +127,9 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkReceive_StkInStock
         /// <returns></returns>
         public override async Task<SqlSugarPagedList<PdaLookupOutput>> QueryBillList(PdaLocalBillPageInput input)
         {
-            // The keyword filter applies only when a keyword is given; the extra filter always
-            // applies.
+            // The keyword filter applies only when a keyword is given.
             var source = await SourceRep.AsQueryable()
-                .WhereIF(!input.Keyword.IsNull(), input.KeywordWhere())
-                .WhereIF(true, input.FilterWhere())
+                .WhereIF(!input.Keyword.IsNull(), u => u.BillNo.Contains(input.Keyword))
                 .ToPagedListAsync(input.Page, input.PageSize);
 
             // The page metadata is copied unchanged. Each item keeps only the id as its key, the
@@ -146,7 +144,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkReceive_StkInStock
                 {
                     Key = u.Id + "",
                     Title = u.BillNo,
-                    SubTitle = u.Date.ToString("yyyy-MM-dd")
+                    SubTitle = u.Date?.ToString("yyyy-MM-dd")
                 }),
                 HasPrevPage = source.HasPrevPage,
                 HasNextPage = source.HasNextPage
@@ -429,7 +427,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkReceive_StkInStock
         public override Task Submit(long tranId, string submitKey, dynamic submitData, bool isRepeat)
         {
             // This override only passes the call through to the base class unchanged.
-            return base.Submit(tranId, submitKey, submitData, isRepeat);
+            return base.Submit(tranId, submitKey, (object)submitData, isRepeat);
         }
 
 

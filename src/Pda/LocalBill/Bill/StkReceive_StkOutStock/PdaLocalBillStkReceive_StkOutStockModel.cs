@@ -89,17 +89,16 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkReceive_StkOutStock
                     Date = a.Date,
                     SupplierName = a.Supplier.Name,
                 })
-                .ToPagedListAsync(input.CurrentPage, input.PageSize);
+                .ToPagedListAsync(input.Page, input.PageSize);
 
             // Paging values are copied through unchanged, and each row is reshaped into a lookup
             // item keyed by the Id as a string.
             return new SqlSugarPagedList<PdaLookupOutput>()
             {
                 Page = data.Page,
-                TotalRows = data.TotalRows,
+                Total = data.Total,
                 TotalPages = data.TotalPages,
                 PageSize = data.PageSize,
-                CurrentPage = data.CurrentPage,
                 Items = data.Items.Select(a => new PdaLookupOutput()
                 {
                     Key = a.Id + "",

@@ -66,15 +66,13 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkOutStock
         {
             // The list offers only approved tasks, the same filter that GetBillForBillNo applies,
             // so a task that cannot be found by number never appears here either.
-            var rl = await SourceRep.Where(u => u.DocumentStatus == DocumentStatus.已审核)
-                .ToPageAsync(input);
             // Each row's key is the task id as a string, and its title joins both numbers, e.g.
             // BillNo "T001" with SrcBillNo "N009" shows "T001[N009]".
-            return rl.Adapt<SqlSugarPagedList<PdaLookupOutput>>(r => new PdaLookupOutput()
+            return await base.QueryBillList(input, r => new PdaLookupOutput()
             {
                 Key = r.Id + "",
                 Title = r.BillNo + "[" + r.SrcBillNo + "]",
-                SubTitle = r.Date.ToString("yyyy-MM-dd"),
+                SubTitle = r.Date?.ToString("yyyy-MM-dd"),
             });
         }
 

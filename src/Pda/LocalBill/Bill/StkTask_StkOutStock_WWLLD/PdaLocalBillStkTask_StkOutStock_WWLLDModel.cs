@@ -104,9 +104,9 @@ public class PdaLocalBillStkTask_StkOutStock_WWLLDModel :
         // own numbers. Only approved tasks of the requested source types are listed.
         var data = await SourceRep.AsQueryable().LeftJoin<StkOutNotice>((t1, t2) => t1.SrcBillId == t2.Id)
             .Where((t1, t2) => input.BillTypes.Contains(t1.SrcBillType) && t1.DocumentStatus == BillDocumentStatus.Approved)
-            .Where((t1, t2) => t1.BillNo.Contains(input.QueryText) ||
-                               t1.SrcBillNo.Contains(input.QueryText) || t2.EsBillNo.Contains(input.QueryText) ||
-                               t2.OrderBillNo.Contains(input.QueryText))
+            .Where((t1, t2) => t1.BillNo.Contains(input.Keyword) ||
+                               t1.SrcBillNo.Contains(input.Keyword) || t2.EsBillNo.Contains(input.Keyword) ||
+                               t2.OrderBillNo.Contains(input.Keyword))
             .Select(t1 => new PdaLookupOutput
             {
                 Key = t1.Id.ToString() ?? "",

@@ -89,7 +89,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer
         {
             // The page is read straight from the task table with no filter or ordering, so paging
             // order follows the database's default.
-            var result = await SourceRep.AsQueryable().ToPagedListAsync(input.PageIndex, input.PageSize);
+            var result = await SourceRep.AsQueryable().ToPagedListAsync(input.Page, input.PageSize);
 
             return new SqlSugarPagedList<PdaLookupOutput>()
             {
@@ -97,14 +97,14 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer
                 {
                     Key = r.Id + "",
                     Title = r.BillNo + "[" + r.SrcBillNo + "]",
-                    SubTitle = r.Date.ToString("yyyy-MM-dd"),
+                    SubTitle = r.Date?.ToString("yyyy-MM-dd"),
                 }).ToList(),
                 Page = result.Page,
                 PageSize = result.PageSize,
                 Total = result.Total,
-                PageCount = result.PageCount,
-                HasPrevPages = result.HasPrevPages,
-                HasNextPages = result.HasNextPages,
+                TotalPages = result.TotalPages,
+                HasPrevPage = result.HasPrevPage,
+                HasNextPage = result.HasNextPage,
             };
         }
 

@@ -177,7 +177,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer_CJLLSQ
             {
                 // Each replay is flagged as a repeat with no result returned, so a barcode already
                 // scanned once is accepted again instead of being refused as a duplicate.
-                Furion.App.GetService<ProjPdaLocalBillTaskBarcodeOperation>(ServiceProvider).Operation(new()
+                Furion.App.GetService<ProjPdaLocalBillTaskBarcodeOperation>(ServiceProvider).Operation(new PdaLocalBillScanBarcodeArgs()
                 {
                     TranId = tranId,
                     Key = Key,

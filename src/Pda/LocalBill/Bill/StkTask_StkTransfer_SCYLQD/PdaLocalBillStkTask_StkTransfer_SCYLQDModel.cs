@@ -200,7 +200,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer_SCYLQD
             // First throws if the schema has no "floor" head column, so DestHead must keep that
             // column.
             var floor = Config.BillSchema.DestHead.First(r => r.Fieldname == "floor");
-            floor.Options = new List<PdaColumnOption>();
+            floor.Options = new();
             // The empty option comes first and stands for no floor filter; see
             // GetTotalShowDetails.
             floor.Options.Add(new PdaColumnOption("", ""));

@@ -60,7 +60,7 @@ public class PdaLocalBillStkAdjustment_StkAdjustmentModel : PdaLocalBillModel<St
         {
             Key = r.Id.ToString() ?? "",
             Title = r.BillNo + "[" + r.EsBillNo + "]",
-            SubTitle = r.Date.ToString("yyyy-MM-dd"),
+            SubTitle = r.Date?.ToString("yyyy-MM-dd"),
         }));
     }
 

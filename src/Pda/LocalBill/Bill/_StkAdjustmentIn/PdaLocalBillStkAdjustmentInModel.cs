@@ -95,7 +95,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustmentIn
             // The option list is replaced rather than appended to, so running Initialization again
             // does not duplicate choices. With an empty dictionary the select ends up with no
             // options.
-            value.Options = new List<PdaColumnOption>();
+            value.Options = new();
             foreach (var type in dictTypeList)
             {
                 value.Options.Add(new PdaColumnOption(type.Value, type.Label));
@@ -112,7 +112,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustmentIn
             // column, so the field name here must match the DestHead entry and the value set in
             // BillDataInitialization.
             var value2 = Config.BillSchema.DestHead.First(r => r.Fieldname == "inventoryDirection");
-            value2.Options = new List<PdaColumnOption>();
+            value2.Options = new();
             foreach (var type in directionTypeList)
             {
                 value2.Options.Add(new PdaColumnOption(type.Value, type.Label));
@@ -158,7 +158,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustmentIn
                         //弹出的模型
                         LookupKey = nameof(BdAdjustmentBillTypeModel),
                         //模型返回的数据，对应的Key
-                        LookupDataKey = Ic.PdaInParameter.ScanHead + "." + "DestBillType",
+                        LookupDataKey = nameof(PdaLocalBillData.ScanHead) + "." + "DestBillType",
                         //模型返回的数据，对应模型弹窗对应的列名称
                         LookupMappings = new()
                         {
@@ -184,7 +184,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustmentIn
                         //弹出的模型
                         LookupKey = nameof(BdDepartmentModel),
                         //模型返回的数据，对应的Key
-                        LookupDataKey = Ic.PdaInParameter.ScanHead + "." + "Department",
+                        LookupDataKey = nameof(PdaLocalBillData.ScanHead) + "." + "Department",
                         //模型返回的数据，对应模型弹窗对应的列名称
                         LookupMappings = new()
                         {
@@ -206,7 +206,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustmentIn
                         //弹出的模型
                         LookupKey = nameof(BdSupplierModel),
                         //模型返回的数据，对应的Key
-                        LookupDataKey = Ic.PdaInParameter.ScanHead + "." + "Supplier",
+                        LookupDataKey = nameof(PdaLocalBillData.ScanHead) + "." + "Supplier",
                         //模型返回的数据，对应模型弹窗对应的列名称
                         LookupMappings = new()
                         {
@@ -228,7 +228,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustmentIn
                         //弹出的模型
                         LookupKey = nameof(BdDepartmentModel),
                         //模型返回的数据，对应的Key
-                        LookupDataKey = Ic.PdaInParameter.ScanHead + "." + "NewDepartment",
+                        LookupDataKey = nameof(PdaLocalBillData.ScanHead) + "." + "NewDepartment",
                         //模型返回的数据，对应模型弹窗对应的列名称
                         LookupMappings = new()
                         {

@@ -133,7 +133,7 @@ public class PdaLocalBill_StkInStockModel : PdaLocalBillModel<StkTask, StkInStoc
                 {
                     LookupKey = "BdSupplierModel",
                     LookupDataKey =
-                        $"{nameof(PdaLocalBillData.ScanHead)}.{nameof(PdaLocalBillData.ScanHead.Supplier)}",
+                        $"{nameof(PdaLocalBillData.ScanHead)}.Supplier",
                     LookupMappings =
                     [
                         new(nameof(PdaLocalBillData.ScanHead.SupplierId), nameof(BdSupplier.Id)),

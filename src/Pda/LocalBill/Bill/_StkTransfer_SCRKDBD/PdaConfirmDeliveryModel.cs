@@ -246,7 +246,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkTransfer_SCRKDBD
                 // With no note loaded yet, the first scanned label decides the note: its delivery
                 // entry is found by barcode id and that note's pending labels are loaded before
                 // the base scan runs.
-                if (pdaData.ScanHead.Count()==0)
+                if (pdaData.SourceHeads.Count == 0)
                 {             
                     var entry = Rep.Change<ProjDeliveryEntry>().GetFirst(f => f.BarcodeId == barcode.Id);
                     if (entry!=null)

@@ -117,7 +117,7 @@ public class PdaLocalBillStkTransfer_SCRKDBDModel : PdaLocalBillStkTransferModel
         var show = GetPdaShow(pdaData.TranId);
 
         // 修改现存量访问
-        show.CellAttributes.Add(new PdaCellAttributes("stock", isBackgroundColor: true, isEnableClick: false));
+        show.CellAttributes.Add(new PdaCellAttributes("stock", true, false));
 
         // A type the user saved earlier through LookupSelect replaces the default set above, so
         // the order of these steps matters. .Result blocks on the async read. The indexer is read

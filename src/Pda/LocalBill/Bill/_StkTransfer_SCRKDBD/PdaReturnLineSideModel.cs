@@ -102,7 +102,7 @@ public class PdaReturnLineSideModel : ProjPdaLocalBillModel<ProjDelivery, ProjDe
     /// </summary>
     public override Task ScanBarcode(long tranId, string barcode, bool isRepeat)
     {
-        var _barcode = Rep.Change<BdBarcode>().AsQueryable().IncludeNavCol().First(r => r.Barcode == barcode && r.Status != BarcodeStatus.Hide);
+        var _barcode = Rep.Change<BdBarcode>().AsQueryable().IncludeNavCol().First(r => r.Barcode == barcode && r.Status != BdBarcodeStatus.Hide);
         var comScan = App.GetService<ProjLocalBillBarcodeOperationService>(ServiceProvider);
 
         _barcode = comScan.SyncBarcode(new PdaLocalBillScanBarcodeArgs()

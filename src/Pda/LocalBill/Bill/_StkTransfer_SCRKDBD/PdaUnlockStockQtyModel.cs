@@ -281,7 +281,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkTransfer_SCRKDBD
             SetSourceInfo(input.TranId, new List<PdaLocalBillSourceHead>()
             {
                 destHead
-            }, sourceDetails);
+            }, sourceDetails, null);
             return data;
         }
 
@@ -307,7 +307,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkTransfer_SCRKDBD
             foreach (var item in pdaData.ScanDetails)
             {
                 //查询所有当前锁
-                var taskEntrys = Rep.Change<StkTaskEntry>().AsQueryable().Where(f => f.RelLockInvId + "" == item.SrcBillId && f.EntryStatus == StkRePushBillEntryStatus.Unschedule).ToList();
+                var taskEntrys = Rep.Change<StkTaskEntry>().AsQueryable().Where(f => f.RelLockInvId + "" == item.SrcBillId && f.EntryStatus == StkTaskEntryStatus.Unexec).ToList();
                 if (taskEntrys.Count > 0)
                 {
                     foreach (var taskEntry in taskEntrys)
@@ -369,7 +369,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkTransfer_SCRKDBD
                         LookupDataKey = "ScanHead.SourceBillNo",
                         LookupMappings = new List<PdaLookupMapping>
                         {
-                            new("SourceBillNo", nameof(BdDeliveryModel.BillNo))
+                            new("SourceBillNo", nameof(ProjDelivery.BillNo))
                         }
                     }
                 },

@@ -62,7 +62,7 @@ namespace Lanvirex.Application.Service.Pda.LocalBill.Bill.StkTask_StkOutStock_JJ
 
             // The list is rebuilt rather than appended to, so running Initialization again does
             // not duplicate options.
-            column.Options = new List<PdaColumnOption>();
+            column.Options = new();
 
             // The leading blank option means "no floor". An empty floor turns off filtering in
             // GetTotalShowDetails and Submit.
@@ -119,7 +119,7 @@ namespace Lanvirex.Application.Service.Pda.LocalBill.Bill.StkTask_StkOutStock_JJ
                         .WhereIF(input.Key == "StkOutStock_Select", (t1, t2) => (t1.Workshop.Number == UserInfo.deptNumber || t1.Workshop.Number == UserInfo.OrgId.ToString())||(t2.Workshop.Number == UserInfo.deptNumber || t2.Workshop.Number == UserInfo.OrgId.ToString()))
                 .WhereIF(input.Page != 1 && input.Page != 2, (t1,t2) => t1.Date >= DateTime.Today)
                     .Select((t1, t2) => t1)
-                        .ToPagedListAsync(input.Current, input.PageSize);
+                        .ToPagedListAsync(input.Page, input.PageSize);
             var output = result.Adapt<SqlSugarPagedList<PdaLookupOutput>>();
             // For BillNo "T1" and SrcBillNo "N1", the title reads "T1[N1]". Key is the task id as
             // text.

@@ -228,15 +228,15 @@ public class PdaLocalBillStkTask_StkTransfer_WYTLSQDModel : PdaLocalBillStkTask_
     {
         // Only bills with DocumentStatus "C" are listed; the bill number filter is a contains
         // match and is skipped when empty.
-        return (await culbtRep.AsQueryable()
-            .Where(r => r.DocumentStatus == "C")
-            .WhereIF(!string.IsNullOrEmpty(input.BillNo), r => r.BillNo.Contains(input.BillNo))
+        return (await SourceRep.AsQueryable()
+            .Where(r => r.DocumentStatus == DocumentStatus.C)
+            .WhereIF(!string.IsNullOrEmpty(input.Keyword), r => r.BillNo.Contains(input.Keyword))
             .Select<PdaLookupOutput>(r => new PdaLookupOutput()
             {
                 Key = r.Id.ToString() ?? "",
                 Title = r.BillNo + "[" + r.SrcBillNo + "]",
-                SubTitle = $"{r.Date:yyyy-MM-dd} - {r.WorkBillNo}\r\n班组: {r.WorkGroup}\r\n配料人: {r.UserName}"
-            }).ToPagedListAsync(input.PageIndex, input.PageSize));
+                SubTitle = $"{r.Date:yyyy-MM-dd} - {r.WorkBillNo}\r\n班组: {r.WorkGroup}\r\n配料人: {r.IngredientUserName}"
+            }).ToPagedListAsync(input.Page, input.PageSize));
     }
 
     /// <summary>

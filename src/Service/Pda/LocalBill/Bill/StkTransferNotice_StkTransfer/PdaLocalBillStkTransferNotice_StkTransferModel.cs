@@ -270,23 +270,24 @@ namespace Lanvirex.Application.Service.Pda.LocalBill.Bill.StkTransferNotice_StkT
                 .OrderByDescending(r => r.Id)
                 .Take(50);
 
-            if (!string.IsNullOrEmpty(input.Filter))
+            if (!string.IsNullOrEmpty(input.Keyword))
             {
-                query.Where(r => r.BillNo.Contains(input.Filter));
+                query.Where(r => r.BillNo.Contains(input.Keyword));
             }
 
             // Only the first page is fetched, sized by the caller.
             var bills = await query.ToPagedListAsync(1, input.PageSize);
 
-            return bills.Adapt(new SqlSugarPagedList<PdaLookupOutput>
+            return new SqlSugarPagedList<PdaLookupOutput>
             {
-                Rows = bills.Rows.Select(r => new PdaLookupOutput
+                Page = bills.Page, PageSize = bills.PageSize, Total = bills.Total, TotalPages = bills.TotalPages,
+                Items = bills.Items.Select(r => new PdaLookupOutput
                 {
                     Key = r.Id.ToString() ?? "",
                     Title = r.BillNo ?? "",
-                    SubTitle = r.Date.ToString("yyyy-MM-dd")
+                    SubTitle = r.Date?.ToString("yyyy-MM-dd")
                 }).ToList(),
-            });
+            };
         }
 
         public override void RefreshShow(long tranId)

@@ -309,7 +309,7 @@ namespace Lanvirex.Application.Service.Pda.LocalBill.Bill._StkTransfer_ZJDBD
             pdaBarcodeItem.CalcBarcode.DestWhLocName = billData.ScanHead["DestWhLocName"]?.ToString() ?? "";
 
             // 重新排序(新扫描的行调整到最前方)  
-            billData.ScanDetails = billData.ScanDetails.OrderByDescending(d => d.DetailId).ToList();
+            billData.ScanDetails.Sort((a, b) => string.Compare(b.DetailId, a.DetailId));
 
         }
 
