@@ -169,8 +169,12 @@ namespace Lanvirex.Application.Pda.LocalBill
             #endregion
             #region 分组后的数据生成单据
             var pdaData = GetPdaData(tranId);
+            // The target bill's warehouse is the handheld's login warehouse (header localwarehouse), as in SubmitSave.
+            if (pdaData.ScanHead.WareHouseId == 0 && long.TryParse(GetWarehouseId(tranId), out var loginWarehouseId)) pdaData.ScanHead.WareHouseId = loginWarehouseId;
             var linkParam = GetLinkParam(tranId);
             var summaryDetails = GetSummaryDetails(tranId, await GetBillType(tranId));
+            // The summed scan quantity goes onto each summary's values before they are submitted, as in SubmitSave.
+            foreach (var item in summaryDetails) item.Value.Values.ScanQty = item.Value.ScanQty;
             var submitObj = SetSubmitObj(tranId, linkParam, summaryDetails);
             var saveResult = await HandleSubmit(tranId, linkParam, submitObj, summaryDetails);
             // On a failed save, the repeat-commit flag is cleared before the error is thrown, so

@@ -2,10 +2,10 @@ using Lanvirex.Application.Pda.LocalBill.Link;
 
 namespace Lanvirex.Application.Pda.LocalBill.Bill._StkTransfer;
 
-public class LocalBillLinkStkTransfer
+/// <summary>
+/// 调拨单的链接参数(生产入库调拨单等的基类)
+/// </summary>
+public class LocalBillLinkStkTransfer : LocalBillLinkParamBase
 {
-    public virtual string Key { get; set; }
-    public virtual List<string> SourceBillTypes { get; set; }
-    public virtual List<LocalBillLinkMapping> Mappings { get; set; }
-    public virtual List<LocalBillLinkMapping> SubmitMappings { get; set; }
+    public override string Key { get; set; } = "_StkTransfer";
 }
