@@ -30,4 +30,41 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         var lines = d.Db.Queryable<StkInStockEntry>().Where(u => u.SrcBillId == noticeId).ToList();
         Assert.Equal([(d.Material, 6m, d.Loc), (d.Material2, 5m, d.Loc)], lines.OrderBy(u => u.Seq).Select(u => (u.MaterialId, u.Qty, u.DestWhLocId)));
     }
+
+    [Fact]
+    public async Task OutNoticeBarcodesInStockBecomeAnOutStock()
+    {
+        const string key = "StkOutNotice_StkOutStock";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var noticeId = await b.Notice(app, "stkOutNotice", "QTCKD", 8, 4);
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{noticeId}")).Ok);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        var s1 = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 8, d.Loc));
+        Assert.True(s1.Ok, s1.ToString());
+        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 4, d.Loc))).Ok);
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkOutStockEntry>().Where(u => u.SrcBillId == noticeId).ToList();
+        Assert.Equal([(d.Material, 8m), (d.Material2, 4m)], lines.OrderBy(u => u.Seq).Select(u => (u.MaterialId, u.Qty)));
+    }
+
+    [Fact]
+    public async Task ScansOffTheNoticeOrTwiceAreRefused()
+    {
+        var b = new LocalBillData(app);
+        var d = b.D;
+        var noticeId = await b.Notice(app, "stkInNotice", "QTRKD", 10, 5);
+        var tranId = await LocalBillData.Open(app, InNoticeInStock);
+        Assert.Contains("没有找到源单", (await LocalBillData.Select(app, InNoticeInStock, tranId, "SourceInfo", "1")).Message);
+        await LocalBillData.Select(app, InNoticeInStock, tranId, "SourceInfo", $"{noticeId}");
+        await LocalBillData.Select(app, InNoticeInStock, tranId, "Stock", $"{d.Area}_{d.Loc}");
+        Assert.Contains("没有匹配的明细行", (await LocalBillData.Scan(app, InNoticeInStock, tranId, b.Barcode(d.BatchMaterial, 1))).Message);
+        var code = b.Barcode(d.Material, 4);
+        Assert.True((await LocalBillData.Scan(app, InNoticeInStock, tranId, code)).Ok);
+        Assert.Contains("Pda1015", (await LocalBillData.Scan(app, InNoticeInStock, tranId, code)).Message);
+        Assert.Contains("Pda1014", (await LocalBillData.Scan(app, InNoticeInStock, tranId, b.Barcode(d.Material, 7))).Message);
+    }
 }
