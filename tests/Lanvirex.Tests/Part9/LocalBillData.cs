@@ -17,12 +17,14 @@ public sealed class LocalBillData
     {
         D = new StockData(app);
         // source bill types and the target bill type each one turns into
-        foreach (var (entity, number, next, nextNumber) in new[] { ("StkInNotice", "QTRKD", "StkInStock", "QTRK"), ("StkOutNotice", "QTCKD", "StkOutStock", "QTCK") })
-            if (!D.Db.Queryable<StkBillType>().Any(u => u.EntityName == entity && u.Number == number))
-            {
-                var typeId = D.Add(new StkBillType { EntityName = entity, Number = number, Name = number });
+        foreach (var (entity, number, next, nextNumber) in new[] { ("StkInNotice", "QTRKD", "StkInStock", "QTRK"), ("StkOutNotice", "QTCKD", "StkOutStock", "QTCK"),
+                     ("StkInNotice", "SLTZD", "StkReceive", "SHD"), ("StkReceive", "SHD", "StkInStock", "QTRK") })
+        {
+            var type = D.Db.Queryable<StkBillType>().First(u => u.EntityName == entity && u.Number == number);
+            var typeId = type?.Id ?? D.Add(new StkBillType { EntityName = entity, Number = number, Name = number });
+            if (!D.Db.Queryable<StkBillTypeNextEntry>().Any(u => u.Id == typeId && u.NextEntityName == next))
                 D.Db.Insertable(new StkBillTypeNextEntry { Id = typeId, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, NextEntityName = next, NextBillTypeNumber = nextNumber }).ExecuteCommand();
-            }
+        }
         // the signed-in user's role may use the warehouse, its areas and the owner (the handheld filters source bills by them)
         if (!D.Db.Queryable<SysUserRole>().Any(u => u.UserId == UserId && u.RoleId == RoleId))
             D.Add(new SysUserRole { UserId = UserId, RoleId = RoleId });

@@ -1,4 +1,5 @@
 using Lanvirex.Core.Entity;
+using Lanvirex.Tests.Part4;
 using Xunit;
 
 namespace Lanvirex.Tests.Part9;
@@ -66,5 +67,41 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True((await LocalBillData.Scan(app, InNoticeInStock, tranId, code)).Ok);
         Assert.Contains("Pda1015", (await LocalBillData.Scan(app, InNoticeInStock, tranId, code)).Message);
         Assert.Contains("Pda1014", (await LocalBillData.Scan(app, InNoticeInStock, tranId, b.Barcode(d.Material, 7))).Message);
+    }
+
+    [Fact]
+    public async Task InNoticeBarcodesBecomeAReceipt()
+    {
+        var b = new LocalBillData(app);
+        var d = b.D;
+        var noticeId = await b.Notice(app, "stkInNotice", "SLTZD", 10, 5);
+        var tranId = await LocalBillData.Open(app, "StkInNotice_StkReceive");
+        Assert.True((await LocalBillData.Select(app, "StkInNotice_StkReceive", tranId, "SourceInfo", $"{noticeId}")).Ok);
+        Assert.True((await LocalBillData.Select(app, "StkInNotice_StkReceive", tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        Assert.True((await LocalBillData.Scan(app, "StkInNotice_StkReceive", tranId, b.Barcode(d.Material, 10))).Ok);
+        Assert.True((await LocalBillData.Scan(app, "StkInNotice_StkReceive", tranId, b.Barcode(d.Material2, 5))).Ok);
+        var submit = await LocalBillData.Submit(app, "StkInNotice_StkReceive", tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var receipt = d.Db.Queryable<StkReceiveEntry>().Where(u => u.SrcBillId == noticeId).ToList();
+        Assert.Equal([(d.Material, 10m), (d.Material2, 5m)], receipt.OrderBy(u => u.Seq).Select(u => (u.MaterialId, u.Qty)));
+    }
+
+    [Fact]
+    public async Task BarcodesWithoutSourceBecomeAnOutStockOfTheChosenType()
+    {
+        const string key = "_StkOutStock";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead.DestBillType", fieldValue = "QTCK" })).Ok);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 3, d.Loc));
+        Assert.True(scan.Ok, scan.ToString());
+        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 2, d.Loc))).Ok);
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkOutStockEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
+        Assert.Equal([(d.Material, 3m), (d.Material2, 2m)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty)));
     }
 }
