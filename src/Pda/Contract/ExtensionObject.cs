@@ -9,8 +9,25 @@ namespace Lanvirex.Application.Pda.Contract;
 /// </summary>
 public class ExtensionObject
 {
+    private Dictionary<string, object> _properties = new(StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>
+    /// 扩展字段; 名称不分大小写. 赋值的字典(如从另一种明细映射复制来的)同样不分大小写, 其中与属性同名的值写入属性, 与索引器写入时一样
+    /// </summary>
     [JsonExtensionData]
-    public Dictionary<string, object> Properties { get; set; } = new(StringComparer.OrdinalIgnoreCase);
+    public Dictionary<string, object> Properties
+    {
+        get => _properties;
+        set
+        {
+            _properties = value == null ? null : new(value, StringComparer.OrdinalIgnoreCase);
+            foreach (var key in _properties?.Keys.Where(k => PdaFields.Find(GetType(), k) != null).ToList() ?? [])
+            {
+                PdaFields.Set(this, _properties, key, _properties[key]);
+                _properties.Remove(key);
+            }
+        }
+    }
 
     public object this[string key]
     {

@@ -1,4 +1,5 @@
 using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
 using Lanvirex.Tests.Part4;
 using Xunit;
 
@@ -121,5 +122,33 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True(submit.Ok, submit.ToString());
         var lines = d.Db.Queryable<StkAdjustmentEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
         Assert.Equal([(d.Material, 4m, d.Loc), (d.Material2, 1m, d.Loc)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.WhLocId)));
+    }
+
+    [Fact]
+    public async Task TransferTaskBarcodesBecomeATransfer()
+    {
+        const string key = "StkTask_StkTransfer";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var taskId = d.Add(new StkTask { BillNo = "RW" + d.Material, Date = DateTime.Today, DocumentStatus = DocumentStatus.Approved, Status = StkTaskStatus.Unexec,
+            WarehouseId = d.Warehouse, SrcBillKey = "StkTransferNotice", SrcBillNo = "DB1", SrcBillType = "DBSQD" });
+        d.Db.Insertable(new[] { (d.Material, 6m), (d.Material2, 3m) }.Select((u, i) => new StkTaskEntry { Id = taskId, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = i + 1,
+            MaterialId = u.Item1, UnitId = d.Unit, OwnerId = d.Owner, SrcWhAreaId = d.Area, SrcWhLocId = d.Loc, DestWhAreaId = d.Area2, DestWhLocId = d.Loc2, Qty = u.Item2, RemainExecQty = u.Item2 }).ToList()).ExecuteCommand();
+        var tranId = await LocalBillData.Open(app, key);
+        var source = await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{taskId}");
+        Assert.True(source.Ok, source.ToString());
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        foreach (var (field, value) in new[] { ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
+            Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
+        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 6, d.Loc));
+        Assert.True(scan.Ok, scan.ToString());
+        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 3, d.Loc))).Ok);
+        Assert.Contains("备注", (await LocalBillData.Submit(app, key, tranId)).Message);
+        await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead.Note", fieldValue = "移库" });
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkTransferEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
+        Assert.Equal([(d.Material, 6m, d.Loc2), (d.Material2, 3m, d.Loc2)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.DestWhLocId)));
     }
 }

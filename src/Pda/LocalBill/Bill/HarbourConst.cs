@@ -1,7 +1,8 @@
 namespace Lanvirex.Application.Pda.LocalBill.Bill;
 
+/// <summary>源单的单据 Key(实体名)</summary>
 public static class HarbourConst
 {
-    public static string StkInNotice { get; set; }
-    public static string StkTransferNotice { get; set; }
+    public const string StkInNotice = nameof(StkInNotice);
+    public const string StkTransferNotice = nameof(StkTransferNotice);
 }

@@ -1,40 +1,41 @@
 namespace Lanvirex.Application.Pda.LocalBill.Bill.StkInNotice_StkReceive;
 
+/// <summary>扫描数据的字段名, 值即名称</summary>
 public static class StkInNotice_StkReceiveConst
 {
-    public static string SrcBillNo { get; set; }
-    public static string SrcBillId { get; set; }
-    public static string DestBillType { get; set; }
-    public static string MaterialId { get; set; }
-    public static string MaterialNumber { get; set; }
-    public static string MaterialName { get; set; }
-    public static string WhAreaId { get; set; }
-    public static string WhAreaNumber { get; set; }
-    public static string WhAreaName { get; set; }
-    public static string WhLocId { get; set; }
-    public static string WhLocNumber { get; set; }
-    public static string WhLocName { get; set; }
-    public static string BatchNo { get; set; }
-    public static string ProduceDate { get; set; }
-    public static string UnitId { get; set; }
-    public static string UnitNumber { get; set; }
-    public static string UnitName { get; set; }
-    public static string OwnerId { get; set; }
-    public static string OwnerNumber { get; set; }
-    public static string OwnerName { get; set; }
-    public static string SrcBillKey { get; set; }
-    public static string SrcBillEntryId { get; set; }
-    public static string SrcBillEntrySeq { get; set; }
-    public static string SrcTaskId { get; set; }
-    public static string SrcTaskEntryId { get; set; }
-    public static string Qty { get; set; }
-    public static string ScanQty { get; set; }
-    public static string Date { get; set; }
-    public static string WareHouseId { get; set; }
-    public static string DepartmentId { get; set; }
-    public static string Note { get; set; }
-    public static string DestWhAreaId { get; set; }
-    public static string DestWhLocId { get; set; }
-    public static string ExpiryDate { get; set; }
-    public static string AuxPropValueId { get; set; }
+    public const string SrcBillNo = nameof(SrcBillNo);
+    public const string SrcBillId = nameof(SrcBillId);
+    public const string DestBillType = nameof(DestBillType);
+    public const string MaterialId = nameof(MaterialId);
+    public const string MaterialNumber = nameof(MaterialNumber);
+    public const string MaterialName = nameof(MaterialName);
+    public const string WhAreaId = nameof(WhAreaId);
+    public const string WhAreaNumber = nameof(WhAreaNumber);
+    public const string WhAreaName = nameof(WhAreaName);
+    public const string WhLocId = nameof(WhLocId);
+    public const string WhLocNumber = nameof(WhLocNumber);
+    public const string WhLocName = nameof(WhLocName);
+    public const string BatchNo = nameof(BatchNo);
+    public const string ProduceDate = nameof(ProduceDate);
+    public const string UnitId = nameof(UnitId);
+    public const string UnitNumber = nameof(UnitNumber);
+    public const string UnitName = nameof(UnitName);
+    public const string OwnerId = nameof(OwnerId);
+    public const string OwnerNumber = nameof(OwnerNumber);
+    public const string OwnerName = nameof(OwnerName);
+    public const string SrcBillKey = nameof(SrcBillKey);
+    public const string SrcBillEntryId = nameof(SrcBillEntryId);
+    public const string SrcBillEntrySeq = nameof(SrcBillEntrySeq);
+    public const string SrcTaskId = nameof(SrcTaskId);
+    public const string SrcTaskEntryId = nameof(SrcTaskEntryId);
+    public const string Qty = nameof(Qty);
+    public const string ScanQty = nameof(ScanQty);
+    public const string Date = nameof(Date);
+    public const string WareHouseId = nameof(WareHouseId);
+    public const string DepartmentId = nameof(DepartmentId);
+    public const string Note = nameof(Note);
+    public const string DestWhAreaId = nameof(DestWhAreaId);
+    public const string DestWhLocId = nameof(DestWhLocId);
+    public const string ExpiryDate = nameof(ExpiryDate);
+    public const string AuxPropValueId = nameof(AuxPropValueId);
 }
