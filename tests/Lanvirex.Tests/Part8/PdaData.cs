@@ -11,6 +11,7 @@ public class PdaData
 {
     public const string PoInStock = "PUR_PurchaseOrder_STK_InStock(PUR_PurchaseOrder-STK_InStock)";
     public const string PpbomPick = "PRD_PPBOM_PRD_PickMtrl(PRD_PPBOM2PICKMTRL_NORMAL)";
+    public const string MoReport = "PRD_MO_PRD_MORPT(PRD_MO2MORPT)";
 
     private static readonly Dictionary<string, string> Forms = new()
     {
@@ -28,6 +29,13 @@ public class PdaData
             {"Rows":[{"FID":3001,"FBillNo":"PPBOM001","FSupplyOrg":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
              {"FEntryID":3101,"FMaterialID2":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID2":{"FID":7},"FBaseUnitID1":{"FID":7},"FBaseMustQty":15,
               "FBaseSelPickedQty":0,"FBaseGoodReturnQty":0,"FBaseIncDefectReturnQty":0,"FBaseReturnQty":0}]}]}
+            """,
+        ["PRD_MO"] = """
+            {"Rows":[{"FID":4001,"FBillNo":"MO001","FStockInOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FTreeEntity":[
+             {"FEntryID":4101,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitId":{"FID":7},"FBaseUnitId":{"FID":7},
+              "FCheckProduct":false,"FBaseUnitQty":100,"FRepQuaSelQty":30,"FBaseRepairQty":0,"FBaseReStkQty":0},
+             {"FEntryID":4102,"FMaterialId":{"FID":5002,"FMasterId":5002,"FNumber":"WL002","FName":"螺母"},"FUnitId":{"FID":7},"FBaseUnitId":{"FID":7},
+              "FCheckProduct":true,"FBaseUnitQty":40,"FRepQuaSelQty":0,"FBaseRepairQty":0,"FBaseReStkQty":0}]}]}
             """,
     };
 
@@ -49,7 +57,7 @@ public class PdaData
         Db.Insertable(new BarBarcode
         {
             Barcode = code, MaterialId = material, MaterialNumber = material == "5001" ? "WL001" : "WL002", Qty = qty,
-            SourceBillKey = sourceBillId == null ? null : sourceBillId.StartsWith("30") ? "PRD_PPBOM" : "PUR_PurchaseOrder", SourceBillId = sourceBillId,
+            SourceBillKey = sourceBillId == null ? null : sourceBillId.StartsWith("30") ? "PRD_PPBOM" : sourceBillId.StartsWith("40") ? "PRD_MO" : "PUR_PurchaseOrder", SourceBillId = sourceBillId,
             StockId = stockId, StockNumber = stockNumber, IsInStock = stockId != null
         }).ExecuteCommand();
         return code;

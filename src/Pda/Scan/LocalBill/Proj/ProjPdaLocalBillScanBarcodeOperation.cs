@@ -228,11 +228,11 @@ namespace Lanvirex.Application.Pda.Scan.LocalBill.Proj
                             // The quantity sent becomes the total this barcode can match against
                             // the bill, and the aux quantity is reconverted from it.
                             newQty = model.CheckMatchingQty(args.TranId, new PdaLocalBillBarcode(barcode, barcode.Qty, null, null)).Infos.Sum(r => r.Qty);
-                            if (barcodeModel.AuxUnit != null)
+                            if (barcodeModel.Material.AuxUnit != null)
                             {
                                 auxQty = client.DoUnitConvert(long.Parse(barcodeModel.Material.EsId), //物料编码
                             long.Parse(barcodeModel.Material.Unit.EsId),                               //基本计量单位
-                            long.Parse(barcodeModel.AuxUnit.EsId),                            //辅助计量单位ID
+                            long.Parse(barcodeModel.Material.AuxUnit.EsId),                            //辅助计量单位ID
                             newQty);
                             }
                             #endregion
