@@ -13,6 +13,8 @@ public class Startup : AppStartup
 {
     public void ConfigureServices(IServiceCollection services)
     {
+        // GB2312 replies of the laser engraver (ProjLaserPrintService) need the code-page encodings.
+        System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 
         services.AddAuthentication().AddReportSessionAuth(options =>
         {

@@ -28,7 +28,7 @@ public class SimpleClient<T> where T : class, new()
     public IDeleteable<T> AsDeleteable() => Context.Deleteable<T>();
 
     public virtual T GetById(dynamic id) => Context.Queryable<T>().InSingle((object)id);
-    public virtual Task<T> GetByIdAsync(dynamic id) => Task.FromResult(GetById(id));
+    public virtual Task<T> GetByIdAsync(dynamic id) => Task.FromResult<T>(GetById(id));
     public virtual List<T> GetList() => AsQueryable().ToList();
     public virtual List<T> GetList(Expression<Func<T, bool>> whereExpression) => AsQueryable().Where(whereExpression).ToList();
     public virtual Task<List<T>> GetListAsync() => Task.FromResult(GetList());

@@ -66,6 +66,7 @@ public class ProjBoxCodeParseRuleService : BaseBdService<ProjBoxCodeParseRule, P
         {
             Code = input.Code,
             Id = input.Id,
+            BoxCodeType = input.BoxCodeType,
             Rule = rule
         });
     }
