@@ -36,8 +36,9 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True(d.Db.Queryable<PrdMi>().First(u => u.Id == mi).IsApsGenerated);
         Assert.Equal("制令单已全部排程", (await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Message);
 
+        // the gantt shows every line's schedule in the store (the class's other test schedules too)
         var gantt = await app.PostAsync("apsIndexService/getGantt");
-        Assert.Equal(3, gantt.Result["events"].AsArray().Count);
+        Assert.Equal(3, gantt.Result["events"].AsArray().Count(u => u["lineId"].GetValue<long>() == line1));
     }
 
     [Fact]

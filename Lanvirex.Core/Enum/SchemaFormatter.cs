@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Lanvirex.Application.Model;
+namespace Lanvirex.Core.Enum;
 
 /// <summary>
 /// 列表列的显示格式

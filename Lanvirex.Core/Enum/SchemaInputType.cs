@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Lanvirex.Application.Model;
+namespace Lanvirex.Core.Enum;
 
 /// <summary>
 /// 搜索栏字段的输入控件

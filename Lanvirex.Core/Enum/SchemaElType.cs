@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Lanvirex.Application.Model;
+namespace Lanvirex.Core.Enum;
 
 /// <summary>
 /// 条码编辑列的控件类型
