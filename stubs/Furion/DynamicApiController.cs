@@ -110,6 +110,9 @@ namespace Furion.DynamicApiController
                 action.Selectors.Add(selector);
             }
 
+            // A delegate can't come from a request: the action gets null for it.
+            foreach (var parameter in action.Parameters.Where(p => typeof(Delegate).IsAssignableFrom(p.ParameterType)).ToList()) action.Parameters.Remove(parameter);
+
             // The first object comes from the body of requests that have one, others from the query; simple values from route or query.
             var hasBody = routes.Any(r => r.Verbs.Any(v => v is "POST" or "PUT" or "PATCH"))
                 && !action.Parameters.Any(p => p.BindingInfo?.BindingSource == BindingSource.Body);
@@ -118,7 +121,7 @@ namespace Furion.DynamicApiController
                 var type = Nullable.GetUnderlyingType(parameter.ParameterType) ?? parameter.ParameterType;
                 if (IsSimple(type)) continue;
                 if (typeof(Microsoft.AspNetCore.Http.IFormFile).IsAssignableFrom(type) || typeof(IEnumerable<Microsoft.AspNetCore.Http.IFormFile>).IsAssignableFrom(type)
-                    || type == typeof(CancellationToken) || typeof(Delegate).IsAssignableFrom(type)) continue;
+                    || type == typeof(CancellationToken)) continue;
                 parameter.BindingInfo ??= new BindingInfo();
                 parameter.BindingInfo.BindingSource = hasBody ? BindingSource.Body : BindingSource.Query;
                 hasBody = false;
