@@ -12,6 +12,7 @@ public class PdaData
     public const string PoInStock = "PUR_PurchaseOrder_STK_InStock(PUR_PurchaseOrder-STK_InStock)";
     public const string PpbomPick = "PRD_PPBOM_PRD_PickMtrl(PRD_PPBOM2PICKMTRL_NORMAL)";
     public const string MoReport = "PRD_MO_PRD_MORPT(PRD_MO2MORPT)";
+    public const string ApplyTransfer = "STK_TRANSFERAPPLY_STK_TransferDirect(StkTransferApply-StkTransferDirect)";
 
     private static readonly Dictionary<string, string> Forms = new()
     {
@@ -29,6 +30,11 @@ public class PdaData
             {"Rows":[{"FID":3001,"FBillNo":"PPBOM001","FSupplyOrg":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
              {"FEntryID":3101,"FMaterialID2":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID2":{"FID":7},"FBaseUnitID1":{"FID":7},"FBaseMustQty":15,
               "FBaseSelPickedQty":0,"FBaseGoodReturnQty":0,"FBaseIncDefectReturnQty":0,"FBaseReturnQty":0}]}]}
+            """,
+        ["STK_TRANSFERAPPLY"] = """
+            {"Rows":[{"FID":7001,"FBillNo":"DBSQ001","FStockOrgInId":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
+             {"FEntryID":7101,"FMATERIALID":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUNITID":{"FID":7},"FBaseUnitID":{"FID":7},
+              "FStockInId":{"FID":12,"FNumber":"CK02"},"FBASEQTY":50,"FNOTransOutReBaseQty":0,"FRETransOutBaseQty":0,"FNOTransInLoBaseQty":0}]}]}
             """,
         ["PRD_MO"] = """
             {"Rows":[{"FID":4001,"FBillNo":"MO001","FStockInOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FTreeEntity":[

@@ -1,12 +1,16 @@
 using Kingdee.CDP.WebApi.SDK.Core;
+using Lanvirex.Core.Entity;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Lanvirex.Tests.Part8;
 
-/// <summary>More handheld jobs: the production report from a production order, lookups.</summary>
+/// <summary>More handheld jobs: a production report, a transfer, lookups, building barcodes.</summary>
 public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
 {
+    private static JToken ErpBill(string formId, Envelope submit) =>
+        K3CloudStore.Shared.View(formId, new JObject { ["Number"] = (string)submit.Result["billNo"] })["Result"]["Result"];
+
     [Fact]
     public async Task MoBarcodesBecomeAProductionReportInTheErp()
     {
@@ -22,10 +26,49 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
 
         var submit = await app.PostAsync("pda/submit", new { tranId, key = PdaData.MoReport });
         Assert.True(submit.Ok, submit.ToString());
-        var bill = K3CloudStore.Shared.View("PRD_MORPT", new JObject { ["Number"] = (string)submit.Result["billNo"] })["Result"]["Result"];
+        var bill = ErpBill("PRD_MORPT", submit);
         // Quantities go to FFinishQty where the order line is checked (FCheckProduct), else to FQuaQty; each line links its source line.
         Assert.Equal([("WL001", 40m, null, "4101"), ("WL002", null, 15m, "4102")], bill["FENTITY"].Select(e =>
             ((string)e["FMaterialId"]["FNumber"], (decimal?)e["FQuaQty"], (decimal?)e["FFinishQty"], (string)e["FENTITY_Link"][0]["FENTITY_Link_FSId"])));
         Assert.Equal("C", (string)bill["FDocumentStatus"]);
+    }
+
+    [Fact]
+    public async Task TransferMovesTheBarcodesToTheChosenStock()
+    {
+        var d = new PdaData(app);
+        var b1 = d.Barcode("5001", 20, null, "11", "CK01");
+        var b2 = d.Barcode("5001", 25, null, "11", "CK01");
+        var tranId = await PdaData.Open(app, PdaData.ApplyTransfer);
+        await PdaData.Scan(app, tranId, "DBSQ001");
+        Assert.Contains("Pda1020", (await PdaData.Scan(app, tranId, b1)).Message);
+        await PdaData.Scan(app, tranId, "CK02");
+        Assert.Contains("不能和调入仓库一致", (await PdaData.Scan(app, tranId, d.Barcode("5001", 5, null, "12", "CK02"))).Message);
+        await PdaData.Scan(app, tranId, b1);
+        Assert.Equal(45, PdaData.Details(await PdaData.Scan(app, tranId, b2))["[WL001]螺丝"]);
+
+        var submit = await app.PostAsync("pda/submit", new { tranId, key = PdaData.ApplyTransfer });
+        Assert.True(submit.Ok, submit.ToString());
+        var entry = ErpBill("STK_TransferDirect", submit)["FBillEntry"].Single();
+        Assert.Equal(("CK01", "CK02", 45m), ((string)entry["FSrcStockId"]["FNumber"], (string)entry["FDestStockId"]["FNumber"], (decimal)entry["FQty"]));
+        Assert.All(new[] { b1, b2 }.Select(d.Find), r => Assert.Equal(("CK02", true), (r.StockNumber, r.IsInStock)));
+    }
+
+    [Fact]
+    public async Task LookupsAnswerFromTheErpForTheOrganisationAndFromTheStore()
+    {
+        var d = new PdaData(app);
+        var created = await app.PostAsync("pda/create?key=" + Uri.EscapeDataString(PdaData.PoInStock));
+        var tranId = (long)created.Result["tranId"];
+        Assert.Contains("PdaK3Cloud1001", (await app.GetAsync("pda/lookupQuery", new { tranId, lookupKey = "BD_STOCK", lookupValue = "" })).Message);
+        await PdaData.Select(app, PdaData.PoInStock, tranId, "ORG_Organizations", "1", "ScanHead.OrgName");
+        var stocks = await app.GetAsync("pda/lookupQuery", new { tranId, lookupKey = "BD_STOCK", lookupValue = "" });
+        Assert.Equal(["CK01", "CK02"], stocks.Result.AsArray().Select(r => (string)r["title"]));
+
+        d.Db.Insertable(new BdMaterial { Number = "P8M1", Name = "垫片", UnitId = 1 }).ExecuteReturnSnowflakeId();
+        d.Db.Insertable(new BdMaterial { Number = "P8M2", Name = "垫圈", UnitId = 1 }).ExecuteReturnSnowflakeId();
+        var local = await app.GetAsync("pda/lookupQuery", new { tranId, lookupKey = "PdaLocalBdMaterialModel", lookupValue = "垫片" });
+        Assert.Equal(["P8M1"], local.Result.AsArray().Select(r => (string)r["title"]));
+        Assert.Contains("NOPE", (await app.GetAsync("pda/lookupQuery", new { tranId, lookupKey = "NOPE", lookupValue = "" })).Message);
     }
 }

@@ -1094,7 +1094,7 @@ public abstract class PdaBillModelBase : IPdaBillModel, ITransient
     }
 
     /// <summary>
-    /// 回写条码: 最后执行单据, 入库单的条码在库并取入库仓库, 出库单的条码不在库; 记录条码日志
+    /// 回写条码: 最后执行单据, 入库单的条码在库并取入库仓库, 出库单的条码不在库, 调拨单的条码取调入仓库; 记录条码日志
     /// </summary>
     protected virtual void WriteBarcodeLog(long tranId, Dictionary<string, List<PdaIncludeBarcode>> detailIncludeBarcodes, PdaSubmitMessage saveResult, Dictionary<string, PdaSummaryInfo> summaryDetails)
     {
@@ -1134,6 +1134,16 @@ public abstract class PdaBillModelBase : IPdaBillModel, ITransient
             else if (OpType == BarOpType.出库)
             {
                 barcode.IsInStock = false;
+            }
+            else if (SummaryBillFields.Exists(r => r.FieldName == nameof(PdaDetailBase.DcStockId)) && !IsEmptyId(calc.DcStockId))
+            {
+                // 调拨(汇总字段含调入仓库): 条码移到调入仓库
+                barcode.StockId = calc.DcStockId;
+                barcode.StockNumber = calc.DcStockNumber;
+                barcode.StockName = calc.DcStockName;
+                barcode.StockLocId = calc.DcStockLocId;
+                barcode.StockLocNumber = calc.DcStockLocNumber;
+                barcode.StockLocName = calc.DcStockLocName;
             }
 
             log.IsInStock = barcode.IsInStock;
