@@ -71,4 +71,32 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(["P8M1"], local.Result.AsArray().Select(r => (string)r["title"]));
         Assert.Contains("NOPE", (await app.GetAsync("pda/lookupQuery", new { tranId, lookupKey = "NOPE", lookupValue = "" })).Message);
     }
+
+    [Fact]
+    public async Task BarcodesAreBuiltForAMaterialPickedOnTheHandheld()
+    {
+        var d = new PdaData(app);
+        var unitId = d.Db.Insertable(new BdUnit { Number = "P8U", Name = "个", TenantId = 1300000000001 }).ExecuteReturnSnowflakeId();
+        var materialId = d.Db.Insertable(new BdMaterial { Number = "P8B1", Name = "垫片", UnitId = unitId, TenantId = 1300000000001 }).ExecuteReturnSnowflakeId();
+        const string key = "PdaLocalBillBarMaterial";
+        var tranId = (long)(await app.PostAsync("pdaModel/create?key=" + key)).Result["tranId"];
+        Task<Envelope> Field(string fieldKey, string fieldValue) => app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey, fieldValue });
+
+        var sources = await Field("sources.number", "P8B");
+        Assert.Equal([$"{materialId}"], sources.Result["sources"].AsArray().Select(r => (string)r["id"]));
+        await Field("build", $"{materialId}");
+        await Field("build.qty", "25");
+        var code = "P8" + Guid.NewGuid().ToString("N")[..10];
+        await Field("build.barcode", code);
+        await Field("buildCount", "101");
+        Assert.Contains("100", (await app.PostAsync("pdaModel/submit", new { key, tranId, submitKey = "build" })).Message);
+        await Field("buildCount", "1");
+        var built = await app.PostAsync("pdaModel/submit", new { key, tranId, submitKey = "build" });
+        Assert.True(built.Ok, built.ToString());
+
+        var barcode = d.Db.Queryable<BdBarcode>().First(r => r.Barcode == code);
+        Assert.Equal((materialId, unitId, 25m, "BdMaterialModel"), (barcode.MaterialId, barcode.UnitId, barcode.Qty, barcode.FuncKey));
+        var show = await app.GetAsync("pdaModel/show", new { key, tranId });
+        Assert.Equal([code], show.Result["barcodes"].AsArray().Select(r => (string)r["title"]));
+    }
 }
