@@ -45,6 +45,9 @@ public static class SqlSugarSetup
     internal static ISqlSugarClient ContextFor(Type entityType)
     {
         if (entityType.Assembly == typeof(SqlSugarSetup).Assembly) return Scope;
+        // an entity marked [Tenant(configId)] lives in the database of that config
+        if (entityType.GetCustomAttributes(typeof(TenantAttribute), true).FirstOrDefault() is TenantAttribute { configId: { } configId } && Scope.IsAnyConnection(configId.ToString()))
+            return Scope.GetConnectionScope(configId.ToString());
         var tenantId = App.User?.FindFirst(ClaimConst.TenantId)?.Value;
         if (!string.IsNullOrEmpty(tenantId) && tenantId != SqlSugarConst.MainConfigId && Scope.IsAnyConnection(tenantId))
             return Scope.GetConnectionScope(tenantId);

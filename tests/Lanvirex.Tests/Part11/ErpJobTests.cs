@@ -66,9 +66,9 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         var r = await app.PostAsync("projQcScheme/get", new { materialNumber = "M1", moBillNo = "MO1" });
         Assert.True(r.Ok, r.ToString());
         Assert.Equal(["SJ001:I1:1:2:MO1", "SJ001:I2:2:4:MO1"], r.Result.AsArray().Select(u => $"{u["billNo"]}:{u["inspectItemNumber"]}:{u["stage"]}:{(decimal)u["targetValQ"]:0}:{u["moBillNo"]}"));
-        File.WriteAllText(Path.Combine(folder, "QM_QCScheme.json"), """[{"FID":1,"FNumber":"QS1"},{"FID":2,"FNumber":"QS2"}]""");
-        K3CloudStore.DataFolder = null;
-        K3CloudStore.DataFolder = folder;
+        var two = Directory.CreateDirectory(Path.Combine(folder, "two")).FullName;
+        File.WriteAllText(Path.Combine(two, "QM_QCScheme.json"), """[{"FID":1,"FNumber":"QS1"},{"FID":2,"FNumber":"QS2"}]""");
+        K3CloudStore.DataFolder = two;
         Assert.Equal("同一物料不能有多个质检方案", (await app.PostAsync("projQcScheme/get", new { materialNumber = "M1" })).Message);
     }
 

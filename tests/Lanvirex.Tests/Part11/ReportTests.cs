@@ -1,0 +1,140 @@
+using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
+using Xunit;
+
+namespace Lanvirex.Tests.Part11;
+
+/// <summary>The project reports: each runs its page query on rows seeded here and is checked on a value it works out.</summary>
+public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    private readonly ProjData data = new(app);
+
+    private async Task<System.Text.Json.Nodes.JsonArray> Items(string route, object input)
+    {
+        var r = await app.PostAsync(route, input);
+        Assert.True(r.Ok, r.ToString());
+        return r.Result["items"].AsArray();
+    }
+
+    private (long Unit, long Material, long Material2, long Warehouse) Basics(string key)
+    {
+        var unit = data.Add(new BdUnit { Number = "U" + key, Name = "个" });
+        return (unit, data.Add(new BdMaterial { Number = "RM" + key, Name = "原料" + key, UnitId = unit }), data.Add(new BdMaterial { Number = "PM" + key, Name = "成品" + key, UnitId = unit }),
+            data.Add(new BdWarehouse { Number = "W" + key, Name = "仓" + key }));
+    }
+
+    [Fact]
+    public async Task ShortageMaterialsListsUnderAllocatedLinesUnderTheirSourceBill()
+    {
+        var (unit, m, p, wh) = Basics("S1");
+        var notice = data.Add(new StkOutNotice { BillNo = "CK1", BillType = "SCYLQD", WorkBillNo = "MO-S1", EsBillNo = "ES1", ProductMaterialId = p, WarehouseId = wh, RealAllocateStatus = StkOutNoticeRealAllocateStatus.部分分配 });
+        data.AddRange(new StkOutNoticeEntry { Id = notice, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, UnitId = unit, Qty = 10, RemainOutQty = 10, RealAllocateQty = 6 },
+            new StkOutNoticeEntry { Id = notice, EntryId = ProjData.NewId(), Seq = 2, MaterialId = p, UnitId = unit, Qty = 10, RemainOutQty = 10, RealAllocateQty = 10 });
+        var rows = await Items("projShortageMaterialsReport/page", new { page = 1, pageSize = 10, materialNumber = "S1" });
+        Assert.Equal("MO-S1:RMS1:PMS1:6", string.Join(",", rows.Select(u => $"{u["sourceBillNo"]}:{u["materialNumber"]}:{u["productMaterialNumber"]}:{(decimal)u["allocateQty"]:0}")));
+    }
+
+    [Fact]
+    public async Task InventoryShortageListsOpenTaskLinesWithLessStockThanLeft()
+    {
+        var (unit, m, m2, wh) = Basics("I1");
+        var task = data.Add(new StkTask { BillNo = "RW1", SrcBillNo = "CK-I1", SrcBillType = "SCYLQD", WarehouseId = wh, Status = StkTaskStatus.Executing });
+        data.AddRange(new StkTaskEntry { Id = task, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, UnitId = unit, Qty = 12, RemainExecQty = 10 },
+            new StkTaskEntry { Id = task, EntryId = ProjData.NewId(), Seq = 2, MaterialId = m2, UnitId = unit, Qty = 3, RemainExecQty = 3 });
+        data.AddRange(new StkInventory { Id = ProjData.NewId(), MaterialId = m, WarehouseId = wh, Qty = 4 }, new StkInventory { Id = ProjData.NewId(), MaterialId = m, WarehouseId = wh + 1, Qty = 50 },
+            new StkInventory { Id = ProjData.NewId(), MaterialId = m2, WarehouseId = wh, Qty = 5 });
+        var rows = await Items("projInventoryShortageReport/page", new { page = 1, pageSize = 10, billNo = "CK-I1" });
+        Assert.Equal("RMI1:10:4", string.Join(",", rows.Select(u => $"{u["materialNumber"]}:{(decimal)u["qty"]:0}:{(decimal)u["inventoryQty"]:0}")));
+    }
+
+    [Fact]
+    public async Task PrisalorTransferShowsTheBarcodeSupplierAndTheDestinationArea()
+    {
+        var (unit, m, _, wh) = Basics("T1");
+        var supplier = data.Add(new BdSupplier { Number = "SUP1", Name = "供应商一" });
+        var area = data.Add(new BdWhArea { Number = "AT1", Name = "二期库区", WarehouseId = wh });
+        var bar = data.Add(new BdBarcode { Barcode = "TB1", MaterialId = m, SupplierId = supplier, Qty = 5, UnitId = unit });
+        var bill = data.Add(new StkTransfer { BillNo = "DB-T1", WarehouseId = wh });
+        var entry = ProjData.NewId();
+        data.AddRange(new StkTransferEntry { Id = bill, EntryId = entry, Seq = 1, MaterialId = m, UnitId = unit, Qty = 5, DestWhAreaId = area });
+        data.AddRange(new StkTransferBarcodeEntry { Id = bill, EntryId = ProjData.NewId(), Seq = 1, RelEntryId = entry, BarcodeId = bar, MaterialId = m, Qty = 5, PushQty = 2 });
+        var rows = await Items("projPrisalorTransferReport/page", new { page = 1, pageSize = 10, orderNo = "DB-T1", isPush = false });
+        Assert.Equal("SUP1:二期库区:5:2", string.Join(",", rows.Select(u => $"{u["supplierNumber"]}:{u["whAreaName"]}:{(decimal)u["qty"]:0}:{(decimal)u["pushQty"]:0}")));
+    }
+
+    [Fact]
+    public async Task StaticInventoryGivesTheDifferenceOfOpenApprovedCounts()
+    {
+        var (unit, m, m2, wh) = Basics("C1");
+        var count = data.Add(new StkStockCount { BillNo = "PD-C1", BillType = "JTPD", WarehouseId = wh, DocumentStatus = DocumentStatus.已审核, StockCountStatus = StockCountStatus.盘点中 });
+        var ended = data.Add(new StkStockCount { BillNo = "PD-C2", BillType = "JTPD", WarehouseId = wh, DocumentStatus = DocumentStatus.已审核, StockCountStatus = StockCountStatus.盘点结束 });
+        data.AddRange(new StkStockCountEntry { Id = count, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, AcctQty = 10, CountQty = 7 },
+            new StkStockCountEntry { Id = count, EntryId = ProjData.NewId(), Seq = 2, MaterialId = m2, AcctQty = 4, CountQty = 4 },
+            new StkStockCountEntry { Id = ended, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, AcctQty = 9, CountQty = 1 });
+        var rows = await Items("projStaticInventoryReport/page", new { page = 1, pageSize = 10, judgmentType = ">" });
+        Assert.Equal("PD-C1:RMC1:3", string.Join(",", rows.Select(u => $"{u["billNo"]}:{u["materialNumber"]}:{(decimal)u["diffQty"]:0}")));
+    }
+
+    [Fact]
+    public async Task SupplierBarcodeQueryListsDeliveredBarcodesWithTheirSupplier()
+    {
+        var (unit, m, _, _) = Basics("Q1");
+        var supplier = data.Add(new BdSupplier { Number = "SUPQ", Name = "供应商Q" });
+        foreach (var (code, no) in new[] { ("QB1", "SH-Q1"), ("QB2", "") })
+        {
+            var id = data.Add(new BdBarcode { Barcode = code, MaterialId = m, SupplierId = supplier, Qty = 8, UnitId = unit, BatchNo = "L1" });
+            data.AddRange(new BarBarcode { Id = id, Barcode = code, DeliveryNo = no, SourceBillNo = "PO-Q1", ExtStr01 = "BOX1", Qty = 8 });
+            data.AddRange(new ProjDeliveryEntry { Id = 1, EntryId = ProjData.NewId(), BarcodeId = id, Qty = 8 });
+        }
+        var rows = await Items("projSupplierBarcodeQuery/page", new { page = 1, pageSize = 10, supplierNumber = "SUPQ", isComfirmed = false });
+        Assert.Equal("QB1:RMQ1:PO-Q1:BOX1", string.Join(",", rows.Select(u => $"{u["barcode"]}:{u["materialNumber"]}:{u["srcBillNo"]}:{u["boxNo"]}")));
+    }
+
+    [Fact]
+    public async Task MaterialLocation2D1ListsTheLinesOfIngredientTransfersWithTheirWorkOrder()
+    {
+        var (unit, m, p, wh) = Basics("L1");
+        var notice = data.Add(new StkOutNotice { BillNo = "CK-L1", BillType = "SCYLQD", WorkBillNo = "MO-L1", ProductMaterialId = p, WarehouseId = wh, WorkGroup = "A班" });
+        var t1 = data.Add(new StkTransfer { BillNo = "DB-L1", BillType = "SCYLQDDBD", Bin2D1 = "BIN-7", WarehouseId = wh });
+        var t2 = data.Add(new StkTransfer { BillNo = "DB-L2", BillType = "QTDB", WarehouseId = wh });
+        data.AddRange(new StkTransferEntry { Id = t1, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, UnitId = unit, Qty = 6, SrcBillId = notice },
+            new StkTransferEntry { Id = t2, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, UnitId = unit, Qty = 1, SrcBillId = notice });
+        var rows = await Items("proj2D1MaterialLocationReport/page", new { page = 1, pageSize = 10, workGroup = new[] { "A班" } });
+        Assert.Equal("DB-L1:BIN-7:MO-L1:PML1:6", string.Join(",", rows.Select(u => $"{u["bill"]}:{u["bin2D1"]}:{u["workBillNo"]}:{u["productMaterialNumber"]}:{(decimal)u["qty"]:0}")));
+    }
+
+    [Fact]
+    public async Task EntityPagedReportsMapTheirRows()
+    {
+        var (unit, m, _, wh) = Basics("H1");
+        var notice = data.Add(new StkOutNotice { BillNo = "CK-H1", BillType = "SCYLQD", WorkBillNo = "MO-H1", WarehouseId = wh });
+        foreach (var route in new[] { "projHandoverReport/page", "projUnfulfilledReport/page" })
+            Assert.Contains(await Items(route, new { page = 1, pageSize = 50 }), u => (string)u["workBillNo"] == "MO-H1");
+        data.Add(new BdBarcode { Barcode = "SL1", MaterialId = m, Qty = 3, UnitId = unit, BarcodeExpiryDate = new DateTime(2027, 1, 1) });
+        Assert.Contains(await Items("projShelfLifeMaterialsReport/page", new { page = 1, pageSize = 50 }), u => (long?)u["materialId"] == m && (decimal)u["qty"] == 3);
+    }
+
+    [Fact]
+    public async Task ProductInventory2D1SumsTheBarcodesOfOneMaterialAndBatch()
+    {
+        var (unit, m, m2, _) = Basics("P1");
+        data.Add(new BdBarcode { Barcode = "PI-1", MaterialId = m, BatchNo = "B1", Qty = 3, UnitId = unit });
+        data.Add(new BdBarcode { Barcode = "PI-2", MaterialId = m, BatchNo = "B1", Qty = 4, UnitId = unit });
+        data.Add(new BdBarcode { Barcode = "PI-3", MaterialId = m2, BatchNo = "B1", Qty = 1, UnitId = unit });
+        var rows = await Items("proj2D1ProductInventoryReport/page", new { page = 1, pageSize = 10, number = "PI-" });
+        Assert.Equal(["1", "7"], rows.Select(u => $"{(decimal)u["qty"]:0}").Order());
+    }
+
+    [Fact]
+    public async Task InventorySupplier1D1SumsTheStockBarcodesOfThe1D1AreaBySupplier()
+    {
+        var (unit, m, _, wh) = Basics("D1");
+        var supplier = data.Add(new BdSupplier { Number = "SUPD", Name = "供应商D" });
+        var area = data.Add(new BdWhArea { Number = "AD1", Name = "一期", EsNumber = "1D1", WarehouseId = wh });
+        var other = data.Add(new BdWhArea { Number = "AD2", Name = "二期", EsNumber = "2D1", WarehouseId = wh });
+        foreach (var (a, qty) in new[] { (area, 2m), (area, 5m), (other, 9m) })
+            data.Add(new BdBarcode { Barcode = "SD" + qty, MaterialId = m, SupplierId = supplier, WarehouseId = wh, WhAreaId = a, BatchNo = "B1", Qty = qty, UnitId = unit, Status = BdBarcodeStatus.Stock });
+        var rows = await Items("proj1D1InventorySupplierReport/page", new { page = 1, pageSize = 10, supplierNumber = "SUPD" });
+        Assert.Equal("SUPD:RMD1:一期:7", string.Join(",", rows.Select(u => $"{u["supplierNumber"]}:{u["materialNumber"]}:{u["whAreaName"]}:{(decimal)u["qty"]:0}")));
+    }
+}
