@@ -33,6 +33,9 @@ public class Startup : AppStartup
         services.TryAddTransient<SysDictTypeService>();
         services.TryAddTransient<SysFileService>();
         services.TryAddTransient<SysUserRoleService>();
+        // Object storage (the OnceMi stand-in), set by the OSSProvider section.
+        services.Configure<OnceMi.AspNetCore.OSS.OSSProviderOptions>(configuration.GetSection("OSSProvider"));
+        services.TryAddSingleton<OnceMi.AspNetCore.OSS.IOSSServiceFactory, OnceMi.AspNetCore.OSS.OSSServiceFactory>();
 
         services.AddAuthentication(SignInStandInHandler.SchemeName)
             .AddScheme<AuthenticationSchemeOptions, SignInStandInHandler>(SignInStandInHandler.SchemeName, null);

@@ -8,7 +8,7 @@ using Microsoft.AspNetCore.Mvc;
 namespace Lanvirex.Application.Erp.Barcode.K3Cloud
 {
     [ApiDescriptionSettings("Erp K3 Cloud", Name = "K3CloudBdEmpinfo", Module = "erp/k3Cloud", Order = 100)]
-    public class K3CloudBdEmpinfoService : K3CloudBaseService<K3CloudBdEmpinfoInput>, IReportData
+    public class K3CloudBdEmpinfoService : K3CloudBaseService<K3CloudBdEmpinfoInput>, IReportData, IDynamicApiController
     {
         #region 属性变量方法
 

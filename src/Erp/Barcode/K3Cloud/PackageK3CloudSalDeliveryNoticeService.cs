@@ -14,7 +14,7 @@ namespace Lanvirex.Application.Erp.Barcode.K3Cloud;
 /// 销售发货通知单装箱
 /// </summary>
 [ApiDescriptionSettings("Erp K3 Cloud", Name = "PackageSalDeliveryNotice", Module = "erp/k3Cloud", Order = 100)]
-public class PackageK3CloudSalDeliveryNoticeService: K3CloudBaseService<K3CloudSalDeliveryNoticeInput>
+public class PackageK3CloudSalDeliveryNoticeService: K3CloudBaseService<K3CloudSalDeliveryNoticeInput>, IDynamicApiController
 {
     public PackageK3CloudSalDeliveryNoticeService(IServiceProvider serviceProvider) : base(serviceProvider)
     {
