@@ -11,6 +11,7 @@ public class BdAuxProp : EsBdEntityBase
     [SugarColumn(ColumnDescription = "辅助属性类型Id")]
     public long AuxPropTypeId { get; set; }
 
+    [SugarColumn(ColumnDescription = "辅助属性类型")]
     [Navigate(NavigateType.OneToOne, nameof(AuxPropTypeId))]
     public BdAuxPropType AuxPropType { get; set; }
 }

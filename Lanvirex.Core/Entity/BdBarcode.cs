@@ -52,6 +52,7 @@ public class BdBarcode : EntityTenant
     [SugarColumn(ColumnDescription = "物料Id")]
     public long MaterialId { get; set; }
 
+    [SugarColumn(ColumnDescription = "物料")]
     [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
     public BdMaterial Material { get; set; }
 
@@ -76,54 +77,63 @@ public class BdBarcode : EntityTenant
     [SugarColumn(ColumnDescription = "单位Id")]
     public long UnitId { get; set; }
 
+    [SugarColumn(ColumnDescription = "单位")]
     [Navigate(NavigateType.OneToOne, nameof(UnitId))]
     public BdUnit Unit { get; set; }
 
     [SugarColumn(ColumnDescription = "容器Id", IsNullable = true)]
     public long? ContainerId { get; set; }
 
+    [SugarColumn(ColumnDescription = "容器")]
     [Navigate(NavigateType.OneToOne, nameof(ContainerId))]
     public BdContainer Container { get; set; }
 
     [SugarColumn(ColumnDescription = "货主Id", IsNullable = true)]
     public long? OwnerId { get; set; }
 
+    [SugarColumn(ColumnDescription = "货主")]
     [Navigate(NavigateType.OneToOne, nameof(OwnerId))]
     public BdOwner Owner { get; set; }
 
     [SugarColumn(ColumnDescription = "辅助属性值Id", IsNullable = true)]
     public long? AuxPropValueId { get; set; }
 
+    [SugarColumn(ColumnDescription = "辅助属性值")]
     [Navigate(NavigateType.OneToOne, nameof(AuxPropValueId))]
     public BdAuxPropValue AuxPropValue { get; set; }
 
     [SugarColumn(ColumnDescription = "仓库Id", IsNullable = true)]
     public long? WarehouseId { get; set; }
 
+    [SugarColumn(ColumnDescription = "仓库")]
     [Navigate(NavigateType.OneToOne, nameof(WarehouseId))]
     public BdWarehouse Warehouse { get; set; }
 
     [SugarColumn(ColumnDescription = "库区Id", IsNullable = true)]
     public long? WhAreaId { get; set; }
 
+    [SugarColumn(ColumnDescription = "库区")]
     [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
     public BdWhArea WhArea { get; set; }
 
     [SugarColumn(ColumnDescription = "库位Id", IsNullable = true)]
     public long? WhLocId { get; set; }
 
+    [SugarColumn(ColumnDescription = "库位")]
     [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
     public BdWhLoc WhLoc { get; set; }
 
     [SugarColumn(ColumnDescription = "供应商Id", IsNullable = true)]
     public long? SupplierId { get; set; }
 
+    [SugarColumn(ColumnDescription = "供应商")]
     [Navigate(NavigateType.OneToOne, nameof(SupplierId))]
     public BdSupplier Supplier { get; set; }
 
     [SugarColumn(ColumnDescription = "客户Id", IsNullable = true)]
     public long? CustomerId { get; set; }
 
+    [SugarColumn(ColumnDescription = "客户")]
     [Navigate(NavigateType.OneToOne, nameof(CustomerId))]
     public BdCustomer Customer { get; set; }
 
@@ -133,6 +143,7 @@ public class BdBarcode : EntityTenant
     [SugarColumn(ColumnDescription = "当前工序Id", IsNullable = true)]
     public long? CurOperId { get; set; }
 
+    [SugarColumn(ColumnDescription = "当前工序")]
     [Navigate(NavigateType.OneToOne, nameof(CurOperId))]
     public EngOper CurOper { get; set; }
 

@@ -28,6 +28,7 @@ public class BdBarcodeLog : EntityTenant
     [SugarColumn(ColumnDescription = "单位Id")]
     public long UnitId { get; set; }
 
+    [SugarColumn(ColumnDescription = "单位")]
     [Navigate(NavigateType.OneToOne, nameof(UnitId))]
     public BdUnit Unit { get; set; }
 
@@ -40,6 +41,7 @@ public class BdBarcodeLog : EntityTenant
     [SugarColumn(ColumnDescription = "物料Id")]
     public long MaterialId { get; set; }
 
+    [SugarColumn(ColumnDescription = "物料")]
     [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
     public BdMaterial Material { get; set; }
 
@@ -73,24 +75,28 @@ public class BdBarcodeLog : EntityTenant
     [SugarColumn(ColumnDescription = "源库区Id", IsNullable = true)]
     public long? SrcWhAreaId { get; set; }
 
+    [SugarColumn(ColumnDescription = "源库区")]
     [Navigate(NavigateType.OneToOne, nameof(SrcWhAreaId))]
     public BdWhArea SrcWhArea { get; set; }
 
     [SugarColumn(ColumnDescription = "源库位Id", IsNullable = true)]
     public long? SrcWhLocId { get; set; }
 
+    [SugarColumn(ColumnDescription = "源库位")]
     [Navigate(NavigateType.OneToOne, nameof(SrcWhLocId))]
     public BdWhLoc SrcWhLoc { get; set; }
 
     [SugarColumn(ColumnDescription = "目标库区Id", IsNullable = true)]
     public long? DestWhAreaId { get; set; }
 
+    [SugarColumn(ColumnDescription = "目标库区")]
     [Navigate(NavigateType.OneToOne, nameof(DestWhAreaId))]
     public BdWhArea DestWhArea { get; set; }
 
     [SugarColumn(ColumnDescription = "目标库位Id", IsNullable = true)]
     public long? DestWhLocId { get; set; }
 
+    [SugarColumn(ColumnDescription = "目标库位")]
     [Navigate(NavigateType.OneToOne, nameof(DestWhLocId))]
     public BdWhLoc DestWhLoc { get; set; }
 

@@ -16,6 +16,7 @@ public class BdBatchFile : EntityTenant
     [SugarColumn(ColumnDescription = "物料Id")]
     public long MaterialId { get; set; }
 
+    [SugarColumn(ColumnDescription = "物料")]
     [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
     public BdMaterial Material { get; set; }
 
@@ -28,12 +29,14 @@ public class BdBatchFile : EntityTenant
     [SugarColumn(ColumnDescription = "供应商Id", IsNullable = true)]
     public long? SupplierId { get; set; }
 
+    [SugarColumn(ColumnDescription = "供应商")]
     [Navigate(NavigateType.OneToOne, nameof(SupplierId))]
     public BdSupplier Supplier { get; set; }
 
     [SugarColumn(ColumnDescription = "客户Id", IsNullable = true)]
     public long? CustomerId { get; set; }
 
+    [SugarColumn(ColumnDescription = "客户")]
     [Navigate(NavigateType.OneToOne, nameof(CustomerId))]
     public BdCustomer Customer { get; set; }
 

@@ -18,18 +18,21 @@ public class BdBatchFileTraceEntry : EntryEntityBase
     [SugarColumn(ColumnDescription = "单位Id")]
     public long UnitId { get; set; }
 
+    [SugarColumn(ColumnDescription = "单位")]
     [Navigate(NavigateType.OneToOne, nameof(UnitId))]
     public BdUnit Unit { get; set; }
 
     [SugarColumn(ColumnDescription = "供应商Id", IsNullable = true)]
     public long? SupplierId { get; set; }
 
+    [SugarColumn(ColumnDescription = "供应商")]
     [Navigate(NavigateType.OneToOne, nameof(SupplierId))]
     public BdSupplier Supplier { get; set; }
 
     [SugarColumn(ColumnDescription = "客户Id", IsNullable = true)]
     public long? CustomerId { get; set; }
 
+    [SugarColumn(ColumnDescription = "客户")]
     [Navigate(NavigateType.OneToOne, nameof(CustomerId))]
     public BdCustomer Customer { get; set; }
 

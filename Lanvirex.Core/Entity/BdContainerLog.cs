@@ -31,6 +31,7 @@ public class BdContainerLog : EntityTenant
     [SugarColumn(ColumnDescription = "物料Id", IsNullable = true)]
     public long? MaterialId { get; set; }
 
+    [SugarColumn(ColumnDescription = "物料")]
     [Navigate(NavigateType.OneToOne, nameof(MaterialId))]
     public BdMaterial Material { get; set; }
 

@@ -14,6 +14,7 @@ public class BdDepartment : EsBdEntityBase
     [SugarColumn(ColumnDescription = "上级部门Id", IsNullable = true)]
     public long? ParentId { get; set; }
 
+    [SugarColumn(ColumnDescription = "上级部门")]
     [Navigate(NavigateType.OneToOne, nameof(ParentId))]
     public BdDepartment Parent { get; set; }
 

@@ -11,6 +11,7 @@ public class BdEmployee : EsBdEntityBase
     [SugarColumn(ColumnDescription = "部门Id", IsNullable = true)]
     public long? DepartmentId { get; set; }
 
+    [SugarColumn(ColumnDescription = "部门")]
     [Navigate(NavigateType.OneToOne, nameof(DepartmentId))]
     public BdDepartment Department { get; set; }
 

@@ -11,6 +11,7 @@ public class BdEnergyProperty : BdEntityBase
     [SugarColumn(ColumnDescription = "能源介质Id", IsNullable = true)]
     public long? EnergyMediaId { get; set; }
 
+    [SugarColumn(ColumnDescription = "能源介质")]
     [Navigate(NavigateType.OneToOne, nameof(EnergyMediaId))]
     public BdEnergyMedia EnergyMedia { get; set; }
 

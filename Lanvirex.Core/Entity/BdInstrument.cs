@@ -11,12 +11,14 @@ public class BdInstrument : BdEntityBase
     [SugarColumn(ColumnDescription = "库位Id", IsNullable = true)]
     public long? WhLocId { get; set; }
 
+    [SugarColumn(ColumnDescription = "库位")]
     [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
     public BdWhLoc WhLoc { get; set; }
 
     [SugarColumn(ColumnDescription = "能源介质Id", IsNullable = true)]
     public long? EnergyMediaId { get; set; }
 
+    [SugarColumn(ColumnDescription = "能源介质")]
     [Navigate(NavigateType.OneToOne, nameof(EnergyMediaId))]
     public BdEnergyMedia EnergyMedia { get; set; }
 

@@ -26,6 +26,7 @@ public class BdLiquor : BdEntityBase
     [SugarColumn(ColumnDescription = "单位Id", IsNullable = true)]
     public long? UnitId { get; set; }
 
+    [SugarColumn(ColumnDescription = "单位")]
     [Navigate(NavigateType.OneToOne, nameof(UnitId))]
     public BdUnit Unit { get; set; }
 }

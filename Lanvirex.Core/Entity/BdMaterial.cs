@@ -15,18 +15,21 @@ public class BdMaterial : EsBdEntityBase
     [SugarColumn(ColumnDescription = "物料分组Id", IsNullable = true)]
     public long? MaterialGroupId { get; set; }
 
+    [SugarColumn(ColumnDescription = "物料分组")]
     [Navigate(NavigateType.OneToOne, nameof(MaterialGroupId))]
     public BdMaterialGroup MaterialGroup { get; set; }
 
     [SugarColumn(ColumnDescription = "单位Id")]
     public long UnitId { get; set; }
 
+    [SugarColumn(ColumnDescription = "单位")]
     [Navigate(NavigateType.OneToOne, nameof(UnitId))]
     public BdUnit Unit { get; set; }
 
     [SugarColumn(ColumnDescription = "辅助单位Id", IsNullable = true)]
     public long? AuxUnitId { get; set; }
 
+    [SugarColumn(ColumnDescription = "辅助单位")]
     [Navigate(NavigateType.OneToOne, nameof(AuxUnitId))]
     public BdUnit AuxUnit { get; set; }
 
@@ -99,6 +102,7 @@ public class BdMaterial : EsBdEntityBase
     [SugarColumn(ColumnDescription = "默认工艺路线Id", IsNullable = true)]
     public long? RouteId { get; set; }
 
+    [SugarColumn(ColumnDescription = "默认工艺路线")]
     [Navigate(NavigateType.OneToOne, nameof(RouteId))]
     public EngRoute Route { get; set; }
 
@@ -156,6 +160,7 @@ public class BdMaterial : EsBdEntityBase
     [SugarColumn(ColumnDescription = "NS编码", Length = 64, IsNullable = true)]
     public string NsNumber { get; set; }
 
+    [SugarColumn(ColumnDescription = "客户分录")]
     [Navigate(NavigateType.OneToMany, nameof(BdMaterialEntry.Id))]
     public List<BdMaterialEntry> Entries { get; set; }
 

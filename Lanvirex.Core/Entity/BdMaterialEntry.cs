@@ -11,6 +11,7 @@ public class BdMaterialEntry : EntryEntityBase
     [SugarColumn(ColumnDescription = "客户Id")]
     public long CustomerId { get; set; }
 
+    [SugarColumn(ColumnDescription = "客户")]
     [Navigate(NavigateType.OneToOne, nameof(CustomerId))]
     public BdCustomer Customer { get; set; }
 }

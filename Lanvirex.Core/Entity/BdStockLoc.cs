@@ -11,6 +11,7 @@ public class BdStockLoc : EsBdEntityBase
     [SugarColumn(ColumnDescription = "仓库Id", IsNullable = true)]
     public long? StockId { get; set; }
 
+    [SugarColumn(ColumnDescription = "仓库")]
     [Navigate(NavigateType.OneToOne, nameof(StockId))]
     public BdStock Stock { get; set; }
 }

@@ -18,6 +18,7 @@ public class BdStockTypeMaintenance : BdEntityBase
     [SugarColumn(ColumnDescription = "库位Id", IsNullable = true)]
     public long? WhLocId { get; set; }
 
+    [SugarColumn(ColumnDescription = "库位")]
     [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
     public BdWhLoc WhLoc { get; set; }
 }

@@ -18,12 +18,14 @@ public class BdTank : BdEntityBase
     [SugarColumn(ColumnDescription = "单位Id", IsNullable = true)]
     public long? UnitId { get; set; }
 
+    [SugarColumn(ColumnDescription = "单位")]
     [Navigate(NavigateType.OneToOne, nameof(UnitId))]
     public BdUnit Unit { get; set; }
 
     [SugarColumn(ColumnDescription = "库位Id", IsNullable = true)]
     public long? WhLocId { get; set; }
 
+    [SugarColumn(ColumnDescription = "库位")]
     [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
     public BdWhLoc WhLoc { get; set; }
 

@@ -15,6 +15,7 @@ public class BdUnit : EsBdEntityBase
     [SugarColumn(ColumnDescription = "基准单位Id", IsNullable = true)]
     public long? BaseUnitId { get; set; }
 
+    [SugarColumn(ColumnDescription = "基准单位")]
     [Navigate(NavigateType.OneToOne, nameof(BaseUnitId))]
     public BdUnit BaseUnit { get; set; }
 }

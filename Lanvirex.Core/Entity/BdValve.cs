@@ -20,6 +20,7 @@ public class BdValve : BdEntityBase
     [SugarColumn(ColumnDescription = "酒罐Id", IsNullable = true)]
     public long? TankId { get; set; }
 
+    [SugarColumn(ColumnDescription = "酒罐")]
     [Navigate(NavigateType.OneToOne, nameof(TankId))]
     public BdTank Tank { get; set; }
 

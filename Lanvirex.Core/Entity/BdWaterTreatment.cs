@@ -20,6 +20,7 @@ public class BdWaterTreatment : BdEntityBase
     [SugarColumn(ColumnDescription = "库位Id", IsNullable = true)]
     public long? WhLocId { get; set; }
 
+    [SugarColumn(ColumnDescription = "库位")]
     [Navigate(NavigateType.OneToOne, nameof(WhLocId))]
     public BdWhLoc WhLoc { get; set; }
 }

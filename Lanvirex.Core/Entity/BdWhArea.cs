@@ -12,6 +12,7 @@ public class BdWhArea : EsBdEntityBase
     [SugarColumn(ColumnDescription = "仓库Id")]
     public long WarehouseId { get; set; }
 
+    [SugarColumn(ColumnDescription = "仓库")]
     [Navigate(NavigateType.OneToOne, nameof(WarehouseId))]
     public BdWarehouse Warehouse { get; set; }
 

@@ -11,12 +11,14 @@ public class BdWhLoc : EsBdEntityBase
     [SugarColumn(ColumnDescription = "仓库Id")]
     public long WarehouseId { get; set; }
 
+    [SugarColumn(ColumnDescription = "仓库")]
     [Navigate(NavigateType.OneToOne, nameof(WarehouseId))]
     public BdWarehouse Warehouse { get; set; }
 
     [SugarColumn(ColumnDescription = "库区Id")]
     public long WhAreaId { get; set; }
 
+    [SugarColumn(ColumnDescription = "库区")]
     [Navigate(NavigateType.OneToOne, nameof(WhAreaId))]
     public BdWhArea WhArea { get; set; }
 

@@ -525,6 +525,7 @@ public class BdModelController(IServiceProvider serviceProvider) : IDynamicApiCo
     /// <param name="file"></param>
     /// <returns></returns>
     [HttpPost("import")]
+    [UnitOfWork]
     public async Task Import(string key,IFormFile file)
     {
         await GetModel(key).Import(file);

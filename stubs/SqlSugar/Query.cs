@@ -244,7 +244,9 @@ public partial class Query<T> : ISugarQueryable<T>
     {
         var fn = F(e);
         // a MemberInit body (new T { A = .. }) or a bare new T(): the unset members are filled by name
-        var set = !autoFill ? null : e.Body is MemberInitExpression mi ? mi.Bindings.Select(b => b.Member.Name).ToHashSet()
+        // a bare new T() with no arguments selects T's members by name even without isAutoFill
+        var set = e.Body is NewExpression bare && bare.Arguments.Count == 0 && bare.Members == null ? new HashSet<string>()
+            : !autoFill ? null : e.Body is MemberInitExpression mi ? mi.Bindings.Select(b => b.Member.Name).ToHashSet()
             : e.Body is NewExpression ne && ne.Members == null ? new HashSet<string>() : null;
         if (set != null)
         {

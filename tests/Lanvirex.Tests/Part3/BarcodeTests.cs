@@ -102,7 +102,7 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
 
         await Ok(app.PostAsync("barPackage/unPackage", new { barcodeIds = ids[..1] }));
         var box = (await app.PostAsync("barPackage/getPackageByPackageBarcode", new { packageBarcode = "PK0001" })).Result!;
-        Assert.Equal(1, box["packageBarQty"]!.GetValue<int>());
+        Assert.Equal((1m, 10m), (box["packageBarQty"]!.GetValue<decimal>(), box["qty"]!.GetValue<decimal>()));
         var logs = await Items("barPackageLog/customQueryPage", new { page = 1, pageSize = 20, fieldNames = new[] { "PackageBarcode", "Barcode", "LogType" } });
         Assert.Equal(new[] { 3, 4, 1 }, new[] { 1, 0, 2 }.Select(t => logs.Count(u => u!["logType"]!.GetValue<int>() == t)));
     }
@@ -144,7 +144,8 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
         await Ok(app.PostAsync("sysModelBar/add", new { modelKey = "PurReceive", modelName = "采购入库", modelContent = JsonSerializer.Serialize(content) }));
         await Ok(app.PostAsync("barBarcode/build", new { barcodes = new[] { new { barcode = "R1", materialNumber = "E1", qty = 1, funcKey = "PurReceive" }, new { barcode = "R2", materialNumber = "E1", qty = 2, funcKey = "Other" } } }));
 
-        Assert.Equal("FQty", S((await app.GetAsync("barModel/getModelParams", new { modelKey = "PurReceive" })).Result!, "billDataQtyFieldName"));
+        // field names go out in camel case (CamelCaseValueConverter), as the bill rows' keys do
+        Assert.Equal("fQty", S((await app.GetAsync("barModel/getModelParams", new { modelKey = "PurReceive" })).Result!, "billDataQtyFieldName"));
         Assert.Single((await app.GetAsync("barModel/getModelSchema", new { modelKey = "PurReceive" })).Result!["barcodeListColumns"]!.AsArray());
         var page = await Items("barModel/barcodePage?modelKey=PurReceive", new { page = 1, pageSize = 10, fieldNames = new[] { "Id", "Barcode" } });
         Assert.Equal("R1", S(page.Single()!, "barcode"));

@@ -71,7 +71,7 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
         await Fails(app.PostAsync("bdAuxPropType/update", new { id = color, number = "COLOUR", name = "颜色" }), "BdAuxPropType1000");
         await Ok(app.PostAsync("bdAuxPropType/update", new { id = size, number = "SIZE2", name = "尺寸" }));
         var schema = (await app.GetAsync("bdModel/getModelSchema", new { key = "BdMaterialModel" })).Result!["editColumns"]!.AsArray();
-        var options = schema.Single(u => u!["prop"]!.GetValue<string>() == "AuxPropTypeNumbers")!["options"]!.AsArray();
+        var options = schema.Single(u => u!["prop"]!.GetValue<string>() == "auxPropTypeNumbers")!["options"]!.AsArray();
         Assert.Equal(new[] { "COLOR", "SIZE2" }, options.Select(u => u!["value"]!.GetValue<string>()).Order());
     }
 
@@ -137,5 +137,44 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
         await Fails(Add("ZfSpotCheckSampleModel", new { barcode = "QR1", partNumber = "P2" }), "二维码QR1已存在");
         var samples = await Page("bdModel/customQueryPage?key=ZfSpotCheckSampleModel", "Number", "Barcode");
         Assert.Equal("QR1", samples.Single()!["number"]!.GetValue<string>());
+    }
+
+    [Fact]
+    public async Task BasicData_ExportsAndImportsBackWithTheirReferencesOrNotAtAll()
+    {
+        var pcs = await Ok(Add("BdUnitModel", new { number = "I-PCS", name = "件" }));
+        var box = await Ok(Add("BdUnitModel", new { number = "I-BOX", name = "箱", unitType = 1, baseUnitId = pcs }));
+        Assert.Equal(200, (int)(await app.Client.GetAsync("/api/bdModel/importTemplate?key=BdUnitModel")).StatusCode);
+        async Task<byte[]> Export(params long[] ids) => await (await app.Client.PostAsync("/api/bdModel/export?key=BdUnitModel", System.Net.Http.Json.JsonContent.Create(new { ids }))).Content.ReadAsByteArrayAsync();
+        var (both, boxOnly) = (await Export(pcs, box), await Export(box));
+        async Task<Envelope> Import(byte[] bytes)
+        {
+            using var form = new MultipartFormDataContent { { new ByteArrayContent(bytes), "file", "units.xlsx" } };
+            return await Envelope.Read(await app.Client.PostAsync("/api/bdModel/import?key=BdUnitModel", form));
+        }
+        await Ok(app.PostAsync("bdModel/delete?key=BdUnitModel", new { ids = new[] { box } }));
+        // I-PCS is still there: the whole file is refused and I-BOX stays out
+        Assert.Contains("I-PCS 已存在", (await Import(both)).Message);
+        Assert.DoesNotContain(await Page("bdModel/customQueryPage?key=BdUnitModel", "Number"), u => u!["number"]!.GetValue<string>() == "I-BOX");
+
+        await Ok(Import(boxOnly));
+        var units = await Page("bdModel/customQueryPage?key=BdUnitModel", "Number", "BaseUnitName");
+        Assert.Equal("件", units.Single(u => u!["number"]!.GetValue<string>() == "I-BOX")!["baseUnitName"]!.GetValue<string>());
+    }
+
+    [Fact]
+    public async Task Owners_ForbidEnableAndLookupShowOnlyEnabledGrantedOnes()
+    {
+        var o1 = await Ok(Add("BdOwnerModel", new { number = "F-O1", name = "货主甲" }));
+        var o2 = await Ok(Add("BdOwnerModel", new { number = "F-O2", name = "货主乙" }));
+        await Ok(app.PostAsync("bdModel/forbid?key=BdOwnerModel", new { ids = new[] { o1, o2 } }));
+        Assert.True((await app.PostAsync("bdModel/enable?key=BdOwnerModel", new { ids = new[] { o1 } })).Result![0]!["isSuccess"]!.GetValue<bool>());
+        Assert.Contains("BaseBd1001", (await app.PostAsync("bdModel/enable?key=BdOwnerModel", new { ids = new[] { o1 } })).Result![0]!["message"]!.GetValue<string>());
+        var lookup = (await app.PostAsync("bdOwner/lookupQuery", new { page = 1, pageSize = 10, keyword = "F-O" })).Result!["items"]!.AsArray();
+        Assert.Equal("F-O1", lookup.Single()!["number"]!.GetValue<string>());
+        Assert.Equal("F-O2", (await app.GetAsync("bdOwner/getLookupData", new { id = o2 })).Result!["number"]!.GetValue<string>());
+
+        await Ok(app.PostAsync("stkRoleOwner/saveRoleOwner", new { roleId = 1300000000102, ownerIds = new[] { o2 } }));
+        Assert.Equal("F-O2", (await app.GetAsync("getBaseData/getOwnerFirst")).Result!["number"]!.GetValue<string>());
     }
 }

@@ -84,4 +84,49 @@ public class InventoryQueryTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True((await app.PostAsync("stkReturnLineSide/updatePrinted", new { ids = new[] { id } })).Ok);
         Assert.Equal(PrintStatus.已打印, d.Db.Queryable<StkReturnLineSide>().First(u => u.Id == id).IsPrinted);
     }
+
+    [Fact]
+    public async Task FreezeAndLockLogsRecordEachChange()
+    {
+        var d = new StockData(app);
+        await Grant(d);
+        await d.StockIn(app, (d.Material, 10, d.Loc));
+        var number = d.Db.Queryable<BdMaterial>().First(u => u.Id == d.Material).Number;
+        var freeze = await StockData.AddBill(app, "stkFreeze", new { billType = "KCDJD", date = DateTime.Today, warehouseId = d.Warehouse, entries = new[] { d.Line(1, d.Material, 4, d.Loc) } });
+        await StockData.Audit(app, "stkFreeze", freeze);
+        Assert.True((await app.PostAsync("stkFreeze/unFreeze", new { entryIds = new[] { d.Db.Queryable<StkFreezeEntry>().First(u => u.Id == freeze).EntryId } })).Ok);
+        var outId = await StockData.AddBill(app, "stkOutStock", new { billType = "QTCK", date = DateTime.Today, warehouseId = d.Warehouse,
+            entries = new[] { new { seq = 1, materialId = d.Material, qty = 3, unitId = d.Unit, ownerId = d.Owner, srcWhAreaId = d.Area, srcWhLocId = d.Loc, destWhAreaId = d.Area2, destWhLocId = d.Loc2 } } });
+        await StockData.Audit(app, "stkOutStock", outId);
+
+        async Task<decimal[]> Qtys(string service) => (await app.PostAsync(service + "/customQueryPage", new { page = 1, pageSize = 50 })).Result!["items"]!.AsArray()
+            .Where(u => u!["materialNumber"]!.GetValue<string>() == number).Select(u => u!["qty"]!.GetValue<decimal>()).Order().ToArray();
+        Assert.Equal(new[] { -4m, 4m }, await Qtys("stkInventoryFreezeLog"));
+        Assert.Equal(new[] { -3m, 3m }, await Qtys("stkInventoryLockLog"));
+    }
+
+    [Fact]
+    public async Task BillTypesAreListedAndLookedUpByEntity()
+    {
+        var d = new StockData(app);
+        Assert.True((await app.PostAsync("stkBillType/add", new { number = "QTRK2", name = "其他入库2", entityName = "StkInStock" })).Ok);
+        var list = (await app.GetAsync("stkBillType/getBillType", new { entityName = "StkInStock" })).Result!.AsArray();
+        Assert.Equal(new[] { "QTRK", "QTRK2" }, list.Select(u => u!["number"]!.GetValue<string>()).Order());
+        var lookup = await app.PostAsync("stkBillType/lookupQuery", new { page = 1, pageSize = 10, entityName = "StkInStock" });
+        Assert.Equal(new[] { "QTRK", "QTRK2" }, lookup.Result!["items"]!.AsArray().Select(u => u!["number"]?.GetValue<string>()).Order());
+    }
+
+    [Fact]
+    public async Task UnpackReportListsTheUnpackedBarcodesAndExportsThem()
+    {
+        var d = new StockData(app);
+        await Grant(d);
+        foreach (var (barcode, material) in new[] { ("UB1", d.Material), ("UB2", d.Material2) })
+            d.Add(new StkUnpackEntry { StkOutNoticeBillNo = "CK-U" + d.Unit, MaterialId = material, UnitId = d.Unit, WarehouseId = d.Warehouse, BarcodeNo = barcode, NoticeQty = 5, UnpackQty = 2, UnpackDate = DateTime.Now });
+        var page = await app.PostAsync("stkUnpackReport/page", new { page = 1, pageSize = 10, billNo = "CK-U" + d.Unit });
+        Assert.True(page.Ok, page.ToString());
+        Assert.Equal(new[] { "UB1", "UB2" }, page.Result!["items"]!.AsArray().Select(u => u!["barcodeNo"]!.GetValue<string>()).Order());
+        var export = await app.Client.PostAsync("/api/stkUnpackReport/exportByQuery", System.Net.Http.Json.JsonContent.Create(new { billNo = "CK-U" + d.Unit }));
+        Assert.Equal("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", export.Content.Headers.ContentType?.MediaType);
+    }
 }

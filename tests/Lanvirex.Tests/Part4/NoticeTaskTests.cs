@@ -61,8 +61,8 @@ public class NoticeTaskTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.False((await StockData.Exec(app, "stkOutNotice/unAudit", noticeId)).IsSuccess);
     }
 
-    [Fact]
-    public async Task TaskManualCloseReleasesItsLockAndHandlingMakesTheOutStock()
+    /// <summary>An approved out-notice task of two lines (3 and 4) that locked 7 of the 10 in stock.</summary>
+    private async Task<(StockData d, long taskId, long noticeId, StkTaskEntry e1, StkTaskEntry e2)> LockedTask()
     {
         var d = new StockData(app);
         await d.StockIn(app, (d.Material, 10, d.Loc));
@@ -82,7 +82,13 @@ public class NoticeTaskTests(AppFactory app) : IClassFixture<AppFactory>
             Qty = qty, RemainExecQty = qty, RelLockInvId = inv.Id, SrcBillEntryId = noticeEntry.EntryId, SrcBillEntrySeq = 1 };
         var (e1, e2) = (Entry(1, 3), Entry(2, 4));
         d.Db.Insertable(new List<StkTaskEntry> { e1, e2 }).ExecuteCommand();
+        return (d, taskId, noticeId, e1, e2);
+    }
 
+    [Fact]
+    public async Task TaskManualCloseReleasesItsLockAndHandlingMakesTheOutStock()
+    {
+        var (d, taskId, noticeId, e1, e2) = await LockedTask();
         var r = await app.PostAsync("stkTask/manualClose", new { entryIds = new[] { e2.EntryId } });
         Assert.True(r.Ok && r.Result![0]!["isSuccess"]!.GetValue<bool>(), r.ToString());
         Assert.Equal(3, d.Stock(d.Material, d.Loc).Lock);
@@ -113,5 +119,48 @@ public class NoticeTaskTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.False((await StockData.Exec(app, "stkStockCount/finish", id)).IsSuccess);
         Assert.True((await StockData.Exec(app, "stkStockCount/unFinish", id)).IsSuccess);
         Assert.Equal((10m, 5m), (d.Stock(d.Material, d.Loc).Qty, d.Stock(d.Material2, d.Loc).Qty));
+    }
+
+    [Fact]
+    public async Task TaskLinesAreCancelledOneByOneOrAsAWholeTask()
+    {
+        var (d, taskId, noticeId, e1, e2) = await LockedTask();
+        async Task<int> Open() => (await app.GetAsync("stkTask/getUnFinishTaskEntry", new { id = taskId })).Result?["entries"]?.AsArray().Count ?? 0;
+        Assert.Equal(2, await Open());
+        Assert.True((await app.PostAsync("stkTask/setBatchNoReplace", new { entryIds = new[] { e1.EntryId } })).Ok);
+        Assert.True(d.Db.Queryable<StkTaskEntry>().First(u => u.EntryId == e1.EntryId).IsAllowBatchNoReplace);
+
+        var r = await app.PostAsync("stkTask/entryCancelAllocate", new { entryIds = new[] { e2.EntryId } });
+        Assert.True(r.Ok && r.Result![0]!["isSuccess"]!.GetValue<bool>(), r.ToString());
+        Assert.Equal((1, 3m), (await Open(), d.Stock(d.Material, d.Loc).Lock));
+        // a task in progress can't be cancelled as a whole; an untouched one (here without stock places) can
+        Assert.Contains("StkTask1003", (await app.PostAsync("stkTask/cancelAllocate", new { ids = new[] { taskId } })).Result![0]!["message"]!.GetValue<string>());
+        var bare = d.Add(new StkTask { BillNo = "RWV" + taskId, DocumentStatus = DocumentStatus.Approved, Status = StkTaskStatus.Unexec, WarehouseId = d.Warehouse, SrcBillKey = "StkOutNotice", SrcBillId = noticeId });
+        d.Db.Insertable(new StkTaskEntry { Id = bare, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, MaterialId = d.Material, UnitId = d.Unit, Qty = 1, RemainExecQty = 1 }).ExecuteCommand();
+        r = await app.PostAsync("stkTask/cancelAllocate", new { ids = new[] { bare } });
+        Assert.True(r.Ok && r.Result![0]!["isSuccess"]!.GetValue<bool>(), r.ToString());
+        Assert.False(d.Db.Queryable<StkTask>().Any(u => u.Id == bare));
+    }
+
+    [Fact]
+    public async Task InNoticeLinesMakeBarcodesUpToTheirQtyAndCanBeClosed()
+    {
+        var d = new StockData(app);
+        var noticeId = await StockData.AddBill(app, "stkInNotice", new { billType = "RKTZ", date = DateTime.Today, warehouseId = d.Warehouse,
+            entries = new[] { d.Line(1, d.Material, 10, d.Loc), d.Line(2, d.Material2, 5, d.Loc) } });
+        await StockData.Audit(app, "stkInNotice", noticeId);
+        var entries = d.Db.Queryable<StkInNoticeEntry>().Where(u => u.Id == noticeId).OrderBy(u => u.Seq).ToList();
+        var made = (await app.PostAsync("bdBarcode/newBarcode?funcKey=stkInNotice", new { perQty = 4, comboIds = entries.Select(u => new { id = noticeId, entryId = u.EntryId }) })).Result!.AsArray();
+        Assert.Equal(new[] { 4m, 4m, 2m, 4m, 1m }, made.Select(u => u!["qty"]!.GetValue<decimal>()));
+        for (var i = 0; i < made.Count; i++)
+            made[i]!["barcode"] = $"N{noticeId}-{i}";
+        Assert.True((await app.PostAsync("bdBarcode/build", new { barcodes = made, isStrictControlMadeQty = true })).Ok);
+        Assert.Equal(new[] { 10m, 5m }, d.Db.Queryable<StkInNoticeEntry>().Where(u => u.Id == noticeId).OrderBy(u => u.Seq).ToList().Select(u => u.MadeQty));
+        var more = await app.PostAsync("bdBarcode/build", new { isStrictControlMadeQty = true, barcodes = new[] { new { barcode = $"N{noticeId}-X", materialId = d.Material, qty = 1, unitId = d.Unit,
+            funcKey = "stkInNotice", srcBillKey = "StkInNotice", srcBillId = noticeId, srcBillEntryId = entries[0].EntryId } } });
+        Assert.False(more.Ok, more.ToString());
+
+        Assert.True((await app.PostAsync($"stkInNotice/complete?ids={noticeId}")).Ok);
+        Assert.Equal(StkInNoticeStatus.All, d.Db.Queryable<StkInNotice>().First(u => u.Id == noticeId).Status);
     }
 }

@@ -157,4 +157,37 @@ public class StockBillTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(1, d.Stock(d.Material, d.Loc).Qty);
         Assert.Equal(6, d.Stock(d.Material2, d.Loc).Qty);
     }
+
+    [Fact]
+    public async Task OutStockShipsOnceAndKeepsEditedRemarks()
+    {
+        var d = new StockData(app);
+        await d.StockIn(app, (d.Material, 10, d.Loc));
+        var id = await StockData.AddBill(app, "stkOutStock", new { billType = "QTCK", date = DateTime.Today, warehouseId = d.Warehouse,
+            entries = new[] { new { seq = 1, materialId = d.Material, qty = 4, unitId = d.Unit, ownerId = d.Owner, srcWhAreaId = d.Area, srcWhLocId = d.Loc, destWhAreaId = d.Area2, destWhLocId = d.Loc2 } } });
+        await StockData.Audit(app, "stkOutStock", id);
+        Assert.False((await StockData.Exec(app, "stkOutStock/ship", id)).IsSuccess); // shipped on audit already
+        Assert.True((await StockData.Exec(app, "stkOutStock/cancelShip", id)).IsSuccess);
+        Assert.True((await StockData.Exec(app, "stkOutStock/ship", id)).IsSuccess);
+        Assert.Equal((6m, (0m, 0m, 0m)), (d.Stock(d.Material, d.Loc).Qty, d.Stock(d.Material, d.Loc2)));
+
+        var bill = (await app.GetAsync("stkOutStock/get", new { id })).Result!;
+        bill["memo"] = "改备注";
+        bill["entries"]![0]!["entryMemo"] = "行备注";
+        Assert.True((await app.PostAsync("stkOutStock/modifyRemarks", bill)).Ok);
+        Assert.Equal(("改备注", "行备注"), (d.Db.Queryable<StkOutStock>().First(u => u.Id == id).Memo, d.Db.Queryable<StkOutStockEntry>().First(u => u.Id == id).EntryMemo));
+    }
+
+    [Fact]
+    public async Task InStockPushesAReturnNoticeOnlyWhenItsTypeAllowsReturns()
+    {
+        var d = new StockData(app);
+        var id = await d.StockIn(app, (d.Material, 5, d.Loc), (d.Material2, 2, d.Loc2));
+        Assert.Contains("StkInStock1002", (await app.PostAsync("stkInStock/pushOutNotice", new { id })).Message);
+        var type = d.Db.Queryable<StkBillType>().First(u => u.EntityName == "StkInStock" && u.Number == "QTRK");
+        Assert.True((await app.PostAsync("stkBillTypeExt/save", new { id = type.Id, settingJson = "{\"AllowReturn\":true}" })).Ok);
+        var notice = await app.PostAsync("stkInStock/pushOutNotice", new { id });
+        Assert.True(notice.Ok, notice.ToString());
+        Assert.Equal(new[] { 5m, 2m }, notice.Result!["entries"]!.AsArray().Select(u => u!["qty"]!.GetValue<decimal>()).OrderDescending());
+    }
 }
