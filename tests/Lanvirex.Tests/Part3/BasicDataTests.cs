@@ -52,7 +52,7 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
         await Ok(Add("BdMaterialModel", new { number = "G-M2", name = "钢板", unitId = unit, materialGroupId = g1 }));
 
         var tree = (await app.GetAsync("bdMaterialGroup/list")).Result!.AsArray();
-        Assert.Equal("G2", tree.Single()!["children"]![0]!["number"]!.GetValue<string>());
+        Assert.Equal("G2", tree.Single(u => u!["number"]!.GetValue<string>() == "G1")!["children"]![0]!["number"]!.GetValue<string>());
         var materials = await Page("bdModel/customQueryPage?key=BdMaterialModel", "Number", "UnitName", "MaterialGroupName");
         Assert.Contains(materials, u => u!["number"]!.GetValue<string>() == "G-M1" && u["materialGroupName"]!.GetValue<string>() == "钢材");
         var deleted = (await app.PostAsync("bdMaterialGroup/delete", new { ids = new[] { g1 } })).Result![0]!;
@@ -176,5 +176,25 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
 
         await Ok(app.PostAsync("stkRoleOwner/saveRoleOwner", new { roleId = 1300000000102, ownerIds = new[] { o2 } }));
         Assert.Equal("F-O2", (await app.GetAsync("getBaseData/getOwnerFirst")).Result!["number"]!.GetValue<string>());
+    }
+
+    [Fact]
+    public async Task Materials_AreFoundWithTheirChildGroupsAndKeepAuxPropsOnceStocked()
+    {
+        var unit = await Ok(Add("BdUnitModel", new { number = "H-PCS", name = "个" }));
+        var g1 = await Ok(app.PostAsync("bdMaterialGroup/add", new { number = "H1", name = "原材料", pid = 0 }));
+        var g2 = await Ok(app.PostAsync("bdMaterialGroup/add", new { number = "H2", name = "钢材", pid = g1 }));
+        var m1 = await Ok(Add("BdMaterialModel", new { number = "H-M1", name = "螺丝", unitId = unit, materialGroupId = g1 }));
+        await Ok(Add("BdMaterialModel", new { number = "H-M2", name = "钢板", unitId = unit, materialGroupId = g2 }));
+        async Task<string[]> InGroup(bool withChildren) => (await app.PostAsync("bdModel/customQueryPage?key=BdMaterialModel", new { page = 1, pageSize = 10, fieldNames = new[] { "Number" },
+            conditions = new[] { new { fieldName = "MaterialGroupId", op = 0, value = g1 } }, extraParam = new { IsWithChildGroup = withChildren } })).Result!["items"]!.AsArray().Select(u => u!["number"]!.GetValue<string>()).Order().ToArray();
+        Assert.Equal(new[] { "H-M1" }, await InGroup(false));
+        Assert.Equal(new[] { "H-M1", "H-M2" }, await InGroup(true));
+
+        object Update(string aux) => new { id = m1, number = "H-M1", name = "螺丝", unitId = unit, materialGroupId = g1, auxPropTypeNumbers = aux };
+        await Ok(app.PostAsync("bdMaterial/update", Update("[\"C\"]")));
+        Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<SqlSugar.ISqlSugarClient>(app.Services)
+            .Insertable(new Lanvirex.Core.Entity.StkInventory { Id = Yitter.IdGenerator.YitIdHelper.NextId(), MaterialId = m1, UnitId = unit, Qty = 1 }).ExecuteCommand();
+        await Fails(app.PostAsync("bdMaterial/update", Update("[]")), "BdMaterial1000");
     }
 }
