@@ -171,7 +171,7 @@ internal sealed class ValueComparer : IEqualityComparer<object>
     static readonly ConcurrentDictionary<Type, Func<object, object>[]> getters = new();
     static Func<object, object>[] Getters(Type t) => getters.GetOrAdd(t, x => x.GetProperties(BindingFlags.Public | BindingFlags.Instance)
         .Where(p => p.GetIndexParameters().Length == 0 && DbValue.IsSimple(p.PropertyType)).Select(p => (Func<object, object>)p.GetValue).ToArray());
-    static bool ByValue(object o) => o == null || DbValue.IsSimple(o.GetType()) || o.GetType().Name.Contains("AnonymousType") || o is System.Collections.IStructuralEquatable;
+    static bool ByValue(object o) => o == null || DbValue.IsSimple(o.GetType()) || o.GetType().Name.Contains("AnonymousType") || (o is System.Collections.IStructuralEquatable && o is not object[]);
     public new bool Equals(object a, object b)
     {
         if (ByValue(a) || ByValue(b)) return object.Equals(a, b);

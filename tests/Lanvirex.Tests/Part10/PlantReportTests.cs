@@ -45,7 +45,8 @@ public class PlantReportTests : IClassFixture<AppFactory>
         Add(Setting(4001, "ns=2;s=T01.HighAlarm", DataPointType.报警, 2002, OpcDataType.BOOL), Setting(4002, "ns=2;s=T01.VAL002", DataPointType.WeightPV, 2002),
             Setting(4003, "ns=2;s=T01.Water", DataPointType.介质消耗, 2002), Setting(4004, "ns=2;s=P01.Run", DataPointType.Pump, 2003, OpcDataType.BOOL),
             Setting(4005, "ns=2;s=V01.Open", DataPointType.Valve, 2004, OpcDataType.BOOL), Setting(4006, "ns=2;s=WT01.Conductivity", DataPointType.RawWaterConductivity, 2005),
-            Setting(4007, "ns=2;s=IN1", DataPointType.Piece, 2006, OpcDataType.InOutStock), Setting(4008, "PLC|PC01", DataPointType.Piece, 2006, OpcDataType.ENUM), Setting(4009, "ns=2;s=IN2", DataPointType.Piece, 2006, OpcDataType.BOOL));
+            Setting(4007, "ns=2;s=IN1", DataPointType.Piece, 2006, OpcDataType.InOutStock), Setting(4008, "PLC|PC01", DataPointType.Piece, 2006, OpcDataType.ENUM), Setting(4009, "ns=2;s=IN2", DataPointType.Piece, 2006, OpcDataType.BOOL),
+            Setting(4010, "ns=2;s=IN3", DataPointType.Piece, 2006, OpcDataType.BOOL));
         Add(new BdValve { Id = 5001, Number = "V01", Name = "进酒阀", TankId = 3001, RepairCount = 5, RepairSwitchCount = 3, IsRepair = true },
             new BdValve { Id = 5002, Number = "V02", Name = "停用阀", TankId = 3002, IsForbid = true });
         Add(new BdPump { Id = 5101, Number = "P01", Name = "一号泵", WhLocId = 1001, RepairCount = 1, RepairSwitchCount = 10 });
@@ -59,14 +60,16 @@ public class PlantReportTests : IClassFixture<AppFactory>
             new OpcPoint { Id = 5702, EquipmentNumber = "AC01", Number = "ns=2;s=AC01.Time", Point = DataPointType.BdAirCompressorRunningTime },
             new OpcPoint { Id = 5703, EquipmentNumber = "T01", Number = "ns=2;s=T01.Height", Point = DataPointType.TankLevelHeight });
         Add(new BdStockTypeMaintenance { Id = 5801, Number = "ns=2;s=IN1", Name = "包装入线", BusinessType = OpcBusinessType.PackageIn, InOutBiz = OpcInOutBiz.入库, WhLocId = 1002 },
-            new BdStockTypeMaintenance { Id = 5802, Number = "ns=2;s=IN2", Name = "包装入线信号", BusinessType = OpcBusinessType.PackageIn, InOutBiz = OpcInOutBiz.入库, WhLocId = 1002 });
+            new BdStockTypeMaintenance { Id = 5802, Number = "ns=2;s=IN2", Name = "包装入线信号", BusinessType = OpcBusinessType.PackageIn, InOutBiz = OpcInOutBiz.入库, WhLocId = 1002 },
+            new BdStockTypeMaintenance { Id = 5803, Number = "ns=2;s=IN3", Name = "勾调入线信号", BusinessType = OpcBusinessType.混合入库, InOutBiz = OpcInOutBiz.入库, WhLocId = 1001 });
         Add(Reading("ns=2;s=T01.VAL002", 7.0m, Now.AddHours(-2)), Reading("ns=2;s=T01.VAL002", 8.5m, Now.AddMinutes(-5)),
             Reading("ns=2;s=T01.Water", 100, today.AddMinutes(1)), Reading("ns=2;s=T01.Water", 130, today.AddMinutes(2)),
             Reading("WT01", 5.5m, Now, DataPointType.RawWaterConductivity), Reading("WT01", null, Now, DataPointType.FilterBagExpireTime, flag: true),
             Reading("ns=2;s=AC01.Run", null, Now, text: "运行"), Reading("ns=2;s=AC01.Time", null, Now, integer: 120),
             Reading("ns=2;s=T01.Height", 3.2m, Now, DataPointType.TankLevelHeight),
             Reading("ns=2;s=IN1", 1000, today.AddMinutes(3)), Reading("ns=2;s=IN1", 1250, today.AddMinutes(4)),
-            Reading("ns=2;s=IN2", null, today.AddMinutes(5), flag: true), Reading("ns=2;s=IN2", null, today.AddMinutes(6), flag: true));
+            Reading("ns=2;s=IN2", null, today.AddMinutes(5), flag: true), Reading("ns=2;s=IN2", null, today.AddMinutes(6), flag: true),
+            Reading("ns=2;s=IN3", null, today.AddMinutes(5), flag: true), Reading("ns=2;s=IN3", null, today.AddMinutes(8), flag: true));
         OpcChangeEvent Event(string number, OpcDataEventType type, DateTime time) => new() { Id = Random.Shared.NextInt64(1, long.MaxValue), Number = number, OpcDataEventType = type, ChangeTime = time, CreateTime = time };
         Add(Event("ns=2;s=T01.HighAlarm", OpcDataEventType.触发, Now.AddHours(-2)), Event("ns=2;s=T01.HighAlarm", OpcDataEventType.取消, Now.AddHours(-1)),
             Event("ns=2;s=T01.HighAlarm", OpcDataEventType.触发, Now.AddMinutes(-30)), Event("ns=2;s=T01.VAL002", OpcDataEventType.发生变化, Now.AddMinutes(-5)),
@@ -157,6 +160,9 @@ public class PlantReportTests : IClassFixture<AppFactory>
         Assert.True(weekly.Ok, weekly.ToString());
         Assert.Equal(7, weekly.Result["source"].AsArray().Count);
         Assert.Equal(["product", "包装入库", "包装出库"], weekly.Result["dimensions"].AsArray().Select(u => (string)u));
+        Assert.Equal(1m, (decimal)weekly.Result["source"][6]["包装入库"]); // today: one line signalled in twice
+        Assert.Equal(1m, (decimal)(await app.PostAsync("smartParkCommand/blendInOutWeekly")).Result["source"][6]["勾调入库"]);
+        Assert.Equal(2m, (decimal)(await app.PostAsync("smartParkCommand/totalInOutWeekly")).Result["source"][6]["入库"]);
         var stock = await app.PostAsync("ultraWineFiltration/distributionOfNetWineStock");
         Assert.True(stock.Ok, stock.ToString());
         var valve = await app.PostAsync("ultraWineFiltration/alarmValve?index=1");
