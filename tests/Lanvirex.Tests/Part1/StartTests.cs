@@ -24,11 +24,16 @@ public class StartTests(AppFactory app) : IClassFixture<AppFactory>
     public async Task ReportTemplatePrintsTheRecordsOfADataClass()
     {
         var id = (long)(await app.PostAsync("sysReportTemplate/add", new { number = "T1", name = "模板", funcKey = "sysReportTemplate" })).Result;
+        Assert.True((await app.PostAsync("sysReportTemplate/rename", new { id, name = "New" })).Ok);
+        Assert.True((await app.PostAsync("sysReportTemplate/updateReportJson", new { id, json = """{"Dictionary":{"Variables":[{"Name":"V1","Value":"hello"}]}}""" })).Ok);
+        Assert.Contains("Base1000", (await app.PostAsync("sysReportTemplate/rename", new { id = 5, name = "x" })).Message);
         var pdf = await app.Client.PostAsync("/api/sysReportTemplate/exportToPdf", System.Net.Http.Json.JsonContent.Create(new
         {
             templateId = id, typeofIReportData = "Lanvirex.Application.SysReportTemplateService, Lanvirex.Application", ids = new[] { id.ToString() },
         }));
-        Assert.StartsWith("%PDF", await pdf.Content.ReadAsStringAsync());
+        var text = await pdf.Content.ReadAsStringAsync();
+        Assert.StartsWith("%PDF", text);
+        foreach (var line in new[] { "[T1]New", "V1: hello" }) Assert.Contains(Convert.ToHexString(System.Text.Encoding.BigEndianUnicode.GetBytes(line)), text);
         Assert.Contains("SysReportTemplate1003", (await app.PostAsync("sysReportTemplate/exportToPdf", new { templateId = id, typeofIReportData = "No.Such", ids = new[] { "1" } })).Message);
         Assert.Contains("SysReportTemplate1001", (await app.PostAsync("sysReportTemplate/exportToPdf", new { templateId = 5, typeofIReportData = "x", ids = new[] { "1" } })).Message);
 

@@ -163,6 +163,8 @@ public class PlantReportTests : IClassFixture<AppFactory>
         Assert.Equal(1m, (decimal)weekly.Result["source"][6]["包装入库"]); // today: one line signalled in twice
         Assert.Equal(1m, (decimal)(await app.PostAsync("smartParkCommand/blendInOutWeekly")).Result["source"][6]["勾调入库"]);
         Assert.Equal(2m, (decimal)(await app.PostAsync("smartParkCommand/totalInOutWeekly")).Result["source"][6]["入库"]);
+        var usage = await app.PostAsync("ultraWineFiltration/totalUsageByWeek");
+        Assert.Equal(138.5m, (decimal)usage.Result["source"][6]["勾调"]); // the latest level and water readings of tank T01
         var stock = await app.PostAsync("ultraWineFiltration/distributionOfNetWineStock");
         Assert.True(stock.Ok, stock.ToString());
         var valve = await app.PostAsync("ultraWineFiltration/alarmValve?index=1");
