@@ -9,6 +9,11 @@ public class PdaColumnOptions : IEnumerable<PdaColumnOption>
 {
     private readonly List<PdaColumnOption> _items = new();
 
+    public PdaColumnOptions() { }
+
+    /// <summary>JSON 反序列化用</summary>
+    public PdaColumnOptions(IEnumerable<PdaColumnOption> items) => _items.AddRange(items);
+
     public int Count => _items.Count;
 
     public void Add(PdaColumnOption option) => _items.Add(option);
