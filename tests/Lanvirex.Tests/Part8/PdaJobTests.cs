@@ -99,4 +99,30 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         var show = await app.GetAsync("pdaModel/show", new { key, tranId });
         Assert.Equal([code], show.Result["barcodes"].AsArray().Select(r => (string)r["title"]));
     }
+
+    [Fact]
+    public async Task OnlyElectricallyTestedGoodBarcodesGoIntoTheGoodsStock()
+    {
+        const string key = "ProjDcPRD_MO_PRD_INSTOCK(PRD_MO2INSTOCK)";
+        var d = new PdaData(app);
+        string Tested(decimal qty, string status)
+        {
+            var code = d.Barcode("5001", qty, "4001");
+            var barcode = d.Find(code);
+            barcode.InspectionDataStatus = status;
+            d.Db.Updateable(barcode).ExecuteCommand();
+            return code;
+        }
+        var tranId = await PdaData.Open(app, key);
+        await PdaData.Scan(app, tranId, "MO001");
+        await PdaData.Scan(app, tranId, "CK02");
+        Assert.Contains("条码未电测", (await PdaData.Scan(app, tranId, Tested(10, null))).Message);
+        Assert.Contains("不良品仓库", (await PdaData.Scan(app, tranId, Tested(10, "不合格"))).Message);
+        var good = Tested(30, "合格");
+        Assert.Equal(30, PdaData.Details(await PdaData.Scan(app, tranId, good))["[WL001]螺丝"]);
+
+        var submit = await app.PostAsync("pda/submit", new { tranId, key });
+        Assert.StartsWith("PRD_INSTOCK", (string)submit.Result["billNo"]);
+        Assert.Equal(("CK02", true), (d.Find(good).StockNumber, d.Find(good).IsInStock));
+    }
 }
