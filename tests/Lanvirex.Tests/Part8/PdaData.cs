@@ -36,6 +36,10 @@ public class PdaData
              {"FEntryID":7101,"FMATERIALID":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUNITID":{"FID":7},"FBaseUnitID":{"FID":7},
               "FStockInId":{"FID":12,"FNumber":"CK02"},"FBASEQTY":50,"FNOTransOutReBaseQty":0,"FRETransOutBaseQty":0,"FNOTransInLoBaseQty":0}]}]}
             """,
+        ["SAL_DELIVERYNOTICE"] = """
+            {"Rows":[{"FID":6001,"FBillNo":"FHTZ001","FCustomerID":{"FID":41,"FNumber":"KH01","FName":"客户甲"},"FDeliveryOrgID":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
+             {"FEntryID":6101,"FMaterialID":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID":{"FID":7},"FBaseUnitID":{"FID":7},"FBaseUnitQty":30,"FBASEJOINOUTQTY":0}]}]}
+            """,
         ["PRD_MO"] = """
             {"Rows":[{"FID":4001,"FBillNo":"MO001","FStockInOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FTreeEntity":[
              {"FEntryID":4101,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitId":{"FID":7},"FBaseUnitId":{"FID":7},

@@ -125,4 +125,30 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.StartsWith("PRD_INSTOCK", (string)submit.Result["billNo"]);
         Assert.Equal(("CK02", true), (d.Find(good).StockNumber, d.Find(good).IsInStock));
     }
+
+    [Fact]
+    public async Task APackageBoundToACustomerBoxCodeIsDelivered()
+    {
+        const string key = "SAL_DELIVERYNOTICE_SAL_OUTSTOCK(DeliveryNotice-OutStock)Galvorio";
+        var d = new PdaData(app);
+        var codes = new[] { d.Barcode("5001", 10, null, "11", "CK01"), d.Barcode("5001", 8, null, "11", "CK01") };
+        var box = "P8X" + Guid.NewGuid().ToString("N")[..8];
+        var packageId = d.Db.Insertable(new BarPackage { PackageBarcode = box, FMapNumber = "HW-01", ParentPackageIds = "[0]," }).ExecuteReturnSnowflakeId();
+        Assert.True((await app.PostAsync("barPackage/bindBarcode", new { packageId, barcodeIds = codes.Select(c => d.Find(c).Id) })).Ok);
+        var created = await app.PostAsync("pda/create?key=" + Uri.EscapeDataString(key));
+        var tranId = (long)created.Result["tranId"];
+
+        // The organisation comes from the delivery notice; the box first answers with its package (P803), then takes the customer's code.
+        Assert.Equal(["FHTZ001"], (await PdaData.Scan(app, tranId, "FHTZ001")).Result["sourceBill"].AsArray().Select(r => (string)r));
+        Assert.Equal(803, (int)(await PdaData.Scan(app, tranId, box)).Extras["code"]);
+        string Customer(string material) => string.Join('\x1D', "A", "B", "C", "D", "E", material);
+        Task<Envelope> Bind(string material) => app.PostAsync("pda/scanBarcode", new { tranId, barcode = $"{box}||{Customer(material)}", isRepeat = true });
+        Assert.Contains("物料不一致", (await Bind("XX-99")).Message);
+        Assert.Equal(18, PdaData.Details(await Bind("1P HW-01"))["[WL001]螺丝"]);
+        Assert.Contains("已扫描箱码", (await Bind("1P HW-01")).Message);
+
+        Assert.True((await app.PostAsync("pda/submit", new { tranId, key })).Ok);
+        Assert.Equal(Customer("1P HW-01"), d.Db.Queryable<BarPackage>().First(r => r.Id == packageId).GalvorioPackageNo);
+        Assert.All(codes.Select(d.Find), r => Assert.False(r.IsInStock));
+    }
 }
