@@ -302,7 +302,8 @@ public class K3CloudClient
     }
 
     /// <summary>
-    /// 按字段路径赋值："A.FNumber" 为 {"A":{"FNumber":v}}；"A.{stockLoc}.FNumber"/"A.{auxProp}.FNumber" 按维度拆分
+    /// 按字段路径赋值："A.FNumber" 为 {"A":{"FNumber":v}}；"A.{stockLoc}.FNumber"/"A.{auxProp}.FNumber" 按维度拆分；
+    /// "&lt;A&gt;.F" 为子实体 {"A":[{"F":v1},{"F":v2}]}
     /// </summary>
     private void SetModelValue(JObject target, string fieldKey, object value, object stockNumber)
     {
@@ -310,6 +311,13 @@ public class K3CloudClient
         var obj = target;
         for (var i = 0; i < parts.Length - 1; i++)
         {
+            if (parts[i].StartsWith('<') && parts[i].EndsWith('>'))
+            {
+                // "<子实体>.字段": 逗号分隔的每个值为子实体的一行(如序列号)
+                obj[parts[i][1..^1]] = new JArray(Convert.ToString(value, CultureInfo.InvariantCulture).Split(',', StringSplitOptions.RemoveEmptyEntries)
+                    .Select(v => new JObject { [parts[^1]] = v }));
+                return;
+            }
             if (parts[i + 1] is "{stockLoc}" or "{auxProp}")
             {
                 var flexObject = new JObject();

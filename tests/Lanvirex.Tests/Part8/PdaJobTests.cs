@@ -20,7 +20,10 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal("MO001", (string)found.Result[0]["title"]);
         await PdaData.Select(app, PdaData.MoReport, tranId, "SourceInfo", "4001", "SourceInfo");
         await PdaData.Scan(app, tranId, d.Barcode("5001", 40, "4001"));
-        var show = await PdaData.Scan(app, tranId, d.Barcode("5002", 15, "4001"));
+        var serial = d.Find(d.Barcode("5002", 15, "4001"));
+        serial.IsSnManage = true;
+        d.Db.Updateable(serial).ExecuteCommand();
+        var show = await PdaData.Scan(app, tranId, serial.Barcode);
         Assert.Equal(new Dictionary<string, decimal> { ["[WL001]螺丝"] = 40, ["[WL002]螺母"] = 15 }, PdaData.Details(show));
         Assert.Contains("Pda1014", (await PdaData.Scan(app, tranId, d.Barcode("5001", 31, "4001"))).Message);
 
@@ -31,6 +34,8 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal([("WL001", 40m, null, "4101"), ("WL002", null, 15m, "4102")], bill["FENTITY"].Select(e =>
             ((string)e["FMaterialId"]["FNumber"], (decimal?)e["FQuaQty"], (decimal?)e["FFinishQty"], (string)e["FENTITY_Link"][0]["FENTITY_Link_FSId"])));
         Assert.Equal("C", (string)bill["FDocumentStatus"]);
+        // A serial-managed barcode is the serial number of its line.
+        Assert.Equal([[], [serial.Barcode]], bill["FENTITY"].Select(e => e["FSerialSubEntity"].Select(r => (string)r["FSerialNo"])));
     }
 
     [Fact]
