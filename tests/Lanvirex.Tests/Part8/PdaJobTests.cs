@@ -20,7 +20,10 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal("MO001", (string)found.Result[0]["title"]);
         await PdaData.Select(app, PdaData.MoReport, tranId, "SourceInfo", "4001", "SourceInfo");
         await PdaData.Scan(app, tranId, d.Barcode("5001", 40, "4001"));
-        var show = await PdaData.Scan(app, tranId, d.Barcode("5002", 15, "4001"));
+        var serial = d.Find(d.Barcode("5002", 15, "4001"));
+        serial.IsSnManage = true;
+        d.Db.Updateable(serial).ExecuteCommand();
+        var show = await PdaData.Scan(app, tranId, serial.Barcode);
         Assert.Equal(new Dictionary<string, decimal> { ["[WL001]螺丝"] = 40, ["[WL002]螺母"] = 15 }, PdaData.Details(show));
         Assert.Contains("Pda1014", (await PdaData.Scan(app, tranId, d.Barcode("5001", 31, "4001"))).Message);
 
@@ -31,6 +34,8 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal([("WL001", 40m, null, "4101"), ("WL002", null, 15m, "4102")], bill["FENTITY"].Select(e =>
             ((string)e["FMaterialId"]["FNumber"], (decimal?)e["FQuaQty"], (decimal?)e["FFinishQty"], (string)e["FENTITY_Link"][0]["FENTITY_Link_FSId"])));
         Assert.Equal("C", (string)bill["FDocumentStatus"]);
+        // A serial-managed barcode is the serial number of its line.
+        Assert.Equal([[], [serial.Barcode]], bill["FENTITY"].Select(e => e["FSerialSubEntity"].Select(r => (string)r["FSerialNo"])));
     }
 
     [Fact]
@@ -98,5 +103,57 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal((materialId, unitId, 25m, "BdMaterialModel"), (barcode.MaterialId, barcode.UnitId, barcode.Qty, barcode.FuncKey));
         var show = await app.GetAsync("pdaModel/show", new { key, tranId });
         Assert.Equal([code], show.Result["barcodes"].AsArray().Select(r => (string)r["title"]));
+    }
+
+    [Fact]
+    public async Task OnlyElectricallyTestedGoodBarcodesGoIntoTheGoodsStock()
+    {
+        const string key = "ProjDcPRD_MO_PRD_INSTOCK(PRD_MO2INSTOCK)";
+        var d = new PdaData(app);
+        string Tested(decimal qty, string status)
+        {
+            var code = d.Barcode("5001", qty, "4001");
+            var barcode = d.Find(code);
+            barcode.InspectionDataStatus = status;
+            d.Db.Updateable(barcode).ExecuteCommand();
+            return code;
+        }
+        var tranId = await PdaData.Open(app, key);
+        await PdaData.Scan(app, tranId, "MO001");
+        await PdaData.Scan(app, tranId, "CK02");
+        Assert.Contains("条码未电测", (await PdaData.Scan(app, tranId, Tested(10, null))).Message);
+        Assert.Contains("不良品仓库", (await PdaData.Scan(app, tranId, Tested(10, "不合格"))).Message);
+        var good = Tested(30, "合格");
+        Assert.Equal(30, PdaData.Details(await PdaData.Scan(app, tranId, good))["[WL001]螺丝"]);
+
+        var submit = await app.PostAsync("pda/submit", new { tranId, key });
+        Assert.StartsWith("PRD_INSTOCK", (string)submit.Result["billNo"]);
+        Assert.Equal(("CK02", true), (d.Find(good).StockNumber, d.Find(good).IsInStock));
+    }
+
+    [Fact]
+    public async Task APackageBoundToACustomerBoxCodeIsDelivered()
+    {
+        const string key = "SAL_DELIVERYNOTICE_SAL_OUTSTOCK(DeliveryNotice-OutStock)Galvorio";
+        var d = new PdaData(app);
+        var codes = new[] { d.Barcode("5001", 10, null, "11", "CK01"), d.Barcode("5001", 8, null, "11", "CK01") };
+        var box = "P8X" + Guid.NewGuid().ToString("N")[..8];
+        var packageId = d.Db.Insertable(new BarPackage { PackageBarcode = box, FMapNumber = "HW-01", ParentPackageIds = "[0]," }).ExecuteReturnSnowflakeId();
+        Assert.True((await app.PostAsync("barPackage/bindBarcode", new { packageId, barcodeIds = codes.Select(c => d.Find(c).Id) })).Ok);
+        var created = await app.PostAsync("pda/create?key=" + Uri.EscapeDataString(key));
+        var tranId = (long)created.Result["tranId"];
+
+        // The organisation comes from the delivery notice; the box first answers with its package (P803), then takes the customer's code.
+        Assert.Equal(["FHTZ001"], (await PdaData.Scan(app, tranId, "FHTZ001")).Result["sourceBill"].AsArray().Select(r => (string)r));
+        Assert.Equal(803, (int)(await PdaData.Scan(app, tranId, box)).Extras["code"]);
+        string Customer(string material) => string.Join('\x1D', "A", "B", "C", "D", "E", material);
+        Task<Envelope> Bind(string material) => app.PostAsync("pda/scanBarcode", new { tranId, barcode = $"{box}||{Customer(material)}", isRepeat = true });
+        Assert.Contains("物料不一致", (await Bind("XX-99")).Message);
+        Assert.Equal(18, PdaData.Details(await Bind("1P HW-01"))["[WL001]螺丝"]);
+        Assert.Contains("已扫描箱码", (await Bind("1P HW-01")).Message);
+
+        Assert.True((await app.PostAsync("pda/submit", new { tranId, key })).Ok);
+        Assert.Equal(Customer("1P HW-01"), d.Db.Queryable<BarPackage>().First(r => r.Id == packageId).GalvorioPackageNo);
+        Assert.All(codes.Select(d.Find), r => Assert.False(r.IsInStock));
     }
 }
