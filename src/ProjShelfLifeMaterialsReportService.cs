@@ -52,7 +52,7 @@ public class ProjShelfLifeMaterialsReportService : LanvirexBaseService<BdBarcode
     {
         #region 主题和正文
 
-        var path = "wwwroot\\ExcelExport\\";
+        var path = $"wwwroot{Path.DirectorySeparatorChar}ExcelExport{Path.DirectorySeparatorChar}";
         var fileType = ".xlsx";
         var fileName = DateTime.Now.ToString("yyyyMMddHHmmssffff") + YitIdHelper.NextId();
         string mailSubject = DateTime.Now.ToString("D") + "（保质期物料报表）";

@@ -507,6 +507,15 @@ internal static class Members
 
 internal static class Rows
 {
+    /// <summary>The type a query's select builds (through merged tables), unwrapping a cast to object.</summary>
+    internal static Type ProjectedType(QState s)
+    {
+        for (; s != null; s = s.Source?.Target as QState)
+            if (s.Select?.Expr?.Body is { } body)
+                return body is UnaryExpression { NodeType: ExpressionType.Convert } u ? u.Operand.Type : body.Type;
+        return null;
+    }
+
     internal static System.Data.DataTable ToDataTable(List<object> items, Type type)
     {
         if (items.FirstOrDefault() is IDictionary<string, object> first)

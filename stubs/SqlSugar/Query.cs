@@ -375,7 +375,12 @@ public partial class Query<T> : ISugarQueryable<T>
     public Task<TResult> MinAsync<TResult>(Expression<Func<T, TResult>> expression) => Task.FromResult(Min(expression));
     public TResult Avg<TResult>(Expression<Func<T, TResult>> expression) => Aggregate<TResult>("AggregateAvg", expression);
     public Task<TResult> AvgAsync<TResult>(Expression<Func<T, TResult>> expression) => Task.FromResult(Avg(expression));
-    public DataTable ToDataTable() => Rows.ToDataTable(Exec(), typeof(T));
+    public DataTable ToDataTable()
+    {
+        var items = Exec();
+        // no rows: the columns still come from the projected type (new { .. } of a Select<object>)
+        return Rows.ToDataTable(items, items.Count == 0 && typeof(T) == typeof(object) ? Rows.ProjectedType(S) ?? typeof(T) : typeof(T));
+    }
     public Task<DataTable> ToDataTableAsync() => Task.FromResult(ToDataTable());
     public DataTable ToDataTablePage(int pageIndex, int pageSize, ref int totalNumber)
     {

@@ -437,7 +437,7 @@ namespace Lanvirex.Application.Proj.ProjInventoryComparisonReport
         {
             SetContext("");
             //1.3.1.生成文件目录，没有就建
-            var filesPath = "wwwroot\\ExcelExport\\";
+            var filesPath = $"wwwroot{Path.DirectorySeparatorChar}ExcelExport{Path.DirectorySeparatorChar}";
             var fileType = ".xlsx";
             string saveName = DateTime.Now.ToString("yyyyMMddHHmmssffff") + YitIdHelper.NextId();
             string title = DateTime.Now.ToString("D") + "（WMS库存与KC8库存差异数）";

@@ -116,4 +116,13 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         Assert.True((await app.PostAsync("projLaserPrint/resetBarcode", new[] { "LB1" })).Ok);
         Assert.False(data.Db.Queryable<BarBarcode>().First(u => u.Barcode == "LB1").IsLaserPrintSend);
     }
+
+    [Fact]
+    public async Task PressLinePushNeedsOneDeviceWithASpotCheck()
+    {
+        object Row(string device) => new { moBillNo = "MO1", beginDate = "2026-12-01 08:00", endDate = "2026-12-01 09:00", qualifiedQty = 5, produceQty = 5, deviceNo = device };
+        Assert.Equal("明细数据不能传不同设备号", (await app.PostAsync("thirdSys/PressLineDataPush", new { data = new[] { Row("D1"), Row("D2") } })).Message);
+        Assert.Equal("第[1]行, 字段[DeviceNo]不能为空", (await app.PostAsync("thirdSys/PressLineDataPush", new { data = new[] { Row("") } })).Message);
+        Assert.Equal("没有找到设备[D9]点检记录", (await app.PostAsync("thirdSys/PressLineDataPush", new { data = new[] { Row("D9") } })).Message);
+    }
 }

@@ -176,4 +176,13 @@ public class ProjBillTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(ids.Reverse(), page.Result["items"].AsArray().Select(u => (long)u["id"]));
         Assert.StartsWith("True", Messages(await app.PostAsync("projPurMrapp/audit", new { ids = ids[..1] }))[0]);
     }
+
+    [Fact]
+    public async Task ProductArchivesAreAddedAndLookedUp()
+    {
+        foreach (var n in new[] { "PA1", "PA2" }) await Post("projProductArchive/add", new { number = n, name = "档案" + n, moBillNo = "MO1", barcode = n });
+        var r = await app.PostAsync("projProductArchive/lookupQuery", new { page = 1, pageSize = 10 });
+        Assert.Equal(["PA1", "PA2"], r.Result["items"].AsArray().Select(u => (string)u["number"]).Order());
+        Assert.Contains("BaseBd", (await app.PostAsync("projProductArchive/add", new { number = "PA1", name = "重复" })).Message);
+    }
 }

@@ -1,6 +1,7 @@
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Lannolia;
 using Lanvirex.Core.Entity.Zf;
+using Lanvirex.Core.Enum;
 using SqlSugar;
 using Xunit;
 
@@ -114,5 +115,21 @@ public class ProjServiceTests(AppFactory app) : IClassFixture<AppFactory>
     {
         Assert.Equal(0, (int)(await app.PostAsync("projLannolia/checkBarcodeAndDevice", new { barcode = "B1", device = "D1" })).Result);
         Assert.True((await app.PostAsync("projLannolia/uploadDeviceData", new { barcode = "B1", device = "D1", isSuccess = true, data = "x" })).Ok);
+    }
+
+    [Fact]
+    public async Task AdjustBarcodeQuantityTakesALossFromTheBarcodesInTurnAndAGainOnTheFirst()
+    {
+        var m = data.Add(new BdMaterial { Number = "AQ-M", Name = "标签料" });
+        var codes = new[] { "AQ1", "AQ2" }.Select(c => data.Add(new BdBarcode { Barcode = c, MaterialId = m, Qty = 5, WarehouseId = 1, WhAreaId = 2, WhLocId = 3, Status = BdBarcodeStatus.二维码解析 })).ToArray();
+        data.AddRange(new BarBarcode { Id = ProjData.NewId(), Barcode = "AQ1", Qty = 5 }, new BarBarcode { Id = ProjData.NewId(), Barcode = "AQ2", Qty = 5 });
+        string Qtys() => string.Join(",", data.Db.Queryable<BdBarcode>().Where(u => u.MaterialId == m).OrderBy(u => u.Barcode).ToList().Select(u => $"{u.Qty:0}")) + "|" +
+            string.Join(",", data.Db.Queryable<BarBarcode>().Where(u => u.Barcode.StartsWith("AQ")).OrderBy(u => u.Barcode).ToList().Select(u => $"{u.Qty:0}"));
+        object Input(decimal qty) => new { list = new[] { new { materialId = m, warehouseId = 1, whAreaId = 2, whLocId = 3, qty } } };
+        Assert.Equal("调整完成", (string)(await app.PostAsync("projInventoryBarcodeComparisonReport/adjustBarcodeQuantity", Input(-7))).Result);
+        Assert.Equal("0,3|0,3", Qtys());
+        Assert.True((await app.PostAsync("projInventoryBarcodeComparisonReport/adjustBarcodeQuantity", Input(2))).Ok);
+        Assert.Equal("2,3|2,3", Qtys());
+        Assert.Equal(3, data.Db.Queryable<BdBarcodeLog>().Count(u => u.MaterialId == m));
     }
 }

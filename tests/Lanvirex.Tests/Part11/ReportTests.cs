@@ -1,3 +1,4 @@
+using Admin.NET.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Xunit;
@@ -136,5 +137,73 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
             data.Add(new BdBarcode { Barcode = "SD" + qty, MaterialId = m, SupplierId = supplier, WarehouseId = wh, WhAreaId = a, BatchNo = "B1", Qty = qty, UnitId = unit, Status = BdBarcodeStatus.Stock });
         var rows = await Items("proj1D1InventorySupplierReport/page", new { page = 1, pageSize = 10, supplierNumber = "SUPD" });
         Assert.Equal("SUPD:RMD1:一期:7", string.Join(",", rows.Select(u => $"{u["supplierNumber"]}:{u["materialNumber"]}:{u["whAreaName"]}:{(decimal)u["qty"]:0}")));
+    }
+
+    [Fact]
+    public async Task ShortageMaterialsNewListsOpenOutTaskLinesUnderTheWorkOrderElseTheSourceBill()
+    {
+        var (unit, m, _, wh) = Basics("N1");
+        var open = data.Add(new StkTask { BillNo = "RW-N1", TaskType = StkTaskType.Out, SrcBillNo = "CK-N1", WorkBillNo = "MO-N1", WarehouseId = wh });
+        var plain = data.Add(new StkTask { BillNo = "RW-N2", TaskType = StkTaskType.Out, SrcBillNo = "CK-N2", WarehouseId = wh });
+        var done = data.Add(new StkTask { BillNo = "RW-N3", TaskType = StkTaskType.Out, SrcBillNo = "CK-N3", WarehouseId = wh, Status = StkTaskStatus.Finished });
+        foreach (var task in new[] { open, plain, done })
+            data.AddRange(new StkTaskEntry { Id = task, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, UnitId = unit, Qty = 5, ExecQty = 2 });
+        var rows = await Items("projShortageMaterialsNewReport/page", new { page = 1, pageSize = 10, materialNumber = "RMN1" });
+        Assert.Equal(["CK-N2", "MO-N1"], rows.Select(u => (string)u["sourceBillNo"]).Order());
+    }
+
+    [Fact]
+    public async Task LackMaterialListsAllocatedIngredientLinesStillShortOfAllocation()
+    {
+        var (unit, m, m2, wh) = Basics("K1");
+        data.Db.Updateable<BdMaterial>().SetColumns(u => u.IsAllowAllocate == true).Where(u => u.Id == m || u.Id == m2).ExecuteCommand();
+        var notice = data.Add(new StkOutNotice { BillNo = "CK-K1", BillType = "WWYLQD", WorkBillNo = "MO-K1", WarehouseId = wh, AllocateStatus = StkOutNoticeAllocateStatus.部分分配 });
+        data.AddRange(new StkOutNoticeEntry { Id = notice, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, UnitId = unit, Qty = 8, AllocateQty = 3 },
+            new StkOutNoticeEntry { Id = notice, EntryId = ProjData.NewId(), Seq = 2, MaterialId = m2, UnitId = unit, Qty = 8, AllocateQty = 8 });
+        var rows = await Items("projLackMaterialReport/page", new { page = 1, pageSize = 10, billNo = "CK-K1" });
+        Assert.Equal("RMK1:8:3:MO-K1", string.Join(",", rows.Select(u => $"{u["materialNumber"]}:{(decimal)u["qty"]:0}:{(decimal)u["allocateQty"]:0}:{u["workBillNo"]}")));
+    }
+
+    [Fact]
+    public async Task AheadOutLogFiltersByTheMaterialOfTheLog()
+    {
+        var (_, m, m2, _) = Basics("A1");
+        data.Add(new ProjAheadOutLog { WorkBillNo = "MO-A1", OverWorkBillNo = "MO-A0", MaterialId = m });
+        data.Add(new ProjAheadOutLog { WorkBillNo = "MO-A2", MaterialId = m2 });
+        var rows = await Items("projAheadOutLog/page", new { page = 1, pageSize = 10, materialNumber = "RMA1" });
+        Assert.Equal("MO-A1:MO-A0", string.Join(",", rows.Select(u => $"{u["workBillNo"]}:{u["overWorkBillNo"]}")));
+    }
+
+    [Fact]
+    public async Task WorkloadCountsTheWarehouseStaffsBarcodeOperationsByKind()
+    {
+        var (unit, m, m2, _) = Basics("W1");
+        var user = data.Add(new SysUser { Account = "CK01", RealName = "库管甲" });
+        var other = data.Add(new SysUser { Account = "QC01", RealName = "质检乙" });
+        BdBarcodeLog Log(long by, string name, string type, long material, long entry) =>
+            new() { Id = ProjData.NewId(), CreateUserId = by, CreateUserName = name, RelBillType = type, MaterialId = material, RelBillEntryId = entry, UnitId = unit, Barcode = "WB" };
+        data.AddRange(Log(user, "库管甲", "CGSH", m, 1), Log(user, "库管甲", "CGSH", m, 1), Log(user, "库管甲", "CGSH", m2, 2), Log(user, "库管甲", "SCYLQDDBD", m, 3),
+            Log(user, "库管甲", "XX", m, 4), Log(other, "质检乙", "CGSH", m, 5));
+        var rows = await Items("projWorkloadAnalysisReport/page", new { page = 1, pageSize = 10, userName = "甲" });
+        Assert.Equal("库管甲:SH2:FLDB1:3:4", string.Join(",", rows.Select(u => $"{u["userName"]}:SH{u["sh"]}:FLDB{u["fldb"]}:{(decimal)u["sumWorkQty"]:0}:{(decimal)u["sum"]:0}")));
+    }
+
+    [Fact]
+    public async Task PackagesPageTheirCustomerAndExportWithTheirBarcodes()
+    {
+        var p1 = data.Add(new BarPackage { PackageBarcode = "SN1|A", FCustShortName = "HQ", SerialNumber = "X1", Qty = 2 });
+        data.Add(new BarPackage { PackageBarcode = "SN2|B", FCustShortName = "OTHER", Qty = 1 });
+        data.AddRange(new BarBarcode { Id = ProjData.NewId(), Barcode = "PB1", ParentPackageId = p1, Ex3 = "SN1|A", MaterialNumber = "M1", UnitName = "PCS", Qty = 1, ProduceDate = DateTime.Today },
+            new BarBarcode { Id = ProjData.NewId(), Barcode = "PB2", ParentPackageId = p1, Ex3 = "SN1|A", MaterialNumber = "M1", UnitName = "PCS", Qty = 1, ProduceDate = DateTime.Today });
+        foreach (var route in new[] { "projBarPackage/page", "projBarPackage/pageThreeInOne", "projBarPackage/pageAlnedor" })
+            Assert.Equal(["SN1|A"], (await Items(route, new { page = 1, pageSize = 10, custShortName = "HQ" })).Select(u => (string)u["packageBarcode"]));
+        var subs = await app.GetAsync("projBarPackage/getFirSubPackages", new { id = p1 });
+        Assert.Equal(["PB1", "PB2"], subs.Result.AsArray().Select(u => (string)u["barcode"]).Order());
+        foreach (var (route, body) in new (string, object)[] { ("projBarPackage/alnedorExport", new { ids = new[] { p1 } }), ("projBarPackage/threeInOneExport", new { ids = new[] { p1 } }) })
+        {
+            var response = await app.Client.PostAsync("/api/" + route, System.Net.Http.Json.JsonContent.Create(body));
+            Assert.True(response.IsSuccessStatusCode, route + ": " + await response.Content.ReadAsStringAsync());
+            Assert.Equal("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", response.Content.Headers.ContentType?.MediaType);
+        }
     }
 }

@@ -148,7 +148,7 @@ public class ProjLackMaterialReportService : IDynamicApiController
     [AllowAnonymous]
     public async Task<string> PushLackMaterialReportEmail()
     {
-        var savepath = @"wwwroot\ExcelExport\";
+        var savepath = $"wwwroot{Path.DirectorySeparatorChar}ExcelExport{Path.DirectorySeparatorChar}";
         var fileExt = ".xlsx";
         var timeNow = DateTime.Now.ToString("yyyyMMddHHmmssffff");
         var fileName = timeNow + YitIdHelper.NextId();
