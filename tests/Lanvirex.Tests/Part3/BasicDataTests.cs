@@ -52,7 +52,7 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
         await Ok(Add("BdMaterialModel", new { number = "G-M2", name = "钢板", unitId = unit, materialGroupId = g1 }));
 
         var tree = (await app.GetAsync("bdMaterialGroup/list")).Result!.AsArray();
-        Assert.Equal("G2", tree.Single()!["children"]![0]!["number"]!.GetValue<string>());
+        Assert.Equal("G2", tree.Single(u => u!["number"]!.GetValue<string>() == "G1")!["children"]![0]!["number"]!.GetValue<string>());
         var materials = await Page("bdModel/customQueryPage?key=BdMaterialModel", "Number", "UnitName", "MaterialGroupName");
         Assert.Contains(materials, u => u!["number"]!.GetValue<string>() == "G-M1" && u["materialGroupName"]!.GetValue<string>() == "钢材");
         var deleted = (await app.PostAsync("bdMaterialGroup/delete", new { ids = new[] { g1 } })).Result![0]!;
@@ -71,7 +71,7 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
         await Fails(app.PostAsync("bdAuxPropType/update", new { id = color, number = "COLOUR", name = "颜色" }), "BdAuxPropType1000");
         await Ok(app.PostAsync("bdAuxPropType/update", new { id = size, number = "SIZE2", name = "尺寸" }));
         var schema = (await app.GetAsync("bdModel/getModelSchema", new { key = "BdMaterialModel" })).Result!["editColumns"]!.AsArray();
-        var options = schema.Single(u => u!["prop"]!.GetValue<string>() == "AuxPropTypeNumbers")!["options"]!.AsArray();
+        var options = schema.Single(u => u!["prop"]!.GetValue<string>() == "auxPropTypeNumbers")!["options"]!.AsArray();
         Assert.Equal(new[] { "COLOR", "SIZE2" }, options.Select(u => u!["value"]!.GetValue<string>()).Order());
     }
 
@@ -137,5 +137,64 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
         await Fails(Add("ZfSpotCheckSampleModel", new { barcode = "QR1", partNumber = "P2" }), "二维码QR1已存在");
         var samples = await Page("bdModel/customQueryPage?key=ZfSpotCheckSampleModel", "Number", "Barcode");
         Assert.Equal("QR1", samples.Single()!["number"]!.GetValue<string>());
+    }
+
+    [Fact]
+    public async Task BasicData_ExportsAndImportsBackWithTheirReferencesOrNotAtAll()
+    {
+        var pcs = await Ok(Add("BdUnitModel", new { number = "I-PCS", name = "件" }));
+        var box = await Ok(Add("BdUnitModel", new { number = "I-BOX", name = "箱", unitType = 1, baseUnitId = pcs }));
+        Assert.Equal(200, (int)(await app.Client.GetAsync("/api/bdModel/importTemplate?key=BdUnitModel")).StatusCode);
+        async Task<byte[]> Export(params long[] ids) => await (await app.Client.PostAsync("/api/bdModel/export?key=BdUnitModel", System.Net.Http.Json.JsonContent.Create(new { ids }))).Content.ReadAsByteArrayAsync();
+        var (both, boxOnly) = (await Export(pcs, box), await Export(box));
+        async Task<Envelope> Import(byte[] bytes)
+        {
+            using var form = new MultipartFormDataContent { { new ByteArrayContent(bytes), "file", "units.xlsx" } };
+            return await Envelope.Read(await app.Client.PostAsync("/api/bdModel/import?key=BdUnitModel", form));
+        }
+        await Ok(app.PostAsync("bdModel/delete?key=BdUnitModel", new { ids = new[] { box } }));
+        // I-PCS is still there: the whole file is refused and I-BOX stays out
+        Assert.Contains("I-PCS 已存在", (await Import(both)).Message);
+        Assert.DoesNotContain(await Page("bdModel/customQueryPage?key=BdUnitModel", "Number"), u => u!["number"]!.GetValue<string>() == "I-BOX");
+
+        await Ok(Import(boxOnly));
+        var units = await Page("bdModel/customQueryPage?key=BdUnitModel", "Number", "BaseUnitName");
+        Assert.Equal("件", units.Single(u => u!["number"]!.GetValue<string>() == "I-BOX")!["baseUnitName"]!.GetValue<string>());
+    }
+
+    [Fact]
+    public async Task Owners_ForbidEnableAndLookupShowOnlyEnabledGrantedOnes()
+    {
+        var o1 = await Ok(Add("BdOwnerModel", new { number = "F-O1", name = "货主甲" }));
+        var o2 = await Ok(Add("BdOwnerModel", new { number = "F-O2", name = "货主乙" }));
+        await Ok(app.PostAsync("bdModel/forbid?key=BdOwnerModel", new { ids = new[] { o1, o2 } }));
+        Assert.True((await app.PostAsync("bdModel/enable?key=BdOwnerModel", new { ids = new[] { o1 } })).Result![0]!["isSuccess"]!.GetValue<bool>());
+        Assert.Contains("BaseBd1001", (await app.PostAsync("bdModel/enable?key=BdOwnerModel", new { ids = new[] { o1 } })).Result![0]!["message"]!.GetValue<string>());
+        var lookup = (await app.PostAsync("bdOwner/lookupQuery", new { page = 1, pageSize = 10, keyword = "F-O" })).Result!["items"]!.AsArray();
+        Assert.Equal("F-O1", lookup.Single()!["number"]!.GetValue<string>());
+        Assert.Equal("F-O2", (await app.GetAsync("bdOwner/getLookupData", new { id = o2 })).Result!["number"]!.GetValue<string>());
+
+        await Ok(app.PostAsync("stkRoleOwner/saveRoleOwner", new { roleId = 1300000000102, ownerIds = new[] { o2 } }));
+        Assert.Equal("F-O2", (await app.GetAsync("getBaseData/getOwnerFirst")).Result!["number"]!.GetValue<string>());
+    }
+
+    [Fact]
+    public async Task Materials_AreFoundWithTheirChildGroupsAndKeepAuxPropsOnceStocked()
+    {
+        var unit = await Ok(Add("BdUnitModel", new { number = "H-PCS", name = "个" }));
+        var g1 = await Ok(app.PostAsync("bdMaterialGroup/add", new { number = "H1", name = "原材料", pid = 0 }));
+        var g2 = await Ok(app.PostAsync("bdMaterialGroup/add", new { number = "H2", name = "钢材", pid = g1 }));
+        var m1 = await Ok(Add("BdMaterialModel", new { number = "H-M1", name = "螺丝", unitId = unit, materialGroupId = g1 }));
+        await Ok(Add("BdMaterialModel", new { number = "H-M2", name = "钢板", unitId = unit, materialGroupId = g2 }));
+        async Task<string[]> InGroup(bool withChildren) => (await app.PostAsync("bdModel/customQueryPage?key=BdMaterialModel", new { page = 1, pageSize = 10, fieldNames = new[] { "Number" },
+            conditions = new[] { new { fieldName = "MaterialGroupId", op = 0, value = g1 } }, extraParam = new { IsWithChildGroup = withChildren } })).Result!["items"]!.AsArray().Select(u => u!["number"]!.GetValue<string>()).Order().ToArray();
+        Assert.Equal(new[] { "H-M1" }, await InGroup(false));
+        Assert.Equal(new[] { "H-M1", "H-M2" }, await InGroup(true));
+
+        object Update(string aux) => new { id = m1, number = "H-M1", name = "螺丝", unitId = unit, materialGroupId = g1, auxPropTypeNumbers = aux };
+        await Ok(app.PostAsync("bdMaterial/update", Update("[\"C\"]")));
+        Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<SqlSugar.ISqlSugarClient>(app.Services)
+            .Insertable(new Lanvirex.Core.Entity.StkInventory { Id = Yitter.IdGenerator.YitIdHelper.NextId(), MaterialId = m1, UnitId = unit, Qty = 1 }).ExecuteCommand();
+        await Fails(app.PostAsync("bdMaterial/update", Update("[]")), "BdMaterial1000");
     }
 }
