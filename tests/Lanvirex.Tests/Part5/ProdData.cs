@@ -19,7 +19,7 @@ public sealed class ProdData
     public ProdData(AppFactory app)
     {
         Db = app.Services.GetRequiredService<ISqlSugarClient>();
-        foreach (var e in new[] { "PrdMi", "PrdDispatch", "PrdOperReport", "QmInspectBill", "QmBarcodeBatchRelease", "QmBarcodeRepair" })
+        foreach (var e in new[] { "PrdMi", "PrdDispatch", "PrdOperReport", "QmInspectBill", "QmBarcodeBatchRelease", "QmBarcodeRepair", "QmInspectionReport", "QmInspectPlan" })
             if (!Db.Queryable<SysCodeRule>().Any(u => u.Number == e + "_BillNo"))
             {
                 var rule = Add(new SysCodeRule { Number = e + "_BillNo", Name = e, EntityName = e });
