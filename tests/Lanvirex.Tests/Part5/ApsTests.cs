@@ -42,6 +42,17 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task EntryReportListsTheScheduledDaysOfAnOrder()
+    {
+        var (d, mi, _, _) = await Setup();
+        Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
+        var r = await app.PostAsync("apsMiEntryReport/page", new { materialNumber = "P" + d.Key, page = 1, pageSize = 10 });
+        Assert.True(r.Ok, r.ToString());
+        Assert.Equal([48m, 48m, 4m], r.Result["items"].AsArray().Select(u => u["qty"].GetValue<decimal>()));
+        Assert.All(r.Result["items"].AsArray(), u => Assert.Equal(0m, u["totalFinishQty"].GetValue<decimal>()));
+    }
+
+    [Fact]
     public async Task DropChecksTheLineCapacityAndCancelRemovesTheSchedule()
     {
         var (d, mi, line1, line2) = await Setup();

@@ -1,4 +1,5 @@
 using Lanvirex.Core.Entity;
+using Lanvirex.Core.Entity.Prd;
 using Lanvirex.Core.Enum;
 using Xunit;
 
@@ -41,5 +42,23 @@ public class DeskTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal((sn, "A", "LOT1"), ((string)ok.Result["scanCode"], (string)ok.Result["grade"], (string)ok.Result["batchCode"]));
         Assert.Equal("品级不一致，不允许绑定", (await app.GetAsync("prdCellBind/validateRawMaterialBarcode", new { scanCode = sn, currentGrade = "B" })).Message);
         Assert.Contains("不存在", (await app.GetAsync("prdCellBind/validateRawMaterialBarcode", new { scanCode = "NOPE" + d.Key })).Message);
+    }
+    [Fact]
+    public async Task DispatchQueryAndColourBoxChecksListWhatWasDone()
+    {
+        var d = new ProdData(app);
+        var (mi, e10, _) = await d.AuditedMi(app, 10);
+        var bill = d.Db.Queryable<PrdMi>().First(u => u.Id == mi).BillNo;
+        object Query(string field, object value, params string[] fields) => new { page = 1, pageSize = 50, fieldNames = fields, conditions = new[] { new { fieldName = field, op = "Equals", value } } };
+        var orders = await app.PostAsync("prdMiDispatchQuery/customQueryPage", Query("BillNo", bill, "BillNo", "Entries_OperNo", "Entries_OperQty"));
+        Assert.True(orders.Ok, orders.ToString());
+        Assert.Equal([10, 20], orders.Result["items"].AsArray().Select(u => u["entries_OperNo"].GetValue<int>()).Order());
+
+        var box = d.Add(new BdBarcode { Barcode = "CB" + d.Key, MaterialId = d.Product, UnitId = d.Unit, Qty = 1 });
+        foreach (var code in new[] { "BOX1", "BOX2" }) // rows of the signed-in tenant
+            d.Add(new PrdColorBoxCheckRecord { TenantId = 1300000000001, BarcodeId = box, BarcodeCode = "CB" + d.Key, BoxBarcodeCode = code + d.Key, VerificationTime = DateTime.Now });
+        var checks = await app.PostAsync("prdColorBoxCheckService/customQueryPage", new { page = 1, pageSize = 50, fieldNames = new[] { "BarcodeEntityBarcode", "BoxBarcodeCode" } });
+        Assert.True(checks.Ok, checks.ToString());
+        Assert.Equal(["BOX1" + d.Key, "BOX2" + d.Key], checks.Result["items"].AsArray().Where(u => (string)u["barcodeEntityBarcode"] == "CB" + d.Key).Select(u => (string)u["boxBarcodeCode"]).Order());
     }
 }

@@ -170,6 +170,10 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         var logs = Db.Queryable<SysProductionMachineInterfaceLog>().Where(u => u.Sn.StartsWith("SN-P7")).OrderBy(u => u.RequestTime).ToList();
         Assert.Equal(["M0001", "M00203", "M00214", "M00214"], logs.Select(u => u.ResponseCode));
         Assert.Equal(["操作成功", "条形码不存在", "测试结果无效", "设备凭证为空"], logs.Select(u => u.ErrorMessage));
+        // the engineering screen of the log
+        var page = await app.PostAsync("engProductionMachineInterfaceLog/page", new { interfaceName = "machineInterface1", page = 1, pageSize = 50 });
+        Assert.True(page.Ok, page.ToString());
+        Assert.Equal(["M0001", "M00203"], page.Result["items"].AsArray().Where(u => ((string)u["sn"]).StartsWith("SN-P7")).Select(u => (string)u["responseCode"]).Order());
     }
 
     /// <summary>Two audited adjustments of type QTRKD on pulled basic data, and the push setting that maps them to STK_MISCELLANEOUS.</summary>
