@@ -5,7 +5,8 @@ namespace Lanvirex.Application;
 /// <summary>
 /// 仓库、库区、货主权限过滤: limits queries to the warehouses, areas and owners that the roles of
 /// the signed-in user are granted (StkRoleWhAreaService, StkRoleOwnerService). A user with no grant
-/// of a kind sees none of it; the super admin sees everything.
+/// of a kind sees none of it; a row without the field's value (e.g. the source area of an in-stock line)
+/// is not limited by it; the super admin sees everything.
 /// </summary>
 public static class StkSqlSugarExtension
 {
@@ -50,7 +51,9 @@ public static class StkSqlSugarExtension
             return;
         var ids = getIds(serviceProvider).Distinct().ToList();
         var names = ids.Select(_ => $"@stkRight{Interlocked.Increment(ref _parameterNo)}").ToList();
-        query.Where($"{column.SelectFieldName} IN ({string.Join(",", names)})", names.Select((n, i) => new SugarParameter(n, ids[i])).ToList());
+        // the field's table (e.g. the entries) is joined even when no selected column needs it
+        query.FillJoin([column]);
+        query.Where($"({column.SelectFieldName} IS NULL OR {column.SelectFieldName} IN ({string.Join(",", names)}))", names.Select((n, i) => new SugarParameter(n, ids[i])).ToList());
     }
 
     /// <summary>A table filter on T for the rest of the request's queries on this client.</summary>
@@ -60,8 +63,10 @@ public static class StkSqlSugarExtension
             return context;
         var ids = getIds(serviceProvider).Select(u => (long?)u).Distinct().ToList();
         var body = field.Body is UnaryExpression { NodeType: ExpressionType.Convert } convert ? convert.Operand : field.Body;
-        var contains = Expression.Call(typeof(Enumerable), nameof(Enumerable.Contains), [typeof(long?)], Expression.Constant(ids), Expression.Convert(body, typeof(long?)));
-        context.QueryFilter.AddTableFilter(Expression.Lambda<Func<T, bool>>(contains, field.Parameters));
+        var value = Expression.Convert(body, typeof(long?));
+        var contains = Expression.Call(typeof(Enumerable), nameof(Enumerable.Contains), [typeof(long?)], Expression.Constant(ids), value);
+        var unset = Expression.Equal(value, Expression.Constant(null, typeof(long?)));
+        context.QueryFilter.AddTableFilter(Expression.Lambda<Func<T, bool>>(Expression.OrElse(unset, contains), field.Parameters));
         return context;
     }
 }

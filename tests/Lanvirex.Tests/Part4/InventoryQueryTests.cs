@@ -129,4 +129,20 @@ public class InventoryQueryTests(AppFactory app) : IClassFixture<AppFactory>
         var export = await app.Client.PostAsync("/api/stkUnpackReport/exportByQuery", System.Net.Http.Json.JsonContent.Create(new { billNo = "CK-U" + d.Unit }));
         Assert.Equal("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", export.Content.Headers.ContentType?.MediaType);
     }
+
+    [Fact]
+    public async Task BillListsShowOnlyBillsOfGrantedWarehousesAreasAndOwners()
+    {
+        var d = new StockData(app);
+        var id = await d.StockIn(app, (d.Material, 2, d.Loc));
+        async Task<bool> Listed()
+        {
+            var r = await app.PostAsync("stkInStock/customQueryPage", new { page = 1, pageSize = 50, fieldNames = new[] { "Id", "BillNo" } });
+            Assert.True(r.Ok, r.ToString());
+            return r.Result!["items"]!.AsArray().Any(u => u!["id"]!.GetValue<long>() == id);
+        }
+        Assert.False(await Listed());
+        await Grant(d);
+        Assert.True(await Listed());
+    }
 }
