@@ -50,7 +50,7 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
         var ids = (await Items("bdBarcode/page", new { page = 1, pageSize = 10, barcode = "C" })).Select(u => u!["id"]!.GetValue<long>()).ToArray();
         await Ok(app.PostAsync("bdContainer/buildEmpty", new { containerCount = 1, containerNumber = "BOX-1" }));
         await Fails(app.PostAsync("bdContainer/buildEmpty", new { containerCount = 1, containerNumber = "BOX-1" }), "BaseBd1002");
-        var box = (await Items("bdContainer/page", new { page = 1, pageSize = 10 })).Single()!["id"]!.GetValue<long>();
+        var box = (await Items("bdContainer/page", new { page = 1, pageSize = 10, number = "BOX-1" })).Single()!["id"]!.GetValue<long>();
 
         await Ok(app.PostAsync("bdContainer/bindBarcode", new { containerId = box, barcodeIds = ids }));
         Assert.Equal(2, (await app.GetAsync("bdContainer/getForBarcode", new { number = "BOX-1" })).Result!["barcodes"]!.AsArray().Count);
@@ -59,6 +59,23 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(3, logs.Count);
         Assert.Equal(1, logs.Count(u => u!["logType"]!.GetValue<int>() == 1));
         Assert.All(logs, u => Assert.Equal("C-M1", S(u!, "materialNumber")));
+    }
+
+    [Fact]
+    public async Task Containers_AreImportedFromTheirTemplateByNumberOnce()
+    {
+        using var package = new OfficeOpenXml.ExcelPackage(new MemoryStream(await app.Client.GetByteArrayAsync("/api/bdContainer/importTemplate")));
+        var sheet = package.Workbook.Worksheets.First();
+        (sheet.Cells[2, 1].Value, sheet.Cells[3, 1].Value) = ("IMP-1", "IMP-2");
+        var bytes = package.GetAsByteArray();
+        async Task<Envelope> Import()
+        {
+            using var form = new MultipartFormDataContent { { new ByteArrayContent(bytes), "file", "boxes.xlsx" } };
+            return await Envelope.Read(await app.Client.PostAsync("/api/bdContainer/import", form));
+        }
+        await Ok(Import());
+        await Fails(Import(), "IMP-1 已存在");
+        Assert.Equal(new[] { "IMP-1", "IMP-2" }, (await Items("bdContainer/page", new { page = 1, pageSize = 10, number = "IMP" })).Select(u => S(u!, "number")).Order());
     }
 
     [Fact]
