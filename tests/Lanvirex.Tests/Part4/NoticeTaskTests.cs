@@ -130,9 +130,13 @@ public class NoticeTaskTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True((await app.PostAsync("stkTask/setBatchNoReplace", new { entryIds = new[] { e1.EntryId } })).Ok);
         Assert.True(d.Db.Queryable<StkTaskEntry>().First(u => u.EntryId == e1.EntryId).IsAllowBatchNoReplace);
 
+        // the line was also to put 4 in at its destination: that pre-in is given back with the lock
+        var preIn = d.Add(new StkInventory { MaterialId = d.Material, UnitId = d.Unit, OwnerId = d.Owner, WarehouseId = d.Warehouse, WhAreaId = d.Area2, WhLocId = d.Loc2, PreInQty = 4 });
+        d.Db.Updateable<StkTaskEntry>().SetColumns(u => new StkTaskEntry { RelPreInInvId = preIn }).Where(u => u.EntryId == e2.EntryId).ExecuteCommand();
         var r = await app.PostAsync("stkTask/entryCancelAllocate", new { entryIds = new[] { e2.EntryId } });
         Assert.True(r.Ok && r.Result![0]!["isSuccess"]!.GetValue<bool>(), r.ToString());
-        Assert.Equal((1, 3m), (await Open(), d.Stock(d.Material, d.Loc).Lock));
+        Assert.Equal((1, 3m, 0m), (await Open(), d.Stock(d.Material, d.Loc).Lock, d.Db.Queryable<StkInventory>().First(u => u.Id == preIn).PreInQty));
+        Assert.Equal(-4, d.Db.Queryable<StkInventoryPreInLog>().First(u => u.RelTaskId == taskId).Qty);
         // a task in progress can't be cancelled as a whole; an untouched one (here without stock places) can
         Assert.Contains("StkTask1003", (await app.PostAsync("stkTask/cancelAllocate", new { ids = new[] { taskId } })).Result![0]!["message"]!.GetValue<string>());
         var bare = d.Add(new StkTask { BillNo = "RWV" + taskId, DocumentStatus = DocumentStatus.Approved, Status = StkTaskStatus.Unexec, WarehouseId = d.Warehouse, SrcBillKey = "StkOutNotice", SrcBillId = noticeId });
