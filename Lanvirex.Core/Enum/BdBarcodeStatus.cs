@@ -52,4 +52,7 @@ public enum BdBarcodeStatus
     待检,
     未使用,
     非条码,
+    [Description("隐藏")]
+    Hide,
+    [Description("未完成")] Incomplete,
 }
