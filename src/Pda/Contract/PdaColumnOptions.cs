@@ -9,6 +9,11 @@ public class PdaColumnOptions : IEnumerable<PdaColumnOption>
 {
     private readonly List<PdaColumnOption> _items = new();
 
+    public PdaColumnOptions() { }
+
+    /// <summary>Options in the given order; JSON readers fill a stored schema's options through it.</summary>
+    public PdaColumnOptions(IEnumerable<PdaColumnOption> options) => _items.AddRange(options ?? []);
+
     public int Count => _items.Count;
 
     public void Add(PdaColumnOption option) => _items.Add(option);
