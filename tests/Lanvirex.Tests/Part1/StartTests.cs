@@ -46,8 +46,14 @@ public class StartTests(AppFactory app) : IClassFixture<AppFactory>
     {
         Assert.Contains("SysModelBar1002", (await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{oops" })).Message);
         Assert.Contains("SysModelBar1003", (await app.PostAsync("sysModelBar/addByPresets", new { modelKey = "NoSuchPreset" })).Message);
-        Assert.True((await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{\"ModelParams\":{}}" })).Ok);
+        var id = (long)(await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{\"ModelParams\":{}}" })).Result;
         Assert.Contains("SysModelBar1001", (await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{}" })).Message);
+
+        Assert.True((await app.PostAsync("sysModelBar/update", new { id, modelKey = "M2", modelName = "m2", modelContent = "{\"ModelParams\":{}}" })).Ok);
+        Assert.True((await app.PostAsync("sysModelBar/copy", new { id })).Ok);
+        Assert.Contains("M2 - 副本 已存在", (await app.PostAsync("sysModelBar/copy", new { id })).Message);
+        Assert.Equal(["M2", "M2 - 副本"], (await app.PostAsync("sysModelBar/page", new { page = 1, pageSize = 10, modelKey = "M2" })).Result["items"].AsArray().Select(u => (string)u["modelKey"]).Order());
+        Assert.Equal("ModelKey: M2 删除成功", (string)(await app.PostAsync("sysModelBar/delete", new { ids = new[] { id } })).Result[0]["message"]);
     }
 
     [Fact]
