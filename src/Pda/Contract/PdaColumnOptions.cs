@@ -11,8 +11,8 @@ public class PdaColumnOptions : IEnumerable<PdaColumnOption>
 
     public PdaColumnOptions() { }
 
-    /// <summary>JSON 反序列化用</summary>
-    public PdaColumnOptions(IEnumerable<PdaColumnOption> items) => _items.AddRange(items);
+    /// <summary>Options in the given order; JSON readers fill a stored schema's options through it.</summary>
+    public PdaColumnOptions(IEnumerable<PdaColumnOption> options) => _items.AddRange(options ?? []);
 
     public int Count => _items.Count;
 
