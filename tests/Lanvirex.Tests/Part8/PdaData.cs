@@ -40,6 +40,11 @@ public class PdaData
             {"Rows":[{"FID":6001,"FBillNo":"FHTZ001","FCustomerID":{"FID":41,"FNumber":"KH01","FName":"客户甲"},"FDeliveryOrgID":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
              {"FEntryID":6101,"FMaterialID":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID":{"FID":7},"FBaseUnitID":{"FID":7},"FBaseUnitQty":30,"FBASEJOINOUTQTY":0}]}]}
             """,
+        ["PUR_ReceiveBill"] = """
+            {"Rows":[{"FID":11001,"FBillNo":"SLD001","FStockOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FDetailEntity":[
+             {"FEntryID":11101,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FStockUnitID":{"FID":7},"FBaseUnitId":{"FID":7},
+              "FStockID":{"FID":11,"FNumber":"CK01","FName":"原料仓"},"FReceiveBaseQty":50,"FStockBaseQty":50,"FSTOCKJOINBASEQTY":0,"FRETURNSTKJNBASTQTY":0}]}]}
+            """,
         ["PRD_MO"] = """
             {"Rows":[{"FID":4001,"FBillNo":"MO001","FStockInOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FTreeEntity":[
              {"FEntryID":4101,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitId":{"FID":7},"FBaseUnitId":{"FID":7},
@@ -67,7 +72,7 @@ public class PdaData
         Db.Insertable(new BarBarcode
         {
             Barcode = code, MaterialId = material, MaterialNumber = material == "5001" ? "WL001" : "WL002", Qty = qty,
-            SourceBillKey = sourceBillId == null ? null : sourceBillId.StartsWith("30") ? "PRD_PPBOM" : sourceBillId.StartsWith("40") ? "PRD_MO" : "PUR_PurchaseOrder", SourceBillId = sourceBillId,
+            SourceBillKey = sourceBillId == null ? null : sourceBillId.StartsWith("30") ? "PRD_PPBOM" : sourceBillId.StartsWith("40") ? "PRD_MO" : sourceBillId.StartsWith("11") ? "PUR_ReceiveBill" : "PUR_PurchaseOrder", SourceBillId = sourceBillId,
             StockId = stockId, StockNumber = stockNumber, IsInStock = stockId != null
         }).ExecuteCommand();
         return code;

@@ -156,4 +156,18 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(Customer("1P HW-01"), d.Db.Queryable<BarPackage>().First(r => r.Id == packageId).GalvorioPackageNo);
         Assert.All(codes.Select(d.Find), r => Assert.False(r.IsInStock));
     }
+
+    [Fact]
+    public async Task ReceivedBarcodesGoIntoTheStockOfTheReceiptLine()
+    {
+        const string key = "PUR_ReceiveBill_STK_InStock(PUR_ReceiveBill-STK_InStock)";
+        var d = new PdaData(app);
+        var codes = new[] { d.Barcode("5001", 20, "11001"), d.Barcode("5001", 25, "11001") };
+        var tranId = await PdaData.Open(app, key);
+        await PdaData.Scan(app, tranId, codes[0]);
+        Assert.Equal(45, PdaData.Details(await PdaData.Scan(app, tranId, codes[1]))["[WL001]螺丝"]);
+        var submit = await app.PostAsync("pda/submit", new { tranId, key });
+        Assert.Equal("CK01", (string)ErpBill("STK_InStock", submit)["FInStockEntry"].Single()["FStockId"]["FNumber"]);
+        Assert.All(codes.Select(d.Find), r => Assert.Equal(("CK01", true), (r.StockNumber, r.IsInStock)));
+    }
 }

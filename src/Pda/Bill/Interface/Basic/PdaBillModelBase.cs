@@ -1094,7 +1094,7 @@ public abstract class PdaBillModelBase : IPdaBillModel, ITransient
     }
 
     /// <summary>
-    /// 回写条码: 最后执行单据, 入库单的条码在库并取入库仓库, 出库单的条码不在库, 调拨单的条码取调入仓库; 记录条码日志
+    /// 回写条码: 最后执行单据, 入库单的条码在库并取入库仓库(条码的, 否则汇总行的), 出库单的条码不在库, 调拨单的条码取调入仓库; 记录条码日志
     /// </summary>
     protected virtual void WriteBarcodeLog(long tranId, Dictionary<string, List<PdaIncludeBarcode>> detailIncludeBarcodes, PdaSubmitMessage saveResult, Dictionary<string, PdaSummaryInfo> summaryDetails)
     {
@@ -1122,14 +1122,16 @@ public abstract class PdaBillModelBase : IPdaBillModel, ITransient
             barcode.LastExecBillId = info.TargetBillId;
             if (OpType == BarOpType.入库)
             {
+                // 条码没有算出仓库时取它所在汇总行(源单明细)的仓库, 即提交的仓库
+                var stock = IsEmptyId(calc.StockId) ? summaryDetails.Values.FirstOrDefault(r => r.PdaBarcodes.Contains(info.PdaBarcode))?.Values ?? calc : calc;
                 barcode.IsInStock = true;
                 barcode.IsOnceInStock = true;
-                barcode.StockId = calc.StockId;
-                barcode.StockNumber = calc.StockNumber;
-                barcode.StockName = calc.StockName;
-                barcode.StockLocId = calc.StockLocId;
-                barcode.StockLocNumber = calc.StockLocNumber;
-                barcode.StockLocName = calc.StockLocName;
+                barcode.StockId = stock.StockId;
+                barcode.StockNumber = stock.StockNumber;
+                barcode.StockName = stock.StockName;
+                barcode.StockLocId = stock.StockLocId;
+                barcode.StockLocNumber = stock.StockLocNumber;
+                barcode.StockLocName = stock.StockLocName;
             }
             else if (OpType == BarOpType.出库)
             {
