@@ -170,4 +170,23 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal("CK01", (string)ErpBill("STK_InStock", submit)["FInStockEntry"].Single()["FStockId"]["FNumber"]);
         Assert.All(codes.Select(d.Find), r => Assert.Equal(("CK01", true), (r.StockNumber, r.IsInStock)));
     }
+
+    [Fact]
+    public async Task ADeletedLineLeavesTheBillWithItsBarcodesAndSourceLine()
+    {
+        var d = new PdaData(app);
+        var tranId = await PdaData.Open(app, PdaData.PoInStock);
+        await PdaData.Select(app, PdaData.PoInStock, tranId, "SourceInfo", "1001", "SourceInfo");
+        await PdaData.Scan(app, tranId, "CK02");
+        await PdaData.Scan(app, tranId, d.Barcode("5001", 30, "1001"));
+        var show = await PdaData.Scan(app, tranId, d.Barcode("5002", 20, "1001"));
+        var nut = show.Result["destData"]["details"].AsArray().Single(r => (string)r["title"] == "[WL002]螺母");
+        var deleted = await app.PostAsync("pda/deleteDetail", new { tranId, detailId = (string)nut["detailId"] });
+        Assert.Equal(new Dictionary<string, decimal> { ["[WL001]螺丝"] = 30 }, PdaData.Details(deleted));
+        Assert.Single(deleted.Result["barcodes"].AsArray());
+        Assert.Contains("Pda1029", (await app.PostAsync("pda/deleteDetail", new { tranId, detailId = "1" })).Message);
+
+        var submit = await app.PostAsync("pda/submit", new { tranId, key = PdaData.PoInStock });
+        Assert.Equal(["WL001"], ErpBill("STK_InStock", submit)["FInStockEntry"].Select(e => (string)e["FMaterialId"]["FNumber"]));
+    }
 }
