@@ -156,4 +156,37 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(Customer("1P HW-01"), d.Db.Queryable<BarPackage>().First(r => r.Id == packageId).GalvorioPackageNo);
         Assert.All(codes.Select(d.Find), r => Assert.False(r.IsInStock));
     }
+
+    [Fact]
+    public async Task ReceivedBarcodesGoIntoTheStockOfTheReceiptLine()
+    {
+        const string key = "PUR_ReceiveBill_STK_InStock(PUR_ReceiveBill-STK_InStock)";
+        var d = new PdaData(app);
+        var codes = new[] { d.Barcode("5001", 20, "11001"), d.Barcode("5001", 25, "11001") };
+        var tranId = await PdaData.Open(app, key);
+        await PdaData.Scan(app, tranId, codes[0]);
+        Assert.Equal(45, PdaData.Details(await PdaData.Scan(app, tranId, codes[1]))["[WL001]螺丝"]);
+        var submit = await app.PostAsync("pda/submit", new { tranId, key });
+        Assert.Equal("CK01", (string)ErpBill("STK_InStock", submit)["FInStockEntry"].Single()["FStockId"]["FNumber"]);
+        Assert.All(codes.Select(d.Find), r => Assert.Equal(("CK01", true), (r.StockNumber, r.IsInStock)));
+    }
+
+    [Fact]
+    public async Task ADeletedLineLeavesTheBillWithItsBarcodesAndSourceLine()
+    {
+        var d = new PdaData(app);
+        var tranId = await PdaData.Open(app, PdaData.PoInStock);
+        await PdaData.Select(app, PdaData.PoInStock, tranId, "SourceInfo", "1001", "SourceInfo");
+        await PdaData.Scan(app, tranId, "CK02");
+        await PdaData.Scan(app, tranId, d.Barcode("5001", 30, "1001"));
+        var show = await PdaData.Scan(app, tranId, d.Barcode("5002", 20, "1001"));
+        var nut = show.Result["destData"]["details"].AsArray().Single(r => (string)r["title"] == "[WL002]螺母");
+        var deleted = await app.PostAsync("pda/deleteDetail", new { tranId, detailId = (string)nut["detailId"] });
+        Assert.Equal(new Dictionary<string, decimal> { ["[WL001]螺丝"] = 30 }, PdaData.Details(deleted));
+        Assert.Single(deleted.Result["barcodes"].AsArray());
+        Assert.Contains("Pda1029", (await app.PostAsync("pda/deleteDetail", new { tranId, detailId = "1" })).Message);
+
+        var submit = await app.PostAsync("pda/submit", new { tranId, key = PdaData.PoInStock });
+        Assert.Equal(["WL001"], ErpBill("STK_InStock", submit)["FInStockEntry"].Select(e => (string)e["FMaterialId"]["FNumber"]));
+    }
 }
