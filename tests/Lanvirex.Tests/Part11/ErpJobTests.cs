@@ -88,6 +88,7 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         Assert.Equal("不能选不同生产订单条码", (await app.PostAsync("projLaserPrint/print", new[] { "LB1", "LB3" })).Message);
 
         var listener = new TcpListener(IPAddress.Loopback, 9001);
+        listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         listener.Start();
         var device = Task.Run(async () =>
         {

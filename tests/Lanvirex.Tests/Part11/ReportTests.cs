@@ -206,4 +206,19 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
             Assert.Equal("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", response.Content.Headers.ContentType?.MediaType);
         }
     }
+
+    [Fact]
+    public async Task InventoryComparisonBringsTheStockMissingHereInByAnAdjustment()
+    {
+        var (unit, m, _, wh) = Basics("Z1");
+        var owner = data.Add(new BdOwner { Number = "OZ1", Name = "货主" });
+        var area = data.Add(new BdWhArea { Number = "AZ1", Name = "区", WarehouseId = wh });
+        var loc = data.Add(new BdWhLoc { Number = "LZ1", Name = "位", WarehouseId = wh, WhAreaId = area });
+        data.Add(new StkBillType { EntityName = "StkAdjustment", Number = "KCTZRK", Name = "调整入库" });
+        await data.Rule("StkAdjustment_BillNo", "StkAdjustment", "TZ");
+        var r = await app.PostAsync("projInventoryComparisonReport/createStkAdjustment", new { list = new[] { new { warehouseId = wh, materialId = m, whAreaId = area, whLocId = loc, unitId = unit, ownerId = owner, qty = -3 } } });
+        Assert.Equal("生成成功", (string)r.Result);
+        Assert.Equal(3, data.Db.Queryable<StkInventory>().Where(u => u.MaterialId == m && u.WhLocId == loc).Sum(u => u.Qty));
+        Assert.Equal("KCTZRK", data.Db.Queryable<StkAdjustment>().Single(u => u.WarehouseId == wh).BillType);
+    }
 }
