@@ -34,6 +34,13 @@ public class BasicReportTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(1, (int)r.Result["total"]);
         var row = r.Result["items"][0];
         Assert.Equal((36m, 3m, 3m), ((decimal)row["actualPieceQuantity"], (decimal)row["actualBoxQuantity"], (decimal)row["tasteQuantity"]));
+
+        var export = await app.Client.PostAsync("/api/basicReport/exportByQuery", System.Net.Http.Json.JsonContent.Create(new { billDateBegin = day, billDateEnd = day.AddDays(1) }));
+        Assert.StartsWith("基础报表_2", export.Content.Headers.ContentDisposition!.FileNameStar);
+        using var zip = new System.IO.Compression.ZipArchive(await export.Content.ReadAsStreamAsync());
+        var sheet = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml")!.Open()).ReadToEnd();
+        Assert.Contains("<row r=\"2\"", sheet); // the one summed line under the header
+        Assert.DoesNotContain("<row r=\"3\"", sheet);
     }
 
     [Fact]

@@ -111,6 +111,9 @@ public class PlantReportTests : IClassFixture<AppFactory>
         Assert.Equal(("ns=2;s=V01.Open", "勾调区", "T01", 5), ((string)valves["items"][0]["number"], (string)valves["items"][0]["whLocName"], (string)valves["items"][0]["tankNumber"], (int)valves["items"][0]["repairCount"]));
         var pumps = await Page("opcPumpReport", new { page = 1, pageSize = 10 });
         Assert.Equal(("一号泵", "勾调区", "需维护"), ((string)pumps["items"][0]["pumpName"], (string)pumps["items"][0]["whLocName"], (string)pumps["items"][0]["repairInfo"]));
+        var export = await app.Client.PostAsync("/api/opcPumpReport/exportByQuery", System.Net.Http.Json.JsonContent.Create(new { page = 1, pageSize = 10 }));
+        using (var zip = new System.IO.Compression.ZipArchive(await export.Content.ReadAsStreamAsync()))
+            Assert.Contains("一号泵", new StreamReader(zip.GetEntry("xl/sharedStrings.xml")!.Open()).ReadToEnd());
         Assert.Equal(2, (int)(await Page("opcAlcoholConcentrationReport", new { page = 1, pageSize = 10, temperature = 20 }))["total"]);
         var compressor = Row(await Page("opcBdAirCompressorReport", new { page = 1, pageSize = 10 }), "airCompressorNumber", "AC01");
         Assert.Equal(("运行", 120), ((string)compressor["runningStatus"], (int)compressor["runningTime"]));
