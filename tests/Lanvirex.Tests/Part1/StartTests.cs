@@ -1,3 +1,5 @@
+using Lanvirex.Core.Entity;
+using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Pda.Proxy;
 using Xunit;
 
@@ -50,6 +52,10 @@ public class StartTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Contains("SysModelBar1001", (await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{}" })).Message);
 
         Assert.True((await app.PostAsync("sysModelBar/update", new { id, modelKey = "M2", modelName = "m2", modelContent = "{\"ModelParams\":{}}" })).Ok);
+        // A failing update is one unit of work: the history row written before the failure goes too.
+        Assert.Equal(500, (await app.PostAsync("sysModelBar/update", new { id, modelKey = "M3", modelName = "m3", modelContent = "{oops" })).Code);
+        var db = app.Services.GetRequiredService<SqlSugar.ISqlSugarClient>();
+        Assert.Equal(["M1"], db.Queryable<SysModelBarHistory>().Select(u => u.ModelKey).ToList());
         Assert.True((await app.PostAsync("sysModelBar/copy", new { id })).Ok);
         Assert.Contains("M2 - 副本 已存在", (await app.PostAsync("sysModelBar/copy", new { id })).Message);
         Assert.Equal(["M2", "M2 - 副本"], (await app.PostAsync("sysModelBar/page", new { page = 1, pageSize = 10, modelKey = "M2" })).Result["items"].AsArray().Select(u => (string)u["modelKey"]).Order());
