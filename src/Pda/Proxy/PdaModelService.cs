@@ -11,14 +11,13 @@ public class PdaModelService(IServiceProvider serviceProvider, UserManager userM
 
     private PdaShow Show(string key, long tranId) => Cache.GetBillData(key, tranId).DataShow;
 
-    /// <summary>新建单据数据, 返回事务号, 模型结构和显示数据</summary>
+    /// <summary>新建单据数据, 返回事务号, 模型结构和显示数据(模型在初始化时按需刷新显示)</summary>
     [HttpPost("create")]
     public object Create([FromQuery] string key)
     {
         var pdaData = Cache.CreateBillData(key, userManager.UserId);
         var model = Cache.GetPdaModel(key);
         model.BillDataInitialization(pdaData);
-        model.RefreshShow(pdaData.TranId);
         return new { pdaData.TranId, Key = key, Schema = model.BillSchema, Show = pdaData.DataShow };
     }
 
@@ -57,9 +56,14 @@ public class PdaModelService(IServiceProvider serviceProvider, UserManager userM
         return Show(input.Key, input.TranId);
     }
 
-    /// <summary>提交, 返回模型给的结果</summary>
+    /// <summary>提交(SubmitKey 为提交的动作)</summary>
     [HttpPost("submit")]
-    public Task<object> Submit(PdaApiSubmitInput input) =>
+    public Task Submit(PdaApiSubmitInput input) =>
+        Cache.GetPdaModel(input.Key).Submit(input.TranId, input.SubmitKey, input.SubmitData, input.IsRepeat);
+
+    /// <summary>提交并返回模型给的结果(如打印预览的图片)</summary>
+    [HttpPost("submitReturnData")]
+    public Task<object> SubmitReturnData(PdaApiSubmitInput input) =>
         Cache.GetPdaModel(input.Key).SubmitReturnData(input.TranId, input.SubmitKey, input.SubmitData, input.IsRepeat);
 
     [HttpPost("close")]

@@ -36,8 +36,20 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True(d.Db.Queryable<PrdMi>().First(u => u.Id == mi).IsApsGenerated);
         Assert.Equal("制令单已全部排程", (await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Message);
 
+        // the gantt shows every line's schedule in the store (the class's other test schedules too)
         var gantt = await app.PostAsync("apsIndexService/getGantt");
-        Assert.Equal(3, gantt.Result["events"].AsArray().Count);
+        Assert.Equal(3, gantt.Result["events"].AsArray().Count(u => u["lineId"].GetValue<long>() == line1));
+    }
+
+    [Fact]
+    public async Task EntryReportListsTheScheduledDaysOfAnOrder()
+    {
+        var (d, mi, _, _) = await Setup();
+        Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
+        var r = await app.PostAsync("apsMiEntryReport/page", new { materialNumber = "P" + d.Key, page = 1, pageSize = 10 });
+        Assert.True(r.Ok, r.ToString());
+        Assert.Equal([48m, 48m, 4m], r.Result["items"].AsArray().Select(u => u["qty"].GetValue<decimal>()));
+        Assert.All(r.Result["items"].AsArray(), u => Assert.Equal(0m, u["totalFinishQty"].GetValue<decimal>()));
     }
 
     [Fact]
