@@ -54,4 +54,5 @@ public enum BdBarcodeStatus
     非条码,
     [Description("隐藏")]
     Hide,
+    [Description("未完成")] Incomplete,
 }

@@ -244,7 +244,9 @@ public partial class Query<T> : ISugarQueryable<T>
     {
         var fn = F(e);
         // a MemberInit body (new T { A = .. }) or a bare new T(): the unset members are filled by name
-        var set = !autoFill ? null : e.Body is MemberInitExpression mi ? mi.Bindings.Select(b => b.Member.Name).ToHashSet()
+        // a bare new T() with no arguments selects T's members by name even without isAutoFill
+        var set = e.Body is NewExpression bare && bare.Arguments.Count == 0 && bare.Members == null ? new HashSet<string>()
+            : !autoFill ? null : e.Body is MemberInitExpression mi ? mi.Bindings.Select(b => b.Member.Name).ToHashSet()
             : e.Body is NewExpression ne && ne.Members == null ? new HashSet<string>() : null;
         if (set != null)
         {
@@ -375,7 +377,12 @@ public partial class Query<T> : ISugarQueryable<T>
     public Task<TResult> MinAsync<TResult>(Expression<Func<T, TResult>> expression) => Task.FromResult(Min(expression));
     public TResult Avg<TResult>(Expression<Func<T, TResult>> expression) => Aggregate<TResult>("AggregateAvg", expression);
     public Task<TResult> AvgAsync<TResult>(Expression<Func<T, TResult>> expression) => Task.FromResult(Avg(expression));
-    public DataTable ToDataTable() => Rows.ToDataTable(Exec(), typeof(T));
+    public DataTable ToDataTable()
+    {
+        var items = Exec();
+        // no rows: the columns still come from the projected type (new { .. } of a Select<object>)
+        return Rows.ToDataTable(items, items.Count == 0 && typeof(T) == typeof(object) ? Rows.ProjectedType(S) ?? typeof(T) : typeof(T));
+    }
     public Task<DataTable> ToDataTableAsync() => Task.FromResult(ToDataTable());
     public DataTable ToDataTablePage(int pageIndex, int pageSize, ref int totalNumber)
     {

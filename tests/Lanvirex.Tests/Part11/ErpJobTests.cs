@@ -66,9 +66,9 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         var r = await app.PostAsync("projQcScheme/get", new { materialNumber = "M1", moBillNo = "MO1" });
         Assert.True(r.Ok, r.ToString());
         Assert.Equal(["SJ001:I1:1:2:MO1", "SJ001:I2:2:4:MO1"], r.Result.AsArray().Select(u => $"{u["billNo"]}:{u["inspectItemNumber"]}:{u["stage"]}:{(decimal)u["targetValQ"]:0}:{u["moBillNo"]}"));
-        File.WriteAllText(Path.Combine(folder, "QM_QCScheme.json"), """[{"FID":1,"FNumber":"QS1"},{"FID":2,"FNumber":"QS2"}]""");
-        K3CloudStore.DataFolder = null;
-        K3CloudStore.DataFolder = folder;
+        var two = Directory.CreateDirectory(Path.Combine(folder, "two")).FullName;
+        File.WriteAllText(Path.Combine(two, "QM_QCScheme.json"), """[{"FID":1,"FNumber":"QS1"},{"FID":2,"FNumber":"QS2"}]""");
+        K3CloudStore.DataFolder = two;
         Assert.Equal("同一物料不能有多个质检方案", (await app.PostAsync("projQcScheme/get", new { materialNumber = "M1" })).Message);
     }
 
@@ -88,6 +88,7 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         Assert.Equal("不能选不同生产订单条码", (await app.PostAsync("projLaserPrint/print", new[] { "LB1", "LB3" })).Message);
 
         var listener = new TcpListener(IPAddress.Loopback, 9001);
+        listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         listener.Start();
         var device = Task.Run(async () =>
         {
@@ -115,5 +116,14 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         Assert.Equal("条码[LB1]已发送镭雕机成功, 请刷新后重新选择", (await app.PostAsync("projLaserPrint/print", new[] { "LB1" })).Message);
         Assert.True((await app.PostAsync("projLaserPrint/resetBarcode", new[] { "LB1" })).Ok);
         Assert.False(data.Db.Queryable<BarBarcode>().First(u => u.Barcode == "LB1").IsLaserPrintSend);
+    }
+
+    [Fact]
+    public async Task PressLinePushNeedsOneDeviceWithASpotCheck()
+    {
+        object Row(string device) => new { moBillNo = "MO1", beginDate = "2026-12-01 08:00", endDate = "2026-12-01 09:00", qualifiedQty = 5, produceQty = 5, deviceNo = device };
+        Assert.Equal("明细数据不能传不同设备号", (await app.PostAsync("thirdSys/PressLineDataPush", new { data = new[] { Row("D1"), Row("D2") } })).Message);
+        Assert.Equal("第[1]行, 字段[DeviceNo]不能为空", (await app.PostAsync("thirdSys/PressLineDataPush", new { data = new[] { Row("") } })).Message);
+        Assert.Equal("没有找到设备[D9]点检记录", (await app.PostAsync("thirdSys/PressLineDataPush", new { data = new[] { Row("D9") } })).Message);
     }
 }
