@@ -1,0 +1,73 @@
+extern alias alnedor;
+using System.Net;
+using System.Net.Sockets;
+using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Lanvirex.Tests.Part11;
+
+/// <summary>The customer's label/ASN server calls, against its stand-in (stubs/AlnedorApi) started on this machine at AlnedorApi:Url.</summary>
+public class AlnedorTests : IClassFixture<AppFactory>, IDisposable
+{
+    private readonly AppFactory app;
+    private readonly WebApplicationFactory<alnedor::Program> server = new();
+
+    public AlnedorTests(AppFactory app)
+    {
+        this.app = app;
+        // the package ASN push reaches the customer server through this program's own api/alnedorApi (AlnedorApi:ApiUrl):
+        // this class's host listens on a port of this machine (one test, so the fixture starts once)
+        app.UseKestrel(Port);
+        app.StartServer();
+        var config = app.Services.GetRequiredService<IConfiguration>();
+        config["AlnedorApi:ApiUrl"] = $"http://localhost:{Port}";
+        server.UseKestrel(new Uri(config["AlnedorApi:Url"]!).Port);
+        server.StartServer();
+    }
+
+    private static readonly int Port = FreePort();
+
+    private static int FreePort()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        var port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    public void Dispose() => server.Dispose();
+
+    [Fact]
+    public async Task AsnDetailsBarcodePushAndUidsGoThroughTheCustomerServer()
+    {
+        var asn = await app.PostAsync("alnedorApi/getAsnDetail", new { shipmentNum = "ASN202612100001" });
+        Assert.Equal(2, asn.Result["result"]["shipmenT_LIST"][0]["shipmenT_LINE"].AsArray().Count);
+        var byDate = await app.PostAsync("alnedorApi/getAsnDetail", new { dateBegin = "2026-12-11", dateEnd = "2026-12-12" });
+        Assert.Equal("ASN202612110001", (string)byDate.Result["result"]["shipmenT_LIST"].AsArray().Single()["shipmenT_HEADER"]["shipmenT_NUM"]);
+
+        var uids = (await app.PostAsync("alnedorApi/queryHqUid", new { barcodeType = "外箱", barcodeNumber = 2 })).Result["result"]["hquidlist"].AsArray();
+        Assert.Equal(2, uids.Select(u => (string)u["hquid"]).Distinct().Count());
+
+        object Carton(string no) => new { cartonNo = no, qty = 50, itemNumber = "CM-001", dateCode = "2026-12-01" };
+        var push = await app.PostAsync("alnedorApi/barcodePush", new { shipmentNum = "ASN202612100001", cartonList = new[] { Carton("HQ1") }, snList = new[] { new { cartonNo = "HQ1", snNo = "SN1", qty = 1, itemNumber = "CM-001", dateCode = "2026-12-01" } } });
+        Assert.Equal("Y", (string)push.Result["result"]["RESULT"]);
+        Assert.Equal("接口抛错: ASN[NOPE]不存在", (await app.PostAsync("alnedorApi/barcodePush", new { shipmentNum = "NOPE", cartonList = new object[0], snList = new object[0] })).Message);
+        Assert.True((await app.PostAsync("alnedorApi/unBarcodePush", new { shipmentNum = "ASN202612100001" })).Ok);
+        Assert.Equal("接口抛错: ASN[ASN202612100001]没有已推送的条码", (await app.PostAsync("alnedorApi/unBarcodePush", new { shipmentNum = "ASN202612100001" })).Message);
+
+        // a sold package pushes all the cartons and barcodes of its ASN, and unbinds them again
+        var data = new ProjData(app);
+        var packages = new[] { "CTN-1", "CTN-2" }.Select(c => data.Add(new BarPackage { PackageBarcode = c, Asn = "ASN202612100001", Qty = 1 })).ToArray();
+        data.AddRange(packages.Append(packages[0]).Select((p, i) => new BarBarcode { Id = ProjData.NewId(), Barcode = "HB" + i, ParentPackageId = p, FMapNumber = "CM-001", Qty = 0.05m, ProduceDate = new DateTime(2026, 12, 1) }).ToArray());
+        var r = await app.PostAsync("/api/projBarPackage/barcodePush?packageBarcode=CTN-1");
+        Assert.Equal("ASN[ASN202612100001]推送成功: 箱2个, 条码3个", (string)r.Result["MESSAGE"]);
+        Assert.All(data.Db.Queryable<BarPackage>().Where(u => u.Asn == "ASN202612100001").ToList(), u => Assert.Equal(SyncAlnedorType.ASNPush, u.IsSendAsn));
+        Assert.True((await app.PostAsync("/api/projBarPackage/unBarcodePush?packageBarcode=CTN-2")).Ok);
+        Assert.All(data.Db.Queryable<BarPackage>().Where(u => u.Asn == "ASN202612100001").ToList(), u => Assert.Equal(SyncAlnedorType.Cancel, u.IsSendAsn));
+    }
+}
