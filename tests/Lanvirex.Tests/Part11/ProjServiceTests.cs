@@ -30,8 +30,8 @@ public class ProjServiceTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(2, data.Db.Queryable<EsSyncRequestResLog>().Count(u => !u.IsSuccess));
     }
 
-    private static object Inspection(string type, string barcode, string device = "DEV1", string uid = null, string project = "P1") =>
-        new { inspectionType = type, uId = uid, deviceNo = device, barcode, projectName = project, inspectionNo = "N1", date = "2026-12-01", serialNumber = "S1", status = "合格", testInfo = "ok" };
+    private static object Inspection(string type, string barcode, string device = "DEV1", string uid = null, string project = "P1", string status = "合格") =>
+        new { inspectionType = type, uId = uid, deviceNo = device, barcode, projectName = project, inspectionNo = "N1", date = "2026-12-01", serialNumber = "S1", status, testInfo = "ok" };
 
     [Fact]
     public async Task InspectionDataPushKeepsTheRowsUnderTheDevicesLastSpotCheck()
@@ -49,6 +49,10 @@ public class ProjServiceTests(AppFactory app) : IClassFixture<AppFactory>
         // type A checks each barcode against the order of the spot check
         data.AddRange(data.Barcode("IB5", src: "MO-X"));
         Assert.Equal("点检订单号[MO9], 条码订单号[MO-X]不一致", (await app.PostAsync("thirdSys/InspectionDataPush", new { data = new[] { Inspection("A", "IB5") } })).Message);
+        data.AddRange(data.Barcode("IB6", src: "MO9"));
+        Assert.Equal("", (string)(await app.PostAsync("thirdSys/InspectionDataPush", new { data = new[] { Inspection("A", "IB6", status: "不合格") } })).Result);
+        var bar = data.Db.Queryable<BarBarcode>().First(u => u.Barcode == "IB6");
+        Assert.Equal("不合格:MO9", $"{bar.InspectionDataStatus}:{data.Db.Queryable<ProjInspectionData>().First(u => u.Id == bar.InspectionDataId).MoBillNo}");
     }
 
     [Fact]
