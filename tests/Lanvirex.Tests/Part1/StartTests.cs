@@ -1,3 +1,5 @@
+using Lanvirex.Core.Entity;
+using Microsoft.Extensions.DependencyInjection;
 using Lanvirex.Application.Pda.Proxy;
 using Xunit;
 
@@ -24,11 +26,16 @@ public class StartTests(AppFactory app) : IClassFixture<AppFactory>
     public async Task ReportTemplatePrintsTheRecordsOfADataClass()
     {
         var id = (long)(await app.PostAsync("sysReportTemplate/add", new { number = "T1", name = "模板", funcKey = "sysReportTemplate" })).Result;
+        Assert.True((await app.PostAsync("sysReportTemplate/rename", new { id, name = "New" })).Ok);
+        Assert.True((await app.PostAsync("sysReportTemplate/updateReportJson", new { id, json = """{"Dictionary":{"Variables":[{"Name":"V1","Value":"hello"}]}}""" })).Ok);
+        Assert.Contains("Base1000", (await app.PostAsync("sysReportTemplate/rename", new { id = 5, name = "x" })).Message);
         var pdf = await app.Client.PostAsync("/api/sysReportTemplate/exportToPdf", System.Net.Http.Json.JsonContent.Create(new
         {
             templateId = id, typeofIReportData = "Lanvirex.Application.SysReportTemplateService, Lanvirex.Application", ids = new[] { id.ToString() },
         }));
-        Assert.StartsWith("%PDF", await pdf.Content.ReadAsStringAsync());
+        var text = await pdf.Content.ReadAsStringAsync();
+        Assert.StartsWith("%PDF", text);
+        foreach (var line in new[] { "[T1]New", "V1: hello" }) Assert.Contains(Convert.ToHexString(System.Text.Encoding.BigEndianUnicode.GetBytes(line)), text);
         Assert.Contains("SysReportTemplate1003", (await app.PostAsync("sysReportTemplate/exportToPdf", new { templateId = id, typeofIReportData = "No.Such", ids = new[] { "1" } })).Message);
         Assert.Contains("SysReportTemplate1001", (await app.PostAsync("sysReportTemplate/exportToPdf", new { templateId = 5, typeofIReportData = "x", ids = new[] { "1" } })).Message);
 
@@ -41,8 +48,18 @@ public class StartTests(AppFactory app) : IClassFixture<AppFactory>
     {
         Assert.Contains("SysModelBar1002", (await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{oops" })).Message);
         Assert.Contains("SysModelBar1003", (await app.PostAsync("sysModelBar/addByPresets", new { modelKey = "NoSuchPreset" })).Message);
-        Assert.True((await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{\"ModelParams\":{}}" })).Ok);
+        var id = (long)(await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{\"ModelParams\":{}}" })).Result;
         Assert.Contains("SysModelBar1001", (await app.PostAsync("sysModelBar/add", new { modelKey = "M1", modelName = "m", modelContent = "{}" })).Message);
+
+        Assert.True((await app.PostAsync("sysModelBar/update", new { id, modelKey = "M2", modelName = "m2", modelContent = "{\"ModelParams\":{}}" })).Ok);
+        // A failing update is one unit of work: the history row written before the failure goes too.
+        Assert.Equal(500, (await app.PostAsync("sysModelBar/update", new { id, modelKey = "M3", modelName = "m3", modelContent = "{oops" })).Code);
+        var db = app.Services.GetRequiredService<SqlSugar.ISqlSugarClient>();
+        Assert.Equal(["M1"], db.Queryable<SysModelBarHistory>().Select(u => u.ModelKey).ToList());
+        Assert.True((await app.PostAsync("sysModelBar/copy", new { id })).Ok);
+        Assert.Contains("M2 - 副本 已存在", (await app.PostAsync("sysModelBar/copy", new { id })).Message);
+        Assert.Equal(["M2", "M2 - 副本"], (await app.PostAsync("sysModelBar/page", new { page = 1, pageSize = 10, modelKey = "M2" })).Result["items"].AsArray().Select(u => (string)u["modelKey"]).Order());
+        Assert.Equal("ModelKey: M2 删除成功", (string)(await app.PostAsync("sysModelBar/delete", new { ids = new[] { id } })).Result[0]["message"]);
     }
 
     [Fact]

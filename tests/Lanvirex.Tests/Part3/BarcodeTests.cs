@@ -50,7 +50,7 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
         var ids = (await Items("bdBarcode/page", new { page = 1, pageSize = 10, barcode = "C" })).Select(u => u!["id"]!.GetValue<long>()).ToArray();
         await Ok(app.PostAsync("bdContainer/buildEmpty", new { containerCount = 1, containerNumber = "BOX-1" }));
         await Fails(app.PostAsync("bdContainer/buildEmpty", new { containerCount = 1, containerNumber = "BOX-1" }), "BaseBd1002");
-        var box = (await Items("bdContainer/page", new { page = 1, pageSize = 10 })).Single()!["id"]!.GetValue<long>();
+        var box = (await Items("bdContainer/page", new { page = 1, pageSize = 10, number = "BOX-1" })).Single()!["id"]!.GetValue<long>();
 
         await Ok(app.PostAsync("bdContainer/bindBarcode", new { containerId = box, barcodeIds = ids }));
         Assert.Equal(2, (await app.GetAsync("bdContainer/getForBarcode", new { number = "BOX-1" })).Result!["barcodes"]!.AsArray().Count);
@@ -59,6 +59,23 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(3, logs.Count);
         Assert.Equal(1, logs.Count(u => u!["logType"]!.GetValue<int>() == 1));
         Assert.All(logs, u => Assert.Equal("C-M1", S(u!, "materialNumber")));
+    }
+
+    [Fact]
+    public async Task Containers_AreImportedFromTheirTemplateByNumberOnce()
+    {
+        using var package = new OfficeOpenXml.ExcelPackage(new MemoryStream(await app.Client.GetByteArrayAsync("/api/bdContainer/importTemplate")));
+        var sheet = package.Workbook.Worksheets.First();
+        (sheet.Cells[2, 1].Value, sheet.Cells[3, 1].Value) = ("IMP-1", "IMP-2");
+        var bytes = package.GetAsByteArray();
+        async Task<Envelope> Import()
+        {
+            using var form = new MultipartFormDataContent { { new ByteArrayContent(bytes), "file", "boxes.xlsx" } };
+            return await Envelope.Read(await app.Client.PostAsync("/api/bdContainer/import", form));
+        }
+        await Ok(Import());
+        await Fails(Import(), "IMP-1 已存在");
+        Assert.Equal(new[] { "IMP-1", "IMP-2" }, (await Items("bdContainer/page", new { page = 1, pageSize = 10, number = "IMP" })).Select(u => S(u!, "number")).Order());
     }
 
     [Fact]
@@ -102,7 +119,7 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
 
         await Ok(app.PostAsync("barPackage/unPackage", new { barcodeIds = ids[..1] }));
         var box = (await app.PostAsync("barPackage/getPackageByPackageBarcode", new { packageBarcode = "PK0001" })).Result!;
-        Assert.Equal(1, box["packageBarQty"]!.GetValue<int>());
+        Assert.Equal((1m, 10m), (box["packageBarQty"]!.GetValue<decimal>(), box["qty"]!.GetValue<decimal>()));
         var logs = await Items("barPackageLog/customQueryPage", new { page = 1, pageSize = 20, fieldNames = new[] { "PackageBarcode", "Barcode", "LogType" } });
         Assert.Equal(new[] { 3, 4, 1 }, new[] { 1, 0, 2 }.Select(t => logs.Count(u => u!["logType"]!.GetValue<int>() == t)));
     }
@@ -144,7 +161,8 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
         await Ok(app.PostAsync("sysModelBar/add", new { modelKey = "PurReceive", modelName = "采购入库", modelContent = JsonSerializer.Serialize(content) }));
         await Ok(app.PostAsync("barBarcode/build", new { barcodes = new[] { new { barcode = "R1", materialNumber = "E1", qty = 1, funcKey = "PurReceive" }, new { barcode = "R2", materialNumber = "E1", qty = 2, funcKey = "Other" } } }));
 
-        Assert.Equal("FQty", S((await app.GetAsync("barModel/getModelParams", new { modelKey = "PurReceive" })).Result!, "billDataQtyFieldName"));
+        // field names go out in camel case (CamelCaseValueConverter), as the bill rows' keys do
+        Assert.Equal("fQty", S((await app.GetAsync("barModel/getModelParams", new { modelKey = "PurReceive" })).Result!, "billDataQtyFieldName"));
         Assert.Single((await app.GetAsync("barModel/getModelSchema", new { modelKey = "PurReceive" })).Result!["barcodeListColumns"]!.AsArray());
         var page = await Items("barModel/barcodePage?modelKey=PurReceive", new { page = 1, pageSize = 10, fieldNames = new[] { "Id", "Barcode" } });
         Assert.Equal("R1", S(page.Single()!, "barcode"));
