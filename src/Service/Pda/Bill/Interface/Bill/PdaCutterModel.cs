@@ -5,7 +5,7 @@ using Lanvirex.Application.Pda.Proxy.Dto;
 namespace Lanvirex.Application.Service.Pda.Bill.Interface.Bill;
 
 /// <summary>
-/// 刀具(入库, 领用, 调拨)模型基类: 表头(日期, 库区库位, 人员, 部门, 备注)和扫描的刀具
+/// 刀具(入库, 领用, 调拨)模型基类: 表头(日期, 库区库位, 人员, 部门, 工单, 工序, 备注)和扫描的刀具
 /// </summary>
 public abstract class PdaCutterModel : PdaModelBillBase<PdaCutterShow, PdaCutterData>
 {
@@ -33,7 +33,9 @@ public abstract class PdaCutterModel : PdaModelBillBase<PdaCutterShow, PdaCutter
         {
             ["WhArea"] = data.CurrWhArea == null ? "" : $"[{data.CurrWhArea.Number}]{data.CurrWhArea.Name} [{data.CurrWhLoc?.Number}]{data.CurrWhLoc?.Name}",
             ["Employee"] = data.Employee?.Name ?? "",
-            ["Department"] = data.Department?.Name ?? ""
+            ["Department"] = data.Department?.Name ?? "",
+            ["OrderBillNo"] = data.OrderBillNo ?? "",
+            ["Oper"] = data.CurrEngOper == null ? "" : $"[{data.CurrEngOper.Number}]{data.CurrEngOper.Name}"
         };
         show.Cutters = data.CutterInfos.Select(r => new PdaApiVanCell
         {
@@ -61,6 +63,12 @@ public abstract class PdaCutterModel : PdaModelBillBase<PdaCutterShow, PdaCutter
                     .Where((t1, t2) => t1.Number.Contains(lookupValue) || t2.Number.Contains(lookupValue))
                     .Select((t1, t2) => new PdaLookupOutput { Key = t1.Id.ToString(), Title = t2.Number + "|" + t1.Number, SubTitle = t2.Name + " " + t1.Name })
                     .ToListAsync();
+            case "head.OrderBillNo":
+                return (await Rep.Change<PrdMi>().GetListAsync(r => r.BillNo.Contains(lookupValue)))
+                    .Select(r => new PdaLookupOutput { Key = r.BillNo, Title = r.BillNo, SubTitle = r.EsBillNo }).ToList();
+            case "head.Oper":
+                return (await Rep.Change<EngOper>().GetListAsync(r => r.Number.Contains(lookupValue) || r.Name.Contains(lookupValue)))
+                    .Select(r => new PdaLookupOutput { Key = $"{r.Id}", Title = r.Number, SubTitle = r.Name }).ToList();
             default:
                 throw Oops.Bah(L.Text["没有找到指定Lookup[{0}]", lookupKey]);
         }
@@ -69,6 +77,13 @@ public abstract class PdaCutterModel : PdaModelBillBase<PdaCutterShow, PdaCutter
     public override async Task SelectLookupData(long tranId, string lookupKey, string valueKey)
     {
         var data = GetPdaData(tranId);
+        if (lookupKey == "head.OrderBillNo")
+        {
+            data.OrderBillNo = (await Rep.Change<PrdMi>().GetFirstAsync(r => r.BillNo == valueKey))?.BillNo ?? throw Oops.Bah(L.Text["没有找到[{0}]", valueKey]);
+            RefreshShow(tranId);
+            return;
+        }
+
         var id = Convert.ToInt64(valueKey);
         switch (lookupKey)
         {
@@ -77,6 +92,9 @@ public abstract class PdaCutterModel : PdaModelBillBase<PdaCutterShow, PdaCutter
                 break;
             case "head.Department":
                 data.Department = await Rep.Change<BdDepartment>().GetFirstAsync(r => r.Id == id) ?? throw Oops.Bah(L.Text["没有找到[{0}]", valueKey]);
+                break;
+            case "head.Oper":
+                data.CurrEngOper = await Rep.Change<EngOper>().GetFirstAsync(r => r.Id == id) ?? throw Oops.Bah(L.Text["没有找到[{0}]", valueKey]);
                 break;
             case "head.WhArea":
                 data.CurrWhLoc = await Rep.Change<BdWhLoc>().GetFirstAsync(r => r.Id == id) ?? throw Oops.Bah(L.Text["没有找到[{0}]", valueKey]);
