@@ -1,0 +1,35 @@
+using Kingdee.CDP.WebApi.SDK.Core;
+using Lanvirex.Core.Entity;
+using Xunit;
+
+namespace Lanvirex.Tests.Part9;
+
+/// <summary>Checked packing on the handheld: in-stock barcodes of the box's material fill the box (quantity in thousands) exactly.</summary>
+public class PackageCheckBarTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    [Fact]
+    public async Task BoxIsBoundOnlyWhenItsQuantityIsReached()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), $"lanvirex-k3-{Guid.NewGuid():N}");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), """{"Rows":[{"FMaterialId":5001,"FNumber":"WL001","F_asdf_Combo":"0"}]}""");
+        K3CloudStore.DataFolder = folder;
+        var pda = new Pda9(app, "PackageCheckBar");
+        var box = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BOX"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 5000 });
+        BarBarcode Barcode(decimal qty, string material = "5001") =>
+            pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = material, MaterialNumber = "WL001", Qty = qty, IsInStock = true });
+        var (b1, b2, b3) = (Barcode(3), Barcode(1), Barcode(2));
+        await pda.Open();
+        await pda.Scan(box.PackageBarcode);
+        Assert.Contains("不一致", (await pda.Scan(Barcode(1, "5002").Barcode)).Message);
+        await pda.Scan(b1.Barcode);
+        await pda.Scan(b2.Barcode);
+        Assert.Contains("箱码数量为[5.00]K", (await pda.Submit()).Message);
+        Assert.Contains("箱码数量为[5.00]K", (await pda.Scan(b3.Barcode)).Message);
+        await pda.Delete("barcode", $"{b2.Id}");
+        await pda.Scan(b3.Barcode);
+
+        Assert.True((await pda.Submit()).Ok);
+        Assert.Equal(2, pda.Db.Queryable<BarBarcode>().Count(r => r.ParentPackageId == box.Id));
+    }
+}
