@@ -55,7 +55,8 @@ public class StkAdjustmentService : StkBaseBillService<StkAdjustment>, IDynamicA
                 throw Oops.Bah(StkErrorCode.Stk1021);
             if (entry.OwnerId == 0)
                 throw Oops.Bah(StkErrorCode.Stk1022);
-            if (entry.Qty <= 0)
+            // a quantity is signed: the stock cycle's loss and the comparison's surplus post negative lines
+            if (entry.Qty == 0)
                 throw Oops.Bah(StkErrorCode.Stk1026);
             if (entry.WhAreaId == 0)
                 throw Oops.Bah(StkErrorCode.Stk1005);

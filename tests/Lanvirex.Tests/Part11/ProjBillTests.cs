@@ -80,11 +80,12 @@ public class ProjBillTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
-    public async Task StockCycleFinishMakesTheGainAdjustmentAndThenRefusesUnFinish()
+    public async Task StockCycleFinishAdjustsTheStockByLossAndGainAndThenRefusesUnFinish()
     {
         await data.Rule("ProjStockCycle_BillNo", "ProjStockCycle", "XH");
         await data.Rule("StkAdjustment_BillNo", "StkAdjustment", "TZ");
         data.Add(new StkBillType { EntityName = "StkAdjustment", Number = "KCPY", Name = "盘盈" });
+        data.Add(new StkBillType { EntityName = "StkAdjustment", Number = "KCPK", Name = "盘亏" });
         var unit = data.Add(new BdUnit { Number = "PCS", Name = "个" });
         var owner = data.Add(new BdOwner { Number = "O1", Name = "货主" });
         var material = data.Add(new BdMaterial { Number = "SC-M1", Name = "螺丝", StdPackingQty = 1, GrossWeight = 2, PackingVolume = 1 });
@@ -94,25 +95,28 @@ public class ProjBillTests(AppFactory app) : IClassFixture<AppFactory>
             area = data.Add(new BdWhArea { Number = "A" + n, Name = "区" + n, WarehouseId = wh });
             return data.Add(new BdWhLoc { Number = "L" + n, Name = "位" + n, WarehouseId = wh, WhAreaId = area });
         }
-        Task<long> Cycle(long loc, long wh, long area, decimal acct, decimal count) => Post("projStockCycle/add", new { materialId = material, warehouseId = wh, whAreaId = area, whLocId = loc,
-            ownerId = owner, unitId = unit, acctQty = acct, countQty = count, gainQty = Math.Max(0, count - acct), lossQty = Math.Max(0, acct - count) });
         var loc1 = Loc("1", out var wh1, out var area1);
         var loc2 = Loc("2", out var wh2, out var area2);
-        var ids = new[] { await Cycle(loc1, wh1, area1, 5, 9), await Cycle(loc1, wh1, area1, 6, 6), await Cycle(loc2, wh2, area2, 1, 2) };
+        var loc3 = data.Add(new BdWhLoc { Number = "L3", Name = "位3", WarehouseId = wh1, WhAreaId = area1 });
+        data.AddRange(new StkInventory { Id = ProjData.NewId(), MaterialId = material, WarehouseId = wh1, WhAreaId = area1, WhLocId = loc3, OwnerId = owner, UnitId = unit, Qty = 6, AvailableQty = 6 });
+        Task<long> Cycle(long loc, long wh, long area, decimal acct, decimal count) => Post("projStockCycle/add", new { materialId = material, warehouseId = wh, whAreaId = area, whLocId = loc,
+            ownerId = owner, unitId = unit, acctQty = acct, countQty = count, gainQty = Math.Max(0, count - acct), lossQty = Math.Max(0, acct - count) });
+        var ids = new[] { await Cycle(loc1, wh1, area1, 5, 9), await Cycle(loc3, wh1, area1, 6, 4), await Cycle(loc1, wh1, area1, 3, 3), await Cycle(loc2, wh2, area2, 1, 2) };
 
         Assert.Contains("ProjStockCycle1001", (await app.PostAsync("projStockCycle/finish", new { ids = ids[..1] })).Message);
         Assert.All(Messages(await app.PostAsync("projStockCycle/audit", new { ids })), u => Assert.StartsWith("True", u));
         Assert.Contains("ProjStockCycle1002", (await app.PostAsync("projStockCycle/finish", new { ids })).Message);
-        Assert.Equal([ids[0], ids[2]], (await app.PostAsync("projStockCycle/getDiffQty", new { ids })).Result.AsArray().Select(u => (long)u["id"]));
+        Assert.Equal([ids[0], ids[1], ids[3]], (await app.PostAsync("projStockCycle/getDiffQty", new { ids })).Result.AsArray().Select(u => (long)u["id"]));
         Assert.Contains("ProjStockCycle1003", Messages(await app.PostAsync("projStockCycle/unFinish", new { ids = ids[..1] }))[0]);
 
-        var finish = await app.PostAsync("projStockCycle/finish", new { ids = ids[..2] });
+        var finish = await app.PostAsync("projStockCycle/finish", new { ids = ids[..3] });
         Assert.True(finish.Ok, finish.ToString());
-        Assert.EndsWith("盘点结束成功, 生成盘盈库存调整单：TZ001", (string)finish.Result);
-        var adjustment = data.Db.Queryable<StkAdjustment>().Includes(u => u.Entries).First(u => u.BillNo == "TZ001");
-        Assert.Equal("KCPY:4:8", $"{adjustment.BillType}:{adjustment.Entries.Single().Qty:0}:{adjustment.Entries.Single().GrossWeight:0}");
+        Assert.EndsWith("盘点结束成功, 生成盘亏库存调整单：TZ001, 生成盘盈库存调整单：TZ002", (string)finish.Result);
+        var adjustments = data.Db.Queryable<StkAdjustment>().Includes(u => u.Entries).OrderBy(u => u.BillNo).ToList();
+        Assert.Equal(["KCPK:-2:-4", "KCPY:4:8"], adjustments.Select(a => $"{a.BillType}:{a.Entries.Single().Qty:0}:{a.Entries.Single().GrossWeight:0}"));
+        Assert.Equal("4 4", $"{data.Db.Queryable<StkInventory>().Where(u => u.WhLocId == loc3).Sum(u => u.Qty):0} {data.Db.Queryable<StkInventory>().Where(u => u.WhLocId == loc1).Sum(u => u.Qty):0}");
         Assert.Contains("ProjStockCycle1004", Messages(await app.PostAsync("projStockCycle/unFinish", new { ids = ids[..1] }))[0]);
-        Assert.StartsWith("True", Messages(await app.PostAsync("projStockCycle/unFinish", new { ids = new[] { ids[1] } }))[0]);
+        Assert.StartsWith("True", Messages(await app.PostAsync("projStockCycle/unFinish", new { ids = new[] { ids[2] } }))[0]);
     }
 
     [Fact]
