@@ -1,0 +1,154 @@
+using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
+using Lanvirex.Tests.Part4;
+using Xunit;
+
+namespace Lanvirex.Tests.Part9;
+
+/// <summary>Handheld local bills: pick a source bill of the program, scan barcodes onto its lines, submit the target bill.</summary>
+public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    private const string InNoticeInStock = "StkInNotice_StkInStock";
+
+    [Fact]
+    public async Task InNoticeBarcodesBecomeAnInStock()
+    {
+        var b = new LocalBillData(app);
+        var d = b.D;
+        var noticeId = await b.Notice(app, "stkInNotice", "QTRKD", 10, 5);
+        var tranId = await LocalBillData.Open(app, InNoticeInStock);
+        var list = await app.PostAsync("pdaModel/lookupQuery", new { key = InNoticeInStock, tranId, lookupKey = "SourceInfo", lookupValue = "" });
+        Assert.Contains(list.Result.AsArray(), r => (string)r["key"] == $"{noticeId}");
+        var source = await LocalBillData.Select(app, InNoticeInStock, tranId, "SourceInfo", $"{noticeId}");
+        Assert.True(source.Ok, source.ToString());
+        var stock = await LocalBillData.Select(app, InNoticeInStock, tranId, "Stock", $"{d.Area}_{d.Loc}");
+        Assert.True(stock.Ok, stock.ToString());
+        var s1 = await LocalBillData.Scan(app, InNoticeInStock, tranId, b.Barcode(d.Material, 6));
+        Assert.True(s1.Ok, s1.ToString());
+        var s2 = await LocalBillData.Scan(app, InNoticeInStock, tranId, b.Barcode(d.Material2, 5));
+        Assert.True(s2.Ok, s2.ToString());
+        var submit = await LocalBillData.Submit(app, InNoticeInStock, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkInStockEntry>().Where(u => u.SrcBillId == noticeId).ToList();
+        Assert.Equal([(d.Material, 6m, d.Loc), (d.Material2, 5m, d.Loc)], lines.OrderBy(u => u.Seq).Select(u => (u.MaterialId, u.Qty, u.DestWhLocId)));
+    }
+
+    [Fact]
+    public async Task OutNoticeBarcodesInStockBecomeAnOutStock()
+    {
+        const string key = "StkOutNotice_StkOutStock";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var noticeId = await b.Notice(app, "stkOutNotice", "QTCKD", 8, 4);
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{noticeId}")).Ok);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        var s1 = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 8, d.Loc));
+        Assert.True(s1.Ok, s1.ToString());
+        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 4, d.Loc))).Ok);
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkOutStockEntry>().Where(u => u.SrcBillId == noticeId).ToList();
+        Assert.Equal([(d.Material, 8m), (d.Material2, 4m)], lines.OrderBy(u => u.Seq).Select(u => (u.MaterialId, u.Qty)));
+    }
+
+    [Fact]
+    public async Task ScansOffTheNoticeOrTwiceAreRefused()
+    {
+        var b = new LocalBillData(app);
+        var d = b.D;
+        var noticeId = await b.Notice(app, "stkInNotice", "QTRKD", 10, 5);
+        var tranId = await LocalBillData.Open(app, InNoticeInStock);
+        Assert.Contains("没有找到源单", (await LocalBillData.Select(app, InNoticeInStock, tranId, "SourceInfo", "1")).Message);
+        await LocalBillData.Select(app, InNoticeInStock, tranId, "SourceInfo", $"{noticeId}");
+        await LocalBillData.Select(app, InNoticeInStock, tranId, "Stock", $"{d.Area}_{d.Loc}");
+        Assert.Contains("没有匹配的明细行", (await LocalBillData.Scan(app, InNoticeInStock, tranId, b.Barcode(d.BatchMaterial, 1))).Message);
+        var code = b.Barcode(d.Material, 4);
+        Assert.True((await LocalBillData.Scan(app, InNoticeInStock, tranId, code)).Ok);
+        Assert.Contains("Pda1015", (await LocalBillData.Scan(app, InNoticeInStock, tranId, code)).Message);
+        Assert.Contains("Pda1014", (await LocalBillData.Scan(app, InNoticeInStock, tranId, b.Barcode(d.Material, 7))).Message);
+    }
+
+    [Fact]
+    public async Task InNoticeBarcodesBecomeAReceipt()
+    {
+        var b = new LocalBillData(app);
+        var d = b.D;
+        var noticeId = await b.Notice(app, "stkInNotice", "SLTZD", 10, 5);
+        var tranId = await LocalBillData.Open(app, "StkInNotice_StkReceive");
+        Assert.True((await LocalBillData.Select(app, "StkInNotice_StkReceive", tranId, "SourceInfo", $"{noticeId}")).Ok);
+        Assert.True((await LocalBillData.Select(app, "StkInNotice_StkReceive", tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        Assert.True((await LocalBillData.Scan(app, "StkInNotice_StkReceive", tranId, b.Barcode(d.Material, 10))).Ok);
+        Assert.True((await LocalBillData.Scan(app, "StkInNotice_StkReceive", tranId, b.Barcode(d.Material2, 5))).Ok);
+        var submit = await LocalBillData.Submit(app, "StkInNotice_StkReceive", tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var receipt = d.Db.Queryable<StkReceiveEntry>().Where(u => u.SrcBillId == noticeId).ToList();
+        Assert.Equal([(d.Material, 10m), (d.Material2, 5m)], receipt.OrderBy(u => u.Seq).Select(u => (u.MaterialId, u.Qty)));
+    }
+
+    [Fact]
+    public async Task BarcodesWithoutSourceBecomeAnOutStockOfTheChosenType()
+    {
+        const string key = "_StkOutStock";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead.DestBillType", fieldValue = "QTCK" })).Ok);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 3, d.Loc));
+        Assert.True(scan.Ok, scan.ToString());
+        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 2, d.Loc))).Ok);
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkOutStockEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
+        Assert.Equal([(d.Material, 3m), (d.Material2, 2m)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty)));
+    }
+
+    [Fact]
+    public async Task BarcodesBecomeAnInboundAdjustment()
+    {
+        const string key = "_StkAdjustmentIn";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead.DestBillType", fieldValue = "KCTZRK" })).Ok);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 4));
+        Assert.True(scan.Ok, scan.ToString());
+        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 1))).Ok);
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkAdjustmentEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
+        Assert.Equal([(d.Material, 4m, d.Loc), (d.Material2, 1m, d.Loc)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.WhLocId)));
+    }
+
+    [Fact]
+    public async Task TransferTaskBarcodesBecomeATransfer()
+    {
+        const string key = "StkTask_StkTransfer";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var taskId = d.Add(new StkTask { BillNo = "RW" + d.Material, Date = DateTime.Today, DocumentStatus = DocumentStatus.Approved, Status = StkTaskStatus.Unexec,
+            WarehouseId = d.Warehouse, SrcBillKey = "StkTransferNotice", SrcBillNo = "DB1", SrcBillType = "DBSQD" });
+        d.Db.Insertable(new[] { (d.Material, 6m), (d.Material2, 3m) }.Select((u, i) => new StkTaskEntry { Id = taskId, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = i + 1,
+            MaterialId = u.Item1, UnitId = d.Unit, OwnerId = d.Owner, SrcWhAreaId = d.Area, SrcWhLocId = d.Loc, DestWhAreaId = d.Area2, DestWhLocId = d.Loc2, Qty = u.Item2, RemainExecQty = u.Item2 }).ToList()).ExecuteCommand();
+        var tranId = await LocalBillData.Open(app, key);
+        var source = await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{taskId}");
+        Assert.True(source.Ok, source.ToString());
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        foreach (var (field, value) in new[] { ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
+            Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
+        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 6, d.Loc));
+        Assert.True(scan.Ok, scan.ToString());
+        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 3, d.Loc))).Ok);
+        Assert.Contains("备注", (await LocalBillData.Submit(app, key, tranId)).Message);
+        await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead.Note", fieldValue = "移库" });
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkTransferEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
+        Assert.Equal([(d.Material, 6m, d.Loc2), (d.Material2, 3m, d.Loc2)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.DestWhLocId)));
+    }
+}
