@@ -23,7 +23,8 @@ public class K3CloudNewPurPurchaseOrderPullService : K3CloudStkInNoticePullServi
     protected override async Task AfterLocalObjectQuery(ISugarQueryable<StkInNotice> query, StkInNotice localObject)
     {
         // An existing notice is unaudited and set to Draft before remapping, so it can be edited;
-        // this runs for every matched notice.
+        // this runs for every matched notice; a new one is left alone.
+        if (localObject == null) return;
         await App.GetService<StkInNoticeService>().UnAuditAsync(new IdsInput { Ids = new List<long> { localObject.Id } });
         localObject.DocumentStatus = DocumentStatus.Draft;
     }

@@ -109,6 +109,7 @@ public class K3CloudStkStockCountInputPullService : K3CloudStkStockCountPullServ
                 // returned the rows.
                 stockCountWhAreaEntries.Add(new StkStockCountWhAreaEntry() {
                     Id = localObject.Id,
+                    EntryId = Yitter.IdGenerator.YitIdHelper.NextId(),
                     Seq = stockCountWhAreaEntries.Count + 1,
                     WhAreaId = whArea.Id,
                 });
@@ -133,6 +134,7 @@ public class K3CloudStkStockCountInputPullService : K3CloudStkStockCountPullServ
             foreach (var material in materials) {
                 stockCountMaterialEntries.Add(new StkStockCountMaterialEntry() {
                     Id = localObject.Id,
+                    EntryId = Yitter.IdGenerator.YitIdHelper.NextId(),
                     Seq = stockCountMaterialEntries.Count + 1,
                     MaterialId = material.Id,
                 });
