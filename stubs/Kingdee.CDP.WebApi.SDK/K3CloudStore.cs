@@ -67,7 +67,11 @@ namespace Kingdee.CDP.WebApi.SDK.Core
             var ids = forms.Values.SelectMany(f => f.Rows.SelectMany(r => IdValues(r, f.PkField)));
             nextId = Math.Max(nextId, ids.DefaultIfEmpty(0).Max() + 1);
             foreach (var f in forms.Values)
-                foreach (var row in f.Rows.Where(r => PkOf(r, f.PkField) == 0)) { row[f.PkField] = nextId++; AssignEntryIds(row); }
+                foreach (var row in f.Rows)
+                {
+                    if (PkOf(row, f.PkField) == 0) row[f.PkField] = nextId++;
+                    AssignEntryIds(row); // entries without FEntryID get one, also in rows that bring their own id
+                }
         }
 
         static IEnumerable<long> IdValues(JObject row, string pk) =>

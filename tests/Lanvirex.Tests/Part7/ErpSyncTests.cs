@@ -32,6 +32,15 @@ public class ErpSyncTests : IClassFixture<AppFactory>
             """);
         File.WriteAllText(Path.Combine(folder, "ORG_Organizations.json"), """{"PkFieldName": "FORGID", "Rows": [{"FORGID": 3001, "FNumber": "100", "FName": "总部"}]}""");
         File.WriteAllText(Path.Combine(folder, "BD_STOCK.json"), """{"PkFieldName": "FStockId", "Rows": [{"FStockId": 4001, "FNumber": "CK01", "FName": "原料仓", "FUseOrgId": {"FNumber": "100"}}]}""");
+        File.WriteAllText(Path.Combine(folder, "BD_Supplier.json"), """{"PkFieldName": "FSupplierId", "Rows": [{"FSupplierId": 5001, "FNumber": "S001", "FName": "供应商"}]}""");
+        // a purchase order of two lines (entry ids given by the ERP), a count bill and its scheme (a material range)
+        File.WriteAllText(Path.Combine(folder, "PUR_PurchaseOrder.json"), """
+            [{"FID": 6001, "FBillNo": "PO001", "FDate": "2026-12-01", "FSupplierId": {"FNumber": "S001"}, "FReceiveOrgId": {"FNumber": "100"}, "FBillTypeID": "x",
+              "FPOOrderEntry": [{"FMaterialId": {"FNumber": "M001"}, "FStockQty": 3, "FStockUnitID": {"FNumber": "Pcs"}},
+                                {"FMaterialId": {"FNumber": "M002"}, "FStockQty": 4, "FStockUnitID": {"FNumber": "kg"}}]}]
+            """);
+        File.WriteAllText(Path.Combine(folder, "STK_StockCountInput.json"), """[{"FID": 7001, "FBillNo": "PD001", "FSchemeId": 7101}]""");
+        File.WriteAllText(Path.Combine(folder, "STK_StockCountScheme.json"), """[{"FID": 7101, "FBillNo": "FA001", "FMaterialId": {"FNumber": "M001"}, "FMaterialIdTo": {"FNumber": "M002"}}]""");
         K3CloudStore.DataFolder = folder;
     }
 
@@ -56,6 +65,12 @@ public class ErpSyncTests : IClassFixture<AppFactory>
             await AddPullSetting("BdMaterial", "BD_MATERIAL", Entry("Number", "FNumber"), Entry("Name", "FName"), Entry("EsId", "FMATERIALID"),
                 Entry("UnitId", "FBaseUnitId.FNumber AS FUnitNumber", refSetting: "BdUnit"));
             await AddPullSetting("BdWarehouse", "ORG_Organizations", Entry("Number", "FNumber"), Entry("Name", "FName"), Entry("EsNumber", "FNumber"), Entry("", "FForbidStatus"));
+            await AddPullSetting("BdOwner", "ORG_Organizations", Entry("Number", "FNumber"), Entry("Name", "FName"), Entry("EsNumber", "FNumber"), Entry("", "FForbidStatus"));
+            await AddPullSetting("BdSupplier", "BD_Supplier", Entry("Number", "FNumber"), Entry("Name", "FName"), Entry("EsNumber", "FNumber"), Entry("", "FForbidStatus"));
+            await AddPullSetting("BdDepartment", "BD_Department", Entry("Number", "FNumber"), Entry("Name", "FName"), Entry("EsId", "FID"), Entry("", "FForbidStatus"),
+                Entry("", "FUseOrgId.FNumber AS FUseOrgIdNumber"));
+            await AddPullSetting("NewPurPurchaseOrder", "PUR_PurchaseOrder");
+            await AddPullSetting("StkStockCountInputPull", "STK_StockCountInput", Entry("EsBillNo", "FBillNo"), Entry("", "FSchemeId"));
             await AddPullSetting("BdWhArea", "BD_STOCK", Entry("Number", "FNumber"), Entry("Name", "FName"), Entry("EsId", "FID"), Entry("", "FForbidStatus"),
                 Entry("", "FUseOrgId.FNumber AS FUseOrgIdNumber"));
         }
@@ -130,6 +145,34 @@ public class ErpSyncTests : IClassFixture<AppFactory>
 
         Db.Updateable<EsSyncPushSetting>().SetColumns(u => u.EsBizKey == "STK_MISCELLANEOUS").Where(u => u.Id == setting.Id).ExecuteCommand();
         Assert.Contains("推送成功", (await Sync("push", "StkMiscellaneousPush", billNo)).Result.ToString());
+    }
+
+    /// <summary>A purchase order arrives as an inbound notice, one line per ERP line, its references resolved; pulled again it is updated.</summary>
+    [Fact]
+    public async Task PurchaseOrderPullMakesANoticeOfEveryLine()
+    {
+        await Setup();
+        Assert.True((await Sync("pull", "BdMaterial")).Ok);
+        var r = await Sync("pull", "NewPurPurchaseOrder");
+        Assert.True(r.Ok, r.ToString());
+        var notice = Db.Queryable<StkInNotice>().Includes(u => u.Entries).First(u => u.EsBillNo == "PO001");
+        Assert.Equal(("CGDD", Db.Queryable<BdSupplier>().First(u => u.EsNumber == "S001").Id), (notice.BillType, notice.SupplierId.Value));
+        Assert.Equal([3m, 4m], notice.Entries.OrderBy(u => u.Seq).Select(u => u.Qty));
+        Assert.Equal(2, notice.Entries.Select(u => u.EsEntryId).Distinct().Count());
+        Assert.Contains("PO001 拉取完成[更新]", (await Sync("pull", "NewPurPurchaseOrder")).Result.ToString());
+    }
+
+    /// <summary>A pulled count bill takes the materials of its ERP scheme's range as its limits.</summary>
+    [Fact]
+    public async Task StockCountPullTakesTheSchemeMaterialRange()
+    {
+        await Setup();
+        Assert.True((await Sync("pull", "BdMaterial")).Ok);
+        var r = await Sync("pull", "StkStockCountInputPull");
+        Assert.True(r.Ok, r.ToString());
+        var count = Db.Queryable<StkStockCount>().First(u => u.EsBillNo == "PD001");
+        var materials = Db.Queryable<StkStockCountMaterialEntry>().Where(u => u.Id == count.Id).ToList().Select(u => u.MaterialId);
+        Assert.Equal(Db.Queryable<BdMaterial>().Where(u => u.EsNumber == "M001" || u.EsNumber == "M002").ToList().Select(u => u.Id).Order(), materials.Order());
     }
 
     [Fact]

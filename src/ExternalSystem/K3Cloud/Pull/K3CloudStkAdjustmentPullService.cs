@@ -48,6 +48,16 @@ public abstract class K3CloudStkAdjustmentPullService : K3CloudBasePullService<S
         localObject.BillType = GetBillTypeNumber(esBillRows[0]);
     }
 
+    /// <summary>
+    /// 明细只有库区时取库区的默认库位（盘盈、盘亏单不带仓位）
+    /// </summary>
+    protected override async Task OnLocalDetailObjectMapped(StkAdjustmentEntry localDetailObject, Dictionary<string, object> esBillRow)
+    {
+        await base.OnLocalDetailObjectMapped(localDetailObject, esBillRow);
+        if (localDetailObject.WhLocId == 0 && localDetailObject.WhAreaId != 0)
+            localDetailObject.WhLocId = GetOrCreateWhLoc("", await Rep.Context.Queryable<BdWhArea>().FirstAsync(u => u.Id == localDetailObject.WhAreaId)).Id;
+    }
+
     protected override async Task OnLocalObjectSaved(StkAdjustment localObject, List<Dictionary<string, object>> esBillRows)
     {
         await base.OnLocalObjectSaved(localObject, esBillRows);
