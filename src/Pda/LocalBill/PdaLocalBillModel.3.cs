@@ -216,6 +216,8 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
         }
 
         var qty = modifyQty ?? inPutPdaBarcode.Barcode.Qty;
+        // A check only: the shares are kept apart, ScanBarcode records the barcode on the bill.
+        var detailIncludeBarcodes = new Dictionary<string, List<PdaLocalBillIncludeBarcode>>();
         try
         {
             var leftCalcQty = qty;
@@ -249,12 +251,12 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
 
                 pdaBarcode.BarcodeIncludeDetails.Add(detail);
                 // Creates the per-line barcode list on first use.
-                if (!billData.DetailIncludeBarcodes.ContainsKey(detail.DetailId))
+                if (!detailIncludeBarcodes.ContainsKey(detail.DetailId))
                 {
-                    billData.DetailIncludeBarcodes.Add(detail.DetailId, new List<PdaLocalBillIncludeBarcode>());
+                    detailIncludeBarcodes.Add(detail.DetailId, new List<PdaLocalBillIncludeBarcode>());
                 }
 
-                billData.DetailIncludeBarcodes[detail.DetailId]
+                detailIncludeBarcodes[detail.DetailId]
                     .Add(new PdaLocalBillIncludeBarcode(inPutPdaBarcode, minQty));
 
                 info.Infos.Add(new PdaLocalBillMatchingDetailInfo(detail, minQty));
@@ -271,9 +273,9 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                     // line.
                     info.Infos.Add(new PdaLocalBillMatchingDetailInfo(matchingDetails[^1], leftCalcQty));
                     var lastMatching = matchingDetails[^1];
-                    if (!billData.DetailIncludeBarcodes.ContainsKey(lastMatching.DetailId))
-                        billData.DetailIncludeBarcodes.Add(lastMatching.DetailId, new List<PdaLocalBillIncludeBarcode>());
-                    billData.DetailIncludeBarcodes[lastMatching.DetailId]
+                    if (!detailIncludeBarcodes.ContainsKey(lastMatching.DetailId))
+                        detailIncludeBarcodes.Add(lastMatching.DetailId, new List<PdaLocalBillIncludeBarcode>());
+                    detailIncludeBarcodes[lastMatching.DetailId]
                         .Add(new PdaLocalBillIncludeBarcode(inPutPdaBarcode, leftCalcQty));
                 }
                 else
@@ -282,7 +284,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                     // DetailIncludeBarcodes list already exists from the loop.
                     var lastMatching = info.Infos[^1];
                     lastMatching.Qty += leftCalcQty;
-                    billData.DetailIncludeBarcodes[lastMatching.Detail.DetailId]
+                    detailIncludeBarcodes[lastMatching.Detail.DetailId]
                         .Add(new PdaLocalBillIncludeBarcode(inPutPdaBarcode, leftCalcQty));
                 }
 
@@ -294,7 +296,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
         }
         catch (Exception ex)
         {
-            // Usable stays false. Shares recorded before the failure are kept in billData and
+            // Usable stays false. Shares recorded before the failure are kept in
             // info.Infos.
             info.Msg = "匹配发生异常";
             Console.WriteLine($" {DateTime.Now}------匹配发生异常:{ex.Message}");
