@@ -160,7 +160,7 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
         var package = await GetPackageAsync(input.PackageId);
         var barcodes = await BarcodeRep.GetListAsync(u => input.BarcodeIds.Contains(u.Id));
         var bdBarcodes = await BdBarcodeRep.AsQueryable().Includes(u => u.Material).Where(u => input.BarcodeIds.Contains(u.Id)).ToListAsync();
-        if (barcodes.Count + bdBarcodes.Count == 0)
+        if (input.BarcodeIds.Count > 0 && barcodes.Count + bdBarcodes.Count == 0)
             throw Oops.Bah(BarErrorCode.BarBarcode1000, nameof(input.BarcodeIds));
         var opTranId = YitIdHelper.NextId();
         if (input.MethodType == BarcodeBindMethodType.Out)
@@ -187,14 +187,15 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
     }
 
     /// <summary>
-    /// 包装装入托盘（MethodType 为 Out 时取出）
+    /// 包装装入托盘（MethodType 为 Out 时取出）；Id 为条码时装入的是它所在的包装
     /// </summary>
     [HttpPost("bindPallet")]
     [UnitOfWork]
     public async Task BindPalletAsync(BarPackageBindBarcodeInput input)
     {
         var pallet = await GetPackageAsync(input.PackageId);
-        var packages = await Rep.GetListAsync(u => input.BarcodeIds.Contains(u.Id));
+        var boxIds = await BarcodeRep.AsQueryable().Where(u => input.BarcodeIds.Contains(u.Id) && u.ParentPackageId > 0).Select(u => u.ParentPackageId).ToListAsync();
+        var packages = await Rep.GetListAsync(u => input.BarcodeIds.Contains(u.Id) || boxIds.Contains(u.Id));
         var isOut = input.MethodType == BarcodeBindMethodType.Out;
         foreach (var package in packages)
         {

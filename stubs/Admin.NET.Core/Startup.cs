@@ -15,6 +15,9 @@ namespace Admin.NET.Core;
 [AppStartup(int.MaxValue)]
 public class Startup : AppStartup
 {
+    // A copied row (Dictionary to Dictionary, e.g. ERP query rows) keeps its keys as they are ("FLot_Text"); set once, before any mapping.
+    static Startup() => TypeAdapterConfig.GlobalSettings.ForType<Dictionary<string, object>, Dictionary<string, object>>().NameMatchingStrategy(NameMatchingStrategy.Exact);
+
     public void ConfigureServices(IServiceCollection services)
     {
         // Mapping by name ignores the naming convention, so camelCase request keys (JObject.Adapt<T>()) fill PascalCase members.

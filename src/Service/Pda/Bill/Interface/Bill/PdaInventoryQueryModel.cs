@@ -50,7 +50,7 @@ public abstract class PdaInventoryQueryModel : PdaModelBillBase<PdaInventoryQuer
 
     private (PdaColumn, IPdaBasicLookupModel) SourceLookup(string lookupKey)
     {
-        var column = ((IPdaInventorySchema)BillSchema).SourceCells.FirstOrDefault(r => r.Type == "lookup" && r.Lookup?.LookupDataKey == lookupKey)
+        var column = (BillSchema as IPdaInventorySchema)?.SourceCells.FirstOrDefault(r => r.Type == "lookup" && r.Lookup?.LookupDataKey == lookupKey)
                      ?? throw Oops.Bah(L.Text["没有找到指定Lookup[{0}]", lookupKey]);
         var lookupModel = PdaCacheService.GetPdaBasicModel(column.Lookup.LookupKey);
         if (lookupModel is IPdaInventoryQueryBasicLookupModel inventoryLookup) inventoryLookup.ModelKey = Key;

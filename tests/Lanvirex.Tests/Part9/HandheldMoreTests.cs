@@ -1,0 +1,137 @@
+using Admin.NET.Core;
+using Kingdee.CDP.WebApi.SDK.Core;
+using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
+using Lanvirex.Tests.Part4;
+using Xunit;
+
+namespace Lanvirex.Tests.Part9;
+
+/// <summary>The rest of the handheld: pallets of boxes, three-in-one boxing and its unpacking, tool transfer, ERP stock queries.</summary>
+public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    private static BarPackage Box(Pda9 pda, string material, params decimal[] qtys)
+    {
+        var box = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("C"), ParentPackageId = 0, MaterialNumber = material, Qty = qtys.Sum() });
+        foreach (var qty in qtys)
+            pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = material, MaterialNumber = material, Qty = qty, ParentPackageId = box.Id, Status = BarcodeStatus.Init });
+        return box;
+    }
+
+    [Fact]
+    public async Task BoxesOfThePalletMaterialFillThePallet()
+    {
+        var pda = new Pda9(app, "PalletEx");
+        var pallet = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 5000 });
+        var (box1, box2, other) = (Box(pda, "PM1", 2), Box(pda, "PM1", 1, 2), Box(pda, "PM2", 1));
+        await pda.Open();
+        await pda.Scan(pallet.PackageBarcode);
+        Assert.Contains("与托物料不符", (await pda.Scan(other.PackageBarcode)).Message);
+        await pda.Scan(box1.PackageBarcode);
+        Assert.Contains("提交的箱码数不等于托内固定数", (await pda.Submit()).Message);
+        await pda.Scan(box2.PackageBarcode);
+
+        var submit = await pda.Submit();
+        Assert.True(submit.Ok, submit.ToString());
+        var onPallet = pda.Db.Queryable<BarPackage>().Where(r => r.ParentPackageId == pallet.Id).Select(r => r.PackageBarcode).ToList();
+        Assert.Equal(new[] { box1.PackageBarcode, box2.PackageBarcode }.Order(), onPallet.Order());
+    }
+
+    [Fact]
+    public async Task ThreeInOneBoxIsFilledByTheErpBoxQtyThenUnpacked()
+    {
+        var pda = new Pda9(app, "PackageAlnedor");
+        var prefix = Pda9.Code("A")[..6];
+        var rule = pda.Insert(new SysCodeRule { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Number = prefix, Name = "外箱" + prefix, EntityName = "BarPackage" });
+        pda.Insert(new SysCodeRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, ElementType = ElementType.Const, ElementValue = prefix });
+        pda.Insert(new SysCodeRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 2, ElementType = ElementType.Serial, Length = 3 });
+        pda.Insert(new SysReportTemplate { Number = prefix, Name = "一码到底" + prefix, FuncKey = "/proj/ProjAlnedorBarPackage/一码到底/一码到底" });
+        var folder = Directory.CreateTempSubdirectory("lanvirex-k3-").FullName;
+        File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), $$"""
+            {"PkFieldName":"FMATERIALID","Rows":[{"FMATERIALID":9001,"FNumber":"ALN01","F_asdf_Integer1":3000,"F_asdf_Text_dvn":"外箱{{prefix}}","F_asdf_Text_w5c":"一码到底{{prefix}}","F_asdf_Combo_apv":"0","F_asdf_Combo_qtr1":"0","F_asdf_Combo_qtr2":"0"}]}
+            """);
+        K3CloudStore.DataFolder = folder;
+        BarBarcode Label(string material, decimal qty) => pda.Insert(new BarBarcode { Barcode = Pda9.Code("L"), MaterialId = material, MaterialNumber = material, Qty = qty, Status = BarcodeStatus.Init, Ex3 = "三码" });
+        var (b1, b2, other) = (Label("ALN01", 1), Label("ALN01", 2), Label("ALN02", 1));
+
+        await pda.Open();
+        await pda.Scan(b1.Barcode);
+        Assert.Contains("扫描条码与已扫物料不一致", (await pda.Scan(other.Barcode)).Message);
+        var full = await pda.Scan(b2.Barcode);
+        Assert.True(full.Ok, full.ToString());
+        var box = pda.Db.Queryable<BarPackage>().First(r => r.PackageBarcode == prefix + "001");
+        Assert.Equal("三码合一装箱", box.Memo);
+        Assert.Equal(2, pda.Db.Queryable<BarBarcode>().Count(r => r.ParentPackageId == box.Id));
+
+        var un = new Pda9(app, "UnAlnedorPackage");
+        await un.Open();
+        Assert.Contains("三码合一", (await un.Scan(Box(un, "PM1", 1).PackageBarcode)).Message);
+        await un.Scan(box.PackageBarcode);
+        await un.Field("DelBarcode", $"{b1.Id}");
+        var submit = await un.Submit();
+        Assert.True(submit.Ok, submit.ToString());
+        Assert.Equal(("三码", null), (pda.Db.Queryable<BarBarcode>().First(r => r.Id == b1.Id).Ex3, pda.Db.Queryable<BarBarcode>().First(r => r.Id == b2.Id).Ex3));
+    }
+
+    [Fact]
+    public async Task ToolsInStockAreTransferredToTheScannedLocation()
+    {
+        var d = new StockData(app);
+        const long roleId = 1300000000102, userId = 1300000000111;
+        if (!d.Db.Queryable<SysUserRole>().Any(u => u.UserId == userId && u.RoleId == roleId))
+            d.Add(new SysUserRole { UserId = userId, RoleId = roleId });
+        await app.PostAsync("stkRoleWhArea/saveRoleWhArea", new { roleId, warehouseIds = new[] { d.Warehouse }, whAreaIds = new[] { d.Area, d.Area2 } });
+        if (!d.Db.Queryable<SysCodeRule>().Any(u => u.Number == "PrdCutterTransfer_BillNo"))
+        {
+            var ruleId = d.Add(new SysCodeRule { Number = "PrdCutterTransfer_BillNo", Name = "刀具调拨", EntityName = "PrdCutterTransfer" });
+            d.Db.Insertable(new SysCodeRuleEntry { Id = ruleId, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, ElementType = ElementType.Serial, Length = 4 }).ExecuteCommand();
+        }
+        var tools = new[] { Pda9.Code("T"), Pda9.Code("T"), Pda9.Code("T") }.Select(n => d.Add(new EngCutter { Number = n, Name = "铣刀", WhAreaId = d.Area, WhLocId = d.Loc })).ToList();
+        d.Db.Updateable<EngCutter>().SetColumns(r => new EngCutter { WhAreaId = null, WhLocId = null }).Where(r => r.Id == tools[2]).ExecuteCommand();
+        string Number(long id) => d.Db.Queryable<EngCutter>().First(r => r.Id == id).Number;
+        var area2 = d.Db.Queryable<BdWhArea>().First(r => r.Id == d.Area2);
+        var loc2 = d.Db.Queryable<BdWhLoc>().First(r => r.Id == d.Loc2);
+
+        var pda = new Pda9(app, "CutterTransfer");
+        await pda.Open();
+        await pda.Scan($"CK{area2.Number}|CW{loc2.Number}");
+        Assert.Contains("不在库", (await pda.Scan(Number(tools[2]))).Message);
+        await pda.Scan(Number(tools[0]));
+        await pda.Scan(Number(tools[1]));
+        Assert.Contains("仓管员", (await pda.Submit()).Message);
+        await pda.Select("head.Employee", $"{d.Add(new BdEmployee { Number = Pda9.Code("E"), Name = "李四" })}");
+
+        var submit = await pda.Submit();
+        Assert.True(submit.Ok, submit.ToString());
+        Assert.All(tools[..2], id => Assert.Equal(d.Loc2, d.Db.Queryable<EngCutter>().First(r => r.Id == id).WhLocId));
+    }
+
+    [Fact]
+    public async Task CloudStockQueryPagesTheErpStockOfThePickedOrganisation()
+    {
+        var folder = Directory.CreateTempSubdirectory("lanvirex-k3-").FullName;
+        File.WriteAllText(Path.Combine(folder, "ORG_Organizations.json"), """{"PkFieldName":"FOrgID","Rows":[{"FOrgID":1,"FNumber":"100","FName":"总公司"}]}""");
+        File.WriteAllText(Path.Combine(folder, "STK_Inventory.json"), """
+            {"Rows":[{"FID":801,"FMaterialId":{"FMasterId":5001,"FNumber":"WL001","FName":"螺丝","FSpecification":"M6"},"FLot":{"FNumber":"L01"},"FProduceDate":"2026-01-05","FStockUnitId":{"FName":"个"},"FQty":12.5,"FBaseQty":12.5,"FStockId":{"FNumber":"CK01","FName":"原料仓"},"FStockOrgId":{"FNumber":"100"}},
+                     {"FID":802,"FMaterialId":{"FMasterId":5002,"FNumber":"WL002","FName":"螺母","FSpecification":"M6"},"FLot":{"FNumber":"L01"},"FProduceDate":"2026-01-05","FStockUnitId":{"FName":"个"},"FQty":3,"FBaseQty":3,"FStockId":{"FNumber":"CK01","FName":"原料仓"},"FStockOrgId":{"FNumber":"100"}}]}
+            """);
+        K3CloudStore.DataFolder = folder;
+        var pda = new Pda9(app, "PdaCloudInventoryQueryModel");
+        await pda.Open();
+        Assert.Contains("没有找到指定Lookup", (await pda.Select("sources.Nope", "1")).Message);
+        var org = await pda.Select("sources.org", "1");
+        Assert.Equal("[100]总公司", (string)org.Result["sourceCells"]["Org"]);
+
+        var found = await pda.Select("sourceSearch", "");
+        Assert.True(found.Ok, found.ToString());
+        Assert.Equal(["12.5 个", "3 个"], found.Result["sources"].AsArray().Select(r => (string)r["subValue"]));
+    }
+
+    [Fact]
+    public async Task WiseStockQueryOpensButRefusesItsLookups()
+    {
+        var pda = new Pda9(app, "PdaWiseInventoryQueryModel");
+        await pda.Open();
+        Assert.Contains("没有找到指定Lookup", (await pda.Lookup("sources.Material", "WL")).Message);
+    }
+}
