@@ -1,6 +1,7 @@
 using Admin.NET.Core;
 using Kingdee.CDP.WebApi.SDK.Core;
 using Lanvirex.Core.Entity;
+using Lanvirex.Core.Entity.Prd;
 using Lanvirex.Core.Enum;
 using Lanvirex.Tests.Part4;
 using Xunit;
@@ -16,6 +17,13 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
         foreach (var qty in qtys)
             pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = material, MaterialNumber = material, Qty = qty, ParentPackageId = box.Id, Status = BarcodeStatus.Init });
         return box;
+    }
+
+    private static void BillNoRule(Pda9 pda, string entity)
+    {
+        if (pda.Db.Queryable<SysCodeRule>().Any(u => u.Number == entity + "_BillNo")) return;
+        var rule = pda.Insert(new SysCodeRule { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Number = entity + "_BillNo", Name = entity, EntityName = entity });
+        pda.Insert(new SysCodeRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, ElementType = ElementType.Serial, Length = 4 });
     }
 
     [Fact]
@@ -81,11 +89,7 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
         if (!d.Db.Queryable<SysUserRole>().Any(u => u.UserId == userId && u.RoleId == roleId))
             d.Add(new SysUserRole { UserId = userId, RoleId = roleId });
         await app.PostAsync("stkRoleWhArea/saveRoleWhArea", new { roleId, warehouseIds = new[] { d.Warehouse }, whAreaIds = new[] { d.Area, d.Area2 } });
-        if (!d.Db.Queryable<SysCodeRule>().Any(u => u.Number == "PrdCutterTransfer_BillNo"))
-        {
-            var ruleId = d.Add(new SysCodeRule { Number = "PrdCutterTransfer_BillNo", Name = "刀具调拨", EntityName = "PrdCutterTransfer" });
-            d.Db.Insertable(new SysCodeRuleEntry { Id = ruleId, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, ElementType = ElementType.Serial, Length = 4 }).ExecuteCommand();
-        }
+        BillNoRule(new Pda9(app, ""), "PrdCutterTransfer");
         var tools = new[] { Pda9.Code("T"), Pda9.Code("T"), Pda9.Code("T") }.Select(n => d.Add(new EngCutter { Number = n, Name = "铣刀", WhAreaId = d.Area, WhLocId = d.Loc })).ToList();
         d.Db.Updateable<EngCutter>().SetColumns(r => new EngCutter { WhAreaId = null, WhLocId = null }).Where(r => r.Id == tools[2]).ExecuteCommand();
         string Number(long id) => d.Db.Queryable<EngCutter>().First(r => r.Id == id).Number;
@@ -104,6 +108,35 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
         var submit = await pda.Submit();
         Assert.True(submit.Ok, submit.ToString());
         Assert.All(tools[..2], id => Assert.Equal(d.Loc2, d.Db.Queryable<EngCutter>().First(r => r.Id == id).WhLocId));
+    }
+
+    [Fact]
+    public async Task PartsOfTheRuleAreCheckedForAProductBarcode()
+    {
+        var pda = new Pda9(app, "PrdPartsVerification");
+        var (product, part1, part2) = (pda.Insert(new BdMaterial { Number = Pda9.Code("P"), Name = "整机" }), pda.Insert(new BdMaterial { Number = Pda9.Code("C"), Name = "电源" }), pda.Insert(new BdMaterial { Number = Pda9.Code("C"), Name = "线材" }));
+        var rule = pda.Insert(new PrdPartsVerificationRule { BillNo = Pda9.Code("R"), Name = "整机配件", ProductId = product.Id });
+        foreach (var (m, seq) in new[] { (part1, 1), (part2, 2) })
+            pda.Insert(new PrdPartsVerificationRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = seq, MaterialId = m.Id, Qty = 1 });
+        var sn = pda.Insert(new BdBarcode { Barcode = Pda9.Code("SN"), MaterialId = product.Id, Qty = 1 });
+        BarBarcode Part(BdMaterial m) => pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = $"{m.Id}", MaterialNumber = m.Number, Qty = 1 });
+        var (b1, b2) = (Part(part1), Part(part2));
+        BillNoRule(pda, "PrdPartsVerificationRecord");
+
+        var tranId = (long)(await app.PostAsync("pda/create?key=PrdPartsVerification")).Result["tranId"];
+        Task<Envelope> Pick(string code) => app.PostAsync("pda/selectLookupData", new { tranId, key = "PrdPartsVerification", lookupKey = "SourceInfo", valueKey = code, lookupDataKey = "SourceInfo" });
+        Task<Envelope> Scan(string code) => app.PostAsync("pda/scanBarcode", new { tranId, barcode = code });
+        Assert.Contains("条码不存在", (await Pick("NO-SN")).Message);
+        var picked = await Pick(sn.Barcode);
+        Assert.True(picked.Ok, picked.ToString());
+        await Scan(b1.Barcode);
+        Assert.Contains("配件还未核对完成", (await app.PostAsync("pda/submit", new { tranId, key = "PrdPartsVerification" })).Message);
+        await Scan(b2.Barcode);
+
+        var submit = await app.PostAsync("pda/submit", new { tranId, key = "PrdPartsVerification" });
+        Assert.True(submit.Ok, submit.ToString());
+        var record = pda.Db.Queryable<PrdPartsVerificationRecord>().First(r => r.BarcodeId == sn.Id);
+        Assert.Equal(2, pda.Db.Queryable<PrdPartsVerificationBarcodeRecord>().Count(r => r.Id == record.Id));
     }
 
     [Fact]
