@@ -140,6 +140,39 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task WorkOrderOperationIsSentOutThenReceivedBack()
+    {
+        var dis = new Pda9(app, "PdaPrdOutSrcDisModel");
+        foreach (var entity in new[] { "PrdOperOutSrc", "PrdOperOutSrcRec" }) BillNoRule(dis, entity);
+        var product = dis.Insert(new BdMaterial { Number = Pda9.Code("P"), Name = "壳体", GrossWeight = 2 });
+        var oper = dis.Insert(new EngOper { Number = Pda9.Code("O"), Name = "电镀" });
+        var supplier = dis.Insert(new BdSupplier { Number = Pda9.Code("S"), Name = "外协厂" });
+        var mi = dis.Insert(new PrdMi { BillNo = Pda9.Code("MI"), MaterialId = product.Id, Qty = 10, Date = DateTime.Today });
+        var entry = dis.Insert(new PrdMiEntry { Id = mi.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, OperNo = 10, OperId = oper.Id, IsOutSrc = true, OperQty = 10, DispatchQty = 10 });
+        var dispatch = dis.Insert(new PrdDispatch { BillNo = Pda9.Code("PG"), MiId = mi.Id, MiEntryId = entry.EntryId, MaterialId = product.Id, OperNo = 10, OperId = oper.Id, OperQty = 10, DispatchQty = 10, IsOutSrc = true });
+
+        await dis.Open();
+        Assert.Contains("没有找到制令单号", (await dis.Scan("NO-MI")).Message);
+        await dis.Scan(mi.BillNo);
+        Assert.Contains("数量不能大于可派工数量", (await dis.Field("details.[0].execQty", "11")).Message);
+        await dis.Field("details.[0].execQty", "4");
+        Assert.Contains("请选择供应商", (await dis.Submit()).Message);
+        await dis.Select("head.supplier", $"{supplier.Id}");
+        var sent = await dis.Submit();
+        Assert.True(sent.Ok, sent.ToString());
+        var outSrc = dis.Db.Queryable<PrdOperOutSrcEntry>().First(r => r.DispatchId == dispatch.Id);
+        Assert.Equal(4, outSrc.Qty);
+
+        var rec = new Pda9(app, "PdaPrdOutSrcRecModel");
+        await rec.Open();
+        await rec.Scan(dis.Db.Queryable<PrdOperOutSrc>().First(r => r.Id == outSrc.Id).BillNo);
+        await rec.Field("details.[0].execQty", "3");
+        var received = await rec.Submit();
+        Assert.True(received.Ok, received.ToString());
+        Assert.Equal(3, dis.Db.Queryable<PrdOperOutSrcRecEntry>().First(r => r.SrcBillEntryId == outSrc.EntryId).Qty);
+    }
+
+    [Fact]
     public async Task CloudStockQueryPagesTheErpStockOfThePickedOrganisation()
     {
         var folder = Directory.CreateTempSubdirectory("lanvirex-k3-").FullName;
