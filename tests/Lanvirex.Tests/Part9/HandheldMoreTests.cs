@@ -181,12 +181,15 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
             {"Rows":[{"FID":801,"FMaterialId":{"FMasterId":5001,"FNumber":"WL001","FName":"螺丝","FSpecification":"M6"},"FLot":{"FNumber":"L01"},"FProduceDate":"2026-01-05","FStockUnitId":{"FName":"个"},"FQty":12.5,"FBaseQty":12.5,"FStockId":{"FNumber":"CK01","FName":"原料仓"},"FStockOrgId":{"FNumber":"100"}},
                      {"FID":802,"FMaterialId":{"FMasterId":5002,"FNumber":"WL002","FName":"螺母","FSpecification":"M6"},"FLot":{"FNumber":"L01"},"FProduceDate":"2026-01-05","FStockUnitId":{"FName":"个"},"FQty":3,"FBaseQty":3,"FStockId":{"FNumber":"CK01","FName":"原料仓"},"FStockOrgId":{"FNumber":"100"}}]}
             """);
+        File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), """{"PkFieldName":"FMATERIALID","Rows":[{"FMATERIALID":5001,"FNumber":"WL001","FName":"螺丝"}]}""");
         K3CloudStore.DataFolder = folder;
         var pda = new Pda9(app, "PdaCloudInventoryQueryModel");
         await pda.Open();
         Assert.Contains("没有找到指定Lookup", (await pda.Select("sources.Nope", "1")).Message);
         var org = await pda.Select("sources.org", "1");
         Assert.Equal("[100]总公司", (string)org.Result["sourceCells"]["Org"]);
+        Assert.Equal("WL001", (string)(await pda.Lookup("sources.Material", "WL")).Result[0]["title"]);
+        Assert.Equal("[WL001]螺丝", (string)(await pda.Select("sources.Material", "5001")).Result["sourceCells"]["Material"]);
 
         var found = await pda.Select("sourceSearch", "");
         Assert.True(found.Ok, found.ToString());
