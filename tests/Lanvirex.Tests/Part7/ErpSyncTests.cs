@@ -175,6 +175,29 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         Assert.Equal(Db.Queryable<BdMaterial>().Where(u => u.EsNumber == "M001" || u.EsNumber == "M002").ToList().Select(u => u.Id).Order(), materials.Order());
     }
 
+    /// <summary>A feed bill made from an out notice is pushed only once the notice is closed and handed over, with the notice's lines.</summary>
+    [Fact]
+    public async Task FeedPushWaitsForTheClosedNotice()
+    {
+        await Setup();
+        var r = await app.PostAsync("esSyncPushSetting/add", new JsonObject
+        { ["number"] = "PrdFeedMtrlPush", ["esType"] = "K3Cloud", ["esBizKey"] = "PRD_FeedMtrl",
+          ["entries"] = new JsonArray(Map("FDate", "Bill.Date"), Map("[FEntity].FActualQty", "OutNoticeEntry.OutQty")) });
+        Assert.True(r.Ok, r.ToString());
+        long noticeId = Yitter.IdGenerator.YitIdHelper.NextId(), id = noticeId + 10;
+        Db.Insertable(new StkOutNotice { Id = noticeId, BillNo = "TZ" + noticeId, BillType = "SCBLTZD", DocumentStatus = DocumentStatus.Approved }).ExecuteCommand();
+        Db.Insertable(new StkOutNoticeEntry { EntryId = noticeId + 1, Id = noticeId, Seq = 1, Qty = 5, OutQty = 5, HandoverQty = 5 }).ExecuteCommand();
+        Db.Insertable(new StkOutStock { Id = id, BillNo = "BL" + id, BillType = "SCBLD", Date = DateTime.Today, DocumentStatus = DocumentStatus.Approved, ApproveTime = DateTime.Now }).ExecuteCommand();
+        Db.Insertable(new StkOutStockEntry { EntryId = id + 1, Id = id, Seq = 1, Qty = 5, SrcBillKey = nameof(StkOutNotice), SrcBillId = noticeId, SrcBillNo = "TZ" + noticeId }).ExecuteCommand();
+
+        Assert.Contains("没有需要推送的数据", (await Sync("push", "PrdFeedMtrlPush", "BL" + id)).Result.ToString());
+        Db.Updateable<StkOutNotice>().SetColumns(u => u.Status == StkOutNoticeStatus.ManualClose).Where(u => u.Id == noticeId).ExecuteCommand();
+        Assert.Contains($"BL{id} 推送成功", (await Sync("push", "PrdFeedMtrlPush", "BL" + id)).Result.ToString());
+        var bill = Db.Queryable<StkOutStock>().First(u => u.Id == id);
+        Assert.Equal(PushFlag.Full, bill.PushFlag);
+        Assert.Equal(5m, (decimal)K3CloudStore.Shared.View("PRD_FeedMtrl", new() { ["Number"] = bill.EsBillNo }).SelectToken("Result.Result.FEntity[0].FActualQty"));
+    }
+
     [Fact]
     public async Task UnknownServiceMissingArgumentAndDuplicateSettingAreRefused()
     {
