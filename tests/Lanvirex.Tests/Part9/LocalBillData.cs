@@ -18,7 +18,8 @@ public sealed class LocalBillData
         D = new StockData(app);
         // source bill types and the target bill type each one turns into
         foreach (var (entity, number, next, nextNumber) in new[] { ("StkInNotice", "QTRKD", "StkInStock", "QTRK"), ("StkOutNotice", "QTCKD", "StkOutStock", "QTCK"),
-                     ("StkInNotice", "SLTZD", "StkReceive", "SHD"), ("StkReceive", "SHD", "StkInStock", "QTRK"), ("StkTask", "DBSQD", "StkTransfer", "DBD") })
+                     ("StkInNotice", "SLTZD", "StkReceive", "SHD"), ("StkReceive", "SHD", "StkInStock", "QTRK"), ("StkTask", "DBSQD", "StkTransfer", "DBD"),
+                     ("StkTransferNotice", "DBTZ", "StkTransfer", "DBD"), ("StkInNotice", "QTRKD", "StkInNotice", "QTRKD") })
         {
             var type = D.Db.Queryable<StkBillType>().First(u => u.EntityName == entity && u.Number == number);
             var typeId = type?.Id ?? D.Add(new StkBillType { EntityName = entity, Number = number, Name = number });

@@ -1,5 +1,6 @@
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
+using Lanvirex.Tests.Part4;
 using Xunit;
 
 namespace Lanvirex.Tests.Part9;
@@ -32,5 +33,87 @@ public class LocalBillMoreTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True(submit.Ok, submit.ToString());
         var lines = d.Db.Queryable<StkInStockEntry>().Where(u => u.SrcBillId == receiptId).ToList();
         Assert.Equal([(d.Material, 10m), (d.Material2, 5m)], lines.OrderBy(u => u.Seq).Select(u => (u.MaterialId, u.Qty)));
+    }
+
+    [Fact]
+    public async Task TransferNoticeBarcodesBecomeATransfer()
+    {
+        const string key = "StkTransferNotice_StkTransfer";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var noticeId = await StockData.AddBill(app, "stkTransferNotice", new
+        {
+            billType = "DBTZ", date = DateTime.Today, warehouseId = d.Warehouse, destWarehouseId = d.Warehouse,
+            entries = new[] { (d.Material, 6m), (d.Material2, 3m) }.Select((u, i) => new { seq = i + 1, materialId = u.Item1, qty = u.Item2, unitId = d.Unit, ownerId = d.Owner,
+                srcWhAreaId = d.Area, srcWhLocId = d.Loc, destWhAreaId = d.Area2, destWhLocId = d.Loc2 }),
+        });
+        await StockData.Audit(app, "stkTransferNotice", noticeId);
+        var tranId = await LocalBillData.Open(app, key);
+        var source = await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{noticeId}");
+        Assert.True(source.Ok, source.ToString());
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        Assert.Contains("调入库区", (await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 6, d.Loc))).Message);
+        foreach (var (field, value) in new[] { ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}"), ("Note", "移库") })
+            Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
+        foreach (var (material, qty) in new[] { (d.Material, 6m), (d.Material2, 3m) })
+        {
+            var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(material, qty, d.Loc));
+            Assert.True(scan.Ok, scan.ToString());
+        }
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkTransferEntry>().Where(u => u.SrcBillId == noticeId).ToList();
+        Assert.Equal([(d.Material, 6m, d.Loc2), (d.Material2, 3m, d.Loc2)], lines.OrderBy(u => u.SrcBillEntrySeq).Select(u => (u.MaterialId, u.Qty, u.DestWhLocId)));
+    }
+
+    [Fact]
+    public async Task OutTaskBarcodesBecomeAnOutStock()
+    {
+        const string key = "StkTask_StkOutStock";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        // a picking task of an out-notice
+        var noticeId = await b.Notice(app, "stkOutNotice", "QTCKD", 4, 2);
+        var notice = d.Db.Queryable<StkOutNoticeEntry>().Where(u => u.Id == noticeId).OrderBy(u => u.Seq).ToList();
+        var taskId = d.Add(new StkTask { BillNo = "CK" + d.Material, Date = DateTime.Today, DocumentStatus = DocumentStatus.Approved, Status = StkTaskStatus.Unexec,
+            WarehouseId = d.Warehouse, SrcBillKey = "StkOutNotice", SrcBillId = noticeId, SrcBillNo = "CK1", SrcBillType = "QTCKD" });
+        d.Db.Insertable(notice.Select(u => new StkTaskEntry { Id = taskId, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = u.Seq, SrcBillEntryId = u.EntryId, SrcBillEntrySeq = u.Seq,
+            MaterialId = u.MaterialId, UnitId = d.Unit, OwnerId = d.Owner, SrcWhAreaId = d.Area, SrcWhLocId = d.Loc, DestWhAreaId = d.Area, DestWhLocId = d.Loc, Qty = u.Qty, RemainExecQty = u.Qty }).ToList()).ExecuteCommand();
+        var tranId = await LocalBillData.Open(app, key);
+        var source = await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{taskId}");
+        Assert.True(source.Ok, source.ToString());
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        foreach (var (material, qty) in new[] { (d.Material, 4m), (d.Material2, 2m) })
+        {
+            var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(material, qty, d.Loc));
+            Assert.True(scan.Ok, scan.ToString());
+        }
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkOutStockEntry>().Where(u => u.SrcTaskId == taskId).ToList();
+        Assert.Equal([(d.Material, 4m), (d.Material2, 2m)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty)));
+    }
+
+    [Fact]
+    public async Task NoticeBarcodesBecomeANewNotice()
+    {
+        const string key = "StkInNotice_StkInNotice";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        var noticeId = await b.Notice(app, "stkInNotice", "QTRKD", 10, 5);
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{noticeId}")).Ok);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        foreach (var (material, qty) in new[] { (d.Material, 7m), (d.Material2, 5m) })
+        {
+            var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(material, qty));
+            Assert.True(scan.Ok, scan.ToString());
+        }
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkInNoticeEntry>().Where(u => u.SrcBillId == noticeId).ToList();
+        Assert.Equal([(d.Material, 7m), (d.Material2, 5m)], lines.OrderBy(u => u.SrcBillEntrySeq).Select(u => (u.MaterialId, u.Qty)));
     }
 }
