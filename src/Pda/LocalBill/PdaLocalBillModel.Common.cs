@@ -172,6 +172,8 @@ namespace Lanvirex.Application.Pda.LocalBill
             // The target bill's warehouse is the handheld's login warehouse (header localwarehouse), as in SubmitSave.
             if (pdaData.ScanHead.WareHouseId == 0 && long.TryParse(GetWarehouseId(tranId), out var loginWarehouseId)) pdaData.ScanHead.WareHouseId = loginWarehouseId;
             var linkParam = GetLinkParam(tranId);
+            // GetSummaryDetails' empty check comes first: the models' GetBillType reads the first scanned line.
+            if (pdaData.ScanDetails.Count <= 0) { throw Oops.Bah(PdaErrorCode.Pda1022); }
             var summaryDetails = GetSummaryDetails(tranId, await GetBillType(tranId));
             // The summed scan quantity goes onto each summary's values before they are submitted, as in SubmitSave.
             foreach (var item in summaryDetails) item.Value.Values.ScanQty = item.Value.ScanQty;

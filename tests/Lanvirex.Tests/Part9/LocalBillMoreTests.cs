@@ -82,6 +82,7 @@ public class LocalBillMoreTests(AppFactory app) : IClassFixture<AppFactory>
         d.Db.Insertable(notice.Select(u => new StkTaskEntry { Id = taskId, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = u.Seq, SrcBillEntryId = u.EntryId, SrcBillEntrySeq = u.Seq,
             MaterialId = u.MaterialId, UnitId = d.Unit, OwnerId = d.Owner, SrcWhAreaId = d.Area, SrcWhLocId = d.Loc, DestWhAreaId = d.Area, DestWhLocId = d.Loc, Qty = u.Qty, RemainExecQty = u.Qty }).ToList()).ExecuteCommand();
         var tranId = await LocalBillData.Open(app, key);
+        Assert.Contains("Pda1022", (await LocalBillData.Submit(app, key, tranId)).Message);
         var source = await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{taskId}");
         Assert.True(source.Ok, source.ToString());
         Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
