@@ -55,6 +55,7 @@ public class K3CloudSalDeliveryNoticeService : K3CloudBaseService<K3CloudSalDeli
                 "FMaterialID.FName AS FMaterialIDName",
                 "FMaterialID.FSpecification AS FMaterialIDSpecification",
                 "FQty",
+                "FQty AS SourceQty",
                 "FUnitID",
                 "FUnitID.FNumber AS FUnitIDNumber",
                 "FUnitID.FName AS FUnitIDName",
@@ -67,6 +68,7 @@ public class K3CloudSalDeliveryNoticeService : K3CloudBaseService<K3CloudSalDeli
                 "FCustomerID",
                 "FCustomerID.FNumber AS FCustomerIDNumber",
                 "FCustomerID.FName AS FCustomerIDName",
+                "FCustomerID.FShortName AS FCustomerIDFShortName",
                 "FPRODUCEDATE AS FProduceDate",
                 "FEXPIRYDATE AS FExpiryDate",
                 "FDeliveryOrgID",
@@ -110,6 +112,12 @@ public class K3CloudSalDeliveryNoticeService : K3CloudBaseService<K3CloudSalDeli
                 qb.Filters.Add(new QueryFilter("FDeliveryOrgID.FNumber", QueryType.Contains, input.DeliveryOrgIdNumber));
             if (!string.IsNullOrWhiteSpace(input.DeliveryOrgIdName))
                 qb.Filters.Add(new QueryFilter("FDeliveryOrgID.FName", QueryType.Contains, input.DeliveryOrgIdName));
+            if (!string.IsNullOrWhiteSpace(input.FInterID))
+                qb.Filters.Add(new QueryFilter("FID", QueryType.Equals, input.FInterID));
+            if (!string.IsNullOrWhiteSpace(input.CustShortName))
+                qb.Filters.Add(new QueryFilter("FCustomerID.FShortName", QueryType.Equals, input.CustShortName));
+            if (input.InMaterialNumbers != null)
+                qb.Filters.Add(new QueryFilter("FMaterialID.FNumber", QueryType.StdIn, input.InMaterialNumbers));
             // GetOrderBy receives the field list so it can work from the selected fields; when it
             // returns null, the newest bills come first by FID descending.
             var order = GetOrderBy(input, qb.FieldKeys);

@@ -558,7 +558,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjAlnedorPackageView
                     .Where((t1, t2) => t2.FBillNo == pdaData.HeadInfo.FBillNo)
                     .Where((t1, t2) => t1.MaterialNumber == materialNumber)
                     .Where((t1, t2) => t2.Status == PackageStatus.Create)
-                    .Where((t1, t2) => t1.Status == BarStatusType.Create);
+                    .Where((t1, t2) => t1.Status == BarcodeStatus.Normal);
                     var _boxByBillsQty = boxByBills.Sum((t1, t2) => t1.UnitName == "K" ? t1.Qty * 1000 : t1.Qty);
 
                     // 扫描数量 + 新增箱码的数量 <= 总数
@@ -759,7 +759,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjAlnedorPackageView
 
             // 获取条码
             var bar = await ServiceProvider.GetService<SqlSugarRepository<BarBarcode>>()
-                .GetFirstAsync(r => r.Barcode == barcode && r.Status == BarStatusType.Create);
+                .GetFirstAsync(r => r.Barcode == barcode && r.Status == BarcodeStatus.Normal);
             if (bar != null)
             {
                 // 检查条码是否合法
@@ -857,7 +857,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjAlnedorPackageView
                     .Where((t1, t2) => t2.FBillNo == pdaData.HeadInfo.FBillNo)
                     .Where((t1, t2) => t1.MaterialNumber == materialNumber)
                     .Where((t1, t2) => t2.Status == PackageStatus.Create)
-                    .Where((t1, t2) => t1.Status == BarStatusType.Create);
+                    .Where((t1, t2) => t1.Status == BarcodeStatus.Normal);
             var _boxByBillsQty = boxByBills.Sum((t1, t2) => t1.UnitName == "K" ? t1.Qty * 1000 : t1.Qty);
 
             var _scanedQty = pdaData.Barcodes.Sum(r => r.UnitName == "K" ? r.Qty * 1000 : r.Qty);

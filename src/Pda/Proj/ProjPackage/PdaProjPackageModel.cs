@@ -596,7 +596,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
             var pdaData = GetPdaData(tranId);
             var barInDb = await App.GetService<SqlSugarRepository<BarBarcode>>(ServiceProvider)
                 .GetFirstAsync(r => r.Barcode == barcode &&
-                r.Status == BarcodeStatus.发起);
+                r.Status == BarcodeStatus.Normal);
             if (barInDb != null)
             {
                 CheckBarcode(tranId, barInDb);

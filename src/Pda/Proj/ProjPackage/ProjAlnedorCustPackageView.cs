@@ -274,7 +274,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
                 pdaData.CurInfo = new PdaProjPackageCurInfo()
                 {
                     FMapNumber = package.FMapNumber,
-                    BoxQty = package.Qty ?? 0,
+                    BoxQty = package.Qty,
                     PackageNo = packageStr,
                 };
             }
@@ -560,7 +560,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
             }
             // The barcode is looked up among in-stock barcodes only. In modes that generate
             // barcodes from the scan, a null result is expected and not used.
-            var bar = await Furion.App.GetService<SqlSugarRepository<BarBarcode>>(ServiceProvider).GetFirstAsync(r => r.Barcode == barcode && r.Status == BarStatus.在库);
+            var bar = await Furion.App.GetService<SqlSugarRepository<BarBarcode>>(ServiceProvider).GetFirstAsync(r => r.Barcode == barcode && r.Status == BarcodeStatus.Normal);
             CheckBarcode(tranId, barcode, bar);
             //如果装够箱的数量
             var barTotalQty = pdaData.Barcodes.Sum(r => r.UnitName.Equals("PCS", StringComparison.OrdinalIgnoreCase) ? r.Qty : r.Qty * 1000);
@@ -952,7 +952,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
             }
             // The value is parsed as an integer enum value. Non-numeric input throws, and an
             // out-of-range number is stored without a check.
-            pdaData.ScanType = (ProjBridanorScanType)Enum.ToObject(typeof(ProjBridanorScanType), int.Parse(fieldValue));
+            pdaData.ScanType = (ProjBridanorScanType)System.Enum.ToObject(typeof(ProjBridanorScanType), int.Parse(fieldValue));
             // The choice is saved as the user's config and is restored by BillDataInitialization.
             await SetUserConfig(new ProjAlnedorCustPackageViewConfig()
             {

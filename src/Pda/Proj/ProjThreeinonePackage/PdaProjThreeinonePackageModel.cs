@@ -510,7 +510,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjThreeinonePackage
             //扫描条码
             var rep = App.GetService<SqlSugarRepository<BarBarcode>>(ServiceProvider);
             // Only enabled barcodes are accepted.
-            var curBar = await rep.GetFirstAsync(r => r.Barcode == barcode && r.Status == BarcodeStatus.Enabled);
+            var curBar = await rep.GetFirstAsync(r => r.Barcode == barcode && r.Status == BarcodeStatus.Normal);
             if (curBar != null)
             {
                 CheckBarcode(tranId, curBar);

@@ -1,5 +1,6 @@
 using Lanvirex.Application.Erp.Barcode.Dto;
 using System;
+using System.Collections.Generic;
 
 namespace Lanvirex.Application.Erp.Barcode.K3Cloud.Dto;
 
@@ -62,4 +63,19 @@ public class K3CloudSalDeliveryNoticeInput : ErpPageInput
     /// 客户单号
     /// </summary>
     public string CustomerBillNo { get; set; }
+
+    /// <summary>
+    /// 单据内码
+    /// </summary>
+    public string FInterID { get; set; }
+
+    /// <summary>
+    /// 客户简称
+    /// </summary>
+    public string CustShortName { get; set; }
+
+    /// <summary>
+    /// 物料编码(其中之一)
+    /// </summary>
+    public List<string> InMaterialNumbers { get; set; }
 }

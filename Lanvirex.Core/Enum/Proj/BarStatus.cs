@@ -1,6 +1,0 @@
-namespace Lanvirex.Core.Enum.Proj;
-
-public enum BarStatus
-{
-    在库,
-}
