@@ -214,8 +214,8 @@ namespace Lanvirex.Application.Pda.Prd
                 .InnerJoin<PrdOperStartWork>((d, m, me, o, s) => d.Id == s.DispatchId)
                 .LeftJoin<BdEmployee>((d, m, me, o, s, e) => s.OperEmpId == e.Id)
                 .Where((d, m, me, o, s, e) => d.DocumentStatus == DocumentStatus.complete && d.IsCancel == false && d.IsOutSrc == false)
-                .Where((d, m, me, o, s, e) => me.OperStatus == OperStatus.working || me.OperStatus == OperStatus.dispatch_Finish) // 工序状态：未开工=0,生产中=1,派工完成=2,完工=3
-                .Where((d, m, me, o, s, e) => d.DispatchStatus == DispatchStatus.working) // 派工状态：未派工=0,生产中=1,完工=2
+                .Where((d, m, me, o, s, e) => me.OperStatus == PrdOperStatus.Started) // 工序状态：已开工(生产中、派工完成都在此状态)
+                .Where((d, m, me, o, s, e) => d.DispatchStatus == PrdDispatchStatus.执行中) // 派工状态：执行中
                 .Where((d, m, me, o, s, e) => s.OperReportId == null) // 还未完工
                 .WhereIF(!string.IsNullOrEmpty(lookupValue), (d, m, me, o, s, e) => d.BillNo.Contains(billNo) || m.BillNo.Contains(billNo) || m.EsBillNo.Contains(billNo))
                 .WhereIF(operNo > 0, (d, m, me, o, s, e) => d.OperNo == operNo)

@@ -21,6 +21,16 @@ public class PdaPackageData : IPdaData
     /// 条码
     /// </summary>
     public List<BarBarcode> Barcodes { get; } = new();
+
+    /// <summary>
+    /// 扫描的附加信息(如托盘的面码、校验码)
+    /// </summary>
+    public Dictionary<string, object> Properties { get; } = new();
+
+    /// <summary>
+    /// 装入的箱
+    /// </summary>
+    public List<BarPackage> Packages { get; } = new();
     /// <summary>
     /// A session with a box loaded but no items still counts as empty.
     /// </summary>

@@ -86,15 +86,14 @@ namespace Lanvirex.Application.Pda.Package.Data
             //条码列表
             pdaShow.Barcodes.Clear();
 
-            // Each carton row shows its barcode, material number and name; a null quantity shows
-            // as 0.
+            // Each carton row shows its barcode, material number, name and quantity.
             pdaData.Packages.ForEach(r => pdaShow.Barcodes.Add(new PdaPackageDataBarcodeInfo()
             {
                 BarcodeId = r.Id,
                 Title = r.PackageBarcode,
                 Label = r.MaterialNumber,
                 Value = r.MaterialName,
-                Qty = r.Qty ?? 0,
+                Qty = r.Qty,
             }));
 
             //数据信息
@@ -242,7 +241,7 @@ namespace Lanvirex.Application.Pda.Package.Data
                 pdaData.Properties["校验码"] = package.PackageVerifyBarcode;
 
                 //查询托下面的箱
-                var packages = await rep.GetListAsync(r => r.ParentPackageId == package.Id && r.Status != PackageStatus.PackageStatus_1 && !r.IsDelete);
+                var packages = await rep.GetListAsync(r => r.ParentPackageId == package.Id && r.Status != (int)BarPackageStatus.已作废 && !r.IsDelete);
                 foreach (var p in packages)
                 {
                     pdaData.Packages.Add(p);
@@ -360,7 +359,7 @@ namespace Lanvirex.Application.Pda.Package.Data
                         CreateTime = DateTime.Now,
                         CreateUserId = CurUserId,
                         CreateUserName = CurUserName,
-                        Status = PackageStatus.PackageStatus_0,
+                        Status = PackageStatus.Create,
                         ParentPackageId = 0,
                         ParentPackageIds = packageService.CreateNewParentPackageIds(0).Result,  //插入父节点字段
                         BuildTranId = tranId,

@@ -63,14 +63,14 @@ namespace Lanvirex.Application.Pda.Proj.ProjZfPackage
             PdaProjZfPackageData pdaData = GetPdaData(tranId);
             if (pdaData.Package == null)
             {
-                var package = await Rep.Change<BarPackage>().GetFirstAsync(r => r.PackageBarcode == barcode && r.Status == EnumPackageStatus.Normal);
+                var package = await Rep.Change<BarPackage>().GetFirstAsync(r => r.PackageBarcode == barcode && r.Status == PackageStatus.Create);
                 if (package == null)
                 {
                     throw Oops.Bah($"没有找到栈板[{barcode}]");
                 }
                 // A pallet with no normal boxes is rejected, so later scans always have a
                 // non-empty list to check against.
-                var barcodes = await Rep.Change<BarBarcode>().AsQueryable().Where(r => r.ParentPackageId == package.Id && r.Status == EnumBarcodeStatus.Normal).ToListAsync();
+                var barcodes = await Rep.Change<BarBarcode>().AsQueryable().Where(r => r.ParentPackageId == package.Id && r.Status == BarcodeStatus.Normal).ToListAsync();
                 if (barcodes.Count <= 0)
                 {
                     throw Oops.Bah("栈板没有绑定箱");
@@ -85,7 +85,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjZfPackage
             }
             else
             {
-                var bar = await Rep.Change<BarBarcode>().GetFirstAsync(r => r.Barcode == barcode && r.Status == EnumBarcodeStatus.Normal);
+                var bar = await Rep.Change<BarBarcode>().GetFirstAsync(r => r.Barcode == barcode && r.Status == BarcodeStatus.Normal);
                 if (bar == null)
                 {
                     throw Oops.Bah($"没有找到箱[{barcode}]");
