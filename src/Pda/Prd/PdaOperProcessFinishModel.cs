@@ -213,7 +213,7 @@ namespace Lanvirex.Application.Pda.Prd
                 .LeftJoin<EngOper>((d, m, me, o) => d.OperId == o.Id)
                 .InnerJoin<PrdOperStartWork>((d, m, me, o, s) => d.Id == s.DispatchId)
                 .LeftJoin<BdEmployee>((d, m, me, o, s, e) => s.OperEmpId == e.Id)
-                .Where((d, m, me, o, s, e) => d.DocumentStatus == DocumentStatus.complete && d.IsCancel == false && d.IsOutSrc == false)
+                .Where((d, m, me, o, s, e) => d.DocumentStatus == DocumentStatus.Approved && d.IsCancel == false && d.IsOutSrc == false) // 派工单已审核
                 .Where((d, m, me, o, s, e) => me.OperStatus == PrdOperStatus.Started) // 工序状态：已开工(生产中、派工完成都在此状态)
                 .Where((d, m, me, o, s, e) => d.DispatchStatus == PrdDispatchStatus.执行中) // 派工状态：执行中
                 .Where((d, m, me, o, s, e) => s.OperReportId == null) // 还未完工
