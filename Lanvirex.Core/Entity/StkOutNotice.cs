@@ -56,6 +56,11 @@ public class StkOutNotice : BillEntityBase
     public string PurOrderBillNo { get; set; }
     [SugarColumn(Length = 100, IsNullable = true)]
     public string WorkGroup { get; set; }
+    /// <summary>车间（本地建单的车间筛选）</summary>
+    [SugarColumn(IsNullable = true)]
+    public long? WorkshopId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WorkshopId))]
+    public BdDepartment Workshop { get; set; }
     [SugarColumn(Length = 200, IsNullable = true)]
     public string PBgkCombo { get; set; }
     [SugarColumn(Length = 200, IsNullable = true)]

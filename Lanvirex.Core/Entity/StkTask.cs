@@ -33,6 +33,17 @@ public class StkTask : BillEntityBase
     /// <summary>工单号</summary>
     [SugarColumn(Length = 100, IsNullable = true)]
     public string WorkBillNo { get; set; }
+    /// <summary>客户名称（接收发货通知的任务列表显示）</summary>
+    [SugarColumn(Length = 200, IsNullable = true)]
+    public string CustomerName { get; set; }
+    /// <summary>收货地址</summary>
+    [SugarColumn(Length = 500, IsNullable = true)]
+    public string ReceiveAddress { get; set; }
+    /// <summary>车间（本地建单的车间筛选）</summary>
+    [SugarColumn(IsNullable = true)]
+    public long? WorkshopId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(WorkshopId))]
+    public BdDepartment Workshop { get; set; }
     [Navigate(NavigateType.OneToMany, nameof(StkTaskEntry.Id))]
     public List<StkTaskEntry> Entries { get; set; }
 }

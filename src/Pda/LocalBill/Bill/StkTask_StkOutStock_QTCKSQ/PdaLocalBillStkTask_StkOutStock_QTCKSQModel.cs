@@ -42,7 +42,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkOutStock_QTCKSQ
                 .LeftJoin<StkOutNotice>((t1, t2) => t1.SrcBillId == t2.Id)
                 .LeftJoin<ProjIngredient>((t1, t2, t3) => t1.Id == t3.BillId)
                 .LeftJoin<BdDepartment>((t1, t2, t3, t4) => t2.DepartmentId == t4.Id)//部门id
-                .Where((t1, t2) => linkParam.SourceBillTypes.Contains(t1.SrcBillType) && (int)t1.DocumentStatus == (int)BillDocumentStatusEnum.Approval && (int)t1.Status != (int)StkTaskStatusEnum.AllWarehousingCompleted)
+                .Where((t1, t2) => linkParam.SourceBillTypes.Contains(t1.SrcBillType) && (int)t1.DocumentStatus == (int)DocumentStatus.Approved && (int)t1.Status != (int)StkTaskStatus.Finished)
                 .Where((t1, t2) => t1.BillNo.Contains(input.Keyword) || t1.SrcBillNo.Contains(input.Keyword) || t2.EsBillNo.Contains(input.Keyword))
                 .OrderBy((t1) => t1.CreateTime, OrderByType.Desc)
                 .Select((t1, t2, t3, t4) => new
@@ -78,7 +78,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkOutStock_QTCKSQ
             var query = SourceRep
                   .AsQueryable()
                   .LeftJoin<StkOutNotice>((t1, t2) => t1.SrcBillId == t2.Id)
-                  .Where((t1, t2) => (int)t1.DocumentStatus == (int)BillDocumentStatusEnum.Approval && (int)t1.Status != (int)StkTaskStatusEnum.AllWarehousingCompleted)
+                  .Where((t1, t2) => (int)t1.DocumentStatus == (int)DocumentStatus.Approved && (int)t1.Status != (int)StkTaskStatus.Finished)
                   .Where((t1, t2) => t1.BillNo == input.BillNo || t1.SrcBillNo == input.BillNo || t2.EsBillNo == input.BillNo)
                   .IncludeNavCol(false);
 

@@ -103,7 +103,7 @@ public class PdaLocalBillStkTask_StkOutStock_WWLLDModel :
         // OrderBillNo. The left join keeps tasks without a notice, which can still match on their
         // own numbers. Only approved tasks of the requested source types are listed.
         var data = await SourceRep.AsQueryable().LeftJoin<StkOutNotice>((t1, t2) => t1.SrcBillId == t2.Id)
-            .Where((t1, t2) => input.BillTypes.Contains(t1.SrcBillType) && t1.DocumentStatus == BillDocumentStatus.Approved)
+            .Where((t1, t2) => GetLinkParam(input.TranId).SourceBillTypes.Contains(t1.SrcBillType) && t1.DocumentStatus == DocumentStatus.Approved)
             .Where((t1, t2) => t1.BillNo.Contains(input.Keyword) ||
                                t1.SrcBillNo.Contains(input.Keyword) || t2.EsBillNo.Contains(input.Keyword) ||
                                t2.OrderBillNo.Contains(input.Keyword))
@@ -111,7 +111,7 @@ public class PdaLocalBillStkTask_StkOutStock_WWLLDModel :
             {
                 Key = t1.Id.ToString() ?? "",
                 Title = t1.BillNo + "[" + t1.SrcBillNo + "]",
-                SubTitle = t1.Date.ToString("yyyy-MM-dd")
+                SubTitle = t1.Date == null ? null : t1.Date.Value.ToString("yyyy-MM-dd")
             })
             .ToPagedListAsync(input.Page, input.PageSize);
 
@@ -135,7 +135,7 @@ public class PdaLocalBillStkTask_StkOutStock_WWLLDModel :
         // Exact match on any of the four numbers. If several tasks match, FirstAsync takes one of
         // them, so a number shared between bills does not identify a single task.
         var bill = await SourceRep.AsQueryable().LeftJoin<StkOutNotice>((t1, t2) => t1.SrcBillId == t2.Id)
-            .Where((t1, t2) => linkParam.SourceBillTypes.Contains(t1.SrcBillType) && t1.DocumentStatus == BillDocumentStatus.Approved)
+            .Where((t1, t2) => linkParam.SourceBillTypes.Contains(t1.SrcBillType) && t1.DocumentStatus == DocumentStatus.Approved)
             .Where((t1, t2) => t1.BillNo == input.BillNo || t1.SrcBillNo == input.BillNo ||
                                t2.EsBillNo == input.BillNo || t2.OrderBillNo == input.BillNo)
             .Select((t1, t2) => t1)

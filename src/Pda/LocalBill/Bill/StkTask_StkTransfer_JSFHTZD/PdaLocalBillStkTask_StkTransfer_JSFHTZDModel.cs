@@ -390,17 +390,15 @@ public class PdaLocalBillStkTask_StkTransfer_JSFHTZDModel: PdaLocalBillStkTask_S
     /// </summary>
     public override async Task<SqlSugarPagedList<PdaLookupOutput>> QueryBillList(PdaLocalBillPageInput input)
     {
-        var list = await GetBillList(input.UserId,s => new {s.Id,s.BillNo,s.SrcBillNo,s.Date,s.WorkBillNo,s.WorkGroup,s.UserName,s.CustomerName,s.ReceiveAddress},null,
-            s => s.SourceType == "StkTask" && s.Enabled == 1,s => s.DestType == Key);
-        return new SqlSugarPagedList<PdaLookupOutput>(list.Items.Select(r =>
+        return await QueryBillList(input, r =>
         {
             return new PdaLookupOutput()
             {
                 Key = r.Id.ToString() ?? "",
                 Title = r.BillNo + "[" + r.SrcBillNo + "]",
-                SubTitle = $"{r.Date:yyyy-MM-dd} - {r.WorkBillNo}\r\n班组: {r.WorkGroup}\r\n配料人: {r.UserName}\r\n客户: {r.CustomerName}\r\n地址: {r.ReceiveAddress}",
+                SubTitle = $"{r.Date:yyyy-MM-dd} - {r.WorkBillNo}\r\n班组: {r.WorkGroup}\r\n配料人: {r.IngredientUserName}\r\n客户: {r.CustomerName}\r\n地址: {r.ReceiveAddress}",
             };
-        }).ToList(), list.TotalRows);
+        });
     }
 
     /// <summary>

@@ -248,7 +248,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer_SCYLQD
             var pda = GetPdaData(tranId);
             var detail = pda.BarcodeList.Find(r => r.DetailId == detailId);
             if (detail == null)
-                throw PdaErrorCode.Pda1029.Bah(detailId);
+                throw Oops.Bah(PdaErrorCode.Pda1029, detailId);
             // Copy the barcodes to keep before clearing, because BarcodeList is emptied below and
             // the replay refills it.
             List<PdaLocalBillBarcode> tmpPdaBarcodes = new List<PdaLocalBillBarcode>();
@@ -301,12 +301,12 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer_SCYLQD
                 .Change<StkTask>()
                 .AsQueryable()
                 .LeftJoin<StkOutNotice>((t1, t2) => t1.SrcBillId == t2.Id)
-                .Where((t1, t2) => t1.DocumentStatus == BillDocumentStatus.Audit)
-                .Where((t1, t2) => t1.Status != TaskStatus.Closed)
+                .Where((t1, t2) => t1.DocumentStatus == DocumentStatus.Audit)
+                .Where((t1, t2) => t1.Status != StkTaskStatus.Finished)
                 .Where((t1, t2) =>
-                    t1.BillNo == input.BillNo ||
-                    t2.EsBillNo == input.BillNo ||
-                    t1.SrcBillNo == input.BillNo
+                    t1.BillNo == input.Keyword ||
+                    t2.EsBillNo == input.Keyword ||
+                    t1.SrcBillNo == input.Keyword
                     )
                 .Select((t1, t2) => new
                 {
@@ -327,13 +327,12 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer_SCYLQD
                     {
                         Key = r.Id.ToString() ?? "",
                         Title = $"{r.BillNo}[{r.SrcBillNo}]",
-                        SubTitle = $"{r.Date.ToString("yyyy-MM-dd")}\r\n生产用料清单: {r.EsBillNo}"
+                        SubTitle = $"{r.Date?.ToString("yyyy-MM-dd")}\r\n生产用料清单: {r.EsBillNo}"
                     })
                 ?.ToList(),
-                HasNextPages = query.HasNextPages,
-                HasPrevPages = query.HasPrevPages,
-                IsFirstPage = query.IsFirstPage,
-                IsLastPage = query.IsLastPage,
+                HasNextPage = query.HasNextPage,
+                HasPrevPage = query.HasPrevPage,
+                TotalPages = query.TotalPages,
                 Page = query.Page,
                 PageSize = query.PageSize,
                 Total = query.Total
@@ -354,8 +353,8 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer_SCYLQD
             long billId = long.Parse(hands[0].SrcBillId);
             var detail = SourceRep.AsQueryable()
                 .LeftJoin<StkOutNotice>((t1, t2) => t1.SrcBillId == t2.Id)
-                .Where((t1, t2) => t1.DocumentStatus == BillDocumentStatus.Audit)
-                .Where((t1, t2) => t1.Status != TaskStatus.Closed)
+                .Where((t1, t2) => t1.DocumentStatus == DocumentStatus.Audit)
+                .Where((t1, t2) => t1.Status != StkTaskStatus.Finished)
                 .Where((t1, t2) => t1.Id == billId)
                 .Select((t1, t2) => new
                 {

@@ -131,8 +131,8 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer_WWYLQD
         {
             // Left joins keep tasks without a notice or picker record; those columns then show
             // empty in the subtitle.
-            var tasks = await SourceRep.Context.Queryable<StkTask,StkOutNotice,ProjIngredient>((t1,t2,t3)=>new object[]{JoinType.Left,t1.SrcBillId==t2.Id,JoinType.Left,t1.Id==t3.BillId})
-                .Where((t1,t2,t3)=>t1.DocumentStatus==DocumentStatusEnum.已审核&&t1.Status != WMSTaskStatusEnum.关闭 &&t1.SrcBillType=="CKSQD")
+            var tasks = await SourceRep.Context.Queryable<StkTask,StkOutNotice,ProjIngredient>((t1,t2,t3)=>new JoinQueryInfos(JoinType.Left,t1.SrcBillId==t2.Id,JoinType.Left,t1.Id==t3.BillId))
+                .Where((t1,t2,t3)=>t1.DocumentStatus==DocumentStatus.已审核&&t1.Status != StkTaskStatus.Finished &&t1.SrcBillType=="CKSQD")
                 .Select((t1,t2,t3)=>new{ t1.Id,t1.BillNo,t1.SrcBillNo,t1.Date ,t2.WorkBillNo,t2.SupplierName,t3.UserName,t2.WorkGroup})
                 .ToPagedListAsync(input.Page, input.PageSize);
             // Paging values are copied across unchanged so the handheld pages the mapped items
@@ -206,7 +206,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkTask_StkTransfer_WWYLQD
             long billId = long.Parse(hands[0].SrcBillId);
             var mesWorkReport = SourceRep.AsQueryable().LeftJoin<StkOutNotice>((t1,t2)=>t1.SrcBillId==t2.Id)
                 .LeftJoin<ProjIngredient>((t1, t2, t3)=>t1.Id==t3.BillId)
-                .Where((t1, t2, t3)=>t1.DocumentStatus == DocumentStatusEnum.已审核 && t1.Status != WMSTaskStatusEnum.关闭 && t1.Id == billId)
+                .Where((t1, t2, t3)=>t1.DocumentStatus == DocumentStatus.已审核 && t1.Status != StkTaskStatus.Finished && t1.Id == billId)
                 .Select((t1,t2,t3)=>new
                 {   t1.Id,t1.BillNo,t1.SrcBillNo,t1.Date,t2.WorkBillNo,t3.UserName,t2.WorkGroup
                 })

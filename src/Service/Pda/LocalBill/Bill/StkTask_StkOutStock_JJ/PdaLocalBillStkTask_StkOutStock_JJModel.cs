@@ -127,7 +127,7 @@ namespace Lanvirex.Application.Service.Pda.LocalBill.Bill.StkTask_StkOutStock_JJ
             {
                 Key = r.Id + "",
                 Title = $"{r.BillNo}[{r.SrcBillNo}]",
-                SubTitle = r.Date.ToString("yyyy-MM-dd")
+                SubTitle = r.Date?.ToString("yyyy-MM-dd")
             }).ToList();
             return output;
         }

@@ -1,6 +1,0 @@
-namespace Lanvirex.Application.Service.Common.Dto;
-
-public enum StkTaskStatusEnum
-{
-    B,
-}
