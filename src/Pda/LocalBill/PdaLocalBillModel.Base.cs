@@ -234,7 +234,8 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE>
     protected async Task<SqlSugarPagedList<PdaLookupOutput>> QueryBillList(PdaLocalBillPageInput input, Func<TS, PdaLookupOutput> selector)
     {
         var billTypes = GetLinkParam(input.TranId).SourceBillTypes ?? new List<string>();
-        var typeProp = typeof(TS).GetProperty("BillType");
+        // a task has no bill type of its own: the links list the types of its source requests (SrcBillType)
+        var typeProp = typeof(TS).GetProperty("BillType") ?? (typeof(TS) == typeof(StkTask) ? typeof(TS).GetProperty(nameof(StkTask.SrcBillType)) : null);
         var list = (await SourceRep.AsQueryable()
                 .Where(r => r.DocumentStatus == DocumentStatus.Approved)
                 .WhereIF(!string.IsNullOrEmpty(input.Keyword), r => r.BillNo.Contains(input.Keyword))
