@@ -67,13 +67,15 @@ public class LocalBillTaskTests(AppFactory app) : IClassFixture<AppFactory>
         var t1 = AddTask(b, "JSFHTZD", "JS1" + b.D.Material);
         var t2 = AddTask(b, "JSFHTZD", "JS2" + b.D.Material);
         var other = AddTask(b, "SCYLQD", "JS3" + b.D.Material);
-        var (_, keys, list) = await List(key, "JS");
+        var (tranId, keys, _) = await List(key, "JS");
         Assert.Contains($"{t1}", keys);
         Assert.Contains($"{t2}", keys);
         Assert.DoesNotContain($"{other}", keys);
-        var row = list.Result.AsArray().First(r => (string)r["key"] == $"{t1}");
-        Assert.Contains("CJS1" + b.D.Material, (string)row["subTitle"]);
-        Assert.Contains("AJS1" + b.D.Material, (string)row["subTitle"]);
+        // the first user to open a task is shown as its picker
+        Assert.True((await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{t1}")).Ok);
+        var picker = b.D.Db.Queryable<ProjIngredient>().First(u => u.BillId == t1).UserName;
+        var row = (await List(key, "JS1")).list.Result.AsArray().Single();
+        Assert.EndsWith($"配料人: {picker}\r\n客户: CJS1{b.D.Material}\r\n地址: AJS1{b.D.Material}", (string)row["subTitle"]);
     }
 
     [Fact]

@@ -384,9 +384,8 @@ public class PdaLocalBillStkTask_StkTransfer_JSFHTZDModel: PdaLocalBillStkTask_S
     }
 
     /// <summary>
-    /// Lists only enabled bills whose source type is StkTask and whose destination type equals this
-    /// model's Key. The subtitle joins date, work bill, work group, user, customer and address on
-    /// separate lines.
+    /// Lists only approved tasks of the request types of this model's link (QueryBillList(input, selector)).
+    /// The subtitle joins date, work bill, work group, picker, customer and address on separate lines.
     /// </summary>
     public override async Task<SqlSugarPagedList<PdaLookupOutput>> QueryBillList(PdaLocalBillPageInput input)
     {
@@ -396,7 +395,7 @@ public class PdaLocalBillStkTask_StkTransfer_JSFHTZDModel: PdaLocalBillStkTask_S
             {
                 Key = r.Id.ToString() ?? "",
                 Title = r.BillNo + "[" + r.SrcBillNo + "]",
-                SubTitle = $"{r.Date:yyyy-MM-dd} - {r.WorkBillNo}\r\n班组: {r.WorkGroup}\r\n配料人: {r.IngredientUserName}\r\n客户: {r.CustomerName}\r\n地址: {r.ReceiveAddress}",
+                SubTitle = $"{r.Date:yyyy-MM-dd} - {r.WorkBillNo}\r\n班组: {r.WorkGroup}\r\n配料人: {App.GetService<SqlSugarRepository<ProjIngredient>>(ServiceProvider).GetFirst(u => u.BillId == r.Id)?.UserName}\r\n客户: {r.CustomerName}\r\n地址: {r.ReceiveAddress}",
             };
         });
     }
