@@ -95,6 +95,42 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task LqBoxLabelIsReadFromItsAtFields()
+    {
+        Erp();
+        var pda = new Pda9(app, "PdaProjPackageLQModel");
+        await pda.Open();
+        await pda.Select("sources.billNo", "9001");
+        Assert.Contains("箱码格式不正确", (await pda.Field("sources.packageNo", "A@CM0000001")).Message);
+        var shown = (await pda.Field("sources.packageNo", "A@CM0000001@B@ 1000")).Result["sourceCells"];
+        Assert.Equal(("WL001", "1000"), ((string)shown["material"], (string)shown["pcs"]));
+    }
+
+    [Fact]
+    public async Task ThreeInOneBoxTakesOneBarcodePerInnerBox()
+    {
+        Erp();
+        var pda = new Pda9(app, "PdaProjThreeinonePackageModel");
+        BarBarcode Bar() => pda.Insert(new BarBarcode { Id = Pda5Id(), Barcode = Pda9.Code("B"), MaterialNumber = "WL001", Qty = 500, UnitName = "Pcs", IsInStock = true });
+        var (b1, b2) = (Bar(), Bar());
+        var outer = "O@CM0000001@" + Pda9.Code("") + "@1000";
+        await pda.Open();
+        await pda.Select("sources.billNo", "9001");
+        await pda.Scan(outer);
+        Assert.Contains("不一致", (await pda.Scan("I@1@CM9@2@500")).Message);
+        await pda.Scan("I@1@CM0000001@2@500");
+        await pda.Scan(b1.Barcode);
+        Assert.Contains("内箱已扫描", (await pda.Scan("I@1@CM0000001@2@500")).Message);
+        await pda.Scan("I@2@CM0000001@2@500");
+        await pda.Scan(b2.Barcode);
+
+        Assert.True((await pda.Submit()).Ok);
+        var box = pda.Db.Queryable<BarPackage>().First(r => r.PackageBarcode == outer);
+        Assert.Equal(2, pda.Db.Queryable<BarBarcode>().Count(r => r.ParentPackageId == box.Id));
+        Assert.Equal("I@2@CM0000001@2@500", pda.Db.Queryable<BarBarcode>().First(r => r.Id == b2.Id).Ex3);
+    }
+
+    [Fact]
     public async Task StartedWorkIsFinishedFromTheHandheld()
     {
         var d = new ProdData(app);
