@@ -131,6 +131,33 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task CustomerViewTakesAnOwnInStockBoxAgainstTheNotice()
+    {
+        Erp();
+        var pda = new Pda9(app, "ProjAlnedorCustPackageView");
+        var box = pda.Insert(new BarPackage { Id = Pda5Id(), PackageBarcode = Pda9.Code("LM"), FMapNumber = "CM0000001", Qty = 1000, Status = 0 });
+        await pda.Open();
+        await pda.Field("ScanType", "1");
+        Assert.Equal("DN001", (string)(await pda.Scan("DN001")).Result["sourceCells"]["billNo"]);
+        Assert.Contains("没有找到", (await pda.Field("sources.packageNo", "NO-BOX")).Message);
+        var shown = (await pda.Field("sources.packageNo", box.PackageBarcode)).Result["sourceCells"];
+        Assert.Equal(("WL001", "1000"), ((string)shown["material"], (string)shown["pcs"]));
+    }
+
+    [Fact]
+    public async Task AlnedorViewPicksTheBoxRuleOfTheNoticeCustomer()
+    {
+        Erp();
+        var pda = new Pda9(app, "ProjPdaAlnedorPackageViewModel");
+        await pda.Open();
+        Assert.Contains("找不到箱码规则配置", (await pda.Select("sources.billNo", "9001")).Message);
+        pda.Insert(new ProjBoxCodeParseRule { Id = Pda5Id(), Number = Pda9.Code("R"), Name = "LQ规则", CustomerShortName = "LQ" });
+        var pdaB = new Pda9(app, "ProjPdaAlnedorPackageViewModel");
+        await pdaB.Open();
+        Assert.Equal("LQ规则", (string)(await pdaB.Select("sources.billNo", "9001")).Result["sourceCells"]["ruleName"]);
+    }
+
+    [Fact]
     public async Task StartedWorkIsFinishedFromTheHandheld()
     {
         var d = new ProdData(app);
