@@ -57,7 +57,7 @@ public class SystemServiceTests(AppFactory app) : IClassFixture<AppFactory>
     public async Task LocalBillSettingsAreSavedPerKeyAndFallBackToTheModel()
     {
         var page = await app.PostAsync("pdaLocalBillConfig/page", new { page = 1, pageSize = 10, key = "_StkOutStock" });
-        Assert.Equal("_出库单", (string)page.Result["items"][0]["name"]);
+        Assert.Equal("_出库单", (string)page.Result["items"].AsArray().First(r => (string)r["key"] == "_StkOutStock")["name"]);
         var config = (await app.PostAsync("pdaLocalBillConfig/getLocalBillModel?key=_StkOutStock")).Result;
         Assert.False((bool)config["billParams"]["isAutoAudit"]);
 
