@@ -8,5 +8,5 @@ namespace Lanvirex.Core.Extension;
 public static class LanvirexExtension
 {
     public static string ToJson(this Dictionary<string, string> source) => Newtonsoft.Json.JsonConvert.SerializeObject(source);
-    public static bool IsNull(this string source) => throw new NotImplementedException();
+    public static bool IsNull(this string source) => string.IsNullOrEmpty(source);
 }
