@@ -3,8 +3,8 @@ using System.ComponentModel;
 namespace Lanvirex.Core.Enum;
 
 /// <summary>
-/// 单据状态. The program names the same two states in several ways (from its ERP adapters and
-/// older versions); those names are aliases of Draft and Approved.
+/// Bill status. The program names the same two states in several ways (from its ERP adapters and
+/// older versions); those names are aliases of Draft and Approved (Normal is the approved state).
 /// </summary>
 public enum DocumentStatus
 {
@@ -28,9 +28,8 @@ public enum DocumentStatus
     已审核 = Approved,
     审核 = Approved,
     批准 = Approved,
+    Normal = Approved,
 
-    [Description("正常")]
-    Normal = 2,
     [Description("部分执行")]
     PartialExecuted = 3,
     [Description("未完成")]

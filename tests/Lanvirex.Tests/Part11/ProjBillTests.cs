@@ -143,7 +143,7 @@ public class ProjBillTests(AppFactory app) : IClassFixture<AppFactory>
         data.AddRange(new[] { hot, hot, hot, cold }.Select(m => new StkInventoryLog { Id = ProjData.NewId(), MaterialId = m, WhAreaId = area, Qty = 1 }).ToArray());
         var id = await Post("projMaterialType/add", new { billNo = "MT1", details = new[] { new { number = "A", name = "A类", stockLogRatio = 50 } } });
         Assert.Equal("单据未审核", (await app.PostAsync("projMaterialType/MaterialTypeSubmit", new { id })).Message);
-        data.Db.Updateable<ProjMaterialType>().SetColumns(u => u.DocumentStatus == DocumentStatus.Normal).Where(u => u.Id == id).ExecuteCommand();
+        Assert.StartsWith("True", Messages(await app.PostAsync("projMaterialType/audit", new { ids = new[] { id } }))[0]);
         var r = await app.PostAsync("projMaterialType/MaterialTypeSubmit", new { id });
         Assert.True(r.Ok, r.ToString());
         var rows = (await app.PostAsync("projMaterialType/queryMaterialsByTypeId", new { id })).Result.AsArray();
