@@ -46,6 +46,19 @@ public class QualityTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task IqcFindsAGeneralPlanOnceThePlanServiceApprovesIt()
+    {
+        _ = new ProdData(app);
+        var category = ProdData.NewId();
+        var plan = await app.PostAsync("qmInspectPlan/add", new { inspectMaterialCategoryId = category, entries = new[] { new { seq = 1, inspectMaterialCategoryEntryId = category, inspectContent = "外观" } } });
+        Assert.True(plan.Ok, plan.ToString());
+        Task<Envelope> Query() => app.GetAsync("qmIQCInspect/inspectPlanEntryQuery", new { materialId = 0, inspectMaterialCategoryId = category, isTaskList = false, supplierId = 0 });
+        Assert.Equal("未找到相对应的检验方案", (await Query()).Message);
+        Assert.True((await app.PostAsync("qmInspectPlan/audit", new { ids = new[] { plan.Result.GetValue<long>() } })).Result[0]["isSuccess"].GetValue<bool>());
+        Assert.Equal("外观", (string)Assert.Single((await Query()).Result["entries"].AsArray())["inspectContent"]);
+    }
+
+    [Fact]
     public async Task ReInspectionIsDueByTheLastLogOrTheBatchDate()
     {
         var d = new ProdData(app);
