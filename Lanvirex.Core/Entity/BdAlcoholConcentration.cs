@@ -13,4 +13,10 @@ public class BdAlcoholConcentration : BdEntityBase
 
     [SugarColumn(ColumnDescription = "浓度", IsNullable = true)]
     public int? Concentration { get; set; }
+
+    [SugarColumn(ColumnDescription = "体积分数", IsNullable = true)]
+    public decimal? VolumeFraction { get; set; }
+
+    [SugarColumn(ColumnDescription = "质量分数", IsNullable = true)]
+    public decimal? MassFraction { get; set; }
 }

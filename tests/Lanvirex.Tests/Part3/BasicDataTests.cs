@@ -197,4 +197,12 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
             .Insertable(new Lanvirex.Core.Entity.StkInventory { Id = Yitter.IdGenerator.YitIdHelper.NextId(), MaterialId = m1, UnitId = unit, Qty = 1 }).ExecuteCommand();
         await Fails(app.PostAsync("bdMaterial/update", Update("[]")), "BdMaterial1000");
     }
+
+    [Fact]
+    public async Task AlcoholConcentration_KeepsItsFractionsUnderTheDerivedNumber()
+    {
+        var id = await Ok(Add("BdAlcoholConcentrationModel", new { temperature = 20, concentration = 50, volumeFraction = 50.0, massFraction = 42.43 }));
+        var row = (await app.PostAsync("bdModel/get?key=BdAlcoholConcentrationModel", new { id })).Result!;
+        Assert.Equal(("20_50", 50m, 42.43m), (row["number"]!.GetValue<string>(), (decimal)row["volumeFraction"]!, (decimal)row["massFraction"]!));
+    }
 }
