@@ -249,11 +249,11 @@ namespace Lanvirex.Application.Proj
             }
             finally
             {
-                // The socket is shut down on success and on failure alike.
+                // The socket is closed on success and on failure alike; only a connected one is shut down.
                 if (clientSocket != null)
                 {
                     // 释放资源
-                    clientSocket.Shutdown(SocketShutdown.Both);
+                    if (clientSocket.Connected) clientSocket.Shutdown(SocketShutdown.Both);
                     clientSocket.Close();
                 }
             }

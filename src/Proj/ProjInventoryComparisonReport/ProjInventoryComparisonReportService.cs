@@ -161,8 +161,8 @@ namespace Lanvirex.Application.Proj.ProjInventoryComparisonReport
                 Qty = (t.Qty == null ? 0 : Convert.ToDecimal(t.Qty)),
                 K3InvQty = (i.BaseQty == null ? 0 : Convert.ToDecimal(i.BaseQty)),
                 Difference = (i.BaseQty == null ? 0 : Convert.ToDecimal(i.BaseQty)) - (t.Qty == null ? 0 : Convert.ToDecimal(t.Qty)),
-            }).ToDataTableAsync();
-           return null;
+            }).ToPagedListAsync(input.Page, input.PageSize);
+           return data;
         }
         public async Task<SqlSugarPagedList<ProjInventoryComparisonOutput>> AccordingTo1(string tableName, ProjInventoryComparisonInput input)
         {
@@ -174,7 +174,7 @@ namespace Lanvirex.Application.Proj.ProjInventoryComparisonReport
             .LeftJoin<BdWhLoc>((t, u, w, a, l) => t.WhLocId == l.Id)
             .LeftJoin<BdOwner>((t, u, w, a, l, o) => t.OwnerId == o.Id)
             .LeftJoin<BdUnit>((t, u, w, a, l, o, x) => t.UnitId == x.Id)
-            .LeftJoin<ProjInventoryComparisonTemp>((t, u, w, a, l, o, x, i) => u.Number == i.MaterialIdNumber && t.BatchNo == i.LotText && w.Number == i.StockOrgIdNumber && a.EsId == i.StockId && l.EsId == i.StockLocId && o.EsNumber == i.OwnerIdNumber && x.EsNumber == i.BaseUnitIdNumber)
+            .LeftJoin(_db.Queryable<ProjInventoryComparisonTemp>().AS(tableName), (t, u, w, a, l, o, x, i) => u.Number == i.MaterialIdNumber && t.BatchNo == i.LotText && w.Number == i.StockOrgIdNumber && a.EsId == i.StockId && l.EsId == i.StockLocId && o.EsNumber == i.OwnerIdNumber && x.EsNumber == i.BaseUnitIdNumber)
             .Where((t, u, w, a, l, o, x, i) => (Convert.ToDecimal(SqlFunc.IsNullOrEmpty(i.Id) ? 0 : Convert.ToDecimal(t.Qty))-(SqlFunc.IsNullOrEmpty(i.Id) ? 0 : Convert.ToDecimal(i.BaseQty)))>0)
             .Select((t, u, w, a, l, o, x, i) => new ProjInventoryComparisonOutput
             {
@@ -188,8 +188,8 @@ namespace Lanvirex.Application.Proj.ProjInventoryComparisonReport
                 Qty = (Convert.ToDecimal(SqlFunc.IsNullOrEmpty(i.Id) ? 0 : Convert.ToDecimal(t.Qty)) - (SqlFunc.IsNullOrEmpty(i.Id) ? 0 : Convert.ToDecimal(i.BaseQty))),
                 K3InvQty = (SqlFunc.IsNullOrEmpty(i.Id) ? 0 : Convert.ToDecimal(i.BaseQty)),
                 Difference = (Convert.ToDecimal(SqlFunc.IsNullOrEmpty(i.Id) ? 0 : Convert.ToDecimal(t.Qty)) - (SqlFunc.IsNullOrEmpty(i.Id) ? 0 : Convert.ToDecimal(i.BaseQty))),
-            }).ToDataTableAsync();
-            return null;
+            }).ToPagedListAsync(input.Page, input.PageSize);
+            return data;
         }
 
         [HttpPost("createStkAdjustment")]

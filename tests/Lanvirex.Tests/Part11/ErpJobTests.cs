@@ -87,6 +87,7 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         Assert.Equal("没有找到条码[NO1]", (await app.PostAsync("projLaserPrint/print", new[] { "LB1", "NO1" })).Message);
         Assert.Equal("不能选不同生产订单条码", (await app.PostAsync("projLaserPrint/print", new[] { "LB1", "LB3" })).Message);
 
+        Assert.StartsWith("设备[EQ1], IP地址[127.0.0.1]: ", (await app.PostAsync("projLaserPrint/print", new[] { "LB1" })).Message); // no engraver listening yet
         var listener = new TcpListener(IPAddress.Loopback, 9001);
         listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         listener.Start();
@@ -125,5 +126,30 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         Assert.Equal("明细数据不能传不同设备号", (await app.PostAsync("thirdSys/PressLineDataPush", new { data = new[] { Row("D1"), Row("D2") } })).Message);
         Assert.Equal("第[1]行, 字段[DeviceNo]不能为空", (await app.PostAsync("thirdSys/PressLineDataPush", new { data = new[] { Row("") } })).Message);
         Assert.Equal("没有找到设备[D9]点检记录", (await app.PostAsync("thirdSys/PressLineDataPush", new { data = new[] { Row("D9") } })).Message);
+    }
+
+    [Fact]
+    public async Task InventoryComparisonPagesTheLotsOneSideHoldsMoreOf()
+    {
+        File.WriteAllText(Path.Combine(folder, "STK_Inventory.json"), """
+            [{"FID":801,"FMaterialId":{"FNumber":"CMP-1","FName":"原料一"},"FLot":{"FName":"L1"},"FStockOrgId":{"FNumber":"100","FName":"总公司"},"FBaseQty":8,
+              "FStockId":{"FID":3001,"FNumber":"CK01","FName":"原料仓"},"FStockLocId":4001,"FBaseUnitId":{"FNumber":"PCS"},"FOwnerId":{"FNumber":"O1"}},
+             {"FID":802,"FMaterialId":{"FNumber":"CMP-2","FName":"原料二"},"FLot":{"FName":"L2"},"FStockOrgId":{"FNumber":"100","FName":"总公司"},"FBaseQty":5,
+              "FStockId":{"FID":3001,"FNumber":"CK01","FName":"原料仓"},"FStockLocId":4001,"FBaseUnitId":{"FNumber":"PCS"},"FOwnerId":{"FNumber":"O1"}}]
+            """);
+        var unit = data.Add(new BdUnit { Number = "U-CMP", Name = "个", EsNumber = "PCS" });
+        var wh = data.Add(new BdWarehouse { Number = "100", Name = "总仓", EsNumber = "100" });
+        var area = data.Add(new BdWhArea { Number = "CK01", Name = "原料仓", EsId = "3001", WarehouseId = wh });
+        var loc = data.Add(new BdWhLoc { Number = "LOC1", Name = "货位", EsId = "4001", WarehouseId = wh, WhAreaId = area });
+        var owner = data.Add(new BdOwner { Number = "O1", Name = "货主", EsNumber = "O1" });
+        foreach (var (number, lot, qty) in new[] { ("CMP-1", "L1", 10m), ("CMP-2", "L2", 3m) })
+        {
+            var m = data.Add(new BdMaterial { Number = number, Name = number, EsNumber = number, UnitId = unit });
+            data.Add(new StkInventory { MaterialId = m, BatchNo = lot, WarehouseId = wh, WhAreaId = area, WhLocId = loc, OwnerId = owner, UnitId = unit, Qty = qty });
+        }
+        async Task<string> Page(string accordingTo) => string.Join(",", (await app.PostAsync("projInventoryComparisonReport/page", new { page = 1, pageSize = 10, accordingTo })).Result["items"].AsArray()
+            .Select(u => $"{u["materialNumber"]}:{u["batchNo"]}:{(decimal)u["k3InvQty"]:0}:{(decimal)u["difference"]:0}"));
+        Assert.Equal("CMP-1:L1:8:2", await Page("1")); // more here than in the ERP
+        Assert.Equal("CMP-2:L2:5:2", await Page("2")); // more in the ERP than here
     }
 }
