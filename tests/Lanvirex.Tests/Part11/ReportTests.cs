@@ -104,15 +104,24 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal("DB-L1:BIN-7:MO-L1:PML1:6", string.Join(",", rows.Select(u => $"{u["bill"]}:{u["bin2D1"]}:{u["workBillNo"]}:{u["productMaterialNumber"]}:{(decimal)u["qty"]:0}")));
     }
 
+    private const long Tenant = 1300000000001; // the signed-in user's tenant, which the entity pages keep to
+
     [Fact]
     public async Task EntityPagedReportsMapTheirRows()
     {
-        var (unit, m, _, wh) = Basics("H1");
-        var notice = data.Add(new StkOutNotice { BillNo = "CK-H1", BillType = "SCYLQD", WorkBillNo = "MO-H1", WarehouseId = wh });
+        var (unit, m, p, wh) = Basics("H1");
+        var notice = data.Add(new StkOutNotice { BillNo = "CK-H1", BillType = "SCYLQD", WorkBillNo = "MO-H1", WarehouseId = wh, TenantId = Tenant });
         foreach (var route in new[] { "projHandoverReport/page", "projUnfulfilledReport/page" })
             Assert.Contains(await Items(route, new { page = 1, pageSize = 50 }), u => (string)u["workBillNo"] == "MO-H1");
-        data.Add(new BdBarcode { Barcode = "SL1", MaterialId = m, Qty = 3, UnitId = unit, BarcodeExpiryDate = new DateTime(2027, 1, 1) });
-        Assert.Contains(await Items("projShelfLifeMaterialsReport/page", new { page = 1, pageSize = 50 }), u => (long?)u["materialId"] == m && (decimal)u["qty"] == 3);
+        data.AddRange(new StkOutNoticeEntry { Id = notice, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, UnitId = unit, Qty = 5 },
+            new StkOutNoticeEntry { Id = notice, EntryId = ProjData.NewId(), Seq = 2, MaterialId = p, UnitId = unit, Qty = 6 });
+        var line = Assert.Single(await Items("projUnfulfilledReport/page", new { page = 1, pageSize = 50, materialNumber = "RMH1" })); // the page filters and shows the lines
+        Assert.Equal("MO-H1:RMH1:5", $"{line["workBillNo"]}:{line["materialNumber"]}:{(decimal)line["qty"]:0}");
+        var loc = data.Add(new BdWhLoc { Number = "LH1", Name = "位", WarehouseId = wh });
+        data.Add(new BdBarcode { Barcode = "SL1", MaterialId = m, Qty = 3, UnitId = unit, WhLocId = loc, ExpiryDate = new DateTime(2027, 1, 1), TenantId = Tenant });
+        data.Add(new BdBarcode { Barcode = "SL2", MaterialId = p, Qty = 4, UnitId = unit, TenantId = Tenant });
+        var row = Assert.Single(await Items("projShelfLifeMaterialsReport/page", new { page = 1, pageSize = 50, materialNumber = "RMH1" }));
+        Assert.Equal("RMH1:LH1:2027-01-01:3", $"{row["materialNumber"]}:{row["whLocNumber"]}:{((string)row["expiryDate"])[..10]}:{(decimal)row["qty"]:0}");
     }
 
     [Fact]
