@@ -1,7 +1,7 @@
 namespace Lanvirex.Application;
 
 /// <summary>
-/// 辅助属性值填充: bill lines may carry an aux property combination (BdAuxPropValue with its
+/// Aux property value filling: bill lines may carry an aux property combination (BdAuxPropValue with its
 /// number and name) instead of its id. The id of the combination with that number is filled in;
 /// a combination not yet stored is saved first when saveNew is set, else the line keeps no id.
 /// </summary>

@@ -3,7 +3,7 @@ using Lanvirex.Application.ErrorCodes;
 namespace Lanvirex.Application;
 
 /// <summary>
-/// 出库通知单服务: notices that out-stock bills, transfers and tasks are made from. RefreshStatus
+/// Out notice bill service: notices that out-stock bills, transfers and tasks are made from. RefreshStatus
 /// recomputes the out, remaining and allocated quantities from those bills.
 /// </summary>
 [ApiDescriptionSettings("默认业务分组", Name = "StkOutNotice", Order = 100)]

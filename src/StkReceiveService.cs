@@ -3,7 +3,7 @@ using Lanvirex.Application.ErrorCodes;
 namespace Lanvirex.Application;
 
 /// <summary>
-/// 收货单服务: goods received against in notices. Auditing puts the received quantity into the
+/// Receipt bill service: goods received against in notices. Auditing puts the received quantity into the
 /// receiving location of each line; in-stock bills made from the receipt (directly or through
 /// tasks) move it on, and RefreshStatus counts them.
 /// </summary>
@@ -213,7 +213,7 @@ public class StkReceiveService : StkBaseBillService<StkReceive>, IDynamicApiCont
     }
 
     /// <summary>
-    /// 刷新收货单状态: in quantities come from audited in-stock lines made from the receipt,
+    /// Refreshes the receipt status: in quantities come from audited in-stock lines made from the receipt,
     /// returned quantities from audited out notices made from it.
     /// </summary>
     [HttpPost("refreshStatus")]

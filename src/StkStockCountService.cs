@@ -3,7 +3,7 @@ using Lanvirex.Application.ErrorCodes;
 namespace Lanvirex.Application;
 
 /// <summary>
-/// 盘点单服务. Auditing opens the count: the book quantities of the warehouse (limited to the
+/// Stock count bill service. Auditing opens the count: the book quantities of the warehouse (limited to the
 /// bill's areas and materials when given) become the system lines. Counted quantities come from the
 /// handheld (Submit, by barcode) or from countInput; finishing the count books every gain and loss
 /// into stock, unFinish takes them back.
@@ -112,7 +112,7 @@ public class StkStockCountService : StkBaseBillService<StkStockCount>, IDynamicA
     }
 
     /// <summary>
-    /// 盘点录入: sets the counted quantity of existing lines and adds lines found during the count.
+    /// Count entry: sets the counted quantity of existing lines and adds lines found during the count.
     /// </summary>
     [HttpPost("countInput")]
     [UnitOfWork]
@@ -155,7 +155,7 @@ public class StkStockCountService : StkBaseBillService<StkStockCount>, IDynamicA
     }
 
     /// <summary>
-    /// 手持盘点提交: the scanned barcodes are logged against their count lines, and each line's
+    /// Handheld count submit: the scanned barcodes are logged against their count lines, and each line's
     /// counted quantity becomes the total of its logged barcodes.
     /// </summary>
     [HttpPost("submit")]
@@ -205,7 +205,7 @@ public class StkStockCountService : StkBaseBillService<StkStockCount>, IDynamicA
     }
 
     /// <summary>
-    /// 盘点结束: gains are added to stock and losses taken from it.
+    /// Count finish: gains are added to stock and losses taken from it.
     /// </summary>
     [HttpPost("finish")]
     public Task<List<ExecResult>> Finish(IdsInput input)
@@ -244,7 +244,7 @@ public class StkStockCountService : StkBaseBillService<StkStockCount>, IDynamicA
     }
 
     /// <summary>
-    /// 反盘点结束: the gains and losses booked by finish are taken back and counting resumes.
+    /// Count unfinish: the gains and losses booked by finish are taken back and counting resumes.
     /// </summary>
     [HttpPost("unFinish")]
     public Task<List<ExecResult>> UnFinish(IdsInput input)
