@@ -61,7 +61,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
 
             // The new entry is the one moved, so the source stays on its original line and date
             // with the reduced quantity.
-            return await EventDrop(new ApsGanttEventDropInput
+            return await Drop(new ApsGanttEventDropInput
             {
                 ApsMiEntryId = newApsMiEntry.Id,
                 NewLineId = input.NewLineId,
@@ -71,7 +71,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
             });
         }
 
-        return await EventDrop(new ApsGanttEventDropInput
+        return await Drop(new ApsGanttEventDropInput
         {
             ApsMiEntryId = input.ApsMiEntryId,
             NewLineId = input.NewLineId,
@@ -337,6 +337,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
         {
             apsMi.ScheduleQty = apsMi.Entries.Sum(r => r.Qty);
             apsMi.ScheduleQty += oldMiEntries.Where(r => r.ApsMiId == apsMi.Id).Sum(r => r.Qty);
+            apsMi.TotalWorkingMinutes = apsMi.Entries.Sum(r => r.TotalWorkingMinutes) + oldMiEntries.Where(r => r.ApsMiId == apsMi.Id).Sum(r => r.TotalWorkingMinutes);
             // This may be an existing row from GetScheduleApsMi or a new one, so insert-or-update
             // covers both.
             await Rep.InsertOrUpdateAsync(apsMi);

@@ -59,6 +59,7 @@ namespace Lanvirex.Application
 
             await Schedule(insertOrders, insertSaveApsMis, apsSetting, input.InsertDate, appointLineIds:new List<long>() { input.LineId }, isException:true);
             insertSaveApsMis.ForEach(r=>r.Status=ApsMiStatus.预安排);
+            insertSaveApsMis.ForEach(CopyMiInfo);
             await SaveApsMi(insertSaveApsMis);
             if (oldApsMiEntries.Count<=0)
             {

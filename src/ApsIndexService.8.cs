@@ -133,7 +133,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
             if (isException && scheduleStartDate != startDate)
                 throw Oops.Bah($"制令单[{order.MiBillNo}],最早排程时间为[{scheduleStartDate}]");
 
-            var materialLines = await GetApsLineDtos(order, startDate, lastDate, apsLineDtos, appointLineIds, isTempRe);
+            var materialLines = await GetApsLineDtos(order, startDate, lastDate, apsLineDtos, appointLineIds, isTemp);
             for (var i = 0; i < materialLines.Count; i++)
             {
                 var apsMaterialLine = materialLines[i];

@@ -34,17 +34,25 @@ public partial class ApsIndexService
         foreach (var apsMi in saveApsMis)
         {
             apsMi.Status = ApsMiStatus.Scheduled;
-            apsMi.EsBillNo = apsMi.Mi?.EsBillNo;
-            apsMi.BatchNo = apsMi.Mi?.BatchNo;
-            apsMi.DeliveryTime = apsMi.Mi?.DeliveryTime;
-            apsMi.MaterialNumber = apsMi.Material?.Number;
-            apsMi.MaterialName = apsMi.Material?.Name;
-            apsMi.MaterialSpec = apsMi.Material?.Specification;
+            CopyMiInfo(apsMi);
         }
         await SaveApsMi(saveApsMis);
         await Rep.Change<PrdMi>().AsUpdateable().SetColumns(u => new PrdMi { IsApsGenerated = true })
             .Where(u => miIds.Contains(u.Id)).ExecuteCommandAsync();
         return null;
+    }
+
+    /// <summary>
+    /// 排程明细报表所读的制令单信息副本。
+    /// </summary>
+    private static void CopyMiInfo(ApsMi apsMi)
+    {
+        apsMi.EsBillNo = apsMi.Mi?.EsBillNo;
+        apsMi.BatchNo = apsMi.Mi?.BatchNo;
+        apsMi.DeliveryTime = apsMi.Mi?.DeliveryTime;
+        apsMi.MaterialNumber = apsMi.Material?.Number;
+        apsMi.MaterialName = apsMi.Material?.Name;
+        apsMi.MaterialSpec = apsMi.Material?.Specification;
     }
 
     /// <summary>

@@ -238,16 +238,17 @@ public class PrdMaterialKitService : LanvirexBaseService<Lanvirex.Core.Entity.Pr
         var inventoryDict = await dataProvider.GetInventories(materialUnitKeys);
         var purchaseInTransitDict = await dataProvider.GetPurchaseInTransit(materialUnitKeys);
         // 生成库存缓存
-        Dictionary<long, InventoryInfo> inventoryInfoDict = inventoryDict.ToDictionary(kvp => kvp.Key, kvp =>
+        Dictionary<long, InventoryInfo> inventoryInfoDict = inventoryDict.Keys.Union(purchaseInTransitDict.Keys).ToDictionary(key => key, key =>
         {
-            var purchaseInTransit = purchaseInTransitDict.TryGetValue(kvp.Key, out var pit) ? pit : new PurchaseInTransitSummary();
+            var availableQty = inventoryDict.TryGetValue(key, out var inv) ? inv.AvailableQty : 0;
+            var purchaseInTransit = purchaseInTransitDict.TryGetValue(key, out var pit) ? pit : new PurchaseInTransitSummary();
             return new InventoryInfo
             {
-                MaterialId = kvp.Key,
-                InventoryQty = kvp.Value.AvailableQty,
+                MaterialId = key,
+                InventoryQty = availableQty,
                 VirtualInventoryQty = purchaseInTransit.PurchaseInTransitQty +
                                      purchaseInTransit.ReceiveUnInQty +
-                                     kvp.Value.AvailableQty
+                                     availableQty
             };
         });
         //---2、单据齐套计算---

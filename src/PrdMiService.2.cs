@@ -49,14 +49,14 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
             .Where(u => u.BillNo == input.BillNo)
             .FirstAsync() ?? throw Oops.Bah(BaseErrorCode.Base1008, input.BillNo);
         // 判断计划类型为认知单才能追加拆分
-        if (oriBill.MiType != PrdMiType.认知单) throw Oops.Bah(PrdErrorCode.PrdMi1006);
+        if (oriBill.MiType != PrdMiType.认知单) throw Oops.Bah(PrdErrorCode.PrdMi1006, oriBill.BillNo);
         // 检查拆分数量
         var entryCount = oriBill.Entries?.Count ?? 0;
         // The split must move at least one line and leave at least one on the original order: with
         // 5 lines, SplitQty may be 1 to 4.
         if (input.SplitQty <= 0 || input.SplitQty >= entryCount) throw Oops.Bah(BaseErrorCode.Base1003, input.SplitQty);
         // 不允许已关闭进行拆分
-        if (oriBill.State == PrdBillState.已关闭) throw Oops.Bah(PrdErrorCode.PrdMi1005);
+        if (oriBill.State == PrdBillState.已关闭) throw Oops.Bah(PrdErrorCode.PrdMi1005, oriBill.BillNo);
 
         // Highest Seq first, so the lines that move are the last ones by Seq.
         var sortEntries = oriBill.Entries?.OrderByDescending(e => e.Seq).ToList() ?? new List<PrdMiEntry>(capacity: 0);
@@ -70,6 +70,7 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
             DocumentStatus = DocumentStatus.Draft,
             State = oriBill.State,
             OperStatus = oriBill.OperStatus,
+            Qty = entriesToMove.Sum(e => e.Qty),
             PlanOutQty = entriesToMove.Sum(e => e.Qty),
             StockOutQty = entriesToMove.Sum(e => e.StockOutQty),
             FinishQty = entriesToMove.Sum(e => e.FinishQty),
@@ -87,6 +88,7 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
             // old Seq 5 becomes 1 and old Seq 4 becomes 2.
             return new PrdMiEntry
             {
+                Id = newBill.Id,
                 ParentId = newBill.Id,
                 MaId = e.MaId,
                 MaEntryId = e.MaEntryId,
@@ -141,6 +143,9 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
                 EntryId = YitIdHelper.NextId()
             };
         }).ToList();
+        // The copies replace the moved lines: saved on the new order, removed from the original.
+        await Rep.Change<PrdMiEntry>().InsertRangeAsync(newEntries);
+        await Rep.Change<PrdMiEntry>().DeleteAsync(entriesToMove);
         var dispatchIds = new List<long>(10);
         // These are the lines staying on the original order.
         foreach (var entry in sortEntries.Except(entriesToMove))

@@ -74,6 +74,7 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
 
         // 未完工的部分，拆出来形成新的生产单
         var unfinishedQty = firstEntry.OperQty - firstEntry.QualifiedQty;  // 未完工的数量
+        newPrdMi.Qty = unfinishedQty;
 
         // 将数量改为第一道工序完工的数量，包括后面工序
         foreach (var item in origEntries)
@@ -129,7 +130,7 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
             .Where(x => x.Id == input.Id).ExecuteCommandAsync();
 
         // 更新到原来的数量中
-        await Rep.AsUpdateable().SetColumns(x => x.Qty == unfinishedQty)
+        await Rep.AsUpdateable().SetColumns(x => x.Qty == firstEntry.QualifiedQty)
             .Where(x => x.Id == input.Id).ExecuteCommandAsync();
 
         // 绑定到工序一且未完工的条码，状态改为报废

@@ -60,7 +60,7 @@ public class PrdOperProcess
 
     private void Load(long miId, long miEntryId, PrdDispatch dispatch)
     {
-        CurrentMi = _rep.GetFirst(u => u.Id == miId) ?? throw Oops.Bah($"制令单Id[{miId}]不存在");
+        CurrentMi = _rep.AsQueryable().Includes(u => u.Material).First(u => u.Id == miId) ?? throw Oops.Bah($"制令单Id[{miId}]不存在");
         CurrentDispatch = dispatch;
         var entries = _rep.Change<PrdMiEntry>().AsQueryable().IncludeNavCol(false).Where(u => u.Id == miId).ToList().OrderBy(u => u.OperNo).ToList();
         var entryIds = entries.Select(u => u.EntryId).ToList();

@@ -16,6 +16,8 @@ public class EngBom : BdEntityBase
     /// <summary>物料属性</summary>
     public string MaterialProp { get; set; }
     public long UnitId { get; set; }
+    [Navigate(NavigateType.OneToOne, nameof(UnitId))]
+    public BdUnit Unit { get; set; }
     [Navigate(NavigateType.OneToMany, nameof(EngBomEntry.Id))]
     public List<EngBomEntry> Entries { get; set; }
 }

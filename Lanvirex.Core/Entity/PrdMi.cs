@@ -61,7 +61,7 @@ public class PrdMi : BillEntityBase
     public string PpBomBillNo { get; set; }
     /// <summary>跟线单号：同一跟线单号的制令单按物料组优先级依次排程</summary>
     public string FollowLineBillNo { get; set; }
-    public BdMaterialGroupPriority? MaterialGroupPriority { get; set; }
+    public BdMaterialGroupPriority MaterialGroupPriority { get; set; }
     public bool IsPrinted { get; set; }
     /// <summary>已生成排程</summary>
     public bool IsApsGenerated { get; set; }

@@ -106,4 +106,10 @@ public class StkTaskEntry : EntryEntityBase
     public string ManualCloseUserName { get; set; }
     [SugarColumn(Length = 500, IsNullable = true)]
     public string EntryMemo { get; set; }
+    /// <summary>使用的分配规则编码</summary>
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string UsedRuleNumber { get; set; }
+    /// <summary>使用的分配规则名称</summary>
+    [SugarColumn(Length = 100, IsNullable = true)]
+    public string UsedRuleName { get; set; }
 }
