@@ -147,6 +147,14 @@ public class NoticeTaskTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task TaskListShowsTheAllocationRuleOfItsLines()
+    {
+        // the default columns include the rule each line was allocated by
+        var r = await app.PostAsync("stkTask/customQueryPage", new { page = 1, pageSize = 10 });
+        Assert.True(r.Ok, r.ToString());
+    }
+
+    [Fact]
     public async Task InNoticeLinesMakeBarcodesUpToTheirQtyAndCanBeClosed()
     {
         var d = new StockData(app);

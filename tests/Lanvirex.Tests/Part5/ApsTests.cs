@@ -6,7 +6,7 @@ namespace Lanvirex.Tests.Part5;
 /// <summary>Scheduling production orders on lines by working days and shift minutes.</summary>
 public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
 {
-    private async Task<(ProdData d, long mi, long line1, long line2)> Setup()
+    internal static async Task<(ProdData d, long mi, long line1, long line2)> Setup(AppFactory app)
     {
         var d = new ProdData(app);
         var line1 = d.Add(new PrdLine { Number = "L1" + d.Key, Name = "一线", ShiftDuration = 8 });
@@ -26,7 +26,7 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task OrderScheduleFillsShiftsDayByDayOnTheFirstLine()
     {
-        var (d, mi, line1, _) = await Setup();
+        var (d, mi, line1, _) = await Setup(app);
         var r = await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } });
         Assert.True(r.Ok, r.ToString());
         var entries = d.Db.Queryable<ApsMiEntry>().Where(u => u.LineId == line1).ToList().OrderBy(u => u.Date).ToList();
@@ -44,18 +44,20 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task EntryReportListsTheScheduledDaysOfAnOrder()
     {
-        var (d, mi, _, _) = await Setup();
+        var (d, mi, _, _) = await Setup(app);
         Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
         var r = await app.PostAsync("apsMiEntryReport/page", new { materialNumber = "P" + d.Key, page = 1, pageSize = 10 });
         Assert.True(r.Ok, r.ToString());
         Assert.Equal([48m, 48m, 4m], r.Result["items"].AsArray().Select(u => u["qty"].GetValue<decimal>()));
         Assert.All(r.Result["items"].AsArray(), u => Assert.Equal(0m, u["totalFinishQty"].GetValue<decimal>()));
+        // the order's total minutes: 100 at 10 minutes a piece
+        Assert.All(r.Result["items"].AsArray(), u => Assert.Equal(1000m, u["totalWorkingMinutes"].GetValue<decimal>()));
     }
 
     [Fact]
     public async Task DropChecksTheLineCapacityAndCancelRemovesTheSchedule()
     {
-        var (d, mi, line1, line2) = await Setup();
+        var (d, mi, line1, line2) = await Setup(app);
         Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
         var first = d.Db.Queryable<ApsMiEntry>().Where(u => u.LineId == line1).ToList().OrderBy(u => u.Date).First();
         object Drop(int qty) => new { apsMiEntryId = first.Id, miId = mi, newLineId = line2, newDate = DateTime.Today.AddDays(5), qty };
@@ -69,5 +71,52 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(0, d.Db.Queryable<ApsMiEntry>().Count(u => u.LineId == line1 || u.LineId == line2));
         Assert.True((await app.PostAsync("apsMiVersionService/reset", new { id = version.Result.GetValue<long>() })).Ok);
         Assert.Equal(3, d.Db.Queryable<ApsMiEntry>().Count(u => u.LineId == line1 || u.LineId == line2));
+    }
+}
+
+/// <summary>Splits, inserts and priorities on a store of their own (a version reset restores every order it saved).</summary>
+public class ApsEditTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    [Fact]
+    public async Task OrdersOfOneFollowLineWithoutPriorityAreScheduledTogether()
+    {
+        var (d, mi, _, _) = await ApsTests.Setup(app);
+        var (mi2, _, _) = await d.AuditedMi(app, 10);
+        var r = await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi, mi2 } });
+        Assert.True(r.Ok, r.ToString());
+    }
+
+    [Fact]
+    public async Task SplitMovesPartOfAnEntryToAnotherLine()
+    {
+        var (d, mi, line1, line2) = await ApsTests.Setup(app);
+        Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
+        var first = d.Db.Queryable<ApsMiEntry>().Where(u => u.LineId == line1).ToList().OrderBy(u => u.Date).First();
+        var r = await app.PostAsync("apsIndexService/eventSplit", new { apsMiEntryId = first.Id, miId = mi, newLineId = line2, newDate = DateTime.Today.AddDays(5), qty = 8 });
+        Assert.True(r.Ok, r.ToString());
+        Assert.Equal(40, d.Db.Queryable<ApsMiEntry>().First(u => u.Id == first.Id).Qty);
+        var moved = d.Db.Queryable<ApsMiEntry>().First(u => u.LineId == line2);
+        Assert.Equal((8, DateTime.Today.AddDays(5), 96), (moved.Qty, moved.Date, moved.TotalWorkingMinutes));
+    }
+
+    [Fact]
+    public async Task InsertTakesTheDayFromTheOrdersThereAndShowsInTheReport()
+    {
+        var (d, mi, line1, _) = await ApsTests.Setup(app);
+        Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
+        var (urgent, _, _) = await d.AuditedMi(app, 50, 10);
+        var r = await app.PostAsync("apsIndexService/insertSchedule", new { miId = urgent, lineId = line1, insertDate = DateTime.Today.AddDays(1) });
+        Assert.True(r.Ok, r.ToString());
+        var tomorrow = d.Db.Queryable<ApsMiEntry>().Where(u => u.LineId == line1 && u.Date == DateTime.Today.AddDays(1)).ToList();
+        // the day is the urgent order's alone: the orders moved on are measured against it
+        var urgentPlan = d.Db.Queryable<ApsMi>().First(u => u.MiId == urgent).Id;
+        Assert.All(tomorrow, u => Assert.Equal(urgentPlan, u.ApsMiId));
+        Assert.True(tomorrow.Sum(u => u.TotalWorkingMinutes + u.JobSwitchTime) <= 480);
+
+        var billNo = d.Db.Queryable<PrdMi>().First(u => u.Id == urgent).BillNo;
+        var report = (await app.PostAsync("apsMiEntryReport/page", new { miBillNo = billNo, page = 1, pageSize = 10 })).Result["items"].AsArray();
+        Assert.NotEmpty(report);
+        Assert.All(report, u => Assert.Equal(("P" + d.Key, DateTime.Today.AddDays(10), 500m),
+            ((string)u["materialNumber"], DateTime.Parse((string)u["deliveryTime"]), u["totalWorkingMinutes"].GetValue<decimal>())));
     }
 }

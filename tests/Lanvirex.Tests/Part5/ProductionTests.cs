@@ -80,9 +80,77 @@ public class ProductionTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(30, log.SplitQty);
         var newMi = d.Db.Queryable<PrdMi>().First(u => u.Id == log.NewPrdMiId);
         Assert.Equal(DocumentStatus.Approved, newMi.DocumentStatus);
+        // the headers follow the lines: 20 done stay, 30 move
+        Assert.Equal((20m, 30m), (d.Db.Queryable<PrdMi>().First(u => u.Id == mi).Qty, newMi.Qty));
         Assert.Equal(20, d.Entry(e20).OperQty);
         Assert.True((await app.PostAsync($"prdMi/operEnd?entryId={e20}")).Ok);
         Assert.Contains("已完结", (await app.PostAsync($"prdMi/operEnd?entryId={e20}")).Message);
+    }
+
+    [Fact]
+    public async Task SplitMiBillMovesTheLastLinesToANewOrder()
+    {
+        var d = new ProdData(app);
+        var r = await app.PostAsync("prdMi/add", new
+        {
+            date = DateTime.Today, miType = PrdMiType.认知单, materialId = d.Product, unitId = d.Unit, qty = 600,
+            entries = new[] { new { seq = 1, operNo = 10, operId = d.Oper10, qty = 100 }, new { seq = 2, operNo = 20, operId = d.Oper20, qty = 300 }, new { seq = 3, operNo = 30, operId = d.Oper20, qty = 200 } }
+        });
+        Assert.True(r.Ok, r.ToString());
+        var mi = d.Db.Queryable<PrdMi>().First(u => u.Id == r.Result.GetValue<long>());
+        Assert.True((await app.PostAsync("prdMi/SplitMiBill", new { billNo = mi.BillNo, splitQty = 1 })).Ok);
+        var newMi = d.Db.Queryable<PrdMi>().First(u => u.BillNo == mi.BillNo + "_1");
+        Assert.Equal(200, newMi.Qty);
+        Assert.Equal([200m], d.Db.Queryable<PrdMiEntry>().Where(u => u.Id == newMi.Id).ToList().Select(u => u.Qty));
+        Assert.Equal([100m, 300m], d.Db.Queryable<PrdMiEntry>().Where(u => u.Id == mi.Id).ToList().OrderBy(u => u.Seq).Select(u => u.Qty));
+
+        var (standard, _, _) = await d.AuditedMi(app, 10);
+        var billNo = d.Db.Queryable<PrdMi>().First(u => u.Id == standard).BillNo;
+        Assert.Contains($"生产制令单：{billNo} ", (await app.PostAsync("prdMi/SplitMiBill", new { billNo, splitQty = 1 })).Message);
+    }
+
+    [Fact]
+    public async Task BomListShowsTheProductUnit()
+    {
+        var d = new ProdData(app);
+        Assert.True((await app.PostAsync("engBom/add", new { number = "BL" + d.Key, name = "BOM", materialId = d.Product, unitId = d.Unit, entries = new[] { new { seq = 1, childMaterialId = d.Part, childUnitId = d.Unit, qty = 2 } } })).Ok);
+        var r = await app.PostAsync("engBom/customQueryPage", new { page = 1, pageSize = 10, conditions = new[] { new { fieldName = "Number", op = "Equals", value = "BL" + d.Key } } });
+        Assert.True(r.Ok, r.ToString());
+        Assert.Equal("U" + d.Key, (string)r.Result["items"][0]["unitNumber"]);
+    }
+
+    [Fact]
+    public async Task MaterialKitCountsWhatIsInTransitWithoutStock()
+    {
+        var d = new ProdData(app);
+        var s = new Part4.StockData(app);
+        var (mi, _, _) = await d.AuditedMi(app, 100);
+        d.Add(new SysConfig { Name = "kit", Code = "prd_material_kit_data_source", Value = "Local" });
+        Assert.True((await app.PostAsync("engBom/add", new { number = "BT" + d.Key, name = "BOM", materialId = d.Product, unitId = d.Unit,
+            entries = new[] { new { seq = 1, childMaterialId = s.Material, childUnitId = s.Unit, qty = 4m }, new { seq = 2, childMaterialId = s.Material2, childUnitId = s.Unit, qty = 2.5m } } })).Ok);
+        var notice = await Part4.StockData.AddBill(app, "stkInNotice", new { billType = "RKTZ", date = DateTime.Today, warehouseId = s.Warehouse,
+            entries = new[] { new { seq = 1, materialId = s.Material, qty = 100, unitId = s.Unit, ownerId = s.Owner }, new { seq = 2, materialId = s.Material2, qty = 40, unitId = s.Unit, ownerId = s.Owner } } });
+        await Part4.StockData.Audit(app, "stkInNotice", notice);
+        Assert.True((await app.PostAsync("prdMaterialKit/calculate", new { ids = new[] { mi } })).Ok);
+        var kit = d.Db.Queryable<PrdMaterialKit>().First(u => u.MiId == mi);
+        var entries = d.Db.Queryable<PrdMaterialKitEntry>().Where(u => u.Id == kit.Id).ToList().OrderBy(u => u.Seq);
+        Assert.Equal([-300m, -210m], entries.Select(u => u.TotalDemandDiffQty));
+        Assert.Equal(16, kit.MaxProducibleQty);
+    }
+
+    [Fact]
+    public async Task HandheldFinishShowsTheOrdersMaterial()
+    {
+        var d = new ProdData(app);
+        var (mi, e10, _) = await d.AuditedMi(app, 100);
+        Assert.True((await app.PostAsync("prdDispatch/dispatch", new[] { new { id = mi, entryId = e10, dispatchDate1 = d.DispatchLine(30) } })).Ok);
+        var dispatch = d.Db.Queryable<PrdDispatch>().First(u => u.MiEntryId == e10);
+        Assert.True((await app.PostAsync("prdOperReport/startWork", new { dispatchId = dispatch.Id, operEmpId = d.Employee, startTime = DateTime.Now })).Ok);
+        const string key = "OperProcessFinish";
+        var tranId = (long)(await app.PostAsync("pdaModel/create?key=" + key)).Result["tranId"];
+        var scan = await app.PostAsync("pdaModel/scanBarcode", new { key, tranId, barcode = dispatch.BillNo });
+        Assert.True(scan.Ok, scan.ToString());
+        Assert.Equal("成品", (string)scan.Result["materialName"]);
     }
 
     [Fact]
