@@ -151,7 +151,7 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
 
     /// <summary>
     /// 条码装入（MethodType 为 Out 时取出）包装；条码可为外部系统条码（BarBarcode）或本地条码（BdBarcode）；
-    /// 已在别的箱里的条码不能装入
+    /// 已在别的箱里的条码不能装入；装入时所给条码即箱的全部内容，箱里不在其中的条码被取出
     /// </summary>
     [HttpPost("bindBarcode")]
     [UnitOfWork]
@@ -172,6 +172,10 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
             .FirstOrDefault(u => u is > 0 && u != package.Id);
         if (otherPackageId != null)
             throw Oops.Bah(BarErrorCode.BarBarcode1007, (await Rep.GetFirstAsync(u => u.Id == otherPackageId))?.PackageBarcode ?? "");
+        var outBarcodes = await BarcodeRep.GetListAsync(u => u.ParentPackageId == package.Id && !input.BarcodeIds.Contains(u.Id));
+        var outBdBarcodes = await BdBarcodeRep.AsQueryable().Includes(u => u.Material).Where(u => u.ParentPackageId == package.Id && !input.BarcodeIds.Contains(u.Id)).ToListAsync();
+        if (outBarcodes.Count + outBdBarcodes.Count > 0)
+            await UnbindAsync(package, outBarcodes, outBdBarcodes, opTranId);
         foreach (var barcode in barcodes)
         {
             barcode.ParentPackageId = package.Id;
@@ -322,7 +326,6 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
         var bdBarcodes = await BdBarcodeRep.GetListAsync(u => u.ParentPackageId == package.Id);
         var children = await Rep.GetListAsync(u => u.ParentPackageId == package.Id);
         package.Qty = barcodes.Sum(u => u.Qty) + bdBarcodes.Sum(u => u.Qty) + children.Sum(u => u.Qty);
-        package.PackageBarQty = barcodes.Count + bdBarcodes.Count + children.Count;
         var first = barcodes.FirstOrDefault();
         if (first != null && barcodes.All(u => u.MaterialId == first.MaterialId))
         {

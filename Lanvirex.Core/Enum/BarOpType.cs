@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace Lanvirex.Core.Enum;
 
 /// <summary>
-/// 条码操作类型（条码日志 OpType，各单据模型取值）
+/// 条码操作类型（条码日志 OpType，各单据模型取值）；同一操作的别名取同一值（In 即 入库，Out 即 出库）
 /// </summary>
 public enum BarOpType
 {
@@ -22,7 +22,6 @@ public enum BarOpType
     Download,
     Edit,
     Frame,
-    In,
     InStock,
     Inbound,
     Input,
@@ -33,7 +32,6 @@ public enum BarOpType
     OP_INSTOCK,
     OP_PICKMTRL,
     OUT,
-    Out,
     OutOp,
     Outbound,
     Output,
@@ -69,8 +67,10 @@ public enum BarOpType
     inPut,
     outPut,
     入库,
+    In = 入库,
     入库上架,
     出库,
+    Out = 出库,
     分组不同,
     分组相同,
     创建,

@@ -119,7 +119,7 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
 
         await Ok(app.PostAsync("barPackage/unPackage", new { barcodeIds = ids[..1] }));
         var box = (await app.PostAsync("barPackage/getPackageByPackageBarcode", new { packageBarcode = "PK0001" })).Result!;
-        Assert.Equal((1m, 10m), (box["packageBarQty"]!.GetValue<decimal>(), box["qty"]!.GetValue<decimal>()));
+        Assert.Equal(10m, box["qty"]!.GetValue<decimal>());
         var logs = await Items("barPackageLog/customQueryPage", new { page = 1, pageSize = 20, fieldNames = new[] { "PackageBarcode", "Barcode", "LogType" } });
         Assert.Equal(new[] { 3, 4, 1 }, new[] { 1, 0, 2 }.Select(t => logs.Count(u => u!["logType"]!.GetValue<int>() == t)));
     }

@@ -6,7 +6,7 @@ using SqlSugar;
 
 namespace Lanvirex.Tests.Part8;
 
-/// <summary>K3Cloud rows (an organisation, two stocks, a purchase order, a material list) and barcodes for the handheld bills.</summary>
+/// <summary>K3Cloud rows (an organisation, two stocks, a purchase order, a material list of order MO001, an out-stock apply) and barcodes for the handheld bills.</summary>
 public class PdaData
 {
     public const string PoInStock = "PUR_PurchaseOrder_STK_InStock(PUR_PurchaseOrder-STK_InStock)";
@@ -27,7 +27,7 @@ public class PdaData
              {"FEntryID":2003,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001"},"FStockUnitID":{"FID":7},"FBaseUnitId":{"FID":7},"FStockBaseQty":20,"FSTOCKJOINBASEQTY":0}]}]}
             """,
         ["PRD_PPBOM"] = """
-            {"Rows":[{"FID":3001,"FBillNo":"PPBOM001","FSupplyOrg":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
+            {"Rows":[{"FID":3001,"FBillNo":"PPBOM001","FMoBillNo":"MO001","FSupplyOrg":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
              {"FEntryID":3101,"FMaterialID2":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID2":{"FID":7},"FBaseUnitID1":{"FID":7},"FBaseMustQty":15,
               "FBaseSelPickedQty":0,"FBaseGoodReturnQty":0,"FBaseIncDefectReturnQty":0,"FBaseReturnQty":0}]}]}
             """,
@@ -41,12 +41,17 @@ public class PdaData
              {"FEntryID":6101,"FMaterialID":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID":{"FID":7},"FBaseUnitID":{"FID":7},"FBaseUnitQty":30,"FBASEJOINOUTQTY":0}]}]}
             """,
         ["PUR_ReceiveBill"] = """
-            {"Rows":[{"FID":11001,"FBillNo":"SLD001","FStockOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FDetailEntity":[
+            {"Rows":[{"FID":11001,"FBillNo":"SLD001","FDate":"2024-05-03","FStockOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FDetailEntity":[
              {"FEntryID":11101,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FStockUnitID":{"FID":7},"FBaseUnitId":{"FID":7},
               "FStockID":{"FID":11,"FNumber":"CK01","FName":"原料仓"},"FReceiveBaseQty":50,"FStockBaseQty":50,"FSTOCKJOINBASEQTY":0,"FRETURNSTKJNBASTQTY":0}]}]}
             """,
+        ["STK_OutStockApply"] = """
+            {"Rows":[{"FID":8001,"FBillNo":"CKSQ001","FStockOrgIdEntry":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
+             {"FEntryID":8101,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID":{"FID":7},"FBaseUnitId":{"FID":7},"FBaseQty":15,"FNormalJoinBaseQty":0,"FReturnBaseQty":0},
+             {"FEntryID":8102,"FMaterialId":{"FID":5002,"FMasterId":5002,"FNumber":"WL002","FName":"螺母"},"FUnitID":{"FID":7},"FBaseUnitId":{"FID":7},"FBaseQty":9,"FNormalJoinBaseQty":0,"FReturnBaseQty":0}]}]}
+            """,
         ["PRD_MO"] = """
-            {"Rows":[{"FID":4001,"FBillNo":"MO001","FStockInOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FTreeEntity":[
+            {"Rows":[{"FID":4001,"FBillNo":"MO001","F_asdf_Combo":"1","FStockInOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FTreeEntity":[
              {"FEntryID":4101,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitId":{"FID":7},"FBaseUnitId":{"FID":7},
               "FCheckProduct":false,"FBaseUnitQty":100,"FRepQuaSelQty":30,"FBaseRepairQty":0,"FBaseReStkQty":0},
              {"FEntryID":4102,"FMaterialId":{"FID":5002,"FMasterId":5002,"FNumber":"WL002","FName":"螺母"},"FUnitId":{"FID":7},"FBaseUnitId":{"FID":7},

@@ -126,7 +126,7 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
 
         Assert.True((await pda.Submit()).Ok);
         var box = pda.Db.Queryable<BarPackage>().First(r => r.PackageBarcode == outer);
-        Assert.Equal(2, pda.Db.Queryable<BarBarcode>().Count(r => r.ParentPackageId == box.Id));
+        Assert.Equal((2, 1000m), (pda.Db.Queryable<BarBarcode>().Count(r => r.ParentPackageId == box.Id), box.PackageBarQty));
         Assert.Equal("I@2@CM0000001@2@500", pda.Db.Queryable<BarBarcode>().First(r => r.Id == b2.Id).Ex3);
     }
 

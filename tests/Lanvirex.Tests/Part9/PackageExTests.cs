@@ -42,3 +42,25 @@ public class PackageExTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(2, pda.Db.Queryable<BdBarcode>().Count(r => r.ParentPackageId == box.Id));
     }
 }
+
+/// <summary>Unpacking on the handheld (its own store: the screen keeps the user's last mode).</summary>
+public class PackageExUnpackTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    [Fact]
+    public async Task UnpackedLabelsLeaveTheBoxAndItsQuantity()
+    {
+        var pda = new Pda9(app, "PackageEx");
+        var material = pda.Insert(new BdMaterial { Number = Pda9.Code("M"), Name = "成品" });
+        var box = pda.Insert(new BarPackage { Id = Yitter.IdGenerator.YitIdHelper.NextId(), PackageBarcode = Pda9.Code("BOX"), ParentPackageIds = "[0],", Qty = 6 });
+        var labels = Enumerable.Range(0, 3).Select(_ => pda.Insert(new BdBarcode { Barcode = Pda9.Code("B"), MaterialId = material.Id, Qty = 2, ParentPackageId = box.Id })).ToList();
+
+        await pda.Open();
+        await pda.Field("qty", "6");
+        await pda.Field("Status", "2");
+        await pda.Scan(box.PackageBarcode);
+        await pda.Scan(labels[0].Barcode);
+        Assert.True((await pda.Submit()).Ok);
+        Assert.Equal(labels.Skip(1).Select(r => r.Id).Order(), pda.Db.Queryable<BdBarcode>().Where(r => r.ParentPackageId == box.Id).Select(r => r.Id).ToList().Order());
+        Assert.Equal(4, pda.Db.Queryable<BarPackage>().First(r => r.Id == box.Id).Qty);
+    }
+}

@@ -349,8 +349,8 @@ namespace Lanvirex.Application.Service.Pda.SplitBdBarcode
 
         public override async Task ScanBarcode(long tranId, string barcode, bool isRepeat, ExtensionObject ext)
         {
-            // Status 1 codes are excluded, so retired originals cannot be split again.
-            var bdBarcode = await Rep.Change<BdBarcode>().AsQueryable().IncludeNavCol().FirstAsync(r => r.Barcode == barcode && (int)r.Status != 1);
+            // Retired (Void) codes are excluded, so retired originals cannot be split again.
+            var bdBarcode = await Rep.Change<BdBarcode>().AsQueryable().IncludeNavCol().FirstAsync(r => r.Barcode == barcode && r.Status != BdBarcodeStatus.Void);
             if (bdBarcode == null)
             {
                 ////查找是否是唯一码
@@ -365,7 +365,7 @@ namespace Lanvirex.Application.Service.Pda.SplitBdBarcode
                     {
                         throw Oops.Bah("唯一码不存在");
                     }
-                    bdBarcode = await Rep.Change<BdBarcode>().AsQueryable().IncludeNavCol().FirstAsync(r => r.Barcode == info[0] && (int)r.Status != 1);
+                    bdBarcode = await Rep.Change<BdBarcode>().AsQueryable().IncludeNavCol().FirstAsync(r => r.Barcode == info[0] && r.Status != BdBarcodeStatus.Void);
                     if (bdBarcode == null)
                     {
                         throw Oops.Bah(L.Text["没有找到条码[{0}]", barcode]);

@@ -4,7 +4,7 @@ using Lanvirex.Application.Pda.Proxy;
 namespace Lanvirex.Application.Pda.Bill.Interface.Bill.Cloud;
 
 /// <summary>
-/// 扫描 K3Cloud 仓库(仓库编码或 仓库编码_仓位编码): 设为当前仓库; 组织由源单带出(表头没有组织选择)而还没有组织时不查仓库
+/// 扫描 K3Cloud 仓库(仓库编码或 仓库编码_仓位编码): 设为当前仓库; 还没有组织时不查仓库(仓库按组织查), 扫描交给其后的操作(如源单单号)
 /// </summary>
 public class PdaCloudScanStockOperation(IServiceProvider serviceProvider) : PdaScanBarcodeOperationBase(serviceProvider)
 {
@@ -12,8 +12,8 @@ public class PdaCloudScanStockOperation(IServiceProvider serviceProvider) : PdaS
     {
         var cacheService = App.GetService<PdaCacheService>(_serviceProvider);
         var billData = cacheService.GetBillData(args.TranId);
+        if (string.IsNullOrEmpty($"{billData.ScanHead["OrgId"]}")) return;
         var model = (PdaBillModelBase)cacheService.GetPdaBillModel(billData.BillModelKey);
-        if (string.IsNullOrEmpty($"{billData.ScanHead["OrgId"]}") && !model.BillSchema.DestHead.Exists(r => r.Lookup?.LookupKey == "ORG_Organizations")) return;
         args.IsResult = model.ScanStock(args.TranId, args.BarcodeString, "BD_StockStockLoc", "BD_STOCK");
     }
 }

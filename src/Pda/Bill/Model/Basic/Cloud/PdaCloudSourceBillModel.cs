@@ -1,4 +1,7 @@
 using System.Data;
+using System.Globalization;
+using Lanvirex.Application.Adapter.K3Cloud.ApiClient;
+using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Pda.Bill.Interface.Basic;
 using Lanvirex.Application.Pda.Enum;
 
@@ -40,7 +43,17 @@ public abstract class PdaCloudSourceBillModel : PdaCloudModelBase, IPdaBillLooku
     protected virtual QuerySourceBillParam CreateQueryParam(long tranId, List<string> fieldKeys)
     {
         var param = new QuerySourceBillParam { FormId = SourceFormId, TargetFormId = TargetFormId, RuleId = RuleId, FieldKeys = fieldKeys.ToList() };
-        var orgId = GetScanHeadOrgId(tranId, "OrgId", false);
+        string orgId;
+        try
+        {
+            orgId = GetScanHeadOrgId(tranId, "OrgId", false);
+        }
+        // 其他 Pda 模型(api/pdaModel, 如返工)的事务不在单据缓存中, 没有单据头组织
+        catch (AppFriendlyException e) when (Equals(e.OriginErrorCode, PdaErrorCode.Pda1004))
+        {
+            orgId = null;
+        }
+
         if (!string.IsNullOrEmpty(orgId) && !string.IsNullOrEmpty(SourceFormOrgIdFieldKey))
         {
             param.Filters.Add(new QueryFilter(SourceFormOrgIdFieldKey, QueryType.Equals, orgId));
@@ -71,8 +84,14 @@ public abstract class PdaCloudSourceBillModel : PdaCloudModelBase, IPdaBillLooku
     public virtual DataTable GetSourceHeadForBillNo(long tranId, string billNo)
     {
         var param = CreateQueryParam(tranId, HeadSelect);
-        param.Filters.Add(new QueryFilter("FBillNo", QueryType.Equals, billNo));
-        return DistinctHead(Where(Query(param), "SourceBillNo", r => r == billNo));
+        FilterFieldKeys.ForEach(r => param.Filters.Add(new QueryFilter(r, QueryType.Equals, billNo, "billNo")));
+        // 按结果核对: 任一查询字段(表头中的列)等于单号的行
+        var table = Query(param);
+        var columns = HeadSelect.Where(r => FilterFieldKeys.Contains(K3CloudWebApiClient.GetOriginFieldName(r), StringComparer.OrdinalIgnoreCase))
+            .Select(K3CloudWebApiClient.GetFieldAliasName).Where(table.Columns.Contains).ToList();
+        foreach (var row in table.Rows.Cast<DataRow>().Where(r => columns.Count > 0 && !columns.Exists(c => $"{r[c]}" == billNo)).ToList()) table.Rows.Remove(row);
+        table.AcceptChanges();
+        return DistinctHead(table);
     }
 
     public virtual DataTable GetSourceDetailForIds(long tranId, List<string> ids)
@@ -90,7 +109,7 @@ public abstract class PdaCloudSourceBillModel : PdaCloudModelBase, IPdaBillLooku
         {
             Key = $"{row["SourceBillId"]}",
             Title = $"{row["SourceBillNo"]}",
-            SubTitle = table.Columns.Contains("FDate") && row["FDate"] is DateTime date ? date.ToString("yyyy-MM-dd") : $"{(table.Columns.Contains("FDate") ? row["FDate"] : "")}"
+            SubTitle = table.Columns.Contains("FDate") && DateTime.TryParse($"{row["FDate"]}", table.Locale, DateTimeStyles.None, out var date) ? date.ToString("yyyy-MM-dd") : $"{(table.Columns.Contains("FDate") ? row["FDate"] : "")}"
         }).ToList();
     }
 

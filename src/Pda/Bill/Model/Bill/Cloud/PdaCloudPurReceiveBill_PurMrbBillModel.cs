@@ -143,7 +143,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
 			public BillParams()
 			{
 				// Each scan adds a barcode to the document rather than removing one.
-				OpType = BarOpType.出库;
+				OpType = BarOpType.Add;
 				FirstStockType = Enum.FirstStockType.NoStock;
 				// RuleId must match the conversion rule name inside the Key; the schema's BillLink
 				// is ignored when they are the same.
