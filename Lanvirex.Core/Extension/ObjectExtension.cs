@@ -88,7 +88,7 @@ public static class ObjectExtension
         var method = typeof(ISugarQueryable<T>).GetMethods().FirstOrDefault(m => m.Name == nameof(ISugarQueryable<T>.Includes)
             && m.GetGenericArguments().Length == path.Count
             && m.GetParameters().Select((p, i) => IsListReturn(p.ParameterType) == isList[i]).All(b => b));
-        if (method == null) return query;
+        if (method == null) throw new NotSupportedException($"No Includes overload for the path {typeof(T).Name}.{string.Join(".", path.Select(p => p.Name))}");
         var lambdas = new List<object>();
         var from = typeof(T);
         foreach (var prop in path)

@@ -86,6 +86,15 @@ internal static class Compiler
             return Guard(inst, i => Expression.MakeMemberAccess(i, node.Member), node.Type);
         }
 
+        // a whole joined row set as a member is filled from its columns, as SqlSugar does: a missing row gives an object of defaults
+        protected override MemberAssignment VisitMemberAssignment(MemberAssignment node)
+        {
+            var e = Visit(node.Expression);
+            if (node.Expression is ParameterExpression && e != node.Expression && e.Type.IsClass && e.Type.GetConstructor(Type.EmptyTypes) != null)
+                e = Expression.Coalesce(e, Expression.New(e.Type));
+            return node.Update(e);
+        }
+
         int depth; // > 0 inside a nested lambda (e.g. a sub-query's Select): its aggregates are the sub-query's own
         protected override Expression VisitLambda<T>(Expression<T> node) { depth++; try { return base.VisitLambda(node); } finally { depth--; } }
 

@@ -468,6 +468,18 @@ internal static class Members
     {
         if (types.Count == 1 && result.IsAssignableFrom(types[0])) return (r, g) => r[0];
         if (DbValue.IsSimple(result)) return (r, g) => DbValue.To(r[0], result);
+        if (typeof(IDictionary<string, object>).IsAssignableFrom(result))
+        {
+            // a dictionary row holds every column of the tables, keyed by column name (the first table's wins)
+            var cols = types.SelectMany((t, i) => EntityMaintenance.Get(t).DbColumns.Select(c => (Col: c, Slot: i)))
+                .DistinctBy(m => m.Col.DbColumnName, StringComparer.OrdinalIgnoreCase).ToList();
+            return (r, g) =>
+            {
+                var d = result.IsInterface ? new Dictionary<string, object>() : (IDictionary<string, object>)Activator.CreateInstance(result);
+                foreach (var (c, slot) in cols) d[c.DbColumnName] = r[slot] == null ? null : c.GetValue(r[slot]);
+                return d;
+            };
+        }
         var info = EntityMaintenance.Get(result);
         var skipSet = new HashSet<string>(skip ?? Enumerable.Empty<string>());
         var maps = info.Columns.Where(c => c.PropertyInfo.CanWrite && !skipSet.Contains(c.PropertyName))
