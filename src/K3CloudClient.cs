@@ -170,6 +170,7 @@ public class K3CloudClient
     private static string FormatValue(object value) => value switch
     {
         null => "NULL",
+        string s when s.Length > 1 && s[0] == '#' => s[1..], // "#FMasterId": the value of another field
         bool b => b ? "'1'" : "'0'",
         DateTime d => $"'{d:yyyy-MM-dd HH:mm:ss}'",
         System.Enum e => Convert.ToInt64(e).ToString(),

@@ -90,8 +90,8 @@ public class BdMaterial : EsBdEntityBase
     [SugarColumn(ColumnDescription = "安全库存", IsNullable = true)]
     public decimal? SafetyStock { get; set; }
 
-    [SugarColumn(ColumnDescription = "标准装箱量", IsNullable = true)]
-    public decimal? StdPackingQty { get; set; }
+    [SugarColumn(ColumnDescription = "标准装箱量")]
+    public decimal StdPackingQty { get; set; }
 
     [SugarColumn(ColumnDescription = "启用收货检验")]
     public bool IsCheckReceive { get; set; }

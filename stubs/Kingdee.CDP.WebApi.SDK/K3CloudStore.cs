@@ -9,7 +9,7 @@ namespace Kingdee.CDP.WebApi.SDK.Core
     /// The ERP's data: per form id its rows (JSON objects as saved; arrays of objects are entries).
     /// A preload file holds a JSON array of rows, or {"PkFieldName": "FMATERIALID", "Rows": [...]}.
     /// Document status (FDocumentStatus): Z draft, A created, B submitted, C audited, D re-audit.
-    /// Filter strings are not evaluated.
+    /// Queries evaluate the filter and order strings that the program writes (K3CloudFilter), so each answers only the rows it asks for.
     /// </summary>
     public class K3CloudStore
     {
@@ -273,21 +273,36 @@ namespace Kingdee.CDP.WebApi.SDK.Core
 
         /// <summary>
         /// Rows of FormId projected on FieldKeys ("Key", "Key AS Alias", "Ref.FNumber", "Entry_FEntryID"); a key that is
-        /// found in an entry gives one row per entry. StartRow, Limit and TopRowCount page the rows; FilterString is not evaluated.
+        /// found in an entry (among the field keys, else among the fields of the filter) gives one row per entry.
+        /// FilterString (K3CloudFilter) picks the rows, OrderString ("Key [ASC|DESC]", comma-separated) sorts them, and
+        /// StartRow, Limit and TopRowCount page them.
         /// </summary>
         public List<List<object>> Query(JObject param)
         {
             lock (this)
             {
                 var form = GetForm((string)Get(param, "FormId"), false);
-                var keys = List(Get(param, "FieldKeys"))
-                    .Select(k => Regex.Replace(k, @"\s*\.\s*", ".").Trim())
-                    .Select(k => Regex.Replace(k, @"\s+as\s+", " ", RegexOptions.IgnoreCase).Split(' ')[0]).ToList();
-                var result = new List<List<object>>();
+                static string Clean(string k) => Regex.Replace(Regex.Replace(k, @"\s*\.\s*", ".").Trim(), @"\s+as\s+", " ", RegexOptions.IgnoreCase).Split(' ')[0];
+                var keys = List(Get(param, "FieldKeys")).Select(Clean).ToList();
+                K3CloudFilter filter;
+                List<(string Key, bool Desc)> orders;
+                try
+                {
+                    filter = new K3CloudFilter((string)Get(param, "FilterString"));
+                    orders = List(Get(param, "OrderString")).Select(u => u.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                        .Select(u => u.Length <= 2 && (u.Length == 1 || u[1].ToUpperInvariant() is "ASC" or "DESC")
+                            ? (Clean(u[0]), u.Length == 2 && u[1].Equals("DESC", StringComparison.OrdinalIgnoreCase))
+                            : throw new FormatException($"排序字段“{string.Join(' ', u)}”有误")).ToList();
+                }
+                catch (FormatException ex)
+                {
+                    return [[K3CloudResponse.Failure($"{Get(param, "FormId")}: {ex.Message}")]];
+                }
+                var rows = new List<Func<string, object>>();
                 foreach (var row in form?.Rows ?? [])
                 {
                     string entryName = null;
-                    foreach (var key in keys)
+                    foreach (var key in keys.Concat(filter.Fields).Concat(orders.Select(u => u.Key)))
                     {
                         var head = key.Split('.')[0];
                         entryName = EntryArrays(row).Select(u => u.Name).FirstOrDefault(e =>
@@ -297,12 +312,24 @@ namespace Kingdee.CDP.WebApi.SDK.Core
                     }
                     var entries = entryName == null ? [null] : ((JArray)Get(row, entryName)).OfType<JObject>().ToList();
                     for (var i = 0; i < entries.Count; i++)
-                        result.Add(keys.Select(k => Plain(Field(row, entries[i], entryName, i, k, form.PkField))).ToList());
+                    {
+                        var (entry, index) = (entries[i], i);
+                        object Read(string key) => Field(row, entry, entryName, index, key, form.PkField) is { } token ? Plain(token) : K3CloudFilter.Missing;
+                        if (filter.Test(Read)) rows.Add(key => Read(key) is var v && v == K3CloudFilter.Missing ? null : v);
+                    }
                 }
-                IEnumerable<List<object>> paged = result.Skip(Math.Max(0, (int?)Get(param, "StartRow") ?? 0));
-                if (((int?)Get(param, "Limit") ?? 0) > 0) paged = paged.Take((int)Get(param, "Limit"));
+                IEnumerable<Func<string, object>> sorted = rows;
+                if (orders.Count > 0)
+                {
+                    var comparer = Comparer<object>.Create((a, b) => K3CloudFilter.Compare(a, b) ?? (a == null ? (b == null ? 0 : -1) : 1));
+                    var ordered = orders[0].Desc ? rows.OrderByDescending(r => r(orders[0].Key), comparer) : rows.OrderBy(r => r(orders[0].Key), comparer);
+                    foreach (var (key, desc) in orders.Skip(1)) ordered = desc ? ordered.ThenByDescending(r => r(key), comparer) : ordered.ThenBy(r => r(key), comparer);
+                    sorted = ordered;
+                }
+                var paged = sorted.Skip(Math.Max(0, (int?)Get(param, "StartRow") ?? 0));
                 if (((int?)Get(param, "TopRowCount") ?? 0) > 0) paged = paged.Take((int)Get(param, "TopRowCount"));
-                return paged.ToList();
+                else if (((int?)Get(param, "Limit") ?? 0) > 0) paged = paged.Take((int)Get(param, "Limit"));
+                return paged.Select(r => keys.Select(r).ToList()).ToList();
             }
         }
 
@@ -452,15 +479,14 @@ namespace Kingdee.CDP.WebApi.SDK.Core
             }
         }
 
-        /// <summary>Checks the organisation number against ORG_Organizations, when that form is kept.</summary>
+        /// <summary>Checks the organisation number against ORG_Organizations; an organisation not kept there is refused.</summary>
         public JObject SwitchOrg(JObject param)
         {
             lock (this)
             {
                 var number = (string)Get(param, "OrgNumber");
                 var orgs = GetForm("ORG_Organizations", false);
-                if (orgs == null) return K3CloudResponse.Status([(0L, number)], []);
-                var org = orgs.Rows.FirstOrDefault(r => (string)Get(r, "FNumber") == number);
+                var org = orgs?.Rows.FirstOrDefault(r => (string)Get(r, "FNumber") == number);
                 return org == null ? K3CloudResponse.Failure($"组织 {number} 不存在") : K3CloudResponse.Status([(PkOf(org, orgs.PkField), number)], []);
             }
         }

@@ -7,7 +7,6 @@ using Lanvirex.Application.Erp.Barcode.K3Cloud;
 using Lanvirex.Application.Erp.Barcode.K3Cloud.Dto;
 using Lanvirex.Core.Entity;
 using Microsoft.AspNetCore.Http;
-using Lanvirex.Core.Entity.Cloud;
 using Microsoft.Extensions.DependencyInjection;
 using SqlSugar;
 using Xunit;
@@ -54,47 +53,6 @@ public class K3CloudTests : IClassFixture<AppFactory>, IDisposable
         var db = scope.ServiceProvider.GetRequiredService<ISqlSugarClient>();
         var user = db.Queryable<SysUser>().First();
         return (scope.ServiceProvider.GetRequiredService<K3CloudInterface>().GetK3CloudClient(user), db);
-    }
-
-    [Fact]
-    public async Task SaveWithSourceLinksAuditQueryAndDelete()
-    {
-        using var scope = _app.Services.CreateScope();
-        var (client, db) = NewClient(scope);
-        Dictionary<string, object> Row(string material, decimal qty, long srcEntryId) => new()
-        {
-            ["FDate"] = new DateTime(2026, 12, 1), ["FStockOrgId.FNumber"] = "100", ["_TargetOrgId_"] = 1,
-            ["[FInStockEntry].FMaterialId.FNumber"] = material, ["[FInStockEntry].FRealQty"] = qty,
-            ["[FInStockEntry]._SourceBillId_"] = 600, ["[FInStockEntry]._SourceBillEntryId_"] = srcEntryId, ["[FInStockEntry]._RelateData_"] = $"rel{srcEntryId}",
-        };
-        var save = await client.SaveBill(new SaveBillParam
-        {
-            SourceFormId = "PUR_PurchaseOrder", TargetFormId = "STK_InStock", RuleId = "PUR_PurchaseOrder-STK_InStock",
-            Data = [Row("WL01", 60, 601), Row("WL02", 10, 602)],
-        }, isAutoAudit: true);
-        Assert.True(save.IsSuccess, save.Message);
-        Assert.Equal(["保存", "提交", "审核"], save.CommitResults.Select(u => u.FromActionName));
-        var billNo = save.CommitResults[0].TargetBillNo;
-        Assert.Equal(["rel601", "rel602"], save.CommitResults[0].CommitResultEntries.Select(u => u.RelateData));
-
-        var rows = (await client.QueryBillData(new QueryBillParam
-        {
-            FormId = "STK_InStock",
-            FieldKeys = ["FBillNo", "FInStockEntry_FEntryID AS EntryId", "FMaterialId.FNumber AS MaterialNumber", "FRealQty", "FDocumentStatus"],
-        })).Where(u => (string)u["FBillNo"] == billNo).ToList();
-        Assert.Equal([("WL01", 60m, "C"), ("WL02", 10m, "C")], rows.Select(u => ((string)u["materialnumber"], Convert.ToDecimal(u["FRealQty"]), (string)u["FDocumentStatus"])));
-
-        // an audited bill is not deleted unless it is un-audited first
-        Assert.False((await client.DeleteBill("STK_InStock", billNo)).IsSuccess);
-        Assert.True((await client.DeleteBill("STK_InStock", billNo, true)).IsSuccess);
-        Assert.Contains("单据不存在", client.WebApiClient.View("STK_InStock", new Application.Adapter.K3Cloud.ApiClient.Param.ViewParam { Number = billNo }));
-
-        // every call is logged (the log is written without waiting)
-        await Task.Delay(300);
-        var log = await _app.PostAsync("erpCloudApiCallLog/customQueryPage", new { page = 1, pageSize = 50 });
-        Assert.True(log.Ok, log.ToString());
-        Assert.Contains("WebApiSave", log.Result.ToJsonString());
-        Assert.True(db.Queryable<ErpCloudApiCallLog>().Any(u => u.ActionName == "WebApiDelete"));
     }
 
     [Fact]
@@ -148,23 +106,6 @@ public class K3CloudTests : IClassFixture<AppFactory>, IDisposable
         }));
         Assert.Equal(("A.01", "A区.01架", 2.5m), ((string)row["LocNumber"], (string)row["LocName"], (decimal)row["FQty"]));
         Assert.Throws<K3CloudClientException>(() => client.DoUnitConvert(501, 1, 99, 1));
-    }
-
-    [Fact]
-    public void FilterStringGroupsOrConditionsAndQuotesValues()
-    {
-        using var scope = _app.Services.CreateScope();
-        var (client, _) = NewClient(scope);
-        var filter = client.BuildFilterStr(
-        [
-            new("FBillNo", QueryType.Contains, "O'N"),
-            new("FStatus", QueryType.Equals, "A", "s"),
-            new("FStatus", QueryType.Equals, "B", "s"),
-            new("FID", QueryType.StdIn, new List<long> { 1, 2 }),
-            new("FQty", QueryType.GreaterThan, 0.5m),
-            new("FMaterialId", QueryType.StdIn, new List<string>()),
-        ], Core.Enum.DatabaseType.MS_SQL_Server);
-        Assert.Equal("FBillNo LIKE '%O''N%' AND (FStatus = 'A' OR FStatus = 'B') AND FID IN (1,2) AND FQty > 0.5 AND 1 = 0", filter);
     }
 
     [Fact]

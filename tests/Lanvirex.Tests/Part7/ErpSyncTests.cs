@@ -23,21 +23,23 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         if (K3CloudStore.DataFolder?.Contains("lanvirex-p7") == true) return;
         var folder = Directory.CreateTempSubdirectory("lanvirex-p7-").FullName;
         File.WriteAllText(Path.Combine(folder, "BD_UNIT.json"), """
-            {"PkFieldName": "FUNITID", "Rows": [{"FUNITID": 1001, "FNumber": "Pcs", "FName": "个"},
+            {"PkFieldName": "FUNITID", "Rows": [{"FUNITID": 1001, "FNumber": "Pcs", "FName": "个", "FApproveDate": "2026-01-01"},
               {"FUNITID": 1002, "FNumber": "kg", "FName": "千克", "FForbidStatus": "B"}]}
             """);
         File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), """
             {"PkFieldName": "FMATERIALID", "Rows": [{"FMATERIALID": 2001, "FNumber": "M001", "FName": "螺栓", "FBaseUnitId": {"FNumber": "Pcs"}},
               {"FMATERIALID": 2002, "FNumber": "M002", "FName": "钢板", "FBaseUnitId": {"FNumber": "kg"}}]}
             """);
-        File.WriteAllText(Path.Combine(folder, "ORG_Organizations.json"), """{"PkFieldName": "FORGID", "Rows": [{"FORGID": 3001, "FNumber": "100", "FName": "总部"}]}""");
+        File.WriteAllText(Path.Combine(folder, "ORG_Organizations.json"), """{"PkFieldName": "FORGID", "Rows": [{"FORGID": 3001, "FNumber": "100", "FName": "总部"}, {"FORGID": 3002, "FNumber": "200", "FName": "分厂"}]}""");
         File.WriteAllText(Path.Combine(folder, "BD_STOCK.json"), """{"PkFieldName": "FStockId", "Rows": [{"FStockId": 4001, "FNumber": "CK01", "FName": "原料仓", "FUseOrgId": {"FNumber": "100"}}]}""");
-        File.WriteAllText(Path.Combine(folder, "BD_Supplier.json"), """{"PkFieldName": "FSupplierId", "Rows": [{"FSupplierId": 5001, "FNumber": "S001", "FName": "供应商"}]}""");
+        File.WriteAllText(Path.Combine(folder, "BD_Supplier.json"), """{"PkFieldName": "FSupplierId", "Rows": [{"FSupplierId": 5001, "FNumber": "S001", "FName": "供应商"}, {"FSupplierId": 5002, "FNumber": "S002", "FName": "供应商二"}]}""");
         // a purchase order of two lines (entry ids given by the ERP), a count bill and its scheme (a material range)
         File.WriteAllText(Path.Combine(folder, "PUR_PurchaseOrder.json"), """
             [{"FID": 6001, "FBillNo": "PO001", "FDate": "2026-12-01", "FSupplierId": {"FNumber": "S001"}, "FReceiveOrgId": {"FNumber": "100"}, "FBillTypeID": "x",
               "FPOOrderEntry": [{"FMaterialId": {"FNumber": "M001"}, "FStockQty": 3, "FStockUnitID": {"FNumber": "Pcs"}},
-                                {"FMaterialId": {"FNumber": "M002"}, "FStockQty": 4, "FStockUnitID": {"FNumber": "kg"}}]}]
+                                {"FMaterialId": {"FNumber": "M002"}, "FStockQty": 4, "FStockUnitID": {"FNumber": "kg"}}]},
+             {"FID": 6002, "FBillNo": "PO002", "FDate": "2026-12-02", "FSupplierId": {"FNumber": "S002"}, "FReceiveOrgId": {"FNumber": "200"}, "FBillTypeID": "x",
+              "FPOOrderEntry": [{"FMaterialId": {"FNumber": "M001"}, "FStockQty": 6, "FStockUnitID": {"FNumber": "Pcs"}}]}]
             """);
         File.WriteAllText(Path.Combine(folder, "STK_StockCountInput.json"), """[{"FID": 7001, "FBillNo": "PD001", "FSchemeId": 7101}]""");
         File.WriteAllText(Path.Combine(folder, "STK_StockCountScheme.json"), """[{"FID": 7101, "FBillNo": "FA001", "FMaterialId": {"FNumber": "M001"}, "FMaterialIdTo": {"FNumber": "M002"}}]""");
@@ -124,12 +126,18 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         Assert.True(log.IsSuccess);
         Assert.Equal(bill.EsBillNo, log.TargetBillNo);
         Assert.Contains($"单据：{first} 推送成功[{bill.EsBillNo}]", Messages(await app.PostAsync("esSyncPushLog/customQueryPage", new { page = 1, pageSize = 50 })));
+        await Task.Delay(300); // the ERP call log is written without waiting
+        Assert.Contains("WebApiSave", (await app.PostAsync("erpCloudApiCallLog/customQueryPage", new { page = 1, pageSize = 50 })).Result.ToJsonString());
 
         // pushed bills are not sent again; the next by time pushes only the other one
         Assert.Contains("没有需要推送的数据", (await Sync("push", "StkMiscellaneousPush", first)).Result.ToString());
         r = await Sync("pushByLastPushTime", "StkMiscellaneousPush");
-        Assert.Contains($"单据：{second} 推送成功[{Db.Queryable<StkAdjustment>().First(u => u.BillNo == second).EsBillNo}]", r.Result.ToString());
+        var other = Db.Queryable<StkAdjustment>().Includes(u => u.Entries).First(u => u.BillNo == second);
+        Assert.Contains($"单据：{second} 推送成功[{other.EsBillNo}]", r.Result.ToString());
         Assert.DoesNotContain(first, r.Result.ToString());
+        // each line takes the entry id of its own ERP bill
+        var erpOther = K3CloudStore.Shared.View("STK_MISCELLANEOUS", new() { ["Number"] = other.EsBillNo });
+        Assert.Equal((string)erpOther.SelectToken("Result.Result.FEntity[0].FEntryID"), other.Entries.Single().EsEntryId);
     }
 
     [Fact]
@@ -160,6 +168,14 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         Assert.Equal([3m, 4m], notice.Entries.OrderBy(u => u.Seq).Select(u => u.Qty));
         Assert.Equal(2, notice.Entries.Select(u => u.EsEntryId).Distinct().Count());
         Assert.Contains("PO001 拉取完成[更新]", (await Sync("pull", "NewPurPurchaseOrder")).Result.ToString());
+
+        // the references are looked up by their own numbers, and a pull by number takes that bill only
+        var po2 = Db.Queryable<StkInNotice>().Includes(u => u.Entries).First(u => u.EsBillNo == "PO002");
+        Assert.Equal(Db.Queryable<BdSupplier>().First(u => u.EsNumber == "S002").Id, po2.SupplierId);
+        Assert.Equal(Db.Queryable<BdOwner>().First(u => u.EsNumber == "200").Id, po2.Entries.Single().OwnerId);
+        var one = (await Sync("pull", "NewPurPurchaseOrder", "PO002")).Result.ToString();
+        Assert.Contains("PO002 拉取完成[更新]", one);
+        Assert.DoesNotContain("PO001", one);
     }
 
     /// <summary>A pulled count bill takes the materials of its ERP scheme's range as its limits.</summary>

@@ -193,7 +193,7 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
 
         var found = await pda.Select("sourceSearch", "");
         Assert.True(found.Ok, found.ToString());
-        Assert.Equal(["12.5 个", "3 个"], found.Result["sources"].AsArray().Select(r => (string)r["subValue"]));
+        Assert.Equal(["12.5 个"], found.Result["sources"].AsArray().Select(r => (string)r["subValue"]));
     }
 
     [Fact]

@@ -84,7 +84,7 @@ public abstract class K3CloudStkOutNoticePullService : K3CloudBasePullService<St
         {
             localDetailObject.GrossWeight = localDetailObject.Qty * material.GrossWeight;
             localDetailObject.PackingVolume = localDetailObject.Qty * material.PackingVolume;
-            localDetailObject.PackingQty = (int)Math.Ceiling(localDetailObject.Qty * (material.StdPackingQty ?? 0));
+            localDetailObject.PackingQty = (int)Math.Ceiling(localDetailObject.Qty * material.StdPackingQty);
             localDetailObject.Price = material.Price;
             localDetailObject.TotalPrice = localDetailObject.Qty * material.Price;
         }

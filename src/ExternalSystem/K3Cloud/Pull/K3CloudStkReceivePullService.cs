@@ -73,7 +73,7 @@ public abstract class K3CloudStkReceivePullService : K3CloudBasePullService<StkR
             localDetailObject.GrossWeight = localDetailObject.Qty * material.GrossWeight;
             localDetailObject.PackingVolume = localDetailObject.Qty * material.PackingVolume;
             // Rounded up to whole packs, e.g. 7 × 0.3 = 2.1 gives 3.
-            localDetailObject.PackingQty = Math.Ceiling(localDetailObject.Qty * (material.StdPackingQty ?? 0));
+            localDetailObject.PackingQty = Math.Ceiling(localDetailObject.Qty * material.StdPackingQty);
             localDetailObject.Price = material.Price;
             localDetailObject.TotalPrice = localDetailObject.Qty * material.Price;
         }
