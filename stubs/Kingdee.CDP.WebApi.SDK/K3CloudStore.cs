@@ -1,4 +1,4 @@
-// Stand-in for Kingdee.CDP.WebApi.SDK (K3Cloud ERP server, not rebuilt): the in-memory ERP that keeps the bills per form id; rows can be preloaded from <DataFolder>/<FormId>.json.
+// Stand-in for Kingdee.CDP.WebApi.SDK (K3Cloud ERP server, not rebuilt): the in-memory ERP that keeps the bills per form id; rows can be preloaded from <DataFolder>/<FormId>.json; queries answer only the rows their filter string asks for (K3CloudFilter), in the order of their order string.
 using System.Text.RegularExpressions;
 using Kingdee.CDP.WebApi.SDK.Common;
 using Newtonsoft.Json.Linq;
