@@ -111,6 +111,7 @@ public class BarBarcodeService : LanvirexBaseService<BarBarcode, BarBarcodeInput
         }
         await Rep.InsertRangeAsync(input.Barcodes);
         await CreateOrUpdateMadeQtyAsync(input.Barcodes, true);
+        await SyncBuildBarcodeAsync(buildTranId);
         return buildTranId;
     }
 
@@ -208,8 +209,25 @@ public class BarBarcodeService : LanvirexBaseService<BarBarcode, BarBarcodeInput
     }
 
     /// <summary>
-    /// 条码生成或作废后的已制作数量：已制作数量由未作废条码按来源单据行合计得出（见各单据服务的查询），
-    /// 这里检查新生成的条码未超过来源数量
+    /// 来源单据行的已制作数量，按(单据内码, 分录内码)：生成条码的单据为未作废条码的数量合计，
+    /// 装箱的单据(isPackage)为未作废包装的数量合计
+    /// </summary>
+    [NonAction]
+    public async Task<Dictionary<(string, string), decimal>> GetMadeQtyAsync(string sourceBillKey, List<string> sourceBillIds, bool isPackage = false)
+    {
+        var made = isPackage
+            ? (await Rep.Change<BarPackage>().AsQueryable()
+                .Where(u => sourceBillIds.Contains(u.SourceBillId) && u.Status != (int)BarPackageStatus.已作废)
+                .ToListAsync()).Select(u => (u.SourceBillId, u.SourceBillEntryId, u.Qty))
+            : (await Rep.AsQueryable()
+                .Where(u => u.SourceBillKey == sourceBillKey && sourceBillIds.Contains(u.SourceBillId) && u.Status != BarcodeStatus.Disused)
+                .ToListAsync()).Select(u => (u.SourceBillId, u.SourceBillEntryId, u.Qty));
+        return made.GroupBy(u => (u.SourceBillId, u.SourceBillEntryId ?? "")).ToDictionary(u => u.Key, u => u.Sum(v => v.Qty));
+    }
+
+    /// <summary>
+    /// 条码生成或作废后的已制作数量：已制作数量由未作废条码按来源单据行合计得出（GetMadeQtyAsync），
+    /// 新生成(isAdd)时检查未超过来源数量
     /// </summary>
     [NonAction]
     public async Task CreateOrUpdateMadeQtyAsync(List<BarBarcode> barcodes, bool isAdd = false)
@@ -224,6 +242,22 @@ public class BarBarcodeService : LanvirexBaseService<BarBarcode, BarBarcodeInput
                 .SumAsync(u => u.Qty);
             if (madeQty > group.First().SourceQty)
                 throw Oops.Bah(L.Text["来源单据: {0} 已制作数量 {1} 超过源单数量 {2}", group.First().SourceBillNo, madeQty, group.First().SourceQty]);
+        }
+    }
+
+    /// <summary>
+    /// 生成的条码交给 SyncBarcodeSubscriber 复制为本地条码（BdBarcode）；如同事件订阅，复制失败只记录日志，不影响生成
+    /// </summary>
+    [NonAction]
+    public async Task SyncBuildBarcodeAsync(long buildTranId)
+    {
+        try
+        {
+            await App.GetService<Proj.SyncBarcodeSubscriber>(ServiceProvider).SyncBuildBarcode(buildTranId);
+        }
+        catch (Exception ex)
+        {
+            App.GetService<ILogger<BarBarcodeService>>(ServiceProvider).LogWarning(ex, "同步生成条码 {BuildTranId} 失败", buildTranId);
         }
     }
 

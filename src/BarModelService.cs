@@ -56,7 +56,7 @@ public class BarModelService : IBarModelService, ITransient
         var query = BarcodeRep.Context.Queryable<object>();
         query.FillJoin(columnInfos.Values.Where(u => u.TableInfo?.IsRootTable == true).Take(1).ToList());
         query.Select(columnInfos, input.FieldNames.Count > 0 ? input.FieldNames : columnInfos.Keys.ToList());
-        query.Where(columnInfos, [new QueryCondition(nameof(BarBarcode.FuncKey), DataQueryOp.Equals, modelKey), new QueryCondition(nameof(EntityBase.IsDelete), DataQueryOp.Equals, false)]);
+        query.Where(columnInfos, [.. BarcodeModelConditions(modelKey), new QueryCondition(nameof(EntityBase.IsDelete), DataQueryOp.Equals, false)]);
         if (input.Conditions.Count > 0) query.Where(columnInfos, input.Conditions);
         BeforeBarcodePage(modelKey, input, query);
         if (input.OrderBys.Count > 0) query.OrderBy(columnInfos, input.OrderBys);
@@ -146,6 +146,12 @@ public class BarModelService : IBarModelService, ITransient
     protected virtual void BeforeBillPage(string modelKey, BarModelBillPageInput input, BarBillDataQueryParam queryParam)
     {
     }
+
+    /// <summary>
+    /// 条码分页只列该模型生成的条码（FuncKey 为模型 key）；不生成条码的查询模型可去掉此条件
+    /// </summary>
+    protected virtual List<QueryCondition> BarcodeModelConditions(string modelKey)
+        => [new QueryCondition(nameof(BarBarcode.FuncKey), DataQueryOp.Equals, modelKey)];
 
     /// <summary>
     /// 条码查询前，可加条件

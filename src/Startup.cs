@@ -49,6 +49,8 @@ public class Startup : AppStartup
 
         app.UsePdaProxy();
 
+        app.UseBarModels();
+
         app.UseOpcProxy();
 
         SqlSugarExtension.InitEntityTypeNames();

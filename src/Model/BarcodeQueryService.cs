@@ -49,6 +49,13 @@ public class BarcodeQueryService : BarModelService
     }
 
     /// <inheritdoc />
+    protected override List<QueryCondition> BarcodeModelConditions(string modelKey)
+    {
+        // The query model builds no barcodes of its own, so it lists the barcodes of every model.
+        return [];
+    }
+
+    /// <inheritdoc />
     protected override void BeforeBarcodePage(string modelKey, BarModelBarcodePageInput input, ISugarQueryable<object> query)
     {
         // The base filters are applied first, and the organisation restriction is then added on

@@ -42,7 +42,8 @@ namespace Furion.DynamicApiController
 
         internal static bool IsDynamic(Type type) =>
             type.IsClass && type.IsPublic && !type.IsAbstract && !type.ContainsGenericParameters
-            && typeof(IDynamicApiController).IsAssignableFrom(type) && !type.IsDefined(typeof(SuppressSnifferAttribute), false);
+            && typeof(IDynamicApiController).IsAssignableFrom(type) && !type.IsDefined(typeof(SuppressSnifferAttribute), false)
+            && !type.IsDefined(typeof(NonControllerAttribute), true);
     }
 
     /// <summary>Gives dynamic API actions their routes, verbs and parameter sources.</summary>

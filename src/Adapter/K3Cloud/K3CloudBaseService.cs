@@ -5,14 +5,17 @@ using Lanvirex.Application.Erp.Barcode.Dto;
 using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.ErrorCodes.Erp;
 using Lanvirex.Core.Entity;
+using Newtonsoft.Json;
+using System.Reflection;
 using Yitter.IdGenerator;
 
 namespace Lanvirex.Application.Adapter.K3Cloud;
 
 /// <summary>
-/// 金蝶云星空单据条码服务基类：分页查询金蝶单据(带已制作数量)，按选中的单据行生成条码并保存
+/// 金蝶云星空单据条码服务基类：分页查询金蝶单据(带已制作数量)，按选中的单据行生成条码并保存；
+/// 也是条码模型(BarModelController)按模型的 ModelServiceName 取用的条码模型服务
 /// </summary>
-public abstract class K3CloudBaseService<T> : ITransient where T : ErpPageInput, new()
+public abstract class K3CloudBaseService<T> : IDynamicApiController, ITransient, IBarModelService where T : ErpPageInput, new()
 {
     protected K3CloudBaseService(IServiceProvider serviceProvider)
     {
@@ -148,18 +151,17 @@ public abstract class K3CloudBaseService<T> : ITransient where T : ErpPageInput,
     }
 
     /// <summary>
-    /// 填写每行的已制作数量(MadeQty)：该单据分录未作废条码的数量合计
+    /// 本服务生成的是包装(装箱单据)：已制作数量为该单据分录已装箱的数量
+    /// </summary>
+    protected virtual bool IsPackageBuild => false;
+
+    /// <summary>
+    /// 填写每行的已制作数量(MadeQty)：该单据分录未作废条码(装箱单据为未作废包装)的数量合计
     /// </summary>
     protected async Task FillMadeCountAsync(IEnumerable<Dictionary<string, object>> items, string sourceBillKey, Func<Dictionary<string, object>, string> getId, Func<Dictionary<string, object>, string> getEntryId)
     {
         var rows = items.ToList();
-        var ids = rows.Select(getId).Distinct().ToList();
-        var madeQtys = (await Rep.AsQueryable()
-                .Where(u => u.SourceBillKey == sourceBillKey && ids.Contains(u.SourceBillId) && u.Status != BarcodeStatus.作废)
-                .Select(u => new { u.SourceBillId, u.SourceBillEntryId, u.Qty })
-                .ToListAsync())
-            .GroupBy(u => (u.SourceBillId, u.SourceBillEntryId ?? ""))
-            .ToDictionary(u => u.Key, u => u.Sum(v => v.Qty));
+        var madeQtys = await BarcodeService.GetMadeQtyAsync(sourceBillKey, rows.Select(getId).Distinct().ToList(), IsPackageBuild);
         foreach (var row in rows)
         {
             row["MadeQty"] = madeQtys.GetValueOrDefault((getId(row), getEntryId(row) ?? ""));
@@ -300,6 +302,7 @@ public abstract class K3CloudBaseService<T> : ITransient where T : ErpPageInput,
             await Rep.InsertAsync(barcode);
         }
         await BarcodeService.CreateOrUpdateMadeQtyAsync(barcodes, true);
+        await BarcodeService.SyncBuildBarcodeAsync(buildTranId);
         return buildTranId;
     }
 
@@ -359,6 +362,53 @@ public abstract class K3CloudBaseService<T> : ITransient where T : ErpPageInput,
                 SourceQty = u.First().SourceQty ?? 0,
                 Qty = u.Sum(v => v.Qty),
             });
+
+    #endregion
+
+    #region 条码模型(BarModelController)
+
+    /// <summary>
+    /// 条码模型的单据分页：每个查询条件写入本服务查询输入的同名属性，日期范围写入 xxxBegin、xxxEnd
+    /// </summary>
+    Task<SqlSugarPagedList<Dictionary<string, object>>> IBarModelService.BillPage(string modelKey, BarModelBillPageInput input)
+    {
+        var pageInput = new T { ComboIds = input.ComboIds, Page = input.Page, PageSize = input.PageSize, Field = input.Field, Order = input.Order, DescStr = input.DescStr };
+        foreach (var condition in input.Conditions.Where(u => u.Value != null))
+        {
+            var values = condition.Op == DataQueryOp.Between ? JsonConvert.DeserializeObject<List<string>>(condition.Value.ToString()) : [condition.Value.ToString()];
+            var suffixes = condition.Op switch
+            {
+                DataQueryOp.Between => new[] { "Begin", "End" },
+                DataQueryOp.GreaterThan or DataQueryOp.GreaterThanOrEquals => ["Begin"],
+                DataQueryOp.LessThan or DataQueryOp.LessThanOrEquals => ["End"],
+                _ => [""],
+            };
+            foreach (var (suffix, value) in suffixes.Zip(values))
+            {
+                var property = typeof(T).GetProperty(condition.FieldName + suffix, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                if (property == null || string.IsNullOrEmpty(value)) continue;
+                property.SetValue(pageInput, Convert.ChangeType(value, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType));
+            }
+        }
+        return PageAsync(pageInput);
+    }
+
+    /// <summary>
+    /// 条码模型的条码分页：本服务生成的条码(FuncKey 为服务类名)
+    /// </summary>
+    Task<SqlSugarPagedList<Dictionary<string, object>>> IBarModelService.BarcodePage(string modelKey, BarModelBarcodePageInput input)
+        => ServiceProvider.GetRequiredService<BarModelService>().BarcodePage(GetType().Name, input);
+
+    Task<List<BarBarcode>> IBarModelService.NewBarcode(string modelKey, ErpNewBarcodeInput input) => NewBarcodeAsync(input);
+
+    Task<long> IBarModelService.Build(string modelKey, BarModelBuildInput input)
+        => Build(JsonConvert.DeserializeObject<List<BarBarcode>>(input.Barcodes ?? "[]"));
+
+    Task IBarModelService.UpdatePrintedQty(BarModelUpdatePrintedQtyInput input)
+        => BarcodeService.UpdatePrintedQtyAsync(new UpdatePrintedQtyInput { BarcodeIds = input.BarcodeIds });
+
+    Task IBarModelService.Disuse(BarModelDisuseInput input)
+        => BarcodeService.DisuseAsync(new BarBarcodeDisuseInput { BarcodeIds = input.BarcodeIds });
 
     #endregion
 }

@@ -1,11 +1,13 @@
 using Furion.DependencyInjection;
+using Lanvirex.Application.Erp.Barcode.K3Cloud;
 using Lanvirex.Application.Model;
 
 namespace Lanvirex.Application.Erp.Model
 {
     /// <summary>
-    /// Production order layout with every member left at null, so nothing is declared for this
-    /// screen and callers must treat each list and name as absent.
+    /// Production order layout: only the service is declared (the third-party pushes make the
+    /// order's barcodes through it); every list and name is left at null, so callers must treat
+    /// them as absent.
     /// </summary>
     public class BarK3CloudPrdMoModel : BaseBarModel, ITransient
     {
@@ -44,7 +46,7 @@ namespace Lanvirex.Application.Erp.Model
         /// <summary>
         /// 服务类型
         /// </summary>
-        public override Type ServiceType { get; set; }
+        public override Type ServiceType { get; set; } = typeof(K3CloudPrdMoService);
 
         /// <summary>
         /// IReportData 反晕器类型名

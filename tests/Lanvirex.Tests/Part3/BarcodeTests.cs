@@ -154,7 +154,7 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
     {
         var content = new
         {
-            ModelServiceName = "BarcodeQueryService",
+            ModelServiceName = "BarModelService",
             ModelParams = new { BillDataQtyFieldName = "FQty", IsStrictControlMadeQty = true },
             ModelSchema = new { BarcodeListColumns = new[] { new { FieldName = "Barcode", Title = "条码" } } },
         };
@@ -166,7 +166,25 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Single((await app.GetAsync("barModel/getModelSchema", new { modelKey = "PurReceive" })).Result!["barcodeListColumns"]!.AsArray());
         var page = await Items("barModel/barcodePage?modelKey=PurReceive", new { page = 1, pageSize = 10, fieldNames = new[] { "Id", "Barcode" } });
         Assert.Equal("R1", S(page.Single()!, "barcode"));
+        // the barcode query (条码查询, a seeded preset) builds nothing and lists the barcodes of every model
+        var all = await Items("barModel/barcodePage?modelKey=BarBarcodeQuery", new { page = 1, pageSize = 100, fieldNames = new[] { "Barcode" } });
+        Assert.Equal(new[] { "R1", "R2" }, all.Select(u => S(u!, "barcode")).Where(u => u is "R1" or "R2").Order());
         await Ok(app.PostAsync("barModel/disuse?modelKey=PurReceive", new { barcodeIds = new[] { page.Single()!["id"]!.GetValue<long>() } }));
         await Fails(app.GetAsync("barModel/getModelSchema", new { modelKey = "Nope" }), "BarModel1002");
+    }
+
+    [Fact]
+    public async Task BuiltBarcodes_AreCopiedLocallySoTheSupplierQueryListsThemOnceSent()
+    {
+        var unit = await Ok(app.PostAsync("bdModel/add?key=BdUnitModel", new { number = "S-PCS", name = "个" }));
+        await Ok(app.PostAsync("bdModel/add?key=BdMaterialModel", new { number = "S-M1", name = "垫片", unitId = unit }));
+        await Ok(app.PostAsync("sysCodeRule/add", new { number = "ProjDelivery_BillNo", name = "送货单", entityName = "ProjDelivery",
+            entries = new object[] { new { seq = 1, elementType = 0, elementValue = "SH" }, new { seq = 2, elementType = 3, length = 3 } } }));
+        var tran = await Ok(app.PostAsync("barBarcode/build", new { barcodes = new[] { new { barcode = "S1", materialNumber = "S-M1", qty = 4, sourceBillNo = "PO-S" } } }));
+        var id = (await Items("barBarcode/page", new { page = 1, pageSize = 10, buildTranId = tran })).Single()!["id"]!.GetValue<long>();
+        Assert.True((await app.PostAsync("projDelivery/markSend", new { ids = new[] { id }, deliveryType = "A", arriveDate = "2026-12-20" })).Ok);
+
+        var rows = await Items("projSupplierBarcodeQuery/page", new { page = 1, pageSize = 10, barcode = "S1", isComfirmed = false });
+        Assert.Equal("S1:S-M1:PO-S", string.Join(",", rows.Select(u => $"{S(u!, "barcode")}:{S(u!, "materialNumber")}:{S(u!, "srcBillNo")}")));
     }
 }

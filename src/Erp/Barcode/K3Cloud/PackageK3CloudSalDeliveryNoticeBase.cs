@@ -27,6 +27,11 @@ namespace Lanvirex.Application.Erp.Barcode.K3Cloud
         protected PackageK3CloudSalDeliveryNoticeBase(IServiceProvider serviceProvider) : base(serviceProvider) { }
 
         /// <summary>
+        /// 装箱：已制作数量为已装箱数量
+        /// </summary>
+        protected override bool IsPackageBuild => true;
+
+        /// <summary>
         /// 打印数据：装箱生成的包装
         /// </summary>
         [NonAction]

@@ -20,6 +20,11 @@ public class PackageK3CloudSalDeliveryNoticeService: K3CloudBaseService<K3CloudS
     {
     }
 
+    /// <summary>
+    /// 装箱：已制作数量为已装箱数量
+    /// </summary>
+    protected override bool IsPackageBuild => true;
+
     public override async Task<SqlSugarPagedList<Dictionary<string,object>>> PageAsync(K3CloudSalDeliveryNoticeInput input)
     {
         var param = new QueryBillParam()

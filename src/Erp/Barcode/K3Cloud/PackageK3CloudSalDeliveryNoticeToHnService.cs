@@ -29,6 +29,11 @@ namespace Lanvirex.Application.Erp.Barcode.K3Cloud
 		{
 		}
 
+		/// <summary>
+		/// 装箱：已制作数量为已装箱数量
+		/// </summary>
+		protected override bool IsPackageBuild => true;
+
 		public override async Task<SqlSugarPagedList<Dictionary<string, object>>> PageAsync(K3CloudSalDeliveryNoticeInput input)
 		{
 			// The same form key is used for the made-count lookup and as SourceBillKey on each
