@@ -35,7 +35,7 @@ namespace Furion.DynamicApiController
         public bool KeepVerb { get; set; }
     }
 
-    /// <summary>Counts IDynamicApiController classes as controllers beside MVC's own.</summary>
+    /// <summary>Counts IDynamicApiController classes (not those marked [NonController]) as controllers beside MVC's own.</summary>
     internal sealed class DynamicApiControllerFeatureProvider : ControllerFeatureProvider
     {
         protected override bool IsController(TypeInfo type) => IsDynamic(type) || base.IsController(type);

@@ -273,6 +273,7 @@ namespace Lanvirex.Application.Erp.Barcode.K3Cloud
 
             // Made quantities are updated once for the whole batch after all inserts.
             await BarcodeService.CreateOrUpdateMadeQtyAsync(barcodes, true);
+            await BarcodeService.SyncBuildBarcodeAsync(buildTranId);
             return buildTranId;
         }
 
