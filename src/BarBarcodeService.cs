@@ -226,8 +226,8 @@ public class BarBarcodeService : LanvirexBaseService<BarBarcode, BarBarcodeInput
     }
 
     /// <summary>
-    /// 条码生成或作废后的已制作数量：已制作数量由未作废条码按来源单据行合计得出（GetMadeQtyAsync），
-    /// 新生成(isAdd)时检查未超过来源数量
+    /// 条码生成或作废后的已制作数量：已制作数量不另存，由 GetMadeQtyAsync 按来源单据行合计（条码或包装），
+    /// 新生成条码(isAdd)时检查未超过来源数量（装箱由 CheckPackageOverQty 检查）
     /// </summary>
     [NonAction]
     public async Task CreateOrUpdateMadeQtyAsync(List<BarBarcode> barcodes, bool isAdd = false)
