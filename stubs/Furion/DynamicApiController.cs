@@ -35,14 +35,15 @@ namespace Furion.DynamicApiController
         public bool KeepVerb { get; set; }
     }
 
-    /// <summary>Counts IDynamicApiController classes as controllers beside MVC's own.</summary>
+    /// <summary>Counts IDynamicApiController classes (not those marked [NonController]) as controllers beside MVC's own.</summary>
     internal sealed class DynamicApiControllerFeatureProvider : ControllerFeatureProvider
     {
         protected override bool IsController(TypeInfo type) => IsDynamic(type) || base.IsController(type);
 
         internal static bool IsDynamic(Type type) =>
             type.IsClass && type.IsPublic && !type.IsAbstract && !type.ContainsGenericParameters
-            && typeof(IDynamicApiController).IsAssignableFrom(type) && !type.IsDefined(typeof(SuppressSnifferAttribute), false);
+            && typeof(IDynamicApiController).IsAssignableFrom(type) && !type.IsDefined(typeof(SuppressSnifferAttribute), false)
+            && !type.IsDefined(typeof(NonControllerAttribute), true);
     }
 
     /// <summary>Gives dynamic API actions their routes, verbs and parameter sources.</summary>
