@@ -48,7 +48,7 @@ public class StoreTests(AppFactory app) : IClassFixture<AppFactory>
     {
         var d = new ProdData(app);
         var no = "IQC" + d.Key;
-        d.Add(new QmInspectPlan { BillNo = no, MaterialId = d.Part });
+        d.Add(new QmInspectPlan { BillNo = no, MaterialId = d.Part, TenantId = 1300000000001 });
         var r = await app.PostAsync("qmIQCInspect/page", new { page = 1, pageSize = 500 });
         Assert.True(r.Ok, r.ToString());
         var row = Assert.Single(r.Result["items"].AsArray(), u => (string)u.AsObject().FirstOrDefault(p => p.Key.Equals("billNo", StringComparison.OrdinalIgnoreCase)).Value == no);
