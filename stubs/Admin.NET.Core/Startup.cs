@@ -22,6 +22,8 @@ public class Startup : AppStartup
     {
         // Mapping by name ignores the naming convention, so camelCase request keys (JObject.Adapt<T>()) fill PascalCase members.
         TypeAdapterConfig.GlobalSettings.Default.NameMatchingStrategy(NameMatchingStrategy.Flexible);
+        // A row (Dictionary) adapted into an object sets only the members it holds a value for: the object's initialised ones stay.
+        TypeAdapterConfig.GlobalSettings.When((src, dest, _) => typeof(IDictionary<string, object>).IsAssignableFrom(src) && !typeof(System.Collections.IDictionary).IsAssignableFrom(dest)).IgnoreNullValues(true);
         var configuration = App.Configuration;
         services.Configure<DbConnectionOptions>(configuration.GetSection("DbConnection"));
         services.Configure<UploadOptions>(configuration.GetSection("Upload"));

@@ -40,13 +40,15 @@ namespace Stimulsoft.Report.Export
         }
     }
 
-    /// <summary>Minimal PDF: one A4 page per rendered page, lines in the Adobe-GB1 CJK font (UTF-16 text).</summary>
+    /// <summary>Minimal PDF: A4 pages of 55 lines each rendered page, lines in the Adobe-GB1 CJK font (UTF-16 text).</summary>
     internal class StiPdfExportService
     {
         public void ExportPdf(StiReport report, Stream stream, StiPdfExportSettings settings)
         {
             var index = (settings?.PageRange?.PageNumber ?? 0) - 1;
-            var pages = index >= 0 ? [report.RenderedPages[index]] : report.RenderedPages;
+            // A rendered page longer than a PDF page (55 lines) goes on over further PDF pages.
+            var pages = (index >= 0 ? [report.RenderedPages[index]] : report.RenderedPages)
+                .SelectMany(p => p.Lines.Chunk(55)).ToList();
             var objects = new List<string>
             {
                 "<< /Type /Catalog /Pages 2 0 R >>",
@@ -57,7 +59,7 @@ namespace Stimulsoft.Report.Export
             foreach (var page in pages)
             {
                 var text = new StringBuilder("BT /F1 10 Tf 14 TL 40 800 Td\n");
-                foreach (var line in page.Lines.Take(55))
+                foreach (var line in page)
                     text.Append('<').Append(Convert.ToHexString(Encoding.BigEndianUnicode.GetBytes(line))).Append("> Tj T*\n");
                 text.Append("ET");
                 objects.Add($"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents {objects.Count + 2} 0 R >>");

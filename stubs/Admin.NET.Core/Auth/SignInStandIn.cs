@@ -71,7 +71,7 @@ public static class UserClaims
     }
 }
 
-/// <summary>Seed rows of the configured user: its tenant, org, role and the user itself.</summary>
+/// <summary>Seed rows of the configured user: its tenant, org, role, the user itself and the tenant's super-admin.</summary>
 public sealed class SignInUserSeedData : ISqlSugarEntitySeedData<SysTenant>, ISqlSugarEntitySeedData<SysOrg>,
     ISqlSugarEntitySeedData<SysRole>, ISqlSugarEntitySeedData<SysUser>, ISqlSugarEntitySeedData<SysUserRole>
 {
@@ -99,6 +99,9 @@ public sealed class SignInUserSeedData : ISqlSugarEntitySeedData<SysTenant>, ISq
         {
             new SysUser { Id = _user.UserId, Account = _user.Account, RealName = _user.RealName, NickName = _user.RealName,
                 AccountType = _user.AccountType, OrgId = _user.OrgId, TenantId = _user.TenantId },
+            // The tenant's super-admin (as the framework seeds it), whom jobs done for a tenant sign in as.
+            new SysUser { Id = 1300000000101, Account = "superadmin", RealName = "超级管理员", NickName = "超级管理员",
+                AccountType = AccountTypeEnum.SuperAdmin, OrgId = _user.OrgId, TenantId = _user.TenantId },
         };
 
     IEnumerable<SysUserRole> ISqlSugarEntitySeedData<SysUserRole>.HasData() =>

@@ -60,4 +60,7 @@ public enum ErrorCodeEnum
     [ErrorCodeItemMetadata("文件格式不允许")] D8001,
     [ErrorCodeItemMetadata("文件超过允许大小")] D8002,
     [ErrorCodeItemMetadata("文件后缀错误")] D8003,
+    [ErrorCodeItemMetadata("已存在同编码字典类型")] D3000,
+    [ErrorCodeItemMetadata("字典类型中已存在该值")] D3003,
+    [ErrorCodeItemMetadata("已存在同名或同编码参数配置")] D9000,
 }

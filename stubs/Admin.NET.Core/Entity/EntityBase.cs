@@ -33,10 +33,10 @@ public abstract class EntityBase : EntityBaseId, IDeletedFilter
     public virtual bool IsDelete { get; set; } = false;
 }
 
-/// <summary>Entity of a tenant.</summary>
+/// <summary>Entity of a tenant; updates leave its TenantId as stored.</summary>
 public abstract class EntityTenant : EntityBase, ITenantIdFilter
 {
-    [SugarColumn(ColumnDescription = "租户Id", IsNullable = true)]
+    [SugarColumn(ColumnDescription = "租户Id", IsNullable = true, IsOnlyIgnoreUpdate = true)]
     public virtual long? TenantId { get; set; }
 }
 

@@ -1,4 +1,4 @@
-// Stand-in for Admin.NET.Core: the inputs of the framework services (dictionaries, files).
+// Stand-in for Admin.NET.Core: the inputs of the framework services (parameters, dictionaries, files).
 namespace Admin.NET.Core.Service;
 
 /// <summary>Dictionary type by code.</summary>
@@ -6,6 +6,29 @@ public class GetDataDictTypeInput
 {
     [Required(ErrorMessage = "字典类型编码不能为空")]
     public string Code { get; set; }
+}
+
+/// <summary>Page of system parameters by name, code and group code.</summary>
+public class PageConfigInput : BasePageInput
+{
+    public string Name { get; set; }
+    public string Code { get; set; }
+    public string GroupCode { get; set; }
+}
+
+/// <summary>Page of dictionary types by code and name.</summary>
+public class PageDictTypeInput : BasePageInput
+{
+    public string Code { get; set; }
+    public string Name { get; set; }
+}
+
+/// <summary>Page of the values of a dictionary type by code and value.</summary>
+public class PageDictDataInput : BasePageInput
+{
+    public long DictTypeId { get; set; }
+    public string Code { get; set; }
+    public string Value { get; set; }
 }
 
 /// <summary>A file to upload.</summary>

@@ -90,14 +90,15 @@ public class SystemServiceTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
-    public async Task PdaUrlsComeFromTheSystemParameters()
+    public async Task PdaUrlsComeFromTheSystemParametersSetThroughTheirRoutes()
     {
-        Db.Insertable(new List<SysConfig>
-        {
-            new() { Id = 8201, Name = "apk", Code = "lanvirex_apk_url", Value = "http://127.0.0.1/pda.apk" },
-            new() { Id = 8202, Name = "server", Code = "lanvirex_pda_server_url", Value = "http://127.0.0.1:5080" },
-        }).ExecuteCommand();
+        Assert.True((await app.PostAsync("sysConfig/add", new { name = "apk", code = "lanvirex_apk_url", value = "http://127.0.0.1/pda.apk" })).Ok);
+        Assert.True((await app.PostAsync("sysConfig/add", new { name = "server", code = "lanvirex_pda_server_url", value = "http://127.0.0.1:5080" })).Ok);
+        Assert.Contains("D9000", (await app.PostAsync("sysConfig/add", new { name = "other", code = "lanvirex_apk_url" })).Message);
+        var server = (await app.PostAsync("sysConfig/page", new { page = 1, pageSize = 10, code = "pda_server" })).Result["items"].AsArray().Single();
+        server["value"] = "http://127.0.0.1:5102";
+        Assert.True((await app.PostAsync("sysConfig/update", server)).Ok);
         var r = await app.GetAsync("sysInfo/getPdaUrl");
-        Assert.Equal(("http://127.0.0.1/pda.apk", "http://127.0.0.1:5080"), ((string)r.Result["apkUrl"], (string)r.Result["pdaServerUrl"]));
+        Assert.Equal(("http://127.0.0.1/pda.apk", "http://127.0.0.1:5102"), ((string)r.Result["apkUrl"], (string)r.Result["pdaServerUrl"]));
     }
 }

@@ -90,7 +90,7 @@ public class ProductionTests(AppFactory app) : IClassFixture<AppFactory>
     {
         var d = new ProdData(app);
         var (mi, _, _) = await d.AuditedMi(app, 10);
-        d.Add(new SysConfig { Name = "kit", Code = "prd_material_kit_data_source", Value = "Local" });
+        Assert.True((await app.PostAsync("sysConfig/add", new { name = "kit", code = "prd_material_kit_data_source", value = "Local" })).Ok);
         var bom = await app.PostAsync("engBom/add", new { number = "BOM" + d.Key, name = "BOM", materialId = d.Product, unitId = d.Unit, entries = new[] { new { seq = 1, childMaterialId = d.Part, childUnitId = d.Unit, qty = 2 } } });
         Assert.True(bom.Ok, bom.ToString());
         Assert.True((await app.PostAsync("prdMaterialKit/calculate", new { ids = new[] { mi } })).Ok);
