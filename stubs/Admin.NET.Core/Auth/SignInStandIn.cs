@@ -100,7 +100,7 @@ public sealed class SignInUserSeedData : ISqlSugarEntitySeedData<SysTenant>, ISq
             new SysUser { Id = _user.UserId, Account = _user.Account, RealName = _user.RealName, NickName = _user.RealName,
                 AccountType = _user.AccountType, OrgId = _user.OrgId, TenantId = _user.TenantId },
             // The tenant's super-admin (as the framework seeds it), whom jobs done for a tenant sign in as.
-            new SysUser { Id = 1300000000101, Account = "superadmin", RealName = "超级管理员", NickName = "超级管理员",
+            new SysUser { Id = 1300000000121, Account = "superadmin", RealName = "超级管理员", NickName = "超级管理员",
                 AccountType = AccountTypeEnum.SuperAdmin, OrgId = _user.OrgId, TenantId = _user.TenantId },
         };
 
