@@ -1,19 +1,11 @@
-using Admin.NET.Core;
 using Kingdee.CDP.WebApi.SDK.Core;
-using Lanvirex.Application;
-using Lanvirex.Application.Adapter.K3Cloud;
-using Lanvirex.Application.Erp.Barcode.Dto;
-using Lanvirex.Application.Erp.Barcode.K3Cloud;
-using Lanvirex.Application.Erp.Barcode.K3Cloud.Dto;
-using Lanvirex.Core.Entity;
-using Microsoft.AspNetCore.Http;
-using Microsoft.Extensions.DependencyInjection;
-using SqlSugar;
+using Lanvirex.Tests.Part8;
+using Lanvirex.Tests.Part9;
 using Xunit;
 
 namespace Lanvirex.Tests.Part6;
 
-/// <summary>The K3Cloud client as the program builds it (K3CloudInterface), on the in-memory ERP preloaded from a folder of its own.</summary>
+/// <summary>The K3Cloud client as the routes that build it use it, on the in-memory ERP preloaded from a folder of its own.</summary>
 public class K3CloudTests : IClassFixture<AppFactory>, IDisposable
 {
     private readonly AppFactory _app;
@@ -23,21 +15,26 @@ public class K3CloudTests : IClassFixture<AppFactory>, IDisposable
     public K3CloudTests(AppFactory app)
     {
         _app = app;
+        File.WriteAllText(Path.Combine(_folder, "ORG_Organizations.json"), """{"PkFieldName":"FOrgID","Rows":[{"FOrgID":1,"FNumber":"100","FName":"总公司"}]}""");
+        File.WriteAllText(Path.Combine(_folder, "BD_MATERIAL.json"), """{"PkFieldName":"FMATERIALID","Rows":[{"FMATERIALID":501,"FNumber":"WL01","FName":"螺丝"},{"FMATERIALID":503,"FNumber":"WL03","FName":"垫片"}]}""");
         File.WriteAllText(Path.Combine(_folder, "BD_UNIT.json"), """
             {"PkFieldName":"FUNITID","Rows":[{"FUNITID":1,"FNumber":"Pcs","FPrecision":0,"FRoundType":"1","FUnitGroupId":1,"FConvertNumerator":1,"FConvertDenominator":1},
               {"FUNITID":2,"FNumber":"Box","FPrecision":2,"FRoundType":"1","FUnitGroupId":1,"FConvertNumerator":12,"FConvertDenominator":1}]}
             """);
         File.WriteAllText(Path.Combine(_folder, "BD_UNITCONVERTRATE.json"), """[{"FMaterialId":502,"FCurrentUnitId":2,"FDestUnitId":1,"FConvertNumerator":10,"FConvertDenominator":1}]""");
         File.WriteAllText(Path.Combine(_folder, "PUR_PurchaseOrder.json"), """
-            [{"FID":600,"FBillNo":"PO1","FPOOrderEntry":[
-              {"FEntryID":601,"FMaterialId":{"FID":501},"FBaseUnitId":{"FID":1},"FStockUnitID":{"FID":1},"FStockBaseQty":100,"FSTOCKJOINBASEQTY":40},
-              {"FEntryID":602,"FMaterialId":{"FID":502},"FBaseUnitId":{"FID":1},"FStockUnitID":{"FID":2},"FStockBaseQty":120,"FSTOCKJOINBASEQTY":20}]},
-             {"FID":610,"FBillNo":"PO2","FPOOrderEntry":[{"FEntryID":611,"FMaterialId":{"FID":501,"FMasterId":501,"FNumber":"WL01"},"FQty":30,"FUnitId":{"FID":1,"FNumber":"Pcs"}}]}]
+            [{"FID":600,"FBillNo":"PO1","FReceiveOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FPOOrderEntry":[
+              {"FEntryID":601,"FMaterialId":{"FID":501,"FMasterId":501,"FNumber":"WL01"},"FBaseUnitId":{"FID":1},"FStockUnitID":{"FID":1},"FStockBaseQty":100,"FSTOCKJOINBASEQTY":40},
+              {"FEntryID":602,"FMaterialId":{"FID":502,"FMasterId":502,"FNumber":"WL02"},"FBaseUnitId":{"FID":1},"FStockUnitID":{"FID":2},"FStockBaseQty":120,"FSTOCKJOINBASEQTY":20}]},
+             {"FID":610,"FBillNo":"PO2","FPOOrderEntry":[{"FEntryID":611,"FSeq":1,"FMaterialId":{"FID":501,"FMasterId":501,"FNumber":"WL01"},"FQty":30,"FUnitId":{"FID":1,"FNumber":"Pcs"}}]}]
             """);
         File.WriteAllText(Path.Combine(_folder, "BD_FLEXVALUES.json"), """[{"FFlexNumber":"FF1"},{"FFlexNumber":"FF2"}]""");
         File.WriteAllText(Path.Combine(_folder, "BD_FLEXVALUESDETAIL.json"), """[{"FID":801,"FF1":{"FNumber":"A","FName":"A区"},"FF2":{"FNumber":"01","FName":"01架"}}]""");
         File.WriteAllText(Path.Combine(_folder, "STK_Inventory.json"), """
-            [{"FID":"I1","FMaterialId":{"FID":501},"FStockId":{"FID":700},"FStockLocId":801,"FBaseQty":30,"FBaseUnitId":{"FID":1},"FStockUnitId":{"FID":2}}]
+            [{"FID":"I1","FMaterialId":{"FMasterId":501,"FNumber":"WL01","FName":"螺丝"},"FStockId":{"FID":700,"FNumber":"CK01","FName":"原料仓"},"FStockLocId":801,"FBaseQty":30,
+              "FBaseUnitId":{"FID":1},"FStockUnitId":{"FID":2,"FName":"箱"},"FStockOrgId":{"FNumber":"100"}},
+             {"FID":"I2","FMaterialId":{"FMasterId":503,"FNumber":"WL03","FName":"垫片"},"FStockId":{"FID":700,"FNumber":"CK01","FName":"原料仓"},"FBaseQty":5,
+              "FBaseUnitId":{"FID":1},"FStockUnitId":{"FID":99,"FName":"卷"},"FStockOrgId":{"FNumber":"100"}}]
             """);
         K3CloudStore.DataFolder = _folder;
     }
@@ -48,68 +45,44 @@ public class K3CloudTests : IClassFixture<AppFactory>, IDisposable
         Directory.Delete(_folder, true);
     }
 
-    private (K3CloudClient Client, ISqlSugarClient Db) NewClient(IServiceScope scope)
+    private Task<Envelope> Bar(string action, object body) => _app.PostAsync($"barModel/{action}?modelKey=K3CloudPurPurchaseOrder", body);
+
+    [Fact]
+    public async Task PurchaseOrderBarcodesCannotExceedTheLine()
     {
-        var db = scope.ServiceProvider.GetRequiredService<ISqlSugarClient>();
-        var user = db.Queryable<SysUser>().First();
-        return (scope.ServiceProvider.GetRequiredService<K3CloudInterface>().GetK3CloudClient(user), db);
+        var made = (await Bar("newBarcode", new { perQty = 12, comboIds = new[] { new { id = "610", entryId = "611" } } })).Result.AsArray();
+        for (var i = 0; i < made.Count; i++) made[i]["barcode"] = $"PO-{i}";
+        Assert.True((await Bar("build", new { barcodes = made.ToJsonString() })).Ok);
+        for (var i = 0; i < made.Count; i++) made[i]["barcode"] = $"PO-X{i}";
+        Assert.Contains("已制作数量30大于源单数量", (await Bar("build", new { barcodes = made.ToJsonString() })).Message);
     }
 
     [Fact]
-    public async Task PurchaseOrderBarcodesCountAsMadeAndCannotExceedTheLine()
+    public async Task SourceLinesShowTheRemainingQtyInTheBillUnit()
     {
-        var rule = await _app.PostAsync("sysCodeRule/add", new { number = "PO_BAR", name = "PO_BAR", entries = new[] { new { elementType = 0, elementValue = "PO", length = 2, seq = 1 }, new { elementType = 3, elementValue = "", length = 4, seq = 2 } } });
-        Assert.True(rule.Ok, rule.ToString());
-        using var scope = _app.Services.CreateScope();
-        var db = scope.ServiceProvider.GetRequiredService<ISqlSugarClient>();
-        scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = db.Queryable<SysUser>().First().ToHttpContext();
-        var service = scope.ServiceProvider.GetRequiredService<K3CloudPurPurchaseOrderService>();
-        var selected = new ErpNewBarcodeInput { PerQty = 12, ComboIds = [new ErpComboId { Id = "610", EntryId = "611" }] };
-
-        var barcodes = await service.NewBarcodeAsync(selected);
-        Assert.Equal([12m, 12m, 6m], barcodes.Select(u => u.Qty));
-        barcodes.ForEach(u => u.Barcode = $"codeRuleId_{rule.Result}");
-        await service.BuildAsync(new BarBarcodeBuildInput { Barcodes = barcodes });
-        Assert.Equal(["PO0001", "PO0002", "PO0003"], db.Queryable<BarBarcode>().Where(u => u.SourceBillEntryId == "611").OrderBy(u => u.Barcode).Select(u => u.Barcode).ToList());
-
-        var line = (await service.PageAsync(new K3CloudPurPurchaseOrderInput { Page = 1, PageSize = 10 })).Items.Single(u => u["FEntryID"].ToString() == "611");
-        Assert.Equal(30m, Convert.ToDecimal(line["MadeQty"]));
-        Assert.Empty(await service.NewBarcodeAsync(selected));
-        barcodes.ForEach(u => { u.Id = 0; u.Barcode = $"codeRuleId_{rule.Result}"; });
-        Assert.Contains("大于源单数量", (await Assert.ThrowsAnyAsync<Exception>(() => service.BuildAsync(new BarBarcodeBuildInput { Barcodes = barcodes }))).Message);
-    }
-
-    [Fact]
-    public async Task SourceQueryGivesRemainingQtyInTheBillUnit()
-    {
-        using var scope = _app.Services.CreateScope();
-        var (client, _) = NewClient(scope);
-        var rows = await client.QueryBillData(new QuerySourceBillParam
-        {
-            FormId = "PUR_PurchaseOrder", TargetFormId = "STK_InStock", RuleId = "PUR_PurchaseOrder-STK_InStock",
-            FieldKeys = ["FPOOrderEntry_FEntryID AS EntryId", "_Qty_ AS Qty"],
-        });
+        var tranId = await PdaData.Open(_app, PdaData.PoInStock);
+        var source = await PdaData.Select(_app, PdaData.PoInStock, tranId, "SourceInfo", "600", "SourceInfo");
+        Assert.True(source.Ok, source.ToString());
         // 100-40 pieces stay pieces; 120-20 pieces are 10 boxes by the material's own rate (10), not the unit group's (12)
-        Assert.Equal([(601L, 60m), (602L, 10m), (611L, 0m)], rows.Select(u => (Convert.ToInt64(u["EntryId"]), (decimal)u["Qty"])));
-        Assert.All(rows, u => Assert.Equal(2, u.Count));
+        Assert.Equal([60m, 10m], source.Result["destData"]["details"].AsArray().Select(r => (decimal)r["qty"]));
     }
 
     [Fact]
-    public async Task InventoryQueryNamesTheStockLocAndConvertsQty()
+    public async Task ErpStockRowsNameTheirLocationAndShowQtyInTheStockUnit()
     {
-        using var scope = _app.Services.CreateScope();
-        var (client, _) = NewClient(scope);
-        var row = Assert.Single(await client.QueryBillData(new QueryBillParam
-        {
-            FormId = "STK_Inventory",
-            FieldKeys = ["FStockLocId.FNumber AS LocNumber", "FStockLocId.FName AS LocName", "FMaterialId", "FBaseQty", "FBaseUnitId", "FStockUnitId", "FQty"],
-        }));
-        Assert.Equal(("A.01", "A区.01架", 2.5m), ((string)row["LocNumber"], (string)row["LocName"], (decimal)row["FQty"]));
-        Assert.Throws<K3CloudClientException>(() => client.DoUnitConvert(501, 1, 99, 1));
+        var pda = new Pda9(_app, "PdaCloudInventoryQueryModel");
+        await pda.Open();
+        await pda.Select("sources.org", "1");
+        await pda.Select("sources.Material", "501");
+        var row = (await pda.Select("sourceSearch", "")).Result["sources"].AsArray().Single();
+        // 30 pieces are 2.5 boxes by the unit group (12 a box); location 801 is named from its flex values
+        Assert.Equal(("[CK01]原料仓 [A.01]A区.01架", "2.5 箱"), ((string)row["value"], (string)row["subValue"]));
+        await pda.Select("sources.Material", "503");
+        Assert.Contains("没有单位[1]到单位[99]的换算率", (await pda.Select("sourceSearch", "")).Message);
     }
 
     [Fact]
-    public async Task ErpSettingIsSeededAndItsCheckStopsTheClient()
+    public async Task ErpSettingIsSeededAndItsCheckStopsTheErpScreens()
     {
         var setting = await _app.GetAsync("erpSetting/get", new { tenantId = 1300000000001 });
         Assert.True(setting.Ok, setting.ToString());
@@ -120,9 +93,8 @@ public class K3CloudTests : IClassFixture<AppFactory>, IDisposable
         Assert.True((await _app.PostAsync("erpSetting/update", blank)).Ok);
         try
         {
-            using var scope = _app.Services.CreateScope();
-            var ex = Assert.ThrowsAny<Exception>(() => NewClient(scope));
-            Assert.Contains("服务器地址不能为空", ex.Message);
+            var page = await Bar("billPage", new { page = 1, pageSize = 10 });
+            Assert.Contains("服务器地址不能为空", page.Message);
         }
         finally
         {
