@@ -173,10 +173,13 @@ namespace Lanvirex.Application.Pda.LocalBill
             if (pdaData.ScanHead.WareHouseId == 0 && long.TryParse(GetWarehouseId(tranId), out var loginWarehouseId)) pdaData.ScanHead.WareHouseId = loginWarehouseId;
             var linkParam = GetLinkParam(tranId);
             // GetSummaryDetails' empty check comes first: the models' GetBillType reads the first scanned line.
+            // The target bill type goes onto the head before the lines are grouped, as in SubmitSave.
             if (pdaData.ScanDetails.Count <= 0) { throw Oops.Bah(PdaErrorCode.Pda1022); }
-            var summaryDetails = GetSummaryDetails(tranId, await GetBillType(tranId));
-            // The summed scan quantity goes onto each summary's values before they are submitted, as in SubmitSave.
-            foreach (var item in summaryDetails) item.Value.Values.ScanQty = item.Value.ScanQty;
+            pdaData.ScanHead.DestBillType = await GetBillType(tranId);
+            var summaryDetails = GetSummaryDetails(tranId, pdaData.ScanHead.DestBillType);
+            // The summed scan quantity goes onto each summary's values before they are submitted, as in SubmitSave;
+            // a model whose summaries carry no barcodes (the JJ task model) has set the values' quantity itself.
+            foreach (var item in summaryDetails.Where(u => u.Value.PdaBarcodes.Count > 0)) item.Value.Values.ScanQty = item.Value.ScanQty;
             var submitObj = SetSubmitObj(tranId, linkParam, summaryDetails);
             var saveResult = await HandleSubmit(tranId, linkParam, submitObj, summaryDetails);
             // On a failed save, the repeat-commit flag is cleared before the error is thrown, so

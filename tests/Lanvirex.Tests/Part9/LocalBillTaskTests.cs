@@ -119,4 +119,58 @@ public class LocalBillTaskTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.DoesNotContain($"{t2}", keys);
         Assert.True((await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{t1}")).Ok);
     }
+    /// <summary>The request type (a bill type of the entity) turns into this target type (StkBillType next entry).</summary>
+    private static void NextType(LocalBillData b, string entity, string type, string next, string nextNumber)
+    {
+        var d = b.D;
+        var typeId = d.Db.Queryable<StkBillType>().First(u => u.EntityName == entity && u.Number == type)?.Id ?? d.Add(new StkBillType { EntityName = entity, Number = type, Name = type });
+        if (!d.Db.Queryable<StkBillTypeNextEntry>().Any(u => u.Id == typeId && u.NextEntityName == next))
+            d.Db.Insertable(new StkBillTypeNextEntry { Id = typeId, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, NextEntityName = next, NextBillTypeNumber = nextNumber }).ExecuteCommand();
+    }
+
+    [Fact]
+    public async Task JjTaskBarcodesBecomeAnOutStockOfTheNextType()
+    {
+        const string key = "StkTask_StkOutStock_JJ";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        NextType(b, "StkOutNotice", "JJ", "StkOutStock", "QTCK");
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        // a JJ task of an out-notice of that type
+        var noticeId = await b.Notice(app, "stkOutNotice", "JJ", 6, 3);
+        var taskId = AddTask(b, "JJ", "JJS" + d.Material);
+        var notice = d.Db.Queryable<StkOutNoticeEntry>().Where(u => u.Id == noticeId).OrderBy(u => u.Seq).ToList();
+        foreach (var e in d.Db.Queryable<StkTaskEntry>().Where(u => u.Id == taskId).ToList())
+            d.Db.Updateable<StkTaskEntry>().SetColumns(u => new StkTaskEntry { SrcBillEntryId = notice[e.Seq - 1].EntryId, SrcBillEntrySeq = e.Seq }).Where(u => u.EntryId == e.EntryId).ExecuteCommand();
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{taskId}")).Ok);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 6, d.Loc));
+        Assert.True(scan.Ok, scan.ToString());
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var line = d.Db.Queryable<StkOutStockEntry>().First(u => u.SrcTaskId == taskId);
+        Assert.Equal(("QTCK", 6m), (d.Db.Queryable<StkOutStock>().First(u => u.Id == line.Id).BillType, line.Qty));
+    }
+
+    [Fact]
+    public async Task ReceiveDeliveryTaskBarcodesBecomeATransferOfTheNextType()
+    {
+        const string key = "StkTask_StkTransfer_JSFHTZD";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        NextType(b, "StkTask", "JSFHTZD", "StkTransfer", "DBD");
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var taskId = AddTask(b, "JSFHTZD", "JSS" + d.Material);
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{taskId}")).Ok);
+        foreach (var (field, value) in new[] { ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
+            Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
+        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 6, d.Loc));
+        Assert.True(scan.Ok, scan.ToString());
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var line = d.Db.Queryable<StkTransferEntry>().First(u => u.MaterialId == d.Material);
+        Assert.Equal(("DBD", 6m), (d.Db.Queryable<StkTransfer>().First(u => u.Id == line.Id).BillType, line.Qty));
+    }
 }
