@@ -339,8 +339,8 @@ public class StkInStockService : StkBaseBillService<StkInStock>, IDynamicApiCont
         }
         foreach (var srcBillKey in srcBillKeys)
         {
-            // 当前单据当前类型原单对应明细行Id
-            var srcBillEntryIds = entity.Entries.Where(u => u.SrcBillKey == srcBillKey).Select(u => u.SrcBillEntryId!.Value).ToList();
+            // 当前单据当前类型原单对应明细行Id（无源单明细的行不校验，同 GetSrcBillIds）
+            var srcBillEntryIds = entity.Entries.Where(u => u.SrcBillKey == srcBillKey && u.SrcBillEntryId != null).Select(u => u.SrcBillEntryId!.Value).ToList();
             // Only StkInNotice and StkReceive sources are checked; any other key passes unchecked.
             switch (srcBillKey)
             {
