@@ -168,4 +168,23 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         var lines = d.Db.Queryable<StkInStockEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
         Assert.Equal([(d.Material, 4m, d.Loc), (d.Material2, 1m, d.Loc)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.DestWhLocId)));
     }
+    [Fact]
+    public async Task BarcodesWithoutSourceBecomeATransferOfTheChosenType()
+    {
+        const string key = "_StkTransfer";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var tranId = await LocalBillData.Open(app, key);
+        foreach (var (field, value) in new[] { ("DestBillType", "DBD"), ("DestBillTypeName", "DBD"), ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
+            Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 6, d.Loc));
+        Assert.True(scan.Ok, scan.ToString());
+        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 3, d.Loc))).Ok);
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var lines = d.Db.Queryable<StkTransferEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
+        Assert.Equal([(d.Material, 6m, d.Loc, d.Loc2), (d.Material2, 3m, d.Loc, d.Loc2)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.SrcWhLocId, u.DestWhLocId)));
+    }
 }
