@@ -3,8 +3,10 @@ using Lanvirex.Application.ErrorCodes;
 namespace Lanvirex.Application;
 
 /// <summary>
-/// 库存调整单服务: auditing adds each line's quantity to stock, or takes it away, as the
-/// direction set on the bill type's extension says (StkBillTypeExtStkAdjustment.Direction).
+/// Stock adjustment service. Auditing adds each line's quantity to stock, or takes it away, as the
+/// direction set on the bill type's extension says (StkBillTypeExtStkAdjustment.Direction): an increase
+/// type posts the signed quantity, a decrease type takes stock away whatever the sign (the handheld's
+/// adjustment-out saves its lines negated).
 /// </summary>
 [ApiDescriptionSettings("默认业务分组", Name = "StkAdjustment", Order = 100)]
 public class StkAdjustmentService : StkBaseBillService<StkAdjustment>, IDynamicApiController, ITransient
@@ -74,7 +76,7 @@ public class StkAdjustmentService : StkBaseBillService<StkAdjustment>, IDynamicA
                 var duplicateBarcodeIds = entry.BarcodeEntries.GroupBy(u => u.BarcodeId).Where(u => u.Count() > 1).Select(u => u.Key).ToList();
                 if (duplicateBarcodeIds.Count > 0)
                     throw Oops.Bah(StkErrorCode.Stk1007, string.Join(", ", duplicateBarcodeIds));
-                if (entry.Qty != entry.BarcodeEntries.Sum(u => u.Qty))
+                if (Math.Abs(entry.Qty) != entry.BarcodeEntries.Sum(u => u.Qty))
                     throw Oops.Bah(StkErrorCode.Stk1013, entry.Seq);
                 foreach (var barcodeEntry in entry.BarcodeEntries)
                 {
@@ -98,12 +100,12 @@ public class StkAdjustmentService : StkBaseBillService<StkAdjustment>, IDynamicA
         var direction = GetBillTypeExt(entity).Direction;
         var invChanges = entity.Entries.Select(u => new StkInvChange
         {
-            InvLogType = direction == StkAdjustmentDirection.In ? StkInvLogType.AdjustIn : StkInvLogType.AdjustOut,
+            InvLogType = direction == StkAdjustmentDirection.Increase ? StkInvLogType.AdjustIn : StkInvLogType.AdjustOut,
             MaterialId = u.MaterialId,
             BatchNo = u.BatchNo,
             ProduceDate = u.ProduceDate,
             ExpiryDate = u.ExpiryDate,
-            Qty = direction == StkAdjustmentDirection.In ? u.Qty : -u.Qty,
+            Qty = direction == StkAdjustmentDirection.Increase ? u.Qty : -Math.Abs(u.Qty),
             WhLocId = u.WhLocId,
             ContainerId = u.ContainerId,
             OwnerId = u.OwnerId,
@@ -130,7 +132,7 @@ public class StkAdjustmentService : StkBaseBillService<StkAdjustment>, IDynamicA
             BarcodeId = barcodeEntry.BarcodeId,
             OpQty = allBarcodeEntries.Where(v => v.BarcodeId == barcodeEntry.BarcodeId).Sum(v => v.Qty),
             OpQtyType = OpQtyType.Replace,
-            CurStatus = direction == StkAdjustmentDirection.In ? BdBarcodeStatus.inStock : BdBarcodeStatus.Sended,
+            CurStatus = direction == StkAdjustmentDirection.Increase ? BdBarcodeStatus.inStock : BdBarcodeStatus.Sended,
             BatchNo = barcodeEntry.BatchNo,
             ProduceDate = barcodeEntry.ProduceDate,
             ExpiryDate = barcodeEntry.ExpiryDate,
@@ -164,7 +166,7 @@ public class StkAdjustmentService : StkBaseBillService<StkAdjustment>, IDynamicA
     }
 
     /// <summary>
-    /// 批量推送: each bill goes to the external system with the push setting named on its bill type.
+    /// Batch push: each bill goes to the external system with the push setting named on its bill type.
     /// </summary>
     [HttpPost("push")]
     public Task<List<ExecResult>> Push(IdsInput input)

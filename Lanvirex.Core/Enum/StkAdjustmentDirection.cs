@@ -6,7 +6,7 @@ namespace Lanvirex.Core.Enum;
 public enum StkAdjustmentDirection
 {
     [Description("增加")]
-    In,
+    Increase,
     [Description("减少")]
-    Out,
+    Decrease,
 }

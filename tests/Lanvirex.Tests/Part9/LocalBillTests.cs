@@ -125,6 +125,36 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task BarcodesBecomeAnOutboundAdjustmentOfADecreaseType()
+    {
+        const string key = "_StkAdjustmentOut";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        await d.StockIn(app, (d.Material, 10, d.Loc));
+        var outType = d.Db.Queryable<StkBillType>().First(u => u.EntityName == "StkAdjustment" && u.Number == "KCTZCK");
+        Assert.True((await app.GetAsync("stkBillTypeExt/getExtStkAdjustment", new { id = outType.Id })).Ok);
+        Assert.True((await app.PostAsync("stkBillTypeExt/save", new { id = outType.Id, settingJson = "{\"Direction\":1}" })).Ok);
+        // the bill-type lookups of the adjustment models name the direction "Increase" / "Decrease"
+        async Task<List<string>> Types(string direction) => (await app.PostAsync("bdModel/lookupQuery?key=BdAdjustmentBillTypeModel",
+            new Dictionary<string, object> { ["Page"] = 1, ["PageSize"] = 20, ["EntityName"] = "StkAdjustment", ["Direction"] = direction })).Result["items"].AsArray().Select(u => (string)u["number"]).ToList();
+        Assert.Contains("KCTZCK", await Types("Decrease"));
+        Assert.DoesNotContain("KCTZRK", await Types("Decrease"));
+        Assert.Contains("KCTZRK", await Types("Increase"));
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead.DestBillType", fieldValue = "KCTZCK" })).Ok);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 4, d.Loc));
+        Assert.True(scan.Ok, scan.ToString());
+        var submit = await LocalBillData.Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+        var line = d.Db.Queryable<StkAdjustmentEntry>().First(u => u.MaterialId == d.Material);
+        Assert.Equal(-4m, line.Qty);
+        // the handheld saves a draft; its audit takes the stock away
+        await StockData.Audit(app, "stkAdjustment", line.Id);
+        Assert.Equal(6m, d.Stock(d.Material, d.Loc).Qty);
+    }
+
+    [Fact]
     public async Task TransferTaskBarcodesBecomeATransfer()
     {
         const string key = "StkTask_StkTransfer";
