@@ -21,10 +21,10 @@ public static class ExtensionObjectExtensions
         }
     }
 
-    /// <summary>是否有该字段(属性或扩展字段)</summary>
-    public static bool Contains(this ExtensionObject obj, string key, bool ignoreCase = false)
+    /// <summary>是否有该字段(属性或扩展字段); 名称不分大小写, 与索引器读写时一样, 调用方的第二个参数(true/false)不改变查找</summary>
+    public static bool Contains(this ExtensionObject obj, string key, bool _ = true)
     {
-        var comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+        const StringComparison comparison = StringComparison.OrdinalIgnoreCase;
         return obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Any(p => p.GetIndexParameters().Length == 0 && p.Name.Equals(key, comparison))
                || obj.Properties?.Keys.Any(k => k.Equals(key, comparison)) == true;
     }

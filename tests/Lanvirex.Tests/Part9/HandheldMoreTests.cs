@@ -173,6 +173,28 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task EmployeeCardMaterialsAreSearchedAfterAScanOrAPick()
+    {
+        var pda = new Pda9(app, "projEmpCard");
+        var no = Pda9.Code("E");
+        var card = pda.Insert(new ProjEmpCard { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Number = no, Name = "张三", EmployeeNo = no });
+        pda.Insert(new ProjEmpCardBind { Id = Yitter.IdGenerator.YitIdHelper.NextId(), EmpCardId = card.Id, MaterialNumber = "EM1", MaterialName = "螺丝" });
+        await pda.Open();
+        Assert.Contains("请先扫描员工或选择员工", (await pda.Select("sourceSearch", "")).Message);
+        Assert.True((await pda.Scan(no)).Ok);
+        var search = await pda.Select("sourceSearch", "");
+        Assert.True(search.Ok, search.ToString());
+        Assert.Equal("EM1:螺丝", string.Join(",", search.Result["sources"].AsArray().Select(u => $"{u["title"]}:{u["value"]}")));
+        // the card picked from the list instead of scanned
+        await pda.Open();
+        Assert.Equal($"{card.Id}", (string)(await pda.Lookup("sources.empcardnumber", no)).Result.AsArray().Single()["key"]);
+        Assert.True((await pda.Select("sources.empcardnumber", $"{card.Id}")).Ok);
+        search = await pda.Select("sourceSearch", "");
+        Assert.True(search.Ok, search.ToString());
+        Assert.Single(search.Result["sources"].AsArray());
+    }
+
+    [Fact]
     public async Task CloudStockQueryPagesTheErpStockOfThePickedOrganisation()
     {
         var folder = Directory.CreateTempSubdirectory("lanvirex-k3-").FullName;

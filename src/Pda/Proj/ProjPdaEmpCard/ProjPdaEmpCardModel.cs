@@ -71,6 +71,12 @@ public class ProjPdaEmpCardModel : PdaModelBillBase<ProjPdaEmpCardShow, ProjPdaE
     }
 
     /// <summary>
+    /// The page rows (bindings adapted into dictionaries) are read by lower-case names ("id", "materialnumber"), so their names ignore case.
+    /// </summary>
+    static ProjPdaEmpCardModel() => TypeAdapterConfig.GlobalSettings.ForType<ProjEmpCardBind, Dictionary<string, object>>()
+        .ConstructUsing(_ => new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase));
+
+    /// <summary>
     /// 初始化方法
     /// </summary>
     public override void Initialization()
