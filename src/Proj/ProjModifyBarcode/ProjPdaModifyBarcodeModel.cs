@@ -209,8 +209,8 @@ namespace Lanvirex.Application.Proj.ProjModifyBarcode
             }
 
             // IsEmptyValue treats "0" as empty, so a quantity of zero is rejected with the same
-            // message as no input.
-            if(IsEmptyValue(data.BarcodeCells["ModifyQty"]))
+            // message as no input; a scan alone adds no ModifyQty (none typed yet).
+            if(IsEmptyValue(data.BarcodeCells.GetValueOrDefault("ModifyQty")))
             {
                 throw Oops.Bah(L.Text["请输入修改数量"]);
             }

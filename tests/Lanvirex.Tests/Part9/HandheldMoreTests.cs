@@ -195,6 +195,24 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task BarcodeQuantityChangeAsksForTheQuantityThenChangesIt()
+    {
+        var pda = new Pda9(app, "ProjPdaModifyBarcodeModel");
+        var code = Pda9.Code("Q");
+        var id = Yitter.IdGenerator.YitIdHelper.NextId();
+        pda.Insert(new BarBarcode { Id = id, Barcode = code, MaterialNumber = "QM1", Qty = 10, Status = BarcodeStatus.Normal });
+        pda.Insert(new BdBarcode { Id = id, Barcode = code, Qty = 10 });
+        await pda.Open();
+        var scan = await pda.Scan(code);
+        Assert.True(scan.Ok, scan.ToString());
+        Assert.Contains("请输入修改数量", (await pda.Submit("submit", "{}")).Message);
+        Assert.True((await pda.Field("BarcodeCells.ModifyQty", "7")).Ok);
+        var submit = await pda.Submit("submit", "{}");
+        Assert.True(submit.Ok, submit.ToString());
+        Assert.Equal(7m, pda.Db.Queryable<BarBarcode>().First(u => u.Id == id).Qty);
+    }
+
+    [Fact]
     public async Task CloudStockQueryPagesTheErpStockOfThePickedOrganisation()
     {
         var folder = Directory.CreateTempSubdirectory("lanvirex-k3-").FullName;
