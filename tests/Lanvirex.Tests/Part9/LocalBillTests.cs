@@ -181,6 +181,7 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         var lines = d.Db.Queryable<StkTransferEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
         Assert.Equal([(d.Material, 6m, d.Loc2), (d.Material2, 3m, d.Loc2)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.DestWhLocId)));
     }
+
     [Fact]
     public async Task BarcodesWithoutSourceBecomeAnInStockOfTheChosenType()
     {
@@ -198,6 +199,7 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         var lines = d.Db.Queryable<StkInStockEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
         Assert.Equal([(d.Material, 4m, d.Loc), (d.Material2, 1m, d.Loc)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.DestWhLocId)));
     }
+
     [Fact]
     public async Task BarcodesWithoutSourceBecomeATransferOfTheChosenType()
     {
