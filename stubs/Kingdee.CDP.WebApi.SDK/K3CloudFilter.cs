@@ -1,6 +1,6 @@
 // Stand-in for Kingdee.CDP.WebApi.SDK (K3Cloud ERP server, not rebuilt): the in-memory ERP's reading of the FilterString and
-// OrderString of ExecuteBillQuery, as the ERP reads its SQL-like filter: comparisons, LIKE, IN, IS [NOT] NULL, BETWEEN,
-// AND/OR/NOT with parentheses, quoted values, arithmetic, REPLACE/ISNULL/ABS, field paths such as FMaterialId.FNumber.
+// OrderString of ExecuteBillQuery, as the ERP reads the SQL-like filters that the program writes: comparisons, LIKE, IN,
+// IS [NOT] NULL, AND/OR/NOT with parentheses, quoted values, + and -, REPLACE/ABS, field paths such as FMaterialId.FNumber.
 // The ERP's own tables are not kept, so a subquery (EXISTS (SELECT ...), IN (SELECT ...)) is not evaluated and holds; a condition
 // on a field that the row does not keep at all (a preload file need not list every field of the ERP) is left out.
 using System.Globalization;
@@ -166,13 +166,7 @@ namespace Kingdee.CDP.WebApi.SDK.Core
                 Expect(")");
                 return Op(v => v[0] == null ? null : v.Skip(1).Any(u => Compare(v[0], u) == 0) != not, items.ToArray());
             }
-            if (Take("BETWEEN"))
-            {
-                var low = Additive();
-                Expect("AND");
-                return Op(v => Compare(v[0], v[1]) is { } a && Compare(v[0], v[2]) is { } b ? (a >= 0 && b <= 0) != not : null, left, low, Additive());
-            }
-            if (not) throw new FormatException("过滤条件的 NOT 后缺少 LIKE、IN 或 BETWEEN");
+            if (not) throw new FormatException("过滤条件的 NOT 后缺少 LIKE 或 IN");
             if (Take("IS"))
             {
                 var isNot = Take("NOT");
@@ -192,7 +186,7 @@ namespace Kingdee.CDP.WebApi.SDK.Core
 
         Func<Func<string, object>, object> Additive()
         {
-            var left = Multiplicative();
+            var left = Unary();
             while (Is("+") || Is("-"))
             {
                 var op = tokens[pos++].Text;
@@ -201,19 +195,7 @@ namespace Kingdee.CDP.WebApi.SDK.Core
                     if (v[0] == null || v[1] == null) return null;
                     if (op == "+" && (Number(v[0]) == null || Number(v[1]) == null)) return Text(v[0]) + Text(v[1]);
                     return Number(v[0]) is { } x && Number(v[1]) is { } y ? (op == "+" ? x + y : x - y) : throw new FormatException($"“{Text(v[0])}”与“{Text(v[1])}”不能相减");
-                }, left, Multiplicative());
-            }
-            return left;
-        }
-
-        Func<Func<string, object>, object> Multiplicative()
-        {
-            var left = Unary();
-            while (Is("*") || Is("/") || Is("%"))
-            {
-                var op = tokens[pos++].Text;
-                left = Op(v => Number(v[0]) is { } x && Number(v[1]) is { } y ? op switch { "*" => x * y, "/" => y == 0 ? null : x / y, _ => y == 0 ? null : x % y } : null,
-                    left, Unary());
+                }, left, Unary());
             }
             return left;
         }
@@ -256,12 +238,7 @@ namespace Kingdee.CDP.WebApi.SDK.Core
         {
             ("REPLACE", 3) => v => v[0] != null && v[1] != null && v[2] != null
                 ? (Text(v[1]).Length == 0 ? Text(v[0]) : Regex.Replace(Text(v[0]), Regex.Escape(Text(v[1])), Text(v[2]).Replace("$", "$$"), RegexOptions.IgnoreCase)) : null,
-            ("ISNULL", 2) => v => v[0] ?? v[1],
             ("ABS", 1) => v => Number(v[0]) is { } x ? Math.Abs(x) : null,
-            ("UPPER", 1) => v => v[0] != null ? Text(v[0]).ToUpperInvariant() : null,
-            ("LOWER", 1) => v => v[0] != null ? Text(v[0]).ToLowerInvariant() : null,
-            ("LTRIM", 1) => v => v[0] != null ? Text(v[0]).TrimStart() : null,
-            ("RTRIM", 1) => v => v[0] != null ? Text(v[0]).TrimEnd() : null,
             _ => throw new FormatException($"过滤条件的函数 {name}({args.Count}) 不支持"),
         }, args.ToArray());
 
@@ -295,25 +272,8 @@ namespace Kingdee.CDP.WebApi.SDK.Core
             _ => Convert.ToString(v, CultureInfo.InvariantCulture),
         };
 
-        static string LikeRegex(string pattern)
-        {
-            var regex = new System.Text.StringBuilder("^");
-            for (var i = 0; i < pattern.Length; i++)
-            {
-                var c = pattern[i];
-                var close = c == '[' ? pattern.IndexOf(']', i + 1) : -1;
-                if (c == '%') regex.Append(".*");
-                else if (c == '_') regex.Append('.');
-                else if (close > i + 1)
-                {
-                    var set = pattern[(i + 1)..close];
-                    regex.Append('[').Append(set.StartsWith('^') ? "^" + Regex.Escape(set[1..]) : Regex.Escape(set)).Append(']');
-                    i = close;
-                }
-                else regex.Append(Regex.Escape(c.ToString()));
-            }
-            return regex.Append('$').ToString();
-        }
+        static string LikeRegex(string pattern) =>
+            "^" + string.Concat(pattern.Select(c => c == '%' ? ".*" : c == '_' ? "." : Regex.Escape(c.ToString()))) + "$";
 
         /// <summary>
         /// As SQL compares: null when either side is NULL; numbers as numbers, dates as dates (a text that reads as one is

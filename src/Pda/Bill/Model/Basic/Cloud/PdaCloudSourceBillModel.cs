@@ -1,6 +1,5 @@
 using System.Data;
 using System.Globalization;
-using Lanvirex.Application.Adapter.K3Cloud.ApiClient;
 using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Pda.Bill.Interface.Basic;
 using Lanvirex.Application.Pda.Enum;
@@ -78,27 +77,21 @@ public abstract class PdaCloudSourceBillModel : PdaCloudModelBase, IPdaBillLooku
     {
         var param = CreateQueryParam(tranId, HeadSelect);
         param.Filters.Add(new QueryFilter("FID", QueryType.Equals, sourceId));
-        return DistinctHead(Where(Query(param), "SourceBillId", r => r == sourceId));
+        return DistinctHead(Query(param));
     }
 
     public virtual DataTable GetSourceHeadForBillNo(long tranId, string billNo)
     {
         var param = CreateQueryParam(tranId, HeadSelect);
         FilterFieldKeys.ForEach(r => param.Filters.Add(new QueryFilter(r, QueryType.Equals, billNo, "billNo")));
-        // 按结果核对: 任一查询字段(表头中的列)等于单号的行
-        var table = Query(param);
-        var columns = HeadSelect.Where(r => FilterFieldKeys.Contains(K3CloudWebApiClient.GetOriginFieldName(r), StringComparer.OrdinalIgnoreCase))
-            .Select(K3CloudWebApiClient.GetFieldAliasName).Where(table.Columns.Contains).ToList();
-        foreach (var row in table.Rows.Cast<DataRow>().Where(r => columns.Count > 0 && !columns.Exists(c => $"{r[c]}" == billNo)).ToList()) table.Rows.Remove(row);
-        table.AcceptChanges();
-        return DistinctHead(table);
+        return DistinctHead(Query(param));
     }
 
     public virtual DataTable GetSourceDetailForIds(long tranId, List<string> ids)
     {
         var param = CreateQueryParam(tranId, DetailSelect);
         param.Filters.Add(new QueryFilter("FID", QueryType.StdIn, ids));
-        return Where(Query(param), "SourceBillId", ids.Contains);
+        return Query(param);
     }
 
     public DataTable GetSourceDetailForId(long tranId, string id) => GetSourceDetailForIds(tranId, new List<string> { id });
@@ -118,15 +111,6 @@ public abstract class PdaCloudSourceBillModel : PdaCloudModelBase, IPdaBillLooku
         var fieldKeys = param.FieldKeys.ToList();
         var result = K3CloudInterface.GetK3CloudClient().QueryBillData(param).GetAwaiter().GetResult();
         return ConvertToDataTable(result, fieldKeys);
-    }
-
-    /// <summary>只留列值满足条件的行(查询条件之外再按结果核对)</summary>
-    protected static DataTable Where(DataTable table, string column, Func<string, bool> predicate)
-    {
-        if (!table.Columns.Contains(column)) return table;
-        foreach (var row in table.Rows.Cast<DataRow>().Where(r => !predicate($"{r[column]}")).ToList()) table.Rows.Remove(row);
-        table.AcceptChanges();
-        return table;
     }
 
     /// <summary>每张源单一行</summary>
