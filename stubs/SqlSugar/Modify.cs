@@ -545,7 +545,8 @@ public class Fastest<T> : IFastest<T> where T : class, new()
     public Task<int> BulkMergeAsync(List<T> datas) => Task.FromResult(BulkMerge(datas));
 }
 
-/// <summary>Inserts an entity and the navigation children named by Include/ThenInclude, setting their keys.</summary>
+/// <summary>Inserts an entity and the navigation children named by Include/ThenInclude, setting their keys; rows whose
+/// primary key is already stored are not inserted again, and the children of every root are still gone on to.</summary>
 public class InsertNavProvider<T> where T : class, new()
 {
     readonly SqlSugarProvider p; readonly List<T> roots; readonly List<List<NavStepPublic>> paths = new();
@@ -556,7 +557,7 @@ public class InsertNavProvider<T> where T : class, new()
     public InsertNavProvider<T> ThenInclude<TChild, TNext>(Expression<Func<TChild, TNext>> include) { paths[^1].AddRange(Nav.Path(include).Select(s => new NavStepPublic { Prop = s.Prop })); return this; }
     public bool ExecuteCommand()
     {
-        Write.Insert(p, EntityMaintenance.Get(typeof(T)), roots, null, null, null);
+        Write.Insert(p, EntityMaintenance.Get(typeof(T)), Unstored(EntityMaintenance.Get(typeof(T)), roots), null, null, null);
         var done = new HashSet<string>();
         foreach (var path in paths)
         {
@@ -582,7 +583,7 @@ public class InsertNavProvider<T> where T : class, new()
                 }
                 if (done.Add(key) && children.Count > 0)
                 {
-                    Write.Insert(p, ci, children, null, null, null);
+                    Write.Insert(p, ci, Unstored(ci, children), null, null, null);
                     if (nav?.GetNavigateType() is NavigateType.OneToOne or NavigateType.ManyToOne)
                         foreach (var parent in parents)
                             if (step.Prop.GetValue(parent) is { } child)
@@ -597,4 +598,7 @@ public class InsertNavProvider<T> where T : class, new()
         return true;
     }
     public Task<bool> ExecuteCommandAsync() => Task.FromResult(ExecuteCommand());
+    List<object> Unstored(EntityInfo e, IEnumerable<object> items) => e.Keys.Count == 0 ? items.ToList() : items.Where(i => p.LoadRows(e, null,
+        string.Join(" AND ", e.Keys.Select((k, n) => $"{SqlSugarProvider.Q(k.DbColumnName)} = @k{n}")),
+        e.Keys.Select((k, n) => new SugarParameter("@k" + n, DbValue.ToDb(k.GetValue(i), k.IsJson))).ToList()).Count == 0).ToList();
 }

@@ -72,15 +72,29 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True((await app.PostAsync("apsMiVersionService/reset", new { id = version.Result.GetValue<long>() })).Ok);
         Assert.Equal(3, d.Db.Queryable<ApsMiEntry>().Count(u => u.LineId == line1 || u.LineId == line2));
     }
-}
 
-/// <summary>Splits, inserts and priorities on a store of their own (a version reset restores every order it saved).</summary>
-public class ApsEditTests(AppFactory app) : IClassFixture<AppFactory>
-{
+    [Fact]
+    public async Task ResetOverALivePlanBringsBackTheSavedDaysUnderTheSameHeader()
+    {
+        var (d, mi, line1, line2) = await Setup(app);
+        Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
+        var first = d.Db.Queryable<ApsMiEntry>().Where(u => u.LineId == line1).ToList().OrderBy(u => u.Date).First();
+        object Split(int day) => new { apsMiEntryId = first.Id, miId = mi, newLineId = line2, newDate = DateTime.Today.AddDays(day), qty = 8 };
+        Assert.True((await app.PostAsync("apsIndexService/eventSplit", Split(5))).Ok);
+        var version = await app.PostAsync("apsMiVersionService/save", new { version = "V1" });
+        Assert.True((await app.PostAsync("apsIndexService/eventSplit", Split(6))).Ok);
+
+        var r = await app.PostAsync("apsMiVersionService/reset", new { id = version.Result.GetValue<long>() });
+        Assert.True(r.Ok, r.ToString());
+        var plan = d.Db.Queryable<ApsMi>().Where(u => u.MiId == mi).ToList().Single();
+        var entries = d.Db.Queryable<ApsMiEntry>().Where(u => u.ApsMiId == plan.Id).ToList().OrderBy(u => u.LineId == line2).ThenBy(u => u.Date);
+        Assert.Equal([40, 48, 4, 8], entries.Select(u => u.Qty));
+    }
+
     [Fact]
     public async Task OrdersOfOneFollowLineWithoutPriorityAreScheduledTogether()
     {
-        var (d, mi, _, _) = await ApsTests.Setup(app);
+        var (d, mi, _, _) = await Setup(app);
         var (mi2, _, _) = await d.AuditedMi(app, 10);
         var r = await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi, mi2 } });
         Assert.True(r.Ok, r.ToString());
@@ -89,7 +103,7 @@ public class ApsEditTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task SplitMovesPartOfAnEntryToAnotherLine()
     {
-        var (d, mi, line1, line2) = await ApsTests.Setup(app);
+        var (d, mi, line1, line2) = await Setup(app);
         Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
         var first = d.Db.Queryable<ApsMiEntry>().Where(u => u.LineId == line1).ToList().OrderBy(u => u.Date).First();
         var r = await app.PostAsync("apsIndexService/eventSplit", new { apsMiEntryId = first.Id, miId = mi, newLineId = line2, newDate = DateTime.Today.AddDays(5), qty = 8 });
@@ -102,7 +116,7 @@ public class ApsEditTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task InsertTakesTheDayFromTheOrdersThereAndShowsInTheReport()
     {
-        var (d, mi, line1, _) = await ApsTests.Setup(app);
+        var (d, mi, line1, _) = await Setup(app);
         Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
         var (urgent, _, _) = await d.AuditedMi(app, 50, 10);
         var r = await app.PostAsync("apsIndexService/insertSchedule", new { miId = urgent, lineId = line1, insertDate = DateTime.Today.AddDays(1) });
