@@ -810,17 +810,12 @@ namespace Lanvirex.Application.Proj.ThirdSys
 			}
 
 			var newBarcode = newBarcodes[0];
-			var buildBars = new List<BarBarcode>();
-			foreach (var push in input.Data)
-			{
-				var qty = push.QualifiedQty;
-				var buildItem = newBarcode.Adapt<BarBarcode>();
-				buildItem.Qty = qty / 1000;
-				buildItem.PressLineDataId = data.Id;
-				buildItem.Barcode = $"codeRuleId_{barcodeRule.Id}";
-				buildItem.BatchNo = $"codeRuleId_{batchNoRule.Id}";
-				buildBars.Add(buildItem);
-			}
+			var buildItem = newBarcode.Adapt<BarBarcode>();
+			buildItem.Qty = data.QualifiedQty / 1000;
+			buildItem.PressLineDataId = data.Id;
+			buildItem.Barcode = $"codeRuleId_{barcodeRule.Id}";
+			buildItem.BatchNo = $"codeRuleId_{batchNoRule.Id}";
+			var buildBars = new List<BarBarcode> { buildItem };
 
 			App.GetService<K3CloudPrdMoService>(ServiceProvider).CheckBarcodeOverQty(buildBars);
 

@@ -129,6 +129,28 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
     }
 
     [Fact]
+    public async Task PressLinePushMakesOneBarcodeARow()
+    {
+        var press = Directory.CreateDirectory(Path.Combine(folder, "press")).FullName;
+        File.WriteAllText(Path.Combine(press, "PRD_MO.json"), """[{"FID":700,"FBillNo":"MO0009","FMaterialId":{"FMasterId":502,"FNumber":"PM1"},"FTreeEntity":[{"FEntryID":701,"FQty":100}]}]""");
+        File.WriteAllText(Path.Combine(press, "BD_MATERIAL.json"), """[{"FMATERIALID":502,"FMasterId":502,"FNumber":"PM1","F_asdf_Text_apv":"PL_BAR"}]""");
+        K3CloudStore.DataFolder = press;
+        foreach (var (property, rule) in new[] { ("BatchNo", "SCPC"), ("Barcode", "PL_BAR") })
+        {
+            await data.Rule(rule, "BarBarcode", rule[..2]);
+            data.Add(new BarBarcodeCodeRule { FuncKey = "K3CloudPrdMoService", PropertyName = property, CodeRuleId = data.Db.Queryable<SysCodeRule>().First(u => u.Number == rule).Id });
+        }
+        data.Add(new ProjDcReport { Number = "DC-P", Name = "DC-P", PdaDevice = "DEV-P", MoBillNo = "MO0009", MaterialNumber = "PM1", CreateTime = DateTime.Now });
+        data.Add(new ProjBarPrintMapping { Number = "DEV-P", Name = "DEV-P", PrintName = "PRN-1" });
+        object Row(int qty) => new { beginDate = "2026-12-01 08:00", endDate = "2026-12-01 09:00", qualifiedQty = qty, produceQty = qty, deviceNo = "DEV-P" };
+        var r = await app.PostAsync("thirdSys/PressLineDataPush", new { data = new[] { Row(5000), Row(3000) } });
+        Assert.True(r.Ok, r.ToString());
+        var rows = data.Db.Queryable<ProjPressLineData>().Where(u => u.MoBillNo == "MO0009").ToList();
+        Assert.Equal(["3000:3", "5000:5"], data.Db.Queryable<BarBarcode>().Where(u => u.SourceBillNo == "MO0009").ToList()
+            .Select(u => $"{rows.Single(d => d.Id == u.PressLineDataId).QualifiedQty:0}:{u.Qty:0}").Order());
+    }
+
+    [Fact]
     public async Task InventoryComparisonPagesTheLotsOneSideHoldsMoreOf()
     {
         File.WriteAllText(Path.Combine(folder, "STK_Inventory.json"), """
