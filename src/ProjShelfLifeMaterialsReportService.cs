@@ -39,6 +39,12 @@ public class ProjShelfLifeMaterialsReportService : LanvirexBaseService<BdBarcode
     public override async Task<SqlSugarPagedList<ProjShelfLifeMaterialsReportOutput>> PageAsync(ProjShelfLifeMaterialsReportInput input)
     {
         var res = await base.PageAsync(input);
+        // row number across pages and days left to the expiry date, as the mail fills them
+        foreach (var (row, i) in res.Items.Select((u, i) => (u, i)))
+        {
+            row.Num = (res.Page - 1) * res.PageSize + i + 1;
+            row.DayNum = (row.ExpiryDate - DateTime.Now)?.Days;
+        }
         return res;
     }
 
@@ -164,7 +170,7 @@ public class ProjShelfLifeMaterialsReportService : LanvirexBaseService<BdBarcode
                 MaterialName = m.Name,
                 WhLocNumber = l.EsNumber,
                 ExpiryDate = t.BarcodeExpiryDate,
-                Qty = t.Qty,
+                Qty = SqlFunc.AggregateSum(t.Qty),
                 DayNum = (t.BarcodeExpiryDate!.Value - DateTime.Now).Days,
             })).ToDataTableAsync();
 

@@ -121,7 +121,8 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
         data.Add(new BdBarcode { Barcode = "SL1", MaterialId = m, Qty = 3, UnitId = unit, WhLocId = loc, ExpiryDate = new DateTime(2027, 1, 1), TenantId = Tenant });
         data.Add(new BdBarcode { Barcode = "SL2", MaterialId = p, Qty = 4, UnitId = unit, TenantId = Tenant });
         var row = Assert.Single(await Items("projShelfLifeMaterialsReport/page", new { page = 1, pageSize = 50, materialNumber = "RMH1" }));
-        Assert.Equal("RMH1:LH1:2027-01-01:3", $"{row["materialNumber"]}:{row["whLocNumber"]}:{((string)row["expiryDate"])[..10]}:{(decimal)row["qty"]:0}");
+        Assert.Equal($"RMH1:LH1:2027-01-01:3:1:{(new DateTime(2027, 1, 1) - DateTime.Now).Days}", // with its row number and days left
+            $"{row["materialNumber"]}:{row["whLocNumber"]}:{((string)row["expiryDate"])[..10]}:{(decimal)row["qty"]:0}:{row["num"]}:{row["dayNum"]}");
     }
 
     [Fact]
