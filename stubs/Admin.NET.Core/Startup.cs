@@ -15,8 +15,8 @@ namespace Admin.NET.Core;
 [AppStartup(int.MaxValue)]
 public class Startup : AppStartup
 {
-    // A copied row (Dictionary to Dictionary, e.g. ERP query rows) keeps its keys as they are ("FLot_Text"); set once, before any mapping.
-    static Startup() => TypeAdapterConfig.GlobalSettings.ForType<Dictionary<string, object>, Dictionary<string, object>>().NameMatchingStrategy(NameMatchingStrategy.Exact);
+    // A copied row or screen's cells (a Dictionary or ExtensionObject copied into its own type, e.g. ERP query rows) keeps its keys as they are ("FLot_Text", "empCardName"); set once, before any mapping.
+    static Startup() => TypeAdapterConfig.GlobalSettings.When((src, dest, _) => src == dest && typeof(IDictionary<string, object>).IsAssignableFrom(src)).NameMatchingStrategy(NameMatchingStrategy.Exact);
 
     public void ConfigureServices(IServiceCollection services)
     {

@@ -181,7 +181,10 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
         pda.Insert(new ProjEmpCardBind { Id = Yitter.IdGenerator.YitIdHelper.NextId(), EmpCardId = card.Id, MaterialNumber = "EM1", MaterialName = "螺丝" });
         await pda.Open();
         Assert.Contains("请先扫描员工或选择员工", (await pda.Select("sourceSearch", "")).Message);
-        Assert.True((await pda.Scan(no)).Ok);
+        var scan = await pda.Scan(no);
+        Assert.True(scan.Ok, scan.ToString());
+        // the screen's cells keep the names the scan wrote
+        Assert.Equal($"empCardId={card.Id},empCardNumber={no},empCardName=张三", string.Join(",", scan.Result["sourceCells"].AsObject().Select(p => $"{p.Key}={p.Value}")));
         var search = await pda.Select("sourceSearch", "");
         Assert.True(search.Ok, search.ToString());
         Assert.Equal("EM1:螺丝", string.Join(",", search.Result["sources"].AsArray().Select(u => $"{u["title"]}:{u["value"]}")));
