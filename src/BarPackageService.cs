@@ -240,7 +240,7 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
         if (barcodes.Count + bdBarcodes.Count == 0)
             throw Oops.Bah(BarErrorCode.BarBarcode1000, nameof(input.BarcodeIds));
         var opTranId = input.OpTranId > 0 ? input.OpTranId : YitIdHelper.NextId();
-        foreach (var packageId in barcodes.Select(u => u.ParentPackageId!.Value).Concat(bdBarcodes.Select(u => u.ParentPackageId!.Value)).Distinct())
+        foreach (var packageId in barcodes.Select(u => u.ParentPackageId!.Value).Concat(bdBarcodes.Select(u => u.ParentPackageId!.Value)).Distinct().ToList())
             await UnbindAsync(await GetPackageAsync(packageId), barcodes.Where(u => u.ParentPackageId == packageId).ToList(),
                 bdBarcodes.Where(u => u.ParentPackageId == packageId).ToList(), opTranId);
     }
@@ -325,7 +325,8 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
         var barcodes = await BarcodeRep.GetListAsync(u => u.ParentPackageId == package.Id);
         var bdBarcodes = await BdBarcodeRep.GetListAsync(u => u.ParentPackageId == package.Id);
         var children = await Rep.GetListAsync(u => u.ParentPackageId == package.Id);
-        package.Qty = barcodes.Sum(u => u.Qty) + bdBarcodes.Sum(u => u.Qty) + children.Sum(u => u.Qty);
+        // a built barcode's local copy (BdBarcode, same Id) follows it into the box but counts once
+        package.Qty = barcodes.Sum(u => u.Qty) + bdBarcodes.Where(u => barcodes.All(b => b.Id != u.Id)).Sum(u => u.Qty) + children.Sum(u => u.Qty);
         var first = barcodes.FirstOrDefault();
         if (first != null && barcodes.All(u => u.MaterialId == first.MaterialId))
         {
@@ -350,7 +351,7 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
     private async Task AddLogAsync(BarPackage package, long opTranId, PackageLogType logType, List<BarBarcode> barcodes, List<BdBarcode> bdBarcodes)
     {
         var rows = barcodes.Select(u => (u.Id, u.Barcode, u.MaterialNumber, u.MaterialName, u.BatchNo, u.Qty))
-            .Concat(bdBarcodes.Select(u => (u.Id, u.Barcode, u.Material?.Number, u.Material?.Name, u.BatchNo, u.Qty)));
+            .Concat(bdBarcodes.Where(u => barcodes.All(b => b.Id != u.Id)).Select(u => (u.Id, u.Barcode, u.Material?.Number, u.Material?.Name, u.BatchNo, u.Qty)));
         var logs = rows.Select(u =>
         {
             var log = NewLog(package, opTranId, logType, u.Barcode);

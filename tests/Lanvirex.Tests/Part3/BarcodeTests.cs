@@ -106,7 +106,7 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
         await Ok(app.PostAsync("barBarcode/build", new { barcodes = new[] { new { barcode = "PB1", materialNumber = "E1", qty = 10 }, new { barcode = "PB2", materialNumber = "E1", qty = 5 } } }));
         var ids = (await Items("barBarcode/page", new { page = 1, pageSize = 10, barcode = "PB" })).Select(u => u!["id"]!.GetValue<long>()).ToArray();
         await Ok(app.PostAsync("barPackage/buildEmpty", new { codeRuleId = rule, packageCount = 2 }));
-        var boxes = (await Items("barPackage/page", new { page = 1, pageSize = 10 })).OrderBy(u => S(u!, "packageBarcode")).Select(u => u!["id"]!.GetValue<long>()).ToArray();
+        var boxes = (await Items("barPackage/page", new { page = 1, pageSize = 10, packageBarcode = "PK" })).OrderBy(u => S(u!, "packageBarcode")).Select(u => u!["id"]!.GetValue<long>()).ToArray();
 
         await Ok(app.PostAsync("barPackage/bindBarcode", new { packageId = boxes[0], barcodeIds = ids }));
         await Fails(app.PostAsync("barPackage/bindBarcode", new { packageId = boxes[1], barcodeIds = ids[..1] }), "BarBarcode1007");
@@ -121,7 +121,28 @@ public class BarcodeTests(AppFactory app) : IClassFixture<AppFactory>
         var box = (await app.PostAsync("barPackage/getPackageByPackageBarcode", new { packageBarcode = "PK0001" })).Result!;
         Assert.Equal(10m, box["qty"]!.GetValue<decimal>());
         var logs = await Items("barPackageLog/customQueryPage", new { page = 1, pageSize = 20, fieldNames = new[] { "PackageBarcode", "Barcode", "LogType" } });
-        Assert.Equal(new[] { 3, 4, 1 }, new[] { 1, 0, 2 }.Select(t => logs.Count(u => u!["logType"]!.GetValue<int>() == t)));
+        Assert.Equal(new[] { 3, 4, 1 }, new[] { 1, 0, 2 }.Select(t => logs.Count(u => S(u!, "packageBarcode").StartsWith("PK") && u!["logType"]!.GetValue<int>() == t)));
+    }
+
+    [Fact]
+    public async Task Packages_CountABuiltBarcodeAndItsLocalCopyOnce()
+    {
+        var unit = await Ok(app.PostAsync("bdModel/add?key=BdUnitModel", new { number = "K-PCS", name = "个" }));
+        var m = await Ok(app.PostAsync("bdModel/add?key=BdMaterialModel", new { number = "K-M1", name = "螺母", unitId = unit }));
+        var tran = await Ok(app.PostAsync("barBarcode/build", new { barcodes = new[] { new { barcode = "BOXED-1", materialNumber = "K-M1", qty = 4 } } }));
+        var built = (await Items("barBarcode/page", new { page = 1, pageSize = 10, buildTranId = tran })).Single()!["id"]!.GetValue<long>();
+        await Ok(app.PostAsync("bdBarcode/build", new { barcodes = new[] { new { barcode = "K-L1", materialId = m, qty = 15 } } }));
+        var local = (await Items("bdBarcode/page", new { page = 1, pageSize = 10, barcode = "K-L1" })).Single()!["id"]!.GetValue<long>();
+        var tranBox = await Ok(app.PostAsync("barPackage/buildEmpty", new { codeRuleId = await CodeRule("KPK", "KP"), packageCount = 1 }));
+        var box = (await Items("barPackage/page", new { page = 1, pageSize = 10 })).Single(u => u!["buildTranId"]!.GetValue<long>() == tranBox)!["id"]!.GetValue<long>();
+        async Task<decimal> Qty() => (await app.GetAsync("barPackage/get", new { id = box })).Result!["qty"]!.GetValue<decimal>();
+        async Task<int> Logs(int type) => (await Items("barPackageLog/customQueryPage", new { page = 1, pageSize = 50, fieldNames = new[] { "PackageId", "LogType" } }))
+            .Count(u => u!["packageId"]!.GetValue<long>() == box && u["logType"]!.GetValue<int>() == type);
+
+        await Ok(app.PostAsync("barPackage/bindBarcode", new { packageId = box, barcodeIds = new[] { built, local } }));
+        Assert.Equal((19m, 2), (await Qty(), await Logs(0)));
+        await Ok(app.PostAsync("barPackage/unPackage", new { barcodeIds = new[] { built } }));
+        Assert.Equal((15m, 1), (await Qty(), await Logs(2)));
     }
 
     [Fact]
