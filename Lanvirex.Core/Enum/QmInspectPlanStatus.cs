@@ -8,5 +8,5 @@ public enum QmInspectPlanStatus
     [Description("启用")] Enable,
     [Description("临时")] TEMPORARY,
     [Description("生效")] INFORCE = Enable,
-    [Description("失效")] Invalid,
+    [Description("失效")] Invalid = 3,
 }

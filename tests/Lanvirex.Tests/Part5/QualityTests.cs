@@ -59,6 +59,19 @@ public class QualityTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task ACancelledPlanIsInvalidNotTemporary()
+    {
+        _ = new ProdData(app);
+        var category = ProdData.NewId();
+        var id = (await app.PostAsync("qmInspectPlan/add", new { inspectMaterialCategoryId = category, entries = new[] { new { seq = 1, inspectMaterialCategoryEntryId = category, inspectContent = "外观" } } })).Result.GetValue<long>();
+        foreach (var action in new[] { "audit", "unAudit", "cancel" })
+            Assert.True((await app.PostAsync("qmInspectPlan/" + action, new { ids = new[] { id } })).Result[0]["isSuccess"].GetValue<bool>(), action);
+        var status = (await app.GetAsync("qmInspectPlan/get", new { id })).Result["status"].GetValue<int>();
+        Assert.NotEqual((int)QmInspectPlanStatus.TEMPORARY, status);
+        Assert.Equal((int)QmInspectPlanStatus.Invalid, status);
+    }
+
+    [Fact]
     public async Task ReInspectionIsDueByTheLastLogOrTheBatchDate()
     {
         var d = new ProdData(app);

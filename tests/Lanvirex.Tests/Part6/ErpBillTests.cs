@@ -70,6 +70,13 @@ public class ErpBillTests(AppFactory app) : ErpBillData(app), IClassFixture<AppF
         Assert.True(page.Ok, page.ToString());
         Assert.Equal(2, page.Result["items"].AsArray().Count);
     }
+
+    [Fact]
+    public async Task K3WiseBillModelsAskForTheK3WiseDatabase()
+    {
+        var page = await _app.PostAsync("barModel/billPage?modelKey=K3WiseBill1", new { page = 1, pageSize = 10 });
+        Assert.Equal("没有配置K3 WISE数据库连接(ErpSetting:K3WiseConnectionString)", page.Message);
+    }
 }
 
 /// <summary>The bill screens build what they offer and then count it as made (a store of their own).</summary>

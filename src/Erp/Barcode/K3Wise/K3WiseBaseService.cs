@@ -1,14 +1,18 @@
 using System.Text.RegularExpressions;
 using Admin.NET.Core;
 using Lanvirex.Application.Erp.Barcode.Dto;
+using Lanvirex.Application.ErrorCodes.Erp;
 using Lanvirex.Core.Entity;
+using Newtonsoft.Json;
+using System.Reflection;
 
 namespace Lanvirex.Application.Erp.Barcode.K3Wise;
 
 /// <summary>
-/// 金蝶K3 WISE单据条码服务基类：按 SQL 分页查询K3 WISE单据(带已制作数量)，单据行映射到条码
+/// 金蝶K3 WISE单据条码服务基类：按 SQL 分页查询K3 WISE单据(带已制作数量)，单据行映射到条码；
+/// 也是条码模型(BarModelController)按模型的 ModelServiceName 取用的条码模型服务
 /// </summary>
-public abstract class K3WiseBaseService<T> : ITransient where T : ErpPageInput, new()
+public abstract class K3WiseBaseService<T> : ITransient, IBarModelService where T : ErpPageInput, new()
 {
     protected K3WiseBaseService(IServiceProvider serviceProvider)
     {
@@ -25,6 +29,8 @@ public abstract class K3WiseBaseService<T> : ITransient where T : ErpPageInput, 
     protected SqlSugarRepository<BarBarcode> Rep { get; }
 
     protected ErpInterface ErpInterface { get; }
+
+    protected BarBarcodeService BarcodeService => ServiceProvider.GetService<BarBarcodeService>();
 
     /// <summary>
     /// 分页查询K3 WISE单据
@@ -93,4 +99,76 @@ ORDER BY _RowNumber").ToDictionary();
             row["MadeQty"] = madeQtys.GetValueOrDefault((getId(row), getEntryId(row) ?? ""));
         }
     }
+
+    #region 条码模型(BarModelController)
+
+    /// <summary>
+    /// 条码模型的单据分页：每个查询条件写入本服务查询输入的同名属性，日期范围写入 xxxBegin、xxxEnd
+    /// </summary>
+    Task<SqlSugarPagedList<Dictionary<string, object>>> IBarModelService.BillPage(string modelKey, BarModelBillPageInput input)
+    {
+        var pageInput = new T { ComboIds = input.ComboIds, Page = input.Page, PageSize = input.PageSize, Field = input.Field, Order = input.Order, DescStr = input.DescStr };
+        foreach (var condition in input.Conditions.Where(u => u.Value != null))
+        {
+            var values = condition.Op == DataQueryOp.Between ? JsonConvert.DeserializeObject<List<string>>(condition.Value.ToString()) : [condition.Value.ToString()];
+            var suffixes = condition.Op switch
+            {
+                DataQueryOp.Between => new[] { "Begin", "End" },
+                DataQueryOp.GreaterThan or DataQueryOp.GreaterThanOrEquals => ["Begin"],
+                DataQueryOp.LessThan or DataQueryOp.LessThanOrEquals => ["End"],
+                _ => [""],
+            };
+            foreach (var (suffix, value) in suffixes.Zip(values))
+            {
+                var property = typeof(T).GetProperty(condition.FieldName + suffix, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                if (property == null || string.IsNullOrEmpty(value)) continue;
+                property.SetValue(pageInput, Convert.ChangeType(value, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType));
+            }
+        }
+        return PageAsync(pageInput);
+    }
+
+    /// <summary>
+    /// 条码模型的条码分页：本服务生成的条码(FuncKey 为服务类名)
+    /// </summary>
+    Task<SqlSugarPagedList<Dictionary<string, object>>> IBarModelService.BarcodePage(string modelKey, BarModelBarcodePageInput input)
+        => ServiceProvider.GetRequiredService<BarModelService>().BarcodePage(GetType().Name, input);
+
+    /// <summary>
+    /// 按选中的单据行生成条码(未保存)：每行按 PerQty 拆分 TotalQty，未指定时为剩余可制作数量
+    /// </summary>
+    async Task<List<BarBarcode>> IBarModelService.NewBarcode(string modelKey, ErpNewBarcodeInput input)
+    {
+        if (input.ComboIds == null || input.ComboIds.Count == 0)
+        {
+            throw Oops.Bah(ErpErrorCode.ERP_1000, nameof(input.ComboIds));
+        }
+        var rows = await PageAsync(new T { ComboIds = input.ComboIds, Page = 1, PageSize = 10000 });
+        var barcodes = new List<BarBarcode>();
+        foreach (var row in rows.Items)
+        {
+            var template = new BarBarcode();
+            NewBarcodeMapping(row, template);
+            var totalQty = input.TotalQty ?? template.Qty - Convert.ToDecimal(row.GetValueOrDefault("MadeQty") ?? 0m);
+            var perQty = input.PerQty > 0 ? input.PerQty.Value : totalQty;
+            for (var rest = totalQty; rest > 0; rest -= perQty)
+            {
+                var barcode = template.Adapt<BarBarcode>();
+                barcode.Qty = Math.Min(perQty, rest);
+                barcodes.Add(barcode);
+            }
+        }
+        return barcodes;
+    }
+
+    Task<long> IBarModelService.Build(string modelKey, BarModelBuildInput input)
+        => BarcodeService.BuildAsync(new BarBarcodeBuildInput { Barcodes = JsonConvert.DeserializeObject<List<BarBarcode>>(input.Barcodes ?? "[]") });
+
+    Task IBarModelService.UpdatePrintedQty(BarModelUpdatePrintedQtyInput input)
+        => BarcodeService.UpdatePrintedQtyAsync(new UpdatePrintedQtyInput { BarcodeIds = input.BarcodeIds });
+
+    Task IBarModelService.Disuse(BarModelDisuseInput input)
+        => BarcodeService.DisuseAsync(new BarBarcodeDisuseInput { BarcodeIds = input.BarcodeIds });
+
+    #endregion
 }
