@@ -367,31 +367,8 @@ public abstract class K3CloudBaseService<T> : IDynamicApiController, ITransient,
 
     #region 条码模型(BarModelController)
 
-    /// <summary>
-    /// 条码模型的单据分页：每个查询条件写入本服务查询输入的同名属性，日期范围写入 xxxBegin、xxxEnd
-    /// </summary>
     Task<SqlSugarPagedList<Dictionary<string, object>>> IBarModelService.BillPage(string modelKey, BarModelBillPageInput input)
-    {
-        var pageInput = new T { ComboIds = input.ComboIds, Page = input.Page, PageSize = input.PageSize, Field = input.Field, Order = input.Order, DescStr = input.DescStr };
-        foreach (var condition in input.Conditions.Where(u => u.Value != null))
-        {
-            var values = condition.Op == DataQueryOp.Between ? JsonConvert.DeserializeObject<List<string>>(condition.Value.ToString()) : [condition.Value.ToString()];
-            var suffixes = condition.Op switch
-            {
-                DataQueryOp.Between => new[] { "Begin", "End" },
-                DataQueryOp.GreaterThan or DataQueryOp.GreaterThanOrEquals => ["Begin"],
-                DataQueryOp.LessThan or DataQueryOp.LessThanOrEquals => ["End"],
-                _ => [""],
-            };
-            foreach (var (suffix, value) in suffixes.Zip(values))
-            {
-                var property = typeof(T).GetProperty(condition.FieldName + suffix, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                if (property == null || string.IsNullOrEmpty(value)) continue;
-                property.SetValue(pageInput, Convert.ChangeType(value, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType));
-            }
-        }
-        return PageAsync(pageInput);
-    }
+        => PageAsync(IBarModelService.PageInput<T>(input));
 
     /// <summary>
     /// 条码模型的条码分页：本服务生成的条码(FuncKey 为服务类名)
