@@ -195,7 +195,8 @@ IOSSServiceFactory ossServiceFactory
         /// </summary>
         private List<string> GetImageUrl(string materialNumber)
         {
-            var getDocument = ("http://portal.example:8067/su/item2photo.asp?ItemNO=" + materialNumber).GetAsync().Result;
+            var server = App.GetConfig<string>("PhotoServer:PortalUrl") ?? "http://portal.example:8067";
+            var getDocument = (server + "/su/item2photo.asp?ItemNO=" + materialNumber).GetAsync().Result;
             var body = getDocument.Content.ReadAsStringAsync().Result;
             HtmlDocument doc = new HtmlDocument();
             doc.LoadHtml(body);
@@ -210,7 +211,7 @@ IOSSServiceFactory ossServiceFactory
                 var fileRead = item.GetAttributeValue("src", "");
                 // Substring(1) drops only the first character of src. An empty src makes Substring
                 // throw.
-                var urlStr = "http://portal.example:8067/su" + fileRead.Substring(1, fileRead.Length - 1);
+                var urlStr = server + "/su" + fileRead.Substring(1, fileRead.Length - 1);
                 urls.Add(urlStr);
             }
             return urls;

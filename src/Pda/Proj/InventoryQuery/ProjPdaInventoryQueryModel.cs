@@ -370,7 +370,8 @@ namespace Lanvirex.Application.Pda.Proj.InventoryQuery
 
         private PdaImageUrlInfo GetImageUrl(string materialNumber)
         {
-            var resStr = "http://photos.example:8067/su/item2photo.asp?ItemNO=" + materialNumber;
+            var server = App.GetConfig<string>("PhotoServer:PhotosUrl") ?? "http://photos.example:8067";
+            var resStr = server + "/su/item2photo.asp?ItemNO=" + materialNumber;
             // This request blocks until the portal answers. The whole page is read as a string and
             // parsed as HTML, not as JSON.
             var html = resStr.GetAsync().Result.Content.ReadAsStringAsync().Result;
@@ -394,7 +395,7 @@ namespace Lanvirex.Application.Pda.Proj.InventoryQuery
                 // The src value loses its first character before being appended to the portal base
                 // path, so a relative path such as "./img/a.jpg" becomes ".../su/img/a.jpg". This
                 // assumes every src starts with one leading character that has to be dropped.
-                var query = "http://photos.example:8067/su" + temp.Substring(1, temp.Length - 1);
+                var query = server + "/su" + temp.Substring(1, temp.Length - 1);
                 pdaImageUrlInfo.Urls.Add(query);
             }
             return pdaImageUrlInfo;
