@@ -21,11 +21,11 @@ public class AlnedorTests : IClassFixture<AppFactory>, IDisposable
         this.app = app;
         // the package ASN push reaches the customer server through this program's own api/alnedorApi (AlnedorApi:ApiUrl):
         // this class's host listens on a port of this machine (one test, so the fixture starts once)
-        app.UseKestrel(Port);
+        app.UseKestrel(o => o.Listen(IPAddress.Loopback, Port));
         app.StartServer();
         var config = app.Services.GetRequiredService<IConfiguration>();
-        config["AlnedorApi:ApiUrl"] = $"http://localhost:{Port}";
-        server.UseKestrel(new Uri(config["AlnedorApi:Url"]!).Port);
+        config["AlnedorApi:ApiUrl"] = $"http://127.0.0.1:{Port}";
+        server.UseKestrel(o => o.Listen(IPAddress.Loopback, new Uri(config["AlnedorApi:Url"]!).Port));
         server.StartServer();
     }
 

@@ -29,8 +29,7 @@ public class PhotoTests : IClassFixture<AppFactory>, IDisposable
         this.app = app;
         data = new ProjData(app);
         config = app.Services.GetRequiredService<IConfiguration>();
-        // appsettings points both addresses at the one stand-in; a listen option, not UseKestrel(port), whose address change
-        // can race the stand-in's own start
+        // appsettings points both addresses at the one stand-in
         server.UseKestrel(o => o.Listen(IPAddress.Loopback, new Uri(config["PhotoServer:PortalUrl"]!).Port));
         server.StartServer();
         material = data.Db.Queryable<BdMaterial>().First(u => u.Number == "M1")?.Id ?? data.Add(new BdMaterial { Number = "M1", Name = "面板" });

@@ -54,7 +54,7 @@ public class NsSyncTests : IClassFixture<NsAppFactory>, IDisposable
             [{"tranid": "NSPO-102", "items": [{"line": 1, "item": {"id": "88", "number": "NSM-1"}, "quantity": 5}]}]
             """);
         server = new NsRestlet(folder);
-        server.UseKestrel(NsAppFactory.Port);
+        server.UseKestrel(o => o.Listen(IPAddress.Loopback, NsAppFactory.Port));
         server.StartServer();
     }
 
