@@ -1,6 +1,5 @@
 extern alias alnedor;
 using System.Net;
-using System.Net.Sockets;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -29,16 +28,7 @@ public class AlnedorTests : IClassFixture<AppFactory>, IDisposable
         server.StartServer();
     }
 
-    private static readonly int Port = FreePort();
-
-    private static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        var port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
+    private static readonly int Port = AppFactory.FreePort();
 
     public void Dispose() => server.Dispose();
 

@@ -1,6 +1,5 @@
 extern alias nsrestlet;
 using System.Net;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using Lanvirex.Core.Entity;
 using Microsoft.AspNetCore.Hosting;
@@ -15,15 +14,6 @@ namespace Lanvirex.Tests.Part7;
 public class NsAppFactory : AppFactory
 {
     public static readonly int Port = FreePort();
-
-    private static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        var port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {

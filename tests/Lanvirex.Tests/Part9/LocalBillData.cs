@@ -78,4 +78,16 @@ public sealed class LocalBillData
 
     public static Task<Envelope> Submit(AppFactory app, string key, long tranId) =>
         app.PostAsync("pdaModel/submit", new { key, tranId, submitKey = "submit" });
+
+    /// <summary>Scans the barcodes in turn, then submits; each call must succeed.</summary>
+    public static async Task ScanAndSubmit(AppFactory app, string key, long tranId, params string[] barcodes)
+    {
+        foreach (var barcode in barcodes)
+        {
+            var scan = await Scan(app, key, tranId, barcode);
+            Assert.True(scan.Ok, scan.ToString());
+        }
+        var submit = await Submit(app, key, tranId);
+        Assert.True(submit.Ok, submit.ToString());
+    }
 }

@@ -145,10 +145,7 @@ public class LocalBillTaskTests(AppFactory app) : IClassFixture<AppFactory>
         var tranId = await LocalBillData.Open(app, key);
         Assert.True((await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{taskId}")).Ok);
         Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
-        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 6, d.Loc));
-        Assert.True(scan.Ok, scan.ToString());
-        var submit = await LocalBillData.Submit(app, key, tranId);
-        Assert.True(submit.Ok, submit.ToString());
+        await LocalBillData.ScanAndSubmit(app, key, tranId, b.Barcode(d.Material, 6, d.Loc));
         var line = d.Db.Queryable<StkOutStockEntry>().First(u => u.SrcTaskId == taskId);
         Assert.Equal(("QTCK", 6m), (d.Db.Queryable<StkOutStock>().First(u => u.Id == line.Id).BillType, line.Qty));
     }
@@ -166,10 +163,7 @@ public class LocalBillTaskTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True((await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{taskId}")).Ok);
         foreach (var (field, value) in new[] { ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
             Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
-        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 6, d.Loc));
-        Assert.True(scan.Ok, scan.ToString());
-        var submit = await LocalBillData.Submit(app, key, tranId);
-        Assert.True(submit.Ok, submit.ToString());
+        await LocalBillData.ScanAndSubmit(app, key, tranId, b.Barcode(d.Material, 6, d.Loc));
         var line = d.Db.Queryable<StkTransferEntry>().First(u => u.MaterialId == d.Material);
         Assert.Equal(("DBD", 6m), (d.Db.Queryable<StkTransfer>().First(u => u.Id == line.Id).BillType, line.Qty));
     }

@@ -97,11 +97,7 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         var tranId = await LocalBillData.Open(app, key);
         Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead.DestBillType", fieldValue = "QTCK" })).Ok);
         Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
-        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 3, d.Loc));
-        Assert.True(scan.Ok, scan.ToString());
-        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 2, d.Loc))).Ok);
-        var submit = await LocalBillData.Submit(app, key, tranId);
-        Assert.True(submit.Ok, submit.ToString());
+        await LocalBillData.ScanAndSubmit(app, key, tranId, b.Barcode(d.Material, 3, d.Loc), b.Barcode(d.Material2, 2, d.Loc));
         var lines = d.Db.Queryable<StkOutStockEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
         Assert.Equal([(d.Material, 3m), (d.Material2, 2m)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty)));
     }
@@ -115,11 +111,7 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         var tranId = await LocalBillData.Open(app, key);
         Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead.DestBillType", fieldValue = "KCTZRK" })).Ok);
         Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
-        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 4));
-        Assert.True(scan.Ok, scan.ToString());
-        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 1))).Ok);
-        var submit = await LocalBillData.Submit(app, key, tranId);
-        Assert.True(submit.Ok, submit.ToString());
+        await LocalBillData.ScanAndSubmit(app, key, tranId, b.Barcode(d.Material, 4), b.Barcode(d.Material2, 1));
         var lines = d.Db.Queryable<StkAdjustmentEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
         Assert.Equal([(d.Material, 4m, d.Loc), (d.Material2, 1m, d.Loc)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.WhLocId)));
     }
@@ -143,10 +135,7 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         var tranId = await LocalBillData.Open(app, key);
         Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead.DestBillType", fieldValue = "KCTZCK" })).Ok);
         Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
-        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 4, d.Loc));
-        Assert.True(scan.Ok, scan.ToString());
-        var submit = await LocalBillData.Submit(app, key, tranId);
-        Assert.True(submit.Ok, submit.ToString());
+        await LocalBillData.ScanAndSubmit(app, key, tranId, b.Barcode(d.Material, 4, d.Loc));
         var line = d.Db.Queryable<StkAdjustmentEntry>().First(u => u.MaterialId == d.Material);
         Assert.Equal(-4m, line.Qty);
         // the handheld saves a draft; its audit takes the stock away
@@ -191,11 +180,7 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         var tranId = await LocalBillData.Open(app, key);
         Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead.DestBillType", fieldValue = "QTRK" })).Ok);
         Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
-        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 4));
-        Assert.True(scan.Ok, scan.ToString());
-        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 1))).Ok);
-        var submit = await LocalBillData.Submit(app, key, tranId);
-        Assert.True(submit.Ok, submit.ToString());
+        await LocalBillData.ScanAndSubmit(app, key, tranId, b.Barcode(d.Material, 4), b.Barcode(d.Material2, 1));
         var lines = d.Db.Queryable<StkInStockEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
         Assert.Equal([(d.Material, 4m, d.Loc), (d.Material2, 1m, d.Loc)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.DestWhLocId)));
     }
@@ -211,11 +196,7 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         foreach (var (field, value) in new[] { ("DestBillType", "DBD"), ("DestBillTypeName", "DBD"), ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
             Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
         Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
-        var scan = await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material, 6, d.Loc));
-        Assert.True(scan.Ok, scan.ToString());
-        Assert.True((await LocalBillData.Scan(app, key, tranId, b.Barcode(d.Material2, 3, d.Loc))).Ok);
-        var submit = await LocalBillData.Submit(app, key, tranId);
-        Assert.True(submit.Ok, submit.ToString());
+        await LocalBillData.ScanAndSubmit(app, key, tranId, b.Barcode(d.Material, 6, d.Loc), b.Barcode(d.Material2, 3, d.Loc));
         var lines = d.Db.Queryable<StkTransferEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
         Assert.Equal([(d.Material, 6m, d.Loc, d.Loc2), (d.Material2, 3m, d.Loc, d.Loc2)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.SrcWhLocId, u.DestWhLocId)));
     }
