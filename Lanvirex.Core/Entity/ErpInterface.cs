@@ -40,9 +40,9 @@ public class ErpInterface : ITransient
     }
 
     /// <summary>
-    /// 执行查询 SQL，返回结果表
+    /// 执行查询 SQL(值以 @参数 传入)，返回结果表
     /// </summary>
-    public DataTable QueryData(string sql) => Db.Ado.GetDataTable(sql);
+    public DataTable QueryData(string sql, params SugarParameter[] parameters) => Db.Ado.GetDataTable(sql, parameters);
 
     #region K3 WISE 单据保存、审核（替身）
 

@@ -55,18 +55,18 @@ public abstract class K3WiseBaseService<T> : ITransient, IBarModelService where 
             : $"{input.Field} {(input.Order == input.DescStr ? "DESC" : "ASC")}";
 
     /// <summary>
-    /// 分页查询 SQL 的结果：按 orderBy 排序后取第 page 页
+    /// 分页查询 SQL 的结果：按 orderBy 排序后取第 page 页；SQL 中的值以 @参数 传入
     /// </summary>
-    protected SqlSugarPagedList<Dictionary<string, object>> PageQuery(string sql, string orderBy, int pageSize, int page)
+    protected SqlSugarPagedList<Dictionary<string, object>> PageQuery(string sql, string orderBy, int pageSize, int page, params SugarParameter[] parameters)
     {
         pageSize = pageSize > 0 ? pageSize : 20;
         page = Math.Max(page, 1);
-        var total = Convert.ToInt32(ErpInterface.QueryData($"SELECT COUNT(1) AS _Count FROM ({sql}) AS table1").Rows[0]["_Count"]);
+        var total = Convert.ToInt32(ErpInterface.QueryData($"SELECT COUNT(1) AS _Count FROM ({sql}) AS table1", parameters).Rows[0]["_Count"]);
         var rows = ErpInterface.QueryData($@"SELECT * FROM (
     SELECT ROW_NUMBER() OVER(ORDER BY {orderBy}) AS _RowNumber, * FROM ({sql}) AS table1
 ) AS table2
 WHERE _RowNumber > {pageSize * (page - 1)} AND _RowNumber <= {pageSize * page}
-ORDER BY _RowNumber").ToDictionary();
+ORDER BY _RowNumber", parameters).ToDictionary();
         rows.ForEach(u => u.Remove("_RowNumber"));
         return new SqlSugarPagedList<Dictionary<string, object>>
         {
@@ -78,6 +78,38 @@ ORDER BY _RowNumber").ToDictionary();
             HasPrevPage = page > 1,
             HasNextPage = page * pageSize < total,
         };
+    }
+
+    /// <summary>
+    /// 查询条件：值不为空时为 "AND {condition} @{name}"，值加入参数
+    /// </summary>
+    protected static string Where(List<SugarParameter> parameters, string condition, string name, object value)
+    {
+        if (value == null || value is string text && string.IsNullOrWhiteSpace(text)) return "";
+        parameters.Add(new SugarParameter("@" + name, value));
+        return $"AND {condition} @{name} ";
+    }
+
+    /// <summary>
+    /// 模糊查询条件：值不为空时为 "AND {field} LIKE @{name}"，参数为 %值%
+    /// </summary>
+    protected static string Like(List<SugarParameter> parameters, string field, string name, string value) =>
+        Where(parameters, field + " LIKE", name, string.IsNullOrWhiteSpace(value) ? null : $"%{value}%");
+
+    /// <summary>
+    /// 选中行的条件：(id = @IdN AND entryId = @EntryIdN) OR ...；entryIdField 为空时只按 id
+    /// </summary>
+    protected static string ComboIdsWhere(List<SugarParameter> parameters, List<ErpComboId> comboIds, string idField, string entryIdField = null)
+    {
+        if (comboIds.Count == 0) return "";
+        var conditions = new List<string>();
+        for (var i = 0; i < comboIds.Count; i++)
+        {
+            parameters.Add(new SugarParameter($"@Id{i}", comboIds[i].Id));
+            if (entryIdField != null) parameters.Add(new SugarParameter($"@EntryId{i}", comboIds[i].EntryId));
+            conditions.Add(entryIdField == null ? $"{idField} = @Id{i}" : $"({idField} = @Id{i} AND {entryIdField} = @EntryId{i})");
+        }
+        return $"AND ({string.Join(" OR ", conditions)}) ";
     }
 
     /// <summary>

@@ -3,7 +3,7 @@ using Lanvirex.Application.Erp.Barcode.Dto;
 namespace Lanvirex.Application.Erp.Barcode.K3Wise;
 
 /// <summary>
-/// K3Wise 收料通知单查询条件
+/// K3Wise 收料通知单、退料通知单查询条件
 /// </summary>
 public class K3WiseBill72Input : ErpPageInput
 {

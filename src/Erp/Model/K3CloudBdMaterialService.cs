@@ -1,5 +1,0 @@
-namespace Lanvirex.Application.Erp.Model;
-
-public class K3CloudBdMaterialService
-{
-}
