@@ -22,6 +22,10 @@ public abstract class ErpBillData : IDisposable
         Bill("PUR_ReceiveBill", 400, "FDetailEntity", "FActReceiveQty");
         Bill("PRD_ReturnMtrl", 500, "FEntity", "FQty");
         Bill("PRD_MO", 600, "FTreeEntity", "FQty");
+        File.WriteAllText(Path.Combine(_folder, "BD_MATERIAL.json"), """
+            {"PkFieldName":"FMATERIALID","Rows":[{"FMATERIALID":501,"FNumber":"WL01","FName":"螺丝","FSpecification":"M6","FStoreUnitID":{"FID":1,"FNumber":"Pcs"}},
+              {"FMATERIALID":502,"FNumber":"WL02","FName":"垫片","FSpecification":"D6","FStoreUnitID":{"FID":1,"FNumber":"Pcs"}}]}
+            """);
         File.WriteAllText(Path.Combine(_folder, "BD_Empinfo.json"), """[{"FID":11,"FNumber":"E01","FName":"张三"},{"FID":12,"FNumber":"E02","FName":"李四"}]""");
         K3CloudStore.DataFolder = _folder;
     }
@@ -111,6 +115,20 @@ public class ErpBillBuildTests(AppFactory app) : ErpBillData(app), IClassFixture
         var row = (await _app.PostAsync(Route("packageSalDeliveryNoticeToHnIn", "page"), new { page = 1, pageSize = 10, comboIds = line })).Result["items"][0];
         Assert.Equal(25m, row["madeQty"].GetValue<decimal>());
         Assert.Empty((await _app.PostAsync(Route("packageSalDeliveryNoticeToHnIn", "newBarcode"), new { comboIds = line })).Result.AsArray());
+    }
+
+    [Fact]
+    public async Task MaterialsAreListedAndMadeIntoBarcodesOfTheGivenQuantity()
+    {
+        var found = await _app.PostAsync(Route("K3CloudBdMaterial", "page"), new { page = 1, pageSize = 10, conditions = new[] { new { fieldName = "MaterialIdSpecification", op = "Like", value = "D6" } } });
+        Assert.Equal(["WL02"], found.Result["items"].AsArray().Select(u => (string)u["fNumber"]));
+
+        var made = (await _app.PostAsync(Route("K3CloudBdMaterial", "newBarcode"), new { perQty = 10, totalQty = 25, comboIds = new[] { new { id = "502" } } })).Result.AsArray();
+        Assert.Equal([10m, 10m, 5m], made.Select(u => (decimal)u["qty"]));
+        for (var i = 0; i < made.Count; i++) made[i]["barcode"] = $"MAT-{i}";
+        Assert.True((await _app.PostAsync(Route("K3CloudBdMaterial", "build"), new { barcodes = made.ToJsonString() })).Ok);
+        var listed = await _app.PostAsync(Route("K3CloudBdMaterial", "barcodePage"), new { page = 1, pageSize = 10, fieldNames = new[] { "Barcode", "MaterialNumber", "UnitNumber" } });
+        Assert.Equal(["MAT-0:WL02:Pcs", "MAT-1:WL02:Pcs", "MAT-2:WL02:Pcs"], listed.Result["items"].AsArray().Select(u => $"{u["barcode"]}:{u["materialNumber"]}:{u["unitNumber"]}").Order());
     }
 
     [Fact]

@@ -97,6 +97,11 @@ ORDER BY _RowNumber", parameters).ToDictionary();
         Where(parameters, field + " LIKE", name, string.IsNullOrWhiteSpace(value) ? null : $"%{value}%");
 
     /// <summary>
+    /// 内码参数值：数字内码按数字传入
+    /// </summary>
+    protected static object IdValue(string id) => long.TryParse(id, out var value) ? value : id;
+
+    /// <summary>
     /// 选中行的条件：(id = @IdN AND entryId = @EntryIdN) OR ...；entryIdField 为空时只按 id
     /// </summary>
     protected static string ComboIdsWhere(List<SugarParameter> parameters, List<ErpComboId> comboIds, string idField, string entryIdField = null)
@@ -105,8 +110,8 @@ ORDER BY _RowNumber", parameters).ToDictionary();
         var conditions = new List<string>();
         for (var i = 0; i < comboIds.Count; i++)
         {
-            parameters.Add(new SugarParameter($"@Id{i}", comboIds[i].Id));
-            if (entryIdField != null) parameters.Add(new SugarParameter($"@EntryId{i}", comboIds[i].EntryId));
+            parameters.Add(new SugarParameter($"@Id{i}", IdValue(comboIds[i].Id)));
+            if (entryIdField != null) parameters.Add(new SugarParameter($"@EntryId{i}", IdValue(comboIds[i].EntryId)));
             conditions.Add(entryIdField == null ? $"{idField} = @Id{i}" : $"({idField} = @Id{i} AND {entryIdField} = @EntryId{i})");
         }
         return $"AND ({string.Join(" OR ", conditions)}) ";

@@ -20,7 +20,7 @@ public class K3WiseIcInventoryService : K3WiseBaseService<K3WiseIcInventoryInput
         for (var i = 0; i < input.ComboIds.Count; i++)
         {
             var entry = (input.ComboIds[i].EntryId ?? "").Split('_', 3);
-            parameters.AddRange([new($"@Id{i}", input.ComboIds[i].Id), new($"@StockId{i}", entry[0]), new($"@SpId{i}", entry.ElementAtOrDefault(1)), new($"@BatchNo{i}", entry.ElementAtOrDefault(2) ?? "")]);
+            parameters.AddRange([new($"@Id{i}", IdValue(input.ComboIds[i].Id)), new($"@StockId{i}", IdValue(entry[0])), new($"@SpId{i}", IdValue(entry.ElementAtOrDefault(1))), new($"@BatchNo{i}", entry.ElementAtOrDefault(2) ?? "")]);
             combos.Add($"(t1.FItemID = @Id{i} AND t1.FStockID = @StockId{i} AND t1.FStockPlaceID = @SpId{i} AND t1.FBatchNo = @BatchNo{i})");
         }
         var whereSql = (combos.Count == 0 ? "" : $"AND ({string.Join(" OR ", combos)}) ")
