@@ -1,4 +1,5 @@
 using Yitter.IdGenerator;
+using Admin.NET.Core.Service;
 using Lanvirex.Core.Entity.Prd;
 using Lanvirex.Core.Extension;
 
@@ -65,12 +66,13 @@ public class PrdOperProcess
         var entries = _rep.Change<PrdMiEntry>().AsQueryable().IncludeNavCol(false).Where(u => u.Id == miId).ToList().OrderBy(u => u.OperNo).ToList();
         var entryIds = entries.Select(u => u.EntryId).ToList();
         var dispatches = _rep.Change<PrdDispatch>().GetList(u => entryIds.Contains(u.MiEntryId) && u.IsCancel == false);
+        var sysNextSetting = App.GetService<SysConfigService>(_serviceProvider).GetConfigValueByCode<bool>("prd_oper_repor_next_setting").GetAwaiter().GetResult();
         MiEntries = new List<PrdMiEntryInfo>();
         for (var i = 0; i < entries.Count; i++)
         {
             var entry = entries[i];
-            // 首道工序可做到工序数量，其后工序受上一道工序的合格数限制
-            var sourceQty = i == 0 ? entry.OperQty : entries[i - 1].QualifiedQty;
+            // 首道工序可做到工序数量；其后工序在系统参数 prd_oper_repor_next_setting 或本工序 IsPreOperStartCheck 为真时受上一道工序的合格数限制
+            var sourceQty = i == 0 || !(sysNextSetting || entry.IsPreOperStartCheck) ? entry.OperQty : entries[i - 1].QualifiedQty;
             MiEntries.Add(new PrdMiEntryInfo
             {
                 MiEntry = entry,
@@ -105,7 +107,7 @@ public class PrdOperProcess
     }
 
     /// <summary>
-    /// 开工：记下开工人员、设备、时间（及条码），工序置为已开工。
+    /// 开工：记下开工人员、设备、时间（及条码），派工单记下开工人员，工序置为已开工。
     /// </summary>
     public async Task StartWork(PrdOperProcessStartWorkInfo info)
     {
@@ -137,7 +139,11 @@ public class PrdOperProcess
             await _rep.Change<PrdMiEntry>().UpdateAsync(entry);
         }
         if (CurrentDispatch != null)
+        {
+            CurrentDispatch.OperEmpId = info.OperEmpId;
+            await _rep.Change<PrdDispatch>().UpdateAsync(CurrentDispatch);
             App.GetService<PrdDispatchService>(_serviceProvider).RefreshStatus(new List<long> { CurrentDispatch.Id });
+        }
     }
 
     /// <summary>完工：生成并审核工序汇报单</summary>
@@ -226,6 +232,7 @@ public class PrdOperProcess
         if (detail.IsFinished)
         {
             var next = MiEntries.FirstOrDefault(u => u.MiEntry.OperNo > entry.OperNo)?.MiEntry;
+            barcode.OperReportMiEntryId = next?.EntryId ?? entry.EntryId;
             barcode.CurOperNo = next?.OperNo ?? entry.OperNo;
             barcode.CurOperId = next?.OperId ?? entry.OperId;
             barcode.IsFinished = next == null;

@@ -3,7 +3,7 @@ namespace Lanvirex.Application
     public partial class ProjInventoryShortageReportService
     {
         /// <summary>
-        /// 缺料报表: 未完成的任务单明细（剩余执行数量 > 0），库存数量为该物料在任务仓库的现存量；
+        /// 缺料报表: 未完成、未手动关闭的任务单明细（剩余执行数量 > 0），库存数量为该物料在任务仓库的现存量；
         /// 只列库存不足（库存数量 &lt; 剩余执行数量）的行，数量为剩余执行数量
         /// </summary>
         [HttpPost("page")]
@@ -17,8 +17,9 @@ namespace Lanvirex.Application
                 .LeftJoin<BdWhArea>((t1, t2, t3, t4, t5, t6) => t2.SrcWhAreaId == t6.Id)
                 .LeftJoin<BdWhLoc>((t1, t2, t3, t4, t5, t6, t7) => t2.SrcWhLocId == t7.Id)
                 .LeftJoin<BdMaterial>((t1, t2, t3, t4, t5, t6, t7, t8) => t1.ProductMaterialId == t8.Id)
-                .Where((t1, t2, t3, t4, t5, t6, t7, t8) => t1.Status != StkTaskStatus.Finished && t1.IsCancel == false && t2.RemainExecQty > 0)
+                .Where((t1, t2, t3, t4, t5, t6, t7, t8) => t1.Status != StkTaskStatus.Finished && t1.IsCancel == false && t2.EntryStatus != StkTaskEntryStatus.ManualClosed && t2.RemainExecQty > 0)
                 .WhereIF(!string.IsNullOrEmpty(input.BillNo), (t1, t2, t3, t4, t5, t6, t7, t8) => t1.SrcBillNo.Contains(input.BillNo))
+                .WhereIF(!string.IsNullOrEmpty(input.WorkBillNo), (t1, t2, t3, t4, t5, t6, t7, t8) => t1.WorkBillNo.Contains(input.WorkBillNo))
                 .WhereIF(!string.IsNullOrEmpty(input.BillType), (t1, t2, t3, t4, t5, t6, t7, t8) => t1.SrcBillType == input.BillType)
                 .WhereIF(!string.IsNullOrEmpty(input.WorkGroup), (t1, t2, t3, t4, t5, t6, t7, t8) => t1.WorkGroup == input.WorkGroup)
                 .WhereIF(!string.IsNullOrEmpty(input.ProductMaterialNumber), (t1, t2, t3, t4, t5, t6, t7, t8) => t8.Number.Contains(input.ProductMaterialNumber))

@@ -126,6 +126,10 @@ internal static class Compiler
             {
                 if (node.Method.Name == "GetValueOrDefault" || node.Method.DeclaringType == inst.Type && node.Method.Name != "ToString") return node.Update(inst, args);
             }
+            if (node.Method.DeclaringType == typeof(string) && node.Method.Name is "Contains" or "StartsWith" or "EndsWith" && args[0].Type == typeof(string))
+                // LIKE with a NULL pattern matches nothing, as in SQL
+                return Guard(inst, i => Expression.Condition(Expression.Equal(args[0], Expression.Constant(null, typeof(string))),
+                    Expression.Default(node.Type), Expression.Call(i, node.Method, args)), node.Type);
             return Guard(inst, i => Expression.Call(i, node.Method, args), node.Type);
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for SqlSugar: one SQLite connection config of a client: commands, transactions, table creation from entity metadata,
+// Stand-in for SqlSugar: one SQLite connection config of a client: commands (SQL Server's isnull(a, b) included), transactions, table creation from entity metadata,
 // loading rows into entities; plus the Ado, CodeFirst, DbMaintenance and Utilities parts that callers reach.
 using System.Collections.Concurrent;
 using System.Data;
@@ -71,6 +71,8 @@ public partial class SqlSugarProvider : SugarContext
     }
     void Close() { tran?.Dispose(); conn?.Dispose(); tran = null; conn = null; }
 
+    static readonly System.Text.RegularExpressions.Regex IsNullCall = new(@"\bisnull\s*\(", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+
     SqliteCommand Command(SqliteConnection c, SqliteTransaction t, string sql, IEnumerable<SugarParameter> pars)
     {
         var ps = pars?.ToArray() ?? Array.Empty<SugarParameter>();
@@ -78,7 +80,8 @@ public partial class SqlSugarProvider : SugarContext
         Shared.Aop.OnLogExecuting?.Invoke(sql, ps);
         var cmd = c.CreateCommand();
         cmd.Transaction = t;
-        cmd.CommandText = sql;
+        // SQL Server's two-argument isnull(a, b) is SQLite's ifnull(a, b) (SQLite reads ISNULL as the postfix "is null")
+        cmd.CommandText = IsNullCall.Replace(sql, "ifnull(");
         foreach (var p in ps)
         {
             var name = p.ParameterName.StartsWith('@') || p.ParameterName.StartsWith(':') || p.ParameterName.StartsWith('$') ? p.ParameterName : "@" + p.ParameterName;

@@ -1,4 +1,4 @@
-// Stand-in for Admin.NET.Core: registers the shared SqlSugarScope, fills audit columns, creates the tables and writes the seed rows.
+// Stand-in for Admin.NET.Core: registers the shared SqlSugarScope, fills audit columns, creates the tables (and the view v_stkInventory) and writes the seed rows.
 using System.Collections;
 using Microsoft.Extensions.Configuration;
 
@@ -117,7 +117,7 @@ public static class SqlSugarSetup
             entityInfo.SetValue(value);
     }
 
-    /// <summary>Creates the tables of every [SugarTable] entity of the program and writes the seed rows.</summary>
+    /// <summary>Creates the tables of every [SugarTable] entity of the program, the view v_stkInventory, and writes the seed rows.</summary>
     private static void InitDatabase(DbConnectionConfig config)
     {
         var db = Scope.GetConnectionScope(config.ConfigId);
@@ -125,7 +125,11 @@ public static class SqlSugarSetup
         var types = App.EffectiveTypes.Where(u => u.IsClass && !u.IsAbstract && !u.IsGenericTypeDefinition).ToList();
 
         if (config.TableSettings.EnableInitTable)
+        {
             db.CodeFirst.InitTables(types.Where(u => u.IsDefined(typeof(SugarTable), false)).ToArray());
+            // the stock view that the program's SQL reads (the label comparison report)
+            db.Ado.ExecuteCommand("CREATE VIEW IF NOT EXISTS v_stkInventory AS SELECT i.MaterialId, m.Number AS MaterialNumber, m.Name AS MaterialName, i.BatchNo, i.Qty FROM StkInventory i JOIN Bd_Material m ON m.Id = i.MaterialId");
+        }
 
         if (!config.SeedSettings.EnableInitSeed) return;
         var insertRows = typeof(SqlSugarSetup).GetMethod(nameof(InsertSeedRows), BindingFlags.NonPublic | BindingFlags.Static);

@@ -49,6 +49,34 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task InventoryShortageLeavesOutManuallyClosedLinesAndFiltersOnTheWorkOrder()
+    {
+        var (unit, m, m2, wh) = Basics("J1");
+        var t1 = data.Add(new StkTask { BillNo = "RW-J1", SrcBillKey = "StkOutNotice", SrcBillNo = "CK-J1", WorkBillNo = "MO-05", WarehouseId = wh, Status = StkTaskStatus.Executing });
+        var t2 = data.Add(new StkTask { BillNo = "RW-J2", SrcBillKey = "StkOutNotice", SrcBillNo = "CK-J2", WorkBillNo = "MO-06", WarehouseId = wh, Status = StkTaskStatus.Executing });
+        var closed = ProjData.NewId();
+        data.AddRange(new StkTaskEntry { Id = t1, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, UnitId = unit, Qty = 5, RemainExecQty = 5 },
+            new StkTaskEntry { Id = t2, EntryId = closed, Seq = 1, MaterialId = m2, UnitId = unit, Qty = 2, RemainExecQty = 2 },
+            new StkTaskEntry { Id = t2, EntryId = ProjData.NewId(), Seq = 2, MaterialId = m, UnitId = unit, Qty = 1, RemainExecQty = 1 });
+        Assert.True((await app.PostAsync("stkTask/manualClose", new { entryIds = new[] { closed } })).Result[0]["isSuccess"].GetValue<bool>());
+        async Task<string> Rows(object input) => string.Join(",", (await Items("projInventoryShortageReport/page", input)).Select(u => $"{u["bill"]}:{u["materialNumber"]}").Order());
+        Assert.Equal("CK-J1:RMJ1,CK-J2:RMJ1", await Rows(new { page = 1, pageSize = 10, billNo = "CK-J" }));
+        Assert.Equal("CK-J1:RMJ1", await Rows(new { page = 1, pageSize = 10, workBillNo = "MO-05" }));
+    }
+
+    [Fact]
+    public async Task BarcodeComparisonListsTheBatchesWhoseStockLabelsDifferFromStock()
+    {
+        var (unit, m, m2, wh) = Basics("B1");
+        data.AddRange(new StkInventory { Id = ProjData.NewId(), MaterialId = m, BatchNo = "B1", WarehouseId = wh, Qty = 10 }, new StkInventory { Id = ProjData.NewId(), MaterialId = m2, BatchNo = "B2", WarehouseId = wh, Qty = 5 });
+        foreach (var (material, batch, qty) in new[] { (m, "B1", 4m), (m, "B1", 3m), (m2, "B2", 5m) })
+            data.Add(new BdBarcode { Barcode = $"CMP{batch}-{qty}", MaterialId = material, BatchNo = batch, Qty = qty, UnitId = unit, Status = BdBarcodeStatus.Stock });
+        var rows = await Items("projInventoryBarcodeComparisonReport/page", new { page = 1, pageSize = 10, materialNumber = "RMB1" });
+        Assert.Equal("RMB1:B1:10:7:-3", string.Join(",", rows.Select(u => $"{u["materialNumber"]}:{u["batchNo"]}:{(decimal)u["invQty"]:0}:{(decimal)u["barcodeQty"]:0}:{(decimal)u["difference"]:0}")));
+        Assert.Empty(await Items("projInventoryBarcodeComparisonReport/page", new { page = 1, pageSize = 10, materialNumber = "PMB1" }));
+    }
+
+    [Fact]
     public async Task PrisalorTransferShowsTheBarcodeSupplierAndTheDestinationArea()
     {
         var (unit, m, _, wh) = Basics("T1");

@@ -61,4 +61,34 @@ public class DeskTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True(checks.Ok, checks.ToString());
         Assert.Equal(["BOX1" + d.Key, "BOX2" + d.Key], checks.Result["items"].AsArray().Where(u => (string)u["barcodeEntityBarcode"] == "CB" + d.Key).Select(u => (string)u["boxBarcodeCode"]).Order());
     }
+
+    [Fact]
+    public async Task DispatchListShowsWhoStartedEachDispatchAndTheirLastReport()
+    {
+        var d = new ProdData(app);
+        var (mi, e10, _) = await d.AuditedMi(app, 10);
+        var second = d.Add(new BdEmployee { Number = "F" + d.Key, Name = "李四" });
+        Assert.True((await app.PostAsync("prdDispatch/dispatch", new[] { new { id = mi, entryId = e10, dispatchDate1 = d.DispatchLine(5), dispatchDate2 = d.DispatchLine(5) } })).Ok);
+        var dispatches = d.Db.Queryable<PrdDispatch>().Where(u => u.MiEntryId == e10).ToList().OrderBy(u => u.BillNo).ToList();
+        foreach (var (dispatch, emp) in dispatches.Zip([d.Employee, second]))
+            Assert.Equal("开工成功", (string)(await app.PostAsync("prdInspectPass/startWork", new { startTime = DateTime.Now, startWorkInfos = new[] { new { dispatchId = dispatch.Id, operEmpId = emp } } })).Result);
+        Assert.True((await app.PostAsync("prdInspectPass/finishWork", new { reportEmpId = d.Employee, finishWorkInfos = new[] { new { dispatchId = dispatches[0].Id, qualifiedQty = 2m, isLastReport = true } } })).Ok);
+
+        var bill = d.Db.Queryable<PrdMi>().First(u => u.Id == mi).BillNo;
+        var rows = (await app.PostAsync("prdInspectPass/queryDispatchList", new { page = 1, pageSize = 50, queryFields = new[] { bill } })).Result["items"].AsArray();
+        Assert.Equal([$"{dispatches[0].BillNo}:E{d.Key}:True:2", $"{dispatches[1].BillNo}:F{d.Key}:False:0"],
+            rows.Select(u => $"{u["dispatchBillNo"]}:{u["operEmp"]["number"]}:{(bool)u["isLastReport"]}:{(decimal)u["qualifiedQty"]:0}").Order());
+    }
+
+    [Fact]
+    public async Task ALaterOperationWaitsForThePreviousOneOnlyWhenItsLineChecksIt()
+    {
+        var d = new ProdData(app);
+        var (mi, _, e20) = await d.AuditedMi(app, 10);
+        Assert.True((await app.PostAsync("prdDispatch/dispatch", new[] { new { id = mi, entryId = e20, dispatchDate1 = d.DispatchLine(10) } })).Ok);
+        var start = new { startTime = DateTime.Now, startWorkInfos = new[] { new { dispatchId = d.Db.Queryable<PrdDispatch>().First(u => u.MiEntryId == e20).Id, operEmpId = d.Employee } } };
+        Assert.Equal("开工成功", (string)(await app.PostAsync("prdInspectPass/startWork", start)).Result);
+        d.Db.Updateable<PrdMiEntry>().SetColumns(u => u.IsPreOperStartCheck == true).Where(u => u.EntryId == e20).ExecuteCommand();
+        Assert.Contains("工序[20]没有可开工数量", (await app.PostAsync("prdInspectPass/startWork", start)).Message);
+    }
 }

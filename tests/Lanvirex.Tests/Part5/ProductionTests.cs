@@ -29,7 +29,8 @@ public class ProductionTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(PrdDispatchStatus.Issued, d.Db.Queryable<PrdDispatch>().First(u => u.Id == dispatch.Id).DispatchStatus);
 
         Assert.True((await app.PostAsync("prdOperReport/finishWork", new { entryId = e10, execQty = 30, reportEmpId = d.Employee })).Ok);
-        // the second operation can only take what the first one passed
+        // the second operation, whose line checks the one before, can only take what the first one passed
+        d.Db.Updateable<PrdMiEntry>().SetColumns(u => u.IsPreOperStartCheck == true).Where(u => u.EntryId == e20).ExecuteCommand();
         var tooMuch = await app.PostAsync("prdOperReport/finishWork", new { entryId = e20, execQty = 31, reportEmpId = d.Employee });
         Assert.Contains("超出可完工数量[30]", tooMuch.Message);
         Assert.True((await app.PostAsync("prdOperReport/finishWork", new { entryId = e20, execQty = 30, reportEmpId = d.Employee })).Ok);

@@ -258,6 +258,24 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         Assert.Equal(["M0001", "M00203"], page.Result["items"].AsArray().Where(u => ((string)u["sn"]).StartsWith("SN-P7")).Select(u => (string)u["responseCode"]).Order());
     }
 
+    [Fact]
+    public async Task MachineInterfaceTakesAPassedBarcodeAtTheNextOperationsStation()
+    {
+        var d = new Part5.ProdData(app);
+        var (mi, e10, _) = await d.AuditedMi(app, 1);
+        foreach (var oper in new[] { d.Oper10, d.Oper20 })
+            Db.Insertable(new EngOperEquipmentEntry { Id = oper, EntryId = Part5.ProdData.NewId(), Seq = 1, EquipmentId = d.Add(new EngEquipment { Number = "EQ" + oper, Name = "站", AccessToken = "TOK" + oper }) }).ExecuteCommand();
+        var sn = "SN-MI-" + d.Key;
+        d.Add(new BdBarcode { Barcode = sn, Qty = 1, SrcBillKey = "PrdMi", SrcBillId = mi, CurOperNo = 10, OperReportMiEntryId = e10 });
+        foreach (var oper in new[] { d.Oper10, d.Oper20 })
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "/api/v1/production/machineInterface") { Content = JsonContent.Create(new { sn, result = "PASS" }) };
+            request.Headers.Add("access_token", "TOK" + oper);
+            Assert.Equal("M0001", await (await app.Client.SendAsync(request)).Content.ReadAsStringAsync());
+        }
+        Assert.True(Db.Queryable<BdBarcode>().First(u => u.Barcode == sn).IsFinished);
+    }
+
     /// <summary>Two audited adjustments of type QTRKD on pulled basic data, and the push setting that maps them to STK_MISCELLANEOUS.</summary>
     private async Task<(string, string)> AuditedAdjustments()
     {
