@@ -191,12 +191,22 @@ public class K3CloudClient
     /// 保存单据。Data 每行为一条分录：表头字段为 "FDate"、"FStockOrgId.FNumber"，分录字段为 "[实体].FQty"；
     /// "[实体]._SourceBillId_"/"_SourceBillEntryId_" 按 RuleId 关联源单分录，"[实体]._RelateData_" 保存后带回分录内码；
     /// "{stockLoc}"、"{auxProp}" 为仓位、辅助属性的维度值(以"."分隔)；"_Xxx_" 形式的表头键不提交。表头相同的行保存为一张单据。
+    /// 有 TargetOrgId 时先切换到该组织再保存。
     /// </summary>
     public Task<SaveBillResult> SaveBill(SaveBillParam param, bool isAutoAudit = false, long? tranId = null)
     {
         if (param.Data == null || param.Data.Count == 0)
         {
             return Task.FromResult(SaveBillResult.Fail(L.Text["没有需要保存的数据"]));
+        }
+        if (param.TargetOrgId != null)
+        {
+            var org = QueryBillData(new QueryBillParam { FormId = "ORG_Organizations", FieldKeys = ["FNumber"], Filters = [new QueryFilter("FOrgID", QueryType.Equals, param.TargetOrgId)] }, tranId).Result;
+            var switchOrg = WebApiClient.SwitchOrg(new SwitchOrgParam { OrgNumber = org.FirstOrDefault()?["FNumber"]?.ToString() }, tranId);
+            if (!switchOrg.IsSuccess)
+            {
+                return Task.FromResult(SaveBillResult.Fail(switchOrg.Message, [switchOrg]));
+            }
         }
         var commitResults = new List<CommitResult>();
         var messages = new List<string>();

@@ -6,7 +6,7 @@ using SqlSugar;
 
 namespace Lanvirex.Tests.Part8;
 
-/// <summary>K3Cloud rows (an organisation, two stocks, a purchase order, a material list of order MO001, an out-stock apply) and barcodes for the handheld bills.</summary>
+/// <summary>K3Cloud rows (two organisations, two stocks, a purchase order, a material list of order MO001, an out-stock apply, an operation plan and report) and barcodes for the handheld bills.</summary>
 public class PdaData
 {
     public const string PoInStock = "PUR_PurchaseOrder_STK_InStock(PUR_PurchaseOrder-STK_InStock)";
@@ -16,7 +16,7 @@ public class PdaData
 
     private static readonly Dictionary<string, string> Forms = new()
     {
-        ["ORG_Organizations"] = """{"PkFieldName":"FOrgID","Rows":[{"FOrgID":1,"FNumber":"100","FName":"总公司"}]}""",
+        ["ORG_Organizations"] = """{"PkFieldName":"FOrgID","Rows":[{"FOrgID":1,"FNumber":"100","FName":"总公司"},{"FOrgID":2,"FNumber":"200","FName":"分公司"}]}""",
         ["BD_STOCK"] = """{"PkFieldName":"FStockId","Rows":[{"FStockId":11,"FNumber":"CK01","FName":"原料仓"},{"FStockId":12,"FNumber":"CK02","FName":"成品仓"}]}""",
         ["PUR_PurchaseOrder"] = """
             {"Rows":[{"FID":1001,"FBillNo":"CGDD001","FDate":"2024-05-01","FSupplierId":{"FID":31,"FNumber":"GYS01","FName":"供应商甲"},
@@ -27,8 +27,8 @@ public class PdaData
              {"FEntryID":2003,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001"},"FStockUnitID":{"FID":7},"FBaseUnitId":{"FID":7},"FStockBaseQty":20,"FSTOCKJOINBASEQTY":0}]}]}
             """,
         ["PRD_PPBOM"] = """
-            {"Rows":[{"FID":3001,"FBillNo":"PPBOM001","FMoBillNo":"MO001","FSupplyOrg":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
-             {"FEntryID":3101,"FMaterialID2":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID2":{"FID":7},"FBaseUnitID1":{"FID":7},"FBaseMustQty":15,
+            {"Rows":[{"FID":3001,"FBillNo":"PPBOM001","FMoBillNo":"MO001","FMoId":4001,"FSupplyOrg":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
+             {"FEntryID":3101,"FMaterialID2":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID2":{"FID":7},"FBaseUnitID1":{"FID":7},"FBaseMustQty":15,"FStockID":{"FID":11,"FNumber":"CK01","FName":"原料仓"},
               "FBaseSelPickedQty":0,"FBaseGoodReturnQty":0,"FBaseIncDefectReturnQty":0,"FBaseReturnQty":0}]}]}
             """,
         ["STK_TRANSFERAPPLY"] = """
@@ -43,7 +43,7 @@ public class PdaData
         ["PUR_ReceiveBill"] = """
             {"Rows":[{"FID":11001,"FBillNo":"SLD001","FDate":"2024-05-03","FStockOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FDetailEntity":[
              {"FEntryID":11101,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FStockUnitID":{"FID":7},"FBaseUnitId":{"FID":7},
-              "FStockID":{"FID":11,"FNumber":"CK01","FName":"原料仓"},"FReceiveBaseQty":50,"FStockBaseQty":50,"FSTOCKJOINBASEQTY":0,"FRETURNSTKJNBASTQTY":0}]}]}
+              "FStockID":{"FID":11,"FNumber":"CK01","FName":"原料仓"},"FReceiveBaseQty":50,"FBaseUnitQty":50,"FStockBaseQty":50,"FSTOCKJOINBASEQTY":0,"FRETURNSTKJNBASTQTY":0}]}]}
             """,
         ["STK_OutStockApply"] = """
             {"Rows":[{"FID":8001,"FBillNo":"CKSQ001","FStockOrgIdEntry":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
@@ -51,11 +51,22 @@ public class PdaData
              {"FEntryID":8102,"FMaterialId":{"FID":5002,"FMasterId":5002,"FNumber":"WL002","FName":"螺母"},"FUnitID":{"FID":7},"FBaseUnitId":{"FID":7},"FBaseQty":9,"FNormalJoinBaseQty":0,"FReturnBaseQty":0}]}]}
             """,
         ["PRD_MO"] = """
-            {"Rows":[{"FID":4001,"FBillNo":"MO001","F_asdf_Combo":"1","FStockInOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FTreeEntity":[
+            {"Rows":[{"FID":4001,"FBillNo":"MO001","F_asdf_Combo":"1","F_asdf_CheckBox_83g":false,"F_asdf_CheckBox_qtr":false,"FStockInOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FTreeEntity":[
              {"FEntryID":4101,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitId":{"FID":7},"FBaseUnitId":{"FID":7},
               "FCheckProduct":false,"FBaseUnitQty":100,"FRepQuaSelQty":30,"FBaseRepairQty":0,"FBaseReStkQty":0},
              {"FEntryID":4102,"FMaterialId":{"FID":5002,"FMasterId":5002,"FNumber":"WL002","FName":"螺母"},"FUnitId":{"FID":7},"FBaseUnitId":{"FID":7},
               "FCheckProduct":true,"FBaseUnitQty":40,"FRepQuaSelQty":0,"FBaseRepairQty":0,"FBaseReStkQty":0}]}]}
+            """,
+        ["SFC_OperationPlanning"] = """
+            {"Rows":[{"FID":9001,"FBillNo":"GXJH001","FProOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FProductId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},
+             "FMOUnitId":{"FID":7},"FBaseUnitId":{"FID":7},"FSubEntity":[
+             {"FDetailID":9101,"FOperNumber":10,"FOperStatus":"4","FOperCancel":"A","FOperHeadBaseQty":50,"FReportBaseQty":10,"FReTransOutBaseQty":0},
+             {"FDetailID":9102,"FOperNumber":20,"FOperStatus":"3","FOperCancel":"A","FOperHeadBaseQty":50,"FReportBaseQty":0,"FReTransOutBaseQty":0}]}]}
+            """,
+        ["SFC_OperationReport"] = """
+            {"Rows":[{"FID":9501,"FBillNo":"GXHB001","FPrdOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
+             {"FEntryID":9601,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FPrdUnitID":{"FID":7},"FBaseUnitID":{"FID":7},
+              "FStockId":{"FID":12,"FNumber":"CK02","FName":"成品仓"},"FBaseQuaQty":30,"FBaseStockInQuaSelQty":0,"FBaseFailQty":0,"FBaseStockInFailSelQty":0}]}]}
             """,
     };
 

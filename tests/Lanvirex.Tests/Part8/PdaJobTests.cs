@@ -1,5 +1,6 @@
 using Kingdee.CDP.WebApi.SDK.Core;
 using Lanvirex.Core.Entity;
+using Lanvirex.Core.Entity.Cloud;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -188,5 +189,36 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
 
         var submit = await app.PostAsync("pda/submit", new { tranId, key = PdaData.PoInStock });
         Assert.Equal(["WL001"], ErpBill("STK_InStock", submit)["FInStockEntry"].Select(e => (string)e["FMaterialId"]["FNumber"]));
+    }
+
+    [Fact]
+    public async Task AFeedWithNoStockChosenIssuesFromTheBarcodesOwnStock()
+    {
+        const string key = "PRD_PPBOM_PRD_FeedMtrl(PRD_PPBOM2FEEDMTRL)";
+        var d = new PdaData(app);
+        var code = d.Barcode("5001", 12, null, "12", "CK02");
+        var tranId = await PdaData.Open(app, key);
+        await PdaData.Scan(app, tranId, "PPBOM001");
+        await PdaData.Scan(app, tranId, code);
+        var submit = await app.PostAsync("pda/submit", new { tranId, key });
+        // The material list line names CK01; the barcode lies in CK02.
+        Assert.Equal("CK02", (string)ErpBill("PRD_FeedMtrl", submit)["FEntity"].Single()["FStockId"]["FNumber"]);
+    }
+
+    [Fact]
+    public async Task AnInspectionIsSavedUnderTheOrganisationPickedOnTheHandheld()
+    {
+        const string key = "PUR_ReceiveBill_QM_InspectBill(QM_PURReceive2Inspect)";
+        var d = new PdaData(app);
+        var tranId = await PdaData.Open(app, key);
+        await PdaData.Scan(app, tranId, "SLD001");
+        await PdaData.Scan(app, tranId, d.Barcode("5001", 20, "11001"));
+        await PdaData.Select(app, key, tranId, "ORG_Organizations", "2", "ScanHead.OrgName");
+        Assert.True((await app.PostAsync("pda/submit", new { tranId, key })).Ok);
+
+        var calls = d.Db.Queryable<ErpCloudApiCallLog>().Where(r => r.RelateTranId == tranId).OrderBy(r => r.Id).ToList()
+            .Where(r => r.ActionName is "WebApiSwitchOrg" or "WebApiSave").ToList();
+        Assert.Equal(["WebApiSwitchOrg", "WebApiSave"], calls.Select(r => r.ActionName));
+        Assert.Contains("\"OrgNumber\":\"200\"", calls[0].Content);
     }
 }

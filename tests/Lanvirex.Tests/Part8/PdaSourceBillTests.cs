@@ -14,6 +14,18 @@ public class PdaSourceBillTests(AppFactory app) : IClassFixture<AppFactory>
     private static JToken ErpBill(string formId, string billNo) =>
         K3CloudStore.Shared.View(formId, new JObject { ["Number"] = billNo })["Result"]["Result"];
 
+    /// <summary>Picks the source bill, scans the barcode, submits; the saved and audited ERP bill's one entry.</summary>
+    private async Task<JToken> SubmitFromSource(string key, long tranId, string sourceId, string code, string formId)
+    {
+        Assert.True((await PdaData.Select(app, key, tranId, "SourceInfo", sourceId, "SourceInfo")).Ok);
+        Assert.True((await PdaData.Scan(app, tranId, code)).Ok);
+        var submit = await app.PostAsync("pda/submit", new { tranId, key });
+        Assert.True(submit.Ok, submit.ToString());
+        var bill = ErpBill(formId, (string)submit.Result["billNo"]);
+        Assert.Equal("C", (string)bill["FDocumentStatus"]);
+        return bill["FENTITY"].Single();
+    }
+
     [Fact]
     public async Task AReceiptIsPickedByItsNumberBeforeAnOrganisationIsChosen()
     {
@@ -88,5 +100,41 @@ public class PdaSourceBillTests(AppFactory app) : IClassFixture<AppFactory>
         var feed = ErpBill("PRD_FeedMtrl", d.Db.Queryable<PdaSaveBillLog>().First(r => r.TranId == pda.TranId).TargetBillNo);
         Assert.Equal("C", (string)feed["FDocumentStatus"]);
         Assert.Equal(6m, (decimal)feed["FEntity"].Single()["FActualQty"]);
+    }
+
+    [Fact]
+    public async Task AnOperationOfThePlanIsReported()
+    {
+        const string key = "SFC_OperationPlanning_SFC_OperationReport(SFC_OPRTPLAN2OPTRRPT)";
+        var d = new PdaData(app);
+        var tranId = await PdaData.Open(app, key);
+        var found = await app.GetAsync("pda/lookupQuery", new { tranId, lookupKey = "SourceInfo", lookupValue = "GXJH" });
+        Assert.Equal(["GXJH001"], found.Result.AsArray().Select(r => (string)r["title"]));
+        var entry = await SubmitFromSource(key, tranId, "9001", d.Barcode("5001", 20), "SFC_OperationReport");
+        // Operation 10 has 40 left to report.
+        Assert.Equal(("10", 20m, "9101"), ((string)entry["FOperNumber"], (decimal)entry["FQuaQty"], (string)entry["FENTITY_Link"][0]["FENTITY_Link_FSId"]));
+    }
+
+    [Fact]
+    public async Task AnOperationReportIsPutInStock()
+    {
+        const string key = "SFC_OperationReport_PRD_INSTOCK(SFC_OPTRPT2INSTOCK)";
+        var d = new PdaData(app);
+        var tranId = await PdaData.Open(app, key);
+        var entry = await SubmitFromSource(key, tranId, "9501", d.Barcode("5001", 20), "PRD_INSTOCK");
+        Assert.Equal(("CK02", 20m, "9601"), ((string)entry["FStockId"]["FNumber"], (decimal)entry["FMustQty"], (string)entry["FENTITY_Link"][0]["FENTITY_Link_FSId"]));
+    }
+
+    [Fact]
+    public async Task TheCheckedPickTakesTheMaterialListWithItsOrder()
+    {
+        const string key = "ProjDcPdaCloudPrdPpbom_PrdPickMtrlBillModel";
+        var d = new PdaData(app);
+        var tranId = await PdaData.Open(app, key);
+        var found = await app.GetAsync("pda/lookupQuery", new { tranId, lookupKey = "SourceInfo", lookupValue = "MO001" });
+        Assert.Equal(("PPBOM001", "MO001"), ((string)found.Result[0]["title"], (string)found.Result[0]["subTitle"]));
+        // The scan checks the order's moulds and operators, read through the material list's FMoId.
+        var entry = await SubmitFromSource(key, tranId, "3001", d.Barcode("5001", 5, null, "11", "CK01"), "PRD_PickMtrl");
+        Assert.Equal((5m, "3101"), ((decimal)entry["FActualQty"], (string)entry["FENTITY_Link"][0]["FENTITY_Link_FSId"]));
     }
 }

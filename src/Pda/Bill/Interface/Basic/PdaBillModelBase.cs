@@ -684,7 +684,7 @@ public abstract class PdaBillModelBase : IPdaBillModel, ITransient
 
     /// <summary>
     /// 条码计算后的仓库: 所选仓库写入调入仓库(DcStock); 条码没有仓库时取所选仓库; 条码的仓库与所选不同时,
-    /// 先选仓库(Select)取所选仓库, 不选仓库(NoStock)为空, 自动(Auto/Default/OperationBin)保留条码的仓库, 其余取所选仓库;
+    /// 不选仓库(NoStock)和自动(Auto/Default/OperationBin)保留条码的仓库, 其余(如先选仓库 Select)取所选仓库;
     /// 有调入仓库的单据(汇总字段含 DcStockId)条码保留自己的仓库(调出)
     /// </summary>
     protected virtual void SetBarcodeStockInfo(PdaBillData billData, PdaBarcode pdaBarcode)
@@ -708,23 +708,22 @@ public abstract class PdaBillModelBase : IPdaBillModel, ITransient
 
         var barcode = pdaBarcode.Barcode;
         var differs = !IsEmptyId(barcode?.StockId) && $"{barcode.StockId}_{barcode.StockLocId}" != $"{stock.StockId}_{stock.StockLocId}";
-        if (differs && FirstStockType is FirstStockType.Auto or FirstStockType.Default or FirstStockType.OperationBin)
+        if (differs && FirstStockType is FirstStockType.NoStock or FirstStockType.Auto or FirstStockType.Default or FirstStockType.OperationBin)
         {
             return;
         }
 
-        var target = differs && FirstStockType == FirstStockType.NoStock ? new PdaBillStockInfo() : stock;
-        if (IsEmptyId(target.StockId) && !differs)
+        if (IsEmptyId(stock.StockId) && !differs)
         {
             return;
         }
 
-        calc.StockId = target.StockId;
-        calc.StockNumber = target.StockNumber;
-        calc.StockName = target.StockName;
-        calc.StockLocId = target.StockLocId;
-        calc.StockLocNumber = target.StockLocNumber;
-        calc.StockLocName = target.StockLocName;
+        calc.StockId = stock.StockId;
+        calc.StockNumber = stock.StockNumber;
+        calc.StockName = stock.StockName;
+        calc.StockLocId = stock.StockLocId;
+        calc.StockLocNumber = stock.StockLocNumber;
+        calc.StockLocName = stock.StockLocName;
     }
 
     /// <summary>条码与明细匹配(按匹配字段)</summary>
