@@ -176,6 +176,7 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
         var outBdBarcodes = await BdBarcodeRep.AsQueryable().Includes(u => u.Material).Where(u => u.ParentPackageId == package.Id && !input.BarcodeIds.Contains(u.Id)).ToListAsync();
         if (outBarcodes.Count + outBdBarcodes.Count > 0)
             await UnbindAsync(package, outBarcodes, outBdBarcodes, opTranId);
+        var contentQty = await ContentQtyAsync(package);
         foreach (var barcode in barcodes)
         {
             barcode.ParentPackageId = package.Id;
@@ -186,12 +187,13 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
             barcode.ParentPackageId = package.Id;
         await BarcodeRep.UpdateRangeAsync(barcodes);
         await BdBarcodeRep.UpdateRangeAsync(bdBarcodes);
-        await RefreshPackageAsync(package);
+        await RefreshPackageAsync(package, contentQty);
         await AddLogAsync(package, opTranId, PackageLogType.Barcode, barcodes, bdBarcodes);
     }
 
     /// <summary>
-    /// 包装装入托盘（MethodType 为 Out 时取出）；Id 为条码时装入的是它所在的包装
+    /// 包装装入托盘（MethodType 为 Out 时取出）；Id 为条码时装入的是它所在的包装；
+    /// 装入时包装里的条码以 Ex1 记下所在包装的 Id（托盘取出时按它找包装）
     /// </summary>
     [HttpPost("bindPallet")]
     [UnitOfWork]
@@ -201,6 +203,7 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
         var boxIds = await BarcodeRep.AsQueryable().Where(u => input.BarcodeIds.Contains(u.Id) && u.ParentPackageId > 0).Select(u => u.ParentPackageId).ToListAsync();
         var packages = await Rep.GetListAsync(u => input.BarcodeIds.Contains(u.Id) || boxIds.Contains(u.Id));
         var isOut = input.MethodType == BarcodeBindMethodType.Out;
+        var contentQty = await ContentQtyAsync(pallet);
         foreach (var package in packages)
         {
             if (package.Id == pallet.Id || (pallet.ParentPackageIds ?? "").Contains($"[{package.Id}],"))
@@ -209,7 +212,14 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
             package.ParentPackageIds = isOut ? "[0]," : pallet.ParentPackageIds + $"[{pallet.Id}],";
         }
         await Rep.UpdateRangeAsync(packages);
-        await RefreshPackageAsync(pallet);
+        if (!isOut)
+        {
+            var packageIds = packages.Select(u => (long?)u.Id).ToList();
+            var boxBarcodes = await BarcodeRep.GetListAsync(u => packageIds.Contains(u.ParentPackageId));
+            boxBarcodes.ForEach(u => u.Ex1 = $"{u.ParentPackageId}");
+            await BarcodeRep.UpdateRangeAsync(boxBarcodes);
+        }
+        await RefreshPackageAsync(pallet, contentQty);
         var opTranId = YitIdHelper.NextId();
         await Rep.Change<BarPackageLog>().InsertRangeAsync(packages.Select(u => NewLog(pallet, opTranId, isOut ? PackageLogType.UnBarcode : PackageLogType.Barcode, u.PackageBarcode)).ToList());
     }
@@ -303,6 +313,7 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
     {
         barcodes = barcodes.Where(u => u.ParentPackageId == package.Id).ToList();
         bdBarcodes = bdBarcodes.Where(u => u.ParentPackageId == package.Id).ToList();
+        var contentQty = await ContentQtyAsync(package);
         foreach (var barcode in barcodes)
         {
             barcode.ParentPackageId = 0;
@@ -313,20 +324,30 @@ public class BarPackageService : LanvirexBaseService<BarPackage, BarPackageInput
             barcode.ParentPackageId = null;
         await BarcodeRep.UpdateRangeAsync(barcodes);
         await BdBarcodeRep.UpdateRangeAsync(bdBarcodes);
-        await RefreshPackageAsync(package);
+        await RefreshPackageAsync(package, contentQty);
         await AddLogAsync(package, opTranId, PackageLogType.UnBarcode, barcodes, bdBarcodes);
     }
 
     /// <summary>
-    /// 包装的数量与物料按所装条码重算
+    /// 包装所装条码与下级包装的数量合计；建造条码的本地副本（BdBarcode，同 Id）随它装箱，只算一次
     /// </summary>
-    private async Task RefreshPackageAsync(BarPackage package)
+    private async Task<decimal> ContentQtyAsync(BarPackage package)
     {
         var barcodes = await BarcodeRep.GetListAsync(u => u.ParentPackageId == package.Id);
         var bdBarcodes = await BdBarcodeRep.GetListAsync(u => u.ParentPackageId == package.Id);
         var children = await Rep.GetListAsync(u => u.ParentPackageId == package.Id);
-        // a built barcode's local copy (BdBarcode, same Id) follows it into the box but counts once
-        package.Qty = barcodes.Sum(u => u.Qty) + bdBarcodes.Where(u => barcodes.All(b => b.Id != u.Id)).Sum(u => u.Qty) + children.Sum(u => u.Qty);
+        return barcodes.Sum(u => u.Qty) + bdBarcodes.Where(u => barcodes.All(b => b.Id != u.Id)).Sum(u => u.Qty) + children.Sum(u => u.Qty);
+    }
+
+    /// <summary>
+    /// 包装的数量与物料按所装条码重算；数量为变动前的所装合计时随所装重算，
+    /// 否则是模型给定的箱数量（如固定的 pcs 数），保持不变
+    /// </summary>
+    private async Task RefreshPackageAsync(BarPackage package, decimal contentQty)
+    {
+        var barcodes = await BarcodeRep.GetListAsync(u => u.ParentPackageId == package.Id);
+        if (package.Qty == contentQty)
+            package.Qty = await ContentQtyAsync(package);
         var first = barcodes.FirstOrDefault();
         if (first != null && barcodes.All(u => u.MaterialId == first.MaterialId))
         {

@@ -488,7 +488,7 @@ namespace Lanvirex.Application.Pda.PackageAlnedor
                 if (ruleKey == 华勤模板)
                 {
                     // 调用规则生成
-                    var queryHqUidTask = App.GetService<ProjAlnedorApiService>(ServiceProvider).RequestUrl<ProjAlnedorQueryHqUidDto>("queryHqUid", ("外箱", 1));
+                    var queryHqUidTask = App.GetService<ProjAlnedorApiService>(ServiceProvider).RequestUrl<ProjAlnedorQueryHqUidDto>("queryHqUid", new ProjAlnedorQueryHqUidInput { BarcodeType = "外箱", BarcodeNumber = 1 });
                     if (queryHqUidTask.Result.HQUIDLIST.Count <= 0)
                     {
                         throw Oops.Bah("调用华勤接口获取内箱条码失败");

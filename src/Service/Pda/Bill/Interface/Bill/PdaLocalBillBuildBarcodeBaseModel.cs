@@ -39,7 +39,7 @@ public abstract class PdaLocalBillBuildBarcodeBaseModel<T> : PdaModelBillBase<Pd
     {
         var result = billSchema.SourceCells.Select(u => u.FieldDataKey.Replace("sources.", "")).ToList();
         if (result.Any(u => u.StartsWith("entries_", StringComparison.OrdinalIgnoreCase)))
-            result.Add("Entries_Id");
+            result.Add("Entries_EntryId");
         return result;
     }
 
@@ -48,7 +48,7 @@ public abstract class PdaLocalBillBuildBarcodeBaseModel<T> : PdaModelBillBase<Pd
     {
         return new PdaApiVanCell()
         {
-            Id = source.ContainsKey("Entries_Id") ? $"{source["Id"]}__{source["Entries_Id"]}" : $"{source["Id"]}",
+            Id = source.ContainsKey("Entries_EntryId") ? $"{source["Id"]}__{source["Entries_EntryId"]}" : $"{source["Id"]}",
             Title = $"{source.GetValueOrDefault("BillNo")}",
             Label = $"[{source.GetValueOrDefault("Entries_MaterialNumber")}]{source.GetValueOrDefault("Entries_MaterialName")}",
             SubLabel = $"{source.GetValueOrDefault("Entries_MaterialSpecification")}",
@@ -84,6 +84,7 @@ public abstract class PdaLocalBillBuildBarcodeBaseModel<T> : PdaModelBillBase<Pd
         data.DataShow.TranId = data.TranId;
         data.DataShow.UserId = data.UserId;
         LoadSources(data);
+        RefreshShow(data.TranId);
     }
 
     public override void RefreshShow(long tranId)
