@@ -1,7 +1,9 @@
 extern alias alnedor;
 using System.Net;
+using Kingdee.CDP.WebApi.SDK.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
+using Lanvirex.Tests.Part9;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -19,9 +21,13 @@ public class AlnedorTests : IClassFixture<AppFactory>, IDisposable
     {
         this.app = app;
         // the package ASN push reaches the customer server through this program's own api/alnedorApi (AlnedorApi:ApiUrl):
-        // this class's host listens on a port of this machine (one test, so the fixture starts once)
-        app.UseKestrel(o => o.Listen(IPAddress.Loopback, Port));
-        app.StartServer();
+        // this class's host listens on a port of this machine (the fixture is started by the first test)
+        if (!started)
+        {
+            app.UseKestrel(o => o.Listen(IPAddress.Loopback, Port));
+            app.StartServer();
+            started = true;
+        }
         var config = app.Services.GetRequiredService<IConfiguration>();
         config["AlnedorApi:ApiUrl"] = $"http://127.0.0.1:{Port}";
         server.UseKestrel(o => o.Listen(IPAddress.Loopback, new Uri(config["AlnedorApi:Url"]!).Port));
@@ -29,6 +35,7 @@ public class AlnedorTests : IClassFixture<AppFactory>, IDisposable
     }
 
     private static readonly int Port = AppFactory.FreePort();
+    private static bool started;
 
     public void Dispose() => server.Dispose();
 
@@ -59,5 +66,23 @@ public class AlnedorTests : IClassFixture<AppFactory>, IDisposable
         Assert.All(data.Db.Queryable<BarPackage>().Where(u => u.Asn == "ASN202612100001").ToList(), u => Assert.Equal(SyncAlnedorType.ASNPush, u.IsSendAsn));
         Assert.True((await app.PostAsync("/api/projBarPackage/unBarcodePush?packageBarcode=CTN-2")).Ok);
         Assert.All(data.Db.Queryable<BarPackage>().Where(u => u.Asn == "ASN202612100001").ToList(), u => Assert.Equal(SyncAlnedorType.Cancel, u.IsSendAsn));
+    }
+
+    [Fact]
+    public async Task AnHqRuleBoxTakesANewHqUidForItsNumber()
+    {
+        var pda = new Pda9(app, "PackageAlnedor");
+        pda.Insert(new SysReportTemplate { Number = "HQ1", Name = "HQ一码到底", FuncKey = "/proj/ProjAlnedorBarPackage/一码到底/一码到底" });
+        var folder = Directory.CreateTempSubdirectory("lanvirex-k3-").FullName;
+        File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), """
+            {"PkFieldName":"FMATERIALID","Rows":[{"FMATERIALID":9002,"FNumber":"P002","F_asdf_Integer1":1000,"F_asdf_Text_dvn":"HN_HQ一码到底_外","F_asdf_Text_w5c":"HQ一码到底","F_asdf_Combo_apv":"0","F_asdf_Combo_qtr1":"0","F_asdf_Combo_qtr2":"0"}]}
+            """);
+        K3CloudStore.DataFolder = folder;
+        var label = pda.Insert(new BarBarcode { Barcode = Pda9.Code("L"), MaterialNumber = "P002", Qty = 1, Status = BarcodeStatus.Init });
+        await pda.Open();
+        var full = await pda.Scan(label.Barcode);
+        Assert.True(full.Ok, full.ToString());
+        var boxId = pda.Db.Queryable<BarBarcode>().First(r => r.Id == label.Id).ParentPackageId;
+        Assert.StartsWith("HQC", pda.Db.Queryable<BarPackage>().First(r => r.Id == boxId).PackageBarcode);
     }
 }

@@ -200,4 +200,45 @@ public class LocalBillTests(AppFactory app) : IClassFixture<AppFactory>
         var lines = d.Db.Queryable<StkTransferEntry>().Where(u => u.MaterialId == d.Material || u.MaterialId == d.Material2).ToList();
         Assert.Equal([(d.Material, 6m, d.Loc, d.Loc2), (d.Material2, 3m, d.Loc, d.Loc2)], lines.OrderBy(u => u.MaterialId == d.Material2).Select(u => (u.MaterialId, u.Qty, u.SrcWhLocId, u.DestWhLocId)));
     }
+
+    [Fact]
+    public async Task ANoticeMadeFromANoticeKeepsThePickedPlace()
+    {
+        const string key = "StkInNotice_StkInNotice";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        var noticeId = await b.Notice(app, "stkInNotice", "QTRKD", 6, 2);
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{noticeId}")).Ok);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area2}_{d.Loc2}")).Ok);
+        await LocalBillData.ScanAndSubmit(app, key, tranId, b.Barcode(d.Material, 3), b.Barcode(d.Material, 3), b.Barcode(d.Material2, 1), b.Barcode(d.Material2, 1));
+        var lines = d.Db.Queryable<StkInNoticeEntry>().Where(u => u.SrcBillId == noticeId).ToList();
+        Assert.Equal([(d.Material, 6m, d.Area2, d.Loc2), (d.Material2, 2m, d.Area2, d.Loc2)], lines.OrderBy(u => u.SrcBillEntrySeq).Select(u => (u.MaterialId, u.Qty, u.WhAreaId, u.WhLocId)));
+    }
+
+    [Fact]
+    public async Task LabelsAreMadeFromAPickedNoticeLine()
+    {
+        const string key = "PdaLocalBillBarStkInNotice";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        var noticeId = await b.Notice(app, "stkInNotice", "QTRKD", 6, 2);
+        var line = d.Db.Queryable<StkInNoticeEntry>().First(u => u.Id == noticeId && u.MaterialId == d.Material2);
+        var rule = d.Add(new SysCodeRule { Number = "BC" + noticeId, Name = "标签", EntityName = "BdBarcode" });
+        d.Db.Insertable(new[] { ElementType.Const, ElementType.Serial }.Select((t, i) => new SysCodeRuleEntry { Id = rule, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = i + 1,
+            ElementType = t, ElementValue = "BC" + noticeId, Length = 4 }).ToList()).ExecuteCommand();
+        var created = await app.PostAsync("pdaModel/create?key=" + key);
+        Assert.NotEmpty(created.Result["show"]["sources"].AsArray());
+        var tranId = (long)created.Result["tranId"];
+        Task<Envelope> Field(string fieldKey, string fieldValue) => app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey, fieldValue });
+        var rows = (await Field("sources.billNo", d.Db.Queryable<StkInNotice>().First(u => u.Id == noticeId).BillNo)).Result["sources"].AsArray();
+        Assert.Contains($"{noticeId}__{line.EntryId}", rows.Select(r => (string)r["id"]));
+        await Field("build", $"{noticeId}__{line.EntryId}");
+        await Field("build.barcode", $"codeRuleId_{rule}");
+        await Field("build.qty", "1");
+        await Field("buildCount", "2");
+        var built = await app.PostAsync("pdaModel/submit", new { key, tranId, submitKey = "build" });
+        Assert.True(built.Ok, built.ToString());
+        Assert.Equal((2, 2m), (d.Db.Queryable<BdBarcode>().Count(u => u.SrcBillEntryId == line.EntryId && u.MaterialId == d.Material2), d.Db.Queryable<StkInNoticeEntry>().First(u => u.EntryId == line.EntryId).MadeQty));
+    }
 }

@@ -31,5 +31,7 @@ public class PackageCheckBarTests(AppFactory app) : IClassFixture<AppFactory>
 
         Assert.True((await pda.Submit()).Ok);
         Assert.Equal(2, pda.Db.Queryable<BarBarcode>().Count(r => r.ParentPackageId == box.Id));
+        // the box's own quantity (pcs) stays through the bind
+        Assert.Equal(5000m, pda.Db.Queryable<BarPackage>().First(r => r.Id == box.Id).Qty);
     }
 }

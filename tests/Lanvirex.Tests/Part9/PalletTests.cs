@@ -1,4 +1,5 @@
 using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
 using Xunit;
 
 namespace Lanvirex.Tests.Part9;
@@ -29,5 +30,26 @@ public class PalletTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True(submit.Ok, submit.ToString());
         var onPallet = pda.Db.Queryable<BarPackage>().Where(r => r.ParentPackageId == pallet.Id).Select(r => r.PackageBarcode).ToList();
         Assert.Equal(new[] { box1.PackageBarcode, box2.PackageBarcode }.Order(), onPallet.Order());
+    }
+
+    [Fact]
+    public async Task PalletExPutsACartonOnThenTakesItOff()
+    {
+        var pda = new Pda9(app, "PalletEx");
+        var pallet = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1000 });
+        var carton = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BX"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1 });
+        var label = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialNumber = "PM1", Qty = 1, ParentPackageId = carton.Id, Status = BarcodeStatus.Init });
+        foreach (var status in new[] { "1", "2" })
+        {
+            await pda.Open();
+            await pda.Field("Status", status);
+            await pda.Scan(pallet.PackageBarcode);
+            await pda.Scan(carton.PackageBarcode);
+            var submit = await pda.Submit();
+            Assert.True(submit.Ok, submit.ToString());
+            // In marked the carton's barcodes with its id (Out finds the carton by it); the pallet keeps its own quantity
+            Assert.Equal(($"{carton.Id}", 1000m), (pda.Db.Queryable<BarBarcode>().First(r => r.Id == label.Id).Ex1, pda.Db.Queryable<BarPackage>().First(r => r.Id == pallet.Id).Qty));
+        }
+        Assert.Equal(0L, pda.Db.Queryable<BarPackage>().First(r => r.Id == carton.Id).ParentPackageId);
     }
 }
