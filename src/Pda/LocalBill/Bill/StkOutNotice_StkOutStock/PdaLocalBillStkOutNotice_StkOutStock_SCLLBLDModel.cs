@@ -153,11 +153,12 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkOutNotice_StkOutStock
         /// <param name="barcode"></param>
         public override void BeforeSetSourceInfo(long tranId, List<PdaLocalBillSourceHead> headDics, List<PdaLocalBillSourceDetail> detailDics, BdBarcode barcode)
         {
-            // The base preparation runs first. The detail list is then emptied so that a scanned
-            // barcode cannot bring in details from another notice.
+            // The base preparation runs first. A source brought in by a scanned barcode then loses
+            // its details, so a barcode cannot add details from another notice; a notice picked
+            // from the list keeps them.
             base.BeforeSetSourceInfo(tranId, headDics, detailDics, barcode);
             //清空源单列表 只能选定一个源单 不能通过条码赋值添加多个单据
-            detailDics.Clear();
+            if (barcode != null) detailDics.Clear();
         }
 
         protected override void BeforeMatchingBarcode(long tranId, BdBarcode barcode)

@@ -33,8 +33,9 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustment
                 // model. Head entries fill the scan header. Detail entries are read once per line
                 // of the collection named by SourceEntryName. Names that start with "Entries."
                 // point at fields on each line; the others are header fields. The field names are
-                // built with nameof, so renaming a property on the bill, line or scan classes
-                // updates the string. Entries are read in list order.
+                // built with nameof, except the paths through a line's related object (such as
+                // Entries.Material.Id), which are written out in full since nameof gives only the
+                // last name. Entries are read in list order.
                 LocalBillFiledName=nameof(LocalBillStkAdjustment.BillNo),
                 ScanFiledName=nameof(BillBaseDataScan.SrcBillNo),
                 ScanType=LocalBillLinkMappingScanType.Head,
@@ -55,47 +56,47 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustment
                 ScanType=LocalBillLinkMappingScanType.Head,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.Material.Id)}",
+                LocalBillFiledName="Entries.Material.Id",
                 ScanFiledName=nameof(BillBaseDataScan.MaterialId),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.Material.Number)}",
+                LocalBillFiledName="Entries.Material.Number",
                 ScanFiledName=nameof(BillBaseDataScan.MaterialNumber),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.Material.Name)}",
+                LocalBillFiledName="Entries.Material.Name",
                 ScanFiledName=nameof(BillBaseDataScan.MaterialName),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.WhArea.Id)}",
+                LocalBillFiledName="Entries.WhArea.Id",
                 ScanFiledName=nameof(BillBaseDataScan.WhAreaId),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.WhArea.Number)}",
+                LocalBillFiledName="Entries.WhArea.Number",
                 ScanFiledName=nameof(BillBaseDataScan.WhAreaNumber),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.WhArea.Name)}",
+                LocalBillFiledName="Entries.WhArea.Name",
                 ScanFiledName=nameof(BillBaseDataScan.WhAreaName),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.WhLoc.Id)}",
+                LocalBillFiledName="Entries.WhLoc.Id",
                 ScanFiledName=nameof(BillBaseDataScan.WhLocId),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.WhLoc.Number)}",
+                LocalBillFiledName="Entries.WhLoc.Number",
                 ScanFiledName=nameof(BillBaseDataScan.WhLocNumber),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.WhLoc.Name)}",
+                LocalBillFiledName="Entries.WhLoc.Name",
                 ScanFiledName=nameof(BillBaseDataScan.WhLocName),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
@@ -110,20 +111,20 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustment
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.Unit.Id)}",
+                LocalBillFiledName="Entries.Unit.Id",
                 ScanFiledName=nameof(BillBaseDataScan.UnitId),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },
             new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.Unit.Number)}",
+                LocalBillFiledName="Entries.Unit.Number",
                 ScanFiledName=nameof(BillBaseDataScan.UnitNumber),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             }
             ,
             new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.Unit.Name)}",
+                LocalBillFiledName="Entries.Unit.Name",
                 ScanFiledName=nameof(BillBaseDataScan.UnitName),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
@@ -133,12 +134,12 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkAdjustment
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.Owner.Number)}",
+                LocalBillFiledName="Entries.Owner.Number",
                 ScanFiledName=nameof(BillBaseDataScan.OwnerNumber),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()
             {
-                LocalBillFiledName=$"{nameof(LocalBillStkAdjustment.Entries)}.{nameof(LocalBillStkAdjustment.Entries.Owner.Name)}",
+                LocalBillFiledName="Entries.Owner.Name",
                 ScanFiledName=nameof(BillBaseDataScan.OwnerName),
                 ScanType=LocalBillLinkMappingScanType.Detail,
             },new LocalBillLinkMapping()

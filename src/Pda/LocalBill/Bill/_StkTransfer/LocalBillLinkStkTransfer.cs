@@ -46,6 +46,15 @@ public class LocalBillLinkStkTransfer : LocalBillLinkParamBase
     };
 
     /// <inheritdoc />
+    public override List<LocalBillLinkBarcodeMapping> BarcodeMappings { get; set; } = new List<LocalBillLinkBarcodeMapping>()
+    {
+        new LocalBillLinkBarcodeMapping() { ScanBarcodeName = "Id", SaveBarcodeName = "BarcodeId" },
+        new LocalBillLinkBarcodeMapping() { ScanBarcodeName = "MaterialId", SaveBarcodeName = "MaterialId" },
+        new LocalBillLinkBarcodeMapping() { ScanBarcodeName = "BatchNo", SaveBarcodeName = "BatchNo" },
+        new LocalBillLinkBarcodeMapping() { ScanBarcodeName = "ScanQty", SaveBarcodeName = "Qty" },
+    };
+
+    /// <inheritdoc />
     public override Type SubmitBillType { get; set; } = typeof(StkTransferService);
 
     /// <inheritdoc />
@@ -79,4 +88,7 @@ public class LocalBillLinkStkTransfer : LocalBillLinkParamBase
 
     /// <inheritdoc />
     public override string TargetEntryName { get; set; } = "Entries";
+
+    /// <inheritdoc />
+    public override string BarcodeEntryName { get; set; } = "BarcodeEntries";
 }

@@ -22,6 +22,7 @@ public abstract class PdaCutterModel : PdaModelBillBase<PdaCutterShow, PdaCutter
         data.Title = SetTitle();
         data.BillDate = DateTime.Today;
         data.HeadCells["BillDate"] = data.BillDate.ToString("yyyy-MM-dd");
+        RefreshShow(data.TranId);
     }
 
     public override void RefreshShow(long tranId)
@@ -64,8 +65,8 @@ public abstract class PdaCutterModel : PdaModelBillBase<PdaCutterShow, PdaCutter
                     .Select((t1, t2) => new PdaLookupOutput { Key = t1.Id.ToString(), Title = t2.Number + "|" + t1.Number, SubTitle = t2.Name + " " + t1.Name })
                     .ToListAsync();
             case "head.OrderBillNo":
-                return (await Rep.Change<PrdMi>().GetListAsync(r => r.BillNo.Contains(lookupValue)))
-                    .Select(r => new PdaLookupOutput { Key = r.BillNo, Title = r.BillNo, SubTitle = r.EsBillNo }).ToList();
+                return (await Rep.Change<PrdMi>().GetListAsync(r => r.OrderBillNo.Contains(lookupValue)))
+                    .Select(r => new PdaLookupOutput { Key = r.OrderBillNo, Title = r.OrderBillNo, SubTitle = r.BillNo }).ToList();
             case "head.Oper":
                 return (await Rep.Change<EngOper>().GetListAsync(r => r.Number.Contains(lookupValue) || r.Name.Contains(lookupValue)))
                     .Select(r => new PdaLookupOutput { Key = $"{r.Id}", Title = r.Number, SubTitle = r.Name }).ToList();
@@ -79,7 +80,7 @@ public abstract class PdaCutterModel : PdaModelBillBase<PdaCutterShow, PdaCutter
         var data = GetPdaData(tranId);
         if (lookupKey == "head.OrderBillNo")
         {
-            data.OrderBillNo = (await Rep.Change<PrdMi>().GetFirstAsync(r => r.BillNo == valueKey))?.BillNo ?? throw Oops.Bah(L.Text["没有找到[{0}]", valueKey]);
+            data.OrderBillNo = (await Rep.Change<PrdMi>().GetFirstAsync(r => r.OrderBillNo == valueKey))?.OrderBillNo ?? throw Oops.Bah(L.Text["没有找到[{0}]", valueKey]);
             RefreshShow(tranId);
             return;
         }
