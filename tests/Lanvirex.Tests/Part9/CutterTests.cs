@@ -2,6 +2,7 @@ using Admin.NET.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
 using Lanvirex.Tests.Part4;
+using Lanvirex.Tests.Part5;
 using Xunit;
 
 namespace Lanvirex.Tests.Part9;
@@ -56,19 +57,60 @@ public class CutterTests(AppFactory app) : IClassFixture<AppFactory>
     {
         var (d, tools, employee) = Setup();
         d.Db.Updateable<EngCutter>().SetColumns(r => new EngCutter { WhAreaId = d.Area, WhLocId = d.Loc }).Where(r => r.Id == tools[0]).ExecuteCommand();
-        var mi = Pda9.Code("MI");
-        d.Add(new PrdMi { BillNo = mi });
+        var order = Pda9.Code("SO");
+        d.Add(new PrdMi { BillNo = Pda9.Code("MI"), OrderBillNo = order });
 
         var pda = new Pda9(app, "CutterOut");
         await pda.Open();
         Assert.Contains("不在库", (await pda.Scan(Number(d, tools[1]))).Message);
         await pda.Scan(Number(d, tools[0]));
         await pda.Select("head.Employee", $"{employee}");
-        Assert.Equal(mi, (string)(await pda.Select("head.OrderBillNo", mi)).Result["headCells"]["OrderBillNo"]);
+        Assert.Equal(order, (string)(await pda.Select("head.OrderBillNo", order)).Result["headCells"]["OrderBillNo"]);
 
         var submit = await pda.Submit();
         Assert.True(submit.Ok, submit.ToString());
         var tool = d.Db.Queryable<EngCutter>().First(r => r.Id == tools[0]);
-        Assert.Equal((EngCutterStatus.OutStock, mi), (tool.CutterStatus, tool.OrderBillNo));
+        Assert.Equal((EngCutterStatus.OutStock, order), (tool.CutterStatus, tool.OrderBillNo));
+    }
+
+    [Fact]
+    public async Task AToolHandedOutLeavesStockAndComesBackWithThePartsMadeForItsOrder()
+    {
+        var (d, tools, employee) = Setup();
+        var p = new ProdData(app);
+        var (mi, e10, _) = await p.AuditedMi(app, 100);
+        var order = Pda9.Code("SO");
+        d.Db.Updateable<PrdMi>().SetColumns(r => new PrdMi { OrderBillNo = order }).Where(r => r.Id == mi).ExecuteCommand();
+        d.Db.Updateable<EngCutter>().SetColumns(r => new EngCutter { WhAreaId = d.Area, WhLocId = d.Loc }).Where(r => r.Id == tools[0]).ExecuteCommand();
+
+        var pda = new Pda9(app, "CutterOut");
+        await pda.Open();
+        await pda.Scan(Number(d, tools[0]));
+        await pda.Select("head.Employee", $"{employee}");
+        Assert.Equal(order, (string)(await pda.Lookup("head.OrderBillNo", order)).Result[0]["key"]);
+        await pda.Select("head.OrderBillNo", order);
+        await pda.Select("head.Oper", $"{p.Oper10}");
+        Assert.True((await pda.Submit()).Ok);
+        Assert.Null(d.Db.Queryable<EngCutter>().First(r => r.Id == tools[0]).WhLocId);
+        Assert.Equal(d.Loc, d.Db.Queryable<PrdCutterOutEntry>().First(r => r.CutterId == tools[0]).WhLocId);
+        await pda.Open();
+        Assert.Contains("不在库", (await pda.Scan(Number(d, tools[0]))).Message);
+
+        Assert.True((await app.PostAsync("prdOperReport/finishWork", new { entryId = e10, execQty = 30, reportEmpId = employee })).Ok);
+        var back = new Pda9(app, "CutterIn");
+        await back.Open();
+        await back.Scan($"CK{d.Db.Queryable<BdWhArea>().First(r => r.Id == d.Area).Number}|CW{d.Db.Queryable<BdWhLoc>().First(r => r.Id == d.Loc).Number}");
+        Assert.Equal("30", (string)(await back.Scan(Number(d, tools[0]))).Result["cutters"][0]["value"]);
+        await back.Select("head.Employee", $"{employee}");
+        Assert.True((await back.Submit()).Ok);
+        var tool = d.Db.Queryable<EngCutter>().First(r => r.Id == tools[0]);
+        Assert.Equal(((long?)d.Loc, 30m), (tool.WhLocId, tool.LifespanUse));
+    }
+
+    [Fact]
+    public async Task ANewToolScreenOpensWithItsTitleAndDate()
+    {
+        var show = (await new Pda9(app, "CutterIn").Open()).Result["show"];
+        Assert.Equal(("刀具入库", DateTime.Today.ToString("yyyy-MM-dd")), ((string)show["title"], (string)show["headCells"]["billDate"]));
     }
 }

@@ -5,7 +5,8 @@ using Xunit;
 
 namespace Lanvirex.Tests.Part9;
 
-/// <summary>Handheld local bills of the other links: receipt to put-away, transfer notice to transfer, task to out-stock, notice to notice.</summary>
+/// <summary>Handheld local bills of the other links: receipt to put-away, transfer notice to transfer, task to out-stock, notice to notice,
+/// direct transfer, adjustment from a request, supplement out-stock from a notice.</summary>
 public class LocalBillMoreTests(AppFactory app) : IClassFixture<AppFactory>
 {
     [Fact]
@@ -116,5 +117,68 @@ public class LocalBillMoreTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True(submit.Ok, submit.ToString());
         var lines = d.Db.Queryable<StkInNoticeEntry>().Where(u => u.SrcBillId == noticeId).ToList();
         Assert.Equal([(d.Material, 7m), (d.Material2, 5m)], lines.OrderBy(u => u.SrcBillEntrySeq).Select(u => (u.MaterialId, u.Qty)));
+    }
+
+    /// <summary>A bill type of the entity (turning into nextNumber of next, when given).</summary>
+    private static void BillType(StockData d, string entity, string number, string next = null, string nextNumber = null)
+    {
+        if (d.Db.Queryable<StkBillType>().Any(u => u.EntityName == entity && u.Number == number)) return;
+        var id = d.Add(new StkBillType { EntityName = entity, Number = number, Name = number });
+        if (next != null)
+            d.Db.Insertable(new StkBillTypeNextEntry { Id = id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, NextEntityName = next, NextBillTypeNumber = nextNumber }).ExecuteCommand();
+    }
+
+    [Fact]
+    public async Task ADirectTransferMovesItsBarcodes()
+    {
+        const string key = "_StkTransfer_ZJDBD";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        BillType(d, "StkTransfer", "ZJDBD");
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var tranId = await LocalBillData.Open(app, key);
+        foreach (var (field, value) in new[] { ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
+            Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
+        string[] codes = [b.Barcode(d.Material, 5, d.Loc), b.Barcode(d.Material, 3, d.Loc), b.Barcode(d.Material2, 4, d.Loc)];
+        await LocalBillData.ScanAndSubmit(app, key, tranId, codes);
+        await StockData.Audit(app, "stkTransfer", d.Db.Queryable<StkTransferEntry>().First(u => u.MaterialId == d.Material).Id);
+        Assert.All(codes, code => Assert.Equal(d.Loc2, d.Db.Queryable<BdBarcode>().First(u => u.Barcode == code).WhLocId));
+    }
+
+    [Fact]
+    public async Task AnAdjustmentFromARequestTakesItsLines()
+    {
+        const string key = "StkAdjustment_StkAdjustment";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        BillType(d, "StkAdjustment", "KCTZSQ", "StkAdjustment", "KCTZCK");
+        var requestId = await b.Notice(app, "stkAdjustment", "KCTZSQ", 3, 2);
+        var tranId = await LocalBillData.Open(app, key);
+        var source = await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{requestId}");
+        Assert.Equal(["螺丝", "螺母"], source.Result["destData"]["details"].AsArray().Select(u => ((string)u["title"]).Split(']')[1]));
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        await LocalBillData.ScanAndSubmit(app, key, tranId, b.Barcode(d.Material, 3, d.Loc), b.Barcode(d.Material2, 2, d.Loc));
+        var request = d.Db.Queryable<StkAdjustmentEntry>().Where(u => u.Id == requestId).OrderBy(u => u.Seq).ToList();
+        var lines = d.Db.Queryable<StkAdjustmentEntry>().Where(u => u.SrcBillId == requestId).ToList();
+        Assert.Equal(request.Select(u => ((long?)u.EntryId, u.Qty)), lines.OrderBy(u => u.SrcBillEntrySeq).Select(u => (u.SrcBillEntryId, u.Qty)));
+    }
+
+    [Fact]
+    public async Task ASupplementOutStockKeepsTheLinesOfTheNoticePicked()
+    {
+        const string key = "StkOutNotice_StkOutStock_SCLLBLD";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        BillType(d, "StkOutNotice", "SCYLQD");
+        BillType(d, "StkOutStock", "SCLLBLD");
+        await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
+        var noticeId = await b.Notice(app, "stkOutNotice", "SCYLQD", 3, 2);
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.Equal(2, (await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{noticeId}")).Result["destData"]["details"].AsArray().Count);
+        Assert.True((await LocalBillData.Select(app, key, tranId, "Stock", $"{d.Area}_{d.Loc}")).Ok);
+        await LocalBillData.ScanAndSubmit(app, key, tranId, b.Barcode(d.Material, 3, d.Loc), b.Barcode(d.Material2, 2, d.Loc));
+        var notice = d.Db.Queryable<StkOutNoticeEntry>().Where(u => u.Id == noticeId).OrderBy(u => u.Seq).ToList();
+        var lines = d.Db.Queryable<StkOutStockEntry>().Where(u => u.SrcBillId == noticeId).ToList();
+        Assert.Equal(notice.Select(u => ((long?)u.EntryId, u.Qty)), lines.OrderBy(u => u.SrcBillEntrySeq).Select(u => (u.SrcBillEntryId, u.Qty)));
     }
 }
