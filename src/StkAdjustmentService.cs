@@ -148,6 +148,7 @@ public class StkAdjustmentService : StkBaseBillService<StkAdjustment>, IDynamicA
         })).ToList();
         if (barcodeChanges.Count > 0)
             BarcodeService.UpdateBarcodeInfo(barcodeChanges);
+        RefreshSrcExecQty(entity);
     }
 
     protected override void OnBeforeUnAudit(StkAdjustment entity)
@@ -163,6 +164,24 @@ public class StkAdjustmentService : StkBaseBillService<StkAdjustment>, IDynamicA
         base.OnAfterUnAudit(entity);
         if (entity.Entries.Any(u => u.BarcodeEntries?.Count > 0))
             BarcodeService.RollbackBarcodeInfo(EntityName, entity.Id);
+        RefreshSrcExecQty(entity);
+    }
+
+    /// <summary>
+    /// The request lines an adjustment was made from (SrcBillKey StkAdjustment) count as executed what the audited
+    /// adjustments made from them hold, so the handheld offers only the rest (Qty - ExecQty).
+    /// </summary>
+    private void RefreshSrcExecQty(StkAdjustment entity)
+    {
+        var srcIds = entity.Entries.Where(u => u.SrcBillKey == EntityName).Select(u => u.SrcBillId).Distinct().ToList();
+        if (srcIds.Count == 0)
+            return;
+        var execs = Rep.Context.Queryable<StkAdjustmentEntry>().LeftJoin<StkAdjustment>((te, t) => te.Id == t.Id)
+            .Where((te, t) => t.DocumentStatus == DocumentStatus.Auditted && te.SrcBillKey == EntityName && srcIds.Contains(te.SrcBillId))
+            .Select((te, t) => new { te.SrcBillEntryId, te.Qty }).ToList();
+        var srcEntries = Rep.Context.Queryable<StkAdjustmentEntry>().Where(u => srcIds.Contains((long?)u.Id)).ToList();
+        srcEntries.ForEach(u => u.ExecQty = execs.Where(v => v.SrcBillEntryId == u.EntryId).Sum(v => Math.Abs(v.Qty)));
+        Rep.Context.Updateable(srcEntries).UpdateColumns(u => u.ExecQty).ExecuteCommand();
     }
 
     /// <summary>

@@ -161,6 +161,10 @@ public class LocalBillMoreTests(AppFactory app) : IClassFixture<AppFactory>
         var request = d.Db.Queryable<StkAdjustmentEntry>().Where(u => u.Id == requestId).OrderBy(u => u.Seq).ToList();
         var lines = d.Db.Queryable<StkAdjustmentEntry>().Where(u => u.SrcBillId == requestId).ToList();
         Assert.Equal(request.Select(u => ((long?)u.EntryId, u.Qty)), lines.OrderBy(u => u.SrcBillEntrySeq).Select(u => (u.SrcBillEntryId, u.Qty)));
+        var outType = d.Db.Queryable<StkBillType>().First(u => u.EntityName == "StkAdjustment" && u.Number == "KCTZCK");
+        Assert.True((await app.PostAsync("stkBillTypeExt/save", new { id = outType.Id, settingJson = "{\"Direction\":0}" })).Ok);
+        await StockData.Audit(app, "stkAdjustment", lines[0].Id);
+        Assert.Equal(request.Select(u => u.Qty), d.Db.Queryable<StkAdjustmentEntry>().Where(u => u.Id == requestId).OrderBy(u => u.Seq).Select(u => u.ExecQty).ToList());
     }
 
     [Fact]
