@@ -1,12 +1,12 @@
 namespace Lanvirex.Application.Erp.Barcode.K3Wise;
 
 /// <summary>
-/// 退料通知单-Erp服务
+/// 退料通知单-Erp服务：与采购入库单同表(POInStock)，单据类型 73，条码取值同采购入库单
 /// </summary>
 [NonController]
 [ApiDescriptionSettings("Erp K3 Wise", Name = "Bill73", Module = "erp/k3Wise", Order = 100)]
 [Obsolete("请使用 BarModelService 服务和 BarModel 代替")]
-public class K3WiseBill73Service : K3WiseBaseService<K3WiseBill72Input>, ITransient
+public class K3WiseBill73Service : K3WiseBill72Service
 {
     public K3WiseBill73Service(IServiceProvider serviceProvider) : base(serviceProvider)
     {
@@ -85,45 +85,5 @@ WHERE
         var pageList = PageQuery(tableName, orderByStr, input.PageSize, input.Page, [.. parameters]);
         await FillMadeCountAsync(pageList.Items, "73", u => u["FInterId"]?.ToString() ?? "", u => u["FEntryId"]?.ToString() ?? "");
         return pageList;
-    }
-
-    /// <inheritdoc />
-    protected override void NewBarcodeMapping(Dictionary<string, object> billRow, BarBarcode barcode)
-    {
-        base.NewBarcodeMapping(billRow, barcode);
-        barcode.BarcodeType = Core.Enum.BarcodeType.单据号;
-        barcode.SourceBillKey = billRow["FTranType"]?.ToString() ?? "";
-        barcode.SourceBillId = billRow["FInterId"]?.ToString() ?? "";
-        barcode.SourceBillEntryId = billRow["FEntryId"]?.ToString() ?? "";
-        barcode.SourceBillNo = billRow["FBillNo"]?.ToString() ?? "";
-        barcode.MaterialId = billRow["FItemId"]?.ToString() ?? "";
-        barcode.MaterialNumber = billRow["FItemNumber"]?.ToString() ?? "";
-        barcode.MaterialName = billRow["FItemName"]?.ToString() ?? "";
-        barcode.MaterialShortNumber = billRow["FItemShortNumber"]?.ToString() ?? "";
-        barcode.MaterialSpec = billRow["FItemModel"]?.ToString() ?? "";
-        barcode.Qty = Convert.ToDecimal(billRow["FAuxQty"] ?? 0);
-        barcode.UnitId = billRow["FUnitId"]?.ToString() ?? "";
-        barcode.UnitNumber = billRow["FUnitNumber"]?.ToString() ?? "";
-        barcode.UnitName = billRow["FUnitName"]?.ToString() ?? "";
-        barcode.BatchNo = billRow["FBatchNo"]?.ToString() ?? "";
-        barcode.IsBatchManage = Convert.ToBoolean(billRow["FBatchManager"]);
-        barcode.IsSnManage = Convert.ToBoolean(billRow["FIsSnManage"]);
-        barcode.IsKfPeriod = Convert.ToBoolean(billRow["FIsKfPeriod"]);
-        barcode.ExpPeriod = Convert.ToInt32(billRow["FKfPeriod"] ?? 0);
-        barcode.ProduceDate = billRow["FKfDate"] != null ? Convert.ToDateTime(billRow["FKfDate"]) : null;
-        barcode.ExpiryDate = billRow["FPeriodDate"] != null ? Convert.ToDateTime(billRow["FPeriodDate"]) : null;
-        barcode.SupplierId = billRow["FSupplyId"]?.ToString() ?? "";
-        barcode.SupplierNumber = billRow["FSupplyNumber"]?.ToString() ?? "";
-        barcode.SupplierName = billRow["FSupplyName"]?.ToString() ?? "";
-        barcode.StockId = billRow["FStockId"]?.ToString() ?? "";
-        barcode.StockNumber = billRow["FStockNumber"]?.ToString() ?? "";
-        barcode.StockName = billRow["FStockName"]?.ToString() ?? "";
-        barcode.StockLocId = billRow["FSpId"]?.ToString() ?? "";
-        barcode.StockLocNumber = billRow["FSpNumber"]?.ToString() ?? "";
-        barcode.StockLocName = billRow["FSpName"]?.ToString() ?? "";
-        barcode.AuxPropId = billRow["FAuxPropID"]?.ToString() ?? "";
-        barcode.AuxPropNumber = billRow["FAuxPropNumber"]?.ToString() ?? "";
-        barcode.AuxPropName = billRow["FAuxPropName"]?.ToString() ?? "";
-        barcode.SourceBillDate = billRow["FDate"] != null ? Convert.ToDateTime(billRow["FDate"]) : null;
     }
 }
