@@ -1,12 +1,12 @@
 namespace Lanvirex.Application.Erp.Barcode.K3Wise;
 
 /// <summary>
-/// 发货通知-Erp服务；退货通知(K3WiseBill82Service)为同一张表的另一单据类型
+/// 发货通知-Erp服务；退货通知(K3WiseBill82Service)为同一张表的另一单据类型；条码取值同销售订单，另带仓库
 /// </summary>
 [NonController]
 [ApiDescriptionSettings("Erp K3 Wise", Name = "Bill83", Module = "erp/k3Wise", Order = 100)]
 [Obsolete("请使用 BarModelService 服务和 BarModel 代替")]
-public class K3WiseBill83Service : K3WiseBaseService<K3WiseBill81Input>, ITransient
+public class K3WiseBill83Service : K3WiseBill81Service
 {
     public K3WiseBill83Service(IServiceProvider serviceProvider) : base(serviceProvider)
     {
@@ -90,34 +90,8 @@ WHERE
     protected override void NewBarcodeMapping(Dictionary<string, object> billRow, BarBarcode barcode)
     {
         base.NewBarcodeMapping(billRow, barcode);
-        barcode.BarcodeType = Core.Enum.BarcodeType.单据号;
-        barcode.SourceBillKey = billRow["FTranType"]?.ToString() ?? "";
-        barcode.SourceBillId = billRow["FInterId"]?.ToString() ?? "";
-        barcode.SourceBillEntryId = billRow["FEntryId"]?.ToString() ?? "";
-        barcode.SourceBillNo = billRow["FBillNo"]?.ToString() ?? "";
-        barcode.MaterialId = billRow["FItemId"]?.ToString() ?? "";
-        barcode.MaterialNumber = billRow["FItemNumber"]?.ToString() ?? "";
-        barcode.MaterialName = billRow["FItemName"]?.ToString() ?? "";
-        barcode.MaterialShortNumber = billRow["FItemShortNumber"]?.ToString() ?? "";
-        barcode.MaterialSpec = billRow["FItemModel"]?.ToString() ?? "";
-        barcode.Qty = Convert.ToDecimal(billRow["FAuxQty"] ?? 0);
-        barcode.UnitId = billRow["FUnitId"]?.ToString() ?? "";
-        barcode.UnitNumber = billRow["FUnitNumber"]?.ToString() ?? "";
-        barcode.UnitName = billRow["FUnitName"]?.ToString() ?? "";
-        barcode.BatchNo = billRow["FBatchNo"]?.ToString() ?? "";
-        barcode.IsBatchManage = Convert.ToBoolean(billRow["FBatchManager"]);
-        barcode.IsSnManage = Convert.ToBoolean(billRow["FIsSnManage"]);
-        barcode.IsKfPeriod = Convert.ToBoolean(billRow["FIsKfPeriod"]);
-        barcode.ExpPeriod = Convert.ToInt32(billRow["FKfPeriod"] ?? 0);
-        barcode.CustomerId = billRow["FCustId"]?.ToString() ?? "";
-        barcode.CustomerNumber = billRow["FCustNumber"]?.ToString() ?? "";
-        barcode.CustomerName = billRow["FCustName"]?.ToString() ?? "";
         barcode.StockId = billRow["FStockId"]?.ToString() ?? "";
         barcode.StockNumber = billRow["FStockNumber"]?.ToString() ?? "";
         barcode.StockName = billRow["FStockName"]?.ToString() ?? "";
-        barcode.AuxPropId = billRow["FAuxPropID"]?.ToString() ?? "";
-        barcode.AuxPropNumber = billRow["FAuxPropNumber"]?.ToString() ?? "";
-        barcode.AuxPropName = billRow["FAuxPropName"]?.ToString() ?? "";
-        barcode.SourceBillDate = billRow["FDate"] != null ? Convert.ToDateTime(billRow["FDate"]) : null;
     }
 }
