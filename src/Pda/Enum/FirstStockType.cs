@@ -5,7 +5,7 @@ namespace Lanvirex.Application.Pda.Enum;
 /// </summary>
 public enum FirstStockType
 {
-    /// <summary>不选仓库: 条码保留自己的仓库</summary>
+    /// <summary>不选仓库: 出库等单据的条码保留自己的仓库, 入库单据取源单行的仓库</summary>
     NoStock,
 
     /// <summary>先选仓库: 扫码前必须选择仓库, 条码取所选仓库</summary>

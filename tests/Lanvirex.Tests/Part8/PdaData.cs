@@ -6,7 +6,7 @@ using SqlSugar;
 
 namespace Lanvirex.Tests.Part8;
 
-/// <summary>K3Cloud rows (two organisations, two stocks, a purchase order, a material list of order MO001, an out-stock apply, an operation plan and report) and barcodes for the handheld bills.</summary>
+/// <summary>K3Cloud rows (two organisations, two stocks, a purchase order, a material list of order MO001, an out-stock apply, an operation plan and report, a transfer-out) and barcodes for the handheld bills.</summary>
 public class PdaData
 {
     public const string PoInStock = "PUR_PurchaseOrder_STK_InStock(PUR_PurchaseOrder-STK_InStock)";
@@ -67,6 +67,11 @@ public class PdaData
             {"Rows":[{"FID":9501,"FBillNo":"GXHB001","FPrdOrgId":{"FID":1,"FNumber":"100","FName":"总公司"},"FEntity":[
              {"FEntryID":9601,"FMaterialId":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FPrdUnitID":{"FID":7},"FBaseUnitID":{"FID":7},
               "FStockId":{"FID":12,"FNumber":"CK02","FName":"成品仓"},"FBaseQuaQty":30,"FBaseStockInQuaSelQty":0,"FBaseFailQty":0,"FBaseStockInFailSelQty":0}]}]}
+            """,
+        ["STK_TRANSFEROUT"] = """
+            {"Rows":[{"FID":12001,"FBillNo":"DBCK001","FStockInOrgID":{"FID":1,"FNumber":"100","FName":"总公司"},"FSTKTRSOUTENTRY":[
+             {"FEntryID":12101,"FMaterialID":{"FID":5001,"FMasterId":5001,"FNumber":"WL001","FName":"螺丝"},"FUnitID":{"FID":7},"FBaseUnitID":{"FID":7},
+              "FSrcStockID":{"FID":11,"FNumber":"CK01","FName":"原料仓"},"FDestStockID":{"FID":12,"FNumber":"CK02","FName":"成品仓"},"FBaseQty":30,"FBASEJOINQTY":0,"FBaseJoinLossQty":0}]}]}
             """,
     };
 

@@ -206,6 +206,21 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task ATransferInWithNoStockChosenReceivesIntoTheTransferOutsDestinationStock()
+    {
+        const string key = "STK_TRANSFEROUT_STK_TRANSFERIN(STK_TRANSFEROUT-STK_TRANSFERIN)";
+        var d = new PdaData(app);
+        var code = d.Barcode("5001", 12, null, "11", "CK01");
+        var tranId = await PdaData.Open(app, key);
+        await PdaData.Scan(app, tranId, "DBCK001");
+        await PdaData.Scan(app, tranId, code);
+        var submit = await app.PostAsync("pda/submit", new { tranId, key });
+        // The transfer-out line goes CK01 -> CK02; the barcode lies in CK01.
+        Assert.Equal("CK02", (string)ErpBill("STK_TRANSFERIN", submit)["FSTKTRSINENTRY"].Single()["FDestStockID"]["FNumber"]);
+        Assert.Equal("CK02", d.Find(code).StockNumber);
+    }
+
+    [Fact]
     public async Task AnInspectionIsSavedUnderTheOrganisationPickedOnTheHandheld()
     {
         const string key = "PUR_ReceiveBill_QM_InspectBill(QM_PURReceive2Inspect)";

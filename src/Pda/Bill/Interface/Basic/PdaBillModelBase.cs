@@ -684,7 +684,8 @@ public abstract class PdaBillModelBase : IPdaBillModel, ITransient
 
     /// <summary>
     /// 条码计算后的仓库: 所选仓库写入调入仓库(DcStock); 条码没有仓库时取所选仓库; 条码的仓库与所选不同时,
-    /// 不选仓库(NoStock)和自动(Auto/Default/OperationBin)保留条码的仓库, 其余(如先选仓库 Select)取所选仓库;
+    /// 自动(Auto/Default/OperationBin)和不选仓库(NoStock)的出库等单据保留条码的仓库, 其余(如先选仓库 Select、
+    /// 不选仓库的入库单据 OpType 入库)取所选仓库, 未选仓库时为空(取源单行的仓库);
     /// 有调入仓库的单据(汇总字段含 DcStockId)条码保留自己的仓库(调出)
     /// </summary>
     protected virtual void SetBarcodeStockInfo(PdaBillData billData, PdaBarcode pdaBarcode)
@@ -708,7 +709,7 @@ public abstract class PdaBillModelBase : IPdaBillModel, ITransient
 
         var barcode = pdaBarcode.Barcode;
         var differs = !IsEmptyId(barcode?.StockId) && $"{barcode.StockId}_{barcode.StockLocId}" != $"{stock.StockId}_{stock.StockLocId}";
-        if (differs && FirstStockType is FirstStockType.NoStock or FirstStockType.Auto or FirstStockType.Default or FirstStockType.OperationBin)
+        if (differs && (FirstStockType is FirstStockType.Auto or FirstStockType.Default or FirstStockType.OperationBin || FirstStockType == FirstStockType.NoStock && OpType != BarOpType.入库))
         {
             return;
         }
