@@ -18,8 +18,8 @@ namespace Lanvirex.Application.Adapter.K3Cloud.ApiClient
         public string Message { get; internal set; }
 
         /// <summary>
-        /// Only the first target is exposed here. When TargetInfos is null (every failure, and
-        /// success without ResponseStatus) this gives 0.
+        /// Only the first target is exposed here. When TargetInfos is null (every failure,
+        /// including a reply without ResponseStatus) this gives 0.
         /// </summary>
         public long TargetFId => TargetInfos?.FirstOrDefault()?.TargetFid ?? 0;
 
@@ -81,13 +81,13 @@ namespace Lanvirex.Application.Adapter.K3Cloud.ApiClient
             //09 操作结果：操作失败–返回结果大致分为两个大类：一、当出现某个JSON产生系统未捕获的异常时，ResponseStatus是为null，表明该异常非常严重，例如数据库结构损坏，补丁的K3代码产生异常，API服务端异常等严重问题，此类情况如果有错误JSON中的Result中会提示具体的错误信息；例如没有传入JSON或者传入了非法的JSON格式，服务端程序非常不友好地抛出异常信息
             var responseStatus = jo.Value<JObject>("Result")?.Value<JObject>("ResponseStatus");
 
-            // With no ResponseStatus the call is reported as success, and the inner Result text
+            // With no ResponseStatus the call is reported as failure, and the inner Result text
             // becomes the message. Result.Result must exist, or this throws.
             if (responseStatus == null)
             {
                 var result = jo.Value<JObject>("Result").Value<JObject>("Result");
 
-                return new CommitResult(true, result.ToString(), null, returnJsonStr,
+                return new CommitResult(false, result.ToString(), null, returnJsonStr,
                     actionName, apiJsonStr);
             }
 
