@@ -18,12 +18,12 @@ public class PRD_PPBOM_STK_TransferDirect : SourceQueryBase
 
 
     /// <summary>
-    /// The second key carries a trailing space, while the calculation reads the key without it.
+    /// The second key is spelled exactly as the calculation reads it.
     /// Keep the two spellings in step if either is changed.
     /// </summary>
     protected override List<string> GetExtraFieldKeys4CalcBaseUnitQty() =>
     [
-        "FBaseMustQty", "FBaseSelTranslateQty "
+        "FBaseMustQty", "FBaseSelTranslateQty"
     ];
 
     /// <summary>
