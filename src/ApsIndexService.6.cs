@@ -68,7 +68,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
         {
             // Reschedules only what was cleared on this line, not the full order; cleared entries
             // of 30 and 20 give 50.
-            order.Qty = oldApsMiEntries.Where(r => r.ApsMi.MiId == order.MiId).Sum(r => r.Qty);
+            order.Qty = oldApsMiEntries.Where(r => oldApsMis.Any(m => m.Id == r.ApsMiId && m.MiId == order.MiId)).Sum(r => r.Qty);
             order.CalcQty = order.Qty;
         }
         // 重排
