@@ -184,7 +184,7 @@ namespace Lanvirex.Application
 
             // Looks for an existing entry of the same order on the target line and date. If one
             // exists the dropped quantity is merged into it; otherwise the dragged entry is moved.
-            var miEntry = await Rep.Change<ApsMiEntry>().AsQueryable().LeftJoin<ApsMi>((t1, t2) => t1.ApsMiId == t2.Id).Where((t1, t2) => t1.LineId == input.NewLineId && t1.Date == input.NewDate && t2.MiId == input.MiId).IncludeNavCol().Includes(t1 => t1.ApsMi, mi => mi.Mi).FirstAsync();
+            var miEntry = await Rep.Change<ApsMiEntry>().AsQueryable().LeftJoin<ApsMi>((t1, t2) => t1.ApsMiId == t2.Id).Where((t1, t2) => t1.LineId == input.NewLineId && t1.Date == input.NewDate && t2.MiId == input.MiId && t1.Id != input.ApsMiEntryId).IncludeNavCol().Includes(t1 => t1.ApsMi, mi => mi.Mi).FirstAsync();
             // Job switch time is charged only when the target day already has work and this order
             // has no entry there yet; an empty day or a merge adds nothing.
             if (material.UseShiftDurationMinute > 0 && miEntry == null)

@@ -101,6 +101,17 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task DropOnItsOwnLineAndDayKeepsTheEntry()
+    {
+        var (d, mi, line1, _) = await Setup(app);
+        Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
+        var last = d.Db.Queryable<ApsMiEntry>().Where(u => u.LineId == line1).ToList().OrderBy(u => u.Date).Last();
+        var r = await app.PostAsync("apsIndexService/drop", new { apsMiEntryId = last.Id, miId = mi, newLineId = line1, newDate = last.Date, qty = 4 });
+        Assert.True(r.Ok, r.ToString());
+        Assert.Equal(4, d.Db.Queryable<ApsMiEntry>().First(u => u.Id == last.Id)?.Qty);
+    }
+
+    [Fact]
     public async Task SplitMovesPartOfAnEntryToAnotherLine()
     {
         var (d, mi, line1, line2) = await Setup(app);
