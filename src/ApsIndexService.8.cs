@@ -199,7 +199,8 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
                         WorkTimes = workTimes,
                         IsDesc = isDesc,
                         IsTemp = false,
-                        StartDate = null
+                        StartDate = scheduleStartDate,
+                        SaveApsMis = saveApsMis
                     });
                     if (tryOrder.CalcQty <= 0 && tryResult.IsQualify)
                     {
