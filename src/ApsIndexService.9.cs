@@ -54,7 +54,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient, IPriva
                                .ToListAsync();
 
         // 获取最早的数据
-        var orderEntry = prdList.Where(r => r.Id != oldApsMiEntry.Id)
+        var orderEntry = prdList.Where(r => r.Id != oldApsMiEntry.ApsMiId)
                                 .OrderBy(r => r.MaterialGroupPriority).FirstOrDefault();
 
 
@@ -121,9 +121,10 @@ public partial class ApsIndexService : IDynamicApiController, ITransient, IPriva
 
         // 当天数据
         var newApsEntry = await Rep.Change<ApsTempMiEntry>().AsQueryable()
-                                   .LeftJoin<ApsMi>((t1, t2) => t1.ApsMiId == t2.Id)
+                                   .LeftJoin<ApsTempMi>((t1, t2) => t1.ApsMiId == t2.Id)
                                    .Where((t1, t2) => t1.LineId == input.NewLineId && t1.Date == input.NewDate
-                                                                                   && t2.MiId == input.MiId)
+                                                                                   && t2.MiId == input.MiId
+                                                                                   && t1.Id != oldApsMiEntry.Id)
                                    .IncludeNavCol()
                                    .Includes(t1 => t1.ApsMi, apsMi => apsMi.Mi)
                                    .FirstAsync();
