@@ -533,7 +533,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
             {
                 //创建一个新汇报单+需求
                 var item = await CreateNewAssMiEntryRequire(apsMiEntry);
-                var newResourceId = $"{item.LineId}|{item.ApsMiId}";
+                var newResourceId = $"{item.LineId}|{apsMiEntry.ApsMi.MiId}";
                 // Only events on the resource the drag started from are sent back to the front
                 // end.
                 if (oldResourceId == newResourceId)
