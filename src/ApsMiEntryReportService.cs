@@ -123,12 +123,14 @@ public class ApsMiEntryReportService : IDynamicApiController, ITransient,IReport
 
     public List<object> GetReportData(SysReportTemplate reportTemplate, StringIdsInput input)
     {
-        // Only Ids is set here, so Page and PageSize keep their BasePageInput defaults and that
-        // page size caps the rows returned. Each id string must parse as a long, or
+        // Only Ids and paging are set here, and the single page is sized to the number of ids so
+        // every selected entry is returned. Each id string must parse as a long, or
         // Convert.ToInt64 throws.
         var records= PageAsync(new ApsMiEntryReportInput()
         {
             Ids = input.Ids.Select(r=>Convert.ToInt64(r)).ToList(),
+            Page = 1,
+            PageSize = Math.Max(input.Ids.Count, 1),
         }) .Result.Items;
         return records.Cast< object >().ToList();
     }
