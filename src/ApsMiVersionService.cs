@@ -105,6 +105,8 @@ namespace Lanvirex.Application
                     if (mi.Entries != null)
                         mi.Entries.RemoveAll(entry => entry.Date < nowDate);
                 }
+                var newMis = new List<ApsTempMi>();
+                var restoredEntries = new List<ApsTempMiEntry>();
                 foreach (var item in miObj)
                 {
                     var oldMi = await Rep.Change<ApsTempMi>().AsQueryable().FirstAsync(t1 => t1.MiId == item.MiId);
@@ -117,12 +119,19 @@ namespace Lanvirex.Application
                     {
                         r.ApsMiId = saveMi.Id;
                     });
+                    if (oldMi == null)
+                        newMis.Add(saveMi);
+                    else
+                        restoredEntries.AddRange(saveMi.Entries);
                 }
                 // Every current entry from today onward is deleted before inserting, so the
                 // restore replaces the whole future and is not merged with it. The unit of work
                 // rolls the delete back if the insert fails.
                 await Rep.Change<ApsTempMiEntry>().AsDeleteable().Where(r => r.Date >= nowDate).ExecuteCommandAsync();
-                await Rep.RootContext.InsertNav(miObj).Include(it => it.Entries).ExecuteCommandAsync();
+                if (restoredEntries.Count > 0)
+                    await Rep.Change<ApsTempMiEntry>().InsertRangeAsync(restoredEntries);
+                if (newMis.Count > 0)
+                    await Rep.RootContext.InsertNav(newMis).Include(it => it.Entries).ExecuteCommandAsync();
             }
             else
             {
@@ -132,6 +141,8 @@ namespace Lanvirex.Application
                     if (mi.Entries != null)
                         mi.Entries.RemoveAll(entry => entry.Date < nowDate);
                 }
+                var newMis = new List<ApsMi>();
+                var restoredEntries = new List<ApsMiEntry>();
                 foreach (var item in miObj)
                 {
                     var oldMi = await Rep.Change<ApsMi>().AsQueryable().FirstAsync(t1 => t1.MiId == item.MiId);
@@ -141,9 +152,16 @@ namespace Lanvirex.Application
                     {
                         r.ApsMiId = saveMi.Id;
                     });
+                    if (oldMi == null)
+                        newMis.Add(saveMi);
+                    else
+                        restoredEntries.AddRange(saveMi.Entries);
                 }
                 await Rep.Change<ApsMiEntry>().AsDeleteable().Where(r => r.Date >= nowDate).ExecuteCommandAsync();
-                await Rep.RootContext.InsertNav(miObj).Include(it => it.Entries).ExecuteCommandAsync();
+                if (restoredEntries.Count > 0)
+                    await Rep.Change<ApsMiEntry>().InsertRangeAsync(restoredEntries);
+                if (newMis.Count > 0)
+                    await Rep.RootContext.InsertNav(newMis).Include(it => it.Entries).ExecuteCommandAsync();
             }
         }
     }
