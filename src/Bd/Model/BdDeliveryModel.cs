@@ -97,7 +97,7 @@ public class BdDeliveryModel : BaseBdModel, ITransient
         // its Name shows the approve time as text.
         return await service.Rep.AsQueryable().Where(f => f.DocumentStatus == DocumentStatus.Normal)
             .Where(f => f.IsConfirmed == false)
-            .Where(f => f.BillNo.Contains(inputObj.Keyword))
+            .WhereIF(!string.IsNullOrEmpty(inputObj.Keyword), f => f.BillNo.Contains(inputObj.Keyword))
             .OrderBuilder(inputObj).Select(u => new LookupOutput { Id = u.Id, Number = u.BillNo, Name = u.ApproveTime.ToString() }).ToPagedListAsync(inputObj.Page, inputObj.PageSize);
     }
 

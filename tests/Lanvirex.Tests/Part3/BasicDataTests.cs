@@ -179,6 +179,15 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task Deliveries_AreOfferedInTheLookupWithoutAKeyword()
+    {
+        var id = await Ok(app.PostAsync("projDelivery/add", new { billNo = "L-DLV1", date = "2026-12-01" }));
+        await Ok(app.PostAsync("projDelivery/audit", new { ids = new[] { id } }));
+        var lookup = (await app.PostAsync("bdModel/lookupQuery?key=BdDeliveryModel", new { page = 1, pageSize = 10 })).Result!["items"]!.AsArray();
+        Assert.Contains("L-DLV1", lookup.Select(u => u!["number"]!.GetValue<string>()));
+    }
+
+    [Fact]
     public async Task Materials_AreFoundWithTheirChildGroupsAndKeepAuxPropsOnceStocked()
     {
         var unit = await Ok(Add("BdUnitModel", new { number = "H-PCS", name = "个" }));
