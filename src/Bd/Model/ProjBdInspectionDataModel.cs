@@ -266,9 +266,13 @@ public class ProjBdInspectionDataModel : BaseBdModel, ITransient
             prop.PropertyType==typeof(DateTime?)||
             prop.PropertyType==typeof(DateTimeOffset?))
         {
-            // A date without a Begin or End suffix is parsed but adds no clause, yet the method
-            // still returns true.
+            // A date without a Begin or End suffix matches the whole day of that date.
             var dt= Convert.ToDateTime(value).ToString("yyyy-MM-dd HH:mm:ss");
+            if (dateProp == BdFieldDateInfo.none)
+            {
+                var day = Convert.ToDateTime(value).Date;
+                sugarQueryable.Where($"{field} >= @{prop.Name}DayBegin AND {field} < @{prop.Name}DayEnd", new Dictionary<string, string>() { { prop.Name + "DayBegin", day.ToString("yyyy-MM-dd HH:mm:ss") }, { prop.Name + "DayEnd", day.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") } });
+            }
             if (dateProp == BdFieldDateInfo.begin)
             {
                 sugarQueryable.Where($"{field} >= @{prop.Name}Begin", new Dictionary<string, string>() { { prop.Name+"Begin", dt ?? "" } });
