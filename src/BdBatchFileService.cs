@@ -233,6 +233,8 @@ public class BdBatchFileService : LanvirexBaseService<BdBatchFile>, IDynamicApiC
                     batchFileInDb.InStockDate = traceInfo.BillDate;
                 }
 
+                batchFileInDb.BatchStatus = traceInfo.BatchStatus;
+
                 // Seq continues the per-header numbering. For example, a header with 3 loaded
                 // entries gives the next entry Seq 4, and a second line in the same call gets 5.
                 var entry = new BdBatchFileTraceEntry
