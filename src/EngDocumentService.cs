@@ -207,6 +207,7 @@ namespace Lanvirex.Application
             var fileNameList = files.Select(u => Path.GetFileNameWithoutExtension(u.FileName)).ToList();
 
             var filedExistFileNames = await Rep.AsQueryable().Where(u => fileNameList.Contains(u.FileName)).Select(u => u.FileName).ToListAsync();
+            filedExistFileNames.AddRange(fileNameList.GroupBy(u => u).Where(g => g.Count() > 1).Select(g => g.Key).ToList());
 
             if (filedExistFileNames.Any())
             {
