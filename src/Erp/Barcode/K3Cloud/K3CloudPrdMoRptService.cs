@@ -129,8 +129,8 @@ public class K3CloudPrdMoRptService(IServiceProvider serviceProvider) : K3CloudB
         // Convert.ToDecimal turns a null quantity into 0, but a non-numeric value throws.
         barcode.Qty = Convert.ToDecimal(billRow["FQuaQty"]);
         barcode.UnitId = billRow["FUnitID"]?.ToString() ?? "";
-        barcode.UnitNumber = billRow["FUnitIDName"]?.ToString() ?? "";
-        barcode.UnitName = billRow["FUnitIDNumber"]?.ToString() ?? "";
+        barcode.UnitNumber = billRow["FUnitIDNumber"]?.ToString() ?? "";
+        barcode.UnitName = billRow["FUnitIDName"]?.ToString() ?? "";
         barcode.BatchNo = billRow["FLot_Text"]?.ToString() ?? "";
         barcode.IsBatchManage = Convert.ToBoolean(billRow["FMaterialIdIsBatchManage"]);
         barcode.IsSnManage = Convert.ToBoolean(billRow["FMaterialIdIsSNManage"]);
