@@ -138,4 +138,11 @@ public class ErpBillBuildTests(AppFactory app) : ErpBillData(app), IClassFixture
         Assert.True(barcodes.Ok, barcodes.ToString());
         Assert.Equal("B600:5:K3CloudPrdMoService", string.Join(",", barcodes.Result.AsArray().Select(u => $"{u["sourceBillNo"]}:{(decimal)u["qty"]:0}:{u["funcKey"]}")));
     }
+
+    [Fact]
+    public async Task ProductionOrderBarcodesTakeTheUnitNumberAsTheirUnitNumber()
+    {
+        var barcodes = await _app.PostAsync("barModel/newBarcode?modelKey=BarK3CloudPrdMoModel", new { comboIds = new[] { new { id = "600", entryId = "602" } } });
+        Assert.Equal(["Pcs"], barcodes.Result.AsArray().Select(u => (string)u["unitNumber"]).Distinct());
+    }
 }

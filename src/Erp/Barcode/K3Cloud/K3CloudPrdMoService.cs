@@ -123,8 +123,8 @@ public class K3CloudPrdMoService(IServiceProvider serviceProvider) : K3CloudBase
         // Convert.ToDecimal turns a null quantity into 0, but a non-numeric value throws.
         barcode.Qty = Convert.ToDecimal(billRow["FQty"]);
         barcode.UnitId = billRow["FUnitId"]?.ToString() ?? "";
-        barcode.UnitNumber = billRow["FUnitIdName"]?.ToString() ?? "";
-        barcode.UnitName = billRow["FUnitIdNumber"]?.ToString() ?? "";
+        barcode.UnitNumber = billRow["FUnitIdNumber"]?.ToString() ?? "";
+        barcode.UnitName = billRow["FUnitIdName"]?.ToString() ?? "";
         barcode.BatchNo = billRow["FLot_Text"]?.ToString() ?? "";
         barcode.IsBatchManage = Convert.ToBoolean(billRow["FMaterialIdIsBatchManage"]);
         barcode.IsSnManage = Convert.ToBoolean(billRow["FMaterialIdIsSNManage"]);
