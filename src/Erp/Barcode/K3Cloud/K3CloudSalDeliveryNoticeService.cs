@@ -171,12 +171,12 @@ public class K3CloudSalDeliveryNoticeService : K3CloudBaseService<K3CloudSalDeli
         barcode.ExpPeriod = K3CloudClient.CalcExpPeriod(
             Convert.ToInt32(billRow["FMaterialIDExpPeriod"] ?? 0),
             billRow["FMaterialIDExpUnit"]?.ToString() ?? "");
-        barcode.ProduceDate = billRow["FPRODUCEDATE"] == null
+        barcode.ProduceDate = billRow["FProduceDate"] == null
             ? null
-            : Convert.ToDateTime(billRow["FPRODUCEDATE"]!);
-        barcode.ExpiryDate = billRow["FEXPIRYDATE"] == null
+            : Convert.ToDateTime(billRow["FProduceDate"]!);
+        barcode.ExpiryDate = billRow["FExpiryDate"] == null
             ? null
-            : Convert.ToDateTime(billRow["FEXPIRYDATE"]!);
+            : Convert.ToDateTime(billRow["FExpiryDate"]!);
         // The customer on the notice becomes the barcode's customer.
         barcode.CustomerId = billRow["FCustomerID"]?.ToString() ?? "";
         barcode.CustomerNumber = billRow["FCustomerIDNumber"]?.ToString() ?? "";
