@@ -158,12 +158,12 @@ public class K3CloudSalReturnNoticeService : K3CloudBaseService<K3CloudSalReturn
         barcode.ExpPeriod = K3CloudClient.CalcExpPeriod(
             Convert.ToInt32(billRow["FMaterialIdExpPeriod"] ?? 0),
             billRow["FMaterialIdExpUnit"]?.ToString() ?? "");
-        barcode.ProduceDate = billRow["FPRODUCEDATE"] == null
+        barcode.ProduceDate = billRow["FProduceDate"] == null
             ? null
-            : Convert.ToDateTime(billRow["FPRODUCEDATE"]!);
-        barcode.ExpiryDate = billRow["FEXPIRYDATE"] == null
+            : Convert.ToDateTime(billRow["FProduceDate"]!);
+        barcode.ExpiryDate = billRow["FExpiryDate"] == null
             ? null
-            : Convert.ToDateTime(billRow["FEXPIRYDATE"]!);
+            : Convert.ToDateTime(billRow["FExpiryDate"]!);
         // The return customer fills the barcode's general customer fields.
         barcode.CustomerId = billRow["FRetcustId"]?.ToString() ?? "";
         barcode.CustomerNumber = billRow["FRetcustIdNumber"]?.ToString() ?? "";
