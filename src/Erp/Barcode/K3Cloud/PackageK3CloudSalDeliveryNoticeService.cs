@@ -351,8 +351,8 @@ public class PackageK3CloudSalDeliveryNoticeService: K3CloudBaseService<K3CloudS
             package.CreateUserId = CurUserId;
             package.CreateUserName = CurUserName;
             package.UpdateTime = null;
-            package.CreateUserId = null;
-            package.CreateUserName = null;
+            package.UpdateUserId = null;
+            package.UpdateUserName = null;
             
             package.Id = YitIdHelper.NextId();
             
