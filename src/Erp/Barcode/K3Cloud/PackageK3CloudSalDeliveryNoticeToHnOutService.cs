@@ -192,8 +192,8 @@ namespace Lanvirex.Application.Erp.Barcode.K3Cloud
             barcode.Qty = Convert.ToDecimal(billRow["FQty"]);
             barcode.SourceQty = Convert.ToDecimal(billRow["SourceQty"]);
             barcode.UnitId = billRow["FUnitID"]?.ToString() ?? "";
-            barcode.UnitNumber = billRow["FUnitIDName"]?.ToString() ?? "";
-            barcode.UnitName = billRow["FUnitIDNumber"]?.ToString() ?? "";
+            barcode.UnitNumber = billRow["FUnitIDNumber"]?.ToString() ?? "";
+            barcode.UnitName = billRow["FUnitIDName"]?.ToString() ?? "";
             barcode.BatchNo = billRow["FLot_Text"]?.ToString() ?? "";
             barcode.IsBatchManage = Convert.ToBoolean(billRow["FMaterialIDIsBatchManage"]);
             barcode.IsSnManage = Convert.ToBoolean(billRow["FMaterialIDIsSNManage"]);
