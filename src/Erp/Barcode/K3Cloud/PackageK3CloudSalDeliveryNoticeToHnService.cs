@@ -378,7 +378,7 @@ namespace Lanvirex.Application.Erp.Barcode.K3Cloud
 				package.CreateUserId = CurUserId;
 				package.CreateUserName = CurUserName;
 				package.UpdateTime = null;
-				package.CreateUserId = null; package.CreateUserName = null;
+				package.UpdateUserId = null; package.UpdateUserName = null;
 
 				package.Id = YitIdHelper.NextId();
 				package.BuildTranId = curTranId;
