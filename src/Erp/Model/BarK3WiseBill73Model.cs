@@ -51,7 +51,7 @@ namespace Lanvirex.Application.Erp.Model
             new BarBillColumnSchema(){Field = "FKfPeriod",Title = "保质期",Sortable = false},
             new BarBillColumnSchema(){Field = "FKfDate",Title = "生产日期",Sortable = true,Formatter = SchemaFormatter.Date},
             new BarBillColumnSchema(){Field = "FPeriodDate",Title = "有效期至",Sortable = true,Formatter = SchemaFormatter.Date},
-            new BarBillColumnSchema(){Field = "FStockNumber",Title = "仓库编码",Sortable = true,Formatter = SchemaFormatter.Date},
+            new BarBillColumnSchema(){Field = "FStockNumber",Title = "仓库编码",Sortable = true},
             new BarBillColumnSchema(){Field = "FStockName",Title = "仓库名称",Sortable = true},
             new BarBillColumnSchema(){Field = "FSpNumber",Title = "仓位编码",Sortable = true},
             new BarBillColumnSchema(){Field = "FSpName",Title = "仓位名称",Sortable = true},
