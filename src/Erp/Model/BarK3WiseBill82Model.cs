@@ -47,7 +47,7 @@ namespace Lanvirex.Application.Erp.Model
             new BarBillColumnSchema(){Field = "FBatchNo",Title = "批号",Sortable = true}, 
             new BarBillColumnSchema(){Field = "FBatchManager",Title = "启用批号管理",Sortable = true,Formatter =SchemaFormatter.BoolTag}, 
             new BarBillColumnSchema(){Field = "FKfPeriod",Title = "保质期",Sortable = false}, 
-            new BarBillColumnSchema(){Field = "FStockNumber",Title = "仓库编码",Sortable = true,Formatter = SchemaFormatter.DateOnly }, 
+            new BarBillColumnSchema(){Field = "FStockNumber",Title = "仓库编码",Sortable = true}, 
             new BarBillColumnSchema(){Field = "FStockName",Title = "仓库名称",Sortable = true}, 
             new BarBillColumnSchema(){Field = "FSourceBillNo",Title = "源单编号",Sortable = true}, 
             new BarBillColumnSchema(){Field = "FCustNumber",Title = "客户编码",Sortable = false}, 
