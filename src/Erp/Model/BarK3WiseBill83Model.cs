@@ -54,7 +54,7 @@ namespace Lanvirex.Application.Erp.Model
 
             new BarBillColumnSchema { Field = "FKfPeriod" , Title = "保质期" , Sortable = false},
 
-            new BarBillColumnSchema { Field = "FStockNumber" , Title = "仓库编码" , Sortable = true ,Formatter = Core.Enum.SchemaFormatter.date},
+            new BarBillColumnSchema { Field = "FStockNumber" , Title = "仓库编码" , Sortable = true},
 
             new BarBillColumnSchema { Field = "FStockName" , Title = "仓库名称" , Sortable = true},
 
