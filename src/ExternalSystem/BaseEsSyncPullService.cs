@@ -553,15 +553,14 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
     {
         // When the key is present and throwIfExecuting is false, the caller blocks the thread,
         // polling every 100 ms until the key is removed.
-        if (ExecutingKeys.ContainsKey(mutexKey))
+        if (!ExecutingKeys.TryAdd(mutexKey, new object()))
         {
             if (throwIfExecuting) throw new MutexKeyExecutingException();
-            while (ExecutingKeys.ContainsKey(mutexKey)) Thread.Sleep(100);
+            while (!ExecutingKeys.TryAdd(mutexKey, new object())) Thread.Sleep(100);
         }
 
         try
         {
-            ExecutingKeys[mutexKey] = new object();
             await execute();
         }
         finally
