@@ -65,7 +65,7 @@ public class K3CloudBdEmployeePullService : K3CloudBasePullService<BdEmployee, o
         localObject.IsForbid = (esBillRow["FForbidStatus"]?.ToString() ?? "") == "B";
         // If no account matches, BindUserId keeps whatever value it already had.
         var user = await Rep.Change<Admin.NET.Core.SysUser>().AsQueryable()
-                .Where(t => t.Account == esBillRow["FForbidStatus"] + "")
+                .Where(t => t.Account == esBillRow["FNumber"] + "")
                 .FirstAsync()
             ;
         if (user != null) localObject.BindUserId = user.Id;
