@@ -251,14 +251,14 @@ public class K3CloudPrdMiPullService : K3CloudBasePullService<PrdMi, PrdMiEntry>
         {
             EngRoute route = null;
             // The material's own routing is used first. Otherwise the first routing for its
-            // material group is used, and this also runs when the material is null.
+            // material group is used, and no routing is looked up when the material is null.
             if (material != null && material.RouteId != null)
             {
                 route = await Rep.Context.Queryable<EngRoute>()
                     .IncludeNavCol()
                     .FirstAsync(u => u.Id == material.RouteId);
             }
-            else
+            else if (material != null)
             {
                 route = await Rep.Context.Queryable<EngRoute>()
                     .IncludeNavCol()
