@@ -43,6 +43,11 @@ public class ErpSyncTests : IClassFixture<AppFactory>
             """);
         File.WriteAllText(Path.Combine(folder, "STK_StockCountInput.json"), """[{"FID": 7001, "FBillNo": "PD001", "FSchemeId": 7101}]""");
         File.WriteAllText(Path.Combine(folder, "STK_StockCountScheme.json"), """[{"FID": 7101, "FBillNo": "FA001", "FMaterialId": {"FNumber": "M001"}, "FMaterialIdTo": {"FNumber": "M002"}}]""");
+        // a stock row kept in the stock unit Pcs, its base quantity in the base unit kg
+        File.WriteAllText(Path.Combine(folder, "STK_Inventory.json"), """
+            [{"FID": 8001, "FStockId": {"FID": 4001, "FNumber": "CK01"}, "FStockOrgId": {"FNumber": "100"}, "FOwnerId": {"FNumber": "100"},
+              "FMaterialId": {"FNumber": "M002"}, "FBaseQty": 24, "FBaseUnitId": {"FNumber": "kg"}, "FStockUnitId": {"FNumber": "Pcs"}, "FLot": {"FName": "L1"}}]
+            """);
         K3CloudStore.DataFolder = folder;
     }
 
@@ -73,6 +78,7 @@ public class ErpSyncTests : IClassFixture<AppFactory>
                 Entry("", "FUseOrgId.FNumber AS FUseOrgIdNumber"));
             await AddPullSetting("NewPurPurchaseOrder", "PUR_PurchaseOrder");
             await AddPullSetting("StkStockCountInputPull", "STK_StockCountInput", Entry("EsBillNo", "FBillNo"), Entry("", "FSchemeId"));
+            await AddPullSetting("StkInventory", "STK_Inventory");
             await AddPullSetting("BdWhArea", "BD_STOCK", Entry("Number", "FNumber"), Entry("Name", "FName"), Entry("EsId", "FID"), Entry("", "FForbidStatus"),
                 Entry("", "FUseOrgId.FNumber AS FUseOrgIdNumber"));
         }
@@ -189,6 +195,19 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         var count = Db.Queryable<StkStockCount>().First(u => u.EsBillNo == "PD001");
         var materials = Db.Queryable<StkStockCountMaterialEntry>().Where(u => u.Id == count.Id).ToList().Select(u => u.MaterialId);
         Assert.Equal(Db.Queryable<BdMaterial>().Where(u => u.EsNumber == "M001" || u.EsNumber == "M002").ToList().Select(u => u.Id).Order(), materials.Order());
+    }
+
+    /// <summary>The stock pull keeps the base quantity of a stock row with the base unit.</summary>
+    [Fact]
+    public async Task InventoryPullKeepsTheBaseQuantityInTheBaseUnit()
+    {
+        await Setup();
+        Assert.True((await Sync("pull", "BdWarehouse")).Ok);
+        Assert.True((await Sync("pull", "BdMaterial")).Ok);
+        var r = await Sync("pull", "StkInventory");
+        Assert.Contains("CK01 拉取完成", r.Result.ToString());
+        var line = Db.Queryable<StkAdjustment>().Includes(u => u.Entries).First(u => u.EsBillNo == "CK01").Entries.Single();
+        Assert.Equal((24m, Db.Queryable<BdUnit>().First(u => u.EsNumber == "kg").Id), (line.Qty, line.UnitId));
     }
 
     /// <summary>A feed bill made from an out notice is pushed only once the notice is closed and handed over, with the notice's lines.</summary>

@@ -70,6 +70,7 @@ namespace Lanvirex.Application.ExternalSystem.K3Cloud.Pull
                 "FStockID",
                 "FLot.FName AS FLOT_TEXT",
                 "FStockUnitId.FNumber AS FStockUnitIdNumber",
+                "FBaseUnitId.FNumber AS FBaseUnitIdNumber",
                 "FStockOrgId.FNumber AS FStockOrgIdNumber",
                 "FProduceDate",
                 "FExpiryDate"
@@ -124,10 +125,10 @@ namespace Lanvirex.Application.ExternalSystem.K3Cloud.Pull
             // The null-forgiving access throws when the area cannot be resolved, which fails this
             // row instead of storing 0.
             localDetailObject.WhAreaId = (await GetLocalObjectOrPull<BdWhArea>(EsType, nameof(BdWhArea), esBillRow["FStockID"]?.ToString() ?? ""))!.Id;
-            // The base quantity is paired with the stock unit, so both must refer to the same
+            // The base quantity is paired with the base unit, so both must refer to the same
             // unit.
             localDetailObject.Qty = Convert.ToDecimal(esBillRow["FBaseQty"]);
-            localDetailObject.UnitId = (await GetLocalObjectOrPull<BdUnit>(EsType, nameof(BdUnit), esBillRow["FStockUnitIdNumber"]?.ToString() ?? ""))?.Id ?? 0;
+            localDetailObject.UnitId = (await GetLocalObjectOrPull<BdUnit>(EsType, nameof(BdUnit), esBillRow["FBaseUnitIdNumber"]?.ToString() ?? ""))?.Id ?? 0;
             localDetailObject.OwnerId = (await GetLocalObjectOrPull<BdOwner>(EsType, nameof(BdOwner), esBillRow["FOwnerIdNumber"]?.ToString() ?? ""))?.Id ?? 0;
             var whLoc = GetOrCreateWhLoc(esBillRow["FStockLocId"]?.ToString() ?? "", await GetLocalObjectOrPull<BdWhArea>(EsType, nameof(BdWhArea), esBillRow["FStockId"]?.ToString() ?? ""));
 
