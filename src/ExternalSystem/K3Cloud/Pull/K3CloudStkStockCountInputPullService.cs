@@ -94,7 +94,9 @@ public class K3CloudStkStockCountInputPullService : K3CloudStkStockCountPullServ
                 var whArea = await Rep.Context.Queryable<BdWhArea>()
                     .FirstAsync(u => u.WarehouseId == localObject.WarehouseId
                         && u.EsNumber == stockNumber);
-                whAreas.Add(whArea);
+                if (whArea != null) {
+                    whAreas.Add(whArea);
+                }
             } else {
                 // The range is inclusive at both ends and compares the codes as strings, so "10"
                 // sorts before "9". Only storage areas of the bill's own warehouse are taken.
@@ -121,7 +123,9 @@ public class K3CloudStkStockCountInputPullService : K3CloudStkStockCountPullServ
             if (String.IsNullOrEmpty(materialToNumber)) {
                 var material = await Rep.Context.Queryable<BdMaterial>()
                     .FirstAsync(u => u.EsNumber == materialNumber);
-                materials.Add(material);
+                if (material != null) {
+                    materials.Add(material);
+                }
             } else {
                 // The material range uses the same inclusive string comparison but is not limited
                 // to a warehouse, so it covers every local material whose code falls between the
