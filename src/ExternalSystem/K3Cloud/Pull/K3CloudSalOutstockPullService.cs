@@ -145,7 +145,7 @@ namespace Lanvirex.Application.ExternalSystem.K3Cloud.Pull
             // The location is looked up or created under the warehouse area resolved from the same
             // stock field.
             var whLoc = GetOrCreateWhLoc(esBillRow["FStockLocId"]?.ToString() ?? "", await GetLocalObjectOrPull<BdWhArea>(EsType, nameof(BdWhArea), esBillRow["FStockId"]?.ToString() ?? ""));
-            localDetailObject.DestWhLocId = whLoc.Id;
+            localDetailObject.DestWhLocId = whLoc?.Id ?? 0;
 
             await base.OnLocalDetailObjectMapped(localDetailObject, esBillRow);
         }

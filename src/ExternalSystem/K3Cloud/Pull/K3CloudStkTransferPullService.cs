@@ -107,10 +107,9 @@ public class K3CloudStkTransferPullService : K3CloudStkTransferDirectPullService
         var bdSrcWhLoc = GetOrCreateWhLoc(esBillRow["FSrcStockLocId"]?.ToString() ?? "", await GetLocalObjectOrPull<BdWhArea>(EsType, nameof(BdWhArea), esBillRow["FSrcStockId"]?.ToString() ?? ""));
         var bdDestWhLoc = GetOrCreateWhLoc(esBillRow["FDestStockLocId"]?.ToString() ?? "", await GetLocalObjectOrPull<BdWhArea>(EsType, nameof(BdWhArea), esBillRow["FDestStockId"]?.ToString() ?? ""));
         localDetailObject.DestWhAreaId = (await GetLocalObjectOrPull<BdWhArea>(EsType, nameof(BdWhArea), esBillRow["FDestStockId"]?.ToString() ?? ""))?.Id ?? 0;
-        // Location ids are read straight from the results, so GetOrCreateWhLoc must return a
-        // non-null location.
-        localDetailObject.SrcWhLocId = bdSrcWhLoc.Id;
-        localDetailObject.DestWhLocId = bdDestWhLoc.Id;
+        // A location that cannot be resolved falls back to 0, as the areas do.
+        localDetailObject.SrcWhLocId = bdSrcWhLoc?.Id ?? 0;
+        localDetailObject.DestWhLocId = bdDestWhLoc?.Id ?? 0;
         // A null quantity converts to 0.
         localDetailObject.Qty = Convert.ToDecimal(esBillRow["FQty"]);
         localDetailObject.UnitId = (await GetLocalObjectOrPull<BdUnit>(EsType, nameof(BdUnit), esBillRow["FUnitIDNumber"]?.ToString() ?? ""))?.Id ?? 0;

@@ -166,14 +166,13 @@ public class K3CloudSubReturnMtrlPullService : K3CloudStkInStockPullService
         localDetailObject.ExpiryDate = null;
         // A null FQty converts to zero.
         localDetailObject.Qty = Convert.ToDecimal(esBillRow["FQty"]);
-        // No null check here: an area that cannot be resolved throws a NullReferenceException
-        // instead of falling back to 0.
+        // An area that cannot be resolved falls back to 0.
         localDetailObject.DestWhAreaId = (await GetLocalObjectOrPull<BdWhArea>(EsType, nameof(BdWhArea),
-            esBillRow["FStockId"]?.ToString() ?? "")).Id;
+            esBillRow["FStockId"]?.ToString() ?? ""))?.Id ?? 0L;
         // The location is resolved within the same area, which is looked up a second time here.
         localDetailObject.DestWhLocId = GetOrCreateWhLoc(esBillRow["FStockLocId"]?.ToString() ?? "",
             (await GetLocalObjectOrPull<BdWhArea>(EsType, nameof(BdWhArea),
-                esBillRow["FStockId"]?.ToString() ?? ""))).Id;
+                esBillRow["FStockId"]?.ToString() ?? "")))?.Id ?? 0L;
         localDetailObject.UnitId =
             (await GetLocalObjectOrPull<BdUnit>(EsType, nameof(BdUnit),
                     esBillRow["FUnitIDNumber"]?.ToString() ?? ""))
