@@ -113,7 +113,7 @@ namespace Lanvirex.Application.ExternalSystem.K3Cloud.Push.Bill
                 var billList = await this.K3CloudInterface.GetK3CloudClient().QueryBillData(new QueryBillParam()
                 {
                     FormId = "PUR_MRB",
-                    FieldKeys = ["FID", "FBillNo", "FEntryPruCost_FDetailID AS FEntryID", "FEntryPruCost_FSEQ AS FEntrySeq"],
+                    FieldKeys = ["FID", "FBillNo", "FPURMRBENTRY_FEntryID AS FEntryID", "FPURMRBENTRY_FSeq AS FEntrySeq"],
                     Filters = [
                       new QueryFilter("FBillNo", QueryType.Equals, esSyncPushResult.TargetBillNo)
                    ]
