@@ -113,8 +113,8 @@ namespace Lanvirex.Application.ExternalSystem.K3Cloud.Push.Bill
                 // 获取远程实体对象
                 var billList = await this.K3CloudInterface.GetK3CloudClient().QueryBillData(new QueryBillParam()
                 {
-                    FormId = "PUR_ReceiveBill",
-                    FieldKeys = ["FID", "FBillNo", "FDetailEntity_FEntryID AS FEntryID", "FDetailEntity_FSEQ AS FEntrySeq"],
+                    FormId = "PUR_MRB",
+                    FieldKeys = ["FID", "FBillNo", "FPURMRBENTRY_FEntryID AS FEntryID", "FPURMRBENTRY_FSEQ AS FEntrySeq"],
                     Filters = [
                       new QueryFilter("FBillNo", QueryType.Equals, esSyncPushResult.TargetBillNo)
                    ]
