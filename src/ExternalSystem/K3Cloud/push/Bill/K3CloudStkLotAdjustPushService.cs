@@ -186,8 +186,8 @@ public class K3CloudStkLotAdjustPushService : K3CloudBasePushService<StkBatchAdj
                     FormId = "STK_LOTADJUST",
                     FieldKeys = new List<string>
                     {
-                        "FID", "FBillNo", "FSerialSubEntity_FDetailID AS FSerialSubEntityDetailID",
-                        "FSerialSubEntity_FSEQ AS FSerialSubEntitySEQ"
+                        "FID", "FBillNo", "FSTK_LOTADJUSTENTRY_FEntryID AS FSerialSubEntityDetailID",
+                        "FSTK_LOTADJUSTENTRY_FSEQ AS FSerialSubEntitySEQ"
                     },
                     Filters = new List<QueryFilter>
                     {
