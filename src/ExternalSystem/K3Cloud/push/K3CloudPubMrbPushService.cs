@@ -29,14 +29,13 @@ public class K3CloudPubMrbPushService : K3CloudBasePushService<StkOutStockPushDa
 
     protected override bool IsSumQtyToBeforePush => false;
 
-    protected override Task AfterSetPushObject(EsSyncPushSetting pushSetting,
+    protected override async Task AfterSetPushObject(EsSyncPushSetting pushSetting,
         StkOutStockPushData localObject, Dictionary<string, object> pushObject)
     {
-        base.AfterSetPushObject(pushSetting, localObject, pushObject);
+        await base.AfterSetPushObject(pushSetting, localObject, pushObject);
         // Runs after the base mapping, so every entry gets this stock status whatever the base
         // set.
         pushObject["[FPURMRBENTRY].FStockStatusId.FNumber"] = "KCZT01_SYS";
-        return Task.CompletedTask;
     }
 
     private class InnerPushQuery : StkOutStockSourceCGTLPushHandle

@@ -27,10 +27,9 @@ public class K3CloudStkMisDeliveryPushService(IServiceScopeFactory scopeFactory,
 
     protected override bool IsSumQtyToBeforePush => false;
 
-    protected override Task AfterSetPushObject(EsSyncPushSetting pushSetting, StkOutStockPushData localObject, Dictionary<string, object> pushObject)
+    protected override async Task AfterSetPushObject(EsSyncPushSetting pushSetting, StkOutStockPushData localObject, Dictionary<string, object> pushObject)
     {
-        base.AfterSetPushObject(pushSetting, localObject, pushObject);
-        return Task.CompletedTask;
+        await base.AfterSetPushObject(pushSetting, localObject, pushObject);
     }
 
     /// <summary>

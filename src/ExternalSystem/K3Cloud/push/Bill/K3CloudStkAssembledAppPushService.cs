@@ -57,11 +57,11 @@ public class K3CloudStkAssembledAppPushService : K3CloudBasePushService<StkAssem
     /// <param name="localObject">本地的数据对象</param>
     /// <param name="pushObject">要推送到目标系统的数据对象</param>
     /// <returns></returns>
-    protected override Task AfterSetPushObject(EsSyncPushSetting pushSetting, StkAssembledAppPushData localObject, Dictionary<string, object> pushObject)
+    protected override async Task AfterSetPushObject(EsSyncPushSetting pushSetting, StkAssembledAppPushData localObject, Dictionary<string, object> pushObject)
     {
         // The base step runs first so the business type and component lines set below overwrite
         // any values it wrote for the same keys.
-        base.AfterSetPushObject(pushSetting, localObject, pushObject);
+        await base.AfterSetPushObject(pushSetting, localObject, pushObject);
 
         // Bill types other than ZZD and CXD leave FAffairType as the base step set it.
         if (localObject.Bill.BillType == "ZZD")
@@ -119,8 +119,6 @@ public class K3CloudStkAssembledAppPushService : K3CloudBasePushService<StkAssem
         // The key addresses the sub-entity nested under FEntity, and assigning it replaces
         // whatever lines the base step may have placed there.
         pushObject["[FEntity].FSubEntity"] = entries;
-
-        return Task.CompletedTask;
     }
 
     /// <summary>

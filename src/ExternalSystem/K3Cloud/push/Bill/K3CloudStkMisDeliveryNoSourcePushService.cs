@@ -29,9 +29,9 @@ public class K3CloudStkMisDeliveryNoSourcePushService : K3CloudBasePushService<S
     protected override string SourceFormId => "";
     protected override bool IsSumQtyToBeforePush => false;
 
-    protected override Task AfterSetPushObject(EsSyncPushSetting pushSetting, StkAdjustmentPushData localObject, Dictionary<string, object> pushObject)
+    protected override async Task AfterSetPushObject(EsSyncPushSetting pushSetting, StkAdjustmentPushData localObject, Dictionary<string, object> pushObject)
     {
-        base.AfterSetPushObject(pushSetting, localObject, pushObject);
+        await base.AfterSetPushObject(pushSetting, localObject, pushObject);
 
         // Department and the two custom fields are always overwritten with these fixed values,
         // whatever the local bill holds.
@@ -43,8 +43,6 @@ public class K3CloudStkMisDeliveryNoSourcePushService : K3CloudBasePushService<S
         // missing quantity becomes an empty string, which Convert.ToDecimal rejects, so that line
         // throws.
         pushObject["[FEntity].FQty"] = -Convert.ToDecimal(pushObject["[FEntity].FQty"]?.ToString() ?? "");
-
-        return Task.CompletedTask;
     }
 
     private class InnerPushQuery(IServiceProvider serviceProvider, ISqlSugarClient context) : StkAdjustmentPushHandle(serviceProvider, context)

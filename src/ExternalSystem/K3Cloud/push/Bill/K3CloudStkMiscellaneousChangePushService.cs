@@ -32,11 +32,9 @@ public class K3CloudStkMiscellaneousChangePushService : K3CloudBasePushService<S
     /// <summary>
     /// Adds nothing to the pushed fields beyond what the base already sets.
     /// </summary>
-    protected override Task AfterSetPushObject(EsSyncPushSetting pushSetting, StkInStockPushData localObject, Dictionary<string, object> pushObject)
+    protected override async Task AfterSetPushObject(EsSyncPushSetting pushSetting, StkInStockPushData localObject, Dictionary<string, object> pushObject)
     {
-        base.AfterSetPushObject(pushSetting, localObject, pushObject);
-
-        return Task.CompletedTask;
+        await base.AfterSetPushObject(pushSetting, localObject, pushObject);
     }
 
     private class InnerPushQuery(IServiceProvider serviceProvider, ISqlSugarClient context) : StkInStockStkInNoticePushHandle(serviceProvider, context)
