@@ -85,13 +85,13 @@ namespace Lanvirex.Application.ExternalSystem.K3Cloud.Push.Bill
                 // line ids that are stored locally.
                 var billList = await K3CloudInterface.GetK3CloudClient().QueryBillData(new QueryBillParam
                 {
-                    FormId = "STK_MISCELLANEOUS",
+                    FormId = "STK_InStock",
                     FieldKeys = new List<string>
                     {
                         "FID",
                         "FBillNo",
-                        "FEntity_FEntryID AS FEntryID",
-                        "FEntity_FSEQ AS FEntrySeq",
+                        "FInStockEntry_FEntryID AS FEntryID",
+                        "FInStockEntry_FSEQ AS FEntrySeq",
                     },
                     Filters = new List<QueryFilter>
                     {
