@@ -38,7 +38,7 @@ public class K3CloudStkLotAdjustPushService : K3CloudBasePushService<StkBatchAdj
 
         // This is a remote query for every line, and it runs again for the same material in
         // BeforeSaveEsObject.
-        var erpMaterialInfo = GetErpMaterialInfo(localObject.Entry_Material.Number);
+        var erpMaterialInfo = GetErpMaterialInfo(localObject.Entry_Material.EsNumber);
         // The document date is the push time, not a date taken from the local bill.
         pushObject["FDate"] = DateTime.Now;
         pushObject["FOwnerIdHead.FNumber"] = localObject.Entry_Owner.EsNumber;
@@ -90,7 +90,7 @@ public class K3CloudStkLotAdjustPushService : K3CloudBasePushService<StkBatchAdj
             // below inherits this value, so each source/destination pair shares one group.
             pushObject["[FSTK_LOTADJUSTENTRY].FGroup"] = groupIndex;
 
-            var erpMaterialInfo = GetErpMaterialInfo(localObject.Entry_Material.Number);
+            var erpMaterialInfo = GetErpMaterialInfo(localObject.Entry_Material.EsNumber);
             // If pushObject holds two keys that differ only by case, this copy throws.
             var srcPushObject = new Dictionary<string, object>(pushObject, StringComparer.CurrentCultureIgnoreCase)
             {

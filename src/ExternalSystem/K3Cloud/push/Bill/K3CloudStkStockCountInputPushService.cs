@@ -106,7 +106,7 @@ namespace Lanvirex.Application.ExternalSystem.K3Cloud.Push.Bill {
                     if (k3GroupData.TryGetValue(groupKey, out var resultGroupKey)) {
                         var recordDic = new Dictionary<string, object>() {
                             { "FID", resultGroupKey["FID"] },
-                            { "[FBillEntry].FMaterialId.FNumber", localObject.Entry_Material.Number },
+                            { "[FBillEntry].FMaterialId.FNumber", localObject.Entry_Material.EsNumber },
                             { "[FBillEntry].FEntryID",  resultGroupKey["FEntryID"] },
                             { "[FBillEntry].FCountQty", localCountQty },
                             { "[FBillEntry]._FIsSystem_", true },
@@ -119,7 +119,7 @@ namespace Lanvirex.Application.ExternalSystem.K3Cloud.Push.Bill {
                         var recordDic = new Dictionary<string, object>() {
                             { "FID", headId },
                             { "[FBillEntry].FEntryID",  0 },
-                            { "[FBillEntry].FMaterialId.FNumber", localObject.Entry_Material.Number },
+                            { "[FBillEntry].FMaterialId.FNumber", localObject.Entry_Material.EsNumber },
                             { "[FBillEntry].FStockId.FNumber", localObject.Entry_WhArea.EsNumber },
                             { "[FBillEntry].FStockLocId.{stockLoc}.FNumber", localObject.Entry_WhLoc.EsId },
                             { "[FBillEntry].FLot.FNumber", localObject.Entry.BatchNo },
