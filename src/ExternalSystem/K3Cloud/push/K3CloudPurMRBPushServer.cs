@@ -89,12 +89,11 @@ namespace Lanvirex.Application.ExternalSystem.K3Cloud.Push
                 }
 
                 var firstLocalObject = localObjects.First();
-                // Line id and sequence come from the FEntryPruCost grid, not FPURMRBENTRY, so
-                // matching depends on both grids having the same order.
+                // Line id and sequence come from the FPURMRBENTRY grid.
                 var billList = await K3CloudInterface.GetK3CloudClient().QueryBillData(new QueryBillParam()
                 {
                     FormId = "PUR_MRB",
-                    FieldKeys = new List<string> { "FID", "FBillNo", "FEntryPruCost_FDetailID AS FEntryID", "FEntryPruCost_FSEQ AS FEntrySeq" },
+                    FieldKeys = new List<string> { "FID", "FBillNo", "FPURMRBENTRY_FEntryID AS FEntryID", "FPURMRBENTRY_FSEQ AS FEntrySeq" },
                     Filters = new List<QueryFilter> { new QueryFilter("FBillNo", QueryType.Equals, esSyncPushResult.TargetBillNo, "") },
                 });
                 // Uses only the first row's bill; FirstAsync throws if it is gone.
