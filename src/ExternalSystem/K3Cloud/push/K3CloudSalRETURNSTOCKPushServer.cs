@@ -64,7 +64,7 @@ public class K3CloudSalRETURNSTOCKPushServer : K3CloudBasePushService<StkInStock
             var billList = await K3CloudInterface.GetK3CloudClient()
                 .QueryBillData(new()
                 {
-                    FormId = "SAL_RETURNNOTICE",
+                    FormId = "SAL_RETURNSTOCK",
                     FieldKeys =
                     [
                         "FID",
