@@ -311,7 +311,7 @@ namespace Lanvirex.Application.ExternalSystem.NS
                     await rep.InsertAsync(newItem);
                     return newItem;
                 }
-                if (string.IsNullOrEmpty(item.NsNumber) && string.IsNullOrEmpty(item.NsId))
+                if (!string.IsNullOrEmpty(item.NsNumber) && !string.IsNullOrEmpty(item.NsId))
                     return item;
                 item.NsId = id;
                 item.NsNumber = number;
@@ -344,7 +344,7 @@ namespace Lanvirex.Application.ExternalSystem.NS
                     await rep.InsertAsync(newItem);
                     return newItem;
                 }
-                if (string.IsNullOrEmpty(item.NsNumber) && string.IsNullOrEmpty(item.NsId))
+                if (!string.IsNullOrEmpty(item.NsNumber) && !string.IsNullOrEmpty(item.NsId))
                     return item;
                 item.NsId = id;
                 item.NsNumber = number;
@@ -427,7 +427,7 @@ namespace Lanvirex.Application.ExternalSystem.NS
                     await rep.InsertAsync(newItem);
                     return newItem;
                 }
-                if (string.IsNullOrEmpty(item.NsNumber) && string.IsNullOrEmpty(item.NsId))
+                if (!string.IsNullOrEmpty(item.NsNumber) && !string.IsNullOrEmpty(item.NsId))
                     return item;
                 item.NsId = id;
                 item.NsNumber = number;
@@ -460,7 +460,7 @@ namespace Lanvirex.Application.ExternalSystem.NS
                     await rep.InsertAsync(newItem);
                     return newItem;
                 }
-                if (string.IsNullOrEmpty(item.NsNumber) && string.IsNullOrEmpty(item.NsId))
+                if (!string.IsNullOrEmpty(item.NsNumber) && !string.IsNullOrEmpty(item.NsId))
                     return item;
                 item.NsId = id;
                 item.NsNumber = number;
