@@ -63,18 +63,18 @@ public abstract class StkInStockNSPushHandle : BasePushHandle<StkInStockPushData
                 .Where(u => receiveIds.Contains(u.Id))
                 .ToListAsync();
 
-        // The receiving-document fallback runs only when no inbound notice was found directly, so
-        // when both source kinds occur, notices reached via receiving documents are not loaded.
-        if (inNoticeList.Count == 0 && receiveList.Count > 0)
+        // Notices reached via receiving documents are loaded as well and added to the directly
+        // found inbound notices, so both source kinds can occur in one batch.
+        if (receiveList.Count > 0)
         {
             // 收料单情况下，收料单的源单不一定是生产产品入库通知单，可能是其它类型源单
-            inNoticeIds = receiveList.SelectMany(u => u.Entries.Where(p => p.SrcBillId != null && p.SrcBillKey == "StkInNotice").Select(p => p.SrcBillId)).Distinct().ToList();
+            inNoticeIds = receiveList.SelectMany(u => u.Entries.Where(p => p.SrcBillId != null && p.SrcBillKey == "StkInNotice").Select(p => p.SrcBillId)).Distinct().Where(id => !inNoticeList.Any(n => n.Id == id)).ToList();
             inNoticeList = inNoticeIds.Count == 0
-                ? new List<StkInNotice>()
-                : await Context.Queryable<StkInNotice>()
+                ? inNoticeList
+                : inNoticeList.Concat(await Context.Queryable<StkInNotice>()
                     .Includes(u => u.Entries)
                     .Where(u => inNoticeIds.Contains(u.Id))
-                    .ToListAsync();
+                    .ToListAsync()).ToList();
         }
 
         // Users and employees are loaded once for all distinct creators and matched in memory per
@@ -148,7 +148,7 @@ public abstract class StkInStockNSPushHandle : BasePushHandle<StkInStockPushData
                     InNoticeEntry = inNoticeEntry,
                     Receive = receive,
                     ReceiveEntry = receiveEntry,
-                    InNoticeEntry_WhArea = inNoticeWhAreaList.FirstOrDefault(o => o.Id == inNoticeList.SelectMany(i => i.Entries).FirstOrDefault(e => e.EntryId == p.SrcBillEntryId)?.WhAreaId),
+                    InNoticeEntry_WhArea = inNoticeWhAreaList.FirstOrDefault(o => o.Id == inNoticeEntry?.WhAreaId),
                 };
             });
         }).ToList();
