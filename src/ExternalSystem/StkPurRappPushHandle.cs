@@ -80,13 +80,13 @@ namespace Lanvirex.Application.ExternalSystem
 
         /// <summary>
         /// Assumes every row in localObjects belongs to the same bill, and an empty list throws on
-        /// index 0; the flag is written to StkTransfer rows matched by bill number.
+        /// index 0; the flag is written to ProjPurMrapp rows matched by bill number.
         /// </summary>
         public override async Task UpdateFlag(List<StkTransferPushData> localObjects, EsSyncPushResult esSyncPushResult, bool isByLastPushTime)
         {
             var firstLocalObjects = localObjects[0];
-            await Context.Updateable<StkTransfer>()
-                .SetColumns(u => new StkTransfer()
+            await Context.Updateable<ProjPurMrapp>()
+                .SetColumns(u => new ProjPurMrapp()
                 {
                     PushFlag = esSyncPushResult.IsSuccess ? PushFlag.PushSuccess : PushFlag.PushFail,
                 })

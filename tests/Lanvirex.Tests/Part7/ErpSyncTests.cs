@@ -210,6 +210,30 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         Assert.Equal((24m, Db.Queryable<BdUnit>().First(u => u.EsNumber == "kg").Id), (line.Qty, line.UnitId));
     }
 
+    /// <summary>A pushed purchase return request is marked pushed and is not sent again.</summary>
+    [Fact]
+    public async Task PurchaseReturnRequestIsPushedOnce()
+    {
+        await Setup();
+        Assert.True((await Sync("pull", "BdWhArea")).Ok);
+        Assert.True((await Sync("pull", "BdMaterial")).Ok);
+        var r = await app.PostAsync("esSyncPushSetting/add", new JsonObject
+        { ["number"] = "PurMrapp", ["esType"] = "K3Cloud", ["esBizKey"] = "PUR_MRAPP", ["entries"] = new JsonArray(Map("FDate", "Bill.Date")) });
+        Assert.True(r.Ok, r.ToString());
+        var area = Db.Queryable<BdWhArea>().First(u => u.EsId == "4001");
+        var loc = Db.Queryable<BdWhLoc>().First(u => u.WhAreaId == area.Id);
+        var material = Db.Queryable<BdMaterial>().First(u => u.EsNumber == "M001");
+        var id = Yitter.IdGenerator.YitIdHelper.NextId();
+        Db.Insertable(new ProjPurMrapp { Id = id, BillNo = "TL" + id, BillType = "CGTL", Date = DateTime.Today, WarehouseId = area.WarehouseId,
+            DocumentStatus = DocumentStatus.Approved, PushFlag = PushFlag.No, ApproveTime = DateTime.Now }).ExecuteCommand();
+        Db.Insertable(new StkTransferEntry { EntryId = id + 1, Id = id, Seq = 1, MaterialId = material.Id, UnitId = material.UnitId, Qty = 2,
+            SrcWhAreaId = area.Id, SrcWhLocId = loc.Id, DestWhAreaId = area.Id, DestWhLocId = loc.Id }).ExecuteCommand();
+
+        Assert.Contains($"TL{id} 推送成功", (await Sync("push", "PurMrapp", "TL" + id)).Result.ToString());
+        Assert.Equal(PushFlag.Full, Db.Queryable<ProjPurMrapp>().First(u => u.Id == id).PushFlag);
+        Assert.Contains("没有需要推送的数据", (await Sync("push", "PurMrapp", "TL" + id)).Result.ToString());
+    }
+
     /// <summary>A feed bill made from an out notice is pushed only once the notice is closed and handed over, with the notice's lines.</summary>
     [Fact]
     public async Task FeedPushWaitsForTheClosedNotice()
