@@ -93,7 +93,7 @@ namespace Lanvirex.Application.Model
                 orConditionsGroupDict[queryCondition.OrGroup].Add(queryCondition);
             }
 
-            return string.Join(" And ", conditionList.Select(u => u is QueryCondition ? BuildQueryConditionStr((QueryCondition)u) : BuildQueryConditionGroupStr((List<QueryCondition>)u)));
+            return string.Join(" And ", conditionList.Select(u => u is QueryCondition ? BuildQueryConditionStr((QueryCondition)u) : BuildQueryConditionGroupStr((List<QueryCondition>)u)).Where(s => !string.IsNullOrWhiteSpace(s)));
         }
 
         /// <summary>
@@ -150,7 +150,11 @@ FROM (
             {
                 return "";
             }
-            List<string> tempList = orConditions.Select(BuildQueryConditionStr).ToList();
+            List<string> tempList = orConditions.Select(BuildQueryConditionStr).Where(s => !string.IsNullOrWhiteSpace(s)).ToList();
+            if (tempList.Count == 0)
+            {
+                return "";
+            }
             return $"({string.Join(" Or ", tempList)})";
         }
 
@@ -218,7 +222,7 @@ FROM (
                     }
                     else
                     {
-                        sqlValue = queryCondition.Value?.ToString() ?? "";
+                        sqlValue = string.Join(", ", (queryCondition.Value?.ToString() ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(SqlParamConvert));
                     }
                     if (sqlValue.Length > 0)
                     {
@@ -233,7 +237,7 @@ FROM (
                     }
                     else
                     {
-                        sqlValue = queryCondition.Value?.ToString() ?? "";
+                        sqlValue = string.Join(", ", (queryCondition.Value?.ToString() ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(SqlParamConvert));
                     }
                     if (sqlValue.Length > 0)
                     {
