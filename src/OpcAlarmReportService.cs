@@ -131,7 +131,7 @@ public class OpcAlarmReportService : OpcReportBase<OpcAlarmReportInput, OpcAlarm
                 CreateTimeEnd = alarmInfo.processAlarmTime,
                 AlarmDuration = alarmInfo.duration.HasValue ? FormatTimeSpan(alarmInfo.duration.Value) : "",
                 TotalAlarmCount = alarmInfo.alarmCount,
-                HandleStatus = alarmInfo.alarmStatus == 0 ? OpcDataHandleStatus.未处理 : OpcDataHandleStatus.已处理,
+                HandleStatus = alarmInfo.alarmStatus == 1 ? OpcDataHandleStatus.未处理 : OpcDataHandleStatus.已处理,
                 Handler = null,
                 HandleTime = null
             });
@@ -252,16 +252,17 @@ public class OpcAlarmReportService : OpcReportBase<OpcAlarmReportInput, OpcAlarm
             throw new ArgumentException("开始日期不能晚于结束日期");
 
         // 快速计算整数年月日差异
-        int monthDiff = (end.Year - start.Year) * 12 + end.Month - start.Month;
+        var dateEnd = end.TimeOfDay < start.TimeOfDay ? end.AddDays(-1) : end;
+        int monthDiff = (dateEnd.Year - start.Year) * 12 + dateEnd.Month - start.Month;
         // When the end day is earlier in the month than the start day, one month is borrowed using
         // the length of the month before the end. Example: Jan 20 to Mar 5 in a non-leap year
         // gives 1 month and 13 days (-15 + 28).
-        int dayDiff = end.Day - start.Day;
+        int dayDiff = dateEnd.Day - start.Day;
 
         if (dayDiff < 0)
         {
             monthDiff--;
-            var prevMonth = end.AddMonths(-1);
+            var prevMonth = dateEnd.AddMonths(-1);
             dayDiff += DateTime.DaysInMonth(prevMonth.Year, prevMonth.Month);
         }
 
@@ -281,7 +282,7 @@ public class OpcAlarmReportService : OpcReportBase<OpcAlarmReportInput, OpcAlarm
         // days already counted, so hours, minutes and seconds are not counted twice.
         var endDate = start.Date.AddYears(years).AddMonths(months).AddDays(dayDiff);
         var endTimeCalculation = new DateTime(endDate.Year, endDate.Month,
-            endDate.Day, end.Hour, end.Minute, end.Second);
+            endDate.Day, end.Hour, end.Minute, end.Second).AddDays((end.Date - dateEnd.Date).Days);
 
         var timeDifference = endTimeCalculation - timeCalculation;
         // These values replace the ones taken from totalDifference above.

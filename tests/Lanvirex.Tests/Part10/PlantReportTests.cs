@@ -104,6 +104,13 @@ public class PlantReportTests : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task AlarmWhoseLastEventIsATriggerIsUnhandled()
+    {
+        var page = await Page("opcAlarmReport", new { page = 1, pageSize = 10, createTimeBegin = Now.AddDays(-1), createTimeEnd = Now.AddMinutes(1) });
+        Assert.Equal(OpcDataHandleStatus.未处理, (OpcDataHandleStatus)(int)Row(page, "number", "ns=2;s=T01.HighAlarm")["handleStatus"]);
+    }
+
+    [Fact]
     public async Task ValvePumpAlcoholAndAirCompressorReports()
     {
         var valves = await Page("opcValveReport", new { page = 1, pageSize = 10, tankNumber = "T0" });
