@@ -50,12 +50,12 @@ namespace Lanvirex.Application
         /// </summary>
         public override async Task<SqlSugarPagedList<OpcAlcoholConcentrationReportOutput>> PageAsync(OpcAlcoholConcentrationReportInput input)
         {
-            // The projection builds a new output with no members assigned, so row fields are not
-            // copied into the returned items.
+            // The projection maps row columns onto the output by matching member names, so row
+            // fields are copied into the returned items.
             return await Rep.Change<BdAlcoholConcentration>().AsQueryable()
                             .WhereIF(input.Temperature.HasValue,r=>r.Temperature == input.Temperature)
                             .WhereIF(input.Concentration.HasValue,r=>r.Concentration == input.Concentration)
-                            .Select(r => new OpcAlcoholConcentrationReportOutput())
+                            .Select<OpcAlcoholConcentrationReportOutput>()
                             .ToPagedListAsync(input.Page, input.PageSize);
         }
     }
