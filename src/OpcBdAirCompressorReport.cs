@@ -139,9 +139,9 @@ namespace Lanvirex.Application
             {
                 var opcNumbers = oe.Select(s => s.OpcNumber).ToList();
 
-                // Takes the latest create time per point number; only the first split table is
-                // searched, so older tables are not consulted.
-                var maxTimes = await Rep.GetDB().Queryable<OpcData>().SplitTable(tabs => tabs.Take(1))
+                // Takes the latest create time per point number; all split tables are searched,
+                // so readings stored in older tables are found too.
+                var maxTimes = await Rep.GetDB().Queryable<OpcData>().SplitTable(tabs => tabs)
                     .Where(r => opcNumbers.Contains(r.Number))
                     .GroupBy(r => r.Number)
                     .Select(r => new { r.Number, MaxTime = SqlFunc.AggregateMax(r.CreateTime) })
@@ -149,7 +149,7 @@ namespace Lanvirex.Application
 
                 // Fetches the rows whose time equals that point's latest time, giving one current
                 // reading per point.
-                var opcResult1 = await Rep.GetDB().Queryable<OpcData>().SplitTable(tabs => tabs.Take(1))
+                var opcResult1 = await Rep.GetDB().Queryable<OpcData>().SplitTable(tabs => tabs)
                     .Where(r => opcNumbers.Contains(r.Number))
                     .Where(r => maxTimes.Any(m => m.Number == r.Number && m.MaxTime == r.CreateTime))
                     .ToListAsync();

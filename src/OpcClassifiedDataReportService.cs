@@ -53,16 +53,16 @@ namespace Lanvirex.Application
                 .Select((l, s, p) => new { p.Number, CurEquipmentNumber = l.EquipmentNumber, p.Point, l.EquipmentName }).ToListAsync();
             
             var points = oe.Select(r => r.Number).ToList();
-            // Runs on a copied connection; takes the latest time per point from the first split
-            // table only.
-            var maxTimes = await Rep.GetDB().CopyNew().Queryable<OpcData>().SplitTable(tabs => tabs.Take(1))
+            // Runs on a copied connection; takes the latest time per point from all split tables,
+            // so readings stored in older tables are found too.
+            var maxTimes = await Rep.GetDB().CopyNew().Queryable<OpcData>().SplitTable(tabs => tabs)
                 .Where(r => pointTypes.Contains((DataPointType)r.DataPointType))
                 .Where(r => points.Contains(r.Number))
                 .GroupBy(r => r.Number).Select(r => new { r.Number, MaxTime = SqlFunc.AggregateMax(r.CreateTime) }).ToListAsync();
         
             // Matches rows on number and latest time; any number with the same time counts, so
             // points outside this page can be loaded too.
-            var opcResult1 = await Rep.GetDB().Queryable<OpcData>().SplitTable(tabs => tabs.Take(1))
+            var opcResult1 = await Rep.GetDB().Queryable<OpcData>().SplitTable(tabs => tabs)
                 .Where(r => pointTypes.Contains((DataPointType)r.DataPointType))
                 .Where(r => maxTimes.Any(m => m.Number == r.Number && m.MaxTime == r.CreateTime))
                 .ToListAsync();
