@@ -68,13 +68,11 @@ namespace OpcDemo
                         StoreType = "Directory",
                         StorePath = "OPC UA Demo Client\\Rejected"
                     },
-                    AutoAcceptUntrustedCertificates = true
+                    AutoAcceptUntrustedCertificates = false
                 }
             };
 
             _appConfig.Validate(ApplicationType.Client).GetAwaiter().GetResult();
-            _appConfig.CertificateValidator = new CertificateValidator();
-            _appConfig.CertificateValidator.CertificateValidation += (_, e) => { e.Accept = true; };
         }
 
         /// <summary>

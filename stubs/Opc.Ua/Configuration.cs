@@ -12,7 +12,6 @@ namespace Opc.Ua
         public TransportConfigurationCollection TransportConfigurations { get; set; }
         public TransportQuotas TransportQuotas { get; set; }
         public SecurityConfiguration SecurityConfiguration { get; set; }
-        public CertificateValidator CertificateValidator { get; set; }
 
         /// <summary>Checks that the parts a client needs are there.</summary>
         public Task Validate(ApplicationType applicationType)
@@ -75,19 +74,6 @@ namespace Opc.Ua
     {
         public string StoreType { get; set; }
         public string StorePath { get; set; }
-    }
-
-    public class CertificateValidationEventArgs : EventArgs
-    {
-        public bool Accept { get; set; }
-    }
-
-    public delegate void CertificateValidationEventHandler(CertificateValidator sender, CertificateValidationEventArgs e);
-
-    /// <summary>The in-memory device presents no certificate, so no validation event is raised.</summary>
-    public class CertificateValidator
-    {
-        public event CertificateValidationEventHandler CertificateValidation;
     }
 
     /// <summary>Where a client connects: the endpoint as selected.</summary>
