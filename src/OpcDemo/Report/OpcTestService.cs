@@ -73,9 +73,12 @@ namespace OpcDemo.Report
             finally
             {
                 Console.WriteLine("\\n按任意键退出...");
-                // Waits for a key on the server console after every run, so the request does not
-                // finish until a key is pressed.
-                Console.ReadKey();
+                // Only reads a key that is already waiting on the console, so the request never
+                // waits for input.
+                if (!Console.IsInputRedirected && Console.KeyAvailable)
+                {
+                    Console.ReadKey(true);
+                }
             }
         }
 
@@ -140,11 +143,11 @@ namespace OpcDemo.Report
 
                         // 读取当前浓度的体积分数（奇数列）
                         object volObj = worksheet.Cells[row, col].Value;
-                        // A missing volume value only logs a warning; the record is still added
-                        // with 0.
+                        // A missing volume value logs a warning and no record is added.
                         if (volObj == null)
                         {
                             Console.WriteLine($"警告：第{row - 1}行，浓度{concentration}的体积分数为空，跳过该数据。");
+                            continue;
                         }
 
                         // 检查是否有对应的质量分数（偶数列）
@@ -156,11 +159,11 @@ namespace OpcDemo.Report
 
                         // 读取当前浓度的质量分数（偶数列）
                         object massObj = worksheet.Cells[row, col + 1].Value;
-                        // As with volume, a null mass value still gives a record, with mass
-                        // fraction 0.
+                        // As with volume, a null mass value logs a warning and no record is added.
                         if (massObj == null)
                         {
                             Console.WriteLine($"警告：第{row - 1}行，浓度{concentration}的质量分数为空，跳过该数据。");
+                            continue;
                         }
 
                         // 解析分数值
