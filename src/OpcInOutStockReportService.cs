@@ -100,7 +100,7 @@ namespace Lanvirex.Application
                             EquipmentName = item.EquipmentName,
                             BusinessType = GetBusinessTypeName(item.BusinessType),
                             WhLocName = item.WhLocName,
-                            InstantFlow = result.MaxValue,
+                            InstantFlow = result.MaxTime > result.MinTime ? totalFlow / (decimal)(result.MaxTime - result.MinTime).TotalHours : 0,
                             TotalFlow = totalFlow,
                             StartReading = result.MinValue,
                             EndReading = result.MaxValue,
