@@ -168,8 +168,7 @@ public class OpcTankInventoryReportService : OpcReportHistoryBase<OpcTankInvento
                            .ToList();
 
         // This is a left join, so tanks with no order stay in the list with null liquor fields.
-        // When a liquor filter is given, its Contains runs on that null LiquorNumber or
-        // LiquorName.
+        // When a liquor filter is given, tanks with a null LiquorNumber or LiquorName are left out.
         var inventories = tanks.LeftJoin(orderdata, t => t.TankNumber, o => o.TankNumber, (t, o) => new
         {
             t.WhLocName,
@@ -180,8 +179,8 @@ public class OpcTankInventoryReportService : OpcReportHistoryBase<OpcTankInvento
             ProductionYear = o?.ProductionYear,
             StandardCapacity = o?.StandardCapacity
         })
-                               .WhereIF(input.LiquorNumber != null, r => r.LiquorNumber.Contains(input.LiquorNumber))
-                               .WhereIF(input.LiquorName != null, r => r.LiquorName.Contains(input.LiquorName))
+                               .WhereIF(input.LiquorNumber != null, r => r.LiquorNumber != null && r.LiquorNumber.Contains(input.LiquorNumber))
+                               .WhereIF(input.LiquorName != null, r => r.LiquorName != null && r.LiquorName.Contains(input.LiquorName))
                                .ToList();
 
         // No matching tanks returns an empty page that keeps the caller's Page and PageSize, with
@@ -216,10 +215,10 @@ public class OpcTankInventoryReportService : OpcReportHistoryBase<OpcTankInvento
         })
         .ToList();
 
-        // Total counts every grouped row, and items holds all rows, not just one page. A caller
-        // asking for page 2 of size 10 with 35 tanks gets all 35 rows and Total 35.
+        // Total counts every grouped row, and items holds only the requested page. A caller
+        // asking for page 2 of size 10 with 35 tanks gets rows 11 to 20 and Total 35.
         var totalCount = groupInventories.Count();
-        var items = groupInventories.Select(g =>
+        var items = groupInventories.Skip((input.Page - 1) * input.PageSize).Take(input.PageSize).Select(g =>
 {
 // QueryByTypes takes only a point type and no tank number, so every row gets the same live values
 // returned for that type.
@@ -246,7 +245,7 @@ return new OpcTankInventoryReportOutput
 };
 }).ToList();
 
-        // Items holds every grouped row, while Page and PageSize just echo the input.
+        // Items holds the requested page of grouped rows, while Page and PageSize echo the input.
         return new SqlSugarPagedList<OpcTankInventoryReportOutput>()
         {
             Items = items,

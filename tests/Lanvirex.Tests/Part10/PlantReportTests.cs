@@ -140,6 +140,15 @@ public class PlantReportTests : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task TankInventoryFiltersOnTheLiquorAndGivesTheRequestedPage()
+    {
+        var liquor = await Page("opcTankInventoryReport", new { page = 1, pageSize = 10, liquorName = "酱" }); // the tank with no order has no liquor
+        Assert.Equal(["QGT01-1"], liquor["items"].AsArray().Select(u => (string)u["tankNumber"]));
+        var second = await Page("opcTankInventoryReport", new { page = 2, pageSize = 1 });
+        Assert.Equal((2, 1), ((int)second["total"], second["items"].AsArray().Count));
+    }
+
+    [Fact]
     public async Task WeightReportsTakeTheLatestReadingOfTheTank()
     {
         var total = await Page("opcTotalWeightReport", new { page = 1, pageSize = 10 });
