@@ -199,7 +199,7 @@ public class OpcTankStockCountReportService : OpcReportHistoryBase<OpcTankStockC
                            .ToList();
 
         // Tanks without an order stay in the list with null liquor fields. A liquor filter then
-        // runs Contains on those null values.
+        // excludes those tanks.
         var inventories = tanks.LeftJoin(orderdata, t => t.TankNumber, o => o.TankNumber, (t, o) => new
         {
             t.WhLocName,
@@ -210,8 +210,8 @@ public class OpcTankStockCountReportService : OpcReportHistoryBase<OpcTankStockC
             ProductionYear = o?.ProductionYear,
             StandardCapacity = o?.StandardCapacity
         })
-                               .WhereIF(input.LiquorNumber != null, r => r.LiquorNumber.Contains(input.LiquorNumber))
-                               .WhereIF(input.LiquorName != null, r => r.LiquorName.Contains(input.LiquorName))
+                               .WhereIF(input.LiquorNumber != null, r => r.LiquorNumber != null && r.LiquorNumber.Contains(input.LiquorNumber))
+                               .WhereIF(input.LiquorName != null, r => r.LiquorName != null && r.LiquorName.Contains(input.LiquorName))
                                .ToList();
         // An empty match returns a zero-total page that keeps the caller's Page and PageSize.
         if (inventories == null || !inventories.Any())
@@ -251,7 +251,7 @@ public class OpcTankStockCountReportService : OpcReportHistoryBase<OpcTankStockC
         // 获取库存列表
         var totalCount = inventories.Count();
 
-        var items = inventories.Select(tank =>
+        var items = inventories.Skip((input.Page - 1) * input.PageSize).Take(input.PageSize).Select(tank =>
         {
             // These lookups take no tank number, so each row repeats the same live capacity,
             // level, alcohol-degree and temperature values.
@@ -289,7 +289,7 @@ public class OpcTankStockCountReportService : OpcReportHistoryBase<OpcTankStockC
             };
         }).ToList();
 
-        // Page and PageSize only echo the input; items is not sliced.
+        // Items holds only the requested page; Total is the count of all matches.
         return new SqlSugarPagedList<OpcTankStockCountReportOutput>()
         {
             Items = items,
