@@ -264,6 +264,8 @@ namespace Lanvirex.Application.Pda.Barcode.Wise
             // A request with no user id claim falls back to "0", so all such callers share one
             // settings slot.
             var userId = App.User.FindFirst(ClaimConst.UserId)?.Value ?? "0";
+            lock (TempDestHead)
+            {
             if (TempDestHead.ContainsKey(userId))
             {
                 if (TempDestHead[userId].ContainsKey("template"))
@@ -275,11 +277,14 @@ namespace Lanvirex.Application.Pda.Barcode.Wise
                     data.PcPrintName = TempDestHead[userId]["pcPrintName"];
                 }
             }
+            }
         }
         private void SaveSettings(long tranId)
         {
             var data = GetPdaData(tranId);
             var userId = App.User.FindFirst(ClaimConst.UserId)?.Value ?? "0";
+            lock (TempDestHead)
+            {
             if (!TempDestHead.ContainsKey(userId))
             {
                 TempDestHead.Add(userId, new Dictionary<string, string>());
@@ -288,6 +293,7 @@ namespace Lanvirex.Application.Pda.Barcode.Wise
             // choice is restored as well.
             TempDestHead[userId]["template"] = $"{data.TemplateId}";
             TempDestHead[userId]["pcPrintName"] = data.PcPrintName;
+            }
         }
         /// <summary>
         /// A scan becomes a search filter. It is kept in SearchBarcodeValue so later page changes
@@ -296,6 +302,7 @@ namespace Lanvirex.Application.Pda.Barcode.Wise
         public async override Task ScanBarcode(long tranId, string barcode)
         {
             var data = GetPdaData(tranId);
+            data.BarcodePage.Page = 1;
             var page = App.GetService<BarBarcodeService>(ServiceProvider).PageAsync(new BarBarcodeInput()
             {
                 Barcode = barcode,
@@ -430,7 +437,7 @@ namespace Lanvirex.Application.Pda.Barcode.Wise
                 }
                 else if (text[0] == "build")
                 {
-                    var propertyInfo = typeof(BarBarcode).GetProperty(text[1]);
+                    var propertyInfo = typeof(BarBarcode).GetProperty(text[1], System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
                     // Only BarBarcode properties that also appear as build cells in the schema may
                     // be set, so a client cannot write arbitrary properties by name. The names are
                     // matched ignoring case.
