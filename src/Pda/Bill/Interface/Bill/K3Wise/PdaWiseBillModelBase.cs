@@ -46,8 +46,8 @@ public abstract class PdaWiseBillModelBase : PdaBillModelBase
 
     /// <summary>
     /// Static and shared across every instance and request, keyed by tenant and user; entries are
-    /// never removed, so a changed ERP binding stays stale until restart. Dictionary is not
-    /// synchronized, so two first lookups for one key can race on Add.
+    /// never removed, so a changed ERP binding stays stale until restart. Access is guarded by a
+    /// lock on the dictionary itself.
     /// </summary>
     private static Dictionary<string, string> EmpIds = new();
     /// <summary>
@@ -73,6 +73,8 @@ public abstract class PdaWiseBillModelBase : PdaBillModelBase
             var sysUserEmpIdKey = $"{tenantId}|{sysUserId}";
             if (!string.IsNullOrEmpty($"{tenantId.Value}"))
             {
+                lock (EmpIds)
+                {
                 if (!EmpIds.ContainsKey(sysUserEmpIdKey))
                 {
                     var erpUser = "";
@@ -115,6 +117,7 @@ public abstract class PdaWiseBillModelBase : PdaBillModelBase
                 }
 
                 return EmpIds[sysUserEmpIdKey];
+                }
             }
 
             throw Oops.Bah(L.Text["没有绑定ERP职员信息"]);
@@ -217,11 +220,12 @@ public abstract class PdaWiseBillModelBase : PdaBillModelBase
 
                 if (submitRow["FSecQty__1"] == DBNull.Value)
                 {
-                    // Each continue skips the expiry-date step for this row too, not just the
-                    // quantity.
+                    // Each break skips only the quantity; the expiry-date step still runs.
+                    do
+                    {
                     if (!submitRow.Table.Columns.Contains("FAuxQty__1"))
                     {
-                        continue;
+                        break;
                     }
 
                     var auxQty = submitRow["FAuxQty__1"] == DBNull.Value
@@ -229,7 +233,7 @@ public abstract class PdaWiseBillModelBase : PdaBillModelBase
                         : Convert.ToDecimal(submitRow["FAuxQty__1"]);
                     if (auxQty == 0)
                     {
-                        continue;
+                        break;
                     }
 
                     var secCoefficient = materialIdRow["FSecCoefficient"] == DBNull.Value
@@ -237,12 +241,13 @@ public abstract class PdaWiseBillModelBase : PdaBillModelBase
                         : Convert.ToDecimal(materialIdRow["FSecCoefficient"]);
                     if (secCoefficient == 0)
                     {
-                        continue;
+                        break;
                     }
 
                     // Secondary quantity is the main quantity divided by the coefficient, e.g. 120
                     // / 12 = 10.
                     submitRow["FSecQty__1"] = auxQty / secCoefficient;
+                    } while (false);
                 }
 
                 if (submitRow["FPeriodDate__1"] == DBNull.Value ||
