@@ -79,6 +79,16 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task TheErpStockQueryFindsAMaterialByItsNumber()
+    {
+        _ = new PdaData(app);
+        K3CloudStore.Shared.Save("BD_MATERIAL", JObject.FromObject(new { Model = new { FMATERIALID = 5001, FNumber = "WL001", FName = "螺丝", FUseOrgId = 1 } }));
+        var tranId = (long)(await app.PostAsync("pdaModel/create?key=ProjPdaCloudInventoryQueryModel")).Result["tranId"];
+        var found = await app.PostAsync("pdaModel/lookupQuery", new { key = "ProjPdaCloudInventoryQueryModel", tranId, lookupKey = "sources.Material", lookupValue = "WL00" });
+        Assert.Equal(["WL001"], found.Result.AsArray().Select(r => (string)r["key"]));
+    }
+
+    [Fact]
     public async Task BarcodesAreBuiltForAMaterialPickedOnTheHandheld()
     {
         var d = new PdaData(app);

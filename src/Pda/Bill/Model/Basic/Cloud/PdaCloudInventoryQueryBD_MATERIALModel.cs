@@ -157,8 +157,8 @@ public class ProjPdaCloudInventoryQueryBD_MATERIALModel : PdaCloudBasicLookupMod
             Filters = new List<QueryFilter>
                 {
                     new QueryFilter("FUseOrgId", QueryType.Equals, orgId),
-                    new QueryFilter("FNumber", QueryType.Contains, keyword),
-                    new QueryFilter("FName", QueryType.Contains, keyword)
+                    new QueryFilter("FNumber", QueryType.Contains, keyword, "group1"),
+                    new QueryFilter("FName", QueryType.Contains, keyword, "group1")
                 },
             Orders = new List<QueryOrder>() { new QueryOrder("FNumber") }
         };
