@@ -2,6 +2,7 @@ using Admin.NET.Core;
 using Magicodes.ExporterAndImporter.Core.Extension;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Core.Entity;
+using SqlSugar;
 using System.Data;
 
 namespace Lanvirex.Application.Pda.Bill.Model.Basic.Local;
@@ -72,7 +73,7 @@ public class PdaLocalBdStockLocModel : PdaLocalBasicLookupModel<BdWhLoc>
         // WhAreaId_WhLocId
         var key = filter.Split("_");
         // The filter must contain an underscore, or reading the second part throws. An id that
-        // fails to parse stays 0. The bin condition also drops areas that have no bins.
+        // fails to parse stays 0. An empty bin id matches areas that have no bins.
         long.TryParse(key[0], out long whAreaId);
         long.TryParse(key[1], out long whLocId);
 
@@ -81,7 +82,7 @@ public class PdaLocalBdStockLocModel : PdaLocalBasicLookupModel<BdWhLoc>
 
         var query = Rep.Change<BdWhArea>().AsQueryable()
             .LeftJoin<BdWhLoc>((s, l) => s.Id == l.WhAreaId)
-            .Where((s, l) => s.Id == whAreaId && l.Id == whLocId);
+            .Where((s, l) => s.Id == whAreaId && SqlFunc.IsNull(l.Id, 0L) == whLocId);
 
         var data = repo.Queryable(query.Select((s, l) => new
         {
