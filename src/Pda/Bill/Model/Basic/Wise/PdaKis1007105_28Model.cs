@@ -45,9 +45,9 @@ namespace Lanvirex.Application.Pda.Bill.Model.Basic.Wise
             "t14.FName AS MaterialName",
             "t14.FModel AS MaterialSpec",
             "u1.FAuxQtyMust - u1.FAuxStockQty AS Qty",
-            "t7.FItemId AS UnitId",
-            "t7.FNumber AS UnitNumber",
-            "t7.FName AS UnitName"
+            "t17.FItemId AS UnitId",
+            "t17.FNumber AS UnitNumber",
+            "t17.FName AS UnitName"
         };
 
         protected override string Form => @"
@@ -146,7 +146,7 @@ PPBOM v1 INNER JOIN PPBOMEntry u1 ON   v1.FInterID = u1.FInterID  AND u1.FInterI
         public override DataTable QuerySourceHead(long tranId, string billNo)
         {
             billNo = billNo?.Replace("'", "''");
-            var whereSql = $"{GetHeadSqlString(tranId)} AND i1.FBillNo LIKE '%{billNo}%' OR v1.FBillNo LIKE '%{billNo}%'";
+            var whereSql = $"{GetHeadSqlString(tranId)} AND (i1.FBillNo LIKE '%{billNo}%' OR v1.FBillNo LIKE '%{billNo}%')";
             whereSql = $"SELECT * FROM ({whereSql}) nt WHERE SourceBillKey='{BillLink.SourceKey}' ORDER BY {OrderBy}";
             return ErpInterface.QueryData(whereSql);
         }
@@ -161,7 +161,7 @@ PPBOM v1 INNER JOIN PPBOMEntry u1 ON   v1.FInterID = u1.FInterID  AND u1.FInterI
         public override DataTable GetSourceHeadForBillNo(long tranId, string billNo)
         {
             billNo = billNo?.Replace("'", "''");
-            var filter = $"{GetHeadSqlString(tranId)} AND i1.FBillNo = '{billNo}' OR v1.FBillNo LIKE '%{billNo}%'";
+            var filter = $"{GetHeadSqlString(tranId)} AND (i1.FBillNo = '{billNo}' OR v1.FBillNo = '{billNo}')";
             filter = $"SELECT * FROM ({filter}) nt WHERE SourceBillKey='{BillLink.SourceKey}' ORDER BY {OrderBy}";
             return ErpInterface.QueryData(filter);
         }
