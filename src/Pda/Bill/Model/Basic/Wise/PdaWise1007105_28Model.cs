@@ -35,9 +35,9 @@ public class PdaWise1007105_28Model : PdaWiseSourceBillModel
         "t14.FName AS MaterialName",
         "t14.FModel AS MaterialSpec",
         "u1.FAuxQtyMust - u1.FAuxStockQty AS Qty",
-        "t7.FItemId AS UnitId",
-        "t7.FNumber AS UnitNumber",
-        "t7.FName AS UnitName"
+        "t17.FItemId AS UnitId",
+        "t17.FNumber AS UnitNumber",
+        "t17.FName AS UnitName"
     };
 
     protected override string Form { get; } = @"
@@ -137,7 +137,7 @@ PPBOM v1 INNER JOIN PPBOMEntry u1 ON   v1.FInterID = u1.FInterID  AND u1.FInterI
     
     public override DataTable QuerySourceHead(long tranId, string billNo)
     {
-        var sql = $"{GetHeadSqlString(tranId)} AND i1.FBillNo LIKE '%{billNo?.Replace("'", "''")}%' OR v1.FBillNo LIKE '%{billNo?.Replace("'", "''")}%'";
+        var sql = $"{GetHeadSqlString(tranId)} AND (i1.FBillNo LIKE '%{billNo?.Replace("'", "''")}%' OR v1.FBillNo LIKE '%{billNo?.Replace("'", "''")}%')";
         sql = $"SELECT * FROM ({sql}) nt WHERE SourceBillKey='{BillLink.SourceKey}' ORDER BY {OrderBy}";
         return ErpInterface.QueryData(sql);
     }
@@ -150,7 +150,7 @@ PPBOM v1 INNER JOIN PPBOMEntry u1 ON   v1.FInterID = u1.FInterID  AND u1.FInterI
 
     public override DataTable GetSourceHeadForBillNo(long tranId, string billNo)
     {
-        var sql = $"{GetHeadSqlString(tranId)} AND i1.FBillNo = '{billNo?.Replace("'", "''")}' OR v1.FBillNo LIKE '%{billNo?.Replace("'", "''")}%'";
+        var sql = $"{GetHeadSqlString(tranId)} AND (i1.FBillNo = '{billNo?.Replace("'", "''")}' OR v1.FBillNo = '{billNo?.Replace("'", "''")}')";
         sql = $"SELECT * FROM ({sql}) nt WHERE SourceBillKey='{BillLink.SourceKey}' ORDER BY {OrderBy}";
         return ErpInterface.QueryData(sql);
     }
