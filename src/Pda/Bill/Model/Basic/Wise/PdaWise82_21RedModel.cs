@@ -45,11 +45,11 @@ namespace Lanvirex.Application.Pda.Bill.Model.Basic.Wise
 
         public override PdaBillLink BillLink { get; } = new PdaBillLink()
         {
-            SourceKey = "83",
-            SourceTitle = L.Text["发货通知单"],
+            SourceKey = "82",
+            SourceTitle = L.Text["退货通知单"],
             DestKey = "21",
             DestTitle = L.Text["销售出库"],
-            Rob = 1
+            Rob = -1
         };
     }
 }
