@@ -56,6 +56,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             // Sends the scanned quantity, which the user may edit in the barcode list, rather than
             // the barcode's own quantity.
             newRow["[FENTITY].FMustQty"] = summaryInfo.ScanQty;
+            newRow["[FENTITY].FRealQty"] = summaryInfo.ScanQty;
             newRow["[FENTITY].FLot.FNumber"] = summaryInfo.Values.BatchNo;
             newRow["[FENTITY].FProduceDate"] = summaryInfo.Values.ProduceDate ?? (object)DBNull.Value;
             newRow["[FENTITY].FExpiryDate"] = summaryInfo.Values.ExpiryDate ?? (object)DBNull.Value;
@@ -85,6 +86,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
                 new DataColumn("[FENTITY].FStockId.FNumber"),
                 new DataColumn("[FENTITY].FStockLocId.{stockLoc}.FNumber"),
                 new DataColumn("[FENTITY].FMustQty",typeof(decimal)),
+                new DataColumn("[FENTITY].FRealQty",typeof(decimal)),
                 new DataColumn("[FENTITY].FLot.FNumber"),
                 new DataColumn("[FENTITY].FProduceDate",typeof(DateTime)),
                 new DataColumn("[FENTITY].FExpiryDate",typeof(DateTime)),
