@@ -43,8 +43,9 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             newRow["[FENTITY].FMaterialId.FNumber"] = summaryInfo.Values.MaterialNumber;
             newRow["[FENTITY].FStockId.FNumber"] = summaryInfo.Values.StockNumber;
             newRow["[FENTITY].FStockLocId.{stockLoc}.FNumber"] = summaryInfo.Values.StockLocId;
-            // The scanned total for the row is sent as the must quantity.
+            // The scanned total for the row is sent as the must quantity and the real quantity.
             newRow["[FENTITY].FMustQty"] = summaryInfo.ScanQty;
+            newRow["[FENTITY].FRealQty"] = summaryInfo.ScanQty;
             newRow["[FENTITY].FLot.FNumber"] = summaryInfo.Values.BatchNo;
             // A missing produce date or expiry date becomes DBNull, because these columns are
             // typed DateTime.
@@ -71,6 +72,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
                 new DataColumn("[FENTITY].FStockId.FNumber"),
                 new DataColumn("[FENTITY].FStockLocId.{stockLoc}.FNumber"),
                 new DataColumn("[FENTITY].FMustQty", typeof(decimal)),
+                new DataColumn("[FENTITY].FRealQty", typeof(decimal)),
                 new DataColumn("[FENTITY].FLot.FNumber"),
                 new DataColumn("[FENTITY].FProduceDate", typeof(DateTime)),
                 new DataColumn("[FENTITY].FExpiryDate", typeof(DateTime)),

@@ -107,9 +107,10 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
             // The column name keeps the "{stockLoc}" segment as written, and it must match the
             // name given in CreateSubmitTable exactly.
             newRow["[FENTITY].FStockLocId.{stockLoc}.FNumber"] = summaryInfo.Values.StockLocId;
-            // The scanned total goes into the must-receive quantity. For example, two barcodes of
-            // 5 and 3 on one summary row give 8.
+            // The scanned total goes into the must-receive and the real quantity. For example, two
+            // barcodes of 5 and 3 on one summary row give 8.
             newRow["[FENTITY].FMustQty"] = summaryInfo.ScanQty;
+            newRow["[FENTITY].FRealQty"] = summaryInfo.ScanQty;
             newRow["[FENTITY].FLot.FNumber"] = summaryInfo.Values.BatchNo;
             newRow["[FENTITY].FProduceDate"] = summaryInfo.Values.ProduceDate == null ? DBNull.Value : summaryInfo.Values.ProduceDate.Value;
             newRow["[FENTITY].FExpiryDate"] = summaryInfo.Values.ExpiryDate == null ? DBNull.Value : summaryInfo.Values.ExpiryDate.Value;
@@ -139,6 +140,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Cloud
                 new System.Data.DataColumn("[FENTITY].FStockId.FNumber"),
                 new System.Data.DataColumn("[FENTITY].FStockLocId.{stockLoc}.FNumber"),
                 new System.Data.DataColumn("[FENTITY].FMustQty", typeof(decimal)),
+                new System.Data.DataColumn("[FENTITY].FRealQty", typeof(decimal)),
                 new System.Data.DataColumn("[FENTITY].FLot.FNumber"),
                 new System.Data.DataColumn("[FENTITY].FProduceDate", typeof(DateTime)),
                 new System.Data.DataColumn("[FENTITY].FExpiryDate", typeof(DateTime)),
