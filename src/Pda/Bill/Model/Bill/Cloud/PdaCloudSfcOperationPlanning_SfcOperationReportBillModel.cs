@@ -115,7 +115,8 @@ public class PdaCloudSfcOperationPlanning_SfcOperationReportBillModel : PdaCloud
                 FormId = "SFC_OperationPlanning",
                 FieldKeys = new List<string>
                 {
-                    "FID AS FID"
+                    "FID AS FID",
+                    "FSubEntity_FDetailID AS FEntryId"
                 },
                 Filters = new List<QueryFilter>
                 {
@@ -133,9 +134,10 @@ public class PdaCloudSfcOperationPlanning_SfcOperationReportBillModel : PdaCloud
                 // ignored.
                 var firstDic = res.First();
                 barcode.SourceBillKey = "SFC_OperationPlanning";
-                // Only the bill id is replaced here; SourceBillEntryId still holds the
-                // production-order entry id. A null FID becomes an empty string.
+                // Both the bill id and the entry id are replaced with the plan's values. A null
+                // value becomes an empty string.
                 barcode.SourceBillId = firstDic["FID"]?.ToString() ?? "";
+                barcode.SourceBillEntryId = firstDic["FEntryId"]?.ToString() ?? "";
             }
         }
     }
