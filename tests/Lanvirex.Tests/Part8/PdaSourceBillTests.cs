@@ -126,6 +126,17 @@ public class PdaSourceBillTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task TheScannedQuantityIsWhatAnOperationReportPutsInStock()
+    {
+        const string key = "SFC_OperationReport_PRD_INSTOCK(SFC_OPTRPT2INSTOCK)";
+        var d = new PdaData(app);
+        var tranId = await PdaData.Open(app, key);
+        var entry = await SubmitFromSource(key, tranId, "9501", d.Barcode("5001", 12), "PRD_INSTOCK");
+        // The receipt line's real (received) quantity, not only its must quantity, is the 12 scanned.
+        Assert.Equal(12m, (decimal?)entry["FRealQty"]);
+    }
+
+    [Fact]
     public async Task TheCheckedPickTakesTheMaterialListWithItsOrder()
     {
         const string key = "ProjDcPdaCloudPrdPpbom_PrdPickMtrlBillModel";

@@ -34,8 +34,9 @@ public class PdaCloudSfcOperationReport_PrdInStockBillModel : PdaCloudBillModelB
         newRow["[FENTITY].FMaterialId.FNumber"] = summaryInfo.Values.MaterialNumber;
         newRow["[FENTITY].FStockId.FNumber"] = summaryInfo.Values.StockNumber;
         newRow["[FENTITY].FStockLocId.{stockLoc}.FNumber"] = summaryInfo.Values.StockLocId;
-        // Scanned quantity is sent as the must quantity of the receipt line.
+        // Scanned quantity is sent as both the must and the actual quantity of the receipt line.
         newRow["[FENTITY].FMustQty"] = summaryInfo.ScanQty;
+        newRow["[FENTITY].FRealQty"] = summaryInfo.ScanQty;
         newRow["[FENTITY].FLot.FNumber"] = summaryInfo.Values.BatchNo;
         // Production and expiry dates go out as DBNull when the barcode has none, matching the
         // nullable DateTime columns.
@@ -62,6 +63,7 @@ public class PdaCloudSfcOperationReport_PrdInStockBillModel : PdaCloudBillModelB
             new DataColumn("[FENTITY].FStockId.FNumber"),
             new DataColumn("[FENTITY].FStockLocId.{stockLoc}.FNumber"),
             new DataColumn("[FENTITY].FMustQty", typeof(decimal)),
+            new DataColumn("[FENTITY].FRealQty", typeof(decimal)),
             new DataColumn("[FENTITY].FLot.FNumber"),
             new DataColumn("[FENTITY].FProduceDate", typeof(DateTime)),
             new DataColumn("[FENTITY].FExpiryDate", typeof(DateTime)),
