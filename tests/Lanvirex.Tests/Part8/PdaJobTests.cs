@@ -61,6 +61,21 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task ATransferOutToAnotherOrganisationNeedsItsInOrganisation()
+    {
+        var d = new PdaData(app);
+        var tranId = await PdaData.Open(app, "STK_TRANSFEROUT");
+        await app.PostAsync("pda/fieldModify", new { tranId, fieldDataKey = "ScanHead.TransferBizType", value = "OverOrgTransfer" });
+        Assert.True((await PdaData.Scan(app, tranId, d.Barcode("5001", 8, null, "11", "CK01"))).Ok);
+        Assert.Contains("调入组织不能为空", (await app.PostAsync("pda/submit", new { tranId, key = "STK_TRANSFEROUT" })).Message);
+
+        await PdaData.Select(app, "STK_TRANSFEROUT", tranId, "ORG_Organizations", "2", "ScanHead.InOrgName");
+        var submit = await app.PostAsync("pda/submit", new { tranId, key = "STK_TRANSFEROUT" });
+        Assert.True(submit.Ok, submit.ToString());
+        Assert.Equal("200", (string)ErpBill("STK_TRANSFEROUT", submit)["FStockInOrgID"]["FNumber"]);
+    }
+
+    [Fact]
     public async Task LookupsAnswerFromTheErpForTheOrganisationAndFromTheStore()
     {
         var d = new PdaData(app);

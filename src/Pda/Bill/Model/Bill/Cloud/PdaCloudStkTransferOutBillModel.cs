@@ -66,10 +66,8 @@ public class PdaCloudStkTransferOutBillModel(IServiceProvider serviceProvider, K
         }
         else if (transferType == "OverOrgTransfer")
         {
-            // When the in-organization is empty it equals an empty out-organization only if both
-            // are empty. So an empty in-organization with a filled out-organization gets past this
-            // check and is sent as given.
-            if (inOrgNumber == orgNumber)
+            // An empty in-organization, or one equal to the out-organization, is rejected here.
+            if (string.IsNullOrWhiteSpace(inOrgNumber) || inOrgNumber == orgNumber)
             {
                 // 当跨组织调拨时，调入组织不能为空且需要与调出组织不同
                 throw Oops.Bah(L.Text["当跨组织调拨时，调入组织不能为空且需要与调出组织不同"]);
