@@ -126,7 +126,7 @@ public class PdaCloudSubPpbomBillModel : PdaCloudBillModelBase
                         throw Oops.Bah("该" + value + "箱中含有多个物料信息，请重新扫描");
                     }
 
-                    if (packageMaterials[0] != productMaterialId)
+                    if (packageMaterials.Count == 0 || packageMaterials[0] != productMaterialId)
                     {
                         throw Oops.Bah("扫描的SN号[" + value + "]与生产订单信息不匹配，请重新扫描");
                     }
@@ -372,10 +372,10 @@ public class PdaCloudSubPpbomBillModel : PdaCloudBillModelBase
                     // is the sum of the barcodes in the box. For example, three barcodes of qty 1
                     // give ProductQty = 3. Material and unit data come from the first barcode in
                     // the box.
-                    var package = dbTrans.Change<BarPackage>().AsQueryable().Where(b => b.PackageBarcode == barCode).First();
+                    var package = dbTrans.Change<BarPackage>().AsQueryable().Where(b => b.PackageBarcode == barCode && b.IsDelete == false && b.Status != (int)BarPackageStatus.已作废).First();
                     if (package != null)
                     {
-                        var packageContainBarcode = dbTrans.Change<BarBarcode>().AsQueryable().Where(b => b.ParentPackageId == package.Id).ToList();
+                        var packageContainBarcode = dbTrans.Change<BarBarcode>().AsQueryable().Where(b => b.ParentPackageId == package.Id && b.IsDelete == false && b.Status != BarcodeStatus.报废).ToList();
                         
                         barCodeId = package.Id;
                         barcodeInfo = packageContainBarcode.FirstOrDefault() ?? throw Oops.Bah("箱[" + barCode + "]中未找到条码信息");
