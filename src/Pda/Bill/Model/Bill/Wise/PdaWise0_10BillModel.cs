@@ -96,7 +96,7 @@ public class PdaWise0_10BillModel : PdaWiseBillModelBase
                 Lookup = new PdaLookup
                 {
                     LookupKey = "t_Department",
-                    LookupDataKey = "ScanHead.FDeptName",
+                    LookupDataKey = "ScanHead.DepartmentName",
                     LookupMappings = new List<PdaLookupMapping>
                     {
                         new("DepartmentId", "FItemId"),

@@ -115,7 +115,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
 			public List<PdaColumn> DestHead => [
 					new(){ Fieldname="date",Caption=L.Text["日期"],Type = "date",Readonly=false,IsShow=true,Lookup=null,FieldDataKey="ScanHead.Date"},
 					new (){ Fieldname="supplierName", Caption =L.Text["客户"],Type="lookup",Readonly=false,IsShow=true,Lookup=new(){LookupKey="t_Organization",LookupDataKey="ScanHead.SupplierName",LookupMappings=[new("SupplierId","FItemId"), new("SupplierNumber","FNumber"),new("SupplierName","FName")]}},
-					new (){ Fieldname="departmentName", Caption =L.Text["部门"],Type="lookup",Readonly=false,IsShow=true,Lookup=new(){LookupKey="t_Department",LookupDataKey="ScanHead.FDeptName",LookupMappings=[new("DepartmentId","FItemId"), new("DepartmentNumber","FNumber"),new("DepartmentName","FName")]}},
+					new (){ Fieldname="departmentName", Caption =L.Text["部门"],Type="lookup",Readonly=false,IsShow=true,Lookup=new(){LookupKey="t_Department",LookupDataKey="ScanHead.DepartmentName",LookupMappings=[new("DepartmentId","FItemId"), new("DepartmentNumber","FNumber"),new("DepartmentName","FName")]}},
 				];
 			public List<PdaColumn> Barcode => [
 					new (){Fieldname="id",Caption=L.Text[ "条形码内码" ],Type="string",Readonly=true,IsShow=false,Lookup=null},
