@@ -49,7 +49,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
 			newRow["FUnitId__1"] = summaryInfo.Values.UnitId;
 			newRow["Fauxqty__1"] = summaryInfo.ScanQty;
 			newRow["FDCSPID__1"] = summaryInfo.Values.StockLocId;
-			newRow["FDCStockID__1"] = summaryInfo.Values.StockId;
+			newRow["FSCStockID__1"] = summaryInfo.Values.StockId;
 			newRow["FBatchNo__1"] = summaryInfo.Values.BatchNo;
 			// A missing production date goes in as DBNull, since a null cannot be stored in a
 			// DataRow cell.
@@ -86,7 +86,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
 					"FItemId__1",
 					"FUnitId__1",
 					"Fauxqty__1",
-					"FDCStockID__1",
+					"FSCStockID__1",
 					"FDCSPID__1",
 					"FBatchNo__1",
 					"FKFDate__1",

@@ -25,8 +25,8 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
         public override string Key => "1007105_28";
 
         /// <summary>
-        /// Issue row: the barcode's warehouse and location go into the DC columns, as in the
-        /// receipt model, plus links back to the outsourcing order line.
+        /// Issue row: the barcode's warehouse goes into the SC (issue) column and its location
+        /// into FDCSPID, as in the other issue bills, plus links back to the outsourcing order line.
         /// </summary>
         public override void SetSubmitRowValue(PdaBillData billData, DataRow newRow, PdaScanHead scanHead, PdaSummaryInfo summaryInfo)
         {
@@ -38,7 +38,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
             newRow["FUnitId__1"] = summaryInfo.Values.UnitId;
             newRow["Fauxqty__1"] = summaryInfo.ScanQty;
             newRow["FDCSPID__1"] = summaryInfo.Values.StockLocId;
-            newRow["FDCStockID__1"] = summaryInfo.Values.StockId;
+            newRow["FSCStockID__1"] = summaryInfo.Values.StockId;
             newRow["FBatchNo__1"] = summaryInfo.Values.BatchNo;
             // DataRow needs DBNull rather than null for an absent production date.
             newRow["FKFDate__1"] = summaryInfo.Values.ProduceDate == null ? DBNull.Value : summaryInfo.Values.ProduceDate.Value;
@@ -87,7 +87,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Bill.Wise
                     "FItemId__1",
                     "FUnitId__1",
                     "Fauxqty__1",
-                    "FDCStockID__1",
+                    "FSCStockID__1",
                     "FDCSPID__1",
                     "FBatchNo__1",
                     "FKFDate__1",

@@ -60,7 +60,7 @@ public class PdaWise28_28RedBillModel : PdaWiseBillModelBase
         // issue, matching Rob = -1 in BillLink. FQty__1 below is negated the same way.
         newRow["Fauxqty__1"] = -summaryInfo.ScanQty;
         newRow["FDCSPID__1"] = summaryInfo.Values.StockLocId;
-        newRow["FDCStockID__1"] = summaryInfo.Values.StockId;
+        newRow["FSCStockID__1"] = summaryInfo.Values.StockId;
         newRow["FBatchNo__1"] = summaryInfo.Values.BatchNo;
         newRow["FKFDate__1"] = (object)summaryInfo.Values.ProduceDate ?? DBNull.Value;
         newRow["FKFPeriod__1"] = summaryInfo.Values.ExpPeriod;
@@ -109,7 +109,7 @@ public class PdaWise28_28RedBillModel : PdaWiseBillModelBase
                 // 单头
                 "FFManagerID__0", "FSManagerID__0", "FDate__0",
                 // 单体
-                "FItemId__1", "FUnitId__1", "Fauxqty__1", "FDCStockID__1", "FDCSPID__1", "FBatchNo__1", "FKFDate__1", "FKFPeriod__1",
+                "FItemId__1", "FUnitId__1", "Fauxqty__1", "FSCStockID__1", "FDCSPID__1", "FBatchNo__1", "FKFDate__1", "FKFPeriod__1",
                 "FPurposeID__0", "FSupplyID__0", "FQty__1",
                 // 条码出库特用字段
                 "FFatherProductID__1", "FICMOInterId__1", "FPPBOMEntryId__1",
