@@ -258,10 +258,10 @@ public class PdaWise83_41BillModel : PdaWiseBillModelBase
         // the dcStock lookup.
         newRow["FDCSPID__1"] = summaryInfo.Values.DcStockLocId;
         newRow["FDCStockID__1"] = summaryInfo.Values.DcStockId;
-        // Outgoing warehouse and location come from the first barcode's own data, not the
-        // summarised values, so the first barcode decides them for the whole row.
-        newRow["FSCSPID__1"] = summaryInfo.PdaBarcodes[0].Barcode.StockLocId;
-        newRow["FSCStockID__1"] = summaryInfo.PdaBarcodes[0].Barcode.StockId;
+        // Outgoing warehouse and location come from the summarised values, which the user may
+        // change through the stock lookup.
+        newRow["FSCSPID__1"] = summaryInfo.Values.StockLocId;
+        newRow["FSCStockID__1"] = summaryInfo.Values.StockId;
         newRow["FBatchNo__1"] = summaryInfo.Values.BatchNo;
         newRow["FKFDate__1"] = summaryInfo.Values.ProduceDate ?? (object)DBNull.Value;
         newRow["FKFPeriod__1"] = summaryInfo.Values.ExpPeriod;
