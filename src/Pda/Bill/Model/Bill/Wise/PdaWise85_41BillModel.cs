@@ -65,12 +65,12 @@ public class PdaWise85_41BillModel : PdaWiseBillModelBase
         newRow["FItemId__1"] = summaryInfo.Values.MaterialId;
         newRow["FUnitId__1"] = summaryInfo.Values.UnitId;
         newRow["Fauxqty__1"] = summaryInfo.ScanQty;
-        // The FDC pair takes the summary values that the stockName lookup fills. The FSC pair
-        // comes from the first barcode's own warehouse and location.
-        newRow["FDCSPID__1"] = summaryInfo.Values.StockLocId;
-        newRow["FDCStockID__1"] = summaryInfo.Values.StockId;
-        newRow["FSCSPID__1"] = summaryInfo.PdaBarcodes[0].Barcode.StockLocId;
-        newRow["FSCStockID__1"] = summaryInfo.PdaBarcodes[0].Barcode.StockId;
+        // The FDC pair takes the summary values that the dcStockName lookup fills, the FSC pair
+        // those that the stockName lookup fills.
+        newRow["FDCSPID__1"] = summaryInfo.Values.DcStockLocId;
+        newRow["FDCStockID__1"] = summaryInfo.Values.DcStockId;
+        newRow["FSCSPID__1"] = summaryInfo.Values.StockLocId;
+        newRow["FSCStockID__1"] = summaryInfo.Values.StockId;
         // The source id is read by name from the summary values, not from SourceBillId as in the
         // other models.
         newRow["FSourceInterId__1"] = summaryInfo.Values["FICMOInterId"];
