@@ -105,9 +105,12 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkInNotice_StkReceive
             var validScanDetails = new List<PdaLocalBillSourceDetail>();
             foreach (var item in scanDetails)
             {
-                // A line with no notice entry id gives Convert.ToInt64(""), which throws
-                // FormatException instead of skipping the line.
-                var entry = stkInNoticeEntrys.FirstOrDefault(r => r.EntryId == Convert.ToInt64(item["NoticeSrcBillEntryId"]?.ToString() ?? ""));
+                // A line with no notice entry id is skipped, since no notice entry matches it.
+                if (!long.TryParse(item["NoticeSrcBillEntryId"]?.ToString(), out var noticeEntryId))
+                {
+                    continue;
+                }
+                var entry = stkInNoticeEntrys.FirstOrDefault(r => r.EntryId == noticeEntryId);
                 if (entry != null)
                 {
                     // Remaining quantity = qualified minus already stocked in. E.g. 100 qualified
