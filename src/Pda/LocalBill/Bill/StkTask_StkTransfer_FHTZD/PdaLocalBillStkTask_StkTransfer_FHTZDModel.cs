@@ -166,17 +166,17 @@ public class PdaLocalBillStkTask_StkTransfer_FHTZDModel : PdaLocalBillStkTask_St
         }
 
         // When the scanned barcode has an area, the head's source is overwritten with it. Later
-        // barcodes without an area then use this location. This step reads WhArea and WhLoc, so
-        // they must be loaded whenever WhAreaId is set.
+        // barcodes without an area then use this location. This step reads WhArea, so it must be
+        // loaded whenever WhAreaId is set; a missing WhLoc leaves the location empty.
         if (!IsEmptyValue(pdaLocalBillBarcode.Barcode.WhAreaId))
         {
             pdaData.ScanHead["SrcWhAreaId"] = pdaLocalBillBarcode.Barcode.WhAreaId;
             pdaData.ScanHead["SrcWhAreaNumber"] = pdaLocalBillBarcode.Barcode.WhArea.Number;
             pdaData.ScanHead["SrcWhAreaName"] = pdaLocalBillBarcode.Barcode.WhArea.Name;
             pdaData.ScanHead["SrcWhLocId"] = pdaLocalBillBarcode.Barcode.WhLocId;
-            pdaData.ScanHead["SrcWhLocNumber"] = pdaLocalBillBarcode.Barcode.WhLoc.Number;
-            pdaData.ScanHead["SrcWhLocName"] = pdaLocalBillBarcode.Barcode.WhLoc.Name;
-            pdaData.ScanHead["SrcWhAreaLoc"] = $"{pdaLocalBillBarcode.Barcode.WhArea.Name}[{pdaLocalBillBarcode.Barcode.WhLoc.Name}]";
+            pdaData.ScanHead["SrcWhLocNumber"] = pdaLocalBillBarcode.Barcode.WhLoc?.Number;
+            pdaData.ScanHead["SrcWhLocName"] = pdaLocalBillBarcode.Barcode.WhLoc?.Name;
+            pdaData.ScanHead["SrcWhAreaLoc"] = $"{pdaLocalBillBarcode.Barcode.WhArea.Name}[{pdaLocalBillBarcode.Barcode.WhLoc?.Name}]";
         }
 
         // Every barcode already under the same detail is restamped with the current head
