@@ -177,11 +177,11 @@ public class PdaLocalBillStkTask_StkTransfer_JSFHTZDModel: PdaLocalBillStkTask_S
             pdaData.ScanHead["SrcWhAreaName"] = mainBarcode.Barcode.WhArea.Name;
 
             pdaData.ScanHead["SrcWhLocId"] = mainBarcode.Barcode.WhLocId;
-            pdaData.ScanHead["SrcWhLocNumber"] = mainBarcode.Barcode.WhLoc.Number;
-            pdaData.ScanHead["SrcWhLocName"] = mainBarcode.Barcode.WhLoc.Name;
+            pdaData.ScanHead["SrcWhLocNumber"] = mainBarcode.Barcode.WhLoc?.Number;
+            pdaData.ScanHead["SrcWhLocName"] = mainBarcode.Barcode.WhLoc?.Name;
             // This string is built as "area name[location name]", e.g. "A1[03]". It is the same
             // display value that the source lookup in DestHead writes to SrcWhAreaLoc.
-            pdaData.ScanHead["SrcWhAreaLoc"] = mainBarcode.Barcode.WhArea.Name + "[" + mainBarcode.Barcode.WhLoc.Name + "]";
+            pdaData.ScanHead["SrcWhAreaLoc"] = mainBarcode.Barcode.WhArea.Name + "[" + mainBarcode.Barcode.WhLoc?.Name + "]";
         }
         // Each copied value is written as a string and falls back to "" when the scan head entry
         // is null. An unset destination therefore becomes an empty string, not null.
