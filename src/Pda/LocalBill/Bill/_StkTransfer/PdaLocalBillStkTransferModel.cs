@@ -291,10 +291,8 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkTransfer
             var scanEntryBarcode = localBillData.BarcodeList.First(r =>
                 r.DetailId == pdaBarcode.DetailId
             );
-            // Every include-barcode that shares the new barcode's DetailId gets the header's
-            // current target area and location. Earlier scans on the same detail are stamped again
-            // as well. Changing the target mid-bill therefore moves all barcodes of that detail,
-            // not only the latest one.
+            // DetailId is the scanned barcode's own id, so only its include-barcodes get the
+            // header's current target area and location. Earlier scans keep their own target.
             List<PdaLocalBillBarcode> allCalcBarcodes =
                 new List<PdaLocalBillBarcode>();
             foreach (var item in localBillData.DetailIncludeBarcodes)
