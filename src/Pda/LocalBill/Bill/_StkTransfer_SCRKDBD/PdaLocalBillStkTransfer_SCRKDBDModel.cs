@@ -209,18 +209,18 @@ public class PdaLocalBillStkTransfer_SCRKDBDModel : PdaLocalBillStkTransferModel
         }
 
         // When the matched barcode carries an area, it overwrites the header source, so later
-        // scans without an area inherit this location. This reads WhArea and WhLoc with no null
-        // check, so both must be loaded whenever WhAreaId is set. Otherwise the header source
-        // chosen by lookup is kept.
+        // scans without an area inherit this location. This reads WhArea with no null check, so
+        // it must be loaded whenever WhAreaId is set; a missing WhLoc leaves the location empty.
+        // Otherwise the header source chosen by lookup is kept.
         if (!IsEmptyValue(matchingPdaBarcode.Barcode.WhAreaId))
         {
             data.ScanHead["SrcWhAreaId"] = matchingPdaBarcode.Barcode.WhAreaId;
             data.ScanHead["SrcWhAreaNumber"] = matchingPdaBarcode.Barcode.WhArea.Number;
             data.ScanHead["SrcWhAreaName"] = matchingPdaBarcode.Barcode.WhArea.Name;
             data.ScanHead["SrcWhLocId"] = matchingPdaBarcode.Barcode.WhLocId;
-            data.ScanHead["SrcWhLocNumber"] = matchingPdaBarcode.Barcode.WhLoc.Number;
-            data.ScanHead["SrcWhLocName"] = matchingPdaBarcode.Barcode.WhLoc.Name;
-            data.ScanHead["SrcWhAreaLoc"] = $"{matchingPdaBarcode.Barcode.WhArea.Name}[{matchingPdaBarcode.Barcode.WhLoc.Name}]";
+            data.ScanHead["SrcWhLocNumber"] = matchingPdaBarcode.Barcode.WhLoc?.Number;
+            data.ScanHead["SrcWhLocName"] = matchingPdaBarcode.Barcode.WhLoc?.Name;
+            data.ScanHead["SrcWhAreaLoc"] = $"{matchingPdaBarcode.Barcode.WhArea.Name}[{matchingPdaBarcode.Barcode.WhLoc?.Name}]";
         }
 
         // Every barcode already on the same detail is restamped with the current header source and
@@ -398,8 +398,8 @@ public class PdaLocalBillStkTransfer_SCRKDBDModel : PdaLocalBillStkTransferModel
 
             new() { Fieldname="whAreaName",Caption=L.Text["调出库区名称"],Type="string",Readonly=true,IsShow=true,Lookup=null},
             new() { Fieldname="whLocName",Caption=L.Text["调出仓位名称"],Type="string",Readonly=true,IsShow=true,Lookup=null },
-            new() { Fieldname="srcWhAreaName",Caption=L.Text["调入库区名称"],Type="string",Readonly=true,IsShow=true,Lookup=null },
-            new() { Fieldname="srcWhLocName",Caption=L.Text["调入仓位名称"],Type="string",Readonly=true,IsShow=true,Lookup=null },
+            new() { Fieldname="destWhAreaName",Caption=L.Text["调入库区名称"],Type="string",Readonly=true,IsShow=true,Lookup=null },
+            new() { Fieldname="destWhLocName",Caption=L.Text["调入仓位名称"],Type="string",Readonly=true,IsShow=true,Lookup=null },
 
             new() { Fieldname="scanQty",Caption=L.Text["数量"],Type="number",Readonly=false,IsShow=true,Lookup=null,FieldDataKey="ScanQty" },
             new() { Fieldname="qty",Caption=L.Text["条码数量"],Type="number",Readonly=true,IsShow=true,Lookup=null }
