@@ -134,13 +134,15 @@ public class PdaReturnLineSideModel : ProjPdaLocalBillModel<ProjDelivery, ProjDe
 
         // One id ties the scan detail to its BarcodeList entry; both must share it so later edits
         // or removals of a line find its label.
+        if (pdaData2.BarcodeList.Any(b => b.Barcode?.Id == _barcode.Id))
+            throw Oops.Bah(L.Text["条码[{0}]已扫描"], barcode);
         var detailId = YitIdHelper.NextId().ToString();
         pdaData2.ScanDetails.Add(
             new PdaLocalBillScanDetail()
             {
                 DetailId = detailId,
-                MaterialNumber = _barcode.Barcode,
-                MaterialName = mat.Number,
+                MaterialNumber = mat.Number,
+                MaterialName = _barcode.Barcode,
                 MaterialId = mat.Id.ToString(),
                 BatchNo = _barcode.BatchNo,
                 Qty = _barcode.Qty,
