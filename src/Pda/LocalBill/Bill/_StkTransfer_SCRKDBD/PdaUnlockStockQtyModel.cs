@@ -312,18 +312,17 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill._StkTransfer_SCRKDBD
                 {
                     foreach (var taskEntry in taskEntrys)
                     {
-                        returndata = await App.GetRequiredService<StkTaskService>().ManualClose(new ProjEntryIdsInput()
+                        returndata.AddRange(await App.GetRequiredService<StkTaskService>().ManualClose(new ProjEntryIdsInput()
                         {
                             EntryIds = new List<long>() { taskEntry.EntryId },
                             stkInvLockLogType = StkInvLockLogType.手工解除
-                        });
+                        }));
                     }
                 }
             }
 
-            // Only the results of the last ManualClose call are kept, so earlier failures are not
-            // reported; when nothing was closed the list is empty and the outcome counts as
-            // success.
+            // The results of every ManualClose call are gathered, so any failure is reported; when
+            // nothing was closed the list is empty and the outcome counts as success.
             var isSuccess = returndata.All(x => x.IsSuccess);
             var resultMessage = returndata.FirstOrDefault(f => !f.IsSuccess)?.Message;
             var result = new PdaExtrasRestfulResult<string>
