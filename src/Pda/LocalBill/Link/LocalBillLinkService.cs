@@ -37,7 +37,7 @@ public class LocalBillLinkService
             var interfaceType = typeof(ILocalBillLinkParam);
             var localBillLinkParams = Assembly.GetExecutingAssembly().GetTypes().Where(t => t.IsClass && interfaceType.IsAssignableFrom(t))
                 .ToList();
-            LinkTypes = new Dictionary<string, Type>();
+            var linkTypes = new Dictionary<string, Type>();
             foreach (var item in localBillLinkParams)
             {
                 if (item.IsAbstract) continue;
@@ -47,9 +47,10 @@ public class LocalBillLinkService
                 if (Activator.CreateInstance(item) is ILocalBillLinkParam type)
                 {
                     // Dictionary.Add throws if two parameter types share a Key.
-                    LinkTypes.Add(type.Key, item);
+                    linkTypes.Add(type.Key, item);
                 }
             }
+            LinkTypes = linkTypes;
         }
 
         // An unknown key stops here with a localized friendly exception.
