@@ -231,6 +231,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
             listLogScanDetails.Add(new(r, pdaBarcode, addQty));
         }
 
+        if (qty <= 0)
         listScanDetails.ForEach(r =>
         {
             var add = matchingDetails.FirstOrDefault(n => n.DetailId == r.DetailId);
@@ -289,7 +290,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                     if (qty > remainingQty)
                     {
                         addQty = remainingQty;
-                        d.ScanQty = d.Qty + remainingQty;
+                        d.ScanQty += remainingQty;
                         qty -= remainingQty;
                     }
                     else
