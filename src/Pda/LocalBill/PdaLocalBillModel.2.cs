@@ -128,7 +128,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                 if (field.IsEmptyNoMatch)
                 {
                     var v = PdaLocalBillHelper.GetValue(pdaBarcode.CalcBarcode, field.FieldName)?.ToString() ?? "";
-                    var sv = r[field.FieldName]?.ToString() ?? "";
+                    var sv = r[field.ScanFieldName]?.ToString() ?? "";
                     if (string.IsNullOrEmpty(sv) && !string.IsNullOrEmpty(v))
                     {
                         emptyCount++;

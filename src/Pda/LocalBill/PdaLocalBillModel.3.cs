@@ -142,7 +142,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
             {
                 if (!col.IsEmptyNoMatch) continue;
                 var barValue = PdaLocalBillHelper.GetValue(pdaBarcode.CalcBarcode, col.FieldName)?.ToString() ?? "";
-                var detailValue = r[col.FieldName]?.ToString() ?? "";
+                var detailValue = r[col.ScanFieldName]?.ToString() ?? "";
                 if (string.IsNullOrEmpty(detailValue) || string.IsNullOrEmpty(barValue))
                 {
                     numOef++;
@@ -291,7 +291,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                 leftCalcQty = decimal.Zero;
             }
 
-            pdaBarcode.CalcBarcode.ScanQty = modifyQty ?? inPutPdaBarcode.Barcode.Qty - leftCalcQty;
+            pdaBarcode.CalcBarcode.ScanQty = (modifyQty ?? inPutPdaBarcode.Barcode.Qty) - leftCalcQty;
             info.Usable = true;
         }
         catch (Exception ex)
