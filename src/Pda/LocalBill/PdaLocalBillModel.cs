@@ -497,13 +497,15 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
                     {
                         var headDics = new List<PdaLocalBillSourceHead>() { billInfo.Item1 };
 
-                        // Called in estimate mode, so the looked-up source is not stored on the
-                        // bill data; only the returned scan lines are added to the detail list
-                        // below.
+                        // Called in estimate mode, so the looked-up source is not stored by the
+                        // call itself; the returned source and scan lines are added to the bill
+                        // data below.
                         var reacquireSourceInfo = SetSourceInfo(tranId, headDics, billInfo.Item2, pdaBarcode.Barcode, true);
                         if (reacquireSourceInfo.Item4 != null)
                         {
                             scanDetails.AddRange(reacquireSourceInfo.Item4);
+                            billData.SourceHeads.AddRange(reacquireSourceInfo.Item1);
+                            billData.SourceDetails.AddRange(reacquireSourceInfo.Item2);
                         }
                     }
                 }
