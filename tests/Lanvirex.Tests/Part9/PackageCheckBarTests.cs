@@ -34,4 +34,23 @@ public class PackageCheckBarTests(AppFactory app) : IClassFixture<AppFactory>
         // the box's own quantity (pcs) stays through the bind
         Assert.Equal(5000m, pda.Db.Queryable<BarPackage>().First(r => r.Id == box.Id).Qty);
     }
+
+    [Fact]
+    public async Task BarcodeThatLeftStockAfterItsScanIsNotBound()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), $"lanvirex-k3-{Guid.NewGuid():N}");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), """{"Rows":[{"FMaterialId":5001,"FNumber":"WL001","F_asdf_Combo":"0"}]}""");
+        K3CloudStore.DataFolder = folder;
+        var pda = new Pda9(app, "PackageCheckBar");
+        var box = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BOX"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 2000 });
+        var b = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 2, IsInStock = true });
+        await pda.Open();
+        await pda.Scan(box.PackageBarcode);
+        Assert.True((await pda.Scan(b.Barcode)).Ok);
+        pda.Db.Updateable<BarBarcode>().SetColumns(r => new BarBarcode { IsInStock = false }).Where(r => r.Id == b.Id).ExecuteCommand();
+
+        Assert.Contains("不在库", (await pda.Submit()).Message);
+        Assert.Equal(0, pda.Db.Queryable<BarBarcode>().Count(r => r.ParentPackageId == box.Id));
+    }
 }

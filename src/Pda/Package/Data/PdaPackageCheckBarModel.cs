@@ -123,7 +123,10 @@ public class PdaPackageCheckBarModel: PdaPackageModel
         
         // Stock is checked again on submit because a barcode can leave stock between its scan and
         // the submit.
-        pdaPackageData.Barcodes.ForEach((r) =>
+        var barcodeRep = App.GetService<SqlSugarRepository<BarBarcode>>(ServiceProvider);
+        var barcodeIds = pdaPackageData.Barcodes.Select(r => r.Id).ToList();
+        var dbBarcodes = await barcodeRep.GetListAsync(r => barcodeIds.Contains(r.Id));
+        dbBarcodes.ForEach((r) =>
         {
             if (!r.IsInStock)
             {
