@@ -116,22 +116,22 @@ namespace Lanvirex.Application.Pda.PackageAlnedor
             // 生成规则选项初始化
             var rules = BarcodeRep.Change<SysCodeRule>().GetList(u => u.EntityName == "BarPackage" && u.IsForbid == false);
             var codeRuleCell = schema.BillCells.Find(r => r.Fieldname == "codeRule");
-            codeRuleCell.Options.Clear();
+            var codeRuleOptions = new Dictionary<string, string>();
             rules.ForEach(r =>
             {
-                codeRuleCell.Options.Add(r.Id.ToString() ?? "", r.Name);
+                codeRuleOptions.Add(r.Id.ToString() ?? "", r.Name);
             });
-            data.SchemaOptions[codeRuleCell.Fieldname] = codeRuleCell.Options;
+            data.SchemaOptions[codeRuleCell.Fieldname] = codeRuleOptions;
 
             // 模板选项初始化
             var templates = BarcodeRep.Change<SysReportTemplate>().GetList(u => u.FuncKey == "/proj/ProjAlnedorBarPackage/一码到底/一码到底");
             var templateCell = schema.BillCells.Find(r => r.Fieldname == "template");
-            templateCell.Options.Clear();
+            var templateOptions = new Dictionary<string, string>();
             templates.ForEach(r =>
             {
-                templateCell.Options.Add(r.Id.ToString() ?? "", r.Name);
+                templateOptions.Add(r.Id.ToString() ?? "", r.Name);
             });
-            data.SchemaOptions[templateCell.Fieldname] = templateCell.Options;
+            data.SchemaOptions[templateCell.Fieldname] = templateOptions;
 
             data.IsNew = true;
             // 初始化数据
