@@ -207,8 +207,7 @@ namespace Lanvirex.Application.Pda.PalletEx
 
                 pdaData.Package = package;
 
-                // A pallet that has a parent is rejected if anything not yet submitted is already
-                // bound under it.
+                // A pallet that has a parent is rejected if that parent is not yet submitted.
                 if (package.ParentPackageId > 0)
                 {
                     await QueryExistPackage(package);
@@ -312,10 +311,9 @@ namespace Lanvirex.Application.Pda.PalletEx
                     var package = PackageRep.GetFirst(r => r.PackageBarcode == barcode && r.Status != PackageStatus.Submit && !r.IsDelete && r.ParentPackageId == pdaData.Package.Id);
                     if (package == null) { throw Oops.Bah("扫描的箱码不存在托内: " + barcode); }
 
-                    // This sums the barcodes directly under the pallet, not under the scanned
-                    // carton. The totals are added to the running counters on every scan, so they
-                    // grow with each removal scan.
-                    var packageIds = await BarcodeRep.AsQueryable().Where(u => !u.IsDelete && u.Status == BarcodeStatus.Init && pdaData.Package.Id == u.ParentPackageId).Select(u => new { u.Id, u.Qty }).ToListAsync();
+                    // This sums the barcodes directly under the scanned carton and adds the
+                    // totals to the running counters.
+                    var packageIds = await BarcodeRep.AsQueryable().Where(u => !u.IsDelete && u.Status == BarcodeStatus.Init && package.Id == u.ParentPackageId).Select(u => new { u.Id, u.Qty }).ToListAsync();
 
                     pdaData.BarcodeCountQty += packageIds.Sum(p => p.Qty);
                     pdaData.BarcodeCount += packageIds.Count;
@@ -327,12 +325,12 @@ namespace Lanvirex.Application.Pda.PalletEx
         }
 
         /// <summary>
-        /// This throws if the package already has an active child, meaning it is already in use as
-        /// a container.
+        /// This throws if the package's parent is still active, meaning it is already bound to
+        /// another container.
         /// </summary>
         private async Task QueryExistPackage(BarPackage package)
         {
-            var existPackage = await PackageRep.GetFirstAsync(r => r.ParentPackageId == package.Id && r.Status != PackageStatus.Submit && !r.IsDelete);
+            var existPackage = await PackageRep.GetFirstAsync(r => r.Id == package.ParentPackageId && r.Status != PackageStatus.Submit && !r.IsDelete);
             if (existPackage != null) { throw Oops.Bah("箱码已经被装拖到: " + existPackage.PackageBarcode); }
         }
 

@@ -52,4 +52,19 @@ public class PalletTests(AppFactory app) : IClassFixture<AppFactory>
         }
         Assert.Equal(0L, pda.Db.Queryable<BarPackage>().First(r => r.Id == carton.Id).ParentPackageId);
     }
+
+    [Fact]
+    public async Task PalletExRefusesACartonOnAnotherPallet()
+    {
+        var pda = new Pda9(app, "PalletEx");
+        var first = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1000 });
+        var second = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1000 });
+        var carton = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BX"), ParentPackageId = first.Id, MaterialNumber = "PM1", Qty = 1 });
+        pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialNumber = "PM1", Qty = 1, ParentPackageId = carton.Id, Status = BarcodeStatus.Init });
+        await pda.Open();
+        await pda.Field("Status", "1");
+        await pda.Scan(second.PackageBarcode);
+
+        Assert.Contains($"箱码已经被装拖到: {first.PackageBarcode}", (await pda.Scan(carton.PackageBarcode)).Message);
+    }
 }
