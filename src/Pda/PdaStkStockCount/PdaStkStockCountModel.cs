@@ -935,7 +935,6 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
                 .FirstAsync(x => x.Id == SqlFunc.ToInt64(printInfo.BarcodeId));
             var pdaData = GetPdaData(tranId);
 
-            bdBar.Qty = printInfo.Fqty;
 
             BarBarcode? barBarcode = await Rep.Change<BarBarcode>().AsQueryable()
                 .IncludeNavCol()
@@ -969,6 +968,7 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
                 OriginBarcodeJson = bdBar.ToJson()
             };
             await Rep.Change<BdBarcodeLog>().InsertAsync(barcodeLog);
+            bdBar.Qty = printInfo.Fqty;
             await Rep.Change<BarBarcode>().UpdateAsync(barBarcode);
             await Rep.Change<BdBarcode>().UpdateAsync(bdBar);
             var report = reportTemplateService.GetReport(Convert.ToInt64(printInfo?.TemplateId),
