@@ -88,17 +88,18 @@ public class PdaCutterInModel : PdaCutterModel
             if (cutter.OutboundDate.HasValue && cutter.OrderBillNo != null && cutter.OperId.HasValue)
             {
                 // Sums the FinishQty of entries with this order and work step, inside the window
-                // from checkout to now. Because of the joins, an entry is counted once for each
-                // matching report row.
+                // from checkout to now. An entry is counted once when at least one report row
+                // matches.
                 finishQty = await Furion.App.GetService<SqlSugarRepository<EngCutter>>(ServiceProvider)
                     .Change<PrdMi>()
                     .AsQueryable()
                     .InnerJoin<PrdMiEntry>((t1, t2) => t1.Id == t2.Id)
-                    .LeftJoin<PrdOperReport>((t1, t2, t3) => t1.Id == t3.MiId)
-                    .Where((t1, t2, t3) => t1.OrderBillNo == cutter.OrderBillNo
-                                           && t2.OperId == cutter.OperId
-                                           && t3.CreateTime >= cutter.OutboundDate && t3.CreateTime <= DateTime.Now)
-                    .SumAsync((t1, t2, t3) => t2.FinishQty);
+                    .Where((t1, t2) => t1.OrderBillNo == cutter.OrderBillNo
+                                       && t2.OperId == cutter.OperId
+                                       && SqlFunc.Subqueryable<PrdOperReport>()
+                                           .Where(t3 => t3.MiId == t1.Id && t3.CreateTime >= cutter.OutboundDate && t3.CreateTime <= DateTime.Now)
+                                           .Any())
+                    .SumAsync((t1, t2) => t2.FinishQty);
             }
 
             // Reads the work step recorded on the tool so the entry carries it. It is null when

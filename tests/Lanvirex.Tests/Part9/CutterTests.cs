@@ -108,6 +108,24 @@ public class CutterTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task AToolComingBackCountsThePartsOfEachOperationOnce()
+    {
+        var (d, tools, employee) = Setup();
+        var p = new ProdData(app);
+        var (mi, e10, _) = await p.AuditedMi(app, 100);
+        var order = Pda9.Code("SO");
+        d.Db.Updateable<PrdMi>().SetColumns(r => new PrdMi { OrderBillNo = order }).Where(r => r.Id == mi).ExecuteCommand();
+        d.Db.Updateable<EngCutter>().SetColumns(r => new EngCutter { OrderBillNo = order, OperId = p.Oper10, OutboundDate = DateTime.Now.AddMinutes(-1) }).Where(r => r.Id == tools[0]).ExecuteCommand();
+        foreach (var qty in new[] { 30, 20 })
+            Assert.True((await app.PostAsync("prdOperReport/finishWork", new { entryId = e10, execQty = qty, reportEmpId = employee })).Ok);
+
+        var back = new Pda9(app, "CutterIn");
+        await back.Open();
+        await back.Scan($"CK{d.Db.Queryable<BdWhArea>().First(r => r.Id == d.Area).Number}|CW{d.Db.Queryable<BdWhLoc>().First(r => r.Id == d.Loc).Number}");
+        Assert.Equal("50", (string)(await back.Scan(Number(d, tools[0]))).Result["cutters"][0]["value"]);
+    }
+
+    [Fact]
     public async Task ANewToolScreenOpensWithItsTitleAndDate()
     {
         var show = (await new Pda9(app, "CutterIn").Open()).Result["show"];
