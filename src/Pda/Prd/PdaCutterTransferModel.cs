@@ -127,7 +127,7 @@ public class PdaCutterTransferModel : PdaCutterModel
 
             SrcWhAreaId = r.WhArea.Id,
             SrcWhArea = r.WhArea,
-            SrcWhLocId = r.WhLoc.Id,
+            SrcWhLocId = r.WhLoc?.Id ?? 0,
             SrcWhLoc = r.WhLoc,
 
             DestWhAreaId = r.DestWhArea.Id,
