@@ -209,8 +209,11 @@ IOSSServiceFactory ossServiceFactory
             {
                 //实际请求接口的时候因为图片链接是有误的，需要做兼容，所以给它将上层级的.去掉。以单图展示界面图片。
                 var fileRead = item.GetAttributeValue("src", "");
-                // Substring(1) drops only the first character of src. An empty src makes Substring
-                // throw.
+                if (string.IsNullOrEmpty(fileRead))
+                {
+                    continue;
+                }
+                // Substring(1) drops only the first character of src.
                 var urlStr = server + "/su" + fileRead.Substring(1, fileRead.Length - 1);
                 urls.Add(urlStr);
             }

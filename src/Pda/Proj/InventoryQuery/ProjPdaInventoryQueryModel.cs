@@ -324,9 +324,9 @@ namespace Lanvirex.Application.Pda.Proj.InventoryQuery
         protected virtual async Task SelectLookupDataSourceSearch(long tranId, string valueKey)
         {
             ProjPdaInventoryQueryData pdaData = GetPdaData(tranId);
-            // Only the ERP page goes back to 1 on a new search. LocalPage keeps whatever page was
-            // last requested, so LocalSearch below runs on that page.
+            // Both the ERP page and the local page go back to 1 on a new search.
             pdaData.SourcePage.Page = 1;
+            pdaData.LocalPage.Page = 1;
 
             #region 校验物料
 
@@ -392,6 +392,10 @@ namespace Lanvirex.Application.Pda.Proj.InventoryQuery
             {
 
                 string temp = item.GetAttributeValue("src", "");
+                if (string.IsNullOrEmpty(temp))
+                {
+                    continue;
+                }
                 // The src value loses its first character before being appended to the portal base
                 // path, so a relative path such as "./img/a.jpg" becomes ".../su/img/a.jpg". This
                 // assumes every src starts with one leading character that has to be dropped.
@@ -616,14 +620,14 @@ namespace Lanvirex.Application.Pda.Proj.InventoryQuery
             // warehouse-only selection keep their previous values, and both still filter the next
             // ERP search.
             pdaData.SourceCells["MaterialId"] = bdBarcode.MaterialId;
-            pdaData.SourceCells["MaterialNumber"] = bdBarcode.Material.Number;
-            pdaData.SourceCells["MaterialName"] = bdBarcode.Material.Name;
-            pdaData.SourceCells["StockId"] = bdBarcode.WhArea.Id;
-            pdaData.SourceCells["StockNumber"] = bdBarcode.WhArea.Number;
-            pdaData.SourceCells["StockName"] = bdBarcode.WhArea.Name;
-            pdaData.SourceCells["StockLocId"] = bdBarcode.WhLoc.Id;
-            pdaData.SourceCells["StockLocNumber"] = bdBarcode.WhLoc.Number;
-            pdaData.SourceCells["StockLocName"] = bdBarcode.WhLoc.Name;
+            pdaData.SourceCells["MaterialNumber"] = bdBarcode.Material?.Number;
+            pdaData.SourceCells["MaterialName"] = bdBarcode.Material?.Name;
+            pdaData.SourceCells["StockId"] = bdBarcode.WhArea?.Id;
+            pdaData.SourceCells["StockNumber"] = bdBarcode.WhArea?.Number;
+            pdaData.SourceCells["StockName"] = bdBarcode.WhArea?.Name;
+            pdaData.SourceCells["StockLocId"] = bdBarcode.WhLoc?.Id;
+            pdaData.SourceCells["StockLocNumber"] = bdBarcode.WhLoc?.Number;
+            pdaData.SourceCells["StockLocName"] = bdBarcode.WhLoc?.Name;
             RefreshShow(tranId);
             return Task.CompletedTask;
         }
