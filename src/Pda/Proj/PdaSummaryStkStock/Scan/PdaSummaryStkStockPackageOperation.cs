@@ -54,7 +54,7 @@ public class PdaSummaryStkStockPackageOperation : PdaLocalBillScanBarcodeOperati
             if (input.FirstStockType == PdaStkStockType.统一仓库)
             {
                 //条码仓库为空时需要赋值
-                if (string.IsNullOrEmpty(b.WhAreaId.ToString() ?? ""))
+                if (string.IsNullOrEmpty(b.WhAreaId.ToString() ?? "") || b.WhAreaId.ToString() == "0")
                 {
                     //可能过滤空值
                     if (pdaData.StockInfo == null)
