@@ -104,7 +104,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
             {
                 showDetail.Barcodes.Add(new PdaApiVanCell() //行
                 {
-                    Id = $"{bar.Id}",
+                    Id = bar.Id == 0 ? $"-{pdaData.Barcodes.IndexOf(bar) + 1}" : $"{bar.Id}",
                     Title = bar.Barcode,
                     Label = bar.MaterialName,
                     Value = $"{bar.Qty}",
@@ -401,8 +401,9 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
             var pdaData = (PdaProjPackageData)GetPdaData(tranId);
 
             // The key comes from the cell Id, which is the barcode Id. Barcodes not yet saved have
-            // Id 0, so deleting one of them removes the first unsaved barcode in the list.
-            var ss = pdaData.Barcodes.FirstOrDefault(r => r.Id == Convert.ToInt64(valueKey));
+            // Id 0, so their cell Id is the negative one-based position in the list.
+            var key = Convert.ToInt64(valueKey);
+            var ss = key < 0 ? pdaData.Barcodes.ElementAtOrDefault((int)(-key - 1)) : pdaData.Barcodes.FirstOrDefault(r => r.Id == key);
             pdaData.Barcodes.Remove(ss);
         }
 
@@ -703,9 +704,11 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
                     if (!dnInfo.Items.Any())
                     {
                         var billNo = pdaData.HeadInfo.FBillNo;
-                        // The notice is cleared before throwing, so the worker has to select a
-                        // notice again. CurInfo is kept.
+                        // The notice, box and barcodes are cleared before throwing, so the worker
+                        // has to select a notice again.
                         pdaData.HeadInfo = null;
+                        pdaData.CurInfo = null;
+                        pdaData.Barcodes.Clear();
                         throw Oops.Bah($"收料通知单[{billNo}]没有物料[{cmms[0]["FNumber"]}]");
                     }
                     // One barcode is requested for the inner box quantity, with per-box and total
@@ -813,6 +816,8 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
                         var billNo = pdaData.HeadInfo.FBillNo;
                         // The notice is cleared before throwing, the same as in the branch above.
                         pdaData.HeadInfo = null;
+                        pdaData.CurInfo = null;
+                        pdaData.Barcodes.Clear();
                         throw Oops.Bah($"收料通知单[{billNo}]没有物料[{cmmsKhcKhw[0]["FNumber"]}]");
                     }
                     var newBarsKhcKhw = deliveryNoticeServiceKhcKhw.NewBarcodeAsync(new ErpNewBarcodeInput()
