@@ -590,6 +590,17 @@ namespace Lanvirex.Application.Pda.Proj.ProjReWork
 
                 foreach (var r in barList)
                 {
+                    var scanQty = pdaData.Barcodes.First(m => m.Id == r.Id).Qty;
+                    var originQty = r.Qty;
+                    var originIsInStock = r.IsInStock;
+                    var originIsOnceInStock = r.IsOnceInStock;
+                    var originStockId = r.StockId;
+                    var originStockNumber = r.StockNumber;
+                    var originStockName = r.StockName;
+                    var originStockLocId = r.StockLocId;
+                    var originStockLocNumber = r.StockLocNumber;
+                    var originStockLocName = r.StockLocName;
+
                     // Whole-unit labels leave stock entirely and have their warehouse and location
                     // cleared.
                     if (r.BarcodeType == BarcodeType.InStock)
@@ -607,7 +618,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjReWork
                     // reaches zero or below.
                     if (r.BarcodeType == BarcodeType.Qty)
                     {
-                        r.Qty -= r.Qty;
+                        r.Qty -= scanQty;
                         if (r.Qty <= 0)
                         {
                             r.IsInStock = false;
@@ -625,9 +636,8 @@ namespace Lanvirex.Application.Pda.Proj.ProjReWork
                         r.Qty -= r.Qty;
                     }
 
-                    // The log is built after the stock fields are cleared, so its source and
-                    // target stock fields and its in-stock flags reflect the state after the
-                    // update.
+                    // The log records the state captured before the update as its origin and
+                    // source, and the state after the update as its target.
                     logs.Add(new BarBarcodeLog()
                     {
                         Id = YitIdHelper.NextId(),
@@ -635,14 +645,14 @@ namespace Lanvirex.Application.Pda.Proj.ProjReWork
                         OpFuncKey = this.Key,
                         BarcodeId = r.Id,
                         Barcode = r.Barcode,
-                        OriginQty = r.Qty,
-                        OpQty = Convert.ToDecimal(r.Qty),
+                        OriginQty = originQty,
+                        OpQty = Convert.ToDecimal(scanQty),
                         BatchNo = r.BatchNo ?? "",
                         ProduceDate = r.ProduceDate,
                         ExpiryDate = r.ExpiryDate,
                         OpType = BarOpType.ProcurementOrder,
-                        IsInStockOrigin = r.IsInStock,
-                        IsOnceInStockOrigin = r.IsOnceInStock,
+                        IsInStockOrigin = originIsInStock,
+                        IsOnceInStockOrigin = originIsOnceInStock,
                         IsInStock = r.IsInStock,
                         IsOnceInStock = r.IsOnceInStock,
                         TargetBillKey = "PRD_FeedMtrl",
@@ -650,12 +660,12 @@ namespace Lanvirex.Application.Pda.Proj.ProjReWork
                         TargetBillEntryId = "",
                         TargetBillNo = pdaSubmitMessage.BillNo,
                         TargetBillEntrySeq = "",
-                        SourceStockId = r.StockId,
-                        SourceStockNumber = r.StockNumber,
-                        SourceStockName = r.StockName,
-                        SourceStockLocId = r.StockLocId,
-                        SourceStockLocNumber = r.StockLocNumber,
-                        SourceStockLocName = r.StockLocName,
+                        SourceStockId = originStockId,
+                        SourceStockNumber = originStockNumber,
+                        SourceStockName = originStockName,
+                        SourceStockLocId = originStockLocId,
+                        SourceStockLocNumber = originStockLocNumber,
+                        SourceStockLocName = originStockLocName,
                         TargetStockId = r.StockId,
                         TargetStockNumber = r.StockNumber,
                         TargetStockName = r.StockName,
