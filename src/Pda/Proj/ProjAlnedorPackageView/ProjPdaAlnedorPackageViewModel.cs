@@ -594,9 +594,11 @@ namespace Lanvirex.Application.Pda.Proj.ProjAlnedorPackageView
         {
             var pdaData = GetPdaData(tranId);
             // An id that is not in the list gives null, and removing null leaves the list
-            // unchanged. The inner box entry that holds this barcode is not touched.
+            // unchanged. The inner box entry that holds this barcode is removed with it.
             var bar = pdaData.Barcodes.FirstOrDefault(r => r.Id == Convert.ToInt64(valueKey));
             pdaData.Barcodes.Remove(bar);
+            pdaData.InnerBoxes.RemoveAll(x => bar != null && x.Barcode != null && x.Barcode.Id == bar.Id);
+            pdaData.CurInnerBoxInfoIndex = pdaData.InnerBoxes.IndexOf(pdaData.CurInnerBoxInfo);
         }
 
         /// <summary>

@@ -284,7 +284,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjThreeinonePackage
                 throw Oops.Bah("内箱客户物料编码与外箱客户物料编码不一致");
             }
 
-            pdaData.CurInnerBoxInfo = new Lanvirex.Application.Pda.ProjThreeinone.ProjPackage.PdaProjThreeinonePackageCurInfo
+            var innerBoxInfo = new Lanvirex.Application.Pda.ProjThreeinone.ProjPackage.PdaProjThreeinonePackageCurInfo
             {
                 FMapNumber = mapNumber,
                 BoxQty = Convert.ToDecimal(boxQty),
@@ -292,7 +292,8 @@ namespace Lanvirex.Application.Pda.Proj.ProjThreeinonePackage
             };
             // The ERP check runs before the box is added, so an inner box whose part fails the
             // mapping or notice check is never recorded.
-            ExplainCurInfo(tranId, pdaData.CurInnerBoxInfo);
+            ExplainCurInfo(tranId, innerBoxInfo);
+            pdaData.CurInnerBoxInfo = innerBoxInfo;
             pdaData.InnerBoxes.Add(pdaData.CurInnerBoxInfo);
             // Remembers which inner box the next product barcode is attached to.
             pdaData.CurInnerBoxInfoIndex = pdaData.InnerBoxes.Count - 1;
@@ -377,9 +378,11 @@ namespace Lanvirex.Application.Pda.Proj.ProjThreeinonePackage
         private async Task DeleteDataDelBarcode(long tranId, string valueKey)
         {
             var pdaData = GetPdaData(tranId);
-            // The barcode is removed from the list only; its inner box entry stays in InnerBoxes.
+            // The barcode is removed from the list together with the inner box entry holding it.
             var delCell = pdaData.Barcodes.FirstOrDefault(r => r.Id == Convert.ToInt64(valueKey));
             pdaData.Barcodes.Remove(delCell); //移除条码
+            pdaData.InnerBoxes.RemoveAll(x => delCell != null && x.Barcode != null && x.Barcode.Id == delCell.Id);
+            pdaData.CurInnerBoxInfoIndex = pdaData.InnerBoxes.IndexOf(pdaData.CurInnerBoxInfo);
         }
         #endregion
 
