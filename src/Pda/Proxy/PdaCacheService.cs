@@ -28,6 +28,11 @@ namespace Lanvirex.Application.Pda.Proxy
         /// </summary>
         private static Dictionary<long, PdaBillData> PdaBillDatas = new();
 
+        /// <summary>
+        /// PdaBillDatas 的访问锁
+        /// </summary>
+        private static readonly object PdaBillDatasLock = new();
+
         public PdaCacheService(IServiceProvider serviceProvider, Func<string, ITransient, object> resolveNamed) : base(serviceProvider, resolveNamed)
         {
             _serviceProvider = serviceProvider;
@@ -45,37 +50,40 @@ namespace Lanvirex.Application.Pda.Proxy
         /// <returns></returns>
         public PdaBillData ReLoadBillData(PdaBillData pdaBillData)
         {
-            // 根据业务模型 和 单据, 用户 可以取出所有的单据
-            List<long> oldTranId = new();
-            // Old sessions are collected first and removed afterwards, because removing from a
-            // Dictionary while enumerating it throws.
-            foreach (KeyValuePair<long, PdaBillData> billData in PdaBillDatas)
+            lock (PdaBillDatasLock)
             {
-                if (billData.Value.BillModelKey.Equals(pdaBillData.BillModelKey))
+                // 根据业务模型 和 单据, 用户 可以取出所有的单据
+                List<long> oldTranId = new();
+                // Old sessions are collected first and removed afterwards, because removing from a
+                // Dictionary while enumerating it throws.
+                foreach (KeyValuePair<long, PdaBillData> billData in PdaBillDatas)
                 {
-                    if (billData.Value.UserId.Equals(pdaBillData.UserId))
+                    if (billData.Value.BillModelKey.Equals(pdaBillData.BillModelKey))
                     {
-                        oldTranId.Add(billData.Key);
+                        if (billData.Value.UserId.Equals(pdaBillData.UserId))
+                        {
+                            oldTranId.Add(billData.Key);
+                        }
                     }
                 }
-            }
 
-            oldTranId.ForEach(tranId =>
-            {
-                Logger.LogWarning(L.Text["新建事务并删除事务Id:[{0}]", tranId]);
-
-                if (PdaBillDatas.ContainsKey(tranId))
+                oldTranId.ForEach(tranId =>
                 {
-                    PdaBillDatas.Remove(tranId);
-                }
-                // The shared-cache copy is dropped along with the in-memory entry, so GetBillData
-                // cannot restore a superseded session.
-                SysCacheService.Remove($"pda_tranId_{tranId}");
-            });
+                    Logger.LogWarning(L.Text["新建事务并删除事务Id:[{0}]", tranId]);
 
-            // Add throws if the TranId is already present. This can happen when the incoming
-            // TranId belongs to a session of a different model or user.
-            PdaBillDatas.Add(pdaBillData.TranId, pdaBillData);
+                    if (PdaBillDatas.ContainsKey(tranId))
+                    {
+                        PdaBillDatas.Remove(tranId);
+                    }
+                    // The shared-cache copy is dropped along with the in-memory entry, so GetBillData
+                    // cannot restore a superseded session.
+                    SysCacheService.Remove($"pda_tranId_{tranId}");
+                });
+
+                // Add throws if the TranId is already present. This can happen when the incoming
+                // TranId belongs to a session of a different model or user.
+                PdaBillDatas.Add(pdaBillData.TranId, pdaBillData);
+            }
             GetPdaBillModel(pdaBillData.BillModelKey).RefreshShow(pdaBillData.TranId);
 
             return pdaBillData;
@@ -89,30 +97,33 @@ namespace Lanvirex.Application.Pda.Proxy
         {
             // 根据业务模型 和 单据, 用户 可以取出所有的单据
             List<long> oldTranId = new();
-            foreach (KeyValuePair<long, PdaBillData> billData in PdaBillDatas)
+            lock (PdaBillDatasLock)
             {
-
-                // A session with a null BillModelKey is compared as an empty string, so it is only
-                // replaced when modelKey is "".
-                if ((billData.Value.BillModelKey ?? "").Equals(modelKey))
+                foreach (KeyValuePair<long, PdaBillData> billData in PdaBillDatas)
                 {
-                    if (billData.Value.UserId.Equals(userId))
+
+                    // A session with a null BillModelKey is compared as an empty string, so it is only
+                    // replaced when modelKey is "".
+                    if ((billData.Value.BillModelKey ?? "").Equals(modelKey))
                     {
-                        oldTranId.Add(billData.Key);
+                        if (billData.Value.UserId.Equals(userId))
+                        {
+                            oldTranId.Add(billData.Key);
+                        }
                     }
                 }
-            }
 
-            oldTranId.ForEach(tranId =>
-            {
-                Logger.LogWarning(L.Text["新建事务并删除事务Id:[{0}]", tranId]);
-
-                if (PdaBillDatas.ContainsKey(tranId))
+                oldTranId.ForEach(tranId =>
                 {
-                    PdaBillDatas.Remove(tranId);
-                }
-                SysCacheService.Remove($"pda_tranId_{tranId}");
-            });
+                    Logger.LogWarning(L.Text["新建事务并删除事务Id:[{0}]", tranId]);
+
+                    if (PdaBillDatas.ContainsKey(tranId))
+                    {
+                        PdaBillDatas.Remove(tranId);
+                    }
+                    SysCacheService.Remove($"pda_tranId_{tranId}");
+                });
+            }
 
             // The model is resolved before the new session is stored, so an unknown key throws
             // without leaving an orphan entry. Older sessions, however, have already been removed
@@ -126,7 +137,10 @@ namespace Lanvirex.Application.Pda.Proxy
             pdaBillData.TranId = YitIdHelper.NextId();
             pdaBillData.UserId = userId;
 
-            PdaBillDatas.Add(pdaBillData.TranId, pdaBillData);
+            lock (PdaBillDatasLock)
+            {
+                PdaBillDatas.Add(pdaBillData.TranId, pdaBillData);
+            }
 
             // 刷新一下单据
             billModel.RefreshShow(pdaBillData.TranId);
@@ -139,11 +153,14 @@ namespace Lanvirex.Application.Pda.Proxy
         {
             // Deleting an id that is only held in the shared cache does nothing, because the cache
             // entry is removed only when the id is in memory.
-            if (PdaBillDatas.ContainsKey(tranId))
+            lock (PdaBillDatasLock)
             {
-                Logger.LogWarning(L.Text["删除事务Id:[{0}]", tranId]);
-                PdaBillDatas.Remove(tranId);
-                SysCacheService.Remove($"pda_tranId_{tranId}");
+                if (PdaBillDatas.ContainsKey(tranId))
+                {
+                    Logger.LogWarning(L.Text["删除事务Id:[{0}]", tranId]);
+                    PdaBillDatas.Remove(tranId);
+                    SysCacheService.Remove($"pda_tranId_{tranId}");
+                }
             }
         }
 
@@ -155,24 +172,27 @@ namespace Lanvirex.Application.Pda.Proxy
         {
             // When the id is missing from the static map (for example after a process restart),
             // the session is restored from the shared cache.
-            if (!PdaBillDatas.ContainsKey(tranId))
+            lock (PdaBillDatasLock)
             {
-                Logger.LogWarning(L.Text["没找到[{0}],找Redis还原", tranId]);
-                var byteArr = SysCacheService.Get<byte[]>($"pda_tranId_{tranId}");
-                if (byteArr == null)
+                if (!PdaBillDatas.ContainsKey(tranId))
                 {
-                    throw Oops.Bah(PdaErrorCode.Pda1004, tranId);
+                    Logger.LogWarning(L.Text["没找到[{0}],找Redis还原", tranId]);
+                    var byteArr = SysCacheService.Get<byte[]>($"pda_tranId_{tranId}");
+                    if (byteArr == null)
+                    {
+                        throw Oops.Bah(PdaErrorCode.Pda1004, tranId);
+                    }
+
+                    // The cached bytes are UTF-8 JSON of a PdaBillData. A JSON "null" deserializes to
+                    // null, and that null is stored and returned.
+                    PdaBillData pdaBillData = JsonConvert.DeserializeObject<PdaBillData>(Encoding.UTF8.GetString(byteArr));
+                    // Storing the restored session in the static map means later lookups for this
+                    // TranId skip the shared cache.
+                    PdaBillDatas[tranId] = pdaBillData;
                 }
 
-                // The cached bytes are UTF-8 JSON of a PdaBillData. A JSON "null" deserializes to
-                // null, and that null is stored and returned.
-                PdaBillData pdaBillData = JsonConvert.DeserializeObject<PdaBillData>(Encoding.UTF8.GetString(byteArr));
-                // Storing the restored session in the static map means later lookups for this
-                // TranId skip the shared cache.
-                PdaBillDatas[tranId] = pdaBillData;
+                return PdaBillDatas[tranId];
             }
-
-            return PdaBillDatas[tranId];
         }
 
         /// <summary>根据单据类型获取</summary>
@@ -183,7 +203,11 @@ namespace Lanvirex.Application.Pda.Proxy
             // A null BillModelKey is compared as an empty string, so it matches only an empty key.
             // With several sessions for one key and user, the first one found in enumeration is
             // returned.
-            var billdata = PdaBillDatas.Values.FirstOrDefault(f => (f.BillModelKey ?? "").Equals(key) && f.UserId.Equals(userId));
+            PdaBillData billdata;
+            lock (PdaBillDatasLock)
+            {
+                billdata = PdaBillDatas.Values.FirstOrDefault(f => (f.BillModelKey ?? "").Equals(key) && f.UserId.Equals(userId));
+            }
 
             //从redis里拿
             if (billdata == null)
@@ -211,7 +235,11 @@ namespace Lanvirex.Application.Pda.Proxy
                 }
                 // The string TranId is re-keyed as long so that GetBillData finds it. A
                 // non-numeric value makes Convert.ToInt64 throw.
-                PdaBillDatas[Convert.ToInt64(tranId)] = pdaBillData;
+                long restoredTranId = Convert.ToInt64(tranId);
+                lock (PdaBillDatasLock)
+                {
+                    PdaBillDatas[restoredTranId] = pdaBillData;
+                }
                 return pdaBillData;
             }
 
