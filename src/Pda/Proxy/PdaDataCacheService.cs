@@ -88,7 +88,12 @@ public class PdaDataCacheService : PdaCacheBaseService
             SysCacheService.Remove(key: $"pda_tranId_{r}");
         });
 
-
+        string cachedTranId = SysCacheService.Get<string>(key: $"pda_billdata_{modelKey}_{userId}");
+        if (!string.IsNullOrEmpty(cachedTranId))
+        {
+            SysCacheService.Remove(key: $"pda_tranId_{cachedTranId}");
+        }
+        SysCacheService.Remove(key: $"pda_billdata_{modelKey}_{userId}");
 
         // The document type comes from the model, so the model key must be registered in
         // PdaProxy.PdaModels or GetPdaModel throws.
@@ -125,8 +130,8 @@ public class PdaDataCacheService : PdaCacheBaseService
         {
             Logger.LogWarning(L.Text["删除事务Id:[{0}]", tranId]);
             PdaDatas.Remove(tranId);
-            SysCacheService.Remove(key: $"pda_tranId_{tranId}");
         }
+        SysCacheService.Remove(key: $"pda_tranId_{tranId}");
     }
 
     /// <summary>
