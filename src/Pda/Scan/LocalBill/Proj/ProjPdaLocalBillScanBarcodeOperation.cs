@@ -116,7 +116,9 @@ namespace Lanvirex.Application.Pda.Scan.LocalBill.Proj
                     }).Result;
                     // Reloaded by build transaction so the saved record, with navigation columns,
                     // is used from here on.
-                    barcode = repository.AsQueryable().IncludeNavCol().First(r => r.BuildTranId == buildTranId);
+                    barcode = repository.AsQueryable().IncludeNavCol().Includes<BdMaterial, BdUnit>(r => r.Material, r => r.Unit).
+                        Includes<BdMaterial, BdUnit>(r => r.Material, r => r.AuxUnit).
+                        First(r => r.BuildTranId == buildTranId);
                 }
                 else
                 {
