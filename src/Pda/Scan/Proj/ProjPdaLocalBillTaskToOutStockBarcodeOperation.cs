@@ -58,6 +58,8 @@ namespace Lanvirex.Application.Pda.Scan.Proj
 
             // The summary fields are shared config on the cached model; this copy is restored in
             // finally so the temporary field lists below do not persist.
+            lock (billModel)
+            {
             var oldFields = billModel.Config.BillParams.SummaryOperationFields.Adapt<List<PdaLocalBillSummaryOperationField>>();
 
             billModel.Config.BillParams.SummaryOperationFields = new List<PdaLocalBillSummaryOperationField>
@@ -181,6 +183,7 @@ namespace Lanvirex.Application.Pda.Scan.Proj
             {
                 billModel.Config.BillParams.SummaryOperationFields = oldFields;
             }
+            }
 
         }
 
@@ -229,7 +232,7 @@ namespace Lanvirex.Application.Pda.Scan.Proj
                             // over-issued barcode.
                             if (billKeys.Contains(args.Key))
                             {
-                                sDetails = new List<PdaLocalBillScanDetail> { scanDetails[0] };
+                                sDetails = new List<PdaLocalBillScanDetail> { scanDetails.FirstOrDefault(r => r.DetailId == info2.Infos[0].Detail.DetailId) ?? scanDetails[0] };
                             }
                             billModel.ScanBarcode(args.TranId, barcode, null, null, sDetails);
                             args.Barcodes.Add(barcode);
