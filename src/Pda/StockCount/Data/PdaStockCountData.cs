@@ -18,7 +18,7 @@ namespace Lanvirex.Application.Pda.StockCount.Data
 
         public long UserId { get; set; }
 
-        public DateTime CreateDateTime { get; }
+        public DateTime CreateDateTime { get; } = DateTime.Now;
 
         /// <summary>
         /// The session is empty when no count-sheet detail lines are loaded, even if barcodes have
