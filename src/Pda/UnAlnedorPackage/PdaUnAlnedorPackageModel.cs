@@ -101,12 +101,13 @@ public class PdaUnAlnedorPackageModel : PdaModelBillBase<PdaUnAlnedorPackageShow
         pdaData.Package = package;
         // 查询条码
         var barcodes = await BarcodeRep.GetListAsync(r => r.ParentPackageId == package.Id && r.Status != BarcodeStatus.已报废 && !r.IsDelete);
+        pdaData.Barcodes.Clear();
         if (barcodes.Count > 0)
         {
             foreach (var barBarcode in barcodes)
             {
-                // Rows are appended and not replaced, so scanning a second package adds its
-                // barcodes to those already held.
+                // Rows replace those of any earlier scan, so only the current package's
+                // barcodes are held.
                 pdaData.Barcodes.Add(barBarcode);
             }
         }
