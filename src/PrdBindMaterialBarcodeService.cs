@@ -438,9 +438,14 @@ public partial class PrdBindMaterialBarcodeService : IDynamicApiController
     public async Task<string> FinishWork(PrdBindMaterialBarcodeFinishWorkInput input)
     {
         // 验证数量合法性
+        var blankOkNgInfos = new HashSet<PrdBindMaterialBarcodeFinishWorkInfo>();
         for (int i = 0; i < input.FinishWorkInfos.Count; i++)
         {
             var finishWorkInfo = input.FinishWorkInfos[i];
+            if (string.IsNullOrWhiteSpace(finishWorkInfo.OkNg))
+            {
+                blankOkNgInfos.Add(finishWorkInfo);
+            }
             // Rows are normalized before the defect check. After normalization an NG row has its
             // whole quantity as unqualified, so it always needs defect reasons. An OK row never
             // does.
@@ -488,7 +493,7 @@ public partial class PrdBindMaterialBarcodeService : IDynamicApiController
                     process = PrdOperProcess.ProjGetOperProcessByMiEntry(_serviceProvider, item.MiId, item.MiEntryId);
                 }
 
-                if (process.CurrentEntry.MiEntry.IsCheckPassStation == true && string.IsNullOrWhiteSpace(item.OkNg))
+                if (process.CurrentEntry.MiEntry.IsCheckPassStation == true && blankOkNgInfos.Contains(item))
                 {
                     throw Oops.Bah($"工序[{process.CurrentEntry.MiEntry.Oper?.Name ?? process.CurrentEntry.MiEntry.OperNo.ToString()}]要求录入OK/NG");
                 }
