@@ -474,7 +474,8 @@ public class PrdDispatchService : PrdBaseBillService<PrdDispatch>, IDynamicApiCo
 			if (entity.IsCancel)
 				throw Oops.Bah(BaseErrorCode.BaseBill1006, entity.BillNo);
 
-			// Only a Paused dispatch can be resumed, and it always goes back to Issued.
+			// Only a Paused dispatch can be resumed. It goes back to Issued, then gets the status
+			// refresh that was held while it was paused.
 			if (entity.DispatchStatus != PrdDispatchStatus.Paused)
 				throw Oops.Bah(PrdErrorCode.PrdDispatch1003, entity.BillNo);
 			
@@ -484,6 +485,7 @@ public class PrdDispatchService : PrdBaseBillService<PrdDispatch>, IDynamicApiCo
 				entity.DispatchStatus = PrdDispatchStatus.Issued;
 
 				Rep.Update(entity);
+				RefreshStatus(new List<long> { entity.Id });
 
 				db.Commit();
 				return L.Text["单据: {0} 恢复成功", entity.BillNo];
@@ -709,7 +711,7 @@ public class PrdDispatchService : PrdBaseBillService<PrdDispatch>, IDynamicApiCo
 				Specification = u.Material.Specification,
 				OperNo = u.OperNo,
 				OperQty = u.Qty,//账面数量
-				DispatchQty = u.Material.GrossWeight,
+				DispatchQty = u.DispatchQty,
 				UnsentQty = u.Qty - u.RecQty,
 					
 				UnitNumber = u.Unit.Number,
@@ -847,8 +849,8 @@ public class PrdDispatchService : PrdBaseBillService<PrdDispatch>, IDynamicApiCo
 
 			entity.FinishQty = finishQty;
 
-			//只有挂起的情况特殊
-			if (entity.DispatchStatus != PrdDispatchStatus.Suspended)
+			//挂起和暂停的情况特殊
+			if (entity.DispatchStatus != PrdDispatchStatus.Suspended && entity.DispatchStatus != PrdDispatchStatus.Paused)
 			{
 				// With nothing finished, the dispatch counts as Issued once outsourced quantity
 				// has gone out, or work has started on an in-house dispatch; otherwise it falls

@@ -55,6 +55,23 @@ public class ProductionTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task APausedDispatchStaysPausedWhenReportedAndIsRefreshedOnResume()
+    {
+        var d = new ProdData(app);
+        var (mi, e10, _) = await d.AuditedMi(app, 10);
+        Assert.True((await app.PostAsync("prdDispatch/dispatch", new[] { new { id = mi, entryId = e10, dispatchDate1 = d.DispatchLine(10) } })).Ok);
+        var dispatch = d.Db.Queryable<PrdDispatch>().First(u => u.MiEntryId == e10).Id;
+        PrdDispatchStatus Status() => d.Db.Queryable<PrdDispatch>().First(u => u.Id == dispatch).DispatchStatus;
+        Assert.True((await app.PostAsync("prdOperReport/startWork", new { dispatchId = dispatch, operEmpId = d.Employee, startTime = DateTime.Now })).Ok);
+        Assert.True((await app.PostAsync("prdDispatch/pause", new { ids = new[] { dispatch } })).Result[0]["isSuccess"].GetValue<bool>());
+        var report = await app.PostAsync("prdBindMaterialBarcode/finishWork", new { reportEmpId = d.Employee, finishWorkInfos = new[] { new { dispatchId = dispatch, qualifiedQty = 10 } } });
+        Assert.True(report.Ok, report.ToString());
+        Assert.Equal(PrdDispatchStatus.Paused, Status());
+        Assert.True((await app.PostAsync("prdDispatch/resume", new { ids = new[] { dispatch } })).Result[0]["isSuccess"].GetValue<bool>());
+        Assert.Equal(PrdDispatchStatus.Finished, Status());
+    }
+
+    [Fact]
     public async Task BindMaterialDeskReportsPerDispatchAndNeedsAnEmployee()
     {
         var d = new ProdData(app);
