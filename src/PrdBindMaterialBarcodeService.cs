@@ -577,8 +577,13 @@ public partial class PrdBindMaterialBarcodeService : IDynamicApiController
                     await _miRep.Change<PrdOperReport>().UpdateAsync(existingReport);
                     reportId = existingReport.Id;
 
+                    foreach (var detail in item.BarcodeDetails)
+                    {
+                        await process.ProcessProjFinishWorkBarcodeLineAsync(existingReport, detail, item.FuncKey);
+                    }
+
                     // 处理条码明细：如果前端传入了 BarcodeId，聚合为一条条码明细
-                    if (item.BarcodeId != null)
+                    if (item.BarcodeDetails.Count == 0 && item.BarcodeId != null)
                     {
                         var barcodeDetail = new PrdOperReportDeskBarcodeDetail
                         {

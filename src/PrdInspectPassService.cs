@@ -411,7 +411,7 @@ public class PrdInspectPassService : IDynamicApiController
             .LeftJoin<PrdOperReport>((u, dis, mat, emp, eq, mie, o, opra) => emp.Id == opra.ReportEmpId && dis.MiId == opra.MiId && dis.OperNo == opra.OperNo && opra.IsLastReport == true)
 
             .Where(u => u.IsDraft == false && u.DocumentStatus == DocumentStatus.已审核
-                && u.ProdStatus == PrdProdStatus.已下达 && u.VirtualMaterialType != PrdVirtualMaterialType.虚拟件)
+                && (input.EndOperType == 0 || u.ProdStatus == PrdProdStatus.已下达) && u.VirtualMaterialType != PrdVirtualMaterialType.虚拟件)
             .WhereIF(!string.IsNullOrWhiteSpace(field), (u, dis, mat) => u.BillNo.Contains(field) || mat.Number.Contains(field)
                 || mat.Name.Contains(field) || mat.Specification.Contains(field) || dis.BillNo.Contains(field))
             .WhereIF(input.OperCategoryId.HasValue, (u, dis, mat, emp, eq, mie , o) => o.OperCategoryId == input.OperCategoryId)
@@ -428,7 +428,7 @@ public class PrdInspectPassService : IDynamicApiController
                 MaterialNumber = mat.Number,
                 MaterialName = mat.Name,
                 MaterialSpecification = mat.Specification,
-                DispatchId = opra.DispatchId,
+                DispatchId = dis.Id,
                 DispatchBillNo = dis.BillNo,
                 MiEntryId = mie.EntryId,
                 OperEmp = emp,
@@ -448,8 +448,10 @@ public class PrdInspectPassService : IDynamicApiController
                 QualifiedQty = opra.QualifiedQty,
                 UnQualifiedQty = opra.UnQualifiedQty,
                 CanExecQty = opra.IsLastReport == true ? 0 :
-                    SqlFunc.Subqueryable<PrdMiEntry>().Where(f => f.Id == mie.Id && f.OperNo == mie.OperNo - 1)
-                    .Sum(f => SqlFunc.IsNull(f.QualifiedQty, 0))
+                    (SqlFunc.Subqueryable<PrdMiEntry>().Where(f => f.Id == mie.Id && f.OperNo < mie.OperNo).Any()
+                    ? SqlFunc.Subqueryable<PrdMiEntry>().Where(f => f.Id == mie.Id && f.OperNo < mie.OperNo)
+                        .OrderByDesc(f => f.OperNo).Select(f => SqlFunc.IsNull(f.QualifiedQty, 0))
+                    : SqlFunc.IsNull(mie.DispatchQty, 0))
                     - SqlFunc.IsNull(mie.FinishQty, 0),
                 IsOutSrc = mie.IsOutSrc,
                 Memo = mie.Memo
@@ -615,7 +617,12 @@ public class PrdInspectPassService : IDynamicApiController
                     await _miRep.Change<PrdOperReport>().UpdateAsync(existingReport);
                     reportId = existingReport.Id;
 
-                    if (item.BarcodeId.HasValue)
+                    foreach (PrdOperReportDeskBarcodeDetail detail in item.BarcodeDetails)
+                    {
+                        await process.ProcessProjFinishWorkBarcodeLineAsync(existingReport, detail, item.FuncKey);
+                    }
+
+                    if (item.BarcodeDetails.Count == 0 && item.BarcodeId.HasValue)
                     {
                         PrdOperReportDeskBarcodeDetail line = new()
                         {

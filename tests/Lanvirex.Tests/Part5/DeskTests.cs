@@ -81,6 +81,22 @@ public class DeskTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task DispatchListGivesARowWithoutReportItsDispatchAndWhatTheFirstOperationMayDo()
+    {
+        var d = new ProdData(app);
+        var (mi, e10, _) = await d.AuditedMi(app, 10);
+        Assert.True((await app.PostAsync("prdDispatch/dispatch", new[] { new { id = mi, entryId = e10, dispatchDate1 = d.DispatchLine(6) } })).Ok);
+        var dispatch = d.Db.Queryable<PrdDispatch>().First(u => u.MiEntryId == e10).Id;
+        Assert.Equal("开工成功", (string)(await app.PostAsync("prdInspectPass/startWork", new { startTime = DateTime.Now, startWorkInfos = new[] { new { dispatchId = dispatch, operEmpId = d.Employee } } })).Result);
+        var bill = d.Db.Queryable<PrdMi>().First(u => u.Id == mi).BillNo;
+        var row = Assert.Single((await app.PostAsync("prdInspectPass/queryDispatchList", new { page = 1, pageSize = 50, queryFields = new[] { bill } })).Result["items"].AsArray());
+        Assert.Equal((dispatch, 6m), ((long)row["dispatchId"], (decimal)row["canExecQty"]));
+        // a finished order is listed when finished orders are asked for
+        d.Db.Updateable<PrdMi>().SetColumns(u => u.ProdStatus == PrdProdStatus.已完工).Where(u => u.Id == mi).ExecuteCommand();
+        Assert.Single((await app.PostAsync("prdInspectPass/queryDispatchList", new { page = 1, pageSize = 50, endOperType = 0, queryFields = new[] { bill } })).Result["items"].AsArray());
+    }
+
+    [Fact]
     public async Task ALaterOperationWaitsForThePreviousOneOnlyWhenItsLineChecksIt()
     {
         var d = new ProdData(app);
