@@ -232,7 +232,8 @@ namespace Lanvirex.Application
                         CurOperNo = entry?.OperNo,
                         CurOperId = entry?.OperId,
                         OperReportMiEntryId = entry.EntryId, //工艺路线
-                        CurOper = entry?.Oper
+                        CurOper = entry?.Oper,
+                        CurMiEntryId = entry == null ? null : entry.EntryId,
                     };
                     barcodes.Add(newBarcode);
                 }
