@@ -84,7 +84,7 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
         // 重新设置分录
         var newEntries = entriesToMove.Select((e, index) =>
         {
-            // Each copied line gets a new EntryId and a Seq from 1 in the descending order above:
+            // Each copied line keeps its EntryId and gets a Seq from 1 in the descending order above:
             // old Seq 5 becomes 1 and old Seq 4 becomes 2.
             return new PrdMiEntry
             {
@@ -140,12 +140,12 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
                 TaskNo = e.TaskNo,
                 Seq = index + 1,
                 OperStatus = e.OperStatus,
-                EntryId = YitIdHelper.NextId()
+                EntryId = e.EntryId
             };
         }).ToList();
         // The copies replace the moved lines: saved on the new order, removed from the original.
-        await Rep.Change<PrdMiEntry>().InsertRangeAsync(newEntries);
         await Rep.Change<PrdMiEntry>().DeleteAsync(entriesToMove);
+        await Rep.Change<PrdMiEntry>().InsertRangeAsync(newEntries);
         var dispatchIds = new List<long>(10);
         // These are the lines staying on the original order.
         foreach (var entry in sortEntries.Except(entriesToMove))
@@ -177,6 +177,10 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
             await Rep.Change<PrdDispatch>().UpdateRangeAsync(dispatchList);
         }
         await Rep.InsertAsync(newBill);
+        oriBill.PlanOutQty -= newBill.PlanOutQty;
+        oriBill.StockOutQty -= newBill.StockOutQty;
+        oriBill.FinishQty -= newBill.FinishQty;
+        await Rep.UpdateAsync(oriBill);
     }
 
     /// <summary>

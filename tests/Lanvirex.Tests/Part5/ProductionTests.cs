@@ -128,6 +128,26 @@ public class ProductionTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task SplitMiBillTakesTheDispatchOfAMovedLineAlong()
+    {
+        var d = new ProdData(app);
+        var r = await app.PostAsync("prdMi/add", new
+        {
+            date = DateTime.Today, miType = PrdMiType.认知单, materialId = d.Product, unitId = d.Unit, qty = 30,
+            entries = new[] { new { seq = 1, operNo = 10, operId = d.Oper10, qty = 10, operQty = 10 }, new { seq = 2, operNo = 20, operId = d.Oper20, qty = 20, operQty = 20 } }
+        });
+        var mi = r.Result.GetValue<long>();
+        Assert.True((await app.PostAsync("prdMi/audit", new { ids = new[] { mi } })).Result[0]["isSuccess"].GetValue<bool>());
+        var moved = d.Db.Queryable<PrdMiEntry>().First(u => u.Id == mi && u.Seq == 2).EntryId;
+        Assert.True((await app.PostAsync("prdDispatch/dispatch", new[] { new { id = mi, entryId = moved, dispatchDate1 = d.DispatchLine(20) } })).Ok);
+        var billNo = d.Db.Queryable<PrdMi>().First(u => u.Id == mi).BillNo;
+        Assert.True((await app.PostAsync("prdMi/SplitMiBill", new { billNo, splitQty = 1 })).Ok);
+        // the dispatch still names its line, which now stands on the new order
+        var newMi = d.Db.Queryable<PrdMi>().First(u => u.BillNo == billNo + "_1").Id;
+        Assert.Equal(newMi, d.Db.Queryable<PrdMiEntry>().First(u => u.EntryId == moved)?.Id);
+    }
+
+    [Fact]
     public async Task BomListShowsTheProductUnit()
     {
         var d = new ProdData(app);
