@@ -35,7 +35,7 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
             {
                 // The delete and the insert run inside one transaction so a bill's old and new
                 // records are swapped together.
-                await FsqlClient.Ado.UseTranAsync(async () =>
+                var tranResult = await FsqlClient.Ado.UseTranAsync(async () =>
                 {
                     // Local records are matched through SourceApplyBillNo; when none match,
                     // nothing is deleted.
@@ -45,6 +45,8 @@ public partial class PrdMiService : PrdBaseBillService<PrdMi>
                     // Rows are written in pages of 100.
                     await FsqlClient.Fastest<PrdMi>().PageSize(100).BulkCopyAsync(PrdMis(bills));
                 });
+                if (!tranResult.IsSuccess)
+                    throw tranResult.ErrorException;
                 tran.Commit();
             }
             catch
