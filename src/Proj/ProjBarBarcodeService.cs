@@ -167,6 +167,7 @@ public partial class ProjBarBarcodeService : LanvirexBaseService<BarPackage, Pro
         foreach (BarPackage? package in packages)
         {
             BarBarcode barcode = barcodes.FirstOrDefault(r => package.Id == r.ParentPackageId);
+            if (barcode == null) continue;
             decimal qty = barcodes.Where(r => package.Id == r.ParentPackageId).Sum(r => r.Qty * 1000);
             cartonList.Add(new()
             {
