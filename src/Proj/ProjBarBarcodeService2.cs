@@ -110,7 +110,7 @@ public partial class ProjBarBarcodeService : IDynamicApiController, ITransient
         var newData = ExportAssemblyHelper.ExportConvertToDynamicClassList(barDicList, "NewClass", configs);
 
         IExporter exporter = new ExcelExporter();
-        var genericType = newData[0].GetType();
+        var genericType = (barDicList.Count > 0 ? newData : ExportAssemblyHelper.ExportConvertToDynamicClassList(new List<Dictionary<string, object>> { new Dictionary<string, object>() }, "NewClass", configs))[0].GetType();
         var castMethod = typeof(Enumerable).GetMethod("Cast").MakeGenericMethod(genericType);
         var toListMethod = typeof(Enumerable).GetMethod("ToList").MakeGenericMethod(genericType);
         var castObject = castMethod.Invoke(null, new[] { newData });
