@@ -43,7 +43,7 @@ namespace Lanvirex.Application.Proj.ProjInventoryBarcodeComparisonReport
             // row are never listed. Filters apply after grouping, so one page row is a whole
             // material and batch.
             var data=await _db.SqlQueryable<ProjInventoryBarcodeComparisonOutput>(@$"
-select *,isnull(BarcodeQty,0)-isnull(InvQty,0) [Difference] from 
+select Inv.*,Bar.BarcodeQty,isnull(BarcodeQty,0)-isnull(InvQty,0) [Difference] from 
 (select MaterialId,MaterialNumber,MaterialName,BatchNo,sum(Qty) InvQty from v_stkInventory 
 group by MaterialId,MaterialNumber,MaterialName,BatchNo)Inv
 left join
@@ -53,7 +53,8 @@ group by MaterialId,BatchNo)Bar
 on Inv.MaterialId=Bar.MaterialId
 and Inv.BatchNo=Bar.BatchNo
 where isnull(BarcodeQty,0)-isnull(InvQty,0)<>0
-").Where(p => p.MaterialNumber.Contains(input.MaterialNumber) || p.MaterialName.Contains(input.MaterialName))
+").WhereIF(!string.IsNullOrEmpty(input.MaterialNumber), p => p.MaterialNumber.Contains(input.MaterialNumber))
+    .WhereIF(!string.IsNullOrEmpty(input.MaterialName), p => p.MaterialName.Contains(input.MaterialName))
     .ToPagedListAsync(input.Page, input.PageSize);
             return data;
         }
@@ -121,31 +122,30 @@ where isnull(BarcodeQty,0)-isnull(InvQty,0)<>0
                                 foreach (var v in barcodeList)
                                 {
                                     var barBarcode = await _barBarcode.AsQueryable().Where(x => x.Barcode == v.Barcode).FirstAsync();
-                                    // Here barBarcode is used without a null check, unlike the
-                                    // gain path, so every label reaching this point needs a linked
-                                    // stock label.
+                                    // As in the gain path, a label with no linked stock label only
+                                    // has its own quantity changed.
                                     if (diffQty >= v.Qty)
                                     {
                                         //剩多少
                                         diffQty = diffQty - v.Qty;
                                         //有多少扣完多少
-                                        barBarcode.Qty -= v.Qty;
+                                        if (barBarcode != null) barBarcode.Qty -= v.Qty;
                                         v.Qty = 0;
-                                        barBarcodeLogList.Add(BarBarcodeLogAdd(barBarcode, 0));
+                                        if (barBarcode != null) barBarcodeLogList.Add(BarBarcodeLogAdd(barBarcode, 0));
 
                                         barcodeLogList.Add(BdBarcodeLogAdd(v, 0));
                                     }
                                     else
                                     {
                                         v.Qty = v.Qty - diffQty;
-                                        barBarcode.Qty -= diffQty;
+                                        if (barBarcode != null) barBarcode.Qty -= diffQty;
                                         diffQty = 0;
 
                                         barcodeLogList.Add(BdBarcodeLogAdd(v, v.Qty - diffQty));
-                                        barBarcodeLogList.Add(BarBarcodeLogAdd(barBarcode, v.Qty - diffQty));
+                                        if (barBarcode != null) barBarcodeLogList.Add(BarBarcodeLogAdd(barBarcode, v.Qty - diffQty));
                                     }
                                     bdbarcodeList.Add(v);
-                                    barBarcodeList.Add(barBarcode);
+                                    if (barBarcode != null) barBarcodeList.Add(barBarcode);
                                 }
                             }
                         }
