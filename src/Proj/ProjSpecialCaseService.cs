@@ -56,7 +56,10 @@ public class ProjSpecialCaseService : BaseBillService<ProjSpecialCase, ProjSpeci
                                         .Select(u => u.MaterialNumber)
                                         .ToList();
         // Conditions are joined with Or, so a material matching any entry is updated once. With no
-        // entries at all, no condition is added.
+        // entries at all, no material is changed.
+        if (eqMaterialNumbers.Count == 0 && likeMaterialNumbers.Count == 0) {
+            return;
+        }
         var conditional = SqlSugar.Expressionable.Create<BdMaterial>();
         conditional.OrIF(eqMaterialNumbers.Count > 0, u => eqMaterialNumbers.Contains(u.Number));
         foreach (var likeMaterialNumber in likeMaterialNumbers) {

@@ -135,6 +135,15 @@ public class ProjBillTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task SpecialCaseWithoutEntriesChangesNoMaterial()
+    {
+        data.Add(new BdMaterial { Number = "SP-3", Name = "c" });
+        var id = await Post("projSpecialCase/add", new { billNo = "SC2", specialCaseType = 2, projSpecialCaseEntries = new object[0] });
+        Assert.StartsWith("True", Messages(await app.PostAsync("projSpecialCase/audit", new { ids = new[] { id } }))[0]);
+        Assert.False(data.Db.Queryable<BdMaterial>().First(u => u.Number == "SP-3").IsOverOut);
+    }
+
+    [Fact]
     public async Task MaterialTypeSubmitSortsMaterialsByTheirShareOfStockLogs()
     {
         var area = data.Add(new BdWhArea { Number = "1D1", Name = "一期", EsNumber = "1D1" });
