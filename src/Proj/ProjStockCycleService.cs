@@ -308,6 +308,7 @@ public class ProjStockCycleService : BaseBillService<ProjStockCycle, ProjStockCy
             // Statuses are set to closed before the adjustments are created; a later failure skips
             // the commit.
             await Rep.UpdateAsync(entity);
+            UpdateBarcodeInfo(entity, barcodes);
         }
         var returnMessages = new List<string>() { L.Text["单据: {0} 盘点结束成功", string.Join(",", entities.Select(u => u.BillNo))] };
 
@@ -404,6 +405,7 @@ public class ProjStockCycleService : BaseBillService<ProjStockCycle, ProjStockCy
 
                 DestWhAreaId = entity.WhAreaId,
                 DestWhLocId = entity.WhLocId,
+                DestOwnerId = entity.OwnerId,
 
                 SrcBillKey = null,
                 SrcBillType = null,

@@ -144,6 +144,26 @@ public class ProjBillTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task StockCycleFinishMovesItsBarcodesToTheCountedLocationOfItsOwner()
+    {
+        await data.Rule("ProjStockCycle_BillNo", "ProjStockCycle", "XH");
+        var unit = data.Add(new BdUnit { Number = "PCS9", Name = "个" });
+        var owner = data.Add(new BdOwner { Number = "O9", Name = "货主九" });
+        var material = data.Add(new BdMaterial { Number = "SC-M9", Name = "垫圈" });
+        var wh = data.Add(new BdWarehouse { Number = "W9", Name = "仓9" });
+        var area = data.Add(new BdWhArea { Number = "A9", Name = "区9", WarehouseId = wh });
+        var loc = data.Add(new BdWhLoc { Number = "L9", Name = "位9", WarehouseId = wh, WhAreaId = area });
+        var barcode = data.Add(new BdBarcode { Barcode = "SCB9", MaterialId = material, Qty = 2, UnitId = unit, OwnerId = owner, Status = BdBarcodeStatus.Stock });
+        var id = await Post("projStockCycle/add", new { materialId = material, warehouseId = wh, whAreaId = area, whLocId = loc, ownerId = owner, unitId = unit, acctQty = 2, countQty = 2,
+            barcodeEntries = new[] { new { barcodeId = barcode, materialId = material, qty = 2 } } });
+        Assert.StartsWith("True", Messages(await app.PostAsync("projStockCycle/audit", new { ids = new[] { id } }))[0]);
+        var finish = await app.PostAsync("projStockCycle/finish", new { ids = new[] { id } });
+        Assert.True(finish.Ok, finish.ToString());
+        var bar = data.Db.Queryable<BdBarcode>().First(u => u.Id == barcode);
+        Assert.Equal($"{area}:{loc}:{owner}", $"{bar.WhAreaId}:{bar.WhLocId}:{bar.OwnerId}");
+    }
+
+    [Fact]
     public async Task MaterialTypeSubmitSortsMaterialsByTheirShareOfStockLogs()
     {
         var area = data.Add(new BdWhArea { Number = "1D1", Name = "一期", EsNumber = "1D1" });
