@@ -443,7 +443,7 @@ namespace Lanvirex.Application.Proj.ThirdSys
 
 				await PressLineDataAfterPrint(bData, mData, dcReport, barcodes, dataName, mapping);
 
-				return string.Join(",", barcodes);
+				return string.Join(",", barcodes.Select(r => r.Barcode));
 			}
 			finally
 			{
