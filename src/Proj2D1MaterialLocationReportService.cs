@@ -75,6 +75,7 @@ public class Proj2D1MaterialLocationReportService : IDynamicApiController, ITran
                 Bill = t1.BillNo,
                 Bin2D1 = t1.Bin2D1,
                 WorkBillNo = t5.WorkBillNo,
+                WorkGroup = t5.WorkGroup,
                 ProductMaterialId = t6.Id,
                 ProductMaterialNumber = t6.Number,
                 MaterialId = t3.Id,
@@ -160,21 +161,21 @@ public class Proj2D1MaterialLocationReportService : IDynamicApiController, ITran
         // GetReportData.
         return new Dictionary<string, object>
         {
-            ["Id "] = "调拨单Id",
+            ["Id"] = "调拨单Id",
             ["EntryId"] = "调拨单明细Id",
-            ["Bill "] = "调拨单号",
-            ["Bin2D1 "] = "2D1Bin",
-            ["WorkBillNo "] = "工单号",
-            ["WarehouseId "] = "仓库Id",
-            ["WarehouseNumber "] = "仓库编码",
-            ["ProductMaterialId "] = "成品物料Id",
-            ["ProductMaterialNumber "] = "成品物料编码",
-            ["Qty "] = "数量",
-            ["BatchNo "] = "批号",
-            ["UnitId "] = "单位Id",
-            ["UnitNumber "] = "单位编码",
-            ["Date "] = "单据日期",
-            ["CreateUserName "] = "创建人",
+            ["Bill"] = "调拨单号",
+            ["Bin2D1"] = "2D1Bin",
+            ["WorkBillNo"] = "工单号",
+            ["WarehouseId"] = "仓库Id",
+            ["WarehouseNumber"] = "仓库编码",
+            ["ProductMaterialId"] = "成品物料Id",
+            ["ProductMaterialNumber"] = "成品物料编码",
+            ["Qty"] = "数量",
+            ["BatchNo"] = "批号",
+            ["UnitId"] = "单位Id",
+            ["UnitNumber"] = "单位编码",
+            ["Date"] = "单据日期",
+            ["CreateUserName"] = "创建人",
         };
     }
 }
