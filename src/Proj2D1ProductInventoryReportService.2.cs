@@ -31,14 +31,14 @@ public class Proj2D1ProductInventoryReportService : IDynamicApiController, ITran
     public async Task<SqlSugarPagedList<Proj2D1ProductInventoryReportOutput>> PageAsync(Proj2D1ProductInventoryReportInput input)
     {
         // Number is a substring match and is skipped when null or empty.
-        var rr = await Rep.AsQueryable().IncludeNavCol()
+        var all = await Rep.AsQueryable().IncludeNavCol()
             .WhereIF(!string.IsNullOrEmpty(input.Number),
                 u => u.Barcode.Contains(input.Number))
             .Select<Proj2D1ProductInventoryReportOutput>()
-            .ToPagedListAsync(input.Page, input.PageSize);
+            .ToListAsync();
 
         var result = new List<Proj2D1ProductInventoryReportOutput>();
-        rr.Items.ToList().ForEach(item =>
+        all.ForEach(item =>
         {
             // Rows with the same work order, product and batch collapse into the first one seen;
             // later matches add their Qty to it, so that item is changed and the others are
@@ -53,17 +53,15 @@ public class Proj2D1ProductInventoryReportService : IDynamicApiController, ITran
                 result.Add(item);
             }
         });
-        rr.Items = result;
-
-        return rr;
+        return result.ToPagedList(input.Page, input.PageSize);
     }
 
     [HttpPost("exportByQuery")]
     public async Task<FileContentResult> ExportByQuery(Proj2D1ProductInventoryReportInput input)
     {
 
-        // Export always reads the first page of up to 50000 barcode rows, overwriting any paging
-        // the caller sent, and merging happens after that limit.
+        // Export always reads the first page of up to 50000 merged rows, overwriting any paging
+        // the caller sent.
         input.Page = 1;
         input.PageSize = 50000;
 
