@@ -234,13 +234,12 @@ public class ProjDeliveryService : BaseBillService<ProjDelivery, ProjDeliveryInp
     /// </summary>
     private string GetUserBindSupplierNumber(long userId)
     {
-        string result = "";
         var q = Rep.Change<SysUser>().AsQueryable().Where(u => u.Id == userId)
                        .Select(u => new { u.AccountType, u.BindSupplierNumber }).First();
         if (q == null) return "";
         if (q.AccountType != AccountTypeEnum.供应商) return q.BindSupplierNumber ?? "";
         if (!string.IsNullOrWhiteSpace(q.BindSupplierNumber)) return q.BindSupplierNumber;
-        return result;
+        throw Oops.Bah("当前供应商账号未绑定供应商编码");
     }
 
     /// <summary>
