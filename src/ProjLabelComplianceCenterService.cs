@@ -129,7 +129,7 @@ namespace Lanvirex.Application
         {
             var client = K3CloudInterface.GetK3CloudClient();
 
-            // This joined id string is never used; the query below applies no id filter.
+            // The joined ids filter the query to the requested production orders.
             var ids = string.Join(',', input.Ids);
             // Queries production orders whose customer number is not empty. The field aliases are
             // the keys read from each row below, so renaming one here breaks those reads.
@@ -184,6 +184,7 @@ namespace Lanvirex.Application
                 Filters = new List<QueryFilter>()//构建过滤条件
                                                  {
                   new QueryFilter("F_AI_Customer.FNumber",QueryType.NotEquals,"",""),
+                  new QueryFilter("FID",QueryType.StdIn,ids),
                 }
             };
             // Passing null for the second argument leaves paging and other options at the client's

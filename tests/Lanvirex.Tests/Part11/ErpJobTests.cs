@@ -47,9 +47,10 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
     {
         var material = data.Add(new BdMaterial { Number = "M1", Name = "面板", EsId = "501" });
         var customer = data.Add(new BdCustomer { Number = "C1", Name = "客户一", EsId = "900" });
-        Assert.Equal("没有匹配的打印模板", (await app.PostAsync("projLabelComplianceCenter/customerPrint", new { ids = new[] { 1 } })).Message);
+        Assert.Equal("没有匹配的打印模板", (await app.PostAsync("projLabelComplianceCenter/customerPrint", new { ids = new[] { 100 } })).Message);
         var rule = data.Add(new ProjLabelCompliance { BillNo = "LC1", MaterialId = material, CustomerId = customer, TemplateId = 77 });
-        var r = await app.PostAsync("projLabelComplianceCenter/customerPrint", new { ids = new[] { 1 } });
+        Assert.Equal(0, (long)(await app.PostAsync("projLabelComplianceCenter/customerPrint", new { ids = new[] { 1 } })).Result["reportTemplate"]); // no order 1: nothing printed
+        var r = await app.PostAsync("projLabelComplianceCenter/customerPrint", new { ids = new[] { 100 } });
         Assert.Equal(77, (long)r.Result["reportTemplate"]);
         var log = data.Db.Queryable<ProjPrdMoCustomerPrintLog>().Single(u => u.Id == (long)r.Result["logId"]);
         Assert.Equal("MO1:100:101:77", $"{log.BillNo}:{log.EsBillId}:{log.EsBillEntryId}:{log.ReportTemplateId}");
