@@ -167,11 +167,11 @@ public class ProjMaterialTypeService : BaseBillService<ProjMaterialType, ProjMat
                                     //判断物料明细表中是否已存在
                                     var isEntry = Rep.Change<ProjMaterialTypeMaterialEntry>().IsAny(f => f.Id == bill.Id && f.MaterialId == item.Id && f.TypeDetailId == d.Id);
                                     // Skips a material already recorded for this bill and detail,
-                                    // so resubmitting adds no duplicates. The continue moves on to
-                                    // the next detail rather than to the break.
+                                    // so resubmitting adds no duplicates. The break ends the search
+                                    // for this material.
                                     if (isEntry == true)
                                     {
-                                        continue;
+                                        break;
                                     }
 
                                     //物料明细表新增
