@@ -119,42 +119,41 @@ public class ProjSupplierBarcodeQueryService : IDynamicApiController, ITransient
         // Each id must parse as a long. A non-numeric id makes long.Parse throw before any query
         // runs.
         var ids = input.Ids.Select(long.Parse).ToList();
-        // Ids are matched against t2.EntryId, not t1.Id. The query runs synchronously with ToList.
+        // Ids are delivery entry ids (EntryId). The query runs synchronously with ToList.
         var f2 = Rep.AsQueryable()
-            .InnerJoin<StkTransferEntry>((t1, t2) => t1.Id == t2.Id)
-            .InnerJoin<BdMaterial>((t1, t2, t3) => t2.MaterialId == t3.Id)
-            .LeftJoin<BdUnit>((t1, t2, t3, t4) => t3.UnitId == t4.Id)
-            .Where((t1, t2, t3, t4) => ids.Contains(t2.EntryId))
-            .Select((t1, t2, t3, t4) => new ProjInventoryShortageReportOutput
+            .LeftJoin<BdBarcode>((t, t1) => t1.Id == t.BarcodeId)
+            .LeftJoin<BdSupplier>((t, t1, t2) => t2.Id == t1.SupplierId)
+            .LeftJoin<BdMaterial>((t, t1, t2, t3) => t3.Id == t1.MaterialId)
+            .LeftJoin<BarBarcode>((t, t1, t2, t3, t4) => t1.Barcode == t4.Barcode)
+            .Where((t, t1, t2, t3, t4) => ids.Contains(t.EntryId))
+            .Select((t, t1, t2, t3, t4) => new ProjSupplierBarcodeQueryOutput
             {
-                Id = t1.Id,
-                MaterialId = t3.Id,
+                SupplierNumber = t2.Number,
+                SupplierName = t2.Name,
                 MaterialNumber = t3.Number,
                 MaterialName = t3.Name,
-                Qty = t2.Qty,
-                BatchNo = t2.BatchNo,
-                UnitId = t3.UnitId,
-                UnitNumber = t4.Number,
-                InventoryQty = 0m
+                BatchNo = t1.BatchNo,
+                Barcode = t1.Barcode,
+                Qty = t1.Qty,
+                SrcBillNo = t4.SourceBillNo,
+                BoxNo = t4.ExtStr01,
+                BarcodeStatus = t1.Status,
+                IsConfirmed = t.IsCompleteConfirm
             })
             .ToList();
         // Projects to anonymous objects so report columns follow these property names. Members not
         // set in the Select above keep their default values.
         return f2.Select(p => new
         {
-            p.Id,
-            p.Bill,
-            p.MaterialId,
             p.MaterialNumber,
             p.MaterialName,
             p.Qty,
-            p.BillType,
             p.BatchNo,
-            p.UnitId,
-            p.UnitName,
-            p.UnitNumber,
-            p.WorkGroup,
-            p.InventoryQty
+            p.SupplierNumber,
+            p.SupplierName,
+            p.Barcode,
+            p.SrcBillNo,
+            p.BoxNo
         }).Cast<object>().ToList();
     }
 }
