@@ -84,10 +84,12 @@ public class QmBarcodeBatchReleaseService : QmBaseBillService<QmBarcodeBatchRele
         // Switches this repository to the inspection line entity so the same database connection
         // is used.
         var sdkDb = Rep.Change<QmInspectBarcodeEntry>();
-        // The two lists are matched independently, not pair by pair, so a line is picked up when
-        // its Id is in one list and its BarcodeId is in the other.
+        // The two lists narrow the query, then each line is kept only when its Id and BarcodeId
+        // belong to the same release entry.
         var entries = sdkDb.AsQueryable()
              .Where(u => inspectIds.Contains(u.Id) && barcodeIds.Contains(u.BarcodeId))
+             .ToList()
+             .Where(u => entity.Entries.Any(e => e.InspectId == u.Id && e.BarcodeId == u.BarcodeId))
              .ToList();
 
         foreach (var item in entries)
@@ -115,6 +117,8 @@ public class QmBarcodeBatchReleaseService : QmBaseBillService<QmBarcodeBatchRele
         var sdkDb = Rep.Change<QmInspectBarcodeEntry>();
         var entries = sdkDb.AsQueryable()
              .Where(u => inspectIds.Contains(u.Id) && barcodeIds.Contains(u.BarcodeId))
+             .ToList()
+             .Where(u => entity.Entries.Any(e => e.InspectId == u.Id && e.BarcodeId == u.BarcodeId))
              .ToList();
         foreach (var item in entries)
         {
