@@ -283,7 +283,7 @@ IOSSServiceFactory ossServiceFactory
                         // still unaudited. This prevents duplicate open workflows on repeated
                         // submits.
                         var existMrbWorkFlow = await Rep.Change<QmMrbWorkFlow>().AsQueryable().Where(f => f.QmInspectReportId == reportId && f.DocumentStatus != DocumentStatus.Audit).FirstAsync();
-                        if (existMrbWorkFlow == null)
+                        if (existMrbWorkFlow == null && !string.IsNullOrWhiteSpace(input.headData.MRBAdjudicationResultStr))
                         {
                             var mrbWorkFlow = MrbWorkFlowtAdd(input, reportId, planId.GetValueOrDefault()).Result;
                             await Rep.Change<QmMrbWorkFlow>().InsertAsync(mrbWorkFlow);
