@@ -867,6 +867,11 @@ IOSSServiceFactory ossServiceFactory
             {
                 throw Oops.Oh(ErrorCodeEnum.D8003);
             }
+            if (!FS.GetFileExtensionContentTypeProvider().Mappings.TryGetValue(ext, out var extContentType)
+                || !_uploadOptions.ContentType.Contains(extContentType))
+            {
+                throw Oops.Oh(ErrorCodeEnum.D8001);
+            }
 
             var newFile = new SysFile()
             {

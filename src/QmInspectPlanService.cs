@@ -394,6 +394,9 @@ public class QmInspectPlanService : StkBaseBillService<QmInspectPlan, QmInspectP
         }
         if (string.IsNullOrWhiteSpace(extension))
             throw Oops.Oh(ErrorCodeEnum.D8003);
+        if (!FS.GetFileExtensionContentTypeProvider().Mappings.TryGetValue(extension, out var extensionContentType)
+            || !_uploadOptions.ContentType.Contains(extensionContentType))
+            throw Oops.Oh(ErrorCodeEnum.D8001);
 
         SysFile newFile = new()
         {
