@@ -294,13 +294,13 @@ namespace Lanvirex.Application
         /// 修改后处理
         /// </summary>
         /// <param name="entity"></param>
-        protected override async void OnAfterUpdate(QmInspectionReport entity)
+        protected override void OnAfterUpdate(QmInspectionReport entity)
         {
             base.OnAfterUpdate(entity);
             if (!string.IsNullOrWhiteSpace(entity.DefectiveImageId) && entity.DefectiveImageId.Split(',').ToList().Count() > 0)
             {
                 var imgIds = entity.DefectiveImageId.Split(',').ToList();
-                var imgs = await Rep.Change<QmInspectionReportImage>().AsQueryable().Where(f => imgIds.Contains(f.Id.ToString()) && f.IsDefective == true).ToListAsync();
+                var imgs = Rep.Change<QmInspectionReportImage>().AsQueryable().Where(f => imgIds.Contains(f.Id.ToString()) && f.IsDefective == true).ToList();
                 if (imgs.Count > 0)
                 {
                     imgs.ForEach(f =>
@@ -308,13 +308,13 @@ namespace Lanvirex.Application
                         f.ReportId = entity.Id;
                         f.ReportBillNo = entity.BillNo;
                     });
-                    await Rep.Change<QmInspectionReportImage>().UpdateRangeAsync(imgs);
+                    Rep.Change<QmInspectionReportImage>().UpdateRange(imgs);
                 }
             }
             
-            // Every save with MRB enabled adds a new MRB workflow linked to this report. Nothing
-            // here checks whether one already exists.
-            if (entity.IsEnableMRB)
+            // A save with MRB enabled adds a new MRB workflow linked to this report, unless an
+            // unaudited one already exists for it.
+            if (entity.IsEnableMRB && !Rep.Change<QmMrbWorkFlow>().AsQueryable().Any(f => f.QmInspectReportId == entity.Id && f.DocumentStatus != DocumentStatus.Audit))
             {
                 var mrb = new QmMrbWorkFlow
                 {
@@ -334,7 +334,7 @@ namespace Lanvirex.Application
                 // code rule keyed "QmMrbWorkFlow_BillNo".
                 if (string.IsNullOrWhiteSpace(mrb.BillNo))
                 {
-                    // The calls below block synchronously on async work inside an async method.
+                    // The calls below block synchronously on async work.
                     mrb.BillNo = GetMrbWorkFlowBillNoAsync(mrb).GetAwaiter().GetResult();
                 }
                 App.GetRequiredService<QmMbrWorkFlowService>().AddAsync(mrb).GetAwaiter().GetResult();
@@ -343,13 +343,13 @@ namespace Lanvirex.Application
             // save.
             if (entity.BusinessType != QmInspectionReportBusinessType.IcIn)
             {
-                await UploadInspectStatus(new IdsInput
+                UploadInspectStatus(new IdsInput
                 {
                     Ids = new List<long>
             {
                 entity.Id
             }
-                });
+                }).GetAwaiter().GetResult();
             }
         }
 
@@ -521,7 +521,7 @@ namespace Lanvirex.Application
                     {
                         bdBarcodes.ForEach(f => 
                         {
-                            f.Status = BdBarcodeStatus.Qualified;
+                            f.Status = BdBarcodeStatus.Release;
                         });
                         Rep.Change<BdBarcode>().UpdateRange(bdBarcodes);
                     }
