@@ -546,7 +546,7 @@ public class QmMbrWorkFlowService : StkBaseBillService<QmMrbWorkFlow, QmMbrWorkF
                 .Where(c => c.Id == entity.Id)
                 .ExecuteCommand();
         }
-        else if (!Rep.Change<QmMrbWorkFlowReportEntry>().IsAny(f => f.Id == id && f.IsCancel == false))
+        else if (!Rep.Change<QmMrbWorkFlowReportEntry>().IsAny(f => f.Id == id && f.IsCancel == false && f.JudgeUserId != null))
         {
             //处理单据状态
             Rep.Change<QmMrbWorkFlow>().AsUpdateable().SetColumns(c => c.JudgeStatus == JudgeStatus.New)
