@@ -116,6 +116,7 @@ public class ProjShelfLifeMaterialsReportService : LanvirexBaseService<BdBarcode
                 {
                     mailSubject += s;
                 }
+                if (mailSubject == "") mailSubject = s;
             }
         }
 
@@ -143,6 +144,7 @@ public class ProjShelfLifeMaterialsReportService : LanvirexBaseService<BdBarcode
                 {
                     mailContent += s;
                 }
+                if (mailContent == "") mailContent = s;
             }
         }
 
@@ -214,6 +216,7 @@ public class ProjShelfLifeMaterialsReportService : LanvirexBaseService<BdBarcode
         }
         catch (Exception)
         {
+            throw;
         }
         return string.Join("\r\n", new[] { "" });
 

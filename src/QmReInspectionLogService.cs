@@ -140,6 +140,7 @@ namespace Lanvirex.Application
                             title = title + ToemailSubject.Replace("[DateTime]", $"{DateTime.Now:D}");
                         }
                     }
+                    if (title == "") title = ToemailSubject;
                 }
 
             }
@@ -167,6 +168,7 @@ namespace Lanvirex.Application
                     {
                         content = content + ToemailBody;
                     }
+                    if (content == "") content = ToemailBody;
                 }
             }
           var  lastMonthFirstDay = DateTime.Now.AddMonths(-1).Date.AddDays(1 - DateTime.Now.AddMonths(-1).Day);
@@ -232,8 +234,10 @@ namespace Lanvirex.Application
                 var result = await _emailService.SendEmail(emailDto);
                 return string.Join("\r\n", new[] { result });
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.LogError(ex, "重检日志邮件发送失败");
+                throw;
             }
             return string.Join("\r\n", new[] { "" });
         }

@@ -496,6 +496,7 @@ namespace Lanvirex.Application.Proj.ProjInventoryComparisonReport
                     {
                         title += titleTemplate;
                     }
+                    if (title == "") title = titleTemplate;
                 }
             }
             if (contentData.Rows.Count > 0)
@@ -519,6 +520,7 @@ namespace Lanvirex.Application.Proj.ProjInventoryComparisonReport
                     {
                         content += contentTemplate;
                     }
+                    if (content == "") content = contentTemplate;
                 }
             }
             List<string> orgList = new List<string>();
@@ -607,6 +609,7 @@ namespace Lanvirex.Application.Proj.ProjInventoryComparisonReport
             }
             catch (Exception)
             {
+                throw;
             }
             return string.Join("\r\n", new string[] { "" });
         }

@@ -197,6 +197,7 @@ public class ProjLackMaterialReportService : IDynamicApiController
                         emailTitle += extData.Replace("[DateTime]", DateTime.Now.ToString("D"));
                     }
                 }
+                if (emailTitle == "") emailTitle = extData;
             }
         }
 
@@ -214,6 +215,7 @@ public class ProjLackMaterialReportService : IDynamicApiController
                         emailContent += extData.Replace("[DateTime]", DateTime.Now.ToString("D"));
                     }
                 }
+                if (emailContent == "") emailContent = extData;
             }
         }
 
@@ -367,6 +369,7 @@ public class ProjLackMaterialReportService : IDynamicApiController
         }
         catch (Exception)
         {
+            throw;
         }
 
         return string.Join("\r\n", new[] { "" });
