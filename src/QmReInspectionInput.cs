@@ -45,7 +45,7 @@ public class QmReInspectionInput : BasePageInput
     public DateTime? NextInspectionDate { get; set; }
 
     /// <summary>
-    /// 库位Id集合
+    /// 物料Id集合
     /// </summary>
     public List<long> MaterialsId { get; set; } = new();
 

@@ -57,7 +57,7 @@ public partial class QmReInspectionService : LanvirexBaseService<StkInventory, Q
             g.GroupKey == "BdMaterial" &&
             a.Number == "1D1-100" &&
              !( (m.MaterialCycle ?? 0) <= 0 && (g.InspectionCycle ?? 0) <= 0) &&
-            input.MaterialsId.Contains(l.Id)
+            input.MaterialsId.Contains(m.Id)
         )
         .Select((i, m, w, a, l, g) => new QmReInspectionOutput
         {
@@ -164,7 +164,7 @@ public partial class QmReInspectionService : LanvirexBaseService<StkInventory, Q
             // 记录日期解析的结果及相关变量
             _serviceProvider.GetService<ILogger<QmReInspectionService>>().LogInformation($"日期解析结果: {(en.LastInspectionTime.HasValue ? en.LastInspectionTime.Value.ToString("yyyy-MM-dd") : "Invalid DateTime")}, 物料ID: {en.MaterialId}, 批号: {en.BatchNo}, 仓库区ID: {en.WhAreaId}");
 
-            if(en.WarehouseName=="上挂镜-幌子加工") //如果是幌子则用物料周期来算
+            if(en.SpecShelfDays>0) //如果有物料周期则用物料周期来算
                 en.NextInspectionTime = en.LastInspectionTime.Value.AddDays((en.SpecShelfDays ?? 0)-1);
             else
                 en.NextInspectionTime = en.LastInspectionTime.Value.AddDays((en.StdShelfDays ?? 0)-1);
@@ -339,7 +339,7 @@ public partial class QmReInspectionService : LanvirexBaseService<StkInventory, Q
                .FirstOrDefault();
 
  
-            if (result != null && !string.IsNullOrWhiteSpace(result.InspectDate) && TryParseDateFromBatchNo(result.InspectDate, out DateTime date))
+            if (result != null && !string.IsNullOrWhiteSpace(result.InspectDate) && DateTime.TryParseExact(result.InspectDate, new[] { "yyyy-MM-dd", "yyyyMMdd" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
                 en.LastInspectionTime = date;
             else if (TryParseDateFromBatchNo(en.BatchNo, out DateTime date1))
                 en.LastInspectionTime = date1;

@@ -82,15 +82,15 @@ public class QualityTests(AppFactory app) : IClassFixture<AppFactory>
         var loc = d.Add(new BdWhLoc { Number = "K" + d.Key, Name = "货位", WarehouseId = wh, WhAreaId = area });
         foreach (var lot in new[] { "L1" + d.Key, "20261101" })
             d.Add(new StkInventory { MaterialId = d.Part, BatchNo = lot, WarehouseId = wh, WhAreaId = area, WhLocId = loc, Qty = 10, UnitId = d.Unit });
-        var other = d.Add(new BdWhLoc { Number = "X" + d.Key, Name = "货位", WarehouseId = wh, WhAreaId = area });
-        d.Add(new StkInventory { MaterialId = d.Part, BatchNo = "NODATE", WarehouseId = wh, WhAreaId = area, WhLocId = other, Qty = 1, UnitId = d.Unit });
+        var other = d.Add(new BdMaterial { Number = "X" + d.Key, Name = "原料", MaterialGroupId = group });
+        d.Add(new StkInventory { MaterialId = other, BatchNo = "NODATE", WarehouseId = wh, WhAreaId = area, WhLocId = loc, Qty = 1, UnitId = d.Unit });
         foreach (var lot in new[] { "L1", "L2" })
         {
             var add = await app.PostAsync("qmReInspection/addInspectionLog", new { materialId = d.Part, batchNo = lot + d.Key, whAreaId = area, inspectQty = 5, inspectResult = "OK", inspectionTime = DateTime.Today, qtY_OnHand = 50 });
             Assert.True(add.Ok, add.ToString());
         }
         Assert.Contains("无法确定质检时间", (await app.PostAsync("qmReInspection/page", new { materialsId = new[] { other } })).Message);
-        var due = await app.PostAsync("qmReInspection/page", new { materialsId = new[] { loc } });
+        var due = await app.PostAsync("qmReInspection/page", new { materialsId = new[] { d.Part } });
         Assert.True(due.Ok, due.ToString());
         // the logged lot counts from today, the other from the date in its batch number
         Assert.Equal([("20261101", "2026-11-30"), ("L1" + d.Key, $"{DateTime.Today.AddDays(29):yyyy-MM-dd}")],
