@@ -113,7 +113,7 @@ public static class QueryDefineExtension
                 if (condition.Value is ICollection collection)
                 {
                     IEnumerable<Object> col = collection.Cast<Object>();
-                    ret = $"{field} In ({String.Join(", ", col.Select(QueryValueConvert))})";
+                    ret = collection.Count == 0 ? "1 = 0" : $"{field} In ({String.Join(", ", col.Select(QueryValueConvert))})";
                 }
                 else
                 {
@@ -129,7 +129,7 @@ public static class QueryDefineExtension
                 if (condition.Value is ICollection collection)
                 {
                     IEnumerable<Object> col = collection.Cast<Object>();
-                    ret = $"{field} Not In ({String.Join(", ", col.Select(QueryValueConvert))})";
+                    ret = collection.Count == 0 ? "1 = 1" : $"{field} Not In ({String.Join(", ", col.Select(QueryValueConvert))})";
                 }
                 else
                 {
