@@ -395,9 +395,9 @@ namespace Lanvirex.Application.Service.GoView
         [NonAction]
         private async Task<DailyInOutData> GetDailyMinMaxAsync(List<string> numbers, DateTime dayStart, DateTime dayEnd, List<StockTypeData> baseData)
         {
-            // The split table name is built from today's month, for example OpcData_ plus a yyyyMM
-            // stamp, and the same table is read for every day of the seven-day range.
-            var tableName = $"{nameof(OpcData)}_{DateTime.Today.ToString("yyyyMM")}";
+            // The split table name is the one of the queried day, so each day of the seven-day range
+            // is read from its own table.
+            var tableName = _db.SplitHelper<OpcData>().GetTableName(dayStart);
 
             // 批量查询所有最小最大时间
             var minMaxTimes = await _db.Queryable<OpcData>()
@@ -484,7 +484,7 @@ namespace Lanvirex.Application.Service.GoView
         [NonAction]
         private async Task<DailyBlendInOutData> GetDailyBlendMinMaxAsync(List<string> numbers, DateTime dayStart, DateTime dayEnd, List<StockTypeData> baseData)
         {
-            var tableName = $"{nameof(OpcData)}_{DateTime.Today.ToString("yyyyMM")}";
+            var tableName = _db.SplitHelper<OpcData>().GetTableName(dayStart);
 
             // 批量查询所有最小最大时间
             var minMaxTimes = await _db.Queryable<OpcData>()
@@ -567,7 +567,7 @@ namespace Lanvirex.Application.Service.GoView
         [NonAction]
         private async Task<DailyTotalInOutData> GetDailyTotalMinMaxAsync(List<string> numbers, DateTime dayStart, DateTime dayEnd, List<StockTypeData> baseData)
         {
-            var tableName = $"{nameof(OpcData)}_{DateTime.Today.ToString("yyyyMM")}";
+            var tableName = _db.SplitHelper<OpcData>().GetTableName(dayStart);
 
             // 批量查询所有最小最大时间
             var minMaxTimes = await _db.Queryable<OpcData>()
