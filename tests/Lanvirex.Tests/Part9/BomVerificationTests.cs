@@ -36,4 +36,22 @@ public class BomVerificationTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal((5m, true), (entry.ValidateQty, entry.IsVerified));
         Assert.Equal(2, pda.Db.Queryable<PrdBomVerificationBarcodeRecord>().Count(r => r.PrdMiId == mi.Id));
     }
+
+    [Fact]
+    public async Task EachBarcodeIsRecordedWithItsOwnQuantity()
+    {
+        var pda = new Pda9(app, "BOMVerification");
+        var part = pda.Insert(new BdMaterial { Number = Pda9.Code("C"), Name = "螺丝" });
+        var mi = pda.Insert(new PrdMi { BillNo = Pda9.Code("MI"), MaterialId = part.Id, Date = DateTime.Today });
+        var bv = pda.Insert(new PrdBomVerification { PrdMiId = mi.Id, BillNo = Pda9.Code("BV") });
+        pda.Insert(new PrdBomVerificationEntry { Id = bv.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, MaterialId = part.Id, Qty = 5 });
+        var b = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = $"{part.Id}", MaterialNumber = part.Number, Qty = 2 });
+
+        var tranId = (long)(await app.PostAsync("pda/create?key=BOMVerification")).Result["tranId"];
+        await app.PostAsync("pda/selectLookupData", new { tranId, key = "BOMVerification", lookupKey = "SourceInfo", valueKey = mi.BillNo, lookupDataKey = "SourceInfo" });
+        await app.PostAsync("pda/scanBarcode", new { tranId, barcode = b.Barcode });
+
+        Assert.True((await app.PostAsync("pda/submit", new { tranId, key = "BOMVerification" })).Ok);
+        Assert.Equal(2m, pda.Db.Queryable<PrdBomVerificationBarcodeRecord>().First(r => r.BarcodeId == b.Id).Qty);
+    }
 }

@@ -322,12 +322,12 @@ namespace Lanvirex.Application.Service.Pda.BOMVerification
                 }
             }
 
-            // When finished rows are hidden, any row with a scanned or required quantity above
-            // zero is removed.
+            // When finished rows are hidden, any row whose scanned quantity has reached the
+            // required quantity is removed.
             if (PdaCacheService.GetBillData(tranId).IsHideFinishScanQty)
             {
-                // 删除扫描数量大于0 或者下发数量大于0 的行
-                total.Where(detail => detail.ScanQty > 0 || detail.Qty > 0).ToList().ForEach(r => { total.Remove(r); });
+                // 删除扫描数量已达到下发数量的行
+                total.Where(detail => detail.ScanQty >= detail.Qty).ToList().ForEach(r => { total.Remove(r); });
             }
 
             return total;
@@ -465,8 +465,7 @@ namespace Lanvirex.Application.Service.Pda.BOMVerification
             foreach (var item in barcodeList)
             {
                 // The entry MaterialId is turned into a string because the barcode's MaterialId is
-                // compared as text. When no entry matches, the record is stored with entry id 0
-                // and quantity 0.
+                // compared as text. When no entry matches, the record is stored with entry id 0.
                 var prdEntry = prdbomverification.Entries.FirstOrDefault(f => f.MaterialId + "" == item.Barcode.MaterialId);
               prdBomVerificationBarcodeRecords.Add(new PrdBomVerificationBarcodeRecord
                 {
@@ -476,7 +475,7 @@ namespace Lanvirex.Application.Service.Pda.BOMVerification
                     PrdBomVerificationEntryId = prdEntry ==null ? 0:prdEntry.EntryId,
                     CreateTime = DateTime.Now,
                     PrdMiId = prdId,
-                    Qty = prdEntry?.Qty??0,
+                    Qty = Convert.ToDecimal(item.CalcBarcode.ScanQty),
                     OpUserId= _userManager.UserId,
                     VerificationTime=DateTime.Now,
                     CreateUserId= _userManager.UserId,
