@@ -140,6 +140,27 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task PartsOfARulePickedWithoutAProductBarcodeAreRecorded()
+    {
+        var pda = new Pda9(app, "PrdPartsVerification");
+        var (product, part) = (pda.Insert(new BdMaterial { Number = Pda9.Code("P"), Name = "整机" }), pda.Insert(new BdMaterial { Number = Pda9.Code("C"), Name = "电源" }));
+        var rule = pda.Insert(new PrdPartsVerificationRule { BillNo = Pda9.Code("R"), Name = "整机配件", ProductId = product.Id });
+        pda.Insert(new PrdPartsVerificationRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, MaterialId = part.Id, Qty = 1 });
+        var b = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = $"{part.Id}", MaterialNumber = part.Number, Qty = 1 });
+        BillNoRule(pda, "PrdPartsVerificationRecord");
+
+        var tranId = (long)(await app.PostAsync("pda/create?key=PrdPartsVerification")).Result["tranId"];
+        var picked = await app.PostAsync("pda/selectLookupData", new { tranId, key = "PrdPartsVerification", lookupKey = "ScanHead.BillNo", valueKey = rule.BillNo, lookupDataKey = "ScanHead.BillNo" });
+        Assert.True(picked.Ok, picked.ToString());
+        await app.PostAsync("pda/scanBarcode", new { tranId, barcode = b.Barcode });
+
+        var submit = await app.PostAsync("pda/submit", new { tranId, key = "PrdPartsVerification" });
+        Assert.True(submit.Ok, submit.ToString());
+        var record = pda.Db.Queryable<PrdPartsVerificationRecord>().First(r => r.RuleId == rule.Id);
+        Assert.Equal((null, 1), (record.BarcodeId, pda.Db.Queryable<PrdPartsVerificationBarcodeRecord>().Count(r => r.Id == record.Id)));
+    }
+
+    [Fact]
     public async Task WorkOrderOperationIsSentOutThenReceivedBack()
     {
         var dis = new Pda9(app, "PdaPrdOutSrcDisModel");

@@ -208,6 +208,7 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
         pdaBillData.SourceHeads.Clear();
         pdaBillData.ScanDetails.Clear();
         pdaBillData.SourceDetails.Clear();
+        pdaBillData.BarcodeList.Clear();
         var fi = GetRuleByBillNo(key);
         if (fi == null)
         {
@@ -357,12 +358,12 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
             }
         }
 
-        // When the flag is set, every row with ScanQty or Qty above zero is removed; only rows
-        // where both are zero remain.
+        // When the flag is set, every row whose ScanQty has reached Qty is removed; only unfinished
+        // rows remain.
         var isShowZero = PdaCacheService.GetBillData(tranId).IsHideFinishScanQty;
         if (isShowZero)
         {
-            total.Where(detail => (detail.ScanQty > 0 || detail.Qty > 0))
+            total.Where(detail => (detail.ScanQty >= detail.Qty))
                 .ToList()
                 .ForEach(r => { total.Remove(r); });
         }
@@ -393,11 +394,11 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
         {
             throw Oops.Bah("配件还未核对完成");
         }
-        var productBarcode =  billData.ExtendArgs["productBarcode"]?.ToString() ?? "";
+        var productBarcode =  billData.ExtendArgs.GetValueOrDefault("productBarcode")?.ToString() ?? "";
         // Checked again here because time passes between loading the product and submitting, and a
         // record could have been saved in the meantime.
         var oneAsync2 = App.GetRequiredService<SqlSugarRepository<BdBarcode>>().GetFirst(f=>f.Barcode == productBarcode);
-        var oneAsync1 =  App.GetRequiredService<SqlSugarRepository<PrdPartsVerificationRecord>>().IsAny(f=> f.BarcodeId == oneAsync2.Id);
+        var oneAsync1 = oneAsync2 != null && App.GetRequiredService<SqlSugarRepository<PrdPartsVerificationRecord>>().IsAny(f=> f.BarcodeId == oneAsync2.Id);
         if (oneAsync1)
         {
             throw Oops.Bah("条码已核对");
