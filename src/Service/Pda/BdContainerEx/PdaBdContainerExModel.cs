@@ -303,12 +303,11 @@ public class PdaBdContainerExModel : PdaModelBillBase<PdaBdContainerExShow, PdaB
             {
                 throw Oops.Bah($"物料:{GetDictionaryValue("Container_MaterialNumber", pdaData.BillCells)} 不存在");
             }
-            // Serial-managed materials are rejected here, while Submit only reads the Barcode_
-            // keys when the material is serial-managed, so barcodes from this path are recorded
-            // per scan but never reach the non-serial submit branch.
-            if (materialEntity.IsSnManage)
+            // Only serial-managed materials accept a barcode list here, since Submit only reads
+            // the Barcode_ keys when the material is serial-managed.
+            if (!materialEntity.IsSnManage)
             {
-                throw Oops.Bah("物料:" + materialEntity.Number + "已启动序列号管理，不支持扫入");
+                throw Oops.Bah("物料:" + materialEntity.Number + "未启动序列号管理，不支持扫入");
             }
             // Each list scan replaces the whole list rather than appending, so the list is always
             // exactly the last scan.
