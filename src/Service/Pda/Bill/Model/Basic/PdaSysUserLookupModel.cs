@@ -24,13 +24,14 @@ namespace Lanvirex.Application.Service.Pda.Bill.Model.Basic
 
         /// <summary>
         /// With an empty filter every user is returned. A non-empty filter also compares the id to
-        /// the filter read as a number, so whether a non-numeric filter works depends on how the
-        /// query provider handles that conversion.
+        /// the filter read as a number, when the filter is a number; otherwise only account and
+        /// real name are matched.
         /// </summary>
         public DataTable GetBasicData(long tranId, string filter)
         {
+            var isId = long.TryParse(filter, out var filterId);
             var user = App.GetService<SqlSugarRepository<SysUser>>(ServiceProvider).AsQueryable()
-                .WhereIF(!string.IsNullOrEmpty(filter), u => u.Account.Contains(filter) || u.RealName.Contains(filter) || u.Id == Convert.ToInt64(filter))
+                .WhereIF(!string.IsNullOrEmpty(filter), u => u.Account.Contains(filter) || u.RealName.Contains(filter) || (isId && u.Id == filterId))
                 .Select(u => new { u.Id, u.Account, u.RealName }).ToList();
             var table = new DataTable();
 
