@@ -196,7 +196,7 @@ public class PdaLocalBillStkTask_StkTransfer_WYCPCKModel:PdaLocalBillStkTask_Stk
         }
 
         // The header source is overwritten only when the label carries an area. In that case the
-        // label's WhArea and WhLoc navigation objects must be loaded, or the Number and Name reads
+        // label's WhArea navigation object must be loaded, or the Number and Name reads
         // throw. Otherwise the source chosen on screen is kept.
         if (!IsEmptyValue(cur.Barcode.WhAreaId))
         {
@@ -205,13 +205,13 @@ public class PdaLocalBillStkTask_StkTransfer_WYCPCKModel:PdaLocalBillStkTask_Stk
             pdaData.ScanHead["SrcWhAreaName"]   =cur.Barcode.WhArea.Name;
 
             pdaData.ScanHead["SrcWhLocId"]     =cur.Barcode.WhLocId;
-            pdaData.ScanHead["SrcWhLocNumber"] =cur.Barcode.WhLoc.Number;
-            pdaData.ScanHead["SrcWhLocName"]   =cur.Barcode.WhLoc.Name;
+            pdaData.ScanHead["SrcWhLocNumber"] =cur.Barcode.WhLoc?.Number;
+            pdaData.ScanHead["SrcWhLocName"]   =cur.Barcode.WhLoc?.Name;
 
             // Mirrors the "Name[Name]" display text that the source lookup writes to SrcWhAreaLoc,
             // so the screen field shows the label's location. For example, area "A" and location
             // "01" give "A[01]".
-            pdaData.ScanHead["SrcWhAreaLoc"]=cur.Barcode.WhArea.Name+"["+cur.Barcode.WhLoc.Name+"]";
+            pdaData.ScanHead["SrcWhAreaLoc"]=cur.Barcode.WhArea.Name+"["+cur.Barcode.WhLoc?.Name+"]";
         }
 
         for (var index=0;index<inetarte.Count;index++)

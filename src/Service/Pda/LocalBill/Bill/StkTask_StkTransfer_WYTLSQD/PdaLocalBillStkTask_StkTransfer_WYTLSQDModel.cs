@@ -162,19 +162,19 @@ public class PdaLocalBillStkTask_StkTransfer_WYTLSQDModel : PdaLocalBillStkTask_
             }
         }
         // Only a barcode that carries its own area overwrites the head source; otherwise the
-        // source picked on the head is kept. The area and bin names are read without null checks,
-        // so an area id with no loaded area or bin would throw here.
+        // source picked on the head is kept. The area name is read without a null check, so an
+        // area id with no loaded area would throw here; a missing bin leaves the bin empty.
         if (!IsEmptyValue(curPdaBarcode.Barcode.WhAreaId))
         {
             pdaData.ScanHead["SrcWhAreaId"] = curPdaBarcode.Barcode.WhAreaId;
             pdaData.ScanHead["SrcWhAreaNumber"] = curPdaBarcode.Barcode.WhArea.Number;
             pdaData.ScanHead["SrcWhAreaName"] = curPdaBarcode.Barcode.WhArea.Name;
             pdaData.ScanHead["SrcWhLocId"] = curPdaBarcode.Barcode.WhLocId;
-            pdaData.ScanHead["SrcWhLocNumber"] = curPdaBarcode.Barcode.WhLoc.Number;
-            pdaData.ScanHead["SrcWhLocName"] = curPdaBarcode.Barcode.WhLoc.Name;
+            pdaData.ScanHead["SrcWhLocNumber"] = curPdaBarcode.Barcode.WhLoc?.Number;
+            pdaData.ScanHead["SrcWhLocName"] = curPdaBarcode.Barcode.WhLoc?.Name;
             // Builds the display text in the form "Name[LocName]", for example area "A1" with bin
             // "01" gives "A1[01]", matching the srcWhAreaLoc lookup on the head.
-            pdaData.ScanHead["SrcWhAreaLoc"] = curPdaBarcode.Barcode.WhArea.Name + "[" + curPdaBarcode.Barcode.WhLoc.Name + "]";
+            pdaData.ScanHead["SrcWhAreaLoc"] = curPdaBarcode.Barcode.WhArea.Name + "[" + curPdaBarcode.Barcode.WhLoc?.Name + "]";
         }
         // Copies the head locations onto each line as strings, with null read as empty, so the
         // lines always match the head after this scan.
