@@ -146,6 +146,23 @@ public class LocalBillMoreTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task ADirectTransferTakesABarcodeWithAnAreaButNoLocation()
+    {
+        const string key = "_StkTransfer_ZJDBD";
+        var b = new LocalBillData(app);
+        var d = b.D;
+        BillType(d, "StkTransfer", "ZJDBD");
+        var tranId = await LocalBillData.Open(app, key);
+        foreach (var (field, value) in new[] { ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
+            Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
+        var code = b.Barcode(d.Material, 5);
+        d.Db.Updateable<BdBarcode>().SetColumns(u => new BdBarcode { WarehouseId = d.Warehouse, WhAreaId = d.Area }).Where(u => u.Barcode == code).ExecuteCommand();
+        var scan = await LocalBillData.Scan(app, key, tranId, code);
+        Assert.True(scan.Ok, scan.ToString());
+        Assert.Equal("收货区[]", (string)scan.Result["destData"]["head"]["srcWhAreaLoc"]);
+    }
+
+    [Fact]
     public async Task AnAdjustmentFromARequestTakesItsLines()
     {
         const string key = "StkAdjustment_StkAdjustment";

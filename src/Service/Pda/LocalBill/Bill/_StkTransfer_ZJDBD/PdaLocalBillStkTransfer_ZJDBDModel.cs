@@ -271,11 +271,11 @@ namespace Lanvirex.Application.Service.Pda.LocalBill.Bill._StkTransfer_ZJDBD
                 billData.ScanHead["SrcWhAreaNumber"] = pdaBarcodeItem.Barcode.WhArea.Number;
                 billData.ScanHead["SrcWhAreaName"] = pdaBarcodeItem.Barcode.WhArea.Name;
                 billData.ScanHead["SrcWhLocId"] = pdaBarcodeItem.Barcode.WhLocId;
-                billData.ScanHead["SrcWhLocNumber"] = pdaBarcodeItem.Barcode.WhLoc.Number;
-                billData.ScanHead["SrcWhLocName"] = pdaBarcodeItem.Barcode.WhLoc.Name;
+                billData.ScanHead["SrcWhLocNumber"] = pdaBarcodeItem.Barcode.WhLoc?.Number;
+                billData.ScanHead["SrcWhLocName"] = pdaBarcodeItem.Barcode.WhLoc?.Name;
                 // Display text follows the pattern "Area[Loc]", e.g. area "A1" with location "L03"
                 // gives "A1[L03]".
-                billData.ScanHead["SrcWhAreaLoc"] = pdaBarcodeItem.Barcode.WhArea.Name + "[" + pdaBarcodeItem.Barcode.WhLoc.Name + "]";
+                billData.ScanHead["SrcWhAreaLoc"] = pdaBarcodeItem.Barcode.WhArea.Name + "[" + pdaBarcodeItem.Barcode.WhLoc?.Name + "]";
             }
 
             // Header values are copied as strings with null turned into empty, so a missing
@@ -497,8 +497,8 @@ namespace Lanvirex.Application.Service.Pda.LocalBill.Bill._StkTransfer_ZJDBD
                 new PdaLocalBillColumn { Fieldname = "batchNo", Caption = L.Text["批号"], Type = "string", Readonly = true, IsShow = true, Lookup = null },
                 new PdaLocalBillColumn { Fieldname = "whAreaName", Caption = L.Text["调出库区名称"], Type = "string", Readonly = true, IsShow = true, Lookup = null },
                 new PdaLocalBillColumn { Fieldname = "whLocName", Caption = L.Text["调出仓位名称"], Type = "string", Readonly = true, IsShow = true, Lookup = null },
-                new PdaLocalBillColumn { Fieldname = "srcWhAreaName", Caption = L.Text["调入库区名称"], Type = "string", Readonly = true, IsShow = true, Lookup = null },
-                new PdaLocalBillColumn { Fieldname = "srcWhLocName", Caption = L.Text["调入仓位名称"], Type = "string", Readonly = true, IsShow = true, Lookup = null },
+                new PdaLocalBillColumn { Fieldname = "destWhAreaName", Caption = L.Text["调入库区名称"], Type = "string", Readonly = true, IsShow = true, Lookup = null },
+                new PdaLocalBillColumn { Fieldname = "destWhLocName", Caption = L.Text["调入仓位名称"], Type = "string", Readonly = true, IsShow = true, Lookup = null },
                 new PdaLocalBillColumn {
                     Fieldname = "scanQty", 
                     Caption = L.Text["数量"], 
