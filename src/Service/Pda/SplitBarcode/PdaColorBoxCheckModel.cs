@@ -211,6 +211,9 @@ public class PdaColorBoxCheckModel : PdaModelBillBase<PdaColorBoxCheckBarcodeSho
         // adds a second record.
         if (pdaData.IsSubmit)
             return;
+        if (pdaData.CurBarcode == null || !pdaData.BarcodeCells.ContainsKey("boxSn") ||
+            string.IsNullOrEmpty(pdaData.BarcodeCells["boxSn"]))
+            throw Oops.Bah(L.Text["请先完成校验"]);
         // A CurTemplateId that is null, empty or matches no template leaves the record's
         // ReportTemplateName as null.
         var template = pdaData.Templates.FirstOrDefault(f => f.Id == Convert.ToInt64(pdaData.CurTemplateId));
@@ -277,10 +280,9 @@ public class PdaColorBoxCheckModel : PdaModelBillBase<PdaColorBoxCheckBarcodeSho
 
     public override async Task ScanBarcode(long tranId, string barcode, bool isRepeat, ExtensionObject ext)
     {
-        // The match is a substring match, so a partial code can select the first barcode that
-        // contains it.
+        // The match is exact, so only the barcode equal to the scanned code is selected.
         var bar = await Rep.Change<BdBarcode>().AsQueryable().FirstAsync(r =>
-            r.Barcode.Contains(barcode));
+            r.Barcode == barcode);
         if (bar == null)
             throw Oops.Bah(L.Text["没有找到条码[{0}]", barcode]);
 
@@ -312,6 +314,7 @@ public class PdaColorBoxCheckModel : PdaModelBillBase<PdaColorBoxCheckBarcodeSho
             // printing, and code P803 tells the terminal to ask for a print. scanFied stays empty,
             // so the value is stored under the "" key, which the schema does not show.
             pdaData.TempBarcode = bar;
+            pdaData.IsSubmit = false;
             var result = new PdaExtrasRestfulResult<string>
             {
                 Code = (int)PdaRestfulCode.P803, Message = null, Data = "", Timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), IsSuccess = true

@@ -300,10 +300,9 @@ namespace Lanvirex.Application.Service.Pda.SplitBarcode
 
         public override async Task ScanBarcode(long tranId, string barcode, bool isRepeat, ExtensionObject ext)
         {
-            // Takes the first label whose text contains the scanned value, so a partial scan can
-            // match.
+            // Takes the label whose text equals the scanned value.
             var tmpBarcode = await Rep.Change<BarBarcode>().AsQueryable()
-                                      .FirstAsync(r => r.Barcode.Contains(barcode));
+                                      .FirstAsync(r => r.Barcode == barcode);
            
             if (tmpBarcode == null)
             {
