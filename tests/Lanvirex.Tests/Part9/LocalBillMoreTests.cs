@@ -128,17 +128,24 @@ public class LocalBillMoreTests(AppFactory app) : IClassFixture<AppFactory>
             d.Db.Insertable(new StkBillTypeNextEntry { Id = id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, NextEntityName = next, NextBillTypeNumber = nextNumber }).ExecuteCommand();
     }
 
+    /// <summary>A direct transfer (ZJDBD) opened on the handheld, going to Area2/Loc2.</summary>
+    private async Task<long> OpenDirectTransfer(StockData d, string key)
+    {
+        BillType(d, "StkTransfer", "ZJDBD");
+        var tranId = await LocalBillData.Open(app, key);
+        foreach (var (field, value) in new[] { ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
+            Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
+        return tranId;
+    }
+
     [Fact]
     public async Task ADirectTransferMovesItsBarcodes()
     {
         const string key = "_StkTransfer_ZJDBD";
         var b = new LocalBillData(app);
         var d = b.D;
-        BillType(d, "StkTransfer", "ZJDBD");
         await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 10, d.Loc));
-        var tranId = await LocalBillData.Open(app, key);
-        foreach (var (field, value) in new[] { ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
-            Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
+        var tranId = await OpenDirectTransfer(d, key);
         string[] codes = [b.Barcode(d.Material, 5, d.Loc), b.Barcode(d.Material, 3, d.Loc), b.Barcode(d.Material2, 4, d.Loc)];
         await LocalBillData.ScanAndSubmit(app, key, tranId, codes);
         await StockData.Audit(app, "stkTransfer", d.Db.Queryable<StkTransferEntry>().First(u => u.MaterialId == d.Material).Id);
@@ -151,10 +158,7 @@ public class LocalBillMoreTests(AppFactory app) : IClassFixture<AppFactory>
         const string key = "_StkTransfer_ZJDBD";
         var b = new LocalBillData(app);
         var d = b.D;
-        BillType(d, "StkTransfer", "ZJDBD");
-        var tranId = await LocalBillData.Open(app, key);
-        foreach (var (field, value) in new[] { ("DestWhAreaId", $"{d.Area2}"), ("DestWhLocId", $"{d.Loc2}") })
-            Assert.True((await app.PostAsync("pdaModel/selectFieldData", new { key, tranId, fieldKey = "ScanHead." + field, fieldValue = value })).Ok);
+        var tranId = await OpenDirectTransfer(d, key);
         var code = b.Barcode(d.Material, 5);
         d.Db.Updateable<BdBarcode>().SetColumns(u => new BdBarcode { WarehouseId = d.Warehouse, WhAreaId = d.Area }).Where(u => u.Barcode == code).ExecuteCommand();
         var scan = await LocalBillData.Scan(app, key, tranId, code);

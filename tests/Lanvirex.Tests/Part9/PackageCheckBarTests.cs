@@ -7,14 +7,20 @@ namespace Lanvirex.Tests.Part9;
 /// <summary>Checked packing on the handheld: in-stock barcodes of the box's material fill the box (quantity in thousands) exactly.</summary>
 public class PackageCheckBarTests(AppFactory app) : IClassFixture<AppFactory>
 {
-    [Fact]
-    public async Task BoxIsBoundOnlyWhenItsQuantityIsReached()
+    /// <summary>The screen, with the ERP holding material WL001 (5001).</summary>
+    private Pda9 NewScreen()
     {
         var folder = Path.Combine(Path.GetTempPath(), $"lanvirex-k3-{Guid.NewGuid():N}");
         Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), """{"Rows":[{"FMaterialId":5001,"FNumber":"WL001","F_asdf_Combo":"0"}]}""");
         K3CloudStore.DataFolder = folder;
-        var pda = new Pda9(app, "PackageCheckBar");
+        return new Pda9(app, "PackageCheckBar");
+    }
+
+    [Fact]
+    public async Task BoxIsBoundOnlyWhenItsQuantityIsReached()
+    {
+        var pda = NewScreen();
         var box = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BOX"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 5000 });
         BarBarcode Barcode(decimal qty, string material = "5001") =>
             pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = material, MaterialNumber = "WL001", Qty = qty, IsInStock = true });
@@ -38,11 +44,7 @@ public class PackageCheckBarTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task BarcodeThatLeftStockAfterItsScanIsNotBound()
     {
-        var folder = Path.Combine(Path.GetTempPath(), $"lanvirex-k3-{Guid.NewGuid():N}");
-        Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), """{"Rows":[{"FMaterialId":5001,"FNumber":"WL001","F_asdf_Combo":"0"}]}""");
-        K3CloudStore.DataFolder = folder;
-        var pda = new Pda9(app, "PackageCheckBar");
+        var pda = NewScreen();
         var box = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BOX"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 2000 });
         var b = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 2, IsInStock = true });
         await pda.Open();
