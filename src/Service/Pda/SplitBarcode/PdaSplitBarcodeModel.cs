@@ -154,6 +154,8 @@ namespace Lanvirex.Application.Service.Pda.SplitBarcode
             {
                 throw Oops.Bah(L.Text["请先扫描需要拆标的条码"]);
             }
+            var curBarcodeId = pdaData.CurBarcode.Id;
+            pdaData.CurBarcode = await Rep.Change<BarBarcode>().AsQueryable().FirstAsync(r => r.Id == curBarcodeId) ?? throw Oops.Bah(L.Text["没有找到条码[{0}]", pdaData.CurBarcode.Barcode]);
 
             if (submitInfo.SplitQtys.Any(r => r < 0))
             {
@@ -171,7 +173,7 @@ namespace Lanvirex.Application.Service.Pda.SplitBarcode
                 throw Oops.Bah(L.Text["请先选择打印模板"]);
             }
             
-            // Checked again at submit because the label was loaded at scan time.
+            // Checked again at submit, on the label reloaded above, as it may have been boxed since the scan.
             if (pdaData.CurBarcode.ParentPackageId != null && pdaData.CurBarcode.ParentPackageId != 0)
             {
                 throw Oops.Bah(L.Text["已装箱条码不能拆条码"]);

@@ -188,6 +188,15 @@ namespace Lanvirex.Application.Service.Pda.SplitBdBarcode
                 throw Oops.Bah(L.Text["请先扫描需要拆标的条码"]);
             }
 
+            using var uow = Rep.RootContext.CreateContext(Rep.Context.Ado.IsNoTran());
+            var curBarcodeId = data.CurBarcode.Id;
+            var curBarcode = await Rep.Change<BdBarcode>().AsQueryable().TranLock().IncludeNavCol().FirstAsync(r => r.Id == curBarcodeId && r.Status != BdBarcodeStatus.Void);
+            if (curBarcode == null)
+            {
+                throw Oops.Bah(L.Text["没有找到条码[{0}]", data.CurBarcode.Barcode]);
+            }
+            data.CurBarcode = curBarcode;
+
             if (submitInfo.SplitQtys.Any(r => r < decimal.Zero))
             {
                 throw Oops.Bah(L.Text["拆分数量有负数数量"]);
@@ -207,8 +216,8 @@ namespace Lanvirex.Application.Service.Pda.SplitBdBarcode
                 throw Oops.Bah(L.Text["请先选择打印模板"]);
             }
 
-            // The container is checked again here as well as in ScanBarcode, because CurBarcode is
-            // the entity loaded at scan time.
+            // The container is checked again here as well as in ScanBarcode, because the code may
+            // have been boxed since the scan; CurBarcode is reloaded under lock above.
             if (data.CurBarcode.ContainerId.HasValue && data.CurBarcode.ContainerId != 0)
             {
                 throw Oops.Bah(L.Text["已装箱条码不能拆条码"]);
@@ -226,7 +235,6 @@ namespace Lanvirex.Application.Service.Pda.SplitBdBarcode
             var startBar = data.CurBarcode.Barcode + "-";
             data.SplitBarcodes.Clear();
 
-            using var uow = Rep.RootContext.CreateContext(Rep.Context.Ado.IsNoTran());
             ////查询已拆条码最大序列
             var tempBarcodes = await Rep.Change<BdBarcode>().AsQueryable().TranLock().Where(r => r.Barcode.StartsWith(startBar)).ToListAsync();
             // Keeps only direct children. A later split of "X-2" makes "X-2-1", which also starts
