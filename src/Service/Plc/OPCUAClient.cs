@@ -162,6 +162,8 @@ public class OPCUAClient
             return;
         }
 
+        Disconnect();
+
         var serverUrl = Furion.App.GetConfig<string>("OpcUa:Url");
         try
         {
@@ -209,6 +211,12 @@ public class OPCUAClient
             Logger.LogWarning($"已连接到服务器: {_session.SessionName}");
             Logger.LogWarning($"会话ID: {_session.SessionId}");
             Logger.LogWarning($"服务器信息: {_session.Endpoint.Server.ApplicationName}");
+
+            // 重新创建订阅（旧会话及其订阅已由 Disconnect 释放）
+            if (_subscription != null && _subscribedNodeIds != null && _subscribedNodeIds.Any())
+            {
+                await CreateSubscriptionInternalAsync(_subscribedNodeIds, _action, _models, _publishingInterval);
+            }
         }
         catch (Exception ex)
         {
@@ -686,6 +694,11 @@ public class OPCUAClient
                 {
                     Logger.LogWarning($"连接已断开，尝试重连 (尝试 {retry}/{MaxRetryCount})");
                     var reconnected = await ReconnectAsync();
+                    if (reconnected && _subscription != null)
+                    {
+                        Logger.LogWarning("创建订阅成功");
+                        break;
+                    }
                     if (!reconnected)
                     {
                         Logger.LogWarning("重连失败，继续尝试创建订阅");
