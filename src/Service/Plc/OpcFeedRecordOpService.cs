@@ -233,15 +233,15 @@ public class OpcFeedRecordOpService : IDynamicApiController, ISingleton, IPrivat
                     // none match.
                     var runJoinRecords = Rep.Change<OpcFeedRecord>()
                          .AsQueryable()
-                         .Where(r => r.TargetTankPoint == model.CurrentConfig.Number && r.IsManual == false)
-                         .ToList();
+                         .Where(r => r.TargetTankPoint == model.CurrentConfig.Number && r.IsManual == false && r.Id != record.Id && !string.IsNullOrEmpty(r.BatchNo))
+                         .ToList().SelectMany(r => r.BatchNo.Split(',', StringSplitOptions.RemoveEmptyEntries)).Distinct().ToList();
                     if (runJoinRecords.Count <= 0)
                     {
                         record.BatchNo = CodeRuleService.GenerateNoAsync(ruleEntity, record).GetAwaiter().GetResult();
                     }
                     else
                     {
-                        record.BatchNo = string.Join(",", runJoinRecords.Select(r=>r.BatchNo));
+                        record.BatchNo = string.Join(",", runJoinRecords);
                     }
                 }
                 break;

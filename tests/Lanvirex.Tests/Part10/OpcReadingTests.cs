@@ -20,7 +20,7 @@ public class OpcReadingTests(AppFactory app) : IClassFixture<AppFactory>
         return point;
     }
 
-    private static async Task<T> WaitFor<T>(Func<T> read, Func<T, bool> done)
+    internal static async Task<T> WaitFor<T>(Func<T> read, Func<T, bool> done)
     {
         for (var i = 0; i < 50 && !done(read()); i++) await Task.Delay(100);
         return read();
@@ -124,5 +124,44 @@ public class OpcReadingTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Contains("未找到服务: Nope", (await app.PostAsync("plcHistoryData/add", new { dataType = "Nope" })).Message);
         Assert.True((await app.PostAsync("plcHistoryData/delete", new { id = snapshotId })).Ok);
         Assert.Contains("找不到历史数据", (await app.PostAsync("plcHistoryData/delete", new { id = snapshotId })).Message);
+    }
+}
+
+/// <summary>On a host of its own: the batch number rule and the feed logs of OpcReadingTests stay out of it.</summary>
+public class OpcCycleBatchTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    [Fact]
+    public async Task CycleFeedsIntoTheirOwnTankKeepTheFirstBatchNumber()
+    {
+        var db = app.Services.GetRequiredService<ISqlSugarClient>();
+        long id = 9_200_000;
+        long Point(string name) { db.Insertable(new OpcDataSetting { Id = ++id, Number = "ns=2;s=CY." + name, Name = name }).ExecuteCommand(); return id; }
+        foreach (var (name, value) in new (string, object)[] { ("Start", false), ("End", false), ("Amount", 1), ("Source", "S1"), ("Target", "CY"), ("Liquor", "W1") })
+            DeviceNodes.Set("ns=2;s=CY." + name, value);
+        var config = new OpcProcessConfig
+        {
+            Id = ++id, Number = "CY", Name = "循环", BatchOperationType = BatchOperationType.Cycle,
+            StartFeedPointId = Point("Start"), EndFeedPointId = Point("End"), SourceTankPointId = Point("Source"),
+            TargetTankPointId = Point("Target"), RealTimeFeedAmountPointId = Point("Amount"), TargetTankLiquorPointId = Point("Liquor"),
+        };
+        db.Insertable(config).ExecuteCommand();
+        Assert.True((await app.PostAsync("sysCodeRule/add", new
+        {
+            number = "OpcFeedRecord_BatchNo", name = "下料批号", entityName = "OpcFeedRecord",
+            entries = new object[] { new { seq = 1, elementType = 0, elementValue = "PL" }, new { seq = 2, elementType = 3, length = 3 } },
+        })).Ok);
+        Assert.True((await app.PostAsync("opcFeedRecordOp/subscription")).Ok);
+
+        // The target tank is the config's own: the first feed gets a new batch number, the later ones take it once.
+        List<OpcFeedRecord> Records(bool finished) => db.Queryable<OpcFeedRecord>().Where(u => u.CurrentTankPointId == config.Id && u.FeedStartStatus && u.IsFinished == finished).ToList();
+        for (var i = 1; i <= 3; i++)
+        {
+            DeviceNodes.Set("ns=2;s=CY.Start", true);
+            await OpcReadingTests.WaitFor(() => Records(false), u => u.Count == 1);
+            DeviceNodes.Set("ns=2;s=CY.End", true);
+            await OpcReadingTests.WaitFor(() => Records(true), u => u.Count == i);
+            DeviceNodes.Set("ns=2;s=CY.Start", false); DeviceNodes.Set("ns=2;s=CY.End", false);
+        }
+        Assert.Equal(["PL001", "PL001", "PL001"], Records(true).Select(u => u.BatchNo));
     }
 }
