@@ -19,7 +19,7 @@ namespace Lanvirex.Application.Service.Proj.ProjStkStockCountGenerate
     /// 盘点单与盘点明细业务层
     /// </summary>
     [ApiDescriptionSettings("默认业务分组", Name = "ProjStkStockCountGenerate", Order = 100)]
-    [AllowAnonymous]
+    [Authorize]
     public class ProjStkStockCountGenerateService : IDynamicApiController, ITransient, IPrivateDependency
     {
         protected SqlSugarRepository<SysUser> UserRep { get; }
@@ -153,7 +153,7 @@ namespace Lanvirex.Application.Service.Proj.ProjStkStockCountGenerate
                 try
                 {
                     var first = materialIdList.Where(iq => iq.MaterialId == f.MaterialId);
-                    if (first != null)
+                    if (first.Any())
                     {
                         stkInventory.AsUpdateable().SetColumns(it => new StkInventory()
                         {
