@@ -227,6 +227,16 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task WorkloadExportHoldsTheRowsWhicheverPageIsShown()
+    {
+        var user = data.Add(new SysUser { Account = "CK02", RealName = "库管丙" });
+        data.Add(new BdBarcodeLog { CreateUserId = user, CreateUserName = "库管丙", RelBillType = "CGSH", MaterialId = 1, RelBillEntryId = 1, Barcode = "WE" });
+        var response = await app.Client.PostAsync("/api/projWorkloadAnalysisReport/export", System.Net.Http.Json.JsonContent.Create(new { page = 2, pageSize = 10, userName = "丙" }));
+        using var package = new OfficeOpenXml.ExcelPackage(new MemoryStream(await response.Content.ReadAsByteArrayAsync()));
+        Assert.Equal("库管丙", package.Workbook.Worksheets.First().Cells[2, 1].Text);
+    }
+
+    [Fact]
     public async Task PackagesPageTheirCustomerAndExportWithTheirBarcodes()
     {
         var p1 = data.Add(new BarPackage { PackageBarcode = "SN1|A", FCustShortName = "HQ", SerialNumber = "X1", Qty = 2 });

@@ -263,7 +263,8 @@ public class ProjWorkloadAnalysisReportService : IDynamicApiController
     public virtual async Task<FileContentResult> Export(ProjWorkloadAnalysisReportInput input)
     {
         var exporter = new ExcelExporter();
-        // Only PageSize is overridden here. The requested Page still applies to the export.
+        // Page and PageSize are overridden here so the export starts from the first row.
+        input.Page = 1;
         input.PageSize = 99999;
         var exportAll = await PageAsync(input);
         var res = new FileContentResult(await exporter.ExportAsByteArray(exportAll.Items.ToList()),
