@@ -45,8 +45,8 @@ public class SysModelPdaBarService:ITransient
 
 
     /// <summary>
-    /// Returns default(T) when no row matches. The otherKey filter applies only when otherKey is
-    /// non-empty.
+    /// Returns default(T) when no row matches. Without an other key, only rows that have none are
+    /// read, as SetUserConfig writes them.
     /// </summary>
     public async  Task<T> GetUserConfig<T>(string modelKey,string otherKey=null) where T : IModelUserConfig
     {
@@ -54,6 +54,7 @@ public class SysModelPdaBarService:ITransient
        var c=await Rep.AsQueryable()
             .Where(r => r.ModelKey.Equals(modelKey,StringComparison.OrdinalIgnoreCase) && r.UserId==CurUserId)
             .WhereIF(!string.IsNullOrEmpty(otherKey), r => r.OtherKey.Equals(otherKey,StringComparison.OrdinalIgnoreCase))
+            .WhereIF(string.IsNullOrEmpty(otherKey), r => r.OtherKey == null || r.OtherKey == "")
             .FirstAsync();
 
 
@@ -62,13 +63,14 @@ public class SysModelPdaBarService:ITransient
 
 
     /// <summary>
-    /// Upserts one row per user, model key and optional other key. Rows are looked up the same way
-    /// GetUserConfig reads them.
+    /// Upserts one row per user, model key and optional other key. Without an other key, only rows
+    /// that have none are matched.
     /// </summary>
     public async Task SetUserConfig(string modelKey,IModelUserConfig userConfig,string otherKey=null)
     {
         var c=await Rep.AsQueryable().Where(r=>r.ModelKey.Equals(modelKey,StringComparison.OrdinalIgnoreCase) && r.UserId == CurUserId)
            .WhereIF(!string.IsNullOrEmpty(otherKey), r => r.OtherKey.Equals(otherKey,StringComparison.OrdinalIgnoreCase))
+           .WhereIF(string.IsNullOrEmpty(otherKey), r => r.OtherKey == null || r.OtherKey == "")
             .FirstAsync();
        
         // The whole config is stored as JSON, and any later write replaces it completely.
