@@ -184,6 +184,7 @@ public static class SqlSugarExtension
                                 .SelectMany(u => u is QueryCondition condition
                                            ? new List<IConditionalModel> { BuildConditionalModel(columnInfos, condition) }
                                            : BuildConditionGroupModels(columnInfos, (ICollection<QueryCondition>)u))
+                                .Where(u => u != null)
                                 .Select((u, index) => new KeyValuePair<WhereType, IConditionalModel>(
                                     index == 0 ? WhereType.None : WhereType.And, u
                                 )));
@@ -416,7 +417,7 @@ public static class SqlSugarExtension
             };
         }
 
-        if (queryCondition.Op is DataQueryOp.IsNullOrEmpty or DataQueryOp.IsNotNullOrEmpty or DataQueryOp.IsNotNullAndEmpty)
+        if (queryCondition.Op is DataQueryOp.NotEqualsOrNull or DataQueryOp.NotLikeOrNull or DataQueryOp.NotInOrNull)
         {
             List<ConditionalModel> conditionalModels =
                 [

@@ -82,6 +82,19 @@ public class BaseServiceTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task NotEqualsOrNullKeepsTheLinesWithoutAValue()
+    {
+        await AddRule("N_One", new { seq = 1, elementType = 0, elementValue = "A" }, new { seq = 2, elementType = 3, length = 2 });
+        var r = await app.PostAsync("sysCodeRule/customQueryPage", new
+        {
+            page = 1, pageSize = 10, fieldNames = new[] { "Number", "Entries_ElementValue" },
+            conditions = new object[] { new { fieldName = "Number", op = "Equals", value = "N_One" }, new { fieldName = "Entries_ElementValue", op = "NotEqualsOrNull", value = "A" } },
+        });
+        Assert.True(r.Ok, r.ToString());
+        Assert.Equal(["N_One:"], r.Result["items"].AsArray().Select(u => (string)u["number"] + ":" + (string)u["entries_ElementValue"]));
+    }
+
+    [Fact]
     public async Task ExportedRecordsImportBackWithTheirLines()
     {
         var id = await AddRule("E_One", new { seq = 1, elementType = 0, elementValue = "E" }, new { seq = 2, elementType = 3, length = 2 });
