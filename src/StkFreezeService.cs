@@ -517,7 +517,7 @@ public class StkFreezeService : StkBaseBillService<StkFreeze>, IDynamicApiContro
                 BatchNo = entry.BatchNo,
                 ProduceDate = entry.ProduceDate,
                 ExpiryDate = entry.ExpiryDate,
-                FreezeQty = -entry.Qty,
+                FreezeQty = -entry.RemainUnFreezeQty,
                 OwnerId = entry.OwnerId,
                 AuxPropValueId = entry.AuxPropValueId,
                 WhLocId = entry.WhLocId,
@@ -624,10 +624,10 @@ public class StkFreezeService : StkBaseBillService<StkFreeze>, IDynamicApiContro
             item.SrcBillId = null;
             item.SrcBillEntryId = null;
             item.UnFreezeQty = 0;
-            item.RemainUnFreezeQty = 0;
-            // Every copied entry is given this status, with zero unfrozen and remaining quantities
-            // and no barcodes.
-            item.EntryStatus = StkFreezeEntryStatus.已解冻;
+            item.RemainUnFreezeQty = item.Qty;
+            // Every copied entry is given this status, with zero unfrozen quantity, the full
+            // quantity remaining and no barcodes.
+            item.EntryStatus = StkFreezeEntryStatus.未执行;
             item.BarcodeEntries = [];
         }
         return res;

@@ -143,6 +143,19 @@ public class StockBillTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task ACopiedFreezeCanBeUnfrozen()
+    {
+        var d = new StockData(app);
+        await d.StockIn(app, (d.Material, 6, d.Loc));
+        var id = await StockData.AddBill(app, "stkFreeze", new { billType = "KCDJD", date = DateTime.Today, warehouseId = d.Warehouse, entries = new[] { d.Line(1, d.Material, 4, d.Loc) } });
+        var copyId = await StockData.AddBill(app, "stkFreeze", (await app.GetAsync("stkFreeze/copyForEdit", new { id })).Result!);
+        await StockData.Audit(app, "stkFreeze", copyId);
+        var r = await app.PostAsync("stkFreeze/unFreeze", new { entryIds = new[] { d.Db.Queryable<StkFreezeEntry>().First(u => u.Id == copyId).EntryId } });
+        Assert.True(r.Ok, r.ToString());
+        Assert.Equal((6m, 0m, 0m), d.Stock(d.Material, d.Loc));
+    }
+
+    [Fact]
     public async Task AssemblyBooksTheProductInAndTheComponentsOut()
     {
         var d = new StockData(app);
