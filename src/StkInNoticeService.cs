@@ -602,6 +602,7 @@ namespace Lanvirex.Application
             entity.PushFlag = PushFlag.New;
 
             entity.Status = StkInNoticeStatus.New;
+            entity.ReceiveStatus = StkInNoticeReceiveStatus.New;
 
             // Entry progress is reset, so the copy starts with nothing received or stocked.
             // RemainReceiveQty and RemainInQty are reset to 0 and are recomputed from Qty on save.
@@ -621,6 +622,8 @@ namespace Lanvirex.Application
                 item.ReturnQty = 0;
 
                 item.EntryStatus = StkInNoticeEntryStatus.New;
+                item.EntryReceiveStatus = StkInNoticeEntryReceiveStatus.New;
+                item.QtyInspected = 0;
 
                 item.MadeQty = 0;
             }

@@ -43,6 +43,22 @@ public class NoticeTaskTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task ACopiedInNoticeStartsUnreceivedAndUninspected()
+    {
+        var d = new StockData(app);
+        var id = await StockData.AddBill(app, "stkInNotice", new { billType = "RKTZ", date = DateTime.Today, warehouseId = d.Warehouse, entries = new[] { d.Line(1, d.Material, 10, d.Loc) } });
+        // the notice was received and inspected in full
+        d.Db.Updateable<StkInNotice>().SetColumns(u => new StkInNotice { ReceiveStatus = StkInNoticeReceiveStatus.All }).Where(u => u.Id == id).ExecuteCommand();
+        d.Db.Updateable<StkInNoticeEntry>().SetColumns(u => new StkInNoticeEntry { EntryReceiveStatus = StkInNoticeEntryReceiveStatus.All, QtyInspected = 10 }).Where(u => u.Id == id).ExecuteCommand();
+        var copy = (await app.GetAsync("stkInNotice/copyForEdit", new { id })).Result!;
+        var copyId = await StockData.AddBill(app, "stkInNotice", copy);
+        Assert.Equal(StkInNoticeReceiveStatus.New, d.Db.Queryable<StkInNotice>().First(u => u.Id == copyId).ReceiveStatus);
+        Assert.Equal(StkInNoticeEntryReceiveStatus.New, d.Db.Queryable<StkInNoticeEntry>().First(u => u.Id == copyId).EntryReceiveStatus);
+        var inspect = await app.GetAsync("stkInNotice/qmInspectBillForAdd", new { id = copyId });
+        Assert.True(inspect.Ok, inspect.ToString());
+    }
+
+    [Fact]
     public async Task OutNoticeCountsTheOutStocksMadeFromIt()
     {
         var d = new StockData(app);
