@@ -618,11 +618,11 @@ public class StkInStockService : StkBaseBillService<StkInStock>, IDynamicApiCont
 
     private void UpdateBarcodeInfo(StkInStock entity)
     {
-        // SelectMany assumes every entry has a non-null BarcodeEntries list.
-        var allBarcodeEntries = entity.Entries.SelectMany(v => v.BarcodeEntries).ToList();
+        // Entries without a BarcodeEntries list are skipped.
+        var allBarcodeEntries = entity.Entries.Where(v => v.BarcodeEntries != null).SelectMany(v => v.BarcodeEntries).ToList();
 
 
-        var barcodeChanges = entity.Entries.SelectMany(entry => entry.BarcodeEntries.Select(barcodeEntry =>
+        var barcodeChanges = entity.Entries.Where(entry => entry.BarcodeEntries != null).SelectMany(entry => entry.BarcodeEntries.Select(barcodeEntry =>
         {
             return new BdBarcodeChange()
             {
