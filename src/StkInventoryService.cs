@@ -528,11 +528,11 @@ namespace Lanvirex.Application
                     if (addInventory == null) addInventory = changedInv.Adapt<StkInventory>();
                     if (!invChangeAndInvIdMapping.ContainsKey(change))
                         invChangeAndInvIdMapping[change] = changedInv.Id;
-                    // Only Qty minus LockQty can be taken from a row, so reserved stock stays in
-                    // place; frozen quantity is not subtracted here. Example: Qty 10, LockQty 4
+                    // Only Qty minus LockQty and FreezeQty can be taken from a row, so reserved
+                    // and frozen stock stays in place. Example: Qty 10, LockQty 4, FreezeQty 0
                     // and a change of -8 take 6 from this row and carry 2 to the next matched row.
                     // If no row covers those 2, the change fails with "not enough stock".
-                    var takeQty = Math.Min(changedInv.Qty - changedInv.LockQty, leftQty);
+                    var takeQty = Math.Min(changedInv.Qty - changedInv.LockQty - changedInv.FreezeQty, leftQty);
                     // 不允许锁定的库存被使用
                     var realHandleStkInvMinusQty = 0 - takeQty;
                     leftQty -= takeQty;
@@ -552,9 +552,9 @@ namespace Lanvirex.Application
                 {
                     var failInfo = GetInvChangeErrMessage(change, invRelInfo);
                     // addInventory is a copy of the first matched row taken before that row was
-                    // changed. So Q and L in this message show that row's values from before the
-                    // change. When no row matched, both show 0.
-                    throw Oops.Bah(failInfo + $"Q[{addInventory?.Qty ?? 0}]L[{addInventory?.LockQty ?? 0}]C[{change.Qty}]" + L.Text["库存数量不足"]);
+                    // changed. So Q, L and F in this message show that row's values from before the
+                    // change. When no row matched, all show 0.
+                    throw Oops.Bah(failInfo + $"Q[{addInventory?.Qty ?? 0}]L[{addInventory?.LockQty ?? 0}]F[{addInventory?.FreezeQty ?? 0}]C[{change.Qty}]" + L.Text["库存数量不足"]);
                 }
             }
             return new InvChangeExecResult
