@@ -317,7 +317,7 @@ public class StkTaskService : StkBaseBillService<StkTask>, IDynamicApiController
         {
             using var unitOfWork = Rep.RootContext.CreateContext(Rep.Context.Ado.IsNoTran());
 
-            var entity = Rep.Context.Queryable<StkTask>().IncludeNavCol(false).First(u => u.Id == id);
+            var entity = Rep.Context.Queryable<StkTask>().Includes(u => u.Entries).First(u => u.Id == id);
 
             if (entity.Status != StkTaskStatus.Unexec)
                 throw Oops.Bah(StkErrorCode.StkTask1003, entity.BillNo);
@@ -325,7 +325,7 @@ public class StkTaskService : StkBaseBillService<StkTask>, IDynamicApiController
             var currentEntries = entries.FindAll(t => t.Id == id);
 
             //如果当前单据的分录都撤销，则删除整单
-            if (entity.Entries.Count == 0)
+            if (entity.Entries.All(e => currentEntries.Any(c => c.EntryId == e.EntryId)))
             {
                 //撤销
                 var unAuditRet = UnAuditAsync(new IdsInput() { Ids = [id] }).GetAwaiter().GetResult();
@@ -340,10 +340,13 @@ public class StkTaskService : StkBaseBillService<StkTask>, IDynamicApiController
             else
             {
                 //调用分录手动关闭接口
-                ManualClose(new EntryIdsInput()
+                var closeRet = ManualClose(new EntryIdsInput()
                 {
                     EntryIds = currentEntries.Select(t => t.EntryId).ToList()
-                });
+                }).GetAwaiter().GetResult();
+                var failRet = closeRet.FirstOrDefault(t => !t.IsSuccess);
+                if (failRet != null)
+                    throw Oops.Bah(failRet.Message);
             }
 
             unitOfWork.Commit();

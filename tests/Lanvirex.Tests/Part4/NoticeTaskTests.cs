@@ -163,6 +163,18 @@ public class NoticeTaskTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task CancellingEveryLineOfATaskCancelsTheTask()
+    {
+        var (d, taskId, _, e1, e2) = await LockedTask();
+        // the allocation logged the lock of 7 under the task
+        d.Add(new StkInventoryLockLog { MaterialId = d.Material, Qty = 7, UpdatedQty = 7, OwnerId = d.Owner, WarehouseId = d.Warehouse, WhAreaId = d.Area, WhLocId = d.Loc,
+            UnitId = d.Unit, InvLockLogType = StkInvLockLogType.TaskAllocate, RelTaskId = taskId });
+        var r = await app.PostAsync("stkTask/entryCancelAllocate", new { entryIds = new[] { e1.EntryId, e2.EntryId } });
+        Assert.True(r.Ok && r.Result![0]!["isSuccess"]!.GetValue<bool>(), r.ToString());
+        Assert.Equal((false, 0m), (d.Db.Queryable<StkTask>().Any(u => u.Id == taskId), d.Stock(d.Material, d.Loc).Lock));
+    }
+
+    [Fact]
     public async Task TaskListShowsTheAllocationRuleOfItsLines()
     {
         // the default columns include the rule each line was allocated by
