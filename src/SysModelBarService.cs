@@ -177,6 +177,12 @@ public class SysModelBarService : IDynamicApiController, ITransient
         // place.
         if (entity.ModelKey != input.ModelKey)
         {
+            var existing = await ModelBarRep.GetFirstAsync(u => u.ModelKey == input.ModelKey && u.Id != entity.Id);
+            if (existing != null)
+            {
+                throw Oops.Bah(SysErrorCode.SysModelBar1001, input.ModelKey);
+            }
+
             BarModelManageService.DeleteModel(entity.ModelKey);
 
             BarModelManageService.AddModel(input.ModelKey, model);

@@ -63,6 +63,16 @@ public class StartTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task AModelBarKeepsItsOwnKeyButTakesNoOtherModelsKey()
+    {
+        const string content = "{\"ModelParams\":{}}";
+        var id = (long)(await app.PostAsync("sysModelBar/add", new { modelKey = "MK1", modelName = "m", modelContent = content })).Result;
+        Assert.True((await app.PostAsync("sysModelBar/add", new { modelKey = "MK2", modelName = "m", modelContent = content })).Ok);
+        Assert.Contains("SysModelBar1001", (await app.PostAsync("sysModelBar/update", new { id, modelKey = "MK2", modelName = "m", modelContent = content })).Message);
+        Assert.True((await app.PostAsync("sysModelBar/update", new { id, modelKey = "MK1", modelName = "m1", modelContent = content })).Ok);
+    }
+
+    [Fact]
     public async Task ThirdAccessRefusesRepeatedAccountsAndSignsLoginData()
     {
         var entries = new[] { new { thirdUserAccount = "u1", bindUserId = 1 }, new { thirdUserAccount = "u1", bindUserId = 2 } };
