@@ -417,7 +417,6 @@ public class SysReportTemplateService : LanvirexBaseService<SysReportTemplate>, 
     /// </summary>
     /// <returns></returns>
     [HttpGet("reloadFontFile")]
-    [AllowAnonymous]
     public List<string> ReloadFontFile()
     {
         return LoadFontFile();
