@@ -23,4 +23,16 @@ public class SplitBarcodeTests(AppFactory app) : IClassFixture<AppFactory>
         var split = pda.Db.Queryable<BarBarcode>().Where(r => r.Barcode.StartsWith(code + "-")).ToList().ToDictionary(r => r.Barcode, r => r.Qty);
         Assert.Equal(new Dictionary<string, decimal> { [code + "-1"] = 5, [code + "-2"] = 3, [code + "-3"] = 2 }, split);
     }
+
+    [Fact]
+    public async Task FullScanTakesItsOwnLabelAndPartialScanStillMatches()
+    {
+        var pda = new Pda9(app, "PdaSplitBarcodeModel");
+        var code = Pda9.Code("S");
+        pda.Insert(new BarBarcode { Barcode = "P" + code, MaterialNumber = "WL001", Qty = 10 });
+        pda.Insert(new BarBarcode { Barcode = code, MaterialNumber = "WL001", Qty = 10 });
+        await pda.Open();
+        Assert.Equal(code, (string)(await pda.Scan(code)).Result["barcodeCells"]["barcode"]);
+        Assert.Equal("P" + code, (string)(await pda.Scan("P" + code[..5])).Result["barcodeCells"]["barcode"]);
+    }
 }

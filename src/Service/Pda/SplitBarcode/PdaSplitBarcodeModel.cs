@@ -302,9 +302,12 @@ namespace Lanvirex.Application.Service.Pda.SplitBarcode
 
         public override async Task ScanBarcode(long tranId, string barcode, bool isRepeat, ExtensionObject ext)
         {
-            // Takes the label whose text equals the scanned value.
+            // Takes the label whose text equals the scanned value, else the first label whose
+            // text contains it, so a partial scan can match.
             var tmpBarcode = await Rep.Change<BarBarcode>().AsQueryable()
-                                      .FirstAsync(r => r.Barcode == barcode);
+                                      .FirstAsync(r => r.Barcode == barcode)
+                             ?? await Rep.Change<BarBarcode>().AsQueryable()
+                                      .FirstAsync(r => r.Barcode.Contains(barcode));
            
             if (tmpBarcode == null)
             {
