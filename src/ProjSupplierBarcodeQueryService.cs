@@ -33,11 +33,7 @@ public class ProjSupplierBarcodeQueryService : IDynamicApiController, ITransient
         // The inner join on barcode text to BarBarcode (t4) is a left join, but the Where on
         // t4.DeliveryNo drops rows with no match or an empty delivery number. Only barcodes tied
         // to a delivery appear in the results.
-        var exp = await Rep.Context.Queryable<ProjDeliveryEntry>(Rep.AsQueryable())
-             .LeftJoin<BdBarcode>((t, t1) => t1.Id == t.BarcodeId)
-             .LeftJoin<BdSupplier>((t, t1, t2) => t2.Id == t1.SupplierId)
-             .LeftJoin<BdMaterial>((t, t1, t2, t3) => t3.Id == t1.MaterialId)
-             .LeftJoin<BarBarcode>((t, t1, t2, t3, t4) => t1.Barcode == t4.Barcode)
+        var exp = await Query(q => q
              .Where((t, t1, t2, t3, t4) => t4.DeliveryNo != null && t4.DeliveryNo != "")
              .WhereIF(input.IsComfirmed == true, (t, t1, t2, t3) => t.IsCompleteConfirm == true)
              .WhereIF(input.IsComfirmed == false, (t, t1, t2, t3) => t.IsCompleteConfirm == false || t.IsCompleteConfirm == null)
@@ -49,7 +45,24 @@ public class ProjSupplierBarcodeQueryService : IDynamicApiController, ITransient
              .WhereIF(!string.IsNullOrEmpty(input.Barcode), (t, t1, t2, t3) => t1.Barcode.Contains(input.Barcode))
              .WhereIF(input.BarcodeStatus.HasValue, (t, t1, t2, t3) => t1.Status == input.BarcodeStatus)
              .WhereIF(!string.IsNullOrEmpty(input.SrcBillNo), (t, t1, t2, t3, t4) => t4.SourceBillNo.Contains(input.SrcBillNo))
-             .WhereIF(!string.IsNullOrEmpty(input.BoxNo), (t, t1, t2, t3, t4) => t4.ExtStr01.Contains(input.BoxNo))
+             .WhereIF(!string.IsNullOrEmpty(input.BoxNo), (t, t1, t2, t3, t4) => t4.ExtStr01.Contains(input.BoxNo)))
+             .ToPagedListAsync(input.Page, input.PageSize);
+        // The paged list is returned as built, with no further shaping.
+        return exp;
+    }
+
+    /// <summary>
+    /// Delivery entries joined to their barcode (t1), supplier (t2), material (t3) and label (t4),
+    /// filtered by the caller and shaped as output rows. Shared by the page and the report data.
+    /// </summary>
+    private ISugarQueryable<ProjSupplierBarcodeQueryOutput> Query(
+        Func<ISugarQueryable<ProjDeliveryEntry, BdBarcode, BdSupplier, BdMaterial, BarBarcode>, ISugarQueryable<ProjDeliveryEntry, BdBarcode, BdSupplier, BdMaterial, BarBarcode>> filter)
+    {
+        return filter(Rep.Context.Queryable<ProjDeliveryEntry>(Rep.AsQueryable())
+             .LeftJoin<BdBarcode>((t, t1) => t1.Id == t.BarcodeId)
+             .LeftJoin<BdSupplier>((t, t1, t2) => t2.Id == t1.SupplierId)
+             .LeftJoin<BdMaterial>((t, t1, t2, t3) => t3.Id == t1.MaterialId)
+             .LeftJoin<BarBarcode>((t, t1, t2, t3, t4) => t1.Barcode == t4.Barcode))
              .Select((t, t1, t2, t3, t4) => new ProjSupplierBarcodeQueryOutput
              {
                  SupplierNumber = t2.Number,
@@ -63,10 +76,7 @@ public class ProjSupplierBarcodeQueryService : IDynamicApiController, ITransient
                  BoxNo = t4.ExtStr01,
                  BarcodeStatus = t1.Status,
                  IsConfirmed = t.IsCompleteConfirm
-             })
-             .ToPagedListAsync(input.Page, input.PageSize);
-        // The paged list is returned as built, with no further shaping.
-        return exp;
+             });
     }
 
     /// <summary>
@@ -120,29 +130,9 @@ public class ProjSupplierBarcodeQueryService : IDynamicApiController, ITransient
         // runs.
         var ids = input.Ids.Select(long.Parse).ToList();
         // Ids are delivery entry ids (EntryId). The query runs synchronously with ToList.
-        var f2 = Rep.AsQueryable()
-            .LeftJoin<BdBarcode>((t, t1) => t1.Id == t.BarcodeId)
-            .LeftJoin<BdSupplier>((t, t1, t2) => t2.Id == t1.SupplierId)
-            .LeftJoin<BdMaterial>((t, t1, t2, t3) => t3.Id == t1.MaterialId)
-            .LeftJoin<BarBarcode>((t, t1, t2, t3, t4) => t1.Barcode == t4.Barcode)
-            .Where((t, t1, t2, t3, t4) => ids.Contains(t.EntryId))
-            .Select((t, t1, t2, t3, t4) => new ProjSupplierBarcodeQueryOutput
-            {
-                SupplierNumber = t2.Number,
-                SupplierName = t2.Name,
-                MaterialNumber = t3.Number,
-                MaterialName = t3.Name,
-                BatchNo = t1.BatchNo,
-                Barcode = t1.Barcode,
-                Qty = t1.Qty,
-                SrcBillNo = t4.SourceBillNo,
-                BoxNo = t4.ExtStr01,
-                BarcodeStatus = t1.Status,
-                IsConfirmed = t.IsCompleteConfirm
-            })
-            .ToList();
+        var f2 = Query(q => q.Where((t, t1, t2, t3, t4) => ids.Contains(t.EntryId))).ToList();
         // Projects to anonymous objects so report columns follow these property names. Members not
-        // set in the Select above keep their default values.
+        // set in Query's Select keep their default values.
         return f2.Select(p => new
         {
             p.MaterialNumber,
