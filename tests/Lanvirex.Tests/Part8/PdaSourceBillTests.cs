@@ -122,18 +122,8 @@ public class PdaSourceBillTests(AppFactory app) : IClassFixture<AppFactory>
         var d = new PdaData(app);
         var tranId = await PdaData.Open(app, key);
         var entry = await SubmitFromSource(key, tranId, "9501", d.Barcode("5001", 20), "PRD_INSTOCK");
-        Assert.Equal(("CK02", 20m, "9601"), ((string)entry["FStockId"]["FNumber"], (decimal)entry["FMustQty"], (string)entry["FENTITY_Link"][0]["FENTITY_Link_FSId"]));
-    }
-
-    [Fact]
-    public async Task TheScannedQuantityIsWhatAnOperationReportPutsInStock()
-    {
-        const string key = "SFC_OperationReport_PRD_INSTOCK(SFC_OPTRPT2INSTOCK)";
-        var d = new PdaData(app);
-        var tranId = await PdaData.Open(app, key);
-        var entry = await SubmitFromSource(key, tranId, "9501", d.Barcode("5001", 12), "PRD_INSTOCK");
-        // The receipt line's real (received) quantity, not only its must quantity, is the 12 scanned.
-        Assert.Equal(12m, (decimal?)entry["FRealQty"]);
+        // The scanned 20 is both the must and the real (received) quantity of the receipt line.
+        Assert.Equal(("CK02", 20m, 20m, "9601"), ((string)entry["FStockId"]["FNumber"], (decimal)entry["FMustQty"], (decimal?)entry["FRealQty"], (string)entry["FENTITY_Link"][0]["FENTITY_Link_FSId"]));
     }
 
     [Fact]
