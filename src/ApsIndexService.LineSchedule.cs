@@ -268,7 +268,7 @@ namespace Lanvirex.Application
                             }
                             else
                             {
-                                maxQty = (int)(priorQty - sameQty);
+                                maxQty = priorQty - sameQty;
                             }
                         }
                     }

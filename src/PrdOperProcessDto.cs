@@ -52,7 +52,7 @@ public class PrdOperProcessFinishWorkInfo
         {
             return "";
         }
-        return string.Join(",", this.DefectReasons.Select<QmDefectReason, string>((Func<QmDefectReason, string>)(r => r.Name)));
+        return string.Join(",", this.DefectReasons.Select(r => r.Name));
     }
 }
 public class PrdOperReportDeskBarcodeDetail
