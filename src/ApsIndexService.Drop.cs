@@ -225,7 +225,7 @@ namespace Lanvirex.Application
 
                 // The returned event has the merged entry's id and total quantity, so the client
                 // should replace both the dragged event and the target event.
-                var result = new ApsGanttResourceEvent()
+                return new ApsGanttResourceEvent()
                 {
                     Resource = new ApsGanttResource
                     {
@@ -262,7 +262,6 @@ namespace Lanvirex.Application
                     },
                     Duration = duration
                 };
-                return result;
             }
             else
             {
@@ -285,7 +284,7 @@ namespace Lanvirex.Application
 
                 await Rep.Change<ApsMiEntry>().UpdateAsync(oldApsMiEntry);
 
-                var tempResult = new ApsGanttResourceEvent()
+                return new ApsGanttResourceEvent()
                 {
                     Resource = new ApsGanttResource
                     {
@@ -322,7 +321,6 @@ namespace Lanvirex.Application
                     },
                     Duration = duration
                 };
-                return tempResult;
             }
             #endregion
         }

@@ -184,7 +184,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
     public async Task<SqlSugarPagedList<LookupOutput>> LineLookupQuery(ApsGanttLineQueryInput input)
     {
         // Forbidden lines are excluded, and each supplied filter narrows the result further.
-        var pages = await Rep.Change<ApsMaterialLine>().AsQueryable()
+        return await Rep.Change<ApsMaterialLine>().AsQueryable()
             .LeftJoin<PrdLine>((t1, t2) => t1.LineId == t2.Id)
             .Where((t1, t2) => t1.MaterialId == input.MaterialId && t2.IsForbid == false)
             .WhereIF(!string.IsNullOrEmpty(input.Keyword), (t1, t2) => t2.Number.Contains(input.Keyword) || t2.Name.Contains(input.Keyword))
@@ -197,8 +197,6 @@ public partial class ApsIndexService : IDynamicApiController, ITransient
                 Name = t2.Name
             })
             .ToPagedListAsync(input.Page, input.PageSize);
-
-        return pages;
     }
 
     /// <summary>

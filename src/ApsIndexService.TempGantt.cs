@@ -23,7 +23,6 @@ public partial class ApsIndexService
     {
         // Entries before today are left out, and today's entries can be locked below.
         var nowDate = DateTime.Now.Date;
-        DateTime curDate;
         double days;
         List<string> holidays;
 

@@ -120,7 +120,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient, IPriva
         var useJobSwitchTime = 0M;
 
         // 当天数据
-        var newApsEntry = await Rep.Change<ApsTempMiEntry>().AsQueryable()
+        var newTempEntry = await Rep.Change<ApsTempMiEntry>().AsQueryable()
                                    .LeftJoin<ApsTempMi>((t1, t2) => t1.ApsMiId == t2.Id)
                                    .Where((t1, t2) => t1.LineId == input.NewLineId && t1.Date == input.NewDate
                                                                                    && t2.MiId == input.MiId
@@ -130,7 +130,7 @@ public partial class ApsIndexService : IDynamicApiController, ITransient, IPriva
                                    .FirstAsync();
         // Switch time is charged only when the line already has work that day and this order has
         // no entry on that line and day. Merging into an existing entry adds no second switch.
-        if (useShiftDurationMinute > 0M && newApsEntry == null)
+        if (useShiftDurationMinute > 0M && newTempEntry == null)
         {
             useJobSwitchTime = newMatLine.Material.JobSwitchTime;
             useShiftDurationMinute += newMatLine.Material.JobSwitchTime;
@@ -157,7 +157,6 @@ public partial class ApsIndexService : IDynamicApiController, ITransient, IPriva
                 input.Qty,
                 maxQty]);
 
-        var newTempEntry = newApsEntry;
         // Days from today to the target day, for example 3 when the target is three days ahead. A
         // past day gives a negative value.
         var localDuration = (int)(input.NewDate - DateTime.Now.Date).TotalDays;

@@ -38,7 +38,7 @@ public class PrdBOMVerificationService : PrdBaseBillService<PrdBomVerification>
         // The entries are left-joined, so there is one row per entry. A header with no entries
         // still appears once, with its entry, material and unit fields null. Deleted and cancelled
         // headers are always excluded.
-        var pageList = await Rep.Context.Queryable(Rep.AsQueryable()
+        return await Rep.Context.Queryable(Rep.AsQueryable()
           .LeftJoin<PrdBomVerificationEntry>((a, b) => a.Id == b.Id)
           .LeftJoin<BdMaterial>((a, b, c) => c.Id == b.MaterialId)
           .LeftJoin<PrdMi>((a, b, c, d) => d.Id == a.PrdMiId)
@@ -88,8 +88,6 @@ public class PrdBOMVerificationService : PrdBaseBillService<PrdBomVerification>
           }))
           .OrderBuilder(input)
           .ToPagedListAsync(input.Page, input.PageSize);
-
-        return pageList;
     }
 
 
@@ -120,7 +118,7 @@ public class PrdBOMVerificationService : PrdBaseBillService<PrdBomVerification>
           .WhereIF(!string.IsNullOrEmpty(input.BatchNo), (a, b, c, d, e, f, g) => g.BatchNo.Contains(input.BatchNo))
           .WhereIF(!string.IsNullOrEmpty(input.EsBillNo), (a, b, c, d, e, f, g) => d.EsBillNo.Contains(input.EsBillNo))
           .WhereIF(!string.IsNullOrEmpty(input.PPBomBillNo), (a, b, c, d, e, f, g) => d.PpBomBillNo.Contains(input.PPBomBillNo));
-        var pageList = await Rep.Context.Queryable(baseInfo.Select<object>((a, b, c, d, e, f, g) => new
+        return await Rep.Context.Queryable(baseInfo.Select<object>((a, b, c, d, e, f, g) => new
         {
             Id = a.Id,
             MaterialNumber = c.Number,
@@ -147,8 +145,6 @@ public class PrdBOMVerificationService : PrdBaseBillService<PrdBomVerification>
         }))
           .OrderBuilder(input)
           .ToPagedListAsync(input.Page, input.PageSize);
-
-        return pageList;
     }
 
     protected override void OnBeforeAdd(PrdBomVerification entity)
@@ -208,9 +204,7 @@ public class PrdBOMVerificationService : PrdBaseBillService<PrdBomVerification>
         // sent the header as verified but left some entries pending.
         if (entity.IsVerified)
         {
-            var v = entity.Entries.Exists(e => e.IsVerified == false);
-
-            if (v)
+            if (entity.Entries.Exists(e => e.IsVerified == false))
             {
                 foreach (var item in entity.Entries.Where(f => f.IsVerified == false))
                 {

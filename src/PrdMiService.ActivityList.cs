@@ -99,9 +99,7 @@ namespace Lanvirex.Application
             // The projection is wrapped as a subquery so OrderBuilder can sort by the projected
             // names (such as NotDispatchQty or MaterialName) rather than by joined-table columns;
             // the page is taken after sorting.
-            var data = await SqlSugarExtension.ToPagedListAsync(Rep.Context.Queryable(query).OrderBuilder(input), input.Page, input.PageSize);
-
-            return data;
+            return await SqlSugarExtension.ToPagedListAsync(Rep.Context.Queryable(query).OrderBuilder(input), input.Page, input.PageSize);
         }
     }
 }
