@@ -197,10 +197,9 @@ public class EngProductionMachineInterfaceLogService : LanvirexBaseQueryService<
     {
         // The left join can return one log row several times when more than one non-deleted
         // equipment shares its AccessToken, which changes the row count and paging.
-        var query = BuildQuery(input)
-            .OrderBuilder(input, "", "Id", true);
-
-        return await query.ToPagedListAsync(input.Page, input.PageSize);
+        return await BuildQuery(input)
+            .OrderBuilder(input, "", "Id", true)
+            .ToPagedListAsync(input.Page, input.PageSize);
     }
 
     [HttpPost("exportByQuery")]

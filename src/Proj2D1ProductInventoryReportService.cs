@@ -70,8 +70,8 @@ public class Proj2D1ProductInventoryReportService : IDynamicApiController, ITran
         var exporter = new ExcelExporter();
         var bytes = await exporter.ExportAsByteArray(list);
         var fileName = L.Text["2D1成品库存_{0}.xlsx", DateTimeOffset.Now.ToString("yyyyMMddHHmmss")];
-        return await Task.FromResult(new FileContentResult(bytes, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet")
-        { FileDownloadName = fileName });
+        return new FileContentResult(bytes, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet")
+        { FileDownloadName = fileName };
     }
 
 }
