@@ -116,8 +116,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
 
                 foreach (var calcBarcode in linkParam.CalcMappings.Where(r => r.ScanType == LocalBillLinkMappingScanType.Detail))
                 {
-                    var v = GetLocalBillCalcQty(linkParam, calcBarcode, bill, list, i);
-                    detail[calcBarcode.ScanFiledName] = v;
+                    detail[calcBarcode.ScanFiledName] = GetLocalBillCalcQty(linkParam, calcBarcode, bill, list, i);
                 }
 
                 var bo = true;
@@ -173,8 +172,7 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
         
         foreach (var calcBarcode in linkParam.CalcMappings.Where(r => r.ScanType != LocalBillLinkMappingScanType.Detail))
         {
-            var v = GetLocalBillCalcQty(linkParam, calcBarcode, bill, list, 0);
-            sourceHead[calcBarcode.ScanFiledName] = v;
+            sourceHead[calcBarcode.ScanFiledName] = GetLocalBillCalcQty(linkParam, calcBarcode, bill, list, 0);
         }
 
         // Verification runs after filtering and may throw when isException is set, or may remove

@@ -259,11 +259,9 @@ public abstract partial class PdaLocalBillModel<TS, TT, TSE, TTE> : PdaLocalBill
 
         // The code is P803 on every path that gets here. The device must read IsSuccess to tell a
         // failed auto-audit from a success.
-        PdaRestfulCode pdaRestfulCode = PdaRestfulCode.P803;
-
         UnifyContext.Fill(new PdaExtrasRestfulResult<string>
         {
-            Code = (int)pdaRestfulCode,
+            Code = (int)PdaRestfulCode.P803,
             Message = null,
             Data = pdaSubmitMessage?.Message,
             Timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),

@@ -398,10 +398,9 @@ public class PdaCloudPrdMo_PrdMORPTBillModel : PdaCloudBillModelBase
             }
             // "ids" and "templateId" are the same keys CustomSubmit reads back when the client
             // asks for the PDF.
-            var code = PdaRestfulCode.P999;
             UnifyContext.Fill(new PdaExtrasRestfulResult<Dictionary<string, object>>
             {
-                Code = (int)code,
+                Code = (int)PdaRestfulCode.P999,
                 Data = new Dictionary<string, object>
                 {
                     {"img64s", base64s},
@@ -520,10 +519,9 @@ public class PdaCloudPrdMo_PrdMORPTBillModel : PdaCloudBillModelBase
         // The stream is rewound so the download starts at the first byte. The result takes the
         // stream and names the file after ReportFile plus a yyyyMMddHHmmss timestamp.
         fileStream.Seek(0, SeekOrigin.Begin);
-        var result = new FileStreamResult(fileStream, "application/octet-stream") {
+        return new FileStreamResult(fileStream, "application/octet-stream") {
             FileDownloadName = $"{report.ReportFile}_{DateTime.Now:yyyyMMddHHmmss}.pdf"
         };
-        return result;
     }
 
     private async Task FillLotAsync(List<PdaScanDetail> scanDetails)
