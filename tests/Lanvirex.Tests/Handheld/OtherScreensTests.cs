@@ -1,0 +1,181 @@
+using Kingdee.CDP.WebApi.SDK.Core;
+using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
+using Lanvirex.Tests.Production;
+using Xunit;
+
+namespace Lanvirex.Tests.Handheld;
+
+/// <summary>Other handheld screens: pallet check, Tesla tray, delivery-notice packing and process finishing.</summary>
+public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    /// <summary>An ERP holding one delivery notice of customer C001 (short name LQ) for WL001 and its customer material mapping.</summary>
+    private static void Erp()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), $"lanvirex-k3-{Guid.NewGuid():N}");
+        Directory.CreateDirectory(folder);
+        var customer = """{"FID":7001,"FNumber":"C001","FName":"客户一","FShortName":"LQ"}""";
+        var material = """{"FMasterId":5001,"FNumber":"WL001","FName":"端子"}""";
+        File.WriteAllText(Path.Combine(folder, "SAL_DELIVERYNOTICE.json"),
+            $$"""[{"FID":9001,"FBillNo":"DN001","FDate":"2026-12-01","FCustomerID":{{customer}},"FEntity":[{"FMaterialID":{{material}},"FQty":5000}]}]""");
+        File.WriteAllText(Path.Combine(folder, "SAL_CustMatMapping.json"),
+            $$"""[{"FID":8001,"FCustMatNo":"CM0000001","FCustMatName":"客户料","FCustomerId":7001,"FEffective":true,"FMaterialId":{{material}}}]""");
+        K3CloudStore.DataFolder = folder;
+    }
+
+    [Fact]
+    public async Task PalletIsLoggedOnlyWhenEveryBoxIsScanned()
+    {
+        var pda = new Pda9(app, "PdaProjZfPackageModel");
+        var pallet = pda.Insert(new BarPackage { Id = Pda5Id(), PackageBarcode = Pda9.Code("P"), Status = 0 });
+        BarBarcode Box() => pda.Insert(new BarBarcode { Id = Pda5Id(), Barcode = Pda9.Code("X"), ParentPackageId = pallet.Id, MaterialNumber = "WL001" });
+        var (b1, b2) = (Box(), Box());
+        var stray = pda.Insert(new BarBarcode { Id = Pda5Id(), Barcode = Pda9.Code("X") });
+        await pda.Open();
+        Assert.Contains("没有找到栈板", (await pda.Scan("NO-PALLET")).Message);
+        Assert.Equal("WL001", (string)(await pda.Scan(pallet.PackageBarcode)).Result["package"]["materialNumber"]);
+        Assert.Contains("不在栈板", (await pda.Scan(stray.Barcode)).Message);
+        await pda.Scan(b1.Barcode);
+        Assert.Contains("已扫描", (await pda.Scan(b1.Barcode)).Message);
+        Assert.Contains("[1]个箱码没扫描", (await pda.Submit()).Message);
+        await pda.Scan(b2.Barcode);
+
+        Assert.True((await pda.Submit()).Ok);
+        var log = pda.Db.Queryable<ZfPackageLog>().First(r => r.PackageId == pallet.Id);
+        Assert.Equal($"{b1.Barcode},{b2.Barcode}", log.Barcodes);
+    }
+
+    [Fact]
+    public async Task TrayIsMadeFromFourFacesAndTheCheckCodeThenTakesCartons()
+    {
+        Erp();
+        var pda = new Pda9(app, "projPrivibexTrayPackage");
+        var carton = pda.Insert(new BarPackage { Id = Pda5Id(), PackageBarcode = Pda9.Code("C"), FMapNumber = "CM0000001", Status = 0 });
+        var other = pda.Insert(new BarPackage { Id = Pda5Id(), PackageBarcode = Pda9.Code("C"), FMapNumber = "CM9", Status = 0 });
+        var tray = Pda9.Code("T");
+        await pda.Open();
+        await pda.Scan($"{tray}:1A");
+        Assert.Contains("不符", (await pda.Scan("OTHER:1B")).Message);
+        foreach (var face in "BCD") await pda.Scan($"{tray}:1{face}");
+        Assert.Contains("校验码与托码不符", (await pda.Scan("V:WRONG:PCM0000001:Q300")).Message);
+        var shown = await pda.Scan($"V:{tray}:PCM0000001:Q300");
+        var made = pda.Db.Queryable<BarPackage>().First(r => r.PackageBarcode1 == $"{tray}:1A");
+        Assert.Equal((300m, "WL001"), (made.Qty, made.MaterialNumber));
+        Assert.Equal(made.PackageBarcode, (string)shown.Result["packageNo"]);
+        Assert.Contains("客户料号", (await pda.Scan(other.PackageBarcode)).Message);
+        await pda.Scan(carton.PackageBarcode);
+
+        Assert.True((await pda.Submit()).Ok);
+        Assert.Equal(made.Id, pda.Db.Queryable<BarPackage>().First(r => r.Id == carton.Id).ParentPackageId);
+    }
+
+    [Fact]
+    public async Task NoticeBoxTakesBarcodesOfTheMappedMaterialUpToItsQuantity()
+    {
+        Erp();
+        var pda = new Pda9(app, "PdaProjPackageModel");
+        BarBarcode Bar(decimal qty, string material = "WL001") => pda.Insert(new BarBarcode { Id = Pda5Id(), Barcode = Pda9.Code("B"), MaterialNumber = material, Qty = qty, Status = BarcodeStatus.Normal });
+        var (b1, b2, wrong) = (Bar(0.4m), Bar(0.6m), Bar(1, "WL002"));
+        var label = "CM00000010001000-" + Pda9.Code("");
+        await pda.Open();
+        await pda.Field("SetCustShortName", "LQ");
+        Assert.Contains("请先扫描箱号", (await pda.Scan(b1.Barcode)).Message);
+        Assert.Equal("DN001", (string)(await pda.Scan("DN001")).Result["sourceCells"]["billNo"]);
+        Assert.Contains("箱码格式不正确", (await pda.Field("sources.packageNo", "SHORT")).Message);
+        Assert.Equal("WL001", (string)(await pda.Field("sources.packageNo", label)).Result["sourceCells"]["material"]);
+        Assert.Contains("不匹配", (await pda.Scan(wrong.Barcode)).Message);
+        await pda.Scan(b1.Barcode);
+        Assert.Contains("每箱数量(PCS)为[1000]", (await pda.Submit()).Message);
+        await pda.Scan(b2.Barcode);
+
+        Assert.True((await pda.Submit()).Ok);
+        var box = pda.Db.Queryable<BarPackage>().First(r => r.PackageBarcode == label);
+        Assert.Equal(("DN001", "C001"), (box.FBillNo, box.FCustNumber));
+        Assert.Equal(2, pda.Db.Queryable<BarBarcode>().Count(r => r.ParentPackageId == box.Id));
+    }
+
+    [Fact]
+    public async Task LqBoxLabelIsReadFromItsAtFields()
+    {
+        Erp();
+        var pda = new Pda9(app, "PdaProjPackageLQModel");
+        await pda.Open();
+        await pda.Select("sources.billNo", "9001");
+        Assert.Contains("箱码格式不正确", (await pda.Field("sources.packageNo", "A@CM0000001")).Message);
+        var shown = (await pda.Field("sources.packageNo", "A@CM0000001@B@ 1000")).Result["sourceCells"];
+        Assert.Equal(("WL001", "1000"), ((string)shown["material"], (string)shown["pcs"]));
+    }
+
+    [Fact]
+    public async Task ThreeInOneBoxTakesOneBarcodePerInnerBox()
+    {
+        Erp();
+        var pda = new Pda9(app, "PdaProjThreeinonePackageModel");
+        BarBarcode Bar() => pda.Insert(new BarBarcode { Id = Pda5Id(), Barcode = Pda9.Code("B"), MaterialNumber = "WL001", Qty = 500, UnitName = "Pcs", IsInStock = true });
+        var (b1, b2) = (Bar(), Bar());
+        var outer = "O@CM0000001@" + Pda9.Code("") + "@1000";
+        await pda.Open();
+        await pda.Select("sources.billNo", "9001");
+        await pda.Scan(outer);
+        Assert.Contains("不一致", (await pda.Scan("I@1@CM9@2@500")).Message);
+        await pda.Scan("I@1@CM0000001@2@500");
+        await pda.Scan(b1.Barcode);
+        Assert.Contains("内箱已扫描", (await pda.Scan("I@1@CM0000001@2@500")).Message);
+        await pda.Scan("I@2@CM0000001@2@500");
+        await pda.Scan(b2.Barcode);
+
+        Assert.True((await pda.Submit()).Ok);
+        var box = pda.Db.Queryable<BarPackage>().First(r => r.PackageBarcode == outer);
+        Assert.Equal((2, 1000m), (pda.Db.Queryable<BarBarcode>().Count(r => r.ParentPackageId == box.Id), box.PackageBarQty));
+        Assert.Equal("I@2@CM0000001@2@500", pda.Db.Queryable<BarBarcode>().First(r => r.Id == b2.Id).Ex3);
+    }
+
+    [Fact]
+    public async Task CustomerViewTakesAnOwnInStockBoxAgainstTheNotice()
+    {
+        Erp();
+        var pda = new Pda9(app, "ProjAlnedorCustPackageView");
+        var box = pda.Insert(new BarPackage { Id = Pda5Id(), PackageBarcode = Pda9.Code("LM"), FMapNumber = "CM0000001", Qty = 1000, Status = 0 });
+        await pda.Open();
+        await pda.Field("ScanType", "1");
+        Assert.Equal("DN001", (string)(await pda.Scan("DN001")).Result["sourceCells"]["billNo"]);
+        Assert.Contains("没有找到", (await pda.Field("sources.packageNo", "NO-BOX")).Message);
+        var shown = (await pda.Field("sources.packageNo", box.PackageBarcode)).Result["sourceCells"];
+        Assert.Equal(("WL001", "1000"), ((string)shown["material"], (string)shown["pcs"]));
+    }
+
+    [Fact]
+    public async Task AlnedorViewPicksTheBoxRuleOfTheNoticeCustomer()
+    {
+        Erp();
+        var pda = new Pda9(app, "ProjPdaAlnedorPackageViewModel");
+        await pda.Open();
+        Assert.Contains("找不到箱码规则配置", (await pda.Select("sources.billNo", "9001")).Message);
+        pda.Insert(new ProjBoxCodeParseRule { Id = Pda5Id(), Number = Pda9.Code("R"), Name = "LQ规则", CustomerShortName = "LQ" });
+        var pdaB = new Pda9(app, "ProjPdaAlnedorPackageViewModel");
+        await pdaB.Open();
+        Assert.Equal("LQ规则", (string)(await pdaB.Select("sources.billNo", "9001")).Result["sourceCells"]["ruleName"]);
+    }
+
+    [Fact]
+    public async Task StartedWorkIsFinishedFromTheHandheld()
+    {
+        var d = new ProdData(app);
+        var (mi, e10, _) = await d.AuditedMi(app, 100);
+        Assert.True((await app.PostAsync("prdDispatch/dispatch", new[] { new { id = mi, entryId = e10, dispatchDate1 = d.DispatchLine(30) } })).Ok);
+        var dispatch = d.Db.Queryable<PrdDispatch>().First(u => u.MiEntryId == e10);
+        var pda = new Pda9(app, "OperProcessFinish");
+        await pda.Open();
+        Assert.Contains("没有找到派工单号", (await pda.Scan(dispatch.BillNo)).Message);
+        Assert.True((await app.PostAsync("prdOperReport/startWork", new { dispatchId = dispatch.Id, operEmpId = d.Employee, startTime = DateTime.Now })).Ok);
+        Assert.True((await pda.Scan(dispatch.BillNo)).Ok);
+        await pda.Select("ReportEmp", $"{d.Employee}");
+        Assert.Contains("完工数量必须大于0", (await pda.Submit("Submit", "{\"finishTime\":\"2026-12-13 10:00:00\"}")).Message);
+        await pda.Field("QualifiedQty", "12");
+
+        Assert.True((await pda.Submit("Submit", "{\"finishTime\":\"2026-12-13 10:00:00\"}")).Ok);
+        Assert.Equal(12, d.Db.Queryable<PrdDispatch>().First(u => u.Id == dispatch.Id).FinishQty);
+    }
+
+    private static long Pda5Id() => ProdData.NewId();
+}

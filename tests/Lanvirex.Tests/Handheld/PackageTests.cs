@@ -1,0 +1,30 @@
+using Lanvirex.Core.Entity;
+using Xunit;
+
+namespace Lanvirex.Tests.Handheld;
+
+/// <summary>Packing on the handheld: the first scan picks the box, later scans add barcodes, submit binds them.</summary>
+public class PackageTests(AppFactory app) : IClassFixture<AppFactory>
+{
+    [Fact]
+    public async Task ScannedBarcodesAreBoundToTheScannedBox()
+    {
+        var pda = new Pda9(app, "Package");
+        var box = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BOX"), MaterialNumber = "WL001", Qty = 5 });
+        var b1 = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialNumber = "WL001", Qty = 2, IsInStock = true });
+        var b2 = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialNumber = "WL001", Qty = 3, IsInStock = true });
+        await pda.Open();
+        Assert.Contains("BarPackage1005", (await pda.Scan("NO-BOX")).Message);
+        Assert.Equal(box.PackageBarcode, (string)(await pda.Scan(box.PackageBarcode)).Result["packageNo"]);
+        await pda.Scan(b1.Barcode);
+        var shown = await pda.Scan(b2.Barcode);
+        Assert.Equal([b1.Barcode, b2.Barcode], shown.Result["barcodes"].AsArray().Select(r => (string)r["title"]));
+        Assert.Contains("BarBarcode1006", (await pda.Scan(b1.Barcode)).Message);
+        Assert.Single((await pda.Delete("barcode", $"{b1.Id}")).Result["barcodes"].AsArray());
+        await pda.Scan(b1.Barcode);
+
+        Assert.True((await pda.Submit()).Ok);
+        var bound = pda.Db.Queryable<BarBarcode>().Where(r => r.ParentPackageId == box.Id).Select(r => r.Barcode).ToList();
+        Assert.Equal(new[] { b1.Barcode, b2.Barcode }.Order(), bound.Order());
+    }
+}
