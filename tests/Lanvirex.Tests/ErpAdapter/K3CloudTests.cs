@@ -70,7 +70,7 @@ public class K3CloudTests : IClassFixture<AppFactory>, IDisposable
     [Fact]
     public async Task ErpStockRowsNameTheirLocationAndShowQtyInTheStockUnit()
     {
-        var pda = new Pda9(_app, "PdaCloudInventoryQueryModel");
+        var pda = new PdaModelClient(_app, "PdaCloudInventoryQueryModel");
         await pda.Open();
         await pda.Select("sources.org", "1");
         await pda.Select("sources.Material", "501");

@@ -10,13 +10,13 @@ public class BomVerificationTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task ScannedPartsCheckOffTheWorkOrdersBomLines()
     {
-        var pda = new Pda9(app, "BOMVerification");
-        var product = pda.Insert(new BdMaterial { Number = Pda9.Code("P"), Name = "成品" });
-        var part = pda.Insert(new BdMaterial { Number = Pda9.Code("C"), Name = "螺丝" });
-        var mi = pda.Insert(new PrdMi { BillNo = Pda9.Code("MI"), MaterialId = product.Id, Date = DateTime.Today });
-        var bv = pda.Insert(new PrdBomVerification { PrdMiId = mi.Id, BillNo = Pda9.Code("BV") });
+        var pda = new PdaModelClient(app, "BOMVerification");
+        var product = pda.Insert(new BdMaterial { Number = PdaModelClient.Code("P"), Name = "成品" });
+        var part = pda.Insert(new BdMaterial { Number = PdaModelClient.Code("C"), Name = "螺丝" });
+        var mi = pda.Insert(new PrdMi { BillNo = PdaModelClient.Code("MI"), MaterialId = product.Id, Date = DateTime.Today });
+        var bv = pda.Insert(new PrdBomVerification { PrdMiId = mi.Id, BillNo = PdaModelClient.Code("BV") });
         pda.Insert(new PrdBomVerificationEntry { Id = bv.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, MaterialId = part.Id, Qty = 5 });
-        BarBarcode Barcode(decimal qty) => pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = $"{part.Id}", MaterialNumber = part.Number, Qty = qty });
+        BarBarcode Barcode(decimal qty) => pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialId = $"{part.Id}", MaterialNumber = part.Number, Qty = qty });
         var (b1, b2, b3) = (Barcode(3), Barcode(2), Barcode(1));
 
         var created = await app.PostAsync("pda/create?key=BOMVerification");
@@ -40,12 +40,12 @@ public class BomVerificationTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task EachBarcodeIsRecordedWithItsOwnQuantity()
     {
-        var pda = new Pda9(app, "BOMVerification");
-        var part = pda.Insert(new BdMaterial { Number = Pda9.Code("C"), Name = "螺丝" });
-        var mi = pda.Insert(new PrdMi { BillNo = Pda9.Code("MI"), MaterialId = part.Id, Date = DateTime.Today });
-        var bv = pda.Insert(new PrdBomVerification { PrdMiId = mi.Id, BillNo = Pda9.Code("BV") });
+        var pda = new PdaModelClient(app, "BOMVerification");
+        var part = pda.Insert(new BdMaterial { Number = PdaModelClient.Code("C"), Name = "螺丝" });
+        var mi = pda.Insert(new PrdMi { BillNo = PdaModelClient.Code("MI"), MaterialId = part.Id, Date = DateTime.Today });
+        var bv = pda.Insert(new PrdBomVerification { PrdMiId = mi.Id, BillNo = PdaModelClient.Code("BV") });
         pda.Insert(new PrdBomVerificationEntry { Id = bv.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, MaterialId = part.Id, Qty = 5 });
-        var b = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = $"{part.Id}", MaterialNumber = part.Number, Qty = 2 });
+        var b = pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialId = $"{part.Id}", MaterialNumber = part.Number, Qty = 2 });
 
         var tranId = (long)(await app.PostAsync("pda/create?key=BOMVerification")).Result["tranId"];
         await app.PostAsync("pda/selectLookupData", new { tranId, key = "BOMVerification", lookupKey = "SourceInfo", valueKey = mi.BillNo, lookupDataKey = "SourceInfo" });

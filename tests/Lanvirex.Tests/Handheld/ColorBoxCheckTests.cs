@@ -11,15 +11,15 @@ public class ColorBoxCheckTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task PrintedLabelScannedTwiceIsRecordedAsChecked()
     {
-        var pda = new Pda9(app, "PdaColorBoxCheckModel");
-        var x = pda.Insert(new BdBarcode { Barcode = Pda9.Code("CB") });
-        var y = pda.Insert(new BdBarcode { Barcode = Pda9.Code("CB") });
-        var template = pda.Insert(new SysReportTemplate { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Number = Pda9.Code("T"), Name = "彩盒标签", Json = "" });
+        var pda = new PdaModelClient(app, "PdaColorBoxCheckModel");
+        var x = pda.Insert(new BdBarcode { Barcode = PdaModelClient.Code("CB") });
+        var y = pda.Insert(new BdBarcode { Barcode = PdaModelClient.Code("CB") });
+        var template = pda.Insert(new SysReportTemplate { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Number = PdaModelClient.Code("T"), Name = "彩盒标签", Json = "" });
         await pda.Open();
         Assert.Equal(803, (int)(await pda.Scan(x.Barcode)).Extras["code"]);
         Assert.Contains("请先选择模板", (await pda.SubmitReturnData("print", """{"printType":"PrintService"}""")).Message);
         await pda.Field("template.template", $"{template.Id}");
-        var printer = Pda9.Code("P");
+        var printer = PdaModelClient.Code("P");
         var printed = await pda.SubmitReturnData("print", $$"""{"printType":"Server","printName":"{{printer}}"}""");
         Assert.True(printed.Ok, printed.ToString());
         Assert.Single(Directory.GetFiles(Path.Combine("print", printer), "*.pdf"));

@@ -9,10 +9,10 @@ public class ContainerTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task ScannedContainerLabelBecomesAContainerWithItsBarcode()
     {
-        var pda = new Pda9(app, "BdContainerEx");
-        var number = Pda9.Code("M");
+        var pda = new PdaModelClient(app, "BdContainerEx");
+        var number = PdaModelClient.Code("M");
         pda.Insert(new BdMaterial { Number = number, Name = "外箱料" });
-        var label = $"UPC1,{number},外箱料,12,B01,2024-05-01,备注,{Pda9.Code("U")}";
+        var label = $"UPC1,{number},外箱料,12,B01,2024-05-01,备注,{PdaModelClient.Code("U")}";
         await pda.Open();
         Assert.Contains("NOPE", (await pda.Scan("NOPE")).Message);
         Assert.Contains("不存在", (await pda.Scan(label.Replace(number, "NO-" + number))).Message);
@@ -29,11 +29,11 @@ public class ContainerTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task SerialNumbersScannedAsAListBecomeTheContainersBarcodes()
     {
-        var pda = new Pda9(app, "BdContainerEx");
-        var number = Pda9.Code("M");
+        var pda = new PdaModelClient(app, "BdContainerEx");
+        var number = PdaModelClient.Code("M");
         pda.Insert(new BdMaterial { Number = number, Name = "序列号料", IsSnManage = true });
-        var label = $"UPC1,{number},序列号料,2,B01,2024-05-01,备注,{Pda9.Code("U")}";
-        var (sn1, sn2) = (Pda9.Code("SN"), Pda9.Code("SN"));
+        var label = $"UPC1,{number},序列号料,2,B01,2024-05-01,备注,{PdaModelClient.Code("U")}";
+        var (sn1, sn2) = (PdaModelClient.Code("SN"), PdaModelClient.Code("SN"));
         await pda.Open();
         await pda.Scan(label);
         var listed = await pda.Scan($"{sn1};{sn2}");

@@ -23,8 +23,8 @@ public class CutterTests(AppFactory app) : IClassFixture<AppFactory>
                 var ruleId = d.Add(new SysCodeRule { Number = entity + "_BillNo", Name = entity, EntityName = entity });
                 d.Db.Insertable(new SysCodeRuleEntry { Id = ruleId, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, ElementType = ElementType.Serial, Length = 4 }).ExecuteCommand();
             }
-        var tools = new[] { Pda9.Code("T"), Pda9.Code("T") }.Select(n => d.Add(new EngCutter { Number = n, Name = "铣刀" })).ToList();
-        return (d, tools, d.Add(new BdEmployee { Number = Pda9.Code("E"), Name = "张三" }));
+        var tools = new[] { PdaModelClient.Code("T"), PdaModelClient.Code("T") }.Select(n => d.Add(new EngCutter { Number = n, Name = "铣刀" })).ToList();
+        return (d, tools, d.Add(new BdEmployee { Number = PdaModelClient.Code("E"), Name = "张三" }));
     }
 
     private string Number(StockData d, long id) => d.Db.Queryable<EngCutter>().First(r => r.Id == id).Number;
@@ -36,7 +36,7 @@ public class CutterTests(AppFactory app) : IClassFixture<AppFactory>
         var area = d.Db.Queryable<BdWhArea>().First(r => r.Id == d.Area);
         var loc = d.Db.Queryable<BdWhLoc>().First(r => r.Id == d.Loc);
 
-        var pda = new Pda9(app, "CutterIn");
+        var pda = new PdaModelClient(app, "CutterIn");
         await pda.Open();
         Assert.Contains("请先扫描", (await pda.Scan(Number(d, tools[0]))).Message);
         Assert.Contains("Pda1043", (await pda.Scan($"CK{area.Number}|CWNOPE")).Message);
@@ -57,10 +57,10 @@ public class CutterTests(AppFactory app) : IClassFixture<AppFactory>
     {
         var (d, tools, employee) = Setup();
         d.Db.Updateable<EngCutter>().SetColumns(r => new EngCutter { WhAreaId = d.Area, WhLocId = d.Loc }).Where(r => r.Id == tools[0]).ExecuteCommand();
-        var order = Pda9.Code("SO");
-        d.Add(new PrdMi { BillNo = Pda9.Code("MI"), OrderBillNo = order });
+        var order = PdaModelClient.Code("SO");
+        d.Add(new PrdMi { BillNo = PdaModelClient.Code("MI"), OrderBillNo = order });
 
-        var pda = new Pda9(app, "CutterOut");
+        var pda = new PdaModelClient(app, "CutterOut");
         await pda.Open();
         Assert.Contains("不在库", (await pda.Scan(Number(d, tools[1]))).Message);
         await pda.Scan(Number(d, tools[0]));
@@ -79,11 +79,11 @@ public class CutterTests(AppFactory app) : IClassFixture<AppFactory>
         var (d, tools, employee) = Setup();
         var p = new ProdData(app);
         var (mi, e10, _) = await p.AuditedMi(app, 100);
-        var order = Pda9.Code("SO");
+        var order = PdaModelClient.Code("SO");
         d.Db.Updateable<PrdMi>().SetColumns(r => new PrdMi { OrderBillNo = order }).Where(r => r.Id == mi).ExecuteCommand();
         d.Db.Updateable<EngCutter>().SetColumns(r => new EngCutter { WhAreaId = d.Area, WhLocId = d.Loc }).Where(r => r.Id == tools[0]).ExecuteCommand();
 
-        var pda = new Pda9(app, "CutterOut");
+        var pda = new PdaModelClient(app, "CutterOut");
         await pda.Open();
         await pda.Scan(Number(d, tools[0]));
         await pda.Select("head.Employee", $"{employee}");
@@ -97,7 +97,7 @@ public class CutterTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Contains("不在库", (await pda.Scan(Number(d, tools[0]))).Message);
 
         Assert.True((await app.PostAsync("prdOperReport/finishWork", new { entryId = e10, execQty = 30, reportEmpId = employee })).Ok);
-        var back = new Pda9(app, "CutterIn");
+        var back = new PdaModelClient(app, "CutterIn");
         await back.Open();
         await back.Scan($"CK{d.Db.Queryable<BdWhArea>().First(r => r.Id == d.Area).Number}|CW{d.Db.Queryable<BdWhLoc>().First(r => r.Id == d.Loc).Number}");
         Assert.Equal("30", (string)(await back.Scan(Number(d, tools[0]))).Result["cutters"][0]["value"]);
@@ -113,13 +113,13 @@ public class CutterTests(AppFactory app) : IClassFixture<AppFactory>
         var (d, tools, employee) = Setup();
         var p = new ProdData(app);
         var (mi, e10, _) = await p.AuditedMi(app, 100);
-        var order = Pda9.Code("SO");
+        var order = PdaModelClient.Code("SO");
         d.Db.Updateable<PrdMi>().SetColumns(r => new PrdMi { OrderBillNo = order }).Where(r => r.Id == mi).ExecuteCommand();
         d.Db.Updateable<EngCutter>().SetColumns(r => new EngCutter { OrderBillNo = order, OperId = p.Oper10, OutboundDate = DateTime.Now.AddMinutes(-1) }).Where(r => r.Id == tools[0]).ExecuteCommand();
         foreach (var qty in new[] { 30, 20 })
             Assert.True((await app.PostAsync("prdOperReport/finishWork", new { entryId = e10, execQty = qty, reportEmpId = employee })).Ok);
 
-        var back = new Pda9(app, "CutterIn");
+        var back = new PdaModelClient(app, "CutterIn");
         await back.Open();
         await back.Scan($"CK{d.Db.Queryable<BdWhArea>().First(r => r.Id == d.Area).Number}|CW{d.Db.Queryable<BdWhLoc>().First(r => r.Id == d.Loc).Number}");
         Assert.Equal("50", (string)(await back.Scan(Number(d, tools[0]))).Result["cutters"][0]["value"]);
@@ -128,7 +128,7 @@ public class CutterTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task ANewToolScreenOpensWithItsTitleAndDate()
     {
-        var show = (await new Pda9(app, "CutterIn").Open()).Result["show"];
+        var show = (await new PdaModelClient(app, "CutterIn").Open()).Result["show"];
         Assert.Equal(("刀具入库", DateTime.Today.ToString("yyyy-MM-dd")), ((string)show["title"], (string)show["headCells"]["billDate"]));
     }
 }

@@ -11,15 +11,15 @@ namespace Lanvirex.Tests.Handheld;
 /// <summary>The rest of the handheld: pallets of boxes, three-in-one boxing and its unpacking, tool transfer, ERP stock queries.</summary>
 public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
 {
-    private static BarPackage Box(Pda9 pda, string material, params decimal[] qtys)
+    private static BarPackage Box(PdaModelClient pda, string material, params decimal[] qtys)
     {
-        var box = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("C"), ParentPackageId = 0, MaterialNumber = material, Qty = qtys.Sum() });
+        var box = pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("C"), ParentPackageId = 0, MaterialNumber = material, Qty = qtys.Sum() });
         foreach (var qty in qtys)
-            pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = material, MaterialNumber = material, Qty = qty, ParentPackageId = box.Id, Status = BarcodeStatus.Init });
+            pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialId = material, MaterialNumber = material, Qty = qty, ParentPackageId = box.Id, Status = BarcodeStatus.Init });
         return box;
     }
 
-    private static void BillNoRule(Pda9 pda, string entity)
+    private static void BillNoRule(PdaModelClient pda, string entity)
     {
         if (pda.Db.Queryable<SysCodeRule>().Any(u => u.Number == entity + "_BillNo")) return;
         var rule = pda.Insert(new SysCodeRule { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Number = entity + "_BillNo", Name = entity, EntityName = entity });
@@ -29,8 +29,8 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task BoxesOfThePalletMaterialFillThePallet()
     {
-        var pda = new Pda9(app, "PalletEx");
-        var pallet = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 5000 });
+        var pda = new PdaModelClient(app, "PalletEx");
+        var pallet = pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 5000 });
         var (box1, box2, other) = (Box(pda, "PM1", 2), Box(pda, "PM1", 1, 2), Box(pda, "PM2", 1));
         await pda.Open();
         await pda.Scan(pallet.PackageBarcode);
@@ -48,8 +48,8 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task ThreeInOneBoxIsFilledByTheErpBoxQtyThenUnpacked()
     {
-        var pda = new Pda9(app, "PackageAlnedor");
-        var prefix = Pda9.Code("A")[..6];
+        var pda = new PdaModelClient(app, "PackageAlnedor");
+        var prefix = PdaModelClient.Code("A")[..6];
         var rule = pda.Insert(new SysCodeRule { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Number = prefix, Name = "外箱" + prefix, EntityName = "BarPackage" });
         pda.Insert(new SysCodeRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, ElementType = ElementType.Const, ElementValue = prefix });
         pda.Insert(new SysCodeRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 2, ElementType = ElementType.Serial, Length = 3 });
@@ -59,7 +59,7 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
             {"PkFieldName":"FMATERIALID","Rows":[{"FMATERIALID":9001,"FNumber":"ALN01","F_asdf_Integer1":3000,"F_asdf_Text_dvn":"外箱{{prefix}}","F_asdf_Text_w5c":"一码到底{{prefix}}","F_asdf_Combo_apv":"0","F_asdf_Combo_qtr1":"0","F_asdf_Combo_qtr2":"0"}]}
             """);
         K3CloudStore.DataFolder = folder;
-        BarBarcode Label(string material, decimal qty) => pda.Insert(new BarBarcode { Barcode = Pda9.Code("L"), MaterialId = material, MaterialNumber = material, Qty = qty, Status = BarcodeStatus.Init, Ex3 = "三码" });
+        BarBarcode Label(string material, decimal qty) => pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("L"), MaterialId = material, MaterialNumber = material, Qty = qty, Status = BarcodeStatus.Init, Ex3 = "三码" });
         var (b1, b2, other) = (Label("ALN01", 1), Label("ALN01", 2), Label("ALN02", 1));
 
         await pda.Open();
@@ -71,7 +71,7 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal("三码合一装箱", box.Memo);
         Assert.Equal(2, pda.Db.Queryable<BarBarcode>().Count(r => r.ParentPackageId == box.Id));
 
-        var un = new Pda9(app, "UnAlnedorPackage");
+        var un = new PdaModelClient(app, "UnAlnedorPackage");
         await un.Open();
         Assert.Contains("三码合一", (await un.Scan(Box(un, "PM1", 1).PackageBarcode)).Message);
         await un.Scan(box.PackageBarcode);
@@ -89,21 +89,21 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
         if (!d.Db.Queryable<SysUserRole>().Any(u => u.UserId == userId && u.RoleId == roleId))
             d.Add(new SysUserRole { UserId = userId, RoleId = roleId });
         await app.PostAsync("stkRoleWhArea/saveRoleWhArea", new { roleId, warehouseIds = new[] { d.Warehouse }, whAreaIds = new[] { d.Area, d.Area2 } });
-        BillNoRule(new Pda9(app, ""), "PrdCutterTransfer");
-        var tools = new[] { Pda9.Code("T"), Pda9.Code("T"), Pda9.Code("T") }.Select(n => d.Add(new EngCutter { Number = n, Name = "铣刀", WhAreaId = d.Area, WhLocId = d.Loc })).ToList();
+        BillNoRule(new PdaModelClient(app, ""), "PrdCutterTransfer");
+        var tools = new[] { PdaModelClient.Code("T"), PdaModelClient.Code("T"), PdaModelClient.Code("T") }.Select(n => d.Add(new EngCutter { Number = n, Name = "铣刀", WhAreaId = d.Area, WhLocId = d.Loc })).ToList();
         d.Db.Updateable<EngCutter>().SetColumns(r => new EngCutter { WhAreaId = null, WhLocId = null }).Where(r => r.Id == tools[2]).ExecuteCommand();
         string Number(long id) => d.Db.Queryable<EngCutter>().First(r => r.Id == id).Number;
         var area2 = d.Db.Queryable<BdWhArea>().First(r => r.Id == d.Area2);
         var loc2 = d.Db.Queryable<BdWhLoc>().First(r => r.Id == d.Loc2);
 
-        var pda = new Pda9(app, "CutterTransfer");
+        var pda = new PdaModelClient(app, "CutterTransfer");
         await pda.Open();
         await pda.Scan($"CK{area2.Number}|CW{loc2.Number}");
         Assert.Contains("不在库", (await pda.Scan(Number(tools[2]))).Message);
         await pda.Scan(Number(tools[0]));
         await pda.Scan(Number(tools[1]));
         Assert.Contains("仓管员", (await pda.Submit()).Message);
-        await pda.Select("head.Employee", $"{d.Add(new BdEmployee { Number = Pda9.Code("E"), Name = "李四" })}");
+        await pda.Select("head.Employee", $"{d.Add(new BdEmployee { Number = PdaModelClient.Code("E"), Name = "李四" })}");
 
         var submit = await pda.Submit();
         Assert.True(submit.Ok, submit.ToString());
@@ -113,13 +113,13 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task PartsOfTheRuleAreCheckedForAProductBarcode()
     {
-        var pda = new Pda9(app, "PrdPartsVerification");
-        var (product, part1, part2) = (pda.Insert(new BdMaterial { Number = Pda9.Code("P"), Name = "整机" }), pda.Insert(new BdMaterial { Number = Pda9.Code("C"), Name = "电源" }), pda.Insert(new BdMaterial { Number = Pda9.Code("C"), Name = "线材" }));
-        var rule = pda.Insert(new PrdPartsVerificationRule { BillNo = Pda9.Code("R"), Name = "整机配件", ProductId = product.Id });
+        var pda = new PdaModelClient(app, "PrdPartsVerification");
+        var (product, part1, part2) = (pda.Insert(new BdMaterial { Number = PdaModelClient.Code("P"), Name = "整机" }), pda.Insert(new BdMaterial { Number = PdaModelClient.Code("C"), Name = "电源" }), pda.Insert(new BdMaterial { Number = PdaModelClient.Code("C"), Name = "线材" }));
+        var rule = pda.Insert(new PrdPartsVerificationRule { BillNo = PdaModelClient.Code("R"), Name = "整机配件", ProductId = product.Id });
         foreach (var (m, seq) in new[] { (part1, 1), (part2, 2) })
             pda.Insert(new PrdPartsVerificationRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = seq, MaterialId = m.Id, Qty = 1 });
-        var sn = pda.Insert(new BdBarcode { Barcode = Pda9.Code("SN"), MaterialId = product.Id, Qty = 1 });
-        BarBarcode Part(BdMaterial m) => pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = $"{m.Id}", MaterialNumber = m.Number, Qty = 1 });
+        var sn = pda.Insert(new BdBarcode { Barcode = PdaModelClient.Code("SN"), MaterialId = product.Id, Qty = 1 });
+        BarBarcode Part(BdMaterial m) => pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialId = $"{m.Id}", MaterialNumber = m.Number, Qty = 1 });
         var (b1, b2) = (Part(part1), Part(part2));
         BillNoRule(pda, "PrdPartsVerificationRecord");
 
@@ -142,11 +142,11 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task PartsOfARulePickedWithoutAProductBarcodeAreRecorded()
     {
-        var pda = new Pda9(app, "PrdPartsVerification");
-        var (product, part) = (pda.Insert(new BdMaterial { Number = Pda9.Code("P"), Name = "整机" }), pda.Insert(new BdMaterial { Number = Pda9.Code("C"), Name = "电源" }));
-        var rule = pda.Insert(new PrdPartsVerificationRule { BillNo = Pda9.Code("R"), Name = "整机配件", ProductId = product.Id });
+        var pda = new PdaModelClient(app, "PrdPartsVerification");
+        var (product, part) = (pda.Insert(new BdMaterial { Number = PdaModelClient.Code("P"), Name = "整机" }), pda.Insert(new BdMaterial { Number = PdaModelClient.Code("C"), Name = "电源" }));
+        var rule = pda.Insert(new PrdPartsVerificationRule { BillNo = PdaModelClient.Code("R"), Name = "整机配件", ProductId = product.Id });
         pda.Insert(new PrdPartsVerificationRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, MaterialId = part.Id, Qty = 1 });
-        var b = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = $"{part.Id}", MaterialNumber = part.Number, Qty = 1 });
+        var b = pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialId = $"{part.Id}", MaterialNumber = part.Number, Qty = 1 });
         BillNoRule(pda, "PrdPartsVerificationRecord");
 
         var tranId = (long)(await app.PostAsync("pda/create?key=PrdPartsVerification")).Result["tranId"];
@@ -163,14 +163,14 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task WorkOrderOperationIsSentOutThenReceivedBack()
     {
-        var dis = new Pda9(app, "PdaPrdOutSrcDisModel");
+        var dis = new PdaModelClient(app, "PdaPrdOutSrcDisModel");
         foreach (var entity in new[] { "PrdOperOutSrc", "PrdOperOutSrcRec" }) BillNoRule(dis, entity);
-        var product = dis.Insert(new BdMaterial { Number = Pda9.Code("P"), Name = "壳体", GrossWeight = 2 });
-        var oper = dis.Insert(new EngOper { Number = Pda9.Code("O"), Name = "电镀" });
-        var supplier = dis.Insert(new BdSupplier { Number = Pda9.Code("S"), Name = "外协厂" });
-        var mi = dis.Insert(new PrdMi { BillNo = Pda9.Code("MI"), MaterialId = product.Id, Qty = 10, Date = DateTime.Today });
+        var product = dis.Insert(new BdMaterial { Number = PdaModelClient.Code("P"), Name = "壳体", GrossWeight = 2 });
+        var oper = dis.Insert(new EngOper { Number = PdaModelClient.Code("O"), Name = "电镀" });
+        var supplier = dis.Insert(new BdSupplier { Number = PdaModelClient.Code("S"), Name = "外协厂" });
+        var mi = dis.Insert(new PrdMi { BillNo = PdaModelClient.Code("MI"), MaterialId = product.Id, Qty = 10, Date = DateTime.Today });
         var entry = dis.Insert(new PrdMiEntry { Id = mi.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, OperNo = 10, OperId = oper.Id, IsOutSrc = true, OperQty = 10, DispatchQty = 10 });
-        var dispatch = dis.Insert(new PrdDispatch { BillNo = Pda9.Code("PG"), MiId = mi.Id, MiEntryId = entry.EntryId, MaterialId = product.Id, OperNo = 10, OperId = oper.Id, OperQty = 10, DispatchQty = 10, IsOutSrc = true });
+        var dispatch = dis.Insert(new PrdDispatch { BillNo = PdaModelClient.Code("PG"), MiId = mi.Id, MiEntryId = entry.EntryId, MaterialId = product.Id, OperNo = 10, OperId = oper.Id, OperQty = 10, DispatchQty = 10, IsOutSrc = true });
 
         await dis.Open();
         Assert.Contains("没有找到制令单号", (await dis.Scan("NO-MI")).Message);
@@ -184,7 +184,7 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
         var outSrc = dis.Db.Queryable<PrdOperOutSrcEntry>().First(r => r.DispatchId == dispatch.Id);
         Assert.Equal(4, outSrc.Qty);
 
-        var rec = new Pda9(app, "PdaPrdOutSrcRecModel");
+        var rec = new PdaModelClient(app, "PdaPrdOutSrcRecModel");
         await rec.Open();
         await rec.Scan(dis.Db.Queryable<PrdOperOutSrc>().First(r => r.Id == outSrc.Id).BillNo);
         await rec.Field("details.[0].execQty", "3");
@@ -196,8 +196,8 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task EmployeeCardMaterialsAreSearchedAfterAScanOrAPick()
     {
-        var pda = new Pda9(app, "projEmpCard");
-        var no = Pda9.Code("E");
+        var pda = new PdaModelClient(app, "projEmpCard");
+        var no = PdaModelClient.Code("E");
         var card = pda.Insert(new ProjEmpCard { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Number = no, Name = "张三", EmployeeNo = no });
         pda.Insert(new ProjEmpCardBind { Id = Yitter.IdGenerator.YitIdHelper.NextId(), EmpCardId = card.Id, MaterialNumber = "EM1", MaterialName = "螺丝" });
         await pda.Open();
@@ -221,8 +221,8 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task BarcodeQuantityChangeAsksForTheQuantityThenChangesIt()
     {
-        var pda = new Pda9(app, "ProjPdaModifyBarcodeModel");
-        var code = Pda9.Code("Q");
+        var pda = new PdaModelClient(app, "ProjPdaModifyBarcodeModel");
+        var code = PdaModelClient.Code("Q");
         var id = Yitter.IdGenerator.YitIdHelper.NextId();
         pda.Insert(new BarBarcode { Id = id, Barcode = code, MaterialNumber = "QM1", Qty = 10, Status = BarcodeStatus.Normal });
         pda.Insert(new BdBarcode { Id = id, Barcode = code, Qty = 10 });
@@ -247,7 +247,7 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
             """);
         File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), """{"PkFieldName":"FMATERIALID","Rows":[{"FMATERIALID":5001,"FNumber":"WL001","FName":"螺丝"}]}""");
         K3CloudStore.DataFolder = folder;
-        var pda = new Pda9(app, "PdaCloudInventoryQueryModel");
+        var pda = new PdaModelClient(app, "PdaCloudInventoryQueryModel");
         await pda.Open();
         Assert.Contains("没有找到指定Lookup", (await pda.Select("sources.Nope", "1")).Message);
         var org = await pda.Select("sources.org", "1");
@@ -263,7 +263,7 @@ public class HandheldMoreTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task WiseStockQueryOpensButRefusesItsLookups()
     {
-        var pda = new Pda9(app, "PdaWiseInventoryQueryModel");
+        var pda = new PdaModelClient(app, "PdaWiseInventoryQueryModel");
         await pda.Open();
         Assert.Contains("没有找到指定Lookup", (await pda.Lookup("sources.Material", "WL")).Message);
     }

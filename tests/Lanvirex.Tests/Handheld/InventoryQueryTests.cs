@@ -18,10 +18,10 @@ public class InventoryQueryTests(AppFactory app) : IClassFixture<AppFactory>
         await app.PostAsync("stkRoleWhArea/saveRoleWhArea", new { roleId, warehouseIds = new[] { d.Warehouse }, whAreaIds = new[] { d.Area, d.Area2 } });
         await app.PostAsync("stkRoleOwner/saveRoleOwner", new { roleId, ownerIds = new[] { d.Owner } });
         await d.StockIn(app, (d.Material, 10, d.Loc), (d.Material2, 5, d.Loc), (d.Material, 4, d.Loc2));
-        var label = Pda9.Code("L");
+        var label = PdaModelClient.Code("L");
         d.Add(new BdBarcode { Barcode = label, MaterialId = d.Material, Qty = 1, WhAreaId = d.Area, WhLocId = d.Loc });
 
-        var pda = new Pda9(app, "PdaLocalBillInventoryQueryModel");
+        var pda = new PdaModelClient(app, "PdaLocalBillInventoryQueryModel");
         await pda.Open();
         Assert.Contains("Pda1013", (await pda.Scan("NOPE")).Message);
         await pda.Scan(label);

@@ -26,11 +26,11 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task PalletIsLoggedOnlyWhenEveryBoxIsScanned()
     {
-        var pda = new Pda9(app, "PdaProjZfPackageModel");
-        var pallet = pda.Insert(new BarPackage { Id = Pda5Id(), PackageBarcode = Pda9.Code("P"), Status = 0 });
-        BarBarcode Box() => pda.Insert(new BarBarcode { Id = Pda5Id(), Barcode = Pda9.Code("X"), ParentPackageId = pallet.Id, MaterialNumber = "WL001" });
+        var pda = new PdaModelClient(app, "PdaProjZfPackageModel");
+        var pallet = pda.Insert(new BarPackage { Id = NewId(), PackageBarcode = PdaModelClient.Code("P"), Status = 0 });
+        BarBarcode Box() => pda.Insert(new BarBarcode { Id = NewId(), Barcode = PdaModelClient.Code("X"), ParentPackageId = pallet.Id, MaterialNumber = "WL001" });
         var (b1, b2) = (Box(), Box());
-        var stray = pda.Insert(new BarBarcode { Id = Pda5Id(), Barcode = Pda9.Code("X") });
+        var stray = pda.Insert(new BarBarcode { Id = NewId(), Barcode = PdaModelClient.Code("X") });
         await pda.Open();
         Assert.Contains("没有找到栈板", (await pda.Scan("NO-PALLET")).Message);
         Assert.Equal("WL001", (string)(await pda.Scan(pallet.PackageBarcode)).Result["package"]["materialNumber"]);
@@ -49,10 +49,10 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
     public async Task TrayIsMadeFromFourFacesAndTheCheckCodeThenTakesCartons()
     {
         Erp();
-        var pda = new Pda9(app, "projPrivibexTrayPackage");
-        var carton = pda.Insert(new BarPackage { Id = Pda5Id(), PackageBarcode = Pda9.Code("C"), FMapNumber = "CM0000001", Status = 0 });
-        var other = pda.Insert(new BarPackage { Id = Pda5Id(), PackageBarcode = Pda9.Code("C"), FMapNumber = "CM9", Status = 0 });
-        var tray = Pda9.Code("T");
+        var pda = new PdaModelClient(app, "projPrivibexTrayPackage");
+        var carton = pda.Insert(new BarPackage { Id = NewId(), PackageBarcode = PdaModelClient.Code("C"), FMapNumber = "CM0000001", Status = 0 });
+        var other = pda.Insert(new BarPackage { Id = NewId(), PackageBarcode = PdaModelClient.Code("C"), FMapNumber = "CM9", Status = 0 });
+        var tray = PdaModelClient.Code("T");
         await pda.Open();
         await pda.Scan($"{tray}:1A");
         Assert.Contains("不符", (await pda.Scan("OTHER:1B")).Message);
@@ -73,10 +73,10 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
     public async Task NoticeBoxTakesBarcodesOfTheMappedMaterialUpToItsQuantity()
     {
         Erp();
-        var pda = new Pda9(app, "PdaProjPackageModel");
-        BarBarcode Bar(decimal qty, string material = "WL001") => pda.Insert(new BarBarcode { Id = Pda5Id(), Barcode = Pda9.Code("B"), MaterialNumber = material, Qty = qty, Status = BarcodeStatus.Normal });
+        var pda = new PdaModelClient(app, "PdaProjPackageModel");
+        BarBarcode Bar(decimal qty, string material = "WL001") => pda.Insert(new BarBarcode { Id = NewId(), Barcode = PdaModelClient.Code("B"), MaterialNumber = material, Qty = qty, Status = BarcodeStatus.Normal });
         var (b1, b2, wrong) = (Bar(0.4m), Bar(0.6m), Bar(1, "WL002"));
-        var label = "CM00000010001000-" + Pda9.Code("");
+        var label = "CM00000010001000-" + PdaModelClient.Code("");
         await pda.Open();
         await pda.Field("SetCustShortName", "LQ");
         Assert.Contains("请先扫描箱号", (await pda.Scan(b1.Barcode)).Message);
@@ -98,7 +98,7 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
     public async Task LqBoxLabelIsReadFromItsAtFields()
     {
         Erp();
-        var pda = new Pda9(app, "PdaProjPackageLQModel");
+        var pda = new PdaModelClient(app, "PdaProjPackageLQModel");
         await pda.Open();
         await pda.Select("sources.billNo", "9001");
         Assert.Contains("箱码格式不正确", (await pda.Field("sources.packageNo", "A@CM0000001")).Message);
@@ -110,10 +110,10 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
     public async Task ThreeInOneBoxTakesOneBarcodePerInnerBox()
     {
         Erp();
-        var pda = new Pda9(app, "PdaProjThreeinonePackageModel");
-        BarBarcode Bar() => pda.Insert(new BarBarcode { Id = Pda5Id(), Barcode = Pda9.Code("B"), MaterialNumber = "WL001", Qty = 500, UnitName = "Pcs", IsInStock = true });
+        var pda = new PdaModelClient(app, "PdaProjThreeinonePackageModel");
+        BarBarcode Bar() => pda.Insert(new BarBarcode { Id = NewId(), Barcode = PdaModelClient.Code("B"), MaterialNumber = "WL001", Qty = 500, UnitName = "Pcs", IsInStock = true });
         var (b1, b2) = (Bar(), Bar());
-        var outer = "O@CM0000001@" + Pda9.Code("") + "@1000";
+        var outer = "O@CM0000001@" + PdaModelClient.Code("") + "@1000";
         await pda.Open();
         await pda.Select("sources.billNo", "9001");
         await pda.Scan(outer);
@@ -134,8 +134,8 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
     public async Task CustomerViewTakesAnOwnInStockBoxAgainstTheNotice()
     {
         Erp();
-        var pda = new Pda9(app, "ProjAlnedorCustPackageView");
-        var box = pda.Insert(new BarPackage { Id = Pda5Id(), PackageBarcode = Pda9.Code("LM"), FMapNumber = "CM0000001", Qty = 1000, Status = 0 });
+        var pda = new PdaModelClient(app, "ProjAlnedorCustPackageView");
+        var box = pda.Insert(new BarPackage { Id = NewId(), PackageBarcode = PdaModelClient.Code("LM"), FMapNumber = "CM0000001", Qty = 1000, Status = 0 });
         await pda.Open();
         await pda.Field("ScanType", "1");
         Assert.Equal("DN001", (string)(await pda.Scan("DN001")).Result["sourceCells"]["billNo"]);
@@ -148,11 +148,11 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
     public async Task AlnedorViewPicksTheBoxRuleOfTheNoticeCustomer()
     {
         Erp();
-        var pda = new Pda9(app, "ProjPdaAlnedorPackageViewModel");
+        var pda = new PdaModelClient(app, "ProjPdaAlnedorPackageViewModel");
         await pda.Open();
         Assert.Contains("找不到箱码规则配置", (await pda.Select("sources.billNo", "9001")).Message);
-        pda.Insert(new ProjBoxCodeParseRule { Id = Pda5Id(), Number = Pda9.Code("R"), Name = "LQ规则", CustomerShortName = "LQ" });
-        var pdaB = new Pda9(app, "ProjPdaAlnedorPackageViewModel");
+        pda.Insert(new ProjBoxCodeParseRule { Id = NewId(), Number = PdaModelClient.Code("R"), Name = "LQ规则", CustomerShortName = "LQ" });
+        var pdaB = new PdaModelClient(app, "ProjPdaAlnedorPackageViewModel");
         await pdaB.Open();
         Assert.Equal("LQ规则", (string)(await pdaB.Select("sources.billNo", "9001")).Result["sourceCells"]["ruleName"]);
     }
@@ -164,7 +164,7 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
         var (mi, e10, _) = await d.AuditedMi(app, 100);
         Assert.True((await app.PostAsync("prdDispatch/dispatch", new[] { new { id = mi, entryId = e10, dispatchDate1 = d.DispatchLine(30) } })).Ok);
         var dispatch = d.Db.Queryable<PrdDispatch>().First(u => u.MiEntryId == e10);
-        var pda = new Pda9(app, "OperProcessFinish");
+        var pda = new PdaModelClient(app, "OperProcessFinish");
         await pda.Open();
         Assert.Contains("没有找到派工单号", (await pda.Scan(dispatch.BillNo)).Message);
         Assert.True((await app.PostAsync("prdOperReport/startWork", new { dispatchId = dispatch.Id, operEmpId = d.Employee, startTime = DateTime.Now })).Ok);
@@ -177,5 +177,5 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(12, d.Db.Queryable<PrdDispatch>().First(u => u.Id == dispatch.Id).FinishQty);
     }
 
-    private static long Pda5Id() => ProdData.NewId();
+    private static long NewId() => ProdData.NewId();
 }

@@ -8,22 +8,22 @@ namespace Lanvirex.Tests.Handheld;
 public class PackageCheckBarTests(AppFactory app) : IClassFixture<AppFactory>
 {
     /// <summary>The screen, with the ERP holding material WL001 (5001).</summary>
-    private Pda9 NewScreen()
+    private PdaModelClient NewScreen()
     {
         var folder = Path.Combine(Path.GetTempPath(), $"lanvirex-k3-{Guid.NewGuid():N}");
         Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), """{"Rows":[{"FMaterialId":5001,"FNumber":"WL001","F_asdf_Combo":"0"}]}""");
         K3CloudStore.DataFolder = folder;
-        return new Pda9(app, "PackageCheckBar");
+        return new PdaModelClient(app, "PackageCheckBar");
     }
 
     [Fact]
     public async Task BoxIsBoundOnlyWhenItsQuantityIsReached()
     {
         var pda = NewScreen();
-        var box = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BOX"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 5000 });
+        var box = pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("BOX"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 5000 });
         BarBarcode Barcode(decimal qty, string material = "5001") =>
-            pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = material, MaterialNumber = "WL001", Qty = qty, IsInStock = true });
+            pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialId = material, MaterialNumber = "WL001", Qty = qty, IsInStock = true });
         var (b1, b2, b3) = (Barcode(3), Barcode(1), Barcode(2));
         await pda.Open();
         await pda.Scan(box.PackageBarcode);
@@ -45,8 +45,8 @@ public class PackageCheckBarTests(AppFactory app) : IClassFixture<AppFactory>
     public async Task BarcodeThatLeftStockAfterItsScanIsNotBound()
     {
         var pda = NewScreen();
-        var box = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BOX"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 2000 });
-        var b = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 2, IsInStock = true });
+        var box = pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("BOX"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 2000 });
+        var b = pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialId = "5001", MaterialNumber = "WL001", Qty = 2, IsInStock = true });
         await pda.Open();
         await pda.Scan(box.PackageBarcode);
         Assert.True((await pda.Scan(b.Barcode)).Ok);

@@ -12,15 +12,15 @@ public class PackageExTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task CheckedBarcodesGoIntoANewBox()
     {
-        var pda = new Pda9(app, "PackageEx");
-        var prefix = Pda9.Code("X")[..6];
+        var pda = new PdaModelClient(app, "PackageEx");
+        var prefix = PdaModelClient.Code("X")[..6];
         var rule = pda.Insert(new SysCodeRule { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Number = prefix, Name = "箱码", EntityName = "BarPackage" });
         pda.Insert(new SysCodeRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 1, ElementType = ElementType.Const, ElementValue = prefix });
         pda.Insert(new SysCodeRuleEntry { Id = rule.Id, EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), Seq = 2, ElementType = ElementType.Serial, Length = 3 });
-        var material = pda.Insert(new BdMaterial { Number = Pda9.Code("M"), Name = "成品" });
+        var material = pda.Insert(new BdMaterial { Number = PdaModelClient.Code("M"), Name = "成品" });
         BdBarcode Barcode(decimal qty, bool isChecked = true)
         {
-            var b = pda.Insert(new BdBarcode { Barcode = Pda9.Code("B"), MaterialId = material.Id, Qty = qty });
+            var b = pda.Insert(new BdBarcode { Barcode = PdaModelClient.Code("B"), MaterialId = material.Id, Qty = qty });
             if (isChecked) pda.Insert(new PrdPartsVerificationBarcodeRecord { Id = Yitter.IdGenerator.YitIdHelper.NextId(), EntryId = Yitter.IdGenerator.YitIdHelper.NextId(), BarcodeId = b.Id });
             return b;
         }
@@ -49,10 +49,10 @@ public class PackageExUnpackTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task UnpackedLabelsLeaveTheBoxAndItsQuantity()
     {
-        var pda = new Pda9(app, "PackageEx");
-        var material = pda.Insert(new BdMaterial { Number = Pda9.Code("M"), Name = "成品" });
-        var box = pda.Insert(new BarPackage { Id = Yitter.IdGenerator.YitIdHelper.NextId(), PackageBarcode = Pda9.Code("BOX"), ParentPackageIds = "[0],", Qty = 6 });
-        var labels = Enumerable.Range(0, 3).Select(_ => pda.Insert(new BdBarcode { Barcode = Pda9.Code("B"), MaterialId = material.Id, Qty = 2, ParentPackageId = box.Id })).ToList();
+        var pda = new PdaModelClient(app, "PackageEx");
+        var material = pda.Insert(new BdMaterial { Number = PdaModelClient.Code("M"), Name = "成品" });
+        var box = pda.Insert(new BarPackage { Id = Yitter.IdGenerator.YitIdHelper.NextId(), PackageBarcode = PdaModelClient.Code("BOX"), ParentPackageIds = "[0],", Qty = 6 });
+        var labels = Enumerable.Range(0, 3).Select(_ => pda.Insert(new BdBarcode { Barcode = PdaModelClient.Code("B"), MaterialId = material.Id, Qty = 2, ParentPackageId = box.Id })).ToList();
 
         await pda.Open();
         await pda.Field("qty", "6");

@@ -9,10 +9,10 @@ public class PackageTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task ScannedBarcodesAreBoundToTheScannedBox()
     {
-        var pda = new Pda9(app, "Package");
-        var box = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BOX"), MaterialNumber = "WL001", Qty = 5 });
-        var b1 = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialNumber = "WL001", Qty = 2, IsInStock = true });
-        var b2 = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialNumber = "WL001", Qty = 3, IsInStock = true });
+        var pda = new PdaModelClient(app, "Package");
+        var box = pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("BOX"), MaterialNumber = "WL001", Qty = 5 });
+        var b1 = pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialNumber = "WL001", Qty = 2, IsInStock = true });
+        var b2 = pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialNumber = "WL001", Qty = 3, IsInStock = true });
         await pda.Open();
         Assert.Contains("BarPackage1005", (await pda.Scan("NO-BOX")).Message);
         Assert.Equal(box.PackageBarcode, (string)(await pda.Scan(box.PackageBarcode)).Result["packageNo"]);

@@ -10,8 +10,8 @@ public class PalletTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task ScannedBoxesArePutOnTheScannedPallet()
     {
-        var pda = new Pda9(app, "Palletize");
-        BarPackage Box() => pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BOX"), ParentPackageId = 0, Qty = 1 });
+        var pda = new PdaModelClient(app, "Palletize");
+        BarPackage Box() => pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("BOX"), ParentPackageId = 0, Qty = 1 });
         var pallet = Box();
         var (box1, box2, box3) = (Box(), Box(), Box());
         await pda.Open();
@@ -35,10 +35,10 @@ public class PalletTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task PalletExPutsACartonOnThenTakesItOff()
     {
-        var pda = new Pda9(app, "PalletEx");
-        var pallet = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1000 });
-        var carton = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BX"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1 });
-        var label = pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialNumber = "PM1", Qty = 1, ParentPackageId = carton.Id, Status = BarcodeStatus.Init });
+        var pda = new PdaModelClient(app, "PalletEx");
+        var pallet = pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1000 });
+        var carton = pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("BX"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1 });
+        var label = pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialNumber = "PM1", Qty = 1, ParentPackageId = carton.Id, Status = BarcodeStatus.Init });
         foreach (var status in new[] { "1", "2" })
         {
             await pda.Open();
@@ -56,11 +56,11 @@ public class PalletTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task PalletExRefusesACartonOnAnotherPallet()
     {
-        var pda = new Pda9(app, "PalletEx");
-        var first = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1000 });
-        var second = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1000 });
-        var carton = pda.Insert(new BarPackage { PackageBarcode = Pda9.Code("BX"), ParentPackageId = first.Id, MaterialNumber = "PM1", Qty = 1 });
-        pda.Insert(new BarBarcode { Barcode = Pda9.Code("B"), MaterialNumber = "PM1", Qty = 1, ParentPackageId = carton.Id, Status = BarcodeStatus.Init });
+        var pda = new PdaModelClient(app, "PalletEx");
+        var first = pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1000 });
+        var second = pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("P"), ParentPackageId = 0, MaterialNumber = "PM1", Qty = 1000 });
+        var carton = pda.Insert(new BarPackage { PackageBarcode = PdaModelClient.Code("BX"), ParentPackageId = first.Id, MaterialNumber = "PM1", Qty = 1 });
+        pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("B"), MaterialNumber = "PM1", Qty = 1, ParentPackageId = carton.Id, Status = BarcodeStatus.Init });
         await pda.Open();
         await pda.Field("Status", "1");
         await pda.Scan(second.PackageBarcode);

@@ -9,10 +9,10 @@ public class SplitBarcodeTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task ScannedBarcodeIsSplitIntoNumberedBarcodes()
     {
-        var pda = new Pda9(app, "PdaSplitBarcodeModel");
-        var code = Pda9.Code("S");
+        var pda = new PdaModelClient(app, "PdaSplitBarcodeModel");
+        var code = PdaModelClient.Code("S");
         pda.Insert(new BarBarcode { Barcode = code, MaterialNumber = "WL001", Qty = 10 });
-        var boxed = pda.Insert(new BarBarcode { Barcode = Pda9.Code("S"), MaterialNumber = "WL001", Qty = 10, ParentPackageId = 1 });
+        var boxed = pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("S"), MaterialNumber = "WL001", Qty = 10, ParentPackageId = 1 });
         await pda.Open();
         Assert.Contains("已装箱", (await pda.Scan(boxed.Barcode)).Message);
         Assert.Contains("请先扫描", (await pda.Submit("submit", """{"splitQtys":[3]}""")).Message);
@@ -27,8 +27,8 @@ public class SplitBarcodeTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task FullScanTakesItsOwnLabelAndPartialScanStillMatches()
     {
-        var pda = new Pda9(app, "PdaSplitBarcodeModel");
-        var code = Pda9.Code("S");
+        var pda = new PdaModelClient(app, "PdaSplitBarcodeModel");
+        var code = PdaModelClient.Code("S");
         pda.Insert(new BarBarcode { Barcode = "P" + code, MaterialNumber = "WL001", Qty = 10 });
         pda.Insert(new BarBarcode { Barcode = code, MaterialNumber = "WL001", Qty = 10 });
         await pda.Open();

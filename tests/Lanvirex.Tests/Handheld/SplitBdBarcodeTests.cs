@@ -9,9 +9,9 @@ public class SplitBdBarcodeTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task ScannedLabelIsReplacedByNumberedLabels()
     {
-        var pda = new Pda9(app, "PdaSplitBdBarcodeModel");
-        var material = pda.Insert(new BdMaterial { Number = Pda9.Code("M"), Name = "螺丝" });
-        var label = pda.Insert(new BdBarcode { Barcode = Pda9.Code("L"), MaterialId = material.Id, Qty = 10 });
+        var pda = new PdaModelClient(app, "PdaSplitBdBarcodeModel");
+        var material = pda.Insert(new BdMaterial { Number = PdaModelClient.Code("M"), Name = "螺丝" });
+        var label = pda.Insert(new BdBarcode { Barcode = PdaModelClient.Code("L"), MaterialId = material.Id, Qty = 10 });
         await pda.Open();
         Assert.Contains("Pda1013", (await pda.Scan("NOPE")).Message);
         await pda.Scan(label.Barcode);
@@ -27,9 +27,9 @@ public class SplitBdBarcodeTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task LabelDisusedAfterTheScanIsNotSplit()
     {
-        var pda = new Pda9(app, "PdaSplitBdBarcodeModel");
-        var material = pda.Insert(new BdMaterial { Number = Pda9.Code("M"), Name = "螺丝" });
-        var label = pda.Insert(new BdBarcode { Barcode = Pda9.Code("L"), MaterialId = material.Id, Qty = 10 });
+        var pda = new PdaModelClient(app, "PdaSplitBdBarcodeModel");
+        var material = pda.Insert(new BdMaterial { Number = PdaModelClient.Code("M"), Name = "螺丝" });
+        var label = pda.Insert(new BdBarcode { Barcode = PdaModelClient.Code("L"), MaterialId = material.Id, Qty = 10 });
         await pda.Open();
         await pda.Scan(label.Barcode);
         Assert.True((await app.PostAsync("bdBarcode/disuse", new { barcodeIds = new[] { label.Id } })).Ok);

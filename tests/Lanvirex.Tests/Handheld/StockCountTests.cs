@@ -20,14 +20,14 @@ public class StockCountTests(AppFactory app) : IClassFixture<AppFactory>
         await StockData.Audit(app, "stkStockCount", id);
         string Label(long material, decimal qty, long area, long loc)
         {
-            var code = Pda9.Code("L");
+            var code = PdaModelClient.Code("L");
             d.Add(new BdBarcode { Barcode = code, MaterialId = material, Qty = qty, WhAreaId = area, WhLocId = loc, UnitId = d.Unit, Status = BdBarcodeStatus.Stock });
             return $$"""{"barcode":"{{code}}"}""";
         }
         var l1 = Label(d.Material, 6, d.Area, d.Loc);
         var l2 = Label(d.Material2, 5, d.Area, d.Loc);
 
-        var pda = new Pda9(app, "StkStockCount");
+        var pda = new PdaModelClient(app, "StkStockCount");
         await pda.Open();
         Assert.Contains("请先选择盘点单", (await pda.Scan(l1)).Message);
         Assert.True((await pda.Select("SourceInfo", $"{id}")).Ok);

@@ -84,7 +84,7 @@ public class PdaSourceBillTests(AppFactory app) : IClassFixture<AppFactory>
         d.Db.Insertable(new BarBarcode { Barcode = card, SourceBillNo = "MO001", Qty = 1 }).ExecuteCommand();
         var label = d.Barcode("5001", 10, null, "11", "CK01");
 
-        var pda = new Pda9(app, "PdaProjReWorkModel");
+        var pda = new PdaModelClient(app, "PdaProjReWorkModel");
         await pda.Open();
         var header = (await pda.Field("sources.OperNo", "OP-7")).Result["sourceCells"];
         Assert.Equal(("返工", "OP-7"), ((string)header["handleMode"], (string)header["operNo"]));

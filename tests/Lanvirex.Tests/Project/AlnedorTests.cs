@@ -71,14 +71,14 @@ public class AlnedorTests : IClassFixture<AppFactory>, IDisposable
     [Fact]
     public async Task AnHqRuleBoxTakesANewHqUidForItsNumber()
     {
-        var pda = new Pda9(app, "PackageAlnedor");
+        var pda = new PdaModelClient(app, "PackageAlnedor");
         pda.Insert(new SysReportTemplate { Number = "HQ1", Name = "HQ一码到底", FuncKey = "/proj/ProjAlnedorBarPackage/一码到底/一码到底" });
         var folder = Directory.CreateTempSubdirectory("lanvirex-k3-").FullName;
         File.WriteAllText(Path.Combine(folder, "BD_MATERIAL.json"), """
             {"PkFieldName":"FMATERIALID","Rows":[{"FMATERIALID":9002,"FNumber":"P002","F_asdf_Integer1":1000,"F_asdf_Text_dvn":"HN_HQ一码到底_外","F_asdf_Text_w5c":"HQ一码到底","F_asdf_Combo_apv":"0","F_asdf_Combo_qtr1":"0","F_asdf_Combo_qtr2":"0"}]}
             """);
         K3CloudStore.DataFolder = folder;
-        var label = pda.Insert(new BarBarcode { Barcode = Pda9.Code("L"), MaterialNumber = "P002", Qty = 1, Status = BarcodeStatus.Init });
+        var label = pda.Insert(new BarBarcode { Barcode = PdaModelClient.Code("L"), MaterialNumber = "P002", Qty = 1, Status = BarcodeStatus.Init });
         await pda.Open();
         var full = await pda.Scan(label.Barcode);
         Assert.True(full.Ok, full.ToString());

@@ -63,7 +63,7 @@ public class PhotoTests : IClassFixture<AppFactory>, IDisposable
     public async Task HandheldStockSearchShowsErpAndLocalStockAndThePhotos()
     {
         data.Add(new StkInventory { MaterialId = material, BatchNo = "L1", Qty = 12 });
-        var pda = new Pda9(app, "ProjPdaCloudInventoryQueryModel");
+        var pda = new PdaModelClient(app, "ProjPdaCloudInventoryQueryModel");
         await pda.Open();
         Assert.True((await pda.Select("sources.Material", "M1")).Ok);
         var found = await pda.Select("sourceSearch", "");

@@ -5,7 +5,7 @@ using Xunit;
 namespace Lanvirex.Tests.Handheld;
 
 /// <summary>The handheld's model entry (api/pdaModel/...): open a model, scan, pick, change, delete, submit; rows go straight into the store.</summary>
-public class Pda9(AppFactory app, string key)
+public class PdaModelClient(AppFactory app, string key)
 {
     public ISqlSugarClient Db { get; } = app.Services.GetRequiredService<ISqlSugarClient>();
     public long TranId { get; private set; }
