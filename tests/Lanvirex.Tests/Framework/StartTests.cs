@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Lanvirex.Tests.Framework;
 
-/// <summary>The start: seed data, PDA registries, and the system services of part 1.</summary>
+/// <summary>The start: seed data, PDA registries, and the system services.</summary>
 public class StartTests(AppFactory app) : IClassFixture<AppFactory>
 {
     [Fact]

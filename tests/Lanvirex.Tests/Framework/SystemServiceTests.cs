@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Lanvirex.Tests.Framework;
 
-/// <summary>The system services of part 1 beside the base services: SSE, report session sign-in, handheld settings and logs, system info.</summary>
+/// <summary>The system services beside the base services: SSE, report session sign-in, handheld settings and logs, system info.</summary>
 public class SystemServiceTests(AppFactory app) : IClassFixture<AppFactory>
 {
     private ISqlSugarClient Db => app.Services.GetRequiredService<ISqlSugarClient>();

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Lanvirex.Tests.Handheld;
 
-/// <summary>Stock basic data (Stock.StockData), the bill types the local-bill links filter on, and barcodes; the handheld calls go to api/pdaModel.</summary>
+/// <summary>Stock basic data (StockData), the bill types the local-bill links filter on, and barcodes; the handheld calls go to api/pdaModel.</summary>
 public sealed class LocalBillData
 {
     public StockData D { get; }

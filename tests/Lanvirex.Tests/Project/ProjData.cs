@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Lanvirex.Tests.Project;
 
-/// <summary>Rows the part-11 tests post against, written straight into the test store, and the code rules their bills number by.</summary>
+/// <summary>Rows the project-specific tests post against, written straight into the test store, and the code rules their bills number by.</summary>
 public sealed class ProjData(AppFactory app)
 {
     public ISqlSugarClient Db => app.Services.GetRequiredService<ISqlSugarClient>();
