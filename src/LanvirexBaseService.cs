@@ -694,7 +694,7 @@ namespace Lanvirex.Application
             var importer = new ExcelImporter();
             // Import<T> is called by reflection. Any exception, row error or template error stops
             // the import before database work begins.
-            var result = (object)importer.GetType().GetMethod(nameof(IImporter.Import), [typeof(Stream)], [])!.MakeGenericMethod(importModelType).Invoke(importer, [stream])!;
+            var result = importer.GetType().GetMethod(nameof(IImporter.Import), [typeof(Stream)], [])!.MakeGenericMethod(importModelType).Invoke(importer, [stream])!;
             var importResult = result.GetPropertyValue<object>("Result") ?? throw Oops.Bah(L.Text["导入模版解析异常"]);
             var exception = (Exception?)importResult.GetPropertyValue("Exception");
             var rowErrors = (IList<Magicodes.ExporterAndImporter.Core.Models.DataRowErrorInfo>)importResult.GetPropertyValue("RowErrors")!;

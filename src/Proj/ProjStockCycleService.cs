@@ -465,7 +465,7 @@ public class ProjStockCycleService : BaseBillService<ProjStockCycle, ProjStockCy
                     OwnerId = u.OwnerId,
                     GrossWeight = Qty * u.Material.GrossWeight,
                     PackingVolume = Qty * u.Material.PackingVolume,
-                    PackingQty = Math.Ceiling(Qty * (decimal)u.Material.StdPackingQty),
+                    PackingQty = Math.Ceiling(Qty * u.Material.StdPackingQty),
 
                     SrcBillKey = this.EntityName,
                     SrcBillNo = u.BillNo,
@@ -532,7 +532,7 @@ public class ProjStockCycleService : BaseBillService<ProjStockCycle, ProjStockCy
                     OwnerId = u.OwnerId,
                     GrossWeight = qty * u.Material.GrossWeight,
                     PackingVolume = qty * u.Material.PackingVolume,
-                    PackingQty = Math.Ceiling(qty * (decimal)u.Material.StdPackingQty),
+                    PackingQty = Math.Ceiling(qty * u.Material.StdPackingQty),
 
                     SrcBillKey = this.EntityName,
                     SrcBillNo = u.BillNo,

@@ -123,7 +123,7 @@ public class PdaHelper
     /// </summary>
     public static byte[]? GetBitmapData(byte[] bitmapBytes)
     {
-        var bytes = (byte[])bitmapBytes;
+        var bytes = bitmapBytes;
         var stream = new MemoryStream();
         var mStream = new MemoryStream();
         Bitmap? bit = null;

@@ -78,7 +78,7 @@ namespace Lanvirex.Application.ExternalSystem.K3Cloud.Pull {
                 localDetailObject.PackingVolume = localDetailObject.Qty * material.PackingVolume;// 体积
                 // Cartons round up. For example, Qty 10 with StdPackingQty 0.25 gives 2.5, stored
                 // as 3.
-                localDetailObject.PackingQty = Math.Ceiling(localDetailObject.Qty * (decimal)material.StdPackingQty);// 箱数
+                localDetailObject.PackingQty = Math.Ceiling(localDetailObject.Qty * material.StdPackingQty);// 箱数
             }
         }
 

@@ -135,7 +135,7 @@ public abstract class NSStkInNoticePullService
             localDetailObject.PackingVolume = localDetailObject.Qty * material.PackingVolume;
             // The packing count is rounded up, so any partial package counts as a whole one. For
             // example, Qty 10 with StdPackingQty 0.25 gives 2.5, which becomes 3.
-            localDetailObject.PackingQty = (int) (Math.Ceiling(localDetailObject.Qty * (decimal) material.StdPackingQty));
+            localDetailObject.PackingQty = (int) (Math.Ceiling(localDetailObject.Qty * material.StdPackingQty));
             localDetailObject.Price = material.Price;
             localDetailObject.TotalPrice = localDetailObject.Qty * material.Price;
             localDetailObject.UnitId = material.UnitId;

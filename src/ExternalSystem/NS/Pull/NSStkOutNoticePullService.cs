@@ -142,7 +142,7 @@ public abstract class NSStkOutNoticePullService
             localDetailObject.PackingVolume = localDetailObject.Qty * material.PackingVolume;
             // The packing count is rounded up. For example, Qty 7 with StdPackingQty 0.5 gives
             // 3.5, which becomes 4.
-            localDetailObject.PackingQty = (int) (Math.Ceiling(localDetailObject.Qty * (decimal) material.StdPackingQty));
+            localDetailObject.PackingQty = (int) (Math.Ceiling(localDetailObject.Qty * material.StdPackingQty));
             localDetailObject.Price = material.Price;
             localDetailObject.TotalPrice = localDetailObject.Qty * material.Price;
             localDetailObject.UnitId = material.UnitId;

@@ -481,7 +481,7 @@ namespace Lanvirex.Application.Pda.Barcode.Wise
                         }
                         else
                         {
-                            propertyInfo.SetValue(data.BuildCells, (object)fieldValue);
+                            propertyInfo.SetValue(data.BuildCells, fieldValue);
                         }
                     }
 

@@ -57,7 +57,7 @@ public class PdaStkStockCountPackageOperation(IServiceProvider serviceProvider) 
             if (input.FirstStockType == FirstStockType.SelectFirstStock)
             {
                 // Treats a null WhAreaId as "no area". Concatenating with "" turns null into "".
-                if (((string)(b.WhAreaId + "") == ""))
+                if ((b.WhAreaId + "") == "")
                 {
                     if (pdaData.StockInfo == null || string.IsNullOrEmpty(pdaData.StockInfo.WhAreaId))
                     {

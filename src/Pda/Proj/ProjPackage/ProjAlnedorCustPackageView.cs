@@ -129,7 +129,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
             {
                 return;
             }
-            var data = (PdaProjPackageData)GetPdaData(pdaData.TranId);
+            var data = GetPdaData(pdaData.TranId);
             data.ScanType = config.ScanType;
             RefreshShow(pdaData.TranId);
         }
@@ -143,7 +143,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         private async Task SelectFieldDataSetCustShortName(long tranId, string fieldValue)
         {
             // The value is stored on the session only. Nothing here checks or persists it.
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
             pdaData.CustShortName = fieldValue;
         }
 
@@ -155,7 +155,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// <returns></returns>
         private async Task<List<PdaLookupOutput>> LookupQueryBillNo(long tranId, string lookupValue)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
             // A session holds one notice. Picking another one needs a reset first, so boxes
             // already scanned cannot be mixed across notices.
             if (pdaData.HeadInfo != null)
@@ -193,7 +193,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
 
         private async Task<List<PdaLookupOutput>> LookupQueryTemplate(long tranId, string lookupValue)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
             // A template can only be chosen once a notice is set. Even after that check the method
             // returns no entries.
             if (pdaData.HeadInfo == null)
@@ -209,7 +209,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// <returns></returns>
         private async Task SelectFieldDataPackageNo(long tranId, string fieldValue)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
 
             // Only a package that is still in stock counts as existing. A package with the same
             // code in any other status is treated as not found.
@@ -243,7 +243,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// <param name="package"></param>
         protected virtual void ExplainBarcodeCurInfo(long tranId, string packageStr, BarPackage package)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
             // The scan type decides where box data comes from. Customer outer boxes are parsed
             // with the selected rule. Own outer boxes must already exist as in-stock packages.
             switch (pdaData.ScanType)
@@ -312,7 +312,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// <param name="tranId"></param>
         private void ExplainCurInfo(long tranId)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
             // Without both a notice and a box the material cannot be resolved, so the screen is
             // only refreshed.
             if (pdaData.HeadInfo == null || pdaData.CurInfo == null)
@@ -398,7 +398,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// <param name="valueKey"></param>
         private async Task DeleteDataDelBarcode(long tranId, string valueKey)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
 
             // The key comes from the cell Id, which is the barcode Id. Barcodes not yet saved have
             // Id 0, so their cell Id is the negative one-based position in the list.
@@ -414,8 +414,8 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// <returns></returns>
         private async Task OnSumbit(long tranId)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
-            var pdaShow = (PdaProjPackageShow)GetPdaShow(tranId);
+            var pdaData = GetPdaData(tranId);
+            var pdaShow = GetPdaShow(tranId);
             if (pdaData.Barcodes.Count <= 0)
             {
                 throw Oops.Bah("没有可提交数据");
@@ -532,7 +532,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// <returns></returns>
         public override async Task ScanBarcode(long tranId, string barcode)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
             // Until a notice is set, each scan is first tried as a notice number. A scan that
             // matches no notice falls through and is handled as a box code.
             if (pdaData.HeadInfo == null)
@@ -588,7 +588,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// <param name="bar"></param>
         protected virtual void CheckBarcode(long tranId, string barcode, BarBarcode bar)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
             if (pdaData.CurInfo == null)
             {
                 throw Oops.Bah("请先扫描箱号");
@@ -948,7 +948,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// </summary>
         private async Task SelectFieldDataScanType(long tranId, string fieldValue)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
             // The scan type is locked once a notice or box is set, because earlier checks depend
             // on the type. A reset is needed to change it.
             if (pdaData.CurInfo != null || pdaData.HeadInfo != null)
@@ -1022,7 +1022,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// <param name="valueKey"></param>
         private async Task SelectLookupDataBillNoRepeat(long tranId, string valueKey)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
             // The value key must be a numeric rule Id. A missing rule leaves Rule null, and later
             // box parsing then receives a null rule.
             var id = long.Parse(valueKey);

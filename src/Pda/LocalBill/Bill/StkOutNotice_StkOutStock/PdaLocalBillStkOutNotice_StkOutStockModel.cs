@@ -112,7 +112,7 @@ public class PdaLocalBillStkOutNotice_StkOutStockModel(IServiceProvider serviceP
         // Each source line shows the notice number followed by the number read through the
         // EsSrcBillNo indexer. This runs after the base refresh so that it replaces whatever
         // source list the base set.
-        GetPdaShow(tranId).SourceBill = data.SourceHeads.Select(r => (string)$"{r.SrcBillNo} - {r["EsSrcBillNo"]}").ToList();
+        GetPdaShow(tranId).SourceBill = data.SourceHeads.Select(r => $"{r.SrcBillNo} - {r["EsSrcBillNo"]}").ToList();
     }
 
     /// <inheritdoc />

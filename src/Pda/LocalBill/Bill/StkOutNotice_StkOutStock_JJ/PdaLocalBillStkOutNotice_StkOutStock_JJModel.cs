@@ -110,7 +110,7 @@ namespace Lanvirex.Application.Pda.LocalBill.Bill.StkOutNotice_StkOutStock_JJ
             var data = GetPdaData(tranId);
             // Each source bill is shown as "SrcBillNo - EsSrcBillNo". The second part is read by
             // key from the head's property bag.
-            GetPdaShow(tranId).SourceBill = data.SourceHeads.Select(r => (string)$"{r.SrcBillNo} - {r["EsSrcBillNo"]}").ToList();
+            GetPdaShow(tranId).SourceBill = data.SourceHeads.Select(r => $"{r.SrcBillNo} - {r["EsSrcBillNo"]}").ToList();
         }
 
         public override async Task<object> GetBillForBillNo(PdaLocalBillGetBillForBillNoInput input)

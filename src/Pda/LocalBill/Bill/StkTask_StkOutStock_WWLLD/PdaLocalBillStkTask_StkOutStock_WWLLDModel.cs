@@ -125,7 +125,7 @@ public class PdaLocalBillStkTask_StkOutStock_WWLLDModel :
         var d = GetPdaData(tranId);
         // Each source is shown as "SrcBillNo - EsSrcBillNo" so the operator sees the linked notice
         // number next to the task number.
-        GetPdaShow(tranId).SourceBill = d.SourceHeads.Select(r => (string)$"{r.SrcBillNo} - {r["EsSrcBillNo"]}").ToList();
+        GetPdaShow(tranId).SourceBill = d.SourceHeads.Select(r => $"{r.SrcBillNo} - {r["EsSrcBillNo"]}").ToList();
     }
 
     public override async Task<object?> GetBillForBillNo(PdaLocalBillGetBillForBillNoInput input)

@@ -121,7 +121,7 @@ public class PdaLocalBillStkAdjustment_StkAdjustmentModel : PdaLocalBillModel<St
         var pdaLocalBillData = GetPdaData(tranId);
         // Each source bill is shown as "SrcBillNo - EsSrcBillNo". If a head has no EsSrcBillNo,
         // the text after the dash is empty.
-        GetPdaShow(tranId).SourceBill = pdaLocalBillData.SourceHeads.Select(r => (string)$"{r.SrcBillNo} - {r["EsSrcBillNo"]}").ToList();
+        GetPdaShow(tranId).SourceBill = pdaLocalBillData.SourceHeads.Select(r => $"{r.SrcBillNo} - {r["EsSrcBillNo"]}").ToList();
     }
 
     protected override StkAdjustment SetSubmitObj(long tranId, ILocalBillLinkParam linkParam, Dictionary<string, PdaLocalBillSummaryInfo> summaryDetails)

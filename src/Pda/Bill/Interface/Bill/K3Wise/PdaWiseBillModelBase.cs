@@ -146,8 +146,8 @@ public abstract class PdaWiseBillModelBase : PdaBillModelBase
         {
             // Id and number are read only on success; on a failure these keys may be absent and
             // indexing would throw.
-            pdaSubmitMessage.InterId = (string)$"{submitResults["FInterId"]}";
-            pdaSubmitMessage.BillNo = (string)$"{submitResults["FBillNo"]}";
+            pdaSubmitMessage.InterId = $"{submitResults["FInterId"]}";
+            pdaSubmitMessage.BillNo = $"{submitResults["FBillNo"]}";
         }
 
         return pdaSubmitMessage;
@@ -285,7 +285,7 @@ public abstract class PdaWiseBillModelBase : PdaBillModelBase
         // Code and message are taken from ReturnCode/ReturnString, overriding whatever Adapt
         // mapped.
         pdaSubmitMessage.ErrCode = Convert.ToInt32(checkResult["ReturnCode"]);
-        pdaSubmitMessage.Message = (string)$"{checkResult["ReturnString"]}";
+        pdaSubmitMessage.Message = $"{checkResult["ReturnString"]}";
         return pdaSubmitMessage;
     }
 

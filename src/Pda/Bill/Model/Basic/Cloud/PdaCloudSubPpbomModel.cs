@@ -46,7 +46,7 @@ namespace Lanvirex.Application.Pda.Bill.Model.Basic.Cloud
             {
                 var item = new Contract.PdaLookupOutput
                 {
-                    Key = (string)$"{row["SourceBillId"]}",
+                    Key = $"{row["SourceBillId"]}",
                     Title = $"{row["SourceBillNo"]}",
                     SubTitle = $"{row["SubReqBillNo"]}-{row["ProductMaterialName"]}",
                 };
