@@ -27,7 +27,6 @@ public class BdEmployeeService : IDynamicApiController
     public async Task<BdEmployee> GetUserBindEmp([FromQuery] long? userId)
     {
         userId ??= CurUserId;
-        var r = await Rep.GetFirstAsync(x => x.BindUserId == userId);
-        return r;
+        return await Rep.GetFirstAsync(x => x.BindUserId == userId);
     }
 }

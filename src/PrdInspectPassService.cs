@@ -53,8 +53,7 @@ public class PrdInspectPassService : IDynamicApiController
     public async Task<BdEmployee> GetDefaultReportEmployee()
     {
         // Returns null when the current user has no enabled bound employee.
-        BdEmployee employee = await _miRep.Change<BdEmployee>().GetFirstAsync(u => u.BindUserId == _userManager.UserId && u.IsForbid == false);
-        return employee;
+        return await _miRep.Change<BdEmployee>().GetFirstAsync(u => u.BindUserId == _userManager.UserId && u.IsForbid == false);
     }
     /// <summary>
     /// 是否制令单人员

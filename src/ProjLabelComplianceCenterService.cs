@@ -73,8 +73,7 @@ namespace Lanvirex.Application
                            });
             // The projection is wrapped as a subquery so OrderBuilder can sort by the projected
             // column names such as CustomerName, not only by the base table's columns.
-            var list = await SqlSugarExtension.ToPagedListAsync(Rep.Context.Queryable(query).Clone().Select(u => (object)u).OrderBuilder(input), input.Page, input.PageSize);
-            return list;
+            return await SqlSugarExtension.ToPagedListAsync(Rep.Context.Queryable(query).Clone().Select(u => (object)u).OrderBuilder(input), input.Page, input.PageSize);
         }
 
         /// <summary>

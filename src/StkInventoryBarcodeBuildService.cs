@@ -96,8 +96,7 @@ namespace Lanvirex.Application
         public override List<(ComboId, decimal)> GetCanMakeQty(string modelKey, List<ComboId> comboIds)
         {
             // Always empty, so no source line reports a remaining quantity for this builder.
-            var result = new List<(ComboId, decimal)>();
-            return result;
+            return new List<(ComboId, decimal)>();
         }
 
     }

@@ -438,8 +438,7 @@ public abstract class BaseEsSyncPullService<TEsObject, TLocalObject, TLocalObjec
         var services = (newScope ? ScopeFactory.CreateScope().ServiceProvider : ServiceProvider).GetRequiredService<INamedServiceProvider<IEsSyncPullService>>();
         // Services are registered by name as "EsType:SettingNumber", matching the split in the
         // constructor.
-        var esPullService = services.GetService<ITransient>(esType + ":" + settingNumber) ?? throw Oops.Bah(EsErrorCode.ES_1001, settingNumber, esType, nameof(IEsSyncPullService));
-        return esPullService;
+        return services.GetService<ITransient>(esType + ":" + settingNumber) ?? throw Oops.Bah(EsErrorCode.ES_1001, settingNumber, esType, nameof(IEsSyncPullService));
     }
 
     #region 同步块

@@ -561,11 +561,10 @@ public class ProjStockCycleService : BaseBillService<ProjStockCycle, ProjStockCy
 
         // Only requested bills with a non-zero gain or loss are returned; ids with no difference,
         // or that are not found, are left out of the result.
-        var query = await Rep.Context.Queryable<ProjStockCycle>().IncludeNavCol(false)
+        return await Rep.Context.Queryable<ProjStockCycle>().IncludeNavCol(false)
             .Where(u => input.Ids.Contains(u.Id) 
             && (u.GainQty != 0 || u.LossQty != 0))
             .ToListAsync();
-        return query;
     }
 
     protected override IExportModel GetExportModel()

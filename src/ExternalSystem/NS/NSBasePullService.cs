@@ -282,8 +282,7 @@ namespace Lanvirex.Application.ExternalSystem.NS
                 cacheEntry.AbsoluteExpirationRelativeToNow = TimeSpan.FromSeconds(30);
 
                 var rep = ServiceProvider.GetService<SqlSugarRepository<BdWarehouse>>();
-                var item = await rep.AsQueryable().Where(r => r.Number == "100").FirstAsync();
-                return item;
+                return await rep.AsQueryable().Where(r => r.Number == "100").FirstAsync();
             });
         }
         public async Task<BdOwner> GetBdOwner(string id, string number, string name)

@@ -290,10 +290,9 @@ public class PdaLocalBillConfigService : IDynamicApiController, ITransient, IPri
             assembly = Assembly.GetExecutingAssembly();
         }
 
-        var types = assembly.GetTypes()
+        return assembly.GetTypes()
             .Where(t => t.IsClass && !t.IsAbstract && IsSubclassOfGenericTypeDefinition(t, genericTypeDefinition))
             .ToArray();
-        return types;
     }
 
     /// <summary>

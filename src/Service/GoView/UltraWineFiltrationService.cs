@@ -224,8 +224,7 @@ public class UltraWineFiltrationService(ISqlSugarClient db, OpcAlarmReportServic
             .ToListAsync();
 
         // The fetched values are not used; the output is returned with its default values.
-        var data = new TotalUsageOutPut();
-        return data;
+        return new TotalUsageOutPut();
     }
     #endregion
 

@@ -95,8 +95,7 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
 
     public override DataTable CreateSubmitTable()
     {
-        DataTable submitTable = new DataTable();
-        return submitTable;
+        return new DataTable();
     }
 
     public override void BillDataInitialization(PdaBillData billData)
@@ -226,8 +225,7 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
             .IncludesAllFirstLayer()
             .LeftJoin<BdMaterial>((v, m) => m.Id == v.ProductId)
             .Where((v, m) => v.BillNo == billNo);
-        var pdaWhFi = queryable.First();
-        return pdaWhFi;
+        return queryable.First();
     }
 
     private List<PrdPartsVerificationRule> GetRuleByMaterialId(long materialId)
@@ -236,8 +234,7 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
             .IncludesAllFirstLayer()
             .LeftJoin<BdMaterial>((v, m) => m.Id == v.ProductId)
             .Where((v, m) => v.ProductId == materialId);
-        var pdaWhFi = queryable.ToList();
-        return pdaWhFi;
+        return queryable.ToList();
     }
 
     private bool BuildBillData(long tranId, PrdPartsVerificationRule fi)

@@ -161,8 +161,7 @@ public class PdaColorBoxCheckModel : PdaModelBillBase<PdaColorBoxCheckBarcodeSho
         switch (printInfo.PrintType)
         {
             case PdaPrintType.Ble:
-                var result = await PrintBle(tranId, report, printInfo);
-                return result;
+                return await PrintBle(tranId, report, printInfo);
             case PdaPrintType.Server:
             case PdaPrintType.PrintService:
                 if (printInfo.PrintType == PdaPrintType.Server)
@@ -383,8 +382,7 @@ public class PdaColorBoxCheckModel : PdaModelBillBase<PdaColorBoxCheckBarcodeSho
     {
         if (submitKey == "print")
         {
-            var result = await SubmitReturnDataPrint(tranId, submitData);
-            return result;
+            return await SubmitReturnDataPrint(tranId, submitData);
         }
 
         throw new NotImplementedException();
