@@ -383,15 +383,15 @@ namespace Lanvirex.Application.Proj.ProjModifyBarcode
         {
             // Only the part before the first ';' is matched, e.g. "A123;10;B" searches for "A123".
             var barStr = (barcode??"").Split(';')[0];
-            // Contains is a substring match, so a short code can hit a longer label; only Status 0
+            // Contains is a substring match, so a short code can hit a longer label; only Normal-status
             // rows are taken.
-            var barBarcode = await Rep.Change<BarBarcode>().AsQueryable().FirstAsync(r => r.Barcode.Contains(barStr) && r.Status == 0);
+            var barBarcode = await Rep.Change<BarBarcode>().AsQueryable().FirstAsync(r => r.Barcode.Contains(barStr) && r.Status == BarcodeStatus.Normal);
 
            
             if (barBarcode == null)
             {
                 // When no local row matches, the full scanned string is synced from elsewhere and
-                // looked up again by id, still requiring Status 0.
+                // looked up again by id, still requiring Normal status.
                 var scanService = App.GetService<ProjLocalBillBarcodeOperationService>(ServiceProvider);
 
                 var bd = scanService.SyncBarcode(new Pda.Contract.PdaLocalBillScanBarcodeArgs() { BarcodeString = barcode}, null);
@@ -401,7 +401,7 @@ namespace Lanvirex.Application.Proj.ProjModifyBarcode
                     throw Oops.Bah(L.Text["没有找到条码[{0}]", barcode]);
                 }
 
-                barBarcode = await Rep.Change<BarBarcode>().AsQueryable().FirstAsync(r => r.Id == bd.Id && r.Status == 0);
+                barBarcode = await Rep.Change<BarBarcode>().AsQueryable().FirstAsync(r => r.Id == bd.Id && r.Status == BarcodeStatus.Normal);
             }
 
             if (barBarcode == null)
