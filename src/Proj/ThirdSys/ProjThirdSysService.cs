@@ -952,8 +952,8 @@ namespace Lanvirex.Application.Proj.ThirdSys
 					rBills.Add(pair.Key, new List<Dictionary<string, object>>());
 				}
 
-				var newqq = bills.Where(r => pair.Value.Contains(r["FMaterialIdNumber"]?.ToString() ?? "")).ToList();
-				rBills[pair.Key].AddRange(newqq);
+				var ruleBills = bills.Where(r => pair.Value.Contains(r["FMaterialIdNumber"]?.ToString() ?? "")).ToList();
+				rBills[pair.Key].AddRange(ruleBills);
 			}
 
 			var batchNoRule = await Rep.Change<BarBarcodeCodeRule>().AsQueryable()

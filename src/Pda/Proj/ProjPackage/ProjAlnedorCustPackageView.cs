@@ -742,11 +742,11 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
                     {
                         throw Oops.Bah($"生成条码出错, 生成数量大于1条, FID[{dnInfo.Items.First()["FId"]}], FEntryID[{dnInfo.Items.First()["FEntryID"]}]");
                     }
-                    var ttBaaycode = pdaData.Barcodes.Sum(r => r.UnitName.Equals("PCS", StringComparison.OrdinalIgnoreCase) ? r.Qty : r.Qty * 1000)
+                    var totalBarcodeQty = pdaData.Barcodes.Sum(r => r.UnitName.Equals("PCS", StringComparison.OrdinalIgnoreCase) ? r.Qty : r.Qty * 1000)
                         + newBars.Sum(r => r.UnitName.Equals("PCS", StringComparison.OrdinalIgnoreCase) ? r.Qty : r.Qty * 1000);
                     // Adding this inner box must not push the total past the box quantity. An
                     // exact fill is allowed.
-                    if (ttBaaycode > pdaData.CurInfo.BoxQty)
+                    if (totalBarcodeQty > pdaData.CurInfo.BoxQty)
                     {
                         throw Oops.Bah($"条码总数量已超每箱数量(pcs)");
                     }
@@ -847,9 +847,9 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
                     {
                         throw Oops.Bah($"生成条码出错, 生成数量大于1条, FID[{dnInfoKhcKhw.Items.First()["FId"]}], FEntryID[{dnInfoKhcKhw.Items.First()["FEntryID"]}]");
                     }
-                    var ttBaaycodeKhcKhw = pdaData.Barcodes.Sum(r => r.UnitName.Equals("PCS", StringComparison.OrdinalIgnoreCase) ? r.Qty : r.Qty * 1000)
+                    var totalBarcodeQtyKhcKhw = pdaData.Barcodes.Sum(r => r.UnitName.Equals("PCS", StringComparison.OrdinalIgnoreCase) ? r.Qty : r.Qty * 1000)
                         + newBarsKhcKhw.Sum(r => r.UnitName.Equals("PCS", StringComparison.OrdinalIgnoreCase) ? r.Qty : r.Qty * 1000);
-                    if (ttBaaycodeKhcKhw > pdaData.CurInfo.BoxQty)
+                    if (totalBarcodeQtyKhcKhw > pdaData.CurInfo.BoxQty)
                     {
                         throw Oops.Bah($"条码总数量已超每箱数量(pcs)");
                     }

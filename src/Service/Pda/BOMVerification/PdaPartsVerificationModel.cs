@@ -156,8 +156,8 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
 
         // A product barcode that already has a verification record is rejected, so the same
         // product cannot be verified twice.
-        var oneAsync =  App.GetRequiredService<SqlSugarRepository<PrdPartsVerificationRecord>>().IsAny(f=>f.BarcodeId ==barcode.Id);
-        if (oneAsync)
+        var barcodeVerified =  App.GetRequiredService<SqlSugarRepository<PrdPartsVerificationRecord>>().IsAny(f=>f.BarcodeId ==barcode.Id);
+        if (barcodeVerified)
         {
             throw Oops.Bah("条码已核对");
         }
@@ -181,8 +181,8 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
             fi = ruleByMaterialId.FirstOrDefault();
             if (fi != null)
             {
-                var oneAsync1 =  App.GetRequiredService<SqlSugarRepository<PrdPartsVerificationRecord>>().IsAny(a=>a.BarcodeId  == barcode.Id);
-                if (oneAsync1)
+                var snVerified =  App.GetRequiredService<SqlSugarRepository<PrdPartsVerificationRecord>>().IsAny(a=>a.BarcodeId  == barcode.Id);
+                if (snVerified)
                 {
                     throw Oops.Bah("SN已核对配件完成，不允许扫入");
                 }
@@ -386,17 +386,17 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
         }
 
         var ruleId = Convert.ToInt64(billData.ExtendArgs["ruleId"]);
-        var oneAsync = App.GetRequiredService<SqlSugarRepository<PrdPartsVerificationRule>>().GetById(ruleId);
-        if (oneAsync == null)
+        var rule = App.GetRequiredService<SqlSugarRepository<PrdPartsVerificationRule>>().GetById(ruleId);
+        if (rule == null)
         {
             throw Oops.Bah("配件还未核对完成");
         }
         var productBarcode =  billData.ExtendArgs.GetValueOrDefault("productBarcode")?.ToString() ?? "";
         // Checked again here because time passes between loading the product and submitting, and a
         // record could have been saved in the meantime.
-        var oneAsync2 = App.GetRequiredService<SqlSugarRepository<BdBarcode>>().GetFirst(f=>f.Barcode == productBarcode);
-        var oneAsync1 = oneAsync2 != null && App.GetRequiredService<SqlSugarRepository<PrdPartsVerificationRecord>>().IsAny(f=> f.BarcodeId == oneAsync2.Id);
-        if (oneAsync1)
+        var productBar = App.GetRequiredService<SqlSugarRepository<BdBarcode>>().GetFirst(f=>f.Barcode == productBarcode);
+        var barcodeVerified = productBar != null && App.GetRequiredService<SqlSugarRepository<PrdPartsVerificationRecord>>().IsAny(f=> f.BarcodeId == productBar.Id);
+        if (barcodeVerified)
         {
             throw Oops.Bah("条码已核对");
         }
@@ -407,9 +407,9 @@ public class PdaPartsVerificationModel : PdaCloudBillModelBase
             CreateTime = DateTime.Now,
             CreateUserId = _userManager.UserId,
             CreateUserName = _userManager.RealName,
-            ProductId = oneAsync.ProductId,
-            RuleId = oneAsync.Id,
-            BarcodeId = oneAsync2?.Id,
+            ProductId = rule.ProductId,
+            RuleId = rule.Id,
+            BarcodeId = productBar?.Id,
             Entries = new List<PrdPartsVerificationBarcodeRecord>()
         };
         // Each barcode scanned in this session becomes one entry of the record, with its quantity.

@@ -153,7 +153,7 @@ public class ProjWorkloadAnalysisReportService : IDynamicApiController
 
         // This query gives one row per joined barcode entry, carrying its material. These rows are
         // marked BARCODE, so each one also adds to SUM.
-        var sxs = await _rep.Context.Queryable<ProjStockCycle>()
+        var cycleBarcodeRows = await _rep.Context.Queryable<ProjStockCycle>()
             .InnerJoin<ProjStockCycleBarcodeEntry>((c, b) => c.Id == b.Id)
             .LeftJoin<SysUser>((c, b,t1) => t1.Id == c.CreateUserId)
             .Where(c => c.IsCancel == false)
@@ -173,10 +173,10 @@ public class ProjWorkloadAnalysisReportService : IDynamicApiController
             .ToListAsync();
 
         // 2. 合并 + 单据码翻译 + 去空值
-        var sxt = barcodeRows.Concat(stockCountRows)
+        var allRows = barcodeRows.Concat(stockCountRows)
             .Concat(cycleRows)
             .Concat(stockCountBarcodeRows)
-            .Concat(sxs)
+            .Concat(cycleBarcodeRows)
             .Where(x => !string.IsNullOrEmpty(x.功能码))
             .Where(x => !string.IsNullOrWhiteSpace(x.人员))
             .Where(x => x.功能码 == "PD" || billTypeMap.ContainsKey(x.功能码))
@@ -187,7 +187,7 @@ public class ProjWorkloadAnalysisReportService : IDynamicApiController
         // person, type and entry is the number of distinct code and material pairs. Stock-count
         // rows with material 0 and entry 0 collapse: a user with 3 cycles and 5 stock-count
         // barcode logs gets 1 from them.
-        var sxa = sxt
+        var typeCounts = allRows
             .GroupBy(x => new { x.人员, x.功能码, x.物料, x.RelBillEntryId }) // 按人员+码+物料去重
             .Select(g => g.First())                            // 物料重复的行丢掉
             .Select(x => new
@@ -201,7 +201,7 @@ public class ProjWorkloadAnalysisReportService : IDynamicApiController
             .ToList();
 
         // 统计BarcodeFlag的数量
-        var barcodeSumMap = sxt
+        var barcodeSumMap = allRows
             .Where(x => x.来源 == "BARCODE")
             .GroupBy(x => x.人员)
             .ToDictionary(
@@ -210,7 +210,7 @@ public class ProjWorkloadAnalysisReportService : IDynamicApiController
             );
 
         // ③ 拼装结果
-        var list = sxa
+        var list = typeCounts
             .GroupBy(x => x.人员)
             .Select(g =>
             {

@@ -110,7 +110,7 @@ public class PdaLocalBillStkInNotice_StkInStock_SCDDModel : PdaLocalBillStkInNot
         var tData = GetPdaData(pdaData.TranId);
         // Every new bill defaults to the area and location both numbered "2D1-100", and the values
         // are left as they are when no such pair exists.
-        var incfoInfo = App.GetService<SqlSugarRepository<BdWhArea>>(ServiceProvider).AsQueryable()
+        var defaultWhAreaLoc = App.GetService<SqlSugarRepository<BdWhArea>>(ServiceProvider).AsQueryable()
             .LeftJoin<BdWhLoc>((t1, t2) => t1.Id == t2.WhAreaId)
             .Where((t1, t2) => t1.Number == "2D1-100" && t2.Number == "2D1-100")
             .Select((t1, t2) => new
@@ -123,15 +123,15 @@ public class PdaLocalBillStkInNotice_StkInStock_SCDDModel : PdaLocalBillStkInNot
                 LocName = t2.Name
             }).First();
 
-        if (incfoInfo != null)
+        if (defaultWhAreaLoc != null)
         {
-            tData.StockInfo.WhAreaId = incfoInfo.Id.ToString() ?? "";
-            tData.StockInfo.WhAreaNumber = incfoInfo.Number;
-            tData.StockInfo.WhAreaName = incfoInfo.Name;
+            tData.StockInfo.WhAreaId = defaultWhAreaLoc.Id.ToString() ?? "";
+            tData.StockInfo.WhAreaNumber = defaultWhAreaLoc.Number;
+            tData.StockInfo.WhAreaName = defaultWhAreaLoc.Name;
 
-            tData.StockInfo.WhLocId = incfoInfo.LocId.ToString() ?? "";
-            tData.StockInfo.WhLocNumber = incfoInfo.LocNumber;
-            tData.StockInfo.WhLocName = incfoInfo.LocName;
+            tData.StockInfo.WhLocId = defaultWhAreaLoc.LocId.ToString() ?? "";
+            tData.StockInfo.WhLocNumber = defaultWhAreaLoc.LocNumber;
+            tData.StockInfo.WhLocName = defaultWhAreaLoc.LocName;
         }
 
         // The device view is redrawn so it shows the default area and location.

@@ -182,7 +182,7 @@ public class PdaLocalBillStkTask_StkTransfer_WYCPCKModel:PdaLocalBillStkTask_Stk
         // Gathers every barcode filed under any detail with the same DetailId. All of them are
         // restamped, because the header source may just have changed, and every line of the detail
         // must carry the same source and target.
-        var inetarte=new List<PdaLocalBillBarcode>();
+        var detailBarcodes=new List<PdaLocalBillBarcode>();
 
         foreach (var key in pdaData.DetailIncludeBarcodes)
         {
@@ -190,7 +190,7 @@ public class PdaLocalBillStkTask_StkTransfer_WYCPCKModel:PdaLocalBillStkTask_Stk
             {
                 if (item.PdaBarcode.DetailId==pdaBarcode.DetailId)
                 {
-                    inetarte.Add(item.PdaBarcode);
+                    detailBarcodes.Add(item.PdaBarcode);
                 }
             }
         }
@@ -214,9 +214,9 @@ public class PdaLocalBillStkTask_StkTransfer_WYCPCKModel:PdaLocalBillStkTask_Stk
             pdaData.ScanHead["SrcWhAreaLoc"]=cur.Barcode.WhArea.Name+"["+cur.Barcode.WhLoc?.Name+"]";
         }
 
-        for (var index=0;index<inetarte.Count;index++)
+        for (var index=0;index<detailBarcodes.Count;index++)
         {
-            var item=inetarte[index];
+            var item=detailBarcodes[index];
 
             item.CalcBarcode.SrcWhAreaId     =pdaData.ScanHead["SrcWhAreaId"]?.ToString() ?? "";
             item.CalcBarcode.SrcWhAreaNumber =pdaData.ScanHead["SrcWhAreaNumber"]?.ToString() ?? "";
