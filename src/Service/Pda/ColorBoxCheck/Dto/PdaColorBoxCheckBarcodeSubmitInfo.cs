@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Lanvirex.Application.Service.Pda.ColoBoxrCheck.Dto;
+namespace Lanvirex.Application.Service.Pda.ColorBoxCheck.Dto;
 
 /// <summary>
 /// Carries only templates; colour-box checks submit no quantities.

@@ -1,10 +1,10 @@
 using Lanvirex.Core.Entity;
 
-namespace Lanvirex.Application.Service.Pda.ColoBoxrCheck.Dto;
+namespace Lanvirex.Application.Service.Pda.ColorBoxCheck.Dto;
 /// <summary>
 /// Pairs a key with a scanned barcode, as PdaSplitBarcode does.
 /// </summary>
-public class PdaColorBoxrCheckBarcode
+public class PdaColorBoxCheckBarcode
 {
     public string Key { get; set; }
     public BarBarcode Barcode { get; set; }
