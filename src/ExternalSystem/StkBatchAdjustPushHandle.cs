@@ -32,8 +32,7 @@ public abstract class StkBatchAdjustPushHandle : BasePushHandle<StkBatchAdjustPu
             .WhereIF(queryEndTime != null, u => u.ApproveTime <= queryEndTime)
             .ToListAsync();
         var users = await QueryUserList(bills.Where(u => u.CreateUserId.HasValue).Select(u => u.CreateUserId.Value).Distinct().ToList());
-        var datas = bills.SelectMany(u => u.Entries, (u, p) => ToPushData(u, p, users)).ToList();
-        return datas;
+        return bills.SelectMany(u => u.Entries, (u, p) => ToPushData(u, p, users)).ToList();
     }
 
     public override async Task UpdateFlag(List<StkBatchAdjustPushData> localObjects, EsSyncPushResult esSyncPushResult, bool isByLastPushTime)
