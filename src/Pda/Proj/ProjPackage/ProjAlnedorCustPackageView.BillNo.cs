@@ -11,7 +11,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjPackage
         /// </summary>
         private async Task SelectLookupDataBillNo(long tranId, string valueKey)
         {
-            var pdaData = (PdaProjPackageData)GetPdaData(tranId);
+            var pdaData = GetPdaData(tranId);
             var page = await Furion.App.GetService<K3CloudSalDeliveryNoticeService>(ServiceProvider).PageQueryHeadAsync(new K3CloudSalDeliveryNoticeInput()
             {
                 CustShortName = pdaData.CustShortName,

@@ -662,7 +662,7 @@ public abstract class PdaBillModelBase : IPdaBillModel, ITransient
     protected virtual void FifoCheck(long tranId, BarBarcode barcode)
     {
         if (!IsFifo || barcode.ProduceDate == null) return;
-        var produceDate = (DateTime?)barcode.ProduceDate;
+        var produceDate = barcode.ProduceDate;
         var older = FifoCheckErp(tranId, new List<PdaFifoBarInfo>
             {
                 new() { MaterialId = barcode.MaterialId, BatchNo = barcode.BatchNo, StockId = barcode.StockId, StockLocId = barcode.StockLocId, ProduceDate = produceDate }
