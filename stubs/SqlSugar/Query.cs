@@ -262,8 +262,8 @@ public partial class Query<T> : ISugarQueryable<T>
         if (typeof(TResult) == typeof(object))
         {
             // rows of a query on object/dynamic come out as dictionaries keyed by member name
-            var f0 = fn.F;
-            fn = new Fn((r, g) => Members.ToRow(f0(r, g))) { Expr = e, Slots = fn.Slots };
+            var inner = fn.F;
+            fn = new Fn((r, g) => Members.ToRow(inner(r, g))) { Expr = e, Slots = fn.Slots };
         }
         return new Query<TResult>(Stage(fn, typeof(TResult), Compiler.HasAggregate(e)));
     }
@@ -344,7 +344,7 @@ public partial class Query<T> : ISugarQueryable<T>
         return Task.FromResult(r);
     }
     public Task<List<T>> ToOffsetPageAsync(int pageIndex, int pageSize, RefAsync<int> totalNumber) => ToPageListAsync(pageIndex, pageSize, totalNumber);
-    public T First() => ((Query<T>)this).Exec(null, 1).Select(Cast).FirstOrDefault();
+    public T First() => Exec(null, 1).Select(Cast).FirstOrDefault();
     public T First(Expression<Func<T, bool>> expression) => With(expression).First();
     public Task<T> FirstAsync() => Task.FromResult(First());
     public Task<T> FirstAsync(Expression<Func<T, bool>> expression) => Task.FromResult(First(expression));

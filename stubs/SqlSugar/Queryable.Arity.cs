@@ -89,9 +89,9 @@ public class Query<T, T2> : Query<T>, ISugarQueryable<T, T2>
     public ISugarQueryable<T, T2> OrderBy(Expression<Func<T, T2, object>> expression, OrderByType type = OrderByType.Asc) { Order(expression, type); return this; }
     public ISugarQueryable<T, T2> GroupBy(Expression<Func<T, T2, object>> expression) { Group(expression); return this; }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, TResult>> expression) => SelectAny<TResult>(expression);
-    public bool Any(Expression<Func<T, T2, bool>> expression) => ((ISugarQueryable<T, T2>)Clone()).Where(expression).Any();
+    public bool Any(Expression<Func<T, T2, bool>> expression) => Clone().Where(expression).Any();
     public Task<bool> AnyAsync(Expression<Func<T, T2, bool>> expression) => Task.FromResult(Any(expression));
-    public int Count(Expression<Func<T, T2, bool>> expression) => ((ISugarQueryable<T, T2>)Clone()).Where(expression).Count();
+    public int Count(Expression<Func<T, T2, bool>> expression) => Clone().Where(expression).Count();
     public Task<int> CountAsync(Expression<Func<T, T2, bool>> expression) => Task.FromResult(Count(expression));
     public TResult Sum<TResult>(Expression<Func<T, T2, TResult>> expression) => ((Query<TResult>)SelectAny<TResult>(expression)).Aggregate<TResult>("AggregateSum", (Expression<Func<TResult, TResult>>)(x => x));
     public Task<TResult> SumAsync<TResult>(Expression<Func<T, T2, TResult>> expression) => Task.FromResult(Sum(expression));
@@ -203,9 +203,9 @@ public class Query<T, T2, T3> : Query<T>, ISugarQueryable<T, T2, T3>
     public ISugarQueryable<T, T2, T3> OrderBy(Expression<Func<T, T2, T3, object>> expression, OrderByType type = OrderByType.Asc) { Order(expression, type); return this; }
     public ISugarQueryable<T, T2, T3> GroupBy(Expression<Func<T, T2, T3, object>> expression) { Group(expression); return this; }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, T3, TResult>> expression) => SelectAny<TResult>(expression);
-    public bool Any(Expression<Func<T, T2, T3, bool>> expression) => ((ISugarQueryable<T, T2, T3>)Clone()).Where(expression).Any();
+    public bool Any(Expression<Func<T, T2, T3, bool>> expression) => Clone().Where(expression).Any();
     public Task<bool> AnyAsync(Expression<Func<T, T2, T3, bool>> expression) => Task.FromResult(Any(expression));
-    public int Count(Expression<Func<T, T2, T3, bool>> expression) => ((ISugarQueryable<T, T2, T3>)Clone()).Where(expression).Count();
+    public int Count(Expression<Func<T, T2, T3, bool>> expression) => Clone().Where(expression).Count();
     public Task<int> CountAsync(Expression<Func<T, T2, T3, bool>> expression) => Task.FromResult(Count(expression));
     public TResult Sum<TResult>(Expression<Func<T, T2, T3, TResult>> expression) => ((Query<TResult>)SelectAny<TResult>(expression)).Aggregate<TResult>("AggregateSum", (Expression<Func<TResult, TResult>>)(x => x));
     public Task<TResult> SumAsync<TResult>(Expression<Func<T, T2, T3, TResult>> expression) => Task.FromResult(Sum(expression));
@@ -327,9 +327,9 @@ public class Query<T, T2, T3, T4> : Query<T>, ISugarQueryable<T, T2, T3, T4>
     public ISugarQueryable<T, T2, T3, T4> OrderBy(Expression<Func<T, T2, T3, T4, object>> expression, OrderByType type = OrderByType.Asc) { Order(expression, type); return this; }
     public ISugarQueryable<T, T2, T3, T4> GroupBy(Expression<Func<T, T2, T3, T4, object>> expression) { Group(expression); return this; }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, T3, T4, TResult>> expression) => SelectAny<TResult>(expression);
-    public bool Any(Expression<Func<T, T2, T3, T4, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4>)Clone()).Where(expression).Any();
+    public bool Any(Expression<Func<T, T2, T3, T4, bool>> expression) => Clone().Where(expression).Any();
     public Task<bool> AnyAsync(Expression<Func<T, T2, T3, T4, bool>> expression) => Task.FromResult(Any(expression));
-    public int Count(Expression<Func<T, T2, T3, T4, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4>)Clone()).Where(expression).Count();
+    public int Count(Expression<Func<T, T2, T3, T4, bool>> expression) => Clone().Where(expression).Count();
     public Task<int> CountAsync(Expression<Func<T, T2, T3, T4, bool>> expression) => Task.FromResult(Count(expression));
     public TResult Sum<TResult>(Expression<Func<T, T2, T3, T4, TResult>> expression) => ((Query<TResult>)SelectAny<TResult>(expression)).Aggregate<TResult>("AggregateSum", (Expression<Func<TResult, TResult>>)(x => x));
     public Task<TResult> SumAsync<TResult>(Expression<Func<T, T2, T3, T4, TResult>> expression) => Task.FromResult(Sum(expression));
@@ -461,9 +461,9 @@ public class Query<T, T2, T3, T4, T5> : Query<T>, ISugarQueryable<T, T2, T3, T4,
     public ISugarQueryable<T, T2, T3, T4, T5> OrderBy(Expression<Func<T, T2, T3, T4, T5, object>> expression, OrderByType type = OrderByType.Asc) { Order(expression, type); return this; }
     public ISugarQueryable<T, T2, T3, T4, T5> GroupBy(Expression<Func<T, T2, T3, T4, T5, object>> expression) { Group(expression); return this; }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, T3, T4, T5, TResult>> expression) => SelectAny<TResult>(expression);
-    public bool Any(Expression<Func<T, T2, T3, T4, T5, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5>)Clone()).Where(expression).Any();
+    public bool Any(Expression<Func<T, T2, T3, T4, T5, bool>> expression) => Clone().Where(expression).Any();
     public Task<bool> AnyAsync(Expression<Func<T, T2, T3, T4, T5, bool>> expression) => Task.FromResult(Any(expression));
-    public int Count(Expression<Func<T, T2, T3, T4, T5, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5>)Clone()).Where(expression).Count();
+    public int Count(Expression<Func<T, T2, T3, T4, T5, bool>> expression) => Clone().Where(expression).Count();
     public Task<int> CountAsync(Expression<Func<T, T2, T3, T4, T5, bool>> expression) => Task.FromResult(Count(expression));
     public TResult Sum<TResult>(Expression<Func<T, T2, T3, T4, T5, TResult>> expression) => ((Query<TResult>)SelectAny<TResult>(expression)).Aggregate<TResult>("AggregateSum", (Expression<Func<TResult, TResult>>)(x => x));
     public Task<TResult> SumAsync<TResult>(Expression<Func<T, T2, T3, T4, T5, TResult>> expression) => Task.FromResult(Sum(expression));
@@ -605,9 +605,9 @@ public class Query<T, T2, T3, T4, T5, T6> : Query<T>, ISugarQueryable<T, T2, T3,
     public ISugarQueryable<T, T2, T3, T4, T5, T6> OrderBy(Expression<Func<T, T2, T3, T4, T5, T6, object>> expression, OrderByType type = OrderByType.Asc) { Order(expression, type); return this; }
     public ISugarQueryable<T, T2, T3, T4, T5, T6> GroupBy(Expression<Func<T, T2, T3, T4, T5, T6, object>> expression) { Group(expression); return this; }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, TResult>> expression) => SelectAny<TResult>(expression);
-    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6>)Clone()).Where(expression).Any();
+    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, bool>> expression) => Clone().Where(expression).Any();
     public Task<bool> AnyAsync(Expression<Func<T, T2, T3, T4, T5, T6, bool>> expression) => Task.FromResult(Any(expression));
-    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6>)Clone()).Where(expression).Count();
+    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, bool>> expression) => Clone().Where(expression).Count();
     public Task<int> CountAsync(Expression<Func<T, T2, T3, T4, T5, T6, bool>> expression) => Task.FromResult(Count(expression));
     public TResult Sum<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, TResult>> expression) => ((Query<TResult>)SelectAny<TResult>(expression)).Aggregate<TResult>("AggregateSum", (Expression<Func<TResult, TResult>>)(x => x));
     public Task<TResult> SumAsync<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, TResult>> expression) => Task.FromResult(Sum(expression));
@@ -759,9 +759,9 @@ public class Query<T, T2, T3, T4, T5, T6, T7> : Query<T>, ISugarQueryable<T, T2,
     public ISugarQueryable<T, T2, T3, T4, T5, T6, T7> OrderBy(Expression<Func<T, T2, T3, T4, T5, T6, T7, object>> expression, OrderByType type = OrderByType.Asc) { Order(expression, type); return this; }
     public ISugarQueryable<T, T2, T3, T4, T5, T6, T7> GroupBy(Expression<Func<T, T2, T3, T4, T5, T6, T7, object>> expression) { Group(expression); return this; }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, TResult>> expression) => SelectAny<TResult>(expression);
-    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, T7, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6, T7>)Clone()).Where(expression).Any();
+    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, T7, bool>> expression) => Clone().Where(expression).Any();
     public Task<bool> AnyAsync(Expression<Func<T, T2, T3, T4, T5, T6, T7, bool>> expression) => Task.FromResult(Any(expression));
-    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, T7, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6, T7>)Clone()).Where(expression).Count();
+    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, T7, bool>> expression) => Clone().Where(expression).Count();
     public Task<int> CountAsync(Expression<Func<T, T2, T3, T4, T5, T6, T7, bool>> expression) => Task.FromResult(Count(expression));
     public TResult Sum<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, TResult>> expression) => ((Query<TResult>)SelectAny<TResult>(expression)).Aggregate<TResult>("AggregateSum", (Expression<Func<TResult, TResult>>)(x => x));
     public Task<TResult> SumAsync<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, TResult>> expression) => Task.FromResult(Sum(expression));
@@ -923,9 +923,9 @@ public class Query<T, T2, T3, T4, T5, T6, T7, T8> : Query<T>, ISugarQueryable<T,
     public ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> OrderBy(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, object>> expression, OrderByType type = OrderByType.Asc) { Order(expression, type); return this; }
     public ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8> GroupBy(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, object>> expression) { Group(expression); return this; }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, TResult>> expression) => SelectAny<TResult>(expression);
-    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8>)Clone()).Where(expression).Any();
+    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, bool>> expression) => Clone().Where(expression).Any();
     public Task<bool> AnyAsync(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, bool>> expression) => Task.FromResult(Any(expression));
-    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8>)Clone()).Where(expression).Count();
+    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, bool>> expression) => Clone().Where(expression).Count();
     public Task<int> CountAsync(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, bool>> expression) => Task.FromResult(Count(expression));
     public TResult Sum<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, TResult>> expression) => ((Query<TResult>)SelectAny<TResult>(expression)).Aggregate<TResult>("AggregateSum", (Expression<Func<TResult, TResult>>)(x => x));
     public Task<TResult> SumAsync<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, TResult>> expression) => Task.FromResult(Sum(expression));
@@ -1097,9 +1097,9 @@ public class Query<T, T2, T3, T4, T5, T6, T7, T8, T9> : Query<T>, ISugarQueryabl
     public ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> OrderBy(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, object>> expression, OrderByType type = OrderByType.Asc) { Order(expression, type); return this; }
     public ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9> GroupBy(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, object>> expression) { Group(expression); return this; }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, TResult>> expression) => SelectAny<TResult>(expression);
-    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9>)Clone()).Where(expression).Any();
+    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, bool>> expression) => Clone().Where(expression).Any();
     public Task<bool> AnyAsync(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, bool>> expression) => Task.FromResult(Any(expression));
-    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9>)Clone()).Where(expression).Count();
+    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, bool>> expression) => Clone().Where(expression).Count();
     public Task<int> CountAsync(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, bool>> expression) => Task.FromResult(Count(expression));
     public TResult Sum<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, TResult>> expression) => ((Query<TResult>)SelectAny<TResult>(expression)).Aggregate<TResult>("AggregateSum", (Expression<Func<TResult, TResult>>)(x => x));
     public Task<TResult> SumAsync<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, TResult>> expression) => Task.FromResult(Sum(expression));
@@ -1281,9 +1281,9 @@ public class Query<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> : Query<T>, ISugarQue
     public ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> OrderBy(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, object>> expression, OrderByType type = OrderByType.Asc) { Order(expression, type); return this; }
     public ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10> GroupBy(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, object>> expression) { Group(expression); return this; }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, TResult>> expression) => SelectAny<TResult>(expression);
-    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10>)Clone()).Where(expression).Any();
+    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, bool>> expression) => Clone().Where(expression).Any();
     public Task<bool> AnyAsync(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, bool>> expression) => Task.FromResult(Any(expression));
-    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10>)Clone()).Where(expression).Count();
+    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, bool>> expression) => Clone().Where(expression).Count();
     public Task<int> CountAsync(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, bool>> expression) => Task.FromResult(Count(expression));
     public TResult Sum<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, TResult>> expression) => ((Query<TResult>)SelectAny<TResult>(expression)).Aggregate<TResult>("AggregateSum", (Expression<Func<TResult, TResult>>)(x => x));
     public Task<TResult> SumAsync<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, TResult>> expression) => Task.FromResult(Sum(expression));
@@ -1469,9 +1469,9 @@ public class Query<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> : Query<T>, ISug
     public ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> OrderBy(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, object>> expression, OrderByType type = OrderByType.Asc) { Order(expression, type); return this; }
     public ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> GroupBy(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, object>> expression) { Group(expression); return this; }
     public ISugarQueryable<TResult> Select<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, TResult>> expression) => SelectAny<TResult>(expression);
-    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11>)Clone()).Where(expression).Any();
+    public bool Any(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, bool>> expression) => Clone().Where(expression).Any();
     public Task<bool> AnyAsync(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, bool>> expression) => Task.FromResult(Any(expression));
-    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, bool>> expression) => ((ISugarQueryable<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11>)Clone()).Where(expression).Count();
+    public int Count(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, bool>> expression) => Clone().Where(expression).Count();
     public Task<int> CountAsync(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, bool>> expression) => Task.FromResult(Count(expression));
     public TResult Sum<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, TResult>> expression) => ((Query<TResult>)SelectAny<TResult>(expression)).Aggregate<TResult>("AggregateSum", (Expression<Func<TResult, TResult>>)(x => x));
     public Task<TResult> SumAsync<TResult>(Expression<Func<T, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, TResult>> expression) => Task.FromResult(Sum(expression));

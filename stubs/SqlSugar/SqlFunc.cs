@@ -61,7 +61,7 @@ public class Subqueryable<T> : Subqueryable where T : class, new()
 public class Subqueryable<T, T2> : Subqueryable where T : class, new()
 {
     internal ISugarQueryable<T, T2> Q;
-    internal Subqueryable(LambdaExpression join) { Q = (ISugarQueryable<T, T2>)Db.Queryable<T, T2>((Expression<Func<T, T2, JoinQueryInfos>>)join); }
+    internal Subqueryable(LambdaExpression join) { Q = Db.Queryable<T, T2>((Expression<Func<T, T2, JoinQueryInfos>>)join); }
     public Subqueryable<T, T2> Where(Expression<Func<T, T2, bool>> expression) { Q.Where(expression); return this; }
     public TResult Select<TResult>(Expression<Func<T, T2, TResult>> expression) => Q.Select(expression).First();
     public int Count() => Q.Count();
