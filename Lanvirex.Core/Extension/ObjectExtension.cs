@@ -103,8 +103,8 @@ public static class ObjectExtension
     // Expression<Func<A, List<R>>> (true) or Expression<Func<A, R>> (false).
     private static bool IsListReturn(Type expressionType)
     {
-        var ret = expressionType.GetGenericArguments()[0].GetGenericArguments()[1];
-        return ret.IsGenericType && ret.GetGenericTypeDefinition() == typeof(List<>);
+        var returnType = expressionType.GetGenericArguments()[0].GetGenericArguments()[1];
+        return returnType.IsGenericType && returnType.GetGenericTypeDefinition() == typeof(List<>);
     }
 }
 

@@ -169,11 +169,11 @@ public class SugarParameter
 /// <summary>Join list for the old Queryable&lt;T1,T2,..&gt;((a,b,..) => new JoinQueryInfos(type, on, ...)) form.</summary>
 public class JoinQueryInfos
 {
-    public JoinQueryInfos(JoinType t, bool j) { }
-    public JoinQueryInfos(JoinType t, bool j, JoinType t2, bool j2) { }
-    public JoinQueryInfos(JoinType t, bool j, JoinType t2, bool j2, JoinType t3, bool j3) { }
-    public JoinQueryInfos(JoinType t, bool j, JoinType t2, bool j2, JoinType t3, bool j3, JoinType t4, bool j4) { }
-    public JoinQueryInfos(JoinType t, bool j, JoinType t2, bool j2, JoinType t3, bool j3, JoinType t4, bool j4, JoinType t5, bool j5) { }
-    public JoinQueryInfos(JoinType t, bool j, JoinType t2, bool j2, JoinType t3, bool j3, JoinType t4, bool j4, JoinType t5, bool j5, JoinType t6, bool j6) { }
-    public JoinQueryInfos(JoinType t, bool j, JoinType t2, bool j2, JoinType t3, bool j3, JoinType t4, bool j4, JoinType t5, bool j5, JoinType t6, bool j6, JoinType t7, bool j7) { }
+    public JoinQueryInfos(JoinType type, bool on) { }
+    public JoinQueryInfos(JoinType type, bool on, JoinType type2, bool on2) { }
+    public JoinQueryInfos(JoinType type, bool on, JoinType type2, bool on2, JoinType type3, bool on3) { }
+    public JoinQueryInfos(JoinType type, bool on, JoinType type2, bool on2, JoinType type3, bool on3, JoinType type4, bool on4) { }
+    public JoinQueryInfos(JoinType type, bool on, JoinType type2, bool on2, JoinType type3, bool on3, JoinType type4, bool on4, JoinType type5, bool on5) { }
+    public JoinQueryInfos(JoinType type, bool on, JoinType type2, bool on2, JoinType type3, bool on3, JoinType type4, bool on4, JoinType type5, bool on5, JoinType type6, bool on6) { }
+    public JoinQueryInfos(JoinType type, bool on, JoinType type2, bool on2, JoinType type3, bool on3, JoinType type4, bool on4, JoinType type5, bool on5, JoinType type6, bool on6, JoinType type7, bool on7) { }
 }

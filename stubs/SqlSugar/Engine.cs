@@ -179,11 +179,11 @@ internal sealed class QState
         if (j.Keys is { } keys)
         {
             index = new(ValueComparer.Instance);
-            var tmp = new object[n];
+            var rightRow = new object[n];
             foreach (var o in right)
             {
-                tmp[k] = o;
-                var key = keys.Right(tmp, null);
+                rightRow[k] = o;
+                var key = keys.Right(rightRow, null);
                 if (HasNull(key)) continue;
                 if (!index.TryGetValue(key, out var l)) index[key] = l = new();
                 l.Add(o);

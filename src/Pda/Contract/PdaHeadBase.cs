@@ -86,7 +86,7 @@ public static class PdaFields
         var target = inner ?? type;
         if (value is Newtonsoft.Json.Linq.JValue jv) value = jv.Value;
         if (value is System.Text.Json.JsonElement je) value = je.ValueKind == System.Text.Json.JsonValueKind.Null ? null : je.ToString();
-        if (value == null || value is DBNull || (value is string s0 && s0.Length == 0 && target != typeof(string)))
+        if (value == null || value is DBNull || (value is string text && text.Length == 0 && target != typeof(string)))
             return isNullable ? null : Activator.CreateInstance(target);
         if (target.IsInstanceOfType(value)) return value;
         if (target == typeof(string))
