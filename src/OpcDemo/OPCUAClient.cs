@@ -85,7 +85,7 @@ namespace OpcDemo
                 Console.WriteLine($"正在连接到服务器: {serverUrl}");
 
                 // 选择端点
-                var endpoint = CoreClientUtils.SelectEndpoint(serverUrl, false, 15000);
+                var endpoint = CoreClientUtils.SelectEndpoint(serverUrl, !string.IsNullOrEmpty(username) || !string.IsNullOrEmpty(password), 15000);
 
                 // 创建端点配置
                 var endpointConfiguration = EndpointConfiguration.Create(_appConfig);
