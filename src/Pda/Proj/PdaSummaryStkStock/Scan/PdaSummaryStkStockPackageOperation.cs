@@ -33,10 +33,8 @@ public class PdaSummaryStkStockPackageOperation : PdaLocalBillScanBarcodeOperati
         var package = Rep.Change<BdContainer>().AsQueryable().First(r => r.Number == args.BarcodeString.Trim());
         if (package == null)
             return;
-        var service = _serviceProvider.GetService<BarPackageService>();
-        var barcodes = new List<BdBarcode> { };
-        // This list is always empty here, so this check always throws and the steps below never
-        // run.
+        var service = _serviceProvider.GetService<BdContainerService>();
+        var barcodes = service.GetForBarcodeAsync(package.Number).Result.Barcodes;
         if (barcodes.Count == 0)
             throw Oops.Bah($"[{package.Number}]箱没有条码");
         var pdaData = (PdaSummaryStkStockData)DataCacheService.GetBillData(args.Key, args.TranId);
