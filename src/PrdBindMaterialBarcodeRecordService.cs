@@ -305,7 +305,7 @@ public class PrdBindMaterialBarcodeRecordService : LanvirexBaseService<PrdBindMa
     /// </summary>
     /// <param name="barcode">成品条码号</param>
     /// <returns></returns>
-    [HttpGet("deleteBindRecord")]
+    [HttpPost("deleteBindRecord")]
     public async Task<int> DeleteBindRecord(string barcode)
     {
         // Removes every link for the exact finished barcode and returns the number of rows

@@ -61,7 +61,9 @@ public class VerificationTests(AppFactory app) : IClassFixture<AppFactory>
             d.Add(new PrdBindMaterialBarcodeRecord { FinishedBarcode = sn, RawMaterialBarcode = raw + d.Key, BindQty = 1 });
         Assert.True((await app.GetAsync("prdBindMaterialBarcodeRecord/hasBindRecord", new { barcode = sn })).Result.GetValue<bool>());
         Assert.False((await app.GetAsync("prdBindMaterialBarcodeRecord/hasBindRecord", new { barcode = sn[..^1] })).Result.GetValue<bool>());
-        Assert.Equal(2, (await app.GetAsync("prdBindMaterialBarcodeRecord/deleteBindRecord", new { barcode = sn })).Result.GetValue<int>());
+        Assert.Equal(405, (await app.GetAsync("prdBindMaterialBarcodeRecord/deleteBindRecord", new { barcode = sn })).Status);
+        Assert.True((await app.GetAsync("prdBindMaterialBarcodeRecord/hasBindRecord", new { barcode = sn })).Result.GetValue<bool>());
+        Assert.Equal(2, (await app.PostAsync("prdBindMaterialBarcodeRecord/deleteBindRecord?barcode=" + sn)).Result.GetValue<int>());
         Assert.False((await app.GetAsync("prdBindMaterialBarcodeRecord/hasBindRecord", new { barcode = sn })).Result.GetValue<bool>());
     }
 }
