@@ -676,8 +676,8 @@ public partial class QmReInspectionService : LanvirexBaseService<StkInventory, Q
         //emailOptions: Email配置项
         string emailSubject = $"重检报告（{DateTime.Now.ToString("yyyy年MM月dd hh:mm:ss")}）";
         string emailBody = "";
-        string sendAccount = "qm-notify@company.example";
-        string sendPassword = "<smtp-password>";
+        string sendAccount = App.GetConfig<string>("ReInspectionEmail:Account");
+        string sendPassword = App.GetConfig<string>("ReInspectionEmail:Password");
         List<string> recevice = new List<string>();
         recevice.Add("qm-specialist@company.example");
         // 将字符串列表转换为逗号分隔的字符串
