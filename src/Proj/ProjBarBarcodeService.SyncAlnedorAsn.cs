@@ -23,7 +23,7 @@ public partial class ProjBarBarcodeService : IDynamicApiController, ITransient
     /// </summary>
     /// <param name="input"></param>
     [HttpPost("syncAlnedorAsn")]
-    [AllowAnonymous]
+    [Authorize]
     public async Task<object> SyncAlnedorAsn(ProjBarPackageSyncAlnedorAsnInput input)
     {
         if (_isRun) return null;
