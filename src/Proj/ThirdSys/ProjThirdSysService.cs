@@ -109,7 +109,7 @@ namespace Lanvirex.Application.Proj.ThirdSys
 		/// <param name="input"></param>
 		/// <returns></returns>
 		[HttpPost("GetErpMaterialMinPackQty")]
-		[AllowAnonymous]
+		[Authorize]
 		public async Task<decimal> GetErpMaterialMinPackQty(ProjErpMaterialMinPackQtyInput input)
 		{
 			if (string.IsNullOrEmpty(input.MaterialNumber))
@@ -148,7 +148,7 @@ namespace Lanvirex.Application.Proj.ThirdSys
 		/// <param name="input"></param>
 		/// <returns></returns>
 		[HttpPost("InspectionDataPush")]
-		[AllowAnonymous]
+		[Authorize]
 		public async Task<string> InspectionDataPush(ThirdSysInspectionDataPushInput input)
 		{
 			var inspectionTypes = input.Data.Select(r => r.InspectionType ?? "").Distinct().ToList();
@@ -550,7 +550,7 @@ namespace Lanvirex.Application.Proj.ThirdSys
 		/// <param name="input"></param>
 		/// <returns></returns>
 		[HttpPost("PressLineDataPush")]
-		[AllowAnonymous]
+		[Authorize]
 		public async Task PressLineDataPush(ThirdSysPressLineDataPushInput input)
 		{
 			if (input.Data.Count == 0)
@@ -831,7 +831,7 @@ namespace Lanvirex.Application.Proj.ThirdSys
 		/// </summary>
 		/// <param name="input"></param>
 		[HttpPost("WeldingDataPush")]
-		[AllowAnonymous]
+		[Authorize]
 		public async Task WeldingDataPush(ThirdSysWeldingDataPushInput input)
 		{
 			await CheckWeldingDataPushFieldNameEmpty(input);
