@@ -175,7 +175,7 @@ public class OPCUAClient
             // 创建端点描述
             var endpointDescription = CoreClientUtils.SelectEndpoint(
                 serverUrl,
-                false,
+                !string.IsNullOrEmpty(username) || !string.IsNullOrEmpty(password),
                 15000);
 
             // 创建端点配置
@@ -309,7 +309,7 @@ public class OPCUAClient
                     // 创建端点描述
                     var endpointDescription = CoreClientUtils.SelectEndpoint(
                         Furion.App.GetConfig<string>("OpcUa:Url"),
-                        false,
+                        !string.IsNullOrEmpty(_username) || !string.IsNullOrEmpty(_password),
                         15000);
 
                     // 创建端点配置
