@@ -431,7 +431,7 @@ namespace Lanvirex.Application.Proj.ProjInventoryComparisonReport
             }
         }
 
-        [AllowAnonymous]
+        [Authorize]
         [HttpGet("pushInventoryDifferenceEmail")]
         public async Task<string> PushInventoryDifferenceEmail()
         {
