@@ -3,13 +3,15 @@ using Furion.Localization;
 using Lanvirex.Application.Contract;
 using Lanvirex.Application.Model;
 using Lanvirex.Core.Enum;
+using Newtonsoft.Json.Linq;
 
 namespace Lanvirex.Application.Bd.Model;
 
 public class BdUnitModel : BaseBdModel, ITransient
 {
     /// <summary>
-    /// Units use the generic standard service, so saving and lookups need no unit-specific code.
+    /// The generic standard service serves the lists, copies and Excel; saving and the lookup go
+    /// to the unit service below.
     /// </summary>
     public override Type ServiceType { get; set; } = typeof(BaseBdModelStdService<Core.Entity.BdUnit>);
 
@@ -27,4 +29,17 @@ public class BdUnitModel : BaseBdModel, ITransient
     {
 
     }
+
+    /// <summary>
+    /// Saving and the lookup go through the unit service, whose hooks check the base unit and whose
+    /// lookup can be limited to basic units.
+    /// </summary>
+    public override async Task<object> AddAsync(JObject input)
+        => await App.GetService<BdUnitService>(ServiceProvider).AddAsync(input.ToObject<Core.Entity.BdUnit>());
+
+    public override Task UpdateAsync(JObject input)
+        => App.GetService<BdUnitService>(ServiceProvider).UpdateAsync(input.ToObject<Core.Entity.BdUnit>());
+
+    public override async Task<object> LookupQueryAsync(JObject input)
+        => await App.GetService<BdUnitService>(ServiceProvider).LookupQueryAsync(input.ToObject<UnitLookupInput>());
 }

@@ -31,6 +31,10 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
         var pcs = await Ok(Add("BdUnitModel", new { number = "U-PCS", name = "个", unitType = 0 }));
         await Ok(app.PostAsync("bdUnit/add", new { number = "U-DZ", name = "打", unitType = 1, baseUnitId = pcs }));
         await Fails(app.PostAsync("bdUnit/add", new { number = "U-BOX", name = "箱", unitType = 1 }), "基础单位不能为空");
+        await Fails(Add("BdUnitModel", new { number = "U-BOX", name = "箱", unitType = 1 }), "基础单位不能为空");
+        var basic = (await app.PostAsync("bdModel/lookupQuery?key=BdUnitModel", new { page = 1, pageSize = 50, lookupArgs = "basic" })).Result!["items"]!.AsArray();
+        Assert.Contains(basic, u => u!["number"]!.GetValue<string>() == "U-PCS");
+        Assert.DoesNotContain(basic, u => u!["number"]!.GetValue<string>() == "U-DZ");
         await Fails(Add("BdUnitModel", new { number = "U-PCS", name = "又一个" }), "BaseBd1002");
         var units = await Page("bdModel/customQueryPage?key=BdUnitModel", "Number", "UnitType");
         Assert.Equal(new[] { "U-DZ", "U-PCS" }, units.Select(u => u!["number"]!.GetValue<string>()).Where(u => u.StartsWith("U-")).Order());
