@@ -16,7 +16,7 @@ public class DictAssetCategoryModel : BaseBdModel, ITransient
     /// <summary>
     /// Both lookup methods read the dictionary type with this code.
     /// </summary>
-    private const string DictTypeCode = "DictCategory";
+    private const string DictTypeCode = "DictAssetCategory";
 
     public DictAssetCategoryModel(IServiceProvider serviceProvider) : base(serviceProvider)
     {

@@ -192,6 +192,16 @@ public class BasicDataTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task AssetCategories_AreOfferedFromTheirDictionary()
+    {
+        await Ok(app.PostAsync("sysDictType/add", new { code = "DictAssetCategory", name = "资产出库类别" }));
+        var typeId = (long)(await app.PostAsync("sysDictType/page", new { page = 1, pageSize = 10, code = "DictAssetCategory" })).Result!["items"]![0]!["id"]!;
+        await Ok(app.PostAsync("sysDictData/add", new { dictTypeId = typeId, value = "ZC1", label = "固定资产" }));
+        var lookup = (await app.PostAsync("bdModel/lookupQuery?key=DictAssetCategoryModel", new { page = 1, pageSize = 10 })).Result!["items"]!.AsArray();
+        Assert.Equal(["ZC1:固定资产"], lookup.Select(u => $"{u!["number"]}:{u["name"]}"));
+    }
+
+    [Fact]
     public async Task Materials_AreFoundWithTheirChildGroupsAndKeepAuxPropsOnceStocked()
     {
         var unit = await Ok(Add("BdUnitModel", new { number = "H-PCS", name = "个" }));
