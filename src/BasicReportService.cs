@@ -38,11 +38,15 @@ public class BasicReportService : IDynamicApiController
         var outQuery = _rep.AsQueryable()
             .WhereIF(input.BillDateBegin.HasValue, s => s.Date >= input.BillDateBegin)
             .WhereIF(input.BillDateEnd.HasValue, s => s.Date <= input.BillDateEnd)
+            .WhereIF(!string.IsNullOrEmpty(input.WarehouseNumber), s => s.Warehouse.Number.Contains(input.WarehouseNumber))
+            .WhereIF(!string.IsNullOrEmpty(input.WarehouseName), s => s.Warehouse.Name.Contains(input.WarehouseName))
+            .WhereIF(!string.IsNullOrEmpty(input.CustomerNumber), s => s.Customer.Number.Contains(input.CustomerNumber))
+            .WhereIF(!string.IsNullOrEmpty(input.CustomerName), s => s.Customer.Name.Contains(input.CustomerName))
             .Includes(s => s.Entries, e => e.Material);
 
-        // Loads every matching outbound header with its lines into memory; the date range is the
-        // only filter applied in the database, and all grouping and paging below happen in
-        // process.
+        // Loads every matching outbound header with its lines into memory; the date range,
+        // warehouse and channel are filtered in the database, the material on the lines below, and
+        // all grouping and paging below happen in process.
         var outDetails = await outQuery
             .Select(s => new
             {
@@ -59,8 +63,11 @@ public class BasicReportService : IDynamicApiController
         // warehouse, date and customer.
         foreach (var h in outDetails)
         {
-            // A header with no lines adds no rows and so never appears in the report.
-            foreach (var l in h.scl)
+            // A header with no lines (or none of the material asked for) adds no rows and so never
+            // appears in the report.
+            foreach (var l in h.scl
+                         .WhereIF(!string.IsNullOrEmpty(input.MaterialNumber), e => e.Material?.Number?.Contains(input.MaterialNumber) == true)
+                         .WhereIF(!string.IsNullOrEmpty(input.MaterialName), e => e.Material?.Name?.Contains(input.MaterialName) == true))
             {
                 // Box quantity is pieces divided by the standard packing quantity, unrounded; for
                 // example 25 pieces at 12 per box gives about 2.0833 boxes. A packing quantity of

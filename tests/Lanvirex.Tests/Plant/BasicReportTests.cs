@@ -44,6 +44,37 @@ public class BasicReportTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task TheReportKeepsOnlyTheWarehouseChannelAndMaterialAskedFor()
+    {
+        var db = app.Services.GetRequiredService<ISqlSugarClient>();
+        var day = new DateTime(2024, 4, 5);
+        db.Insertable(new List<BdMaterial> { new() { Id = 7011, Number = "F-M1", Name = "酱香", StdPackingQty = 12 }, new() { Id = 7012, Number = "F-M2", Name = "浓香", StdPackingQty = 6 } }).ExecuteCommand();
+        db.Insertable(new List<BdWarehouse> { new() { Id = 7021, Number = "F-W1", Name = "一号仓" }, new() { Id = 7022, Number = "F-W2", Name = "二号仓" } }).ExecuteCommand();
+        db.Insertable(new List<BdCustomer> { new() { Id = 7031, Number = "F-C1", Name = "渠道甲" }, new() { Id = 7032, Number = "F-C2", Name = "渠道乙" } }).ExecuteCommand();
+        db.Insertable(new List<StkOutStock>
+        {
+            new() { Id = 7111, BillNo = "F-OUT1", Date = day, WarehouseId = 7021, CustomerId = 7031 },
+            new() { Id = 7112, BillNo = "F-OUT2", Date = day, WarehouseId = 7022, CustomerId = 7032 },
+        }).ExecuteCommand();
+        db.Insertable(new List<StkOutStockEntry>
+        {
+            new() { EntryId = 7211, Id = 7111, MaterialId = 7011, Qty = 24 },
+            new() { EntryId = 7212, Id = 7111, MaterialId = 7012, Qty = 6 },
+            new() { EntryId = 7213, Id = 7112, MaterialId = 7011, Qty = 12 },
+        }).ExecuteCommand();
+
+        async Task<IEnumerable<string>> Rows(string filter, string value)
+        {
+            var r = await app.PostAsync("basicReport/page", new Dictionary<string, object> { ["page"] = 1, ["pageSize"] = 10, ["billDateBegin"] = day, ["billDateEnd"] = day.AddDays(1), [filter] = value });
+            Assert.True(r.Ok, r.ToString());
+            return r.Result["items"].AsArray().Select(u => $"{u["warehouseId"]}/{u["customerId"]}/{u["materialId"]}:{(decimal)u["actualPieceQuantity"]:0}").Order();
+        }
+        Assert.Equal(["7021/7031/7011:24", "7021/7031/7012:6"], await Rows("warehouseNumber", "F-W1"));
+        Assert.Equal(["7022/7032/7011:12"], await Rows("customerName", "渠道乙"));
+        Assert.Equal(["7021/7031/7012:6"], await Rows("materialNumber", "F-M2"));
+    }
+
+    [Fact]
     public async Task ProductTraceFollowsTheErpReceiptToItsPickListAndIssuedBarcodes()
     {
         Assert.Contains("请输入产品物料编码", (await app.PostAsync("produceMaterial/page", new { page = 1, pageSize = 10, batchNo = "B1" })).Message);
