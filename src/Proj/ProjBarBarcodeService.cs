@@ -46,7 +46,15 @@ public partial class ProjBarBarcodeService : LanvirexBaseService<BarPackage, Pro
             .WhereIF(!string.IsNullOrWhiteSpace(input.CustShortName), u => u.FCustShortName == input.CustShortName)
             .WhereIF(!string.IsNullOrEmpty(input.PackageBarcode), u => u.PackageBarcode.Contains(input.PackageBarcode))
             .WhereIF(input.CreateTimeBegin.HasValue, u => u.CreateTime >= input.CreateTimeBegin)
-            .WhereIF(input.CreateTimeEnd.HasValue, u => u.CreateTime <= input.CreateTimeEnd);
+            .WhereIF(input.CreateTimeEnd.HasValue, u => u.CreateTime <= input.CreateTimeEnd)
+            .WhereIF(!string.IsNullOrEmpty(input.MaterialNumber), u => u.MaterialNumber.Contains(input.MaterialNumber))
+            .WhereIF(!string.IsNullOrEmpty(input.MaterialName), u => u.MaterialName.Contains(input.MaterialName))
+            .WhereIF(!string.IsNullOrEmpty(input.FBillNo), u => u.FBillNo.Contains(input.FBillNo))
+            .WhereIF(!string.IsNullOrEmpty(input.FCustShortName), u => u.FCustShortName.Contains(input.FCustShortName))
+            .WhereIF(!string.IsNullOrEmpty(input.BatchNo), u => SqlFunc.Subqueryable<BarBarcode>()
+                .Where(b => b.ParentPackageId == u.Id && b.Status != BarcodeStatus.Removed && b.BatchNo.Contains(input.BatchNo)).Any())
+            .WhereIF(!string.IsNullOrEmpty(input.MaterialBarcode), u => SqlFunc.Subqueryable<BarBarcode>()
+                .Where(b => b.ParentPackageId == u.Id && b.Status != BarcodeStatus.Removed && b.Barcode.Contains(input.MaterialBarcode)).Any());
         return await query
             .OrderBuilder(input)
             .ToPagedListAsync(input.Page, input.PageSize);

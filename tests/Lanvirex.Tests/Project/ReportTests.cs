@@ -239,12 +239,16 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task PackagesPageTheirCustomerAndExportWithTheirBarcodes()
     {
-        var p1 = data.Add(new BarPackage { PackageBarcode = "SN1|A", FCustShortName = "HQ", SerialNumber = "X1", Qty = 2 });
-        data.Add(new BarPackage { PackageBarcode = "SN2|B", FCustShortName = "OTHER", Qty = 1 });
-        data.AddRange(new BarBarcode { Id = ProjData.NewId(), Barcode = "PB1", ParentPackageId = p1, Ex3 = "SN1|A", MaterialNumber = "M1", UnitName = "PCS", Qty = 1, ProduceDate = DateTime.Today },
+        var p1 = data.Add(new BarPackage { PackageBarcode = "SN1|A", FCustShortName = "HQ", SerialNumber = "X1", Qty = 2, MaterialNumber = "PKM1", FBillNo = "PKXS1" });
+        data.Add(new BarPackage { PackageBarcode = "SN2|B", FCustShortName = "OTHER", Qty = 1, MaterialNumber = "PKM2", FBillNo = "PKXS2" });
+        data.AddRange(new BarBarcode { Id = ProjData.NewId(), Barcode = "PB1", ParentPackageId = p1, Ex3 = "SN1|A", MaterialNumber = "M1", UnitName = "PCS", Qty = 1, ProduceDate = DateTime.Today, BatchNo = "PKLOT1" },
             new BarBarcode { Id = ProjData.NewId(), Barcode = "PB2", ParentPackageId = p1, Ex3 = "SN1|A", MaterialNumber = "M1", UnitName = "PCS", Qty = 1, ProduceDate = DateTime.Today });
         foreach (var route in new[] { "projBarPackage/page", "projBarPackage/pageThreeInOne", "projBarPackage/pageAlnedor" })
             Assert.Equal(["SN1|A"], (await Items(route, new { page = 1, pageSize = 10, custShortName = "HQ" })).Select(u => (string)u["packageBarcode"]));
+        // the three-in-one page narrows by the package's material, bill and customer, and by the batch of its barcodes
+        foreach (var filter in new object[] { new { page = 1, pageSize = 10, materialNumber = "PKM1" }, new { page = 1, pageSize = 10, fBillNo = "PKXS1" },
+                     new { page = 1, pageSize = 10, fCustShortName = "HQ" }, new { page = 1, pageSize = 10, batchNo = "PKLOT1" } })
+            Assert.Equal(["SN1|A"], (await Items("projBarPackage/pageThreeInOne", filter)).Select(u => (string)u["packageBarcode"]));
         var subs = await app.GetAsync("projBarPackage/getFirSubPackages", new { id = p1 });
         Assert.Equal(["PB1", "PB2"], subs.Result.AsArray().Select(u => (string)u["barcode"]).Order());
         foreach (var (route, body) in new (string, object)[] { ("projBarPackage/alnedorExport", new { ids = new[] { p1 } }), ("projBarPackage/threeInOneExport", new { ids = new[] { p1 } }) })
