@@ -94,6 +94,17 @@ public class PdaJobTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task ALocalBarcodeRuleIsPickedByTheKeyItsLookupGives()
+    {
+        var d = new PdaData(app);
+        var tranId = await PdaData.Open(app, PdaData.PoInStock);
+        d.Db.Insertable(new SysCodeRule { Number = "P8R1", Name = "箱码规则", EntityName = "BarBarcode" }).ExecuteReturnSnowflakeId();
+        var found = await app.GetAsync("pda/lookupQuery", new { tranId, lookupKey = "PdaLocalBarcodeRuleModel", lookupValue = "P8R1" });
+        var picked = await PdaData.Select(app, PdaData.PoInStock, tranId, "PdaLocalBarcodeRuleModel", (string)found.Result[0]["key"], "ScanHead.BarcodeRule");
+        Assert.True(picked.Ok, picked.ToString());
+    }
+
+    [Fact]
     public async Task TheErpStockQueryFindsAMaterialByItsNumber()
     {
         _ = new PdaData(app);

@@ -63,20 +63,16 @@ namespace Lanvirex.Application.Pda.Bill.Model.Basic.Local
 
         public override DataTable GetBasicData(long tranId, string filter)
         {
-            // The filter is expected as two parts joined by an underscore; with no underscore,
-            // ids[1] throws an index error, and a part that fails to parse leaves its value at 0.
-            string[] ids = filter.Split("_");
-            long.TryParse(ids[0], out long orgId);
-            long.TryParse(ids[1], out long funcOption);
+            // The filter is the rule id that GetLookupOutput gives as the key; a filter that does
+            // not parse as a long leaves id at 0, which finds no rule.
+            long.TryParse(filter, out long id);
 
             var rep = ((SimpleClient<SysCodeRule>)Rep).Context;
-            // The whole underscore-joined filter string is still used for the Contains match, and
-            // the parsed values are not applied to the query.
             var query = ((SimpleClient<SysCodeRule>)Rep).Change<SysCodeRule>().AsQueryable()
-                            .WhereIF(!string.IsNullOrEmpty(filter), o => o.Number.Contains(filter) || o.Name.Contains(filter));
+                            .Where(o => o.Id == id);
 
 
-            // Unlike QueryBasicData there is no Take limit here, so every matching rule is loaded.
+            // At most the one rule of that id is loaded.
             var selectedData = rep.Queryable(query
                 .Select(o => new { o.Id, o.Number, o.Name }))
                 .ToList().ToDataTable();
@@ -86,11 +82,11 @@ namespace Lanvirex.Application.Pda.Bill.Model.Basic.Local
 
         public override DataTable QueryCustomData(long tranId, string filter)
         {
-            // Same underscore split as GetBasicData, with the same index error when the underscore
-            // is missing.
+            // The filter may carry two parts joined by an underscore; with no underscore the second
+            // part is empty. The whole filter is matched against number and name.
             string[] ids = filter.Split("_");
             long.TryParse(ids[0], out long orgId);
-            long.TryParse(ids[1], out long funcOption);
+            long.TryParse(ids.Length > 1 ? ids[1] : "", out long funcOption);
 
             var rep = ((SimpleClient<SysCodeRule>)Rep).Context;
             var query = ((SimpleClient<SysCodeRule>)Rep).Change<SysCodeRule>().AsQueryable()
