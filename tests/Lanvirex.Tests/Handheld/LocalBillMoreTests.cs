@@ -189,6 +189,17 @@ public class LocalBillMoreTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task AnAdjustmentRequestWhoseNextBillTypeIsMissingIsRefused()
+    {
+        const string key = "StkAdjustment_StkAdjustment";
+        var b = new LocalBillData(app);
+        BillType(b.D, "StkAdjustment", "KCTZSQX", "StkAdjustment", "KCTZNONE");
+        var requestId = await b.Notice(app, "stkAdjustment", "KCTZSQX", 3, 2);
+        var tranId = await LocalBillData.Open(app, key);
+        Assert.Contains("单据类型[KCTZNONE]不存在", (await LocalBillData.Select(app, key, tranId, "SourceInfo", $"{requestId}")).Message);
+    }
+
+    [Fact]
     public async Task ASupplementOutStockKeepsTheLinesOfTheNoticePicked()
     {
         const string key = "StkOutNotice_StkOutStock_SCLLBLD";

@@ -2,6 +2,7 @@ using Admin.NET.Core;
 using Furion.DatabaseAccessor;
 using Furion.FriendlyException;
 using Furion.Localization;
+using Lanvirex.Application.ErrorCodes;
 using Lanvirex.Application.Pda.Base;
 using Lanvirex.Application.Pda.Contract;
 using Lanvirex.Application.Pda.LocalBill;
@@ -83,9 +84,10 @@ public class PdaLocalBillStkAdjustment_StkAdjustmentModel : PdaLocalBillModel<St
 
         // Blocks synchronously on the async bill-type lookup, because this override returns void.
         var billTypeNumber = GetBillType(tranId).Result;
-        // GetFirst gives null when no StkBillType has this number, and the next two lines read
-        // that result without checking it.
-        var rowsBillType = Rep.Change<StkBillType>().GetFirst(r => r.Number == billTypeNumber);
+        // A bill type number with no StkBillType row is refused, as the adjustment could not be
+        // saved with it.
+        var rowsBillType = Rep.Change<StkBillType>().GetFirst(r => r.Number == billTypeNumber)
+            ?? throw Oops.Bah(StkErrorCode.Stk1024, billTypeNumber);
         SetScanHeadValue(tranId, "DestBillType", rowsBillType.Number);
         SetScanHeadValue(tranId, "DestBillTypeName", rowsBillType.Name);
     }
