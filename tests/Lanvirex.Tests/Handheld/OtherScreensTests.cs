@@ -158,6 +158,17 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task AlnedorViewOpenedAnewDoesNotKeepTheNoticeOfTheLastSavedBox()
+    {
+        Erp();
+        var pda = new PdaModelClient(app, "ProjPdaAlnedorPackageViewModel");
+        pda.Insert(new ProjBoxCodeParseRule { Id = NewId(), Number = PdaModelClient.Code("R"), Name = "LQ规则", CustomerShortName = "LQ" });
+        pda.Insert(new SysModelPdaBarUc { Id = NewId(), ModelKey = "ProjPdaAlnedorPackageViewModel", UserId = 1300000000111, ModelContent = """{"Data":{"HeadInfo":{"FInterId":"9001","FBillNo":"DN001"}}}""" });
+        Assert.Null((string)(await pda.Open()).Result["show"]["sourceCells"]["billNo"]);
+        Assert.True((await pda.Lookup("sources.billNo", "DN")).Ok);
+    }
+
+    [Fact]
     public async Task StartedWorkIsFinishedFromTheHandheld()
     {
         var d = new ProdData(app);

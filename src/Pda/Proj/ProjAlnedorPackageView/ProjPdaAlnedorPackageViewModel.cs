@@ -188,9 +188,9 @@ namespace Lanvirex.Application.Pda.Proj.ProjAlnedorPackageView
         /// <param name="isNotReset">true保留表头重置, false重置</param>
         public override void BillDataInitialization(IPdaData pdaData, bool isNotReset)
         {
-            // When isNotReset is true, the saved config is wiped first, so the reload below finds
-            // no header and the screen starts empty.
-            if (isNotReset)
+            // When isNotReset is false (a new or reset bill), the saved config is wiped first, so
+            // the reload below finds no header and the screen starts empty.
+            if (!isNotReset)
             {
                 SetUserConfig(new PdaPackageExModel.PdaPackageExModelUserConfig() { Data = null }).GetAwaiter().GetResult();
             }
