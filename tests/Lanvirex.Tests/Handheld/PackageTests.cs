@@ -1,3 +1,4 @@
+using Kingdee.CDP.WebApi.SDK.Core;
 using Lanvirex.Core.Entity;
 using Xunit;
 
@@ -26,5 +27,29 @@ public class PackageTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True((await pda.Submit()).Ok);
         var bound = pda.Db.Queryable<BarBarcode>().Where(r => r.ParentPackageId == box.Id).Select(r => r.Barcode).ToList();
         Assert.Equal(new[] { b1.Barcode, b2.Barcode }.Order(), bound.Order());
+    }
+
+    [Fact]
+    public async Task VerifyPackingRefusesALabelOfAnotherBoxWithoutCountingIt()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), $"lanvirex-k3-{Guid.NewGuid():N}");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "SAL_CustMatMapping.json"),
+            """[{"FID":8001,"FCustMatNo":"CM0000001","FCustMatName":"客户料","FMaterialId":{"FMasterId":5001,"FNumber":"WL001","FName":"端子"}}]""");
+        K3CloudStore.DataFolder = folder;
+        var pda = new PdaModelClient(app, "projVerifyPackage");
+        var other = pda.Insert(new BarPackage { Id = Yitter.IdGenerator.YitIdHelper.NextId(), PackageBarcode = PdaModelClient.Code("BOX"), Status = 0 });
+        var packed = pda.Insert(new BarBarcode { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Barcode = PdaModelClient.Code("B"), MaterialNumber = "WL001", Qty = 5, ParentPackageId = other.Id });
+        var free = pda.Insert(new BarBarcode { Id = Yitter.IdGenerator.YitIdHelper.NextId(), Barcode = PdaModelClient.Code("B"), MaterialNumber = "WL001", Qty = 5 });
+        await pda.Open();
+        await pda.Scan(PdaModelClient.Code("NEWBOX"));
+        await pda.Scan("CM0000001");
+        await pda.Scan("5");
+        Assert.False((await pda.Scan(packed.Barcode)).Ok);
+        var shown = await pda.Scan(free.Barcode);
+        Assert.True(shown.Ok, shown.ToString());
+
+        Assert.True((await pda.Submit()).Ok);
+        Assert.Equal(other.Id, pda.Db.Queryable<BarBarcode>().First(r => r.Id == packed.Id).ParentPackageId);
     }
 }

@@ -206,8 +206,6 @@ public class ProjVerifyPackageModel : PdaPackageModel
             throw Oops.Bah($"条码物料为[{barBarcode.MaterialNumber}],与箱码物料[{pdaData.Package.MaterialNumber}]不一致,请检查");
         }
 
-        pdaData.Barcodes.Add(barBarcode);
-
         // An item label that already belongs to a box is rejected, and the message names that
         // box's label.
         if (barBarcode.ParentPackageId != null && barBarcode.ParentPackageId != 0)
@@ -219,6 +217,8 @@ public class ProjVerifyPackageModel : PdaPackageModel
 
             throw Oops.Bah(BarBarcodeErrorCode.BARCODE_1007, parentPackage.PackageBarcode);
         }
+
+        pdaData.Barcodes.Add(barBarcode);
 
         return true;
     }
