@@ -437,8 +437,8 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
 
         // All line quantities are cleared and the kept labels are matched again from scratch.
         // Matching is order dependent and overflow is attached to the last line, so subtracting
-        // one label cannot be done in place. Each kept label's CalcBarcode.ScanQty is re-split as
-        // it was last left.
+        // one label cannot be done in place. Each kept label's whole scanned quantity
+        // (CalcBarcode.ScanQty) is split again.
         pdaData.Barcodes.Clear();
         pdaData.StkStockCountEntries.ForEach(r =>
         {
@@ -583,8 +583,8 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
         toScanQty = pdaBarcode.CalcBarcode.ScanQty;
         // Spread the scanned quantity over the matched lines in list order, filling each up to its
         // open quantity. Example: the label has 10 and two lines are open for 4 and 8. The first
-        // line takes 4 and the second takes 6. CalcBarcode.ScanQty is overwritten with the share
-        // of the last line it was added to.
+        // line takes 4 and the second takes 6. Each line gets its own copy of the label holding
+        // its share; the label itself keeps its whole scanned quantity.
         foreach (var summaryBill in details)
         {
             if (toScanQty <= 0)
@@ -616,10 +616,7 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
                 toScanQty = 0;
             }
 
-            // The same barcode object is added to every line it feeds, so after the loop its
-            // ScanQty holds only the share given to the last of them.
-            pdaBarcode.CalcBarcode.ScanQty = scanQty;
-            summaryBill.IncludeBarcodes.Add(pdaBarcode);
+            summaryBill.IncludeBarcodes.Add(new PdaLocalBillIncludeBarcode(pdaBarcode, scanQty).PdaBarcode);
         }
 
         // Quantity left after all lines are full (or when no line had room) goes entirely onto the
@@ -638,12 +635,11 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
                 //之前可能是整包扫描,然后用单条扫描
                 if (detail.IncludeBarcodes.FirstOrDefault(r => r.DetailId == pdaBarcode.DetailId) == null)
                 {
-                    pdaBarcode.CalcBarcode.ScanQty = toScanQty;
-                    detail.IncludeBarcodes.Add(pdaBarcode);
+                    detail.IncludeBarcodes.Add(new PdaLocalBillIncludeBarcode(pdaBarcode, toScanQty).PdaBarcode);
                 }
                 else //整包扫被部份满足,从包扩数量里面增加
                 {
-                    pdaBarcode.CalcBarcode.ScanQty += toScanQty;
+                    detail.IncludeBarcodes.First(r => r.DetailId == pdaBarcode.DetailId).CalcBarcode.ScanQty += toScanQty;
                 }
             }
             else
@@ -675,7 +671,7 @@ public class PdaStkStockCountModel : PdaModelBillBase<PdaStkStockCountShow, PdaS
         pdaData.StkStockCountEntries.ForEach(r =>
         {
             // Lines without labels are left out of the submission. Each submitted line lists its
-            // labels with their last assigned share.
+            // labels with their share on that line.
             if (r.IncludeBarcodes.Count == 0)
             {
                 return;

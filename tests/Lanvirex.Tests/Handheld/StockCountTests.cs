@@ -43,4 +43,39 @@ public class StockCountTests(AppFactory app) : IClassFixture<AppFactory>
         var logs = d.Db.Queryable<StkStockCountBarcodeLog>().Where(u => u.StockCountId == id).ToList();
         Assert.Equal(11m, logs.Sum(u => u.Qty));
     }
+
+    [Fact]
+    public async Task ALabelSpreadOverTwoLinesCountsEachLinesShare()
+    {
+        var d = new StockData(app);
+        var inId = await StockData.AddBill(app, "stkInStock", new { billType = "QTRK", date = DateTime.Today, warehouseId = d.Warehouse,
+            entries = new[] { d.Owner, d.Owner2 }.Select((owner, i) => new { seq = i + 1, materialId = d.Material, qty = 4m + 2 * i, unitId = d.Unit, ownerId = owner, destWhAreaId = d.Area, destWhLocId = d.Loc }) });
+        await StockData.Audit(app, "stkInStock", inId);
+        if (!d.Db.Queryable<StkBillType>().Any(u => u.EntityName == "StkStockCount" && u.Number == "JTPD"))
+            d.Add(new StkBillType { EntityName = "StkStockCount", Number = "JTPD", Name = "JTPD" });
+        var id = await StockData.AddBill(app, "stkStockCount", new { billType = "JTPD", name = "静态盘点", date = DateTime.Today, warehouseId = d.Warehouse,
+            whAreaEntries = new[] { new { seq = 1, whAreaId = d.Area } } });
+        await StockData.Audit(app, "stkStockCount", id);
+        string Label(decimal qty)
+        {
+            var code = PdaModelClient.Code("L");
+            d.Add(new BdBarcode { Barcode = code, MaterialId = d.Material, Qty = qty, WhAreaId = d.Area, WhLocId = d.Loc, UnitId = d.Unit, Status = BdBarcodeStatus.Stock });
+            return code;
+        }
+        var (l1, l2) = (Label(10), Label(1));
+
+        var pda = new PdaModelClient(app, "StkStockCount");
+        await pda.Open();
+        await pda.Select("SourceInfo", $"{id}");
+        await pda.Select("StockInfo", $"{d.Area}__{d.Loc}");
+        await pda.Scan($$"""{"barcode":"{{l1}}"}""");
+        await pda.Scan($$"""{"barcode":"{{l2}}"}""");
+        var found = await pda.Field("SearchBarcode", $$"""{"pageIndex":1,"searchValue":"{\"searchValue\":\"{{l2}}\"}"}""");
+        var shown = await pda.Delete("DeleteBarcode", (string)found.Result["barcodes"][0]["detailId"]);
+        Assert.Equal(10m, (decimal)shown.Result["summary"]["scanQty"]);
+
+        Assert.True((await pda.Submit("SubmitBill")).Ok);
+        var counted = d.Db.Queryable<StkStockCountEntry>().Where(u => u.Id == id).ToList().OrderBy(u => u.Seq).Select(u => u.CountQty);
+        Assert.Equal([4m, 6m], counted);
+    }
 }
