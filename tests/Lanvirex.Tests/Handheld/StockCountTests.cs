@@ -78,4 +78,28 @@ public class StockCountTests(AppFactory app) : IClassFixture<AppFactory>
         var counted = d.Db.Queryable<StkStockCountEntry>().Where(u => u.Id == id).ToList().OrderBy(u => u.Seq).Select(u => u.CountQty);
         Assert.Equal([4m, 6m], counted);
     }
+
+    [Fact]
+    public async Task AScannedContainerCountsItsLabels()
+    {
+        var d = new StockData(app);
+        await d.StockIn(app, (d.Material, 5, d.Loc));
+        if (!d.Db.Queryable<StkBillType>().Any(u => u.EntityName == "StkStockCount" && u.Number == "JTPD"))
+            d.Add(new StkBillType { EntityName = "StkStockCount", Number = "JTPD", Name = "JTPD" });
+        var id = await StockData.AddBill(app, "stkStockCount", new { billType = "JTPD", name = "静态盘点", date = DateTime.Today, warehouseId = d.Warehouse,
+            whAreaEntries = new[] { new { seq = 1, whAreaId = d.Area } } });
+        await StockData.Audit(app, "stkStockCount", id);
+        var container = PdaModelClient.Code("C");
+        var containerId = d.Add(new BdContainer { Number = container });
+        foreach (var qty in new[] { 2m, 3m })
+            d.Add(new BdBarcode { Barcode = PdaModelClient.Code("L"), MaterialId = d.Material, Qty = qty, WhAreaId = d.Area, WhLocId = d.Loc, UnitId = d.Unit, ContainerId = containerId, Status = BdBarcodeStatus.Stock });
+
+        var pda = new PdaModelClient(app, "StkStockCount");
+        await pda.Open();
+        await pda.Select("SourceInfo", $"{id}");
+        await pda.Select("StockInfo", $"{d.Area}__{d.Loc}");
+        var shown = await pda.Scan($$"""{"barcode":"{{container}}"}""");
+        Assert.True(shown.Ok, shown.ToString());
+        Assert.Equal(5m, (decimal)shown.Result["summary"]["scanQty"]);
+    }
 }

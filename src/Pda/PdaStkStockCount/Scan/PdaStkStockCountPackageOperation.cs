@@ -29,8 +29,8 @@ public class PdaStkStockCountPackageOperation(IServiceProvider serviceProvider) 
             return;
         }
 
-        var service = App.GetService<BarPackageService>(this._serviceProvider);
-        List<BdBarcode> barcodes = [];
+        var service = App.GetService<BdContainerService>(this._serviceProvider);
+        List<BdBarcode> barcodes = service.GetForBarcodeAsync(package.Number).Result.Barcodes;
         // A container with no barcodes is rejected before any bill state is touched.
         if (barcodes.Count == 0)
         {
