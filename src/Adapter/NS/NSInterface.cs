@@ -409,15 +409,16 @@ public class NSInterface : ITransient, IPrivateDependency
         if (value is string strValue)
         {
             // 尝试转换为 long
-            if (long.TryParse(strValue, out long longValue))
+            if (long.TryParse(strValue, out long longValue) && longValue.ToString() == strValue)
                 return longValue;
 
             // 尝试转换为 double
-            if (double.TryParse(strValue, out double doubleValue))
+            if (double.TryParse(strValue, out double doubleValue) && doubleValue.ToString() == strValue)
                 return doubleValue;
         }
 
-        // Values that are not strings, and strings that do not parse, pass through unchanged.
+        // Values that are not strings, and strings that do not write back as the same number text
+        // (leading zeros, more digits than the number keeps), pass through unchanged.
         return value;
     }
 

@@ -2,6 +2,7 @@ extern alias nsrestlet;
 using System.Net;
 using System.Text.Json.Nodes;
 using Lanvirex.Core.Entity;
+using Lanvirex.Core.Enum;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -57,6 +58,8 @@ public class NsSyncTests : IClassFixture<NsAppFactory>, IDisposable
     private static JsonObject Entry(string local, string es, bool isEntry = false, string refSetting = null) =>
         new() { ["localFieldName"] = local, ["esFieldName"] = es, ["isEntry"] = isEntry, ["refPullSettingNumber"] = refSetting };
 
+    private static JsonObject Map(string es, string local) => new() { ["esFieldName"] = es, ["localFieldName"] = local };
+
     /// <summary>A purchase order of a material without a standard packing quantity becomes an in-notice line of no packages.</summary>
     [Fact]
     public async Task PurchaseOrderPullTakesAMaterialWithoutPackingQty()
@@ -75,5 +78,28 @@ public class NsSyncTests : IClassFixture<NsAppFactory>, IDisposable
         Assert.Contains("NSPO-102 拉取完成", r.Result.ToString());
         var line = Db.Queryable<StkInNotice>().Includes(u => u.Entries).First(u => u.NsBillNo == "NSPO-102").Entries.Single();
         Assert.Equal((5m, (decimal?)0m), (line.Qty, line.PackingQty));
+    }
+
+    /// <summary>A pushed receipt keeps the text of its code fields: leading zeros and long digit strings are not sent as numbers.</summary>
+    [Fact]
+    public async Task ReceiptPushKeepsDigitCodesAsText()
+    {
+        var r = await app.PostAsync("esSyncPushSetting/add", new JsonObject
+        {
+            ["number"] = "Receipt", ["esType"] = "NS", ["esBizKey"] = "rcpt",
+            ["entries"] = new JsonArray(Map("externalid", "Bill.BillNo"), Map("trandate", "Bill.Date"), Map("memo", "Bill.Memo"),
+                Map("items.line", "Entry.Seq"), Map("items.quantity", "Entry.Qty"), Map("items.lotnumber", "Entry.BatchNo")),
+        });
+        Assert.True(r.Ok, r.ToString());
+        var id = Yitter.IdGenerator.YitIdHelper.NextId();
+        Db.Insertable(new StkInStock { Id = id, BillNo = "NR" + id, BillType = "NSCGRKD", Date = DateTime.Today, Memo = "00123",
+            DocumentStatus = DocumentStatus.Approved, ApproveTime = DateTime.Now }).ExecuteCommand();
+        Db.Insertable(new StkInStockEntry { EntryId = id + 1, Id = id, Seq = 1, Qty = 2, BatchNo = "12345678901234567890123" }).ExecuteCommand();
+
+        r = await app.GetAsync("externalSync/push", new { tenantName = "", EsType = "NS", SettingNumber = "Receipt", BillNo = "NR" + id });
+        Assert.Contains($"NR{id} 推送成功", r.Result.ToString());
+        var kept = JsonNode.Parse(await new HttpClient().GetStringAsync($"http://127.0.0.1:{NsAppFactory.Port}/?script=rcpt"))!["data"]!.AsArray()
+            .Single(u => (string)u!["externalid"] == "NR" + id)!;
+        Assert.Equal(("00123", "12345678901234567890123", 2), ((string)kept["memo"], (string)kept["items"]![0]!["lotnumber"], (int)kept["items"]![0]!["quantity"]));
     }
 }
