@@ -26,9 +26,9 @@ public abstract class StkInStockSourcePushHandle : BasePushHandle<StkInStockPush
         // Ids of goods receipts whose PushFlag is not 推送成功. An inbound document is held back while
         // any of its entries is sourced from one of these.
         var invalidSrcBillIds = await Context.Queryable<StkReceive>().Where(n =>n.PushFlag!=PushFlag.推送成功).Select(n=>n.Id).ToListAsync();
-        // Ids of notices whose DocumentStatus is not 弃审. An entry sourced from one of these also excludes
+        // Ids of notices whose DocumentStatus is 弃审. An entry sourced from one of these also excludes
         // its inbound document.
-        var invalidSrcBillIds1 = await Context.Queryable<StkInNotice>().Where(n=>n.DocumentStatus!=DocumentStatus.弃审).Select(n=>n.Id).ToListAsync();
+        var invalidSrcBillIds1 = await Context.Queryable<StkInNotice>().Where(n=>n.DocumentStatus==DocumentStatus.弃审).Select(n=>n.Id).ToListAsync();
         
         var query = Context.Queryable<StkInStock>()
             .IncludeNavCol()

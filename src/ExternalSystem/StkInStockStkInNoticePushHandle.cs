@@ -22,10 +22,10 @@ public abstract class StkInStockStkInNoticePushHandle : BasePushHandle<StkInStoc
 
     public override async Task<List<StkInStockPushData>> QueryLocalObject(DateTime? queryBeginTime = null, DateTime? queryEndTime = null, IList<string> queryBillNos = null)
     {
-        // Ids of notices whose DocumentStatus is not 弃审. An inbound document with any entry sourced from
+        // Ids of notices whose DocumentStatus is 弃审. An inbound document with any entry sourced from
         // one of these is skipped. Unlike the receipt-based handler, goods receipts are not
         // checked.
-        var invalidSrcBillIds1 = await Context.Queryable<StkInNotice>().Where(n=>n.DocumentStatus!=DocumentStatus.弃审).Select(n=>n.Id).ToListAsync();
+        var invalidSrcBillIds1 = await Context.Queryable<StkInNotice>().Where(n=>n.DocumentStatus==DocumentStatus.弃审).Select(n=>n.Id).ToListAsync();
         var query = Context.Queryable<StkInStock>()
             .IncludeNavCol()
             .Where(u => u.DocumentStatus == DocumentStatus.审核)

@@ -257,6 +257,26 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         Assert.Equal(5m, (decimal)K3CloudStore.Shared.View("PRD_FeedMtrl", new() { ["Number"] = bill.EsBillNo }).SelectToken("Result.Result.FEntity[0].FActualQty"));
     }
 
+    /// <summary>A production inbound bill made from an approved in-notice is pushed with the notice's lines and marked pushed.</summary>
+    [Fact]
+    public async Task InStockFromANoticeIsPushed()
+    {
+        await Setup();
+        var r = await app.PostAsync("esSyncPushSetting/add", new JsonObject
+        { ["number"] = "PrdInStockPush", ["esType"] = "K3Cloud", ["esBizKey"] = "PRD_INSTOCK",
+          ["entries"] = new JsonArray(Map("FDate", "Bill.Date"), Map("[FEntity].FRealQty", "InNoticeEntry.Qty")) });
+        Assert.True(r.Ok, r.ToString());
+        long noticeId = Yitter.IdGenerator.YitIdHelper.NextId(), id = noticeId + 10;
+        Db.Insertable(new StkInNotice { Id = noticeId, BillNo = "RT" + noticeId, BillType = "SCRKTZD", DocumentStatus = DocumentStatus.Approved }).ExecuteCommand();
+        Db.Insertable(new StkInNoticeEntry { EntryId = noticeId + 1, Id = noticeId, Seq = 1, Qty = 4 }).ExecuteCommand();
+        Db.Insertable(new StkInStock { Id = id, BillNo = "RK" + id, BillType = "SCRKD", Date = DateTime.Today, DocumentStatus = DocumentStatus.Approved, ApproveTime = DateTime.Now }).ExecuteCommand();
+        Db.Insertable(new StkInStockEntry { EntryId = id + 1, Id = id, Seq = 1, Qty = 4, SrcBillKey = nameof(StkInNotice), SrcBillId = noticeId, SrcBillNo = "RT" + noticeId }).ExecuteCommand();
+
+        Assert.Contains($"RK{id} 推送成功", (await Sync("push", "PrdInStockPush", "RK" + id)).Result.ToString());
+        var bill = Db.Queryable<StkInStock>().First(u => u.Id == id);
+        Assert.Equal(PushFlag.Full, bill.PushFlag);
+    }
+
     [Fact]
     public async Task UnknownServiceMissingArgumentAndDuplicateSettingAreRefused()
     {
