@@ -24,10 +24,10 @@ public abstract class StkOutStockSourceCGTLPushHandle : BasePushHandle<StkOutSto
 
     public override async Task<List<StkOutStockPushData>?> QueryLocalObject(DateTime? queryBeginTime = null, DateTime? queryEndTime = null, IList<string>? queryBillNos = null)
     {
-        // Holds the ids of every notice that is not manually closed (void). Documents with an entry whose
+        // Holds the ids of every notice that is manually closed (void). Documents with an entry whose
         // source id is in this list are left out.
         var invalidSrcBillIds = await Context.Queryable<StkOutNotice>()
-                                                .Where(n => n.Status != StkOutNoticeStatus.ManualClose)
+                                                .Where(n => n.Status == StkOutNoticeStatus.ManualClose)
                                                 .Select(n => n.Id)
                                                 .ToListAsync();
 

@@ -25,7 +25,7 @@ public abstract class StkOutStockSourcePushHandle : BasePushHandle<StkOutStockPu
     public override async Task<List<StkOutStockPushData>?> QueryLocalObject(DateTime? queryBeginTime = null, DateTime? queryEndTime = null, IList<string>? queryBillNos = null)
     {
         var invalidSrcBillIds = await Context.Queryable<StkOutNotice>()
-                                                .Where(n => n.Status != StkOutNoticeStatus.ManualClose)
+                                                .Where(n => n.Status == StkOutNoticeStatus.ManualClose)
                                                 .Select(n => n.Id)
                                                 .ToListAsync();
 

@@ -234,9 +234,10 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         Assert.Contains("没有需要推送的数据", (await Sync("push", "PurMrapp", "TL" + id)).Result.ToString());
     }
 
-    /// <summary>A feed bill made from an out notice is pushed only once the notice is closed and handed over, with the notice's lines.</summary>
+    /// <summary>A feed bill made from an open out notice is pushed once the notice's lines are handed over, with the notice's lines;
+    /// one from a manually closed notice is held back.</summary>
     [Fact]
-    public async Task FeedPushWaitsForTheClosedNotice()
+    public async Task FeedPushWaitsForTheHandoverAndSkipsAClosedNotice()
     {
         await Setup();
         var r = await app.PostAsync("esSyncPushSetting/add", new JsonObject
@@ -245,16 +246,45 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         Assert.True(r.Ok, r.ToString());
         long noticeId = Yitter.IdGenerator.YitIdHelper.NextId(), id = noticeId + 10;
         Db.Insertable(new StkOutNotice { Id = noticeId, BillNo = "TZ" + noticeId, BillType = "SCBLTZD", DocumentStatus = DocumentStatus.Approved }).ExecuteCommand();
-        Db.Insertable(new StkOutNoticeEntry { EntryId = noticeId + 1, Id = noticeId, Seq = 1, Qty = 5, OutQty = 5, HandoverQty = 5 }).ExecuteCommand();
+        Db.Insertable(new StkOutNoticeEntry { EntryId = noticeId + 1, Id = noticeId, Seq = 1, Qty = 5, OutQty = 5, HandoverQty = 4 }).ExecuteCommand();
         Db.Insertable(new StkOutStock { Id = id, BillNo = "BL" + id, BillType = "SCBLD", Date = DateTime.Today, DocumentStatus = DocumentStatus.Approved, ApproveTime = DateTime.Now }).ExecuteCommand();
         Db.Insertable(new StkOutStockEntry { EntryId = id + 1, Id = id, Seq = 1, Qty = 5, SrcBillKey = nameof(StkOutNotice), SrcBillId = noticeId, SrcBillNo = "TZ" + noticeId }).ExecuteCommand();
 
         Assert.Contains("没有需要推送的数据", (await Sync("push", "PrdFeedMtrlPush", "BL" + id)).Result.ToString());
-        Db.Updateable<StkOutNotice>().SetColumns(u => u.Status == StkOutNoticeStatus.ManualClose).Where(u => u.Id == noticeId).ExecuteCommand();
+        Db.Updateable<StkOutNoticeEntry>().SetColumns(u => u.HandoverQty == 5).Where(u => u.EntryId == noticeId + 1).ExecuteCommand();
         Assert.Contains($"BL{id} 推送成功", (await Sync("push", "PrdFeedMtrlPush", "BL" + id)).Result.ToString());
         var bill = Db.Queryable<StkOutStock>().First(u => u.Id == id);
         Assert.Equal(PushFlag.Full, bill.PushFlag);
         Assert.Equal(5m, (decimal)K3CloudStore.Shared.View("PRD_FeedMtrl", new() { ["Number"] = bill.EsBillNo }).SelectToken("Result.Result.FEntity[0].FActualQty"));
+
+        Db.Updateable<StkOutNotice>().SetColumns(u => u.Status == StkOutNoticeStatus.ManualClose).Where(u => u.Id == noticeId).ExecuteCommand();
+        Db.Updateable<StkOutStock>().SetColumns(u => u.PushFlag == PushFlag.No).Where(u => u.Id == id).ExecuteCommand();
+        Assert.Contains("没有需要推送的数据", (await Sync("push", "PrdFeedMtrlPush", "BL" + id)).Result.ToString());
+    }
+
+    /// <summary>A misc delivery made from an open out notice is pushed with the notice's lines; one from a manually closed notice is held back.</summary>
+    [Fact]
+    public async Task MisDeliveryFromAnOpenNoticeIsPushed()
+    {
+        await Setup();
+        var r = await app.PostAsync("esSyncPushSetting/add", new JsonObject
+        { ["number"] = "StkMisDeliveryPush", ["esType"] = "K3Cloud", ["esBizKey"] = "STK_MisDelivery",
+          ["entries"] = new JsonArray(Map("FDate", "Bill.Date"), Map("[FEntity].FQty", "OutNoticeEntry.OutQty")) });
+        Assert.True(r.Ok, r.ToString());
+        long noticeId = Yitter.IdGenerator.YitIdHelper.NextId(), id = noticeId + 10;
+        Db.Insertable(new StkOutNotice { Id = noticeId, BillNo = "TZ" + noticeId, BillType = "QTCKTZD", DocumentStatus = DocumentStatus.Approved }).ExecuteCommand();
+        Db.Insertable(new StkOutNoticeEntry { EntryId = noticeId + 1, Id = noticeId, Seq = 1, Qty = 5, OutQty = 5 }).ExecuteCommand();
+        Db.Insertable(new StkOutStock { Id = id, BillNo = "CK" + id, BillType = "QTCKD", Date = DateTime.Today, DocumentStatus = DocumentStatus.Approved, ApproveTime = DateTime.Now }).ExecuteCommand();
+        Db.Insertable(new StkOutStockEntry { EntryId = id + 1, Id = id, Seq = 1, Qty = 5, SrcBillKey = nameof(StkOutNotice), SrcBillId = noticeId, SrcBillNo = "TZ" + noticeId }).ExecuteCommand();
+
+        Assert.Contains($"CK{id} 推送成功", (await Sync("push", "StkMisDeliveryPush", "CK" + id)).Result.ToString());
+        var bill = Db.Queryable<StkOutStock>().First(u => u.Id == id);
+        Assert.Equal(PushFlag.Full, bill.PushFlag);
+        Assert.Equal(5m, (decimal)K3CloudStore.Shared.View("STK_MisDelivery", new() { ["Number"] = bill.EsBillNo }).SelectToken("Result.Result.FEntity[0].FQty"));
+
+        Db.Updateable<StkOutNotice>().SetColumns(u => u.Status == StkOutNoticeStatus.ManualClose).Where(u => u.Id == noticeId).ExecuteCommand();
+        Db.Updateable<StkOutStock>().SetColumns(u => u.PushFlag == PushFlag.No).Where(u => u.Id == id).ExecuteCommand();
+        Assert.Contains("没有需要推送的数据", (await Sync("push", "StkMisDeliveryPush", "CK" + id)).Result.ToString());
     }
 
     /// <summary>A production inbound bill made from an approved in-notice is pushed with the notice's lines and marked pushed.</summary>
