@@ -83,10 +83,11 @@ public abstract class StkInStockSourcePushHandle : BasePushHandle<StkInStockPush
 
         foreach (var item in targetList)
         {
-            // Inbound entries are tied to the notice by SrcBillNo, not by id.
+            // Inbound entries are tied to the notice by SrcBillNo, not by id, directly or through
+            // the goods receipt made from the notice.
             var stkReceiveEntry = list
                 .SelectMany(u => u.Entries.Where(t =>
-                    t.SrcBillNo == item.InNotice.BillNo)).ToList();
+                    t.SrcBillNo == item.InNotice.BillNo || receiveList.Any(r => r.BillNo == t.SrcBillNo && r.Entries.Any(e => e.SrcBillNo == item.InNotice.BillNo)))).ToList();
             var bill = list.FirstOrDefault(u => u.Id == stkReceiveEntry.FirstOrDefault()?.Id);
             item.BillNo = bill.BillNo;
             // BillId carries the notice id as text. UpdateFlag parses it back with
@@ -102,8 +103,10 @@ public abstract class StkInStockSourcePushHandle : BasePushHandle<StkInStockPush
         // Only the first record's BillId is read, so all records in one call are treated as one
         // notice. An empty list throws here.
         var firstLocalObjects = localObjects[0];
+        // The inbound entries made from the notice, or from a goods receipt made from it.
+        var receiveIds = await Context.Queryable<StkReceiveEntry>().Where(t => t.SrcBillId == Convert.ToInt64(firstLocalObjects.BillId)).Select(t => t.Id).ToListAsync();
         var stkReceiveEntry = await Context.Queryable<StkInStockEntry>()
-            .Where(t=>t.SrcBillId ==Convert.ToInt64(firstLocalObjects.BillId)).ToListAsync();
+            .Where(t=>t.SrcBillId ==Convert.ToInt64(firstLocalObjects.BillId) || receiveIds.Contains(t.SrcBillId ?? 0)).ToListAsync();
         var ids = stkReceiveEntry.Select(t => t.Id).Distinct().ToList();
         // Every matched row gets the same flag, taken from the single push result.
         await Context.Updateable<StkInStock>()
