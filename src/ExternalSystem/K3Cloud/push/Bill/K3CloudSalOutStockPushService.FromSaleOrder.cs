@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 
 namespace Lanvirex.Application.ExternalSystem.K3Cloud.push.Bill;
 
-[Injection(Named = "K3Cloud:SalOutStock")]
+[Injection(Named = "K3Cloud:SalOutStockFromSaleOrder")]
 public class K3CloudSalOutStockPushService :
     K3CloudBasePushService<StkOutStockPushData>
 {
