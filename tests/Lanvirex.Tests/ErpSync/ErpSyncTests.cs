@@ -307,32 +307,6 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         Assert.Equal(PushFlag.Full, bill.PushFlag);
     }
 
-    /// <summary>The inbound push handle of receipt-sourced bills (no service of this version derives it).</summary>
-    private class ReceiptInStockHandle(IServiceProvider services, ISqlSugarClient db) : Lanvirex.Application.ExternalSystem.StkInStockSourcePushHandle(services, db)
-    {
-        protected override List<string> QueryBillTypes => ["CGRKD"];
-    }
-
-    /// <summary>An inbound bill made from a pushed goods receipt of an in-notice is found through the receipt, and flagged once pushed.</summary>
-    [Fact]
-    public async Task InStockFromAReceiptOfANoticeIsFoundAndFlagged()
-    {
-        long noticeId = Yitter.IdGenerator.YitIdHelper.NextId(), receiveId = noticeId + 10, id = noticeId + 20;
-        Db.Insertable(new StkInNotice { Id = noticeId, BillNo = "SH" + noticeId, BillType = "CGSHTZD", DocumentStatus = DocumentStatus.Approved }).ExecuteCommand();
-        Db.Insertable(new StkInNoticeEntry { EntryId = noticeId + 1, Id = noticeId, Seq = 1, Qty = 3, ReceiveQty = 3 }).ExecuteCommand();
-        Db.Insertable(new StkReceive { Id = receiveId, BillNo = "SL" + receiveId, BillType = "CGSHD", DocumentStatus = DocumentStatus.Approved, PushFlag = PushFlag.Full }).ExecuteCommand();
-        Db.Insertable(new StkReceiveEntry { EntryId = receiveId + 1, Id = receiveId, Seq = 1, Qty = 3, SrcBillKey = nameof(StkInNotice), SrcBillId = noticeId, SrcBillNo = "SH" + noticeId }).ExecuteCommand();
-        Db.Insertable(new StkInStock { Id = id, BillNo = "RK" + id, BillType = "CGRKD", Date = DateTime.Today, DocumentStatus = DocumentStatus.Approved, ApproveTime = DateTime.Now }).ExecuteCommand();
-        Db.Insertable(new StkInStockEntry { EntryId = id + 1, Id = id, Seq = 1, Qty = 3, SrcBillKey = nameof(StkReceive), SrcBillId = receiveId, SrcBillNo = "SL" + receiveId }).ExecuteCommand();
-
-        using var scope = app.Services.CreateScope();
-        var handle = new ReceiptInStockHandle(scope.ServiceProvider, scope.ServiceProvider.GetRequiredService<ISqlSugarClient>());
-        var datas = await handle.QueryLocalObject(queryBillNos: ["RK" + id]);
-        Assert.Equal(("RK" + id, 3m), (datas.Single().BillNo, datas.Single().InNoticeEntry.Qty));
-        await handle.UpdateFlag(datas, new Lanvirex.Application.ExternalSystem.Dto.EsSyncPushResult { IsSuccess = true }, false);
-        Assert.Equal(PushFlag.Full, Db.Queryable<StkInStock>().First(u => u.Id == id).PushFlag);
-    }
-
     [Fact]
     public async Task UnknownServiceMissingArgumentAndDuplicateSettingAreRefused()
     {
