@@ -26,11 +26,14 @@ public partial class ProjBarBarcodeService : IDynamicApiController, ITransient
     [Authorize]
     public async Task<object> SyncAlnedorAsn(ProjBarPackageSyncAlnedorAsnInput input)
     {
-        if (_isRun) return null;
-        SetContext("");
+        lock (_lockObj)
+        {
+            if (_isRun) return null;
+            _isRun = true;
+        }
         try
         {
-            _isRun = true;
+            SetContext("");
             ProjBridaNoretAsnDetailInput apiInput = new ProjBridaNoretAsnDetailInput();
             if (!string.IsNullOrEmpty(input.ShipmentNum))
             {

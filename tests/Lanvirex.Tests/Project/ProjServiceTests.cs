@@ -1,7 +1,11 @@
+using System.Net;
+using System.Net.Sockets;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Lannolia;
 using Lanvirex.Core.Entity.Zf;
 using Lanvirex.Core.Enum;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using SqlSugar;
 using Xunit;
 
@@ -135,5 +139,25 @@ public class ProjServiceTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True((await app.PostAsync("projInventoryBarcodeComparisonReport/adjustBarcodeQuantity", Input(2))).Ok);
         Assert.Equal("2,3|2,3", Qtys());
         Assert.Equal(3, data.Db.Queryable<BdBarcodeLog>().Count(u => u.MaterialId == m));
+    }
+
+    [Fact]
+    public async Task AsnSyncRunsOneRequestAtATime()
+    {
+        // A listener of this machine as the address of the ASN details: it holds the first sync that asks.
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        app.Services.GetRequiredService<IConfiguration>()["AlnedorApi:ApiUrl"] = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+        try
+        {
+            var syncs = Enumerable.Range(0, 3).Select(_ => app.PostAsync("projBarPackage/syncAlnedorAsn", new { shipmentNum = "ASN1" })).ToList();
+            using (await listener.AcceptSocketAsync().WaitAsync(TimeSpan.FromSeconds(30)))
+            {
+                await Task.Delay(1000);
+                Assert.False(listener.Pending()); // the other two syncs did not ask while the first one ran
+            }
+            Assert.Equal(2, (await Task.WhenAll(syncs)).Count(u => u.Ok && u.Result == null));
+        }
+        finally { listener.Stop(); }
     }
 }
