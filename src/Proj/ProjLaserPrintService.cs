@@ -148,8 +148,9 @@ namespace Lanvirex.Application.Proj
                 clientSocket.Send(Encoding.UTF8.GetBytes(strSend));
                 this.Logger.LogError("发送镭雕机信息: " + strSend);
                 bool isFinish = false;
-                // Each read is handled as one message. The loop ends only on "$MarkAllData_OK" or
-                // "MarkStart_ERROR", so a silent machine keeps this request waiting.
+                // Each read is handled as one message. The loop ends on "$MarkAllData_OK" or
+                // "MarkStart_ERROR", or fails when the machine closes the connection, so only a
+                // silent machine keeps this request waiting.
                 while (!isFinish)
                 {
                     System.Threading.Thread.Sleep(50);
@@ -159,11 +160,11 @@ namespace Lanvirex.Application.Proj
                     {
                         recv = await clientSocket.ReceiveAsync(new ArraySegment<byte>(data), SocketFlags.None);
 
-                        // A zero-byte read goes back to the top of the loop without parsing
-                        // anything.
+                        // A zero-byte read means the machine closed the connection before a
+                        // final reply, so the request fails instead of reading again.
                         if (recv == 0)
                         {
-                            continue;
+                            throw Oops.Bah("镭雕机已断开连接");
                         }
                     }
                     catch (Exception ee)

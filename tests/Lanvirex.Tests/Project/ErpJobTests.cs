@@ -120,6 +120,38 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         Assert.False(data.Db.Queryable<BarBarcode>().First(u => u.Barcode == "LB1").IsLaserPrintSend);
     }
 
+    /// <summary>Prints codes with an engraver on port 9001 that reads the command, writes each of writes 0.3 s apart and closes.</summary>
+    private async Task<Envelope> PrintTo(string[] writes, params string[] codes)
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 9001);
+        listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+        listener.Start();
+        try
+        {
+            var device = Task.Run(async () =>
+            {
+                using var socket = await listener.AcceptSocketAsync();
+                await socket.ReceiveAsync(new byte[1024]);
+                foreach (var write in writes)
+                {
+                    await socket.SendAsync(Encoding.UTF8.GetBytes(write));
+                    await Task.Delay(300);
+                }
+            });
+            var r = await app.PostAsync("projLaserPrint/print", codes).WaitAsync(TimeSpan.FromSeconds(30));
+            await device;
+            return r;
+        }
+        finally { listener.Stop(); }
+    }
+
+    [Fact]
+    public async Task LaserPrintFailsWhenTheEngraverClosesBeforeItsFinalReply()
+    {
+        data.AddRange(new BarBarcode { Id = ProjData.NewId(), Barcode = "LD1", SourceBillNo = "MO1", Qty = 1 });
+        Assert.Equal("设备[EQ1], IP地址[127.0.0.1]: 镭雕机已断开连接", (await PrintTo(["\u0002$Data_OK\u0003"], "LD1")).Message);
+    }
+
     [Fact]
     public async Task PressLinePushNeedsOneDeviceWithASpotCheck()
     {
