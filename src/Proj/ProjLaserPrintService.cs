@@ -148,7 +148,11 @@ namespace Lanvirex.Application.Proj
                 clientSocket.Send(Encoding.UTF8.GetBytes(strSend));
                 this.Logger.LogError("发送镭雕机信息: " + strSend);
                 bool isFinish = false;
-                // Each read is handled as one message. The loop ends on "$MarkAllData_OK" or
+                var gb2312 = Encoding.GetEncoding("GB2312");
+                var decoder = gb2312.GetDecoder();
+                var chars = new char[gb2312.GetMaxCharCount(data.Length)];
+                var received = "";
+                // Each reply is one message. The loop ends on "$MarkAllData_OK" or
                 // "MarkStart_ERROR", or fails when the machine closes the connection, so only a
                 // silent machine keeps this request waiting.
                 while (!isFinish)
@@ -174,67 +178,75 @@ namespace Lanvirex.Application.Proj
                     }
 
                     // 接受数据
-                    var receiveData = Encoding.GetEncoding("GB2312").GetString(data, 0, recv);
-                    this.Logger.LogError("接收镭雕机返回码:" + receiveData);
+                    received += new string(chars, 0, decoder.GetChars(data, 0, recv, chars, 0));
+                    // A read may hold several replies or part of one: each reply is handled once its
+                    // closing 0x03 has arrived, and the rest waits for the next read.
+                    int end;
+                    while (!isFinish && (end = received.IndexOf(chTail)) >= 0)
+                    {
+                        var receiveData = received.Substring(0, end + 1);
+                        received = received.Substring(end + 1);
+                        this.Logger.LogError("接收镭雕机返回码:" + receiveData);
 
-                    // One reply means the machine accepted the batch, so the whole batch is marked
-                    // as sent. The loop keeps reading until a final all-done or error reply
-                    // arrives.
-                    if (receiveData.Contains("$Data_OK"))
-                    {
-                        bs.ForEach(r =>
+                        // One reply means the machine accepted the batch, so the whole batch is marked
+                        // as sent. The loop keeps reading until a final all-done or error reply
+                        // arrives.
+                        if (receiveData.Contains("$Data_OK"))
                         {
-                            r.IsLaserPrintSend = true;
-                        });
-                        await rep.UpdateRangeAsync(bs);
-                    }
-                    else if (receiveData.Contains("$MarkAllData_OK"))
-                    {
-                        result.IsSuccess = true;
-                        isFinish = true;
-                    }
-                    else if (receiveData.Contains("MarkStart_ERROR"))
-                    {
-                        result.IsSuccess = false;
-                        var temp = $"{chHead}$MarkStart_ERROR_";
-                        // Skips the start byte plus "$MarkStart_ERROR_", which is 1 + 17 = 18
-                        // characters, so this assumes the frame starts exactly at index 0.
-                        // Anything after that, including a trailing 0x03, becomes the message.
-                        result.Message = receiveData.Substring(temp.Length, receiveData.Length - temp.Length);
-                        isFinish = true;
-                    }
-                    else if (receiveData.Contains("$MarkStart_OK_"))
-                    {
-                        receiveData = receiveData.Replace(chHead.ToString(), "");
-                        receiveData = receiveData.Replace(chTail.ToString(), "");
-                        // "$MarkStart_OK_K0608060000020001" splits into ["$MarkStart", "OK",
-                        // "K0608060000020001"], so the barcode is segment 2. Only the text up to
-                        // the next underscore is used.
-                        var codes = receiveData.Split("_");
-                        if (codes.Length >= 3)
-                        {
-                            var barStr = codes[2];
-                            // Each per-code result is written as it arrives, so a later error
-                            // still leaves earlier results saved.
-                            var modal = await rep.AsQueryable().FirstAsync(r => r.Barcode == barStr);
-                            modal.LaserPrintStatus = ProjLaserPrintStatus.PRINT_FINISH;
-                            await rep.UpdateAsync(modal);
+                            bs.ForEach(r =>
+                            {
+                                r.IsLaserPrintSend = true;
+                            });
+                            await rep.UpdateRangeAsync(bs);
                         }
-                    }
-                    else if (receiveData.Contains("$MarkStart_NG_"))
-                    {
-                        receiveData = receiveData.Replace(chHead.ToString(), "");
-                        receiveData = receiveData.Replace(chTail.ToString(), "");
-                        var codes = receiveData.Split("_");
-                        if (codes.Length >= 3)
+                        else if (receiveData.Contains("$MarkAllData_OK"))
                         {
-                            var barStr = codes[2];
-                            var modal = await rep.AsQueryable().FirstAsync(r => r.Barcode == barStr);
-                            // A failed mark also sets the barcode itself to NG, not only the print
-                            // status.
-                            modal.LaserPrintStatus = ProjLaserPrintStatus.PRINT_NG;
-                            modal.Status = BarcodeStatus.NG;
-                            await rep.UpdateAsync(modal);
+                            result.IsSuccess = true;
+                            isFinish = true;
+                        }
+                        else if (receiveData.Contains("MarkStart_ERROR"))
+                        {
+                            result.IsSuccess = false;
+                            var temp = $"{chHead}$MarkStart_ERROR_";
+                            // Skips the start byte plus "$MarkStart_ERROR_", which is 1 + 17 = 18
+                            // characters, so this assumes the frame starts exactly at index 0.
+                            // Anything after that, including a trailing 0x03, becomes the message.
+                            result.Message = receiveData.Substring(temp.Length, receiveData.Length - temp.Length);
+                            isFinish = true;
+                        }
+                        else if (receiveData.Contains("$MarkStart_OK_"))
+                        {
+                            receiveData = receiveData.Replace(chHead.ToString(), "");
+                            receiveData = receiveData.Replace(chTail.ToString(), "");
+                            // "$MarkStart_OK_K0608060000020001" splits into ["$MarkStart", "OK",
+                            // "K0608060000020001"], so the barcode is segment 2. Only the text up to
+                            // the next underscore is used.
+                            var codes = receiveData.Split("_");
+                            if (codes.Length >= 3)
+                            {
+                                var barStr = codes[2];
+                                // Each per-code result is written as it arrives, so a later error
+                                // still leaves earlier results saved.
+                                var modal = await rep.AsQueryable().FirstAsync(r => r.Barcode == barStr);
+                                modal.LaserPrintStatus = ProjLaserPrintStatus.PRINT_FINISH;
+                                await rep.UpdateAsync(modal);
+                            }
+                        }
+                        else if (receiveData.Contains("$MarkStart_NG_"))
+                        {
+                            receiveData = receiveData.Replace(chHead.ToString(), "");
+                            receiveData = receiveData.Replace(chTail.ToString(), "");
+                            var codes = receiveData.Split("_");
+                            if (codes.Length >= 3)
+                            {
+                                var barStr = codes[2];
+                                var modal = await rep.AsQueryable().FirstAsync(r => r.Barcode == barStr);
+                                // A failed mark also sets the barcode itself to NG, not only the print
+                                // status.
+                                modal.LaserPrintStatus = ProjLaserPrintStatus.PRINT_NG;
+                                modal.Status = BarcodeStatus.NG;
+                                await rep.UpdateAsync(modal);
+                            }
                         }
                     }
                 }

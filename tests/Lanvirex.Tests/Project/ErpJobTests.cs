@@ -153,6 +153,16 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
     }
 
     [Fact]
+    public async Task LaserPrintReadsRepliesThatArriveTogetherOrInParts()
+    {
+        data.AddRange(new BarBarcode { Id = ProjData.NewId(), Barcode = "LE1", SourceBillNo = "MO1", Qty = 1 }, new BarBarcode { Id = ProjData.NewId(), Barcode = "LE2", SourceBillNo = "MO1", Qty = 1 });
+        var r = await PrintTo(["\u0002$Data_OK\u0003\u0002$MarkStart_OK_LE1\u0003\u0002$MarkStart_NG_LE2\u0003\u0002$MarkAll", "Data_OK\u0003"], "LE1", "LE2");
+        Assert.True(r.Ok && (bool)r.Result["isSuccess"], r.ToString());
+        Assert.Equal([ProjLaserPrintStatus.PRINT_FINISH, ProjLaserPrintStatus.PRINT_NG],
+            data.Db.Queryable<BarBarcode>().Where(u => u.Barcode.StartsWith("LE")).OrderBy(u => u.Barcode).ToList().Select(u => u.LaserPrintStatus));
+    }
+
+    [Fact]
     public async Task PressLinePushNeedsOneDeviceWithASpotCheck()
     {
         object Row(string device) => new { moBillNo = "MO1", beginDate = "2026-12-01 08:00", endDate = "2026-12-01 09:00", qualifiedQty = 5, produceQty = 5, deviceNo = device };
