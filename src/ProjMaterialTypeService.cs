@@ -59,9 +59,8 @@ public class ProjMaterialTypeService : BaseBillService<ProjMaterialType, ProjMat
     protected override void OnAfterDelete(ProjMaterialType entity)
     {
         base.OnAfterDelete(entity);
-        // This update has no Where, so it clears IsSend on every barcode row, not only those tied
-        // to this bill.
-        Rep.Context.Updateable<BarBarcode>().SetColumns(u => u.IsSend == false).ExecuteCommand();
+        // Clears IsSend only on the barcodes whose source bill is this bill.
+        Rep.Context.Updateable<BarBarcode>().SetColumns(u => u.IsSend == false).Where(u => u.SourceBillId == entity.Id.ToString()).ExecuteCommand();
     }
 
 

@@ -182,6 +182,18 @@ public class ProjBillTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task MaterialTypeDeleteLeavesTheSentFlagOfOtherBarcodes()
+    {
+        var sent = data.Barcode("MTS1");
+        sent.IsSend = true;
+        sent.DeliveryNo = "SH-MT1";
+        data.AddRange(sent);
+        var id = await Post("projMaterialType/add", new { billNo = "MT-D1" });
+        Assert.StartsWith("True", Messages(await app.PostAsync("projMaterialType/delete", new { ids = new[] { id } }))[0]);
+        Assert.True(data.Db.Queryable<BarBarcode>().First(u => u.Barcode == "MTS1").IsSend);
+    }
+
+    [Fact]
     public async Task QcFirstCheckPassesOnlyWhenEveryValueMeetsItsTarget()
     {
         var ok = await app.PostAsync("projQcScheme/save", new { moBillNo = "MO1", infos = new[] { new { billNo = "QC1", compareSymbol = "3", checkQty = 5, targetValQ = 4 }, new { billNo = "QC1", compareSymbol = "1", checkQty = 2, targetValQ = 2 } } });
