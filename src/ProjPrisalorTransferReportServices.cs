@@ -138,38 +138,37 @@ public partial class ProjPrisalorTransferReportService : IDynamicApiController, 
             .AsQueryable()
             .InnerJoin<StkTransferEntry>((t1, t2) => t1.Id == t2.Id)
             .InnerJoin<BdMaterial>((t1, t2, t3) => t2.MaterialId == t3.Id)
-            .LeftJoin<BdUnit>((t1, t2, t3, t4) => t3.UnitId == t4.Id)
-            .Where((t1, t2, t3, t4)=> ids.Contains(t2.EntryId))
-            .Select<ProjInventoryShortageReportOutput>((t1, t2, t3, t4) => new ProjInventoryShortageReportOutput()
+            .LeftJoin<BdBatchFile>((t1, t2, t3, t4) => t2.MaterialId == t4.MaterialId && t2.BatchNo == t4.BatchNo)
+            .LeftJoin<BdSupplier>((t1, t2, t3, t4, t5) => t4.SupplierId == t5.Id)
+            .LeftJoin<BdWhArea>((t1, t2, t3, t4, t5, t6) => t2.DestWhAreaId == t6.Id)
+            .Where((t1, t2, t3, t4, t5, t6)=> ids.Contains(t2.EntryId))
+            .Select<ProjPrisalorTransferReportOutput>((t1, t2, t3, t4, t5, t6) => new ProjPrisalorTransferReportOutput()
             {
                 Id = t1.Id,
+                OrderNo = t1.BillNo,
                 MaterialId = t3.Id,
                 MaterialNumber = t3.Number,
                 MaterialName = t3.Name,
                 Qty = t2.Qty,
                 BatchNo = t2.BatchNo,
-                UnitId = t4.Id,
-                UnitNumber = t4.Number,
-                InventoryQty = 0m
+                SupplierNumber = t5.Number,
+                SupplierName = t5.Name,
+                WhAreaName = t6.Name
             });
-        // The rows become anonymous objects for the print template. Members the query never sets,
-        // such as Bill, BillType, UnitName and WorkGroup, keep their default values, and
-        // InventoryQty is always 0.
-        return query.ToList().Select<ProjInventoryShortageReportOutput, dynamic>(p => new
+        // The rows become anonymous objects for the print template with the columns of the alias
+        // list: the supplier is that of the line's batch, the area the line's destination area.
+        return query.ToList().Select<ProjPrisalorTransferReportOutput, dynamic>(p => new
         {
             p.Id, 
-            p.Bill,
+            p.OrderNo,
             p.MaterialId, 
             p.MaterialNumber,
             p.MaterialName, 
             p.Qty,
-            p.BillType,
             p.BatchNo,
-            p.UnitId, 
-            p.UnitName, 
-            p.UnitNumber,
-            p.WorkGroup,
-            p.InventoryQty,
+            p.SupplierNumber,
+            p.SupplierName,
+            p.WhAreaName,
         }).ToList(); 
     }
 }

@@ -92,6 +92,25 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task PrisalorTransferPrintShowsTheOrderTheBatchSupplierAndTheDestinationArea()
+    {
+        var (unit, m, _, wh) = Basics("T2");
+        var supplier = data.Add(new BdSupplier { Number = "SUP2", Name = "供应商二" });
+        var area = data.Add(new BdWhArea { Number = "AT2", Name = "三期库区", WarehouseId = wh });
+        data.Add(new BdBatchFile { BatchNo = "LT2", MaterialId = m, SupplierId = supplier });
+        var bill = data.Add(new StkTransfer { BillNo = "DB-T2", WarehouseId = wh });
+        var entry = ProjData.NewId();
+        data.AddRange(new StkTransferEntry { Id = bill, EntryId = entry, Seq = 1, MaterialId = m, UnitId = unit, Qty = 5, BatchNo = "LT2", DestWhAreaId = area });
+        var template = (long)(await app.PostAsync("sysReportTemplate/add", new { number = "DB", name = "调拨", funcKey = "projPrisalorTransferReport" })).Result;
+        var pdf = await (await app.Client.PostAsync("/api/sysReportTemplate/exportToPdf", System.Net.Http.Json.JsonContent.Create(new
+        {
+            templateId = template, typeofIReportData = "Lanvirex.Application.ProjPrisalorTransferReportService, Lanvirex.Application", ids = new[] { entry.ToString() },
+        }))).Content.ReadAsStringAsync();
+        foreach (var line in new[] { "单据编号: DB-T2", "批号: LT2", "供应商编码: SUP2", "供应商名称: 供应商二", "库区: 三期库区" })
+            Assert.Contains(Convert.ToHexString(System.Text.Encoding.BigEndianUnicode.GetBytes(line)), pdf);
+    }
+
+    [Fact]
     public async Task StaticInventoryGivesTheDifferenceOfOpenApprovedCounts()
     {
         var (unit, m, m2, wh) = Basics("C1");
