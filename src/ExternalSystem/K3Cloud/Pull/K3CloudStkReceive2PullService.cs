@@ -70,10 +70,10 @@ public class K3CloudStkReceive2PullService : K3CloudStkReceivePullService
         // The base mapping runs before the notice lookup, so SalOrderNo set below is not
         // overwritten by it.
         await base.OnLocalObjectMapped(localObject, esBillRows, isAdd);
-        string fBillNo = esBillRow["FBillNo"]?.ToString() ?? "";
-        // The notice is found by this receipt's own bill number, not by the source bill number
-        // used for the lines.
-        var stkInNotice = Rep.Change<StkInNotice>().GetFirst(f => f.EsBillNo == fBillNo);
+        string srcBillNo = esBillRow["FSrcBillNo"]?.ToString() ?? "";
+        // The notice is found by the first line's source bill number, as the lines find their
+        // notice entries.
+        var stkInNotice = Rep.Change<StkInNotice>().GetFirst(f => f.EsBillNo == srcBillNo);
         if (stkInNotice != null)
         {
             localObject.SalOrderNo = stkInNotice.SalOrderNo;
