@@ -108,7 +108,7 @@ public class K3CloudStkReceive2PullService : K3CloudStkReceivePullService
                 .LeftJoin<BdMaterial>((a, b, c) => c.Id == a.MaterialId).Where((a, b, c) => b.EsBillNo == srcBillNo && materialNumber == c.EsNumber).First();
         if (entry != null)
         {
-            localDetailObject.SrcBillEntryId = entry.Id;
+            localDetailObject.SrcBillEntryId = entry.EntryId;
             localDetailObject.SrcBillEntrySeq = entry.Seq;
             localDetailObject.SrcBillId = entry.Id;
         }
