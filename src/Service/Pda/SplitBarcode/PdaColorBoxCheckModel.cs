@@ -155,13 +155,17 @@ public class PdaColorBoxCheckModel : PdaModelBillBase<PdaColorBoxCheckBarcodeSho
         List<string> barcodeIds = new List<string>();
         barcodeIds.Add(pdaData.TempBarcode.Id.ToString() ?? "");
         var report = _sysReportTemplateService.GetReport(reportTemplateId, serviceName, barcodeIds).Result;
-        // Bluetooth printing returns page images for the terminal to send to its label printer and
-        // leaves TempBarcode pending. Server and print-service printing promote TempBarcode to
-        // CurBarcode and fill scanSn, which moves the scan flow to the confirm step.
+        // Bluetooth printing returns page images for the terminal to send to its label printer.
+        // Every print type promotes TempBarcode to CurBarcode and fills scanSn, which moves the
+        // scan flow to the confirm step.
         switch (printInfo.PrintType)
         {
             case PdaPrintType.Ble:
-                return await PrintBle(tranId, report, printInfo);
+                var images = await PrintBle(tranId, report, printInfo);
+                pdaData.CurBarcode = pdaData.TempBarcode;
+                await SelectFieldData(tranId, "scanSn", pdaData.CurBarcode.Barcode);
+                pdaData.TempBarcode = null;
+                return images;
             case PdaPrintType.Server:
             case PdaPrintType.PrintService:
                 if (printInfo.PrintType == PdaPrintType.Server)
