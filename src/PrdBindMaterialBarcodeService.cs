@@ -498,12 +498,14 @@ public partial class PrdBindMaterialBarcodeService : IDynamicApiController
                     throw Oops.Bah($"工序[{process.CurrentEntry.MiEntry.Oper?.Name ?? process.CurrentEntry.MiEntry.OperNo.ToString()}]要求录入OK/NG");
                 }
 
-                // Stations that do not check pass/fail are always recorded as OK and not for
-                // repair.
+                // Stations that do not check pass/fail are always recorded as OK, with the row's
+                // whole quantity qualified, and not for repair.
                 if (process.CurrentEntry.MiEntry.IsCheckPassStation != true)
                 {
                     item.OkNg = "OK";
                     item.IsRepair = false;
+                    item.QualifiedQty += item.UnQualifiedQty;
+                    item.UnQualifiedQty = 0;
                 }
 
                 if (process.CurrentEntry.MiEntry.IsBindRawMaterialBarcode == true)

@@ -83,6 +83,12 @@ public class ProductionTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True(r.Ok, r.ToString());
         Assert.Equal(10, d.Db.Queryable<PrdDispatch>().First(u => u.Id == dispatch.Id).FinishQty);
         Assert.Equal(1, d.Db.Queryable<PrdOperReport>().Count(u => u.DispatchId == dispatch.Id)); // the two rows merge into one draft report
+
+        // the operation does not check pass/fail, so an NG row is reported as OK: all of it qualified
+        var reason = new { id = d.Add(new QmDefectReason { Number = "DR" + d.Key, Name = "虚焊" }), name = "虚焊" };
+        var ng = await app.PostAsync("prdBindMaterialBarcode/finishWork", new { reportEmpId = d.Employee, finishWorkInfos = new[] { new { dispatchId = dispatch.Id, okNg = "NG", qualifiedQty = 3, defectReasons = new[] { reason } } } });
+        Assert.True(ng.Ok, ng.ToString());
+        Assert.Equal((13m, 0m), (d.Entry(e10).QualifiedQty, d.Entry(e10).UnqualifiedQty));
     }
 
     [Fact]
