@@ -285,15 +285,15 @@ public class UltraWineFiltrationService(ISqlSugarClient db, OpcAlarmReportServic
                 foreach (var tankName in tankNames)
                 {
                     dynamic valueData = hourlyData.FirstOrDefault(x => ((dynamic)x).Number == tankName);
-                    // A tank with no reading in the hour adds nothing to that hour's total.
+                    // A tank with no reading in the hour adds its last known stock to that hour's total.
                     if (valueData != null && valueData.NumericValue != null)
                     {
                         // 更新最近一条非空数据
                         lastStocks[tankName] = valueData.NumericValue;
-
-                        // 累加到时间点汇总
-                        hourTotal += lastStocks[tankName];
                     }
+
+                    // 累加到时间点汇总
+                    hourTotal += lastStocks[tankName];
                 }
             }
 

@@ -184,6 +184,8 @@ public class PlantReportTests : IClassFixture<AppFactory>
         Assert.Equal(2m, (decimal)(await app.PostAsync("smartParkCommand/totalInOutWeekly")).Result["source"][6]["入库"]);
         var usage = await app.PostAsync("ultraWineFiltration/totalUsageByWeek");
         Assert.Equal(138.5m, (decimal)usage.Result["source"][6]["勾调"]); // the latest level and water readings of tank T01
+        var hourly = await app.PostAsync("ultraWineFiltration/totalUsageByHour");
+        Assert.All(hourly.Result.AsArray(), u => Assert.True((decimal)u["value"] >= 130m, u.ToJsonString())); // the water read at midnight counts in every later hour
         var stock = await app.PostAsync("ultraWineFiltration/distributionOfNetWineStock");
         Assert.True(stock.Ok, stock.ToString());
         var valve = await app.PostAsync("ultraWineFiltration/alarmValve?index=1");
