@@ -177,14 +177,15 @@ public class UltraWineFiltrationService(ISqlSugarClient db, OpcAlarmReportServic
         var result = await db.Queryable<OpcData>()
             .SplitTable(tabs => tabs.InTableNames(tableName))
             .Where(x => tankNames.Contains(x.Number))
+            .OrderBy(x => x.CreateTime)
             .Select(x => new { x.Number, x.NumericValue })
             .ToListAsync();
 
         // The left join keeps tanks with no reading at a value of 0; a tank with several readings
-        // today contributes each one to the sum.
+        // today contributes its latest one to the sum.
         var stocks = from e in list
                      join o in result on e.Number equals o.Number into os
-                     from o in os.DefaultIfEmpty()
+                     let o = os.LastOrDefault()
                      select new { e.TankName, e.WhLocNumber, Value = o?.NumericValue ?? 0 };
 
         var summary = new DistributionOfNetWineStockOutPut

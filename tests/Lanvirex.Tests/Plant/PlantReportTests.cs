@@ -188,6 +188,7 @@ public class PlantReportTests : IClassFixture<AppFactory>
         Assert.All(hourly.Result.AsArray(), u => Assert.True((decimal)u["value"] >= 130m, u.ToJsonString())); // the water read at midnight counts in every later hour
         var stock = await app.PostAsync("ultraWineFiltration/distributionOfNetWineStock");
         Assert.True(stock.Ok, stock.ToString());
+        Assert.Equal(138.5m, (decimal)stock.Result["networld"]); // the latest readings of tank T01 in the blending area
         var valve = await app.PostAsync("ultraWineFiltration/alarmValve?index=1");
         Assert.Equal("V01", (string)valve.Result["name"]);
     }
