@@ -378,7 +378,7 @@ public static class SqlSugarExtension
                 break;
 
             case DataQueryOp.Between:
-                conditionalType = ConditionalType.GreaterThan;
+                conditionalType = ConditionalType.GreaterThanOrEqual;
                 break;
 
             default:
@@ -394,8 +394,8 @@ public static class SqlSugarExtension
         };
 
         // Between is rewritten as a group of two conditions ANDed together: the lower bound uses
-        // the greater-than type chosen in the switch, so it is exclusive, and the upper bound uses
-        // less-than-or-equal. Example: [10, 20] gives "> 10 AND <= 20".
+        // the greater-than-or-equal type chosen in the switch and the upper bound uses
+        // less-than-or-equal, so both bounds are included. Example: [10, 20] gives ">= 10 AND <= 20".
         if (queryCondition.Op == DataQueryOp.Between)
         {
             List<ConditionalModel> conditionalModels =

@@ -95,6 +95,19 @@ public class BaseServiceTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task BetweenKeepsTheRowsOnBothBounds()
+    {
+        await AddRule("B_One", new { seq = 1, elementType = 0, elementValue = "B" }, new { seq = 2, elementType = 3, length = 2 });
+        var r = await app.PostAsync("sysCodeRule/customQueryPage", new
+        {
+            page = 1, pageSize = 10, fieldNames = new[] { "Number", "Entries_Seq" },
+            conditions = new object[] { new { fieldName = "Number", op = "Equals", value = "B_One" }, new { fieldName = "Entries_Seq", op = "Between", value = new[] { 1, 2 } } },
+        });
+        Assert.True(r.Ok, r.ToString());
+        Assert.Equal([1, 2], r.Result["items"].AsArray().Select(u => (int)u["entries_Seq"]).Order());
+    }
+
+    [Fact]
     public async Task ExportedRecordsImportBackWithTheirLines()
     {
         var id = await AddRule("E_One", new { seq = 1, elementType = 0, elementValue = "E" }, new { seq = 2, elementType = 3, length = 2 });
