@@ -50,8 +50,12 @@ namespace Lanvirex.Application
                     ee.Number.Contains(input.EquipmentNumber))
                 .WhereIF(!string.IsNullOrEmpty(input.EquipmentName), (bstm, ods, ee, bwl) =>
                     ee.Name.Contains(input.EquipmentName))
+                .WhereIF(input.WhLocId != null, (bstm, ods, ee, bwl) =>
+                    bstm.WhLocId == input.WhLocId)
                 .WhereIF(!string.IsNullOrEmpty(input.WhLocName), (bstm, ods, ee, bwl) =>
                     bwl.Name.Contains(input.WhLocName))
+                .WhereIF(!string.IsNullOrEmpty(input.Number), (bstm, ods, ee, bwl) =>
+                    ods.Number.Contains(input.Number))
                 .WhereIF(input.BusinessType != null, (bstm, ods, ee, bwl) =>
                     (int)bstm.BusinessType == input.BusinessType.Value)
                 .WhereIF(input.InOutBiz != null, (bstm, ods, ee, bwl) =>

@@ -164,6 +164,8 @@ public class PlantReportTests : IClassFixture<AppFactory>
         Assert.Equal((5.5m, "需更换", "不更换"), ((decimal)water["rawWaterConductivity"], (string)water["filterBagRepairInfo"], (string)water["carbonFilterRepairInfo"]));
         var flow = Row(await Page("opcInOutStockReport", new { page = 1, pageSize = 10 }), "number", "ns=2;s=IN1");
         Assert.Equal((1000m, 1250m, 250m, "包装车间入库"), ((decimal)flow["startReading"], (decimal)flow["endReading"], (decimal)flow["totalFlow"], (string)flow["businessType"]));
+        Assert.Equal(0, (int)(await Page("opcInOutStockReport", new { page = 1, pageSize = 10, whLocId = 1001 }))["total"]); // IN1 is at 1002
+        Assert.Equal(0, (int)(await Page("opcInOutStockReport", new { page = 1, pageSize = 10, number = "IN9" }))["total"]);
         var pie = await app.PostAsync("opcReservoirEnergyReport/getTankWater", new { });
         Assert.Equal(30m, (decimal)pie.Result["pie"]["data"][0]);
         var stack = await app.PostAsync("opcReservoirEnergyReport/getStockTankWaterByMonth", new { });
