@@ -64,6 +64,7 @@ public class ApsMiEntryReportService : IDynamicApiController, ITransient,IReport
             .WhereIF(input.Ids!=null, (apsMiEntry, apsMi) => input.Ids.Contains(apsMiEntry.Id))
             .Select((apsMiEntry, apsMi) => new ApsMiEntryReportOutput()
             {
+                Id = apsMiEntry.Id,
                 MiBillNo = apsMi.MiBillNo,
                 EsBillNo = apsMi.EsBillNo,
                 MaterialNumber = apsMi.MaterialNumber,

@@ -44,7 +44,7 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task EntryReportListsTheScheduledDaysOfAnOrder()
     {
-        var (d, mi, _, _) = await Setup(app);
+        var (d, mi, line1, _) = await Setup(app);
         Assert.True((await app.PostAsync("apsIndexService/orderSchedule", new { miIds = new[] { mi } })).Ok);
         var r = await app.PostAsync("apsMiEntryReport/page", new { materialNumber = "P" + d.Key, page = 1, pageSize = 10 });
         Assert.True(r.Ok, r.ToString());
@@ -52,6 +52,9 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.All(r.Result["items"].AsArray(), u => Assert.Equal(0m, u["totalFinishQty"].GetValue<decimal>()));
         // the order's total minutes: 100 at 10 minutes a piece
         Assert.All(r.Result["items"].AsArray(), u => Assert.Equal(1000m, u["totalWorkingMinutes"].GetValue<decimal>()));
+        // each row is its entry
+        var entries = d.Db.Queryable<ApsMiEntry>().Where(u => u.LineId == line1).ToList().Select(u => u.Id).Order();
+        Assert.Equal(entries, r.Result["items"].AsArray().Select(u => u["id"].GetValue<long>()).Order());
     }
 
     [Fact]
