@@ -42,8 +42,10 @@ public class ApsMiEntryReportService : IDynamicApiController, ITransient,IReport
         // include their end points. When Ids is set, only those entries are returned, and an empty
         // list returns no rows. JobSwitchTime adds up the slot times of every record naming this
         // order's org id on either side, A or B. TotalFinishQty sums FinishQty over all entries of
-        // the same order, whatever the date filters are, and shows 0 where that sum is null. Rows
-        // come back in schedule-date order.
+        // the same order, whatever the date filters are, and shows 0 where that sum is null. The
+        // line is the entry's own; the schedule start and end are the first and last dates of the
+        // order's entries, also whatever the date filters are. Rows come back in schedule-date
+        // order.
         var records = await Rep.AsQueryable().LeftJoin<ApsMi>((apsMiEntry, apsMi) => apsMiEntry.ApsMiId == apsMi.Id)
             .Where((apsMiEntry, apsMi) => apsMi.IsPause == false)
             .WhereIF(input.ApsMiStatus != null, (apsMiEntry, apsMi) => apsMi.Status == input.ApsMiStatus)
@@ -89,6 +91,11 @@ public class ApsMiEntryReportService : IDynamicApiController, ITransient,IReport
                         .Where(e => e.ApsMiId == apsMi.Id)
                         .Select(e => SqlFunc.AggregateSum(e.FinishQty)).ToSqlString()),
                 CreateTime = apsMiEntry.CreateTime,
+                PrdLineNumber = SqlFunc.Subqueryable<PrdLine>().Where(l => l.Id == apsMiEntry.LineId).Select(l => l.Number),
+                PrdLineName = SqlFunc.Subqueryable<PrdLine>().Where(l => l.Id == apsMiEntry.LineId).Select(l => l.Name),
+                MoQty = apsMi.MiQty,
+                StartDate = SqlFunc.Subqueryable<ApsMiEntry>().Where(e => e.ApsMiId == apsMi.Id).Min(e => e.Date),
+                EndDate = SqlFunc.Subqueryable<ApsMiEntry>().Where(e => e.ApsMiId == apsMi.Id).Max(e => e.Date),
             }).OrderBy(u => u.Date).ToPagedListAsync(input.Page, input.PageSize);
 
         return records;

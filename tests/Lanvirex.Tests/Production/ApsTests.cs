@@ -52,9 +52,11 @@ public class ApsTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.All(r.Result["items"].AsArray(), u => Assert.Equal(0m, u["totalFinishQty"].GetValue<decimal>()));
         // the order's total minutes: 100 at 10 minutes a piece
         Assert.All(r.Result["items"].AsArray(), u => Assert.Equal(1000m, u["totalWorkingMinutes"].GetValue<decimal>()));
-        // each row is its entry
+        // each row is its entry, on its line, with the order's quantity and first and last day
         var entries = d.Db.Queryable<ApsMiEntry>().Where(u => u.LineId == line1).ToList().Select(u => u.Id).Order();
         Assert.Equal(entries, r.Result["items"].AsArray().Select(u => u["id"].GetValue<long>()).Order());
+        Assert.All(r.Result["items"].AsArray(), u => Assert.Equal(("L1" + d.Key, "一线", 100m, DateTime.Today, DateTime.Today.AddDays(2)),
+            ((string)u["prdLineNumber"], (string)u["prdLineName"], u["moQty"].GetValue<decimal>(), DateTime.Parse((string)u["startDate"]), DateTime.Parse((string)u["endDate"]))));
     }
 
     [Fact]
