@@ -51,11 +51,23 @@ public class BasicReportService : IDynamicApiController
             .Select(s => new
             {
                 s.WarehouseId,
+                WarehouseNumber = s.Warehouse.Number,
+                WarehouseName = s.Warehouse.Name,
                 BillDate = s.Date,
                 s.CustomerId,
+                CustomerNumber = s.Customer.Number,
+                CustomerName = s.Customer.Name,
                 scl = s.Entries
             })
             .ToListAsync();
+
+        // The ordered quantity of a line is that of the out-notice line it was made from; a notice
+        // line shipped by several outbound lines of one day counts once on that day.
+        var noticeEntryIds = outDetails.SelectMany(h => h.scl).Where(l => l.SrcBillKey == nameof(StkOutNotice) && l.SrcBillEntryId != null)
+            .Select(l => l.SrcBillEntryId!.Value).Distinct().ToList();
+        var orderedQtys = (await _rep.Context.Queryable<StkOutNoticeEntry>().Where(e => noticeEntryIds.Contains(e.EntryId)).ToListAsync())
+            .ToDictionary(e => e.EntryId, e => e.Qty);
+        var countedNoticeEntries = new HashSet<(DateTime, long)>();
 
         // 展开出库明细
         var flatRows = new List<BasicReportOutput>();
@@ -69,15 +81,27 @@ public class BasicReportService : IDynamicApiController
                          .WhereIF(!string.IsNullOrEmpty(input.MaterialNumber), e => e.Material?.Number?.Contains(input.MaterialNumber) == true)
                          .WhereIF(!string.IsNullOrEmpty(input.MaterialName), e => e.Material?.Name?.Contains(input.MaterialName) == true))
             {
-                // Box quantity is pieces divided by the standard packing quantity, unrounded; for
+                var orderedQty = l.SrcBillKey == nameof(StkOutNotice) && l.SrcBillEntryId != null && countedNoticeEntries.Add((h.BillDate.Value.Date, l.SrcBillEntryId.Value))
+                    ? orderedQtys.GetValueOrDefault(l.SrcBillEntryId.Value) : 0;
+                // Box quantities are pieces divided by the standard packing quantity, unrounded; for
                 // example 25 pieces at 12 per box gives about 2.0833 boxes. A packing quantity of
                 // zero or less gives 0 boxes instead of a division error.
                 flatRows.Add(new BasicReportOutput
                 {
                     WarehouseId = h.WarehouseId,
+                    WarehouseNumber = h.WarehouseNumber,
+                    WarehouseName = h.WarehouseName,
                     OutboundDate = h.BillDate,
                     CustomerId = h.CustomerId,
+                    CustomerNumber = h.CustomerNumber,
+                    CustomerName = h.CustomerName,
                     MaterialId = l.MaterialId,
+                    MaterialNumber = l.Material?.Number,
+                    MaterialName = l.Material?.Name,
+                    StandardPackingQuantity = l.Material?.StdPackingQty,
+                    ProduceDate = l.ProduceDate,
+                    OrderPieceQuantity = orderedQty,
+                    OrderBoxQuantity = l.Material?.StdPackingQty > 0 ? orderedQty / l.Material.StdPackingQty : 0,
                     ActualPieceQuantity = l.Qty,
                     ActualBoxQuantity = l.Material?.StdPackingQty > 0 ? l.Qty / l.Material.StdPackingQty : 0,
                     SelectedDamagedQuantity = l.Damaged,

@@ -75,6 +75,33 @@ public class BasicReportTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
+    public async Task OrderedQuantitiesComeFromTheOutNoticeLinesAndGiveTheFulfillmentRate()
+    {
+        var db = app.Services.GetRequiredService<ISqlSugarClient>();
+        var day = new DateTime(2024, 5, 5);
+        db.Insertable(new BdMaterial { Id = 7041, Number = "O-M1", Name = "清香", StdPackingQty = 12 }).ExecuteCommand();
+        db.Insertable(new BdWarehouse { Id = 7042, Number = "O-W1", Name = "三号仓" }).ExecuteCommand();
+        db.Insertable(new BdCustomer { Id = 7043, Number = "O-C1", Name = "渠道丙" }).ExecuteCommand();
+        db.Insertable(new StkOutNoticeEntry { EntryId = 7044, Id = 7045, MaterialId = 7041, Qty = 36 }).ExecuteCommand();
+        db.Insertable(new List<StkOutStock>
+        {
+            new() { Id = 7121, BillNo = "O-OUT1", Date = day.AddHours(9), WarehouseId = 7042, CustomerId = 7043 },
+            new() { Id = 7122, BillNo = "O-OUT2", Date = day.AddHours(15), WarehouseId = 7042, CustomerId = 7043 },
+        }).ExecuteCommand();
+        db.Insertable(new List<StkOutStockEntry>
+        {
+            new() { EntryId = 7221, Id = 7121, MaterialId = 7041, Qty = 12, SrcBillKey = "StkOutNotice", SrcBillId = 7045, SrcBillEntryId = 7044 },
+            new() { EntryId = 7222, Id = 7122, MaterialId = 7041, Qty = 12, SrcBillKey = "StkOutNotice", SrcBillId = 7045, SrcBillEntryId = 7044 },
+        }).ExecuteCommand();
+
+        var r = await app.PostAsync("basicReport/page", new { page = 1, pageSize = 10, billDateBegin = day, billDateEnd = day.AddDays(1), warehouseNumber = "O-W1" });
+        Assert.True(r.Ok, r.ToString());
+        var row = r.Result["items"].AsArray().Single();
+        Assert.Equal(("O-W1", "O-C1", "O-M1", 36m, 3m, "66.67%"),
+            ((string)row["warehouseNumber"], (string)row["customerNumber"], (string)row["materialNumber"], (decimal)row["orderPieceQuantity"], (decimal)row["orderBoxQuantity"], (string)row["fulfillmentRate"]));
+    }
+
+    [Fact]
     public async Task ProductTraceFollowsTheErpReceiptToItsPickListAndIssuedBarcodes()
     {
         Assert.Contains("请输入产品物料编码", (await app.PostAsync("produceMaterial/page", new { page = 1, pageSize = 10, batchNo = "B1" })).Message);
