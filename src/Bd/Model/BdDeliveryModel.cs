@@ -56,9 +56,15 @@ public class BdDeliveryModel : BaseBdModel, ITransient
         var t = JsonConvert.DeserializeObject<BasePageInput>(input.ToString());
         var inputDic = input.ToObject<Dictionary<string, object>>();
         var dic = new Dictionary<string, object>(inputDic, StringComparer.OrdinalIgnoreCase);
-        // Only paging and ordering come from the input. Keys like Number or Name in the request
-        // are parsed but add no Where clause here.
-        var r = await service.Rep.AsQueryable().IncludesAllFirstLayer().OrderBuilder(t).ToPagedListAsync(t.Page, t.PageSize);
+        // Number searches the bill number, as the delivery lookups show it, and CreateTime takes a
+        // two-date range; a delivery has no name, so Name adds no Where clause.
+        var createTime = (dic.GetValueOrDefault("createTime") as JArray)?.ToObject<List<DateTime>>();
+        var createBegin = createTime?.FirstOrDefault();
+        var createEnd = createTime?.LastOrDefault();
+        var r = await service.Rep.AsQueryable().IncludesAllFirstLayer()
+            .WhereIF(IsExistAndNotNull(dic, "number"), u => u.BillNo.Contains(dic["number"].ToString()))
+            .WhereIF(createTime?.Count == 2, u => u.CreateTime >= createBegin && u.CreateTime <= createEnd)
+            .OrderBuilder(t).ToPagedListAsync(t.Page, t.PageSize);
         var jarr = JArray.FromObject(r.Items);
         foreach (JObject jo in jarr)
         {
