@@ -89,28 +89,9 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         Assert.Equal("不能选不同生产订单条码", (await app.PostAsync("projLaserPrint/print", new[] { "LB1", "LB3" })).Message);
 
         Assert.StartsWith("设备[EQ1], IP地址[127.0.0.1]: ", (await app.PostAsync("projLaserPrint/print", new[] { "LB1" })).Message); // no engraver listening yet
-        var listener = new TcpListener(IPAddress.Loopback, 9001);
-        listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-        listener.Start();
-        var device = Task.Run(async () =>
-        {
-            using var socket = await listener.AcceptSocketAsync();
-            var buffer = new byte[1024];
-            var sent = Encoding.UTF8.GetString(buffer, 0, await socket.ReceiveAsync(buffer));
-            foreach (var reply in new[] { "$Data_OK", "$MarkStart_OK_LB1", "$MarkStart_NG_LB2", "$MarkAllData_OK" })
-            {
-                await socket.SendAsync(Encoding.UTF8.GetBytes("\u0002" + reply + "\u0003"));
-                await Task.Delay(400);
-            }
-            return sent;
-        });
-        try
-        {
-            var r = await app.PostAsync("projLaserPrint/print", new[] { "LB1", "LB2" });
-            Assert.True(r.Ok && (bool)r.Result["isSuccess"], r.ToString());
-            Assert.Equal("\u0002$Data_LB1,LB2\u0003", await device);
-        }
-        finally { listener.Stop(); }
+        var (r, sent) = await PrintTo(["\u0002$Data_OK\u0003", "\u0002$MarkStart_OK_LB1\u0003", "\u0002$MarkStart_NG_LB2\u0003", "\u0002$MarkAllData_OK\u0003"], "LB1", "LB2");
+        Assert.True(r.Ok && (bool)r.Result["isSuccess"], r.ToString());
+        Assert.Equal("\u0002$Data_LB1,LB2\u0003", sent);
         var codes = data.Db.Queryable<BarBarcode>().Where(u => u.SourceBillNo == "MO1").OrderBy(u => u.Barcode).ToList();
         Assert.All(codes, u => Assert.True(u.IsLaserPrintSend && u.DeviceName == "EQ1"));
         Assert.Equal(ProjLaserPrintStatus.PRINT_NG, codes[1].LaserPrintStatus);
@@ -120,8 +101,8 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
         Assert.False(data.Db.Queryable<BarBarcode>().First(u => u.Barcode == "LB1").IsLaserPrintSend);
     }
 
-    /// <summary>Prints codes with an engraver on port 9001 that reads the command, writes each of writes 0.3 s apart and closes.</summary>
-    private async Task<Envelope> PrintTo(string[] writes, params string[] codes)
+    /// <summary>Prints codes with an engraver on port 9001 that reads the command, writes each of writes 0.3 s apart and closes; gives the answer and the command.</summary>
+    private async Task<(Envelope, string)> PrintTo(string[] writes, params string[] codes)
     {
         var listener = new TcpListener(IPAddress.Loopback, 9001);
         listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
@@ -131,16 +112,17 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
             var device = Task.Run(async () =>
             {
                 using var socket = await listener.AcceptSocketAsync();
-                await socket.ReceiveAsync(new byte[1024]);
+                var buffer = new byte[1024];
+                var sent = Encoding.UTF8.GetString(buffer, 0, await socket.ReceiveAsync(buffer));
                 foreach (var write in writes)
                 {
                     await socket.SendAsync(Encoding.UTF8.GetBytes(write));
                     await Task.Delay(300);
                 }
+                return sent;
             });
             var r = await app.PostAsync("projLaserPrint/print", codes).WaitAsync(TimeSpan.FromSeconds(30));
-            await device;
-            return r;
+            return (r, await device);
         }
         finally { listener.Stop(); }
     }
@@ -149,14 +131,14 @@ public class ErpJobTests : IClassFixture<AppFactory>, IDisposable
     public async Task LaserPrintFailsWhenTheEngraverClosesBeforeItsFinalReply()
     {
         data.AddRange(new BarBarcode { Id = ProjData.NewId(), Barcode = "LD1", SourceBillNo = "MO1", Qty = 1 });
-        Assert.Equal("设备[EQ1], IP地址[127.0.0.1]: 镭雕机已断开连接", (await PrintTo(["\u0002$Data_OK\u0003"], "LD1")).Message);
+        Assert.Equal("设备[EQ1], IP地址[127.0.0.1]: 镭雕机已断开连接", (await PrintTo(["\u0002$Data_OK\u0003"], "LD1")).Item1.Message);
     }
 
     [Fact]
     public async Task LaserPrintReadsRepliesThatArriveTogetherOrInParts()
     {
         data.AddRange(new BarBarcode { Id = ProjData.NewId(), Barcode = "LE1", SourceBillNo = "MO1", Qty = 1 }, new BarBarcode { Id = ProjData.NewId(), Barcode = "LE2", SourceBillNo = "MO1", Qty = 1 });
-        var r = await PrintTo(["\u0002$Data_OK\u0003\u0002$MarkStart_OK_LE1\u0003\u0002$MarkStart_NG_LE2\u0003\u0002$MarkAll", "Data_OK\u0003"], "LE1", "LE2");
+        var (r, _) = await PrintTo(["\u0002$Data_OK\u0003\u0002$MarkStart_OK_LE1\u0003\u0002$MarkStart_NG_LE2\u0003\u0002$MarkAll", "Data_OK\u0003"], "LE1", "LE2");
         Assert.True(r.Ok && (bool)r.Result["isSuccess"], r.ToString());
         Assert.Equal([ProjLaserPrintStatus.PRINT_FINISH, ProjLaserPrintStatus.PRINT_NG],
             data.Db.Queryable<BarBarcode>().Where(u => u.Barcode.StartsWith("LE")).OrderBy(u => u.Barcode).ToList().Select(u => u.LaserPrintStatus));
