@@ -104,10 +104,6 @@ public class BasicReportTests(AppFactory app) : IClassFixture<AppFactory>
     [Fact]
     public async Task ProductTraceFollowsTheErpReceiptToItsPickListAndIssuedBarcodes()
     {
-        Assert.Contains("请输入产品物料编码", (await app.PostAsync("produceMaterial/page", new { page = 1, pageSize = 10, batchNo = "B1" })).Message);
-        Assert.Contains("请输入产品物料批号", (await app.PostAsync("produceMaterial/page", new { page = 1, pageSize = 10, materialNumber = "M1" })).Message);
-        Assert.Contains("ERP没有找到生产入库单", (await app.PostAsync("produceMaterial/page", new { page = 1, pageSize = 10, materialNumber = "M1", batchNo = "B1" })).Message);
-
         var folder = Directory.CreateTempSubdirectory("k3cloud-").FullName;
         var oldFolder = K3CloudStore.DataFolder;
         File.WriteAllText(Path.Combine(folder, "PRD_INSTOCK.json"), """
@@ -120,6 +116,9 @@ public class BasicReportTests(AppFactory app) : IClassFixture<AppFactory>
         K3CloudStore.DataFolder = folder;
         try
         {
+            Assert.Contains("请输入产品物料编码", (await app.PostAsync("produceMaterial/page", new { page = 1, pageSize = 10, batchNo = "B1" })).Message);
+            Assert.Contains("请输入产品物料批号", (await app.PostAsync("produceMaterial/page", new { page = 1, pageSize = 10, materialNumber = "M1" })).Message);
+            Assert.Contains("ERP没有找到生产入库单", (await app.PostAsync("produceMaterial/page", new { page = 1, pageSize = 10, materialNumber = "M1", batchNo = "B1" })).Message);
             Assert.Contains("没有找到生产领料条码, 领料单号[LL1,LL1]", (await app.PostAsync("produceMaterial/page", new { page = 1, pageSize = 10, materialNumber = "P1", batchNo = "B1" })).Message);
             var db = app.Services.GetRequiredService<ISqlSugarClient>();
             var time = new DateTime(2024, 3, 5, 8, 0, 0);
