@@ -220,12 +220,11 @@ public class OpcTankInventoryReportService : OpcReportHistoryBase<OpcTankInvento
         var totalCount = groupInventories.Count();
         var items = groupInventories.Skip((input.Page - 1) * input.PageSize).Take(input.PageSize).Select(g =>
 {
-// QueryByTypes takes only a point type and no tank number, so every row gets the same live values
-// returned for that type.
-var capData = QueryByTypes(DataPointType.TankProp_Capacity);
-var levelData = QueryByTypes(DataPointType.TankProp_Level);
-var wineData = QueryByTypes(DataPointType.TankProp_Wine);
-var airData = QueryByTypes(DataPointType.TankProp_Air);
+// Each row takes the latest live values of its own tank for each point type.
+var capData = QueryByTypes(g.Key.TankNumber, DataPointType.TankProp_Capacity);
+var levelData = QueryByTypes(g.Key.TankNumber, DataPointType.TankProp_Level);
+var wineData = QueryByTypes(g.Key.TankNumber, DataPointType.TankProp_Wine);
+var airData = QueryByTypes(g.Key.TankNumber, DataPointType.TankProp_Air);
 // A production year of null or 0 shows as an empty string. Live readings have their numbers pulled
 // out by RetainNumbers and are formatted to one decimal, so 12.345 shows as "12.3". A missing
 // reading shows as "". LastUpdateTime comes from the alcohol-degree point only.

@@ -137,12 +137,12 @@ where OutT : class, new()
     }
 
     /// <summary>
-    /// 某类罐属性点位的最新历史值（历史数据的点位编码即点位类型名）；没有时为 null
+    /// 某罐某类罐属性点位的最新历史值（历史数据的设备编码即罐编码，点位编码即点位类型名）；没有时为 null
     /// </summary>
-    protected PlcHistoryData QueryByTypes(DataPointType type)
+    protected PlcHistoryData QueryByTypes(string tankNumber, DataPointType type)
     {
         var pointNumber = type.ToString();
-        return Rep.Change<PlcHistoryData>().AsQueryable().Where(r => r.PointNumber == pointNumber).OrderBy(r => r.UpdationTime, OrderByType.Desc).First();
+        return Rep.Change<PlcHistoryData>().AsQueryable().Where(r => r.EquipmentNumber == tankNumber && r.PointNumber == pointNumber).OrderBy(r => r.UpdationTime, OrderByType.Desc).First();
     }
 }
 
@@ -253,12 +253,11 @@ public class OpcTankStockCountReportService : OpcReportHistoryBase<OpcTankStockC
 
         var items = inventories.Skip((input.Page - 1) * input.PageSize).Take(input.PageSize).Select(tank =>
         {
-            // These lookups take no tank number, so each row repeats the same live capacity,
-            // level, alcohol-degree and temperature values.
-            var capData = QueryByTypes(DataPointType.TankProp_Capacity);
-            var levelData = QueryByTypes(DataPointType.TankProp_Level);
-            var wineData = QueryByTypes(DataPointType.TankProp_Wine);
-            var airData = QueryByTypes(DataPointType.TankProp_Air);
+            // Each row takes its own tank's latest capacity, level, alcohol-degree and temperature.
+            var capData = QueryByTypes(tank.TankNumber, DataPointType.TankProp_Capacity);
+            var levelData = QueryByTypes(tank.TankNumber, DataPointType.TankProp_Level);
+            var wineData = QueryByTypes(tank.TankNumber, DataPointType.TankProp_Wine);
+            var airData = QueryByTypes(tank.TankNumber, DataPointType.TankProp_Air);
             // This finds the stock-count time row for this tank at its latest "ID" timestamp.
             // First returns null when no row has exactly that time, and the field then stays null.
             var stockCountTimeData = Rep.Change<PlcHistoryData>().AsQueryable().Where(r => r.EquipmentNumber == tank.TankNumber && r.PointNumber == "TankProp_StockCountTime" && r.UpdationTime == maxTimes.FirstOrDefault(f => f.Item1 == tank.TankNumber).Item2).First();

@@ -78,8 +78,9 @@ public class PlantReportTests : IClassFixture<AppFactory>
             new Plc_Area_EquipmentData { Id = 5903, Number = "X-9", Name = "其它罐", WhLocName = "二区" });
         Add(new Plc_AddOrder_Modbus { Id = 6001, TankNo = "QGT01-1", PalletStaticId = 6101, WineNo = "W1", WineName = "酱香" });
         Add(new Plc_WhLoc_Static_Modbus { Id = 6101, BoundYear = 2019, WineCapacity = 50 });
-        Add(new PlcHistoryData { Id = 6201, PointNumber = "TankProp_Capacity", Data = "45.67m³", UpdationTime = Now },
-            new PlcHistoryData { Id = 6202, PointNumber = "TankProp_Wine", Data = "53.2%vol", UpdationTime = Now },
+        Add(new PlcHistoryData { Id = 6201, EquipmentNumber = "QGT01-1", PointNumber = "TankProp_Capacity", Data = "45.67m³", UpdationTime = Now },
+            new PlcHistoryData { Id = 6202, EquipmentNumber = "QGT01-1", PointNumber = "TankProp_Wine", Data = "53.2%vol", UpdationTime = Now },
+            new PlcHistoryData { Id = 6205, EquipmentNumber = "QGT02-5", PointNumber = "TankProp_Capacity", Data = "12.3m³", UpdationTime = Now.AddMinutes(-1) },
             new PlcHistoryData { Id = 6203, EquipmentNumber = "QGT01-1", PointNumber = "ID", UpdationTime = today },
             new PlcHistoryData { Id = 6204, EquipmentNumber = "QGT01-1", PointNumber = "TankProp_StockCountUser", Data = "张三", UpdationTime = today });
     }
@@ -133,8 +134,10 @@ public class PlantReportTests : IClassFixture<AppFactory>
         Assert.Equal(2, (int)inventory["total"]); // only QGT01/QGT02 tanks
         var tank = Row(inventory, "tankNumber", "QGT01-1");
         Assert.Equal(("酱香", "2019", "45.7", "53.2"), ((string)tank["liquorName"], (string)tank["productionYear"], (string)tank["currentCapacity"], (string)tank["currentAlcoholDegree"]));
+        Assert.Equal(("12.3", ""), ((string)Row(inventory, "tankNumber", "QGT02-5")["currentCapacity"], (string)Row(inventory, "tankNumber", "QGT02-5")["currentAlcoholDegree"])); // each tank its own readings
         var count = await Page("opcTankStockCountReport", new { page = 1, pageSize = 10, tankName = "一号" });
         Assert.Equal("张三", (string)Row(count, "tankNumber", "QGT01-1")["stockCountUser"]);
+        Assert.Equal("12.3", (string)Row(await Page("opcTankStockCountReport", new { page = 1, pageSize = 10, tankName = "五号" }), "tankNumber", "QGT02-5")["currentCapacity"]);
         var classified = Row(await Page("opcClassifiedDataReportReport", new { page = 1, pageSize = 10 }), "tankNumber", "T01");
         Assert.Equal((3.2m, 9m), ((decimal)classified["tankLevelHeight"], (decimal)classified["highAlert"]));
     }
