@@ -263,7 +263,7 @@ public class ProjDeliveryService : BaseBillService<ProjDelivery, ProjDeliveryInp
         {
             throw Oops.Bah("单据已复核，不允许反审核");
         }
-        if (Rep.Change<ProjDelivery>().IsAny(x => x.Id == entity.Id && x.IsConfirmed == true))
+        if (Rep.Change<ProjDeliveryEntry>().IsAny(x => x.Id == entity.Id && x.IsCompleteConfirm == true))
         {
             throw Oops.Bah("部分条码已复核，不允许反审核");
         }

@@ -75,6 +75,12 @@ public class ProjBillTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal(3, data.Db.Queryable<BarBarcode>().Count(u => u.DeliveryNo == (string)bill["billNo"]));
         Assert.Single((await app.PostAsync("projDelivery/lookupQuery", new { page = 1, pageSize = 10, functionType = "PC" })).Result["items"].AsArray());
 
+        // a bill with a confirmed barcode stays audited
+        Assert.StartsWith("True", Messages(await app.PostAsync("projDelivery/audit", new { ids = new[] { id } }))[0]);
+        data.Db.Updateable<ProjDeliveryEntry>().SetColumns(u => u.IsCompleteConfirm == true).Where(u => u.Id == id && u.BarcodeId == b[0].Id).ExecuteCommand();
+        Assert.Equal("False:部分条码已复核，不允许反审核", Messages(await app.PostAsync("projDelivery/unAudit", new { ids = new[] { id } }))[0]);
+        data.Db.Updateable<ProjDeliveryEntry>().SetColumns(u => u.IsCompleteConfirm == false).Where(u => u.Id == id).ExecuteCommand();
+        Assert.StartsWith("True", Messages(await app.PostAsync("projDelivery/unAudit", new { ids = new[] { id } }))[0]);
         Assert.StartsWith("True", Messages(await app.PostAsync("projDelivery/cancel", new { ids = new[] { id } }))[0]);
         Assert.Equal(3, data.Db.Queryable<BarBarcode>().Count(u => u.DeliveryNo == (string)bill["billNo"] && u.Status == BarcodeStatus.作废));
     }
