@@ -273,7 +273,7 @@ public partial class ProjBarBarcodeService : IDynamicApiController, ITransient
             }
             else
             {
-                commitResult.Message = commitResult.Message ?? "";
+                throw Furion.FriendlyException.Oops.Bah(commitResult.Message ?? "");
             }
 
             return commitResult;
@@ -282,8 +282,7 @@ public partial class ProjBarBarcodeService : IDynamicApiController, ITransient
         {
             log.IsSuccess = false;
             log.Result = ex.Message + "\r\n" + ex.StackTrace;
-            commitResult.Message = log.Result;
-            return commitResult;
+            throw;
         }
 
         finally

@@ -1,5 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json;
+using Kingdee.CDP.WebApi.SDK.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Lannolia;
 using Lanvirex.Core.Entity.Zf;
@@ -148,6 +150,7 @@ public class ProjServiceTests(AppFactory app) : IClassFixture<AppFactory>
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         app.Services.GetRequiredService<IConfiguration>()["AlnedorApi:ApiUrl"] = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+        var (folder, oldFolder) = (Directory.CreateTempSubdirectory("k3cloud-asn-").FullName, K3CloudStore.DataFolder);
         try
         {
             var syncs = Enumerable.Range(0, 3).Select(_ => app.PostAsync("projBarPackage/syncAlnedorAsn", new { shipmentNum = "ASN1" })).ToList();
@@ -157,7 +160,27 @@ public class ProjServiceTests(AppFactory app) : IClassFixture<AppFactory>
                 Assert.False(listener.Pending()); // the other two syncs did not ask while the first one ran
             }
             Assert.Equal(2, (await Task.WhenAll(syncs)).Count(u => u.Ok && u.Result == null));
+
+            // Of two shipments, the one that the sale orders cannot cover is listed among the errors, with no stack trace.
+            using var http = new HttpListener();
+            var url = $"http://127.0.0.1:{AppFactory.FreePort()}";
+            http.Prefixes.Add(url + "/");
+            http.Start();
+            app.Services.GetRequiredService<IConfiguration>()["AlnedorApi:ApiUrl"] = url;
+            File.WriteAllText(Path.Combine(folder, "SAL_SaleOrder.json"), """
+                [{"FID":1,"F_asdf_Text3":"PO8","FMrpCloseStatus":"A","FSaleOrderEntry":[{"FEntryID":11,"FMaterialId":{"FNumber":"M8"},"FMapId":{"FNumber":"CM8"},"FCloseStatus":"A","FDeliRemainQty":30},
+                  {"FEntryID":12,"FMaterialId":{"FNumber":"M9"},"FMapId":{"FNumber":"CM9"},"FCloseStatus":"A","FDeliRemainQty":30}]}]
+                """);
+            K3CloudStore.DataFolder = folder;
+            var sync = app.PostAsync("projBarPackage/syncAlnedorAsn", new { shipmentNum = "ASN8" });
+            var asn = await http.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(30));
+            object Shipment(string no, string po, string material, int qty) => new { SHIPMENT_HEADER = new { SHIPMENT_NUM = no }, SHIPMENT_LINE = new[] { new { PO_NUMBER = po, MATERIAL_CODE = material, SHIPMENT_QTY = qty + "" } } };
+            await asn.Response.OutputStream.WriteAsync(JsonSerializer.SerializeToUtf8Bytes(new { type = "success", result = new { result = new { SHIPMENT_LIST = new[] { Shipment("ASN8", "PO8", "CM8", 30), Shipment("ASN9", "PO8", "CM9", 100) } } } }));
+            asn.Response.Close();
+            var r = await sync;
+            Assert.True(r.Ok, r.ToString());
+            Assert.Matches(@"^单据\[\w+\]保存成功\r\n错误信息: 客户订单号\[PO8\],客户物料号\[CM9\],数量\[100\],K3单据数量为\[30\]$", (string)r.Result);
         }
-        finally { listener.Stop(); }
+        finally { listener.Stop(); K3CloudStore.DataFolder = oldFolder; Directory.Delete(folder, true); }
     }
 }
