@@ -162,7 +162,7 @@ namespace Lanvirex.Application.Service.Proj.ProjStkStockCountGenerate
                             AllocatedQty = 0,
                             ReservedQty = 0,
                             UnitId = first.FirstOrDefault().UnitId,
-                            WarehouseId = first.FirstOrDefault().WhLocId,
+                            WarehouseId = first.FirstOrDefault().WarehouseId,
                             OwnerId = first.FirstOrDefault().OwnerId,
                             BatchNo = first.FirstOrDefault().BatchNo,
                             ProduceDate = first.FirstOrDefault().ProduceDate,
