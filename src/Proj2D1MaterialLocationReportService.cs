@@ -85,6 +85,7 @@ public class Proj2D1MaterialLocationReportService : IDynamicApiController, ITran
                 UnitId = t7.Id,
                 UnitNumber = t7.Number,
                 Date = t1.Date,
+                CreateTime = t1.CreateTime,
                 CreateUserName = t1.CreateUserName
             }))
             .Distinct().OrderBuilder(input).ToPagedListAsync(input.Page, input.PageSize);

@@ -143,12 +143,12 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
     {
         var (unit, m, p, wh) = Basics("L1");
         var notice = data.Add(new StkOutNotice { BillNo = "CK-L1", BillType = "SCYLQD", WorkBillNo = "MO-L1", ProductMaterialId = p, WarehouseId = wh, WorkGroup = "A班" });
-        var t1 = data.Add(new StkTransfer { BillNo = "DB-L1", BillType = "SCYLQDDBD", Bin2D1 = "BIN-7", WarehouseId = wh });
+        var t1 = data.Add(new StkTransfer { BillNo = "DB-L1", BillType = "SCYLQDDBD", Bin2D1 = "BIN-7", WarehouseId = wh, CreateTime = new DateTime(2026, 3, 1, 9, 30, 0) });
         var t2 = data.Add(new StkTransfer { BillNo = "DB-L2", BillType = "QTDB", WarehouseId = wh });
         data.AddRange(new StkTransferEntry { Id = t1, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, UnitId = unit, Qty = 6, SrcBillId = notice },
             new StkTransferEntry { Id = t2, EntryId = ProjData.NewId(), Seq = 1, MaterialId = m, UnitId = unit, Qty = 1, SrcBillId = notice });
         var rows = await Items("proj2D1MaterialLocationReport/page", new { page = 1, pageSize = 10, workGroup = new[] { "A班" } });
-        Assert.Equal("DB-L1:BIN-7:MO-L1:PML1:6", string.Join(",", rows.Select(u => $"{u["bill"]}:{u["bin2D1"]}:{u["workBillNo"]}:{u["productMaterialNumber"]}:{(decimal)u["qty"]:0}")));
+        Assert.Equal("DB-L1:BIN-7:MO-L1:PML1:6:2026-03-01 09:30:00", string.Join(",", rows.Select(u => $"{u["bill"]}:{u["bin2D1"]}:{u["workBillNo"]}:{u["productMaterialNumber"]}:{(decimal)u["qty"]:0}:{u["createTime"]}")));
     }
 
     private const long Tenant = 1300000000001; // the signed-in user's tenant, which the entity pages keep to
