@@ -252,8 +252,8 @@ namespace Lanvirex.Application.Proj.ProjInventoryComparisonReport
                     var stkAdjustmentList = new List<StkAdjustmentEntry>();
                     foreach (var item in stkAdjustmentListC)
                     {
-                        var stkInventory = await Rep.Context.Queryable<StkInventory>().Where(u => u.MaterialId == item.MaterialId && u.BatchNo == item.BatchNo 
-                        && u.WhAreaId == item.WhAreaId&& u.WhLocId == item.WhLocId && u.WarehouseId == item.WarehouseId && u.OwnerId == item.OwnerId).FirstAsync();
+                        var stkInventory = await Rep.Context.Queryable<StkInventory>().LeftJoin<BdWhLoc>((u, l) => u.WhLocId == l.Id).Where((u, l) => u.MaterialId == item.MaterialId && u.BatchNo == item.BatchNo 
+                        && u.WhAreaId == item.WhAreaId&& (item.WhLocId == 0 ? l.Number == item.WhLocNo : u.WhLocId == item.WhLocId) && u.WarehouseId == item.WarehouseId && u.OwnerId == item.OwnerId).FirstAsync();
                         if (stkInventory != null)
                         {
                             if (stkInventory.AvailableQty < item.Qty)

@@ -279,7 +279,7 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
     }
 
     [Fact]
-    public async Task InventoryComparisonBringsTheStockMissingHereInByAnAdjustment()
+    public async Task InventoryComparisonBringsTheStockMissingHereInAndTakesTheSurplusOutByAdjustments()
     {
         var (unit, m, _, wh) = Basics("Z1");
         var owner = data.Add(new BdOwner { Number = "OZ1", Name = "货主" });
@@ -291,5 +291,12 @@ public class ReportTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.Equal("生成成功", (string)r.Result);
         Assert.Equal(3, data.Db.Queryable<StkInventory>().Where(u => u.MaterialId == m && u.WhLocId == loc).Sum(u => u.Qty));
         Assert.Equal("KCTZRK", data.Db.Queryable<StkAdjustment>().Single(u => u.WarehouseId == wh).BillType);
+        // a surplus line given only its location code takes the surplus out of that location
+        var outType = data.Add(new StkBillType { EntityName = "StkAdjustment", Number = "KCTZCK", Name = "调整出库" });
+        Assert.True((await app.GetAsync("stkBillTypeExt/getExtStkAdjustment", new { id = outType })).Ok);
+        Assert.True((await app.PostAsync("stkBillTypeExt/save", new { id = outType, settingJson = "{\"Direction\":1}" })).Ok);
+        r = await app.PostAsync("projInventoryComparisonReport/createStkAdjustment", new { list = new[] { new { warehouseId = wh, materialId = m, whAreaId = area, whLocId = 0L, whLocNo = "LZ1", unitId = unit, ownerId = owner, qty = 2 } } });
+        Assert.Equal("生成成功", (string)r.Result);
+        Assert.Equal(1, data.Db.Queryable<StkInventory>().Where(u => u.MaterialId == m && u.WhLocId == loc).Sum(u => u.Qty));
     }
 }
