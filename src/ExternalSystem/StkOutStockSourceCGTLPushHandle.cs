@@ -89,8 +89,8 @@ public abstract class StkOutStockSourceCGTLPushHandle : BasePushHandle<StkOutSto
     {
         var firstLocalObjects = localObjects[0];
 
-        var notcieEntries = await Context.Queryable<StkOutNoticeEntry>().Where(t => t.SrcBillId == Convert.ToInt64(firstLocalObjects.BillId)).ToListAsync();
-        var ids = notcieEntries.Select(t => t.Id).Distinct().ToList();
+        var outStockEntries = await Context.Queryable<StkOutStockEntry>().Where(t => t.Id == Convert.ToInt64(firstLocalObjects.BillId) && t.SrcBillKey == nameof(StkOutNotice)).ToListAsync();
+        var ids = outStockEntries.Select(t => t.SrcBillId).Distinct().ToList();
 
         await Context.Updateable<StkOutNotice>()
                         .SetColumns(u => new StkOutNotice

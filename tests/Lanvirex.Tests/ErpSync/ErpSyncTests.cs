@@ -282,6 +282,7 @@ public class ErpSyncTests : IClassFixture<AppFactory>
         var bill = Db.Queryable<StkOutStock>().First(u => u.Id == id);
         Assert.Equal(PushFlag.Full, bill.PushFlag);
         Assert.Equal(5m, (decimal)K3CloudStore.Shared.View("STK_MisDelivery", new() { ["Number"] = bill.EsBillNo }).SelectToken("Result.Result.FEntity[0].FQty"));
+        Assert.Equal(PushFlag.Full, Db.Queryable<StkOutNotice>().First(u => u.Id == noticeId).PushFlag);
 
         Db.Updateable<StkOutNotice>().SetColumns(u => u.Status == StkOutNoticeStatus.ManualClose).Where(u => u.Id == noticeId).ExecuteCommand();
         Db.Updateable<StkOutStock>().SetColumns(u => u.PushFlag == PushFlag.No).Where(u => u.Id == id).ExecuteCommand();
