@@ -1,6 +1,7 @@
 using Kingdee.CDP.WebApi.SDK.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Enum;
+using Lanvirex.Core.Enum.Proj;
 using Lanvirex.Tests.Production;
 using Xunit;
 
@@ -166,6 +167,31 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
         pda.Insert(new SysModelPdaBarUc { Id = NewId(), ModelKey = "ProjPdaAlnedorPackageViewModel", UserId = 1300000000111, ModelContent = """{"Data":{"HeadInfo":{"FInterId":"9001","FBillNo":"DN001"}}}""" });
         Assert.Null((string)(await pda.Open()).Result["show"]["sourceCells"]["billNo"]);
         Assert.True((await pda.Lookup("sources.billNo", "DN")).Ok);
+    }
+
+    [Fact]
+    public async Task AlnedorViewSavesTheFullBoxItScanned()
+    {
+        Erp();
+        var pda = new PdaModelClient(app, "ProjPdaAlnedorPackageViewModel");
+        // A rule of no customer, picked by hand below, so that the notice customer's rules stay as the other tests make them.
+        var rule = pda.Insert(new ProjBoxCodeParseRule { Id = NewId(), Number = PdaModelClient.Code("R"), Name = "分段" });
+        foreach (var (type, field, segment) in new[] { (BoxCodeType.OuterBox, FieldName.CustomMaterialNumber, 1), (BoxCodeType.OuterBox, FieldName.Quantity, 2), (BoxCodeType.InnerBox, FieldName.CustomMaterialNumber, 1), (BoxCodeType.InnerBox, FieldName.Quantity, 2) })
+            pda.Insert(new ProjBoxCodeParseRuleDetail { Id = rule.Id, EntryId = NewId(), BoxCodeType = type, FieldName = field, BoxCodeSource = BoxCodeSource.CombinedCode, ParseMethod = ParseMethod.Separator, Separator = "|", SegmentNumber = segment });
+        var outer = "CM0000001|2000|" + PdaModelClient.Code("O");
+        BarBarcode Label() => pda.Insert(new BarBarcode { Id = NewId(), Barcode = PdaModelClient.Code("L"), MaterialNumber = "WL001", Qty = 1000, UnitName = "Pcs", IsInStock = true });
+        var (b1, b2) = (Label(), Label());
+        await pda.Open();
+        await pda.Select("sources.billNo", "9001");
+        await pda.Select("sources.billNoRepeat", $"{rule.Id}");
+        // The box is full after b2; the last inner label has no barcode after it.
+        foreach (var code in new[] { outer, "CM0000001|1000|1", b1.Barcode, "CM0000001|1000|2", b2.Barcode, "CM0000001|1000|3" })
+            await pda.Scan(code);
+
+        var submit = await pda.Submit();
+        Assert.True(submit.Ok, submit.ToString());
+        var box = pda.Db.Queryable<BarPackage>().First(r => r.PackageBarcode == outer && r.Status == (int)BarPackageStatus.正常);
+        Assert.Equal(new[] { b1.Id, b2.Id }.Order(), pda.Db.Queryable<BarBarcode>().Where(r => r.ParentPackageId == box.Id).Select(r => r.Id).ToList().Order());
     }
 
     [Fact]

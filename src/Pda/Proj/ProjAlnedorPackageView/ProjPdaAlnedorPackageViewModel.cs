@@ -669,7 +669,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjAlnedorPackageView
 
                 // 装箱记录
                 var logs = new List<BarPackageLog>();
-                foreach (var inner in pdaData.InnerBoxes)
+                foreach (var inner in pdaData.InnerBoxes.Where(x => x.Barcode != null))
                 {
                     logs.Add(new()
                     {
@@ -689,7 +689,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjAlnedorPackageView
                 }
                 await rep.Change<BarPackageLog>().InsertRangeAsync(logs);
 
-                await rep.Change<BarBarcode>().UpdateRangeAsync(pdaData.InnerBoxes.Select(x => x.Barcode!).ToList());
+                await rep.Change<BarBarcode>().UpdateRangeAsync(pdaData.InnerBoxes.Where(x => x.Barcode != null).Select(x => x.Barcode!).ToList());
 
 
                 // Commit happens before binding, so the bind runs outside this unit of work and a
