@@ -179,12 +179,13 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
         foreach (var (type, field, segment) in new[] { (BoxCodeType.OuterBox, FieldName.CustomMaterialNumber, 1), (BoxCodeType.OuterBox, FieldName.Quantity, 2), (BoxCodeType.InnerBox, FieldName.CustomMaterialNumber, 1), (BoxCodeType.InnerBox, FieldName.Quantity, 2) })
             pda.Insert(new ProjBoxCodeParseRuleDetail { Id = rule.Id, EntryId = NewId(), BoxCodeType = type, FieldName = field, BoxCodeSource = BoxCodeSource.CombinedCode, ParseMethod = ParseMethod.Separator, Separator = "|", SegmentNumber = segment });
         var outer = "CM0000001|2000|" + PdaModelClient.Code("O");
+        var voided = pda.Insert(new BarPackage { Id = NewId(), PackageBarcode = outer, Status = (int)BarPackageStatus.已作废 });
         BarBarcode Label() => pda.Insert(new BarBarcode { Id = NewId(), Barcode = PdaModelClient.Code("L"), MaterialNumber = "WL001", Qty = 1000, UnitName = "Pcs", IsInStock = true });
         var (b1, b2) = (Label(), Label());
         await pda.Open();
         await pda.Select("sources.billNo", "9001");
         await pda.Select("sources.billNoRepeat", $"{rule.Id}");
-        // The box is full after b2; the last inner label has no barcode after it.
+        // A voided box holds the outer code; the box is full after b2, and the last inner label has no barcode after it.
         foreach (var code in new[] { outer, "CM0000001|1000|1", b1.Barcode, "CM0000001|1000|2", b2.Barcode, "CM0000001|1000|3" })
             await pda.Scan(code);
 
@@ -192,6 +193,7 @@ public class OtherScreensTests(AppFactory app) : IClassFixture<AppFactory>
         Assert.True(submit.Ok, submit.ToString());
         var box = pda.Db.Queryable<BarPackage>().First(r => r.PackageBarcode == outer && r.Status == (int)BarPackageStatus.正常);
         Assert.Equal(new[] { b1.Id, b2.Id }.Order(), pda.Db.Queryable<BarBarcode>().Where(r => r.ParentPackageId == box.Id).Select(r => r.Id).ToList().Order());
+        Assert.False(pda.Db.Queryable<BarBarcode>().Any(r => r.ParentPackageId == voided.Id));
     }
 
     [Fact]

@@ -637,7 +637,7 @@ namespace Lanvirex.Application.Pda.Proj.ProjAlnedorPackageView
             {
                 // 如果包装不存在, 则新建
                 var outerPackage = await Rep.Change<BarPackage>()
-                    .GetFirstAsync(r => r.PackageBarcode == pdaData.CurOuterBoxInfo.PackageNo);
+                    .GetFirstAsync(r => r.PackageBarcode == pdaData.CurOuterBoxInfo.PackageNo && r.Status == PackageStatus.Create);
                 if (outerPackage == null)
                 {
                     outerPackage = new BarPackage()
