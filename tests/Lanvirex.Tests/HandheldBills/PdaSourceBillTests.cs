@@ -2,7 +2,9 @@ using Kingdee.CDP.WebApi.SDK.Core;
 using Lanvirex.Core.Entity;
 using Lanvirex.Core.Entity.Pda.Erp;
 using Lanvirex.Core.Enum;
+using Lanvirex.Tests.ErpAdapter;
 using Lanvirex.Tests.Handheld;
+using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -137,5 +139,40 @@ public class PdaSourceBillTests(AppFactory app) : IClassFixture<AppFactory>
         // The scan checks the order's moulds and operators, read through the material list's FMoId.
         var entry = await SubmitFromSource(key, tranId, "3001", d.Barcode("5001", 5, null, "11", "CK01"), "PRD_PickMtrl");
         Assert.Equal((5m, "3101"), ((decimal)entry["FActualQty"], (string)entry["FENTITY_Link"][0]["FENTITY_Link_FSId"]));
+    }
+}
+
+/// <summary>The Kis outsourcing issue's source bills, read from a K3 WISE database (SQLite file).</summary>
+public class PdaKisSourceBillTests(K3WiseAppFactory app) : IClassFixture<K3WiseAppFactory>
+{
+    [Fact]
+    public async Task OutsourcingOrdersAreThoseBilledInTheGroupOfTheUsersErpUser()
+    {
+        // The signed-in user has no ERP user of its own: it is the ERP setting's default, administrator (16001), grouped
+        // with clerk 600, who made PP002 of WW002; clerk 500, who made PP001 of WW001, is grouped with user 16434.
+        using (var db = new SqliteConnection($"DataSource={app.K3WiseFile};Pooling=false"))
+        {
+            db.Open();
+            using var command = db.CreateCommand();
+            command.CommandText = """
+                ALTER TABLE t_ICItem ADD FProductUnitID; ALTER TABLE t_ICItem ADD FUseState; ALTER TABLE t_MeasureUnit ADD FItemID; UPDATE t_MeasureUnit SET FItemID = FMeasureUnitID;
+                CREATE TABLE ICSubContract (FInterID, FBillNo, FDate, FClassTypeID INTEGER, FStatus, FCancellation, FInvStyle, FSupplyID);
+                CREATE TABLE ICSubContractEntry (FInterID, FEntryID, FDetailId, FMrpClosed);
+                CREATE TABLE PPBOM (FInterID, FBillNo, FType, FICMOInterID, FOrderEntryID, FItemID, FUnitID, FBillerID, FCheckerID, FHeadSelfY0244, FStatus);
+                CREATE TABLE PPBOMEntry (FInterID, FEntryID, FItemID, FUnitID, FStockID, FMaterielType, FSPID, FBackFlush, FBomInterID, FAuxQtyMust, FAuxStockQty, FQtyMust);
+                CREATE TABLE t_Group (FGroupID, FUserID); CREATE TABLE t_SubMessage (FInterID, FID, FTypeID); CREATE TABLE icbom (FInterID); CREATE TABLE t_Item (FItemID);
+                INSERT INTO t_User (FUserID, FName) VALUES (16434, 'kis'), (16001, 'administrator'), (500, 'clerkA'), (600, 'clerkB');
+                INSERT INTO t_Group VALUES (1, 16434), (1, 500), (2, 16001), (2, 600);
+                INSERT INTO t_SubMessage VALUES (1001, 'N', 244);
+                INSERT INTO ICSubContract VALUES (1, 'WW001', '2026-12-01', 1007105, 1, 0, 0, 0), (2, 'WW002', '2026-12-02', 1007105, 1, 0, 0, 0);
+                INSERT INTO ICSubContractEntry VALUES (1, 1, 11, 0), (2, 1, 21, 0);
+                INSERT INTO PPBOM VALUES (101, 'PP001', 1067, 1, 1, 1, 10, 500, 0, 0, 1), (102, 'PP002', 1067, 2, 1, 1, 10, 600, 0, 0, 1);
+                INSERT INTO PPBOMEntry VALUES (101, 1, 2, 10, 0, 371, 0, 1001, 0, 5, 0, 5), (102, 1, 2, 10, 0, 371, 0, 1001, 0, 7, 0, 7);
+                """;
+            command.ExecuteNonQuery();
+        }
+        var tranId = (long)(await app.PostAsync("pda/create?key=Kis_1007105_28")).Result["tranId"];
+        var found = await app.GetAsync("pda/lookupQuery", new { tranId, lookupKey = "SourceInfo", lookupValue = "WW" });
+        Assert.Equal(["WW002[PP002]"], found.Result.AsArray().Select(r => (string)r["title"]));
     }
 }

@@ -1,5 +1,6 @@
 using Furion.ConfigurableOptions;
 using Magicodes.IE.Core;
+using Lanvirex.Application.Adapter.K3Wise;
 using Lanvirex.Application.Pda.Bill.Interface.Bill;
 using Lanvirex.Application.Pda.Contract;
 using System;
@@ -110,7 +111,7 @@ PPBOM v1 INNER JOIN PPBOMEntry u1 ON   v1.FInterID = u1.FInterID  AND u1.FInterI
                             SELECT c2.FGroupID
                             FROM t_Group c2
                             WHERE c2.FGroupID <> 0
-                                  AND c2.FUserID = 16434
+                                  AND c2.FUserID IN (SELECT FUserID FROM t_User WHERE FName = @ErpUserName)
                         )
               )
       )
@@ -123,7 +124,7 @@ PPBOM v1 INNER JOIN PPBOMEntry u1 ON   v1.FInterID = u1.FInterID  AND u1.FInterI
                         SELECT c2.FGroupID
                         FROM t_Group c2
                         WHERE c2.FGroupID <> 0
-                              AND c2.FUserID = 16434
+                              AND c2.FUserID IN (SELECT FUserID FROM t_User WHERE FName = @ErpUserName)
                     )
           )
 ";
@@ -143,19 +144,24 @@ PPBOM v1 INNER JOIN PPBOMEntry u1 ON   v1.FInterID = u1.FInterID  AND u1.FInterI
         {
         }
 
+        /// <summary>
+        /// 当前用户的 K3 用户名(用户绑定的 ERP 用户, 未绑定取 ERP 设置的默认用户): 源单只取与其同组的制单人的单据
+        /// </summary>
+        private SugarParameter ErpUserName => new("@ErpUserName", ServiceProvider.GetService<K3WiseAccountService>().AccountInfo.DefUserName);
+
         public override DataTable QuerySourceHead(long tranId, string billNo)
         {
             billNo = billNo?.Replace("'", "''");
             var whereSql = $"{GetHeadSqlString(tranId)} AND (i1.FBillNo LIKE '%{billNo}%' OR v1.FBillNo LIKE '%{billNo}%')";
             whereSql = $"SELECT * FROM ({whereSql}) nt WHERE SourceBillKey='{BillLink.SourceKey}' ORDER BY {OrderBy}";
-            return ErpInterface.QueryData(whereSql);
+            return ErpInterface.QueryData(whereSql, ErpUserName);
         }
 
         public override DataTable GetSourceHeadForId(long tranId, string id)
         {
             id = id?.Replace("'", "''");
             string sql = GetHeadSqlString(tranId) + " AND i1.FInterId = '" + id + "'";
-            return ErpInterface.QueryData(sql);
+            return ErpInterface.QueryData(sql, ErpUserName);
         }
 
         public override DataTable GetSourceHeadForBillNo(long tranId, string billNo)
@@ -163,13 +169,13 @@ PPBOM v1 INNER JOIN PPBOMEntry u1 ON   v1.FInterID = u1.FInterID  AND u1.FInterI
             billNo = billNo?.Replace("'", "''");
             var filter = $"{GetHeadSqlString(tranId)} AND (i1.FBillNo = '{billNo}' OR v1.FBillNo = '{billNo}')";
             filter = $"SELECT * FROM ({filter}) nt WHERE SourceBillKey='{BillLink.SourceKey}' ORDER BY {OrderBy}";
-            return ErpInterface.QueryData(filter);
+            return ErpInterface.QueryData(filter, ErpUserName);
         }
 
         public override DataTable GetSourceDetailForIds(long tranId, List<string> ids)
         {
             string sql = GetDetailSqlString(tranId) + " AND i1.FInterId IN (" + (ids.Count == 0 ? "'0'" : string.Join(",", ids.Select(u => "'" + u?.Replace("'", "''") + "'"))) + ")";
-            return ErpInterface.QueryData(sql);
+            return ErpInterface.QueryData(sql, ErpUserName);
         }
 
         public override List<PdaLookupOutput> GetLookupOutput(long tranId, DataTable table)
